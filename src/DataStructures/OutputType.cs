@@ -1,0 +1,11 @@
+namespace PurchaseManager.DataStructures
+{
+    /// <summary>
+    /// The kind of drawing to produce as output.
+    /// </summary>
+    public enum OutputType
+    {
+        SITEPLAN,
+        TOPVIEW
+    }
+}

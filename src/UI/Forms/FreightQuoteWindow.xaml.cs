@@ -1,0 +1,381 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Printing;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using PurchaseManager.Utilities;
+using PurchaseManager.UI.Forms;
+using PurchaseManager.DataStructures;
+
+namespace PurchaseManager.UI.Forms
+{
+    public partial class FreightQuoteWindow : Window
+    {
+        private void PopulateFreightQuoteDatabase(int pageNumber)
+        {
+            _ReportLinetems = new Dictionary<string, FreightQuoteRecordExt>();
+
+            string singleQuote = "''";
+
+            FreightQuotesStack.Children.Clear();
+           
+            bool useNewAlgorithm = true;
+
+            if (useNewAlgorithm)
+            {
+                if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN")
+                {
+                    if (_Distributor != null)
+                    {
+                    }
+                    else if (cbDistributors.SelectedIndex != -1 &&
+                             cbDistributors.Items[cbDistributors.SelectedIndex].ToString().ToUpper() == "ALL")
+                        _SelectedCompany = string.Empty;
+                    else if (cbDistributors.SelectedIndex != -1)
+                        _SelectedCompany = cbDistributors.Items[cbDistributors.SelectedIndex].ToString();
+                    else
+                    {
+                        if (_Purchase != null && _Purchase.CompanyName != _MainWindow.UserInformation.Company_Name)
+                            _SelectedCompany = _Purchase.CompanyName;
+                        else
+                            _SelectedCompany = _MainWindow.UserInformation.Company_Name;
+                    }
+                }
+                else
+                    _SelectedCompany = _Distributor.Company_Name;
+                
+
+
+                System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
+                bool showTests = (_MainWindow.UserInformation.User_Name== PDU.Instance.DevUser);
+
+                DateTime fromDate = default(DateTime);
+                DateTime toDate = default(DateTime);
+                if (DateSearchCb.IsChecked == true)
+                {
+                    string dates = string.Format("{0}|{1}",FromDateTb.Text, ToDateTb.Text);
+                    fromDate = DateTime.Parse(FromDateTb.Text, System.Globalization.CultureInfo.GetCultureInfo("en-us"));
+                    toDate = DateTime.Parse(ToDateTb.Text, System.Globalization.CultureInfo.GetCultureInfo("en-us"));
+                }
+                if (_SelectedCompany != "All" && _MainWindow.DistributorCompanies.ContainsKey(_SelectedCompany))
+                {
+                    if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN")
+                        _Distributor = _MainWindow.DistributorCompanies[_SelectedCompany];
+                    sw.Start();
+                    _ReportLinetems = GALMELIN_Operations.GetFreightQuotesByCompany("FreightQuotes", _ActiveSort, _SortDirection, _Distributor.Company_Name_Abbrev.Trim().Replace("'", singleQuote), showTests, ProjectSearchTb.Text.Trim().Replace("'", singleQuote), FRNumberSearchTb.Text.Trim().Replace("'", singleQuote), FQNumberSearchTb.Text.Trim().Replace("'", singleQuote), AmountSearchTb.Text.Trim().Replace("'", singleQuote), "", fromDate, toDate, "Date", false);
+                    WaitBorder.Visibility = Visibility.Visible;
+                    System.Threading.Thread.Sleep(15);
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        while (_ReportLinetems == null)
+                        {
+                            Utilities.Utilities.ThreadDelay();
+                            _ReportLinetems = GALMELIN_Operations.GetFreightQuotesByCompany("FreightQuotes", _ActiveSort, _SortDirection, _Distributor.Company_Name_Abbrev.Trim().Replace("'", singleQuote), showTests, ProjectSearchTb.Text.Trim().Replace("'", singleQuote), FRNumberSearchTb.Text.Trim().Replace("'", singleQuote), FQNumberSearchTb.Text.Trim().Replace("'", singleQuote), AmountSearchTb.Text.Trim().Replace("'", singleQuote), "", fromDate, toDate, "Date", false);
+                        };
+                        WaitBorder.Visibility = Visibility.Hidden;
+                    }), System.Windows.Threading.DispatcherPriority.ContextIdle);
+                    sw.Stop();
+                }
+                else
+                {
+                    sw.Start();
+                    _ReportLinetems = GALMELIN_Operations.GetFreightQuotesByCompany("FreightQuotes", _ActiveSort, _SortDirection, "", showTests, ProjectSearchTb.Text.Trim().Replace("'", singleQuote), FRNumberSearchTb.Text.Trim().Replace("'", singleQuote), FQNumberSearchTb.Text.Trim().Replace("'", singleQuote), AmountSearchTb.Text.Trim().Replace("'", singleQuote), "", fromDate, toDate, "Date", false);
+                    WaitBorder.Visibility = Visibility.Visible;
+                    System.Threading.Thread.Sleep(15);
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        while (_ReportLinetems == null)
+                        {
+                            Utilities.Utilities.ThreadDelay();
+                            _ReportLinetems = GALMELIN_Operations.GetFreightQuotesByCompany("FreightQuotes", _ActiveSort, _SortDirection, "", showTests, ProjectSearchTb.Text.Trim().Replace("'", singleQuote), FRNumberSearchTb.Text.Trim().Replace("'", singleQuote), FQNumberSearchTb.Text.Trim().Replace("'", singleQuote), AmountSearchTb.Text.Trim().Replace("'", singleQuote), "", fromDate, toDate, "Date", false);
+                        };
+                        WaitBorder.Visibility = Visibility.Hidden;
+                    }), System.Windows.Threading.DispatcherPriority.ContextIdle);
+                    sw.Stop();
+                }
+                LoadTime = Math.Round(sw.Elapsed.TotalSeconds, 2);
+                Console.WriteLine("GetFreightQuotes took " + Math.Round(sw.Elapsed.TotalSeconds, 2).ToString() + " seconds");
+
+          
+
+                double inc = 0;
+                _RecordCount = _ReportLinetems.Count();
+                int poditem = 1; if (pageNumber > 1) poditem = (_PageSize * (pageNumber - 1)) + 1;
+                List<FreightQuoteRecordExt> fqrecords = new List<FreightQuoteRecordExt>();
+
+                var queryResultsByPage = _ReportLinetems.Values.Skip((pageNumber-1)*_PageSize).Take(_PageSize);
+                // iterate over the paged query results
+                foreach (FreightQuoteRecordExt fqdata in queryResultsByPage)
+                {
+                    StackPanel LineItemStack = new StackPanel() { Orientation = Orientation.Horizontal, Height = 23, Background = Brushes.Transparent, Margin = new Thickness(0, 0, 0, 3), Tag = fqdata };
+                    Brush fgBrush = Brushes.Black;
+                    if (fqdata.FQStatus == "Cancelled") fgBrush = Brushes.Red;
+
+                    bool isExpired = false;
+                    try
+                    {
+                        DateTime duedate = fqdata.DateTime.AddDays(30);
+                        isExpired = (((fqdata.FQStatus.ToString().ToUpper() == "ACTIVE") && duedate < DateTime.Now));
+
+                        if (isExpired)
+                        {
+                            TimeSpan timeleft = duedate.Subtract(DateTime.Now);
+                        }
+                    }
+                    catch
+                    {
+                        Console.WriteLine("Date Parse Error");
+                    }
+
+
+
+                    string statusText = isExpired ? "EXPIRED" : fqdata.FQStatus.ToUpper();
+                    Brush statusBG = null;
+                    
+                    switch (statusText)
+                    {
+                        case "ACTIVE": statusBG = Brushes.LightGreen; break;
+                        case "CANCELLED": statusBG = Brushes.Salmon; break;
+                        case "EXPIRED": statusBG = Brushes.Gray; break;
+                    }
+
+                    CreateTextBoxInStackPanel((Math.Round((inc+1) * 100) / 100).ToString(), "#", NumberBtn, LineItemStack, fgBrush, null, false, false, Visibility.Visible);
+                    string typeText = "Request"; if (fqdata.FQNumber != string.Empty) typeText = "Quote";
+                    Brush fqBG = null;
+                    switch (typeText)
+                    {
+                        case "Quote":
+                            {
+                                if (fqdata.FQStatus == "Active") { fqBG = Brushes.LightGreen; }
+                                else if (fqdata.FQStatus == "Applied") { fqBG = Brushes.Salmon; }
+                                break;
+                            }
+                    }
+                    CreateTextBoxInStackPanel(typeText, "Type", FTypeBtn, LineItemStack, fgBrush, fqBG, false, false, Visibility.Visible);
+
+                    CreateTextBoxInStackPanel(fqdata.DateTime.ToShortDateString(), "Date", DateBtn, LineItemStack, fgBrush, null, false, false, Visibility.Visible);
+                    CreateTextBoxInStackPanel(fqdata.FRNumber, "FR", FRBtn, LineItemStack, fgBrush, null, false, false, Visibility.Visible);
+                    CreateTextBoxInStackPanel(fqdata.FQNumber, "FQ", FQBtn, LineItemStack, fgBrush, fqBG, false, false, Visibility.Visible);
+
+                    CreateTextBoxInStackPanel(fqdata.CompanyAbbrev, "Abbrev", AbbrevBtn, LineItemStack, fgBrush, null, false, false, Visibility.Visible);
+                    CreateTextBoxInStackPanel(fqdata.ProjectName, "ProjectName", ProjectNameBtn, LineItemStack, fgBrush, null, false, false, Visibility.Visible);
+                    CreateTextBoxInStackPanel(fqdata.Carrier, "Carrier", CarrierBtn, LineItemStack, fgBrush, null, false, false, Visibility.Visible);
+                    CreateTextBoxInStackPanel(StringHelper.Numbers.ConvertToCurrencyText(fqdata.FinalFreight), "FinalFreight", FreightBtn, LineItemStack, fgBrush, null, false, false, Visibility.Visible);
+                    CreateTextBoxInStackPanel(statusText, "FQStatus", StatusBtn, LineItemStack, fgBrush, statusBG, false, false, Visibility.Visible);
+
+                    string label = fqdata.FQNumber != string.Empty ? "Freight Quote" : "Freight Request";
+                    Button printBtn = new Button() { Content = "\uE2F6", IsEnabled = true, FontFamily = new FontFamily("Segoe MDL2 Assets"), FontWeight = FontWeights.Normal, Background = Brushes.Transparent, BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 5, 0), HorizontalContentAlignment = HorizontalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Width = 20, Height = 22, ToolTip = string.Format("Print {0} to PDF", label), Tag = fqdata };
+                    printBtn.Click += PrintFRBtn_Click;
+                    LineItemStack.Children.Add(printBtn);
+
+                    Button infoBtn = new Button() { Content = "\uE946", IsEnabled = true, FontFamily = new FontFamily("Segoe MDL2 Assets"), FontWeight = FontWeights.Normal, Background = Brushes.Transparent, BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 5, 0), HorizontalContentAlignment = HorizontalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Width = 20, Height = 22, ToolTip = string.Format("View {0} Information", label), Tag = fqdata };
+                    infoBtn.Click += InfoBtn_Click;
+                    LineItemStack.Children.Add(infoBtn);
+
+                    if (fqdata.FQStatus == "Active")
+                    {
+                        Button cancelBtn = new Button() { Content = "C", IsEnabled = true, FontWeight = FontWeights.Normal, Background = Brushes.LightSalmon, BorderThickness = new Thickness(0), Margin = new Thickness(3, 0, 5, 0), HorizontalContentAlignment = HorizontalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Width = 20, Height = 22, ToolTip = string.Format("Cancel {0}", label), Tag = fqdata };
+                        cancelBtn.Click += CancelFRBtn_Click;
+                        LineItemStack.Children.Add(cancelBtn);
+                    }
+                    if (fqdata.FQStatus == "Cancelled")
+                    {
+                        Button restoreBtn = new Button() { Content = "\uE149", IsEnabled = true, FontFamily = new FontFamily("Segoe MDL2 Assets"), FontWeight = FontWeights.Normal, Background = Brushes.LightSalmon, BorderThickness = new Thickness(0), Margin = new Thickness(3, 0, 5, 0), HorizontalContentAlignment = HorizontalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Width = 20, Height = 22, ToolTip = string.Format("Restore {0}", label), Tag = fqdata };
+                        restoreBtn.Click += RestoreFRBtn_Click;
+                        LineItemStack.Children.Add(restoreBtn);
+                    }
+                    // Developer only mode
+                    if(_MainWindow.UserInformation.User_Name== PDU.Instance.DevUser)
+                    {
+                        Button deleteBtn = new Button() { Content = "\uE106", IsEnabled = true, FontFamily = new FontFamily("Segoe MDL2 Assets"), FontWeight = FontWeights.Normal, Background = Brushes.Transparent, BorderThickness = new Thickness(0), Margin = new Thickness(3, 0, 5, 0), HorizontalContentAlignment = HorizontalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Width = 20, Height = 22, ToolTip = string.Format("Delete {0}", label), Tag = fqdata };
+                        deleteBtn.Click += DeleteFRBtn_Click;
+                        LineItemStack.Children.Add(deleteBtn);
+                    }
+
+
+                    LineItemStack.MouseEnter += LineItemStack_MouseEnter;
+                    LineItemStack.MouseLeave += LineItemStack_MouseLeave;
+                    LineItemStack.MouseDown += LineItemStack_MouseDown;
+                    FreightQuotesStack.Children.Add(LineItemStack);
+
+                    inc++;
+                    
+                }
+                Quotes_CountTb.Text = inc.ToString();
+             }
+            
+        }
+
+
+        private void InfoBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (sender is Button)
+            {
+                Button b = sender as Button;
+
+                FreightQuoteRecordExt fqdata = b.Tag is FreightQuoteRecordExt ? b.Tag as FreightQuoteRecordExt : null;
+
+                if (fqdata != null)
+                {
+                    // Get the information
+                    fqdata.PurchasesPartsList = GALMELIN_Operations.GetFreightQuotesDetails("FreightQuotesDetails", "Key", fqdata.FRNumber);
+                    WaitBorder.Visibility = Visibility.Visible;
+                    System.Threading.Thread.Sleep(15);
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        while (fqdata.PurchasesPartsList == null)
+                        {
+                            Utilities.Utilities.ThreadDelay();
+                            fqdata.PurchasesPartsList = GALMELIN_Operations.GetFreightQuotesDetails("FreightQuotesDetails", "Key", fqdata.FRNumber);
+                        };
+                        WaitBorder.Visibility = Visibility.Hidden;
+                    }), System.Windows.Threading.DispatcherPriority.ContextIdle);
+                    fqdata.DesignTabInfoList = GALMELIN_Operations.GetFreightQuotesDesignTabs("FreightQuotesDesignTabs", "FreightQuotesComponents", "Key", fqdata.FRNumber);
+                    WaitBorder.Visibility = Visibility.Visible;
+                    System.Threading.Thread.Sleep(15);
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        while (fqdata.DesignTabInfoList == null)
+                        {
+                            Utilities.Utilities.ThreadDelay();
+                            fqdata.DesignTabInfoList = GALMELIN_Operations.GetFreightQuotesDesignTabs("FreightQuotesDesignTabs", "FreightQuotesComponents", "Key", fqdata.FRNumber);
+                        };
+                        WaitBorder.Visibility = Visibility.Hidden;
+                    }), System.Windows.Threading.DispatcherPriority.ContextIdle);
+
+                    if(fqdata.PurchasesPartsList == null || fqdata.DesignTabInfoList == null)
+                    {
+                        ErrorMessage = "GetFreightQuotesDetails Error. Unable to connect to the Quavivan database server.";
+                        return;
+                    }
+
+
+                    Thickness thickness = new Thickness(0, 0, 0, 0);
+                    double SectorWidth1 = 100; double SectorWidth2 = 250;
+
+                    StackPanel MainPN = new StackPanel() { Orientation = Orientation.Vertical };
+
+                    StackPanel FrPN = new StackPanel() { Orientation = Orientation.Horizontal, Margin = thickness };
+                    Brush fgc = Brushes.Black;
+                    FrPN.Children.Add(CreateTB("Project Name", true, SectorWidth1, new Thickness(0, 10, 0, 0), fgc));
+                    FrPN.Children.Add(CreateTB(fqdata.ProjectName, false, SectorWidth2, thickness, fgc));
+                    MainPN.Children.Add(FrPN);
+                    StackPanel DatePN = new StackPanel() { Orientation = Orientation.Horizontal, Margin = thickness };
+                    DatePN.Children.Add(CreateTB("Date", true, SectorWidth1, thickness, fgc));
+                    string quoted = !fqdata.Date.Contains("1900") && fqdata.Date != string.Empty ? fqdata.Date.Split(' ')[0].Trim() : "---";
+                    DatePN.Children.Add(CreateTB(quoted, false, SectorWidth2, thickness, fgc));
+                    MainPN.Children.Add(DatePN);
+                    StackPanel NoPN = new StackPanel() { Orientation = Orientation.Horizontal, Margin = thickness };
+                    NoPN.Children.Add(CreateTB("FR #", true, SectorWidth1, thickness, fgc));
+                    NoPN.Children.Add(CreateTB(fqdata.FRNumber, false, 80, thickness, fgc));
+                    if(fqdata.FQNumber != string.Empty)
+                    {
+                        NoPN.Children.Add(CreateTB("FQ #", true, 60, thickness, fgc));
+                        NoPN.Children.Add(CreateTB(fqdata.FQNumber, false, 80, thickness, fgc));
+                    }
+                    MainPN.Children.Add(NoPN);
+                    StackPanel commentsPN = new StackPanel() { Orientation = Orientation.Horizontal, Margin = thickness };
+                    commentsPN.Children.Add(CreateTB("Final Freight", true, SectorWidth1, thickness, fgc));
+                    commentsPN.Children.Add(CreateTB(StringHelper.Numbers.ConvertToCurrencyText(fqdata.FinalFreight), false, 80, thickness, fgc));
+                    if(fqdata.Carrier != string.Empty)
+                    {
+                        commentsPN.Children.Add(CreateTB("Carrier", true, 60, thickness, fgc));
+                        commentsPN.Children.Add(CreateTB(fqdata.Carrier, false, 80, thickness, fgc));
+                    }
+                    MainPN.Children.Add(commentsPN);
+                    StackPanel PartsPN = new StackPanel() { Orientation = Orientation.Horizontal, Margin = thickness };
+                    PartsPN.Children.Add(CreateTB("DesignTabs", true, SectorWidth1, thickness, fgc));
+                    PartsPN.Children.Add(CreateTB(fqdata.DesignTabInfoList.Count().ToString(), false, 80, thickness, fgc));
+                    PartsPN.Children.Add(CreateTB("Parts", true, 60, thickness, fgc));
+                    PartsPN.Children.Add(CreateTB(fqdata.PurchasesPartsList.Count().ToString(), false, 30, thickness, fgc));
+                    MainPN.Children.Add(PartsPN);
+
+                    if (fqdata.DesignTabInfoList.Count > 0)
+                    {
+                        StackPanel CommentWaitPN = new StackPanel() { Orientation = Orientation.Vertical, Margin = thickness };
+                        foreach (DesignTabInformation purchasepart in fqdata.DesignTabInfoList)
+                        {
+                            StackPanel CommentPN = new StackPanel() { Orientation = Orientation.Horizontal, Margin = thickness };
+                            CommentPN.Children.Add(CreateTB("Structure #", true, SectorWidth1, thickness, fgc));
+                            CommentPN.Children.Add(CreateTB(purchasepart.StructureNumber, false, SectorWidth2, thickness, fgc));
+                            CommentWaitPN.Children.Add(CommentPN);
+                        };
+                        MainPN.Children.Add(CommentWaitPN);
+                    }
+                    if (fqdata.PurchasesPartsList.Count > 0)
+                    {
+                        StackPanel CommentWaitPN = new StackPanel() { Orientation = Orientation.Vertical, Margin = thickness };
+                        foreach (PurchasesPartsExt purchasepart in fqdata.PurchasesPartsList)
+                        {
+                            if(purchasepart.PartNumber == purchasepart.ParentPN)
+                            {
+                                StackPanel CommentPN = new StackPanel() { Orientation = Orientation.Horizontal, Margin = thickness };
+                                CommentPN.Children.Add(CreateTB("Part #", true, SectorWidth1, thickness, fgc));
+                                CommentPN.Children.Add(CreateTB(purchasepart.PartNumber, false, SectorWidth2, thickness, fgc));
+                                CommentWaitPN.Children.Add(CommentPN);
+                            }
+                            
+                        };
+                        MainPN.Children.Add(CommentWaitPN);
+                    }
+
+                    UI.Helpers.ScrollerMsgBox msg = new UI.Helpers.ScrollerMsgBox("Freight Request/Quote Information", new StackPanel(), MainPN, Brushes.LightGray, "", 520, 490, MessageBoxButton.OK);
+                    msg.ShowDialog();
+                }
+            }
+        }
+        private TextBox CreateTB(string text, bool header, double width, Thickness margin, Brush fgc)
+        {
+            TextBox tb = new TextBox() { Text = text, Width = width, MinHeight = 22, FontWeight = (header ? FontWeights.Bold : FontWeights.Normal), Margin = new Thickness(0, 0, 0, 0), Padding = new Thickness(3, 0, 0, 0), Foreground = fgc, Background = Brushes.Transparent, HorizontalContentAlignment = HorizontalAlignment.Left, VerticalContentAlignment = VerticalAlignment.Center, BorderThickness = new Thickness(0), IsTabStop = false, IsHitTestVisible = (header ? false : true), TextWrapping = TextWrapping.Wrap, IsReadOnly=true };
+
+            return tb;
+        }
+
+
+        private void RestoreFRBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (sender is Button && (sender as Button).Tag is FreightQuoteRecordExt)
+            {
+                FreightQuoteRecordExt fqdata = (sender as Button).Tag as FreightQuoteRecordExt;
+                string caption = "Freight Request";
+                if (fqdata.FQNumber != string.Empty) caption = "Freight Quote";
+                string message = string.Format("Restore the {0} {1}?", caption, fqdata.FRNumber);
+
+                MessageBoxResult deleteResult = MessageBox.Show(message, string.Format("Restore {0}", caption), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+
+                if (deleteResult == System.Windows.MessageBoxResult.Yes)
+                {
+                    int x = GALMELIN_Operations.UpdateTableField("FreightQuotes","FQStatus", "Active", "FRNumber", fqdata.FRNumber);
+                    if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN") _SelectedCompany = "All";
+                    PopulateFreightQuoteDatabase(1);
+                }
+            }
+        }
+
+        private void CancelFRBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (sender is Button && (sender as Button).Tag is FreightQuoteRecordExt)
+            {
+                FreightQuoteRecordExt fqdata = (sender as Button).Tag as FreightQuoteRecordExt;
+                string caption = "Freight Request";
+                if (fqdata.FQNumber != string.Empty) caption = "Freight Quote";
+                string message = string.Format("Cancel the {0} {1}?", caption, fqdata.FRNumber);
+
+                MessageBoxResult deleteResult = MessageBox.Show(message, string.Format("Cancel {0}", caption), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+
+                if (deleteResult == System.Windows.MessageBoxResult.Yes)
+                {
+                    int x = GALMELIN_Operations.UpdateTableField("FreightQuotes", "FQStatus", "Cancelled", "FRNumber", fqdata.FRNumber);
+                    if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN") _SelectedCompany = "All";
+                    PopulateFreightQuoteDatabase(1);
+                }
+            }
+        }
+
+    }
+
+       
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows;
+
+using GraphicsHelper;
+
+namespace PurchaseManager.UI
+{
+    internal static class NativeMethods
+    {
+        /// <summary>
+        /// Flags for MonitorFromWindow that choose which monitor to return when the window is not
+        /// on any monitor.
+        /// </summary>
+        public const int MONITOR_DEFAULTTOPRIMERTY = 0x00000001;
+        /// <summary>
+        /// Returns the monitor closest to the window, so no null handle comes back for an
+        /// off-screen window.
+        /// </summary>
+        public const int MONITOR_DEFAULTTONEAREST = 0x00000002;
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr MonitorFromWindow(IntPtr handle, int flags);
+    }
+}

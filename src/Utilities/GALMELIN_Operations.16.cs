@@ -1,0 +1,573 @@
+using GraphicsHelper;
+using System;
+using System.Data.SqlClient;
+using System.IO;
+
+namespace PurchaseManager.Utilities
+{
+  public partial class GALMELIN_Operations
+	{
+		#region Utility Functions (going away)
+
+		/// <summary>
+		/// Writes every start and end date and time field of a proposal time row by ID, then adds
+		/// one change log entry. It returns an empty string on success or an error text. The
+		/// connection opened here is not used by the field updates, which each open their own.
+		/// </summary>
+		public static string UpdateTimeDataRecord(string tableName, DataStructures.ProposalsTimeData ptd)
+		{
+			try
+			{
+				#region Open SQL Connection
+
+				using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+					string sqlStr = string.Empty;
+
+					#region update Date/Time SQL Table
+
+					UpdateTableField(tableName, "StartMonth", ptd.StartMonth, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "StartDay", ptd.StartDay, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "StartYear", ptd.StartYear, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "EndMonth", ptd.EndMonth, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "EndDay", ptd.EndDay, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "EndYear", ptd.EndYear, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "StartHour", ptd.StartHour, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "StartMinute", ptd.StartMinute, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "StartSecond", ptd.StartSecond, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "StartAMPM", ptd.StartAMPM, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "EndHour", ptd.EndHour, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "EndMinute", ptd.EndMinute, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "EndSecond", ptd.EndSecond, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "EndAMPM", ptd.EndAMPM, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "TimeSeconds", ptd.TimeSeconds.ToString(), "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "TimeFormatted", ptd.TimeFormatted, "ID", ptd.ID.ToString());
+					UpdateTableField(tableName, "TimeStamp", ptd.TimeStamp.ToString(), "ID", ptd.ID.ToString());
+
+					#endregion
+
+						#region Create Change History Records
+						
+						// The AM/PM marker follows the seconds after a colon, so for example
+						// 3/4/2020 10:05:00:PM.
+						string changePart1 = string.Format("Start Date/Time: {0}/{1}/{2} {3}:{4}:{5}:{6}",
+				              ptd.StartMonth, ptd.StartDay, ptd.StartYear, ptd.StartHour, ptd.StartMinute, ptd.StartSecond, ptd.StartAMPM);
+				    string changePart2 = string.Format("Ends Date/Time: {0}/{1}/{2} {3}:{4}:{5}:{6}",
+				              ptd.EndMonth, ptd.EndDay, ptd.EndYear, ptd.EndHour, ptd.EndMinute, ptd.EndSecond, ptd.EndAMPM);
+				    string change = string.Format("Proposal/Poster time set to {0} - {1}.", changePart1, changePart2);
+
+						CreateProposalChangeLogEntries(ptd.ProposalNum, change, ptd.UserName);
+
+						#endregion
+				}
+
+				#endregion
+			}
+			catch (System.Exception ex)
+			{
+				return string.Format("UpdateTimeDataRecord Error:\n\n{0}", ex.Message);
+			}
+
+			return string.Empty;
+		}
+
+		/// <summary>
+		/// Stores a distributor contact. The personal fields are encrypted with the current user's
+		/// name as the key, and that name is written to UserName, so reading them back depends on
+		/// that stored user.
+		/// </summary>
+		public static string UpdateDistAddressBookRecord(DataStructures.DistAddressBookRecord contact, string tableName)
+		{
+			var user = DataStructures.PDU.Instance.User_Name;
+
+			try
+			{
+				#region Open SQL Connection
+
+				using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+					string sqlStr = string.Empty;
+
+					#region update SQL Table
+
+					UpdateTableField(tableName, "CompanyID", contact.CompanyID, "ID", contact.ID.ToString());
+					UpdateTableField(tableName, "CompanyName", contact.CompanyName, "ID", contact.ID.ToString());
+					UpdateTableField(tableName, "UserName", user, "ID", contact.ID.ToString());
+					var encPos = Security.Encrypt(contact.Position, user);
+					UpdateTableField(tableName, "Position", encPos, "ID", contact.ID.ToString());
+					var encFirstName = Security.Encrypt(contact.FirstName, user);
+					UpdateTableField(tableName, "FirstName", encFirstName, "ID", contact.ID.ToString());
+					var encLastName = Security.Encrypt(contact.LastName, user);
+					UpdateTableField(tableName, "LastName", encLastName, "ID", contact.ID.ToString());
+					var encPhone = Security.Encrypt(contact.Phone, user);
+					UpdateTableField(tableName, "Phone", encPhone, "ID", contact.ID.ToString());
+					var encCell = Security.Encrypt(contact.Cell, user);
+					UpdateTableField(tableName, "Cell", encCell, "ID", contact.ID.ToString());
+					var encEmail = Security.Encrypt(contact.Email, user);
+					UpdateTableField(tableName, "Email", encEmail, "ID", contact.ID.ToString());
+
+					#endregion
+				}
+
+				#endregion
+			}
+			catch (System.Exception ex)
+			{
+				return string.Format("UpdateDistAddressBookRecord Error:\n\n{0}", ex.Message);
+			}
+
+			return string.Empty;
+		}
+
+		/// <summary>
+		/// Only the Active flag is updated. The row is found by the original Type value, so a
+		/// renamed Type is not saved here. Active is written as its ToString text ("True" or
+		/// "False").
+		/// </summary>
+		public static string UpdateListType(SQLTables.ListType UpdatedType, SQLTables.ListType OriginalType, string tableName)
+		{
+			try
+			{
+				UpdateTableField(tableName, "Active", UpdatedType.Active.ToString(), "Type", OriginalType.Type);
+			}
+			catch (System.Exception ex)
+			{
+				return string.Format("UpdateListType Error:\n\n{0}", ex.Message);
+			}
+			return string.Empty;
+		}
+
+		/// <summary>
+		/// This function updates an existing record in the PartRequests, PartRequestsDetails & SiteData SQL tables
+		/// </summary>
+		internal static bool UpdatePartRequest(string tableName, DataStructures.PartRequestRecordExt prr, bool updateFiles)
+		{
+
+			try
+			{
+				string vals = prr.ID.ToString();
+
+				#region Update main RR record
+
+				UpdateTableField(tableName, "Status", prr.Status.Trim(), "ID", vals);
+				UpdateTableField(tableName, "PRNumber", prr.PRNumber.Trim(), "ID", vals);
+				UpdateTableField(tableName, "PQNumber", prr.PQNumber.Trim(), "ID", vals);
+				UpdateTableField(tableName, "ProjectName", prr.ProjectName.ToUpper().Trim(), "ID", vals);
+				UpdateTableField(tableName, "SalesResponsibleFirstName", prr.SalesResponsibleFirstName.Trim(), "ID", vals);
+				UpdateTableField(tableName, "SalesResponsibleLastName", prr.SalesResponsibleLastName.Trim(), "ID", vals);
+				UpdateTableField(tableName, "Date", prr.Date.Trim(), "ID", vals);
+				UpdateTableField(tableName, "CompanyName", prr.CompanyName.Trim(), "ID", vals);
+				UpdateTableField(tableName, "CompanyAbbrev", prr.CompanyAbbrev.Trim(), "ID", vals);
+				UpdateTableField(tableName, "CompanyAccountNum", prr.CompanyAccountNum.Trim(), "ID", vals);
+				UpdateTableField(tableName, "ContactID", prr.ContactID.Trim(), "ID", vals);
+				UpdateTableField(tableName, "StateTerritory", prr.StateTerritory.Trim(), "ID", vals);
+				UpdateTableField(tableName, "ExistingPG", prr.ExistingPG ? "1" : "0", "ID", vals);
+				UpdateTableField(tableName, "YearOrdered", prr.YearOrdered.Trim(), "ID", vals);
+				UpdateTableField(tableName, "SystemType", prr.SystemType.Trim(), "ID", vals);
+				UpdateTableField(tableName, "ReqReason", prr.ReqReason.Trim(), "ID", vals);
+				UpdateTableField(tableName, "Notes", prr.Notes, "ID", vals);
+
+        #endregion
+
+        #region Delete Old PurchaseRequest data
+
+        // Child rows are removed by PRNumber and then inserted again below. Each step opens its
+        // own connection and no transaction spans them, so a failure partway leaves the request
+        // with some child rows deleted and not replaced. The trimmed PRNumber used here must match
+        // the [Key] used by the inserts.
+        string cmd = "PartRequestDetails";
+				DeletePartRequestData(cmd, prr.PRNumber.Trim());
+
+				// When updateFiles is false the attachment rows are left as they are, and the
+				// insert block below is skipped by the same flag. Both checks must stay in step,
+				// or attachments get duplicated or lost.
+				if (updateFiles) // only updated if user has chosen to add or remove a file
+				{
+					cmd = "PartRequestFiles";
+					DeletePartRequestData(cmd, prr.PRNumber.Trim());
+				}
+
+				cmd = "PartRequestShipData";
+				DeletePartRequestData(cmd, prr.PRNumber.Trim());
+
+				cmd = "PartRequestSiteData";
+				DeletePartRequestData(cmd, prr.PRNumber.Trim());
+
+				// The freight quote row is deleted together with the ship data, because both are
+				// inserted again below from the same ShippingDataExt values.
+				DeletePartFQRecord(prr.PRNumber.Trim());
+
+        #endregion
+
+        #region Add updated Purchase Request detail records
+
+        using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+					string queryStr = string.Empty;
+
+					#region Create new Purchase Request Detail records
+
+					foreach (DataStructures.PurchasesPartsExt pp in prr.PurchasesPartsList)
+					{
+						queryStr = string.Format(
+							  "INSERT INTO [dbo].[{0}] ([Key], [ParentPN], [ParentID], [PartNumber], [Description], [Color], [Qty], [Price], [Discount], [AdjPrice]) VALUES (@Key, @ParentPN, @ParentID, @PartNumber, @Description, @Color, @Qty, @Price, @Discount, @AdjPrice)"
+							  , "PartRequestDetails");
+
+						using (SqlCommand cmd1 = new SqlCommand(queryStr, cnn))
+						{
+							cmd1.Parameters.AddWithValue("@Key", prr.PRNumber.Trim());
+							cmd1.Parameters.AddWithValue("@PartNumber", pp.PartNumber.Trim());
+							cmd1.Parameters.AddWithValue("@ParentPN", pp.ParentPN.Trim());
+							cmd1.Parameters.AddWithValue("@ParentID", pp.ParentID.Trim());
+							cmd1.Parameters.AddWithValue("@Description", pp.Description.Trim());
+							cmd1.Parameters.AddWithValue("@Color", pp.Color.Trim());
+
+							// A value that does not parse leaves TryParse at 0, so for example a
+							// Qty of "abc" is stored as 0 and no error is raised.
+							double d1;
+							double.TryParse(pp.Qty, out d1);
+							cmd1.Parameters.AddWithValue("@Qty", d1);
+							double d2;
+							double.TryParse(pp.MSRP, out d2);
+							cmd1.Parameters.AddWithValue("@Price", d2);
+							double d3;
+							double.TryParse(pp.Discount, out d3);
+							cmd1.Parameters.AddWithValue("@Discount", d3);
+							double d4;
+							double.TryParse(pp.TotalCost, out d4);
+							cmd1.Parameters.AddWithValue("@AdjPrice", d4);
+							cmd1.ExecuteNonQuery();
+						}
+					}
+					#endregion
+				}
+
+				#endregion
+
+        #region Add updated File Attachments
+
+        if (updateFiles) // only updates if user has chosen to add or remove a file
+				{
+					using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+					{
+						#region Create new File Attachments records
+
+						cnn.Open();
+						string queryStr = string.Empty;
+
+						foreach (DataStructures.FileAttachmentInfoExt fai in prr.FileAttachmentsDictionary.Values)
+						{
+							queryStr = string.Format(
+								"INSERT INTO [dbo].[{0}] ([Key], [Filename], [Description]) VALUES (@Key, @Filename, @Description)"
+								, "PartRequestFiles");
+
+							// The stored Filename is the full path, directory and name joined with
+							// a backslash.
+							string filename = string.Format(@"{0}\{1}", fai.DirectoryName, fai.Filename);
+
+							// A listed file that no longer exists on disk is skipped without
+							// notice. The Description column holds the file's size text, not a
+							// user description.
+							if (File.Exists(filename))
+							{
+								var info = new FileInfo(filename);
+								string length = Utilities.GetFileSizeTextFromLength(info.Length);
+
+								using (SqlCommand cmd1 = new SqlCommand(queryStr, cnn))
+								{
+									cmd1.Parameters.AddWithValue("@Key", prr.PRNumber.Trim());
+									cmd1.Parameters.AddWithValue("@Filename", filename);
+									cmd1.Parameters.AddWithValue("@Description", length);
+									cmd1.ExecuteNonQuery();
+								}
+							}
+						}
+
+						#endregion
+					}
+				}
+
+				#endregion
+
+        #region Create new Site data records
+
+        using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+					string queryStr = string.Empty;
+
+					#region Create new Site record
+
+					queryStr = string.Format(
+						"INSERT INTO [dbo].[{0}] ([Key], [LocationName], [AddressLine1], [AddressLine2], [City], [State], [Zip], [Country], [ContactName], [ContactPhone]) " +
+						"VALUES (@Key, @LocationName, @AddressLine1, @AddressLine2, @City, @State, @Zip, @Country, @ContactName, @ContactPhone)"
+						, "PartRequestSiteData");
+
+					using (SqlCommand cmd1 = new SqlCommand(queryStr, cnn))
+					{
+						cmd1.Parameters.AddWithValue("@Key", prr.PRNumber.Trim());
+						cmd1.Parameters.AddWithValue("@LocationName", prr.SiteData.ShipName.Trim());
+						cmd1.Parameters.AddWithValue("@AddressLine1", prr.SiteData.ShipAddress1.Trim());
+						cmd1.Parameters.AddWithValue("@AddressLine2", prr.SiteData.ShipAddress2.Trim());
+						cmd1.Parameters.AddWithValue("@City", prr.SiteData.ShipCity.Trim());
+						cmd1.Parameters.AddWithValue("@State", prr.SiteData.ShipState.Trim());
+						cmd1.Parameters.AddWithValue("@Zip", prr.SiteData.ShipPostalCode.Trim());
+						cmd1.Parameters.AddWithValue("@Country", prr.SiteData.ShipCountry.Trim());
+						cmd1.Parameters.AddWithValue("@ContactName", prr.SiteData.ContactName.Trim());
+						cmd1.Parameters.AddWithValue("@ContactPhone", prr.SiteData.ContactPhone.Trim());
+						cmd1.ExecuteNonQuery();
+					}
+
+					#endregion
+
+
+				} // end Create new Site data records
+
+        #endregion
+
+        #region Create new record in PartRequestShipData table
+
+        using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+					string queryStr = string.Empty;
+
+					#region Create new Shipping Data record
+
+					queryStr = string.Format("INSERT INTO [dbo].[{0}] ([Key], [LocationName], [AddressLine1], [AddressLine2], [City], [State], [Zip], [Country], [ContactName], [ContactPhone], [FQCarrier], [FQNumber], [FQDate], [FQAmount], [FQNotes]) VALUES " +
+											   "(@Key, @LocationName, @AddressLine1, @AddressLine2, @City, @State, @Zip, @Country, @ContactName, @ContactPhone, @FQCarrier, @FQNumber, @FQDate, @FQAmount, @FQNotes)"
+						, "PartRequestShipData");
+
+					using (SqlCommand cmd1 = new SqlCommand(queryStr, cnn))
+					{
+						cmd1.Parameters.AddWithValue("@Key", prr.PRNumber.Trim());
+						cmd1.Parameters.AddWithValue("@LocationName", prr.ShippingDataExt.ShipName.Trim());
+						cmd1.Parameters.AddWithValue("@AddressLine1", prr.ShippingDataExt.ShipAddress1.Trim());
+						cmd1.Parameters.AddWithValue("@AddressLine2", prr.ShippingDataExt.ShipAddress2.Trim());
+						cmd1.Parameters.AddWithValue("@City", prr.ShippingDataExt.ShipCity.Trim());
+						cmd1.Parameters.AddWithValue("@State", prr.ShippingDataExt.ShipState.Trim());
+						cmd1.Parameters.AddWithValue("@Zip", prr.ShippingDataExt.ShipPostalCode.Trim());
+						cmd1.Parameters.AddWithValue("@Country", prr.ShippingDataExt.ShipCountry.Trim());
+						cmd1.Parameters.AddWithValue("@ContactName", prr.ShippingDataExt.ContactName.Trim());
+						cmd1.Parameters.AddWithValue("@ContactPhone", prr.ShippingDataExt.ContactPhone.Trim());
+						cmd1.Parameters.AddWithValue("@FQNumber", prr.ShippingDataExt.FQNumber.Trim());
+						cmd1.Parameters.AddWithValue("@FQCarrier", prr.ShippingDataExt.FQCarrier.Trim());
+						cmd1.Parameters.AddWithValue("@FQDate", prr.ShippingDataExt.FQDate.Trim());
+
+						// An amount of zero or one that does not parse is stored as an empty
+						// string, and any other amount as its ToString text. For example "12.50"
+						// is stored as "12.5" and "0" is stored as "".
+						double d;
+						double.TryParse(prr.ShippingDataExt.FQAmount, out d);
+						cmd1.Parameters.AddWithValue("@FQAmount", d != 0 ? d.ToString() : string.Empty);
+
+						cmd1.Parameters.AddWithValue("@FQNotes", prr.ShippingDataExt.FQNotes);
+						cmd1.ExecuteNonQuery();
+					}
+
+					#endregion
+				}
+
+				#endregion
+
+        #region Create new record FQUnfilledData table
+
+        using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+					string queryStr = string.Empty;
+
+					#region Create new Freight Quote record
+
+					queryStr = string.Format("INSERT INTO [dbo].[{0}] ([FQNumber], [PQNumber], [Key], [Date], [Carrier], [FQAmount], [Notes]) VALUES " +
+											   "(@FQNumber, @PQNumber, @Key, @Date, @Carrier, @FQAmount, @Notes)", _FQTableName);
+
+					using (SqlCommand cmd1 = new SqlCommand(queryStr, cnn))
+					{
+						cmd1.Parameters.AddWithValue("@FQNumber", prr.ShippingDataExt.FQNumber.Trim());
+						cmd1.Parameters.AddWithValue("@PQNumber", prr.PQNumber.Trim());
+						cmd1.Parameters.AddWithValue("@Key", prr.PRNumber.Trim());
+						// Unlike the ship data row, the date is passed here without trimming.
+						cmd1.Parameters.AddWithValue("@Date", prr.ShippingDataExt.FQDate);
+						cmd1.Parameters.AddWithValue("@Carrier", prr.ShippingDataExt.FQCarrier.Trim());
+
+						double prrAmt;
+						double.TryParse(prr.ShippingDataExt.FQAmount, out prrAmt);
+						cmd1.Parameters.AddWithValue("@FQAmount", prrAmt != 0 ? prrAmt.ToString() : string.Empty);
+
+						cmd1.Parameters.AddWithValue("@Notes", prr.ShippingDataExt.FQNotes);
+						cmd1.ExecuteNonQuery();
+					}
+
+					#endregion
+				}
+
+
+				#endregion
+
+				return true;
+			}
+			catch (System.Exception ex)
+			{
+				System.Console.WriteLine(string.Format("UpdatePartRequest Error:\n\n{0}", ex.Message));
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Updates a promo code row, writing only the fields that differ from the stored copy.
+		/// DateModified is always set from the server clock. Line items are always replaced. It
+		/// returns false and sets ErrorMessage when the stored row cannot be read.
+		/// </summary>
+		internal static bool UpdatePromoCode2(DataStructures.PromoCodeDataExt pc, string tablename)
+		{
+			bool result = false;
+
+			try
+			{
+		
+				var pcOrig = GetPromoCodeByID(tablename, pc.ID);
+
+				if (pcOrig == null)
+				{
+					ErrorMessage = "GetPromoCodeByID Error. Unable to connect to the Quavivan database server.";
+					return false;
+				}
+
+				// use the ID of the record that will be updated
+				var vals = pc.ID;
+
+				if (pcOrig.PromoCode != pc.PromoCode) UpdateTableField(tablename, "PromoCode", pc.PromoCode.Trim(), "ID", vals);
+				if (pcOrig.DateCreated != pc.DateCreated) UpdateTableField(tablename, "DateCreated", pc.DateCreated.Trim(), "ID", vals);
+				var dateModified = GetSQLServerTime().ToString();
+				UpdateTableField(tablename, "DateModified", dateModified.Trim(), "ID", vals);
+				if (pcOrig.DateQuoted != pc.DateQuoted) UpdateTableField(tablename, "DateQuoted", pc.DateQuoted.Trim(), "ID", vals);
+				if (pcOrig.DateUsed != pc.DateUsed) UpdateTableField(tablename, "DateUsed", pc.DateUsed.Trim(), "ID", vals);
+				if (pcOrig.DateExpired != pc.DateExpired) UpdateTableField(tablename, "DateExpired", pc.DateExpired.Trim(), "ID", vals);
+				if (pcOrig.PurchaseID != pc.PurchaseID) UpdateTableField(tablename, "PurchaseID", pc.PurchaseID.Trim(), "ID", vals);
+				if (pcOrig.CreatedBy != pc.CreatedBy) UpdateTableField(tablename, "CreatedBy", pc.CreatedBy.Trim(), "ID", vals);
+				if (pcOrig.UsedBy != pc.UsedBy) UpdateTableField(tablename, "UsedBy", pc.UsedBy.Trim(), "ID", vals);
+				if (pcOrig.CompanyAbbrev != pc.CompanyAbbrev) UpdateTableField(tablename, "CompanyAbbrev", pc.CompanyAbbrev.Trim(), "ID", vals);
+				// ProjectName is compared without regard to case, so a change in case alone is not
+				// saved.
+				if (pcOrig.ProjectName.ToUpper() != pc.ProjectName.ToUpper()) UpdateTableField(tablename, "ProjectName", pc.ProjectName.Trim(), "ID", vals);
+				if (pcOrig.ProjectNum != pc.ProjectNum) UpdateTableField(tablename, "ProjectNum", pc.ProjectNum.Trim(), "ID", vals);
+				if (pcOrig.StructureNum != pc.StructureNum) UpdateTableField(tablename, "StructureNum", pc.StructureNum.Trim(), "ID", vals);
+				if (pcOrig.Qty != pc.Qty) UpdateTableField(tablename, "Qty", pc.Qty.Trim(), "ID", vals);
+				if (pcOrig.ProductType != pc.ProductType) UpdateTableField(tablename, "ProductType", pc.ProductType.Trim(), "ID", vals);
+				if (pcOrig.PromoDiscount != pc.PromoDiscount) UpdateTableField(tablename, "PromoDiscount", pc.PromoDiscount.Trim(), "ID", vals);
+				if (pcOrig.FromDate != pc.FromDate) UpdateTableField(tablename, "FromDate", pc.FromDate.Trim(), "ID", vals);
+				if (pcOrig.ToDate != pc.ToDate) UpdateTableField(tablename, "ToDate", pc.ToDate.Trim(), "ID", vals);
+				if (pcOrig.Notes != pc.Notes) UpdateTableField(tablename, "Notes", pc.Notes, "ID", vals);
+				if (pcOrig.SalesPerson != pc.SalesPerson)
+				{
+					// An empty salesperson is stored as "---" instead of an empty value, and the
+					// substitution also changes pc, which belongs to the caller.
+					if (pc.SalesPerson == string.Empty)
+						pc.SalesPerson = "---";
+
+					UpdateTableField(tablename, "SalesPerson", pc.SalesPerson, "ID", vals);
+				}
+
+				if (pcOrig.Active != pc.Active) UpdateTableField(tablename, "Active", pc.Active ? "1" : "0", "ID", vals);
+
+				// Line items are kept in a table named after the promo table with ".LineItems"
+				// appended. They are deleted by the new PromoCode value. If the code itself
+				// changed, the items filed under the old code are not removed by this step.
+				string path = tablename + ".LineItems";
+				DeletePromoCodeLineItems(path, pc.PromoCode.Trim());
+				CreatePromoCodeLineItems(path, pc);
+
+				result = true;
+			}
+			catch (System.Exception ex)
+			{
+				System.Console.WriteLine(string.Format("UpdatePromoCode2 Error:\n\n{0}", ex.Message));
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Writes one column of the rows matching a single key, each call on its own connection, so
+		/// a series of calls is not atomic. Table, field and where-field names are put into the SQL
+		/// text inside brackets and only the values go in as parameters. fieldValue must not be
+		/// null because it is trimmed. A null WhereValue is sent as an empty string. On failure it
+		/// logs to the console and returns false instead of throwing.
+		/// </summary>
+		public static bool UpdateTableField(string tableName, string fieldName, string fieldValue, string WhereField, string WhereValue)
+		{
+			try
+			{
+				#region Open SQL Connection
+
+				using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+
+					string UpdateSQLString = string.Format("UPDATE [dbo].[{0}] SET [{1}] = @fieldValue WHERE [{2}] = @whereValue;", 
+            tableName, fieldName, WhereField);
+
+					SqlCommand updateCommand = new SqlCommand(UpdateSQLString, cnn);
+
+					using (updateCommand)
+					{
+						updateCommand.Parameters.AddWithValue("@fieldValue", fieldValue.Trim());
+						updateCommand.Parameters.AddWithValue("@whereValue", WhereValue ?? string.Empty);
+						updateCommand.ExecuteNonQuery();
+					}
+				}
+
+				#endregion
+			}
+			catch (System.Exception ex)
+			{
+				System.Console.WriteLine(string.Format("UpdateTableField Error:\n\n{0}", ex.Message));
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The same as the single-key overload, with two key columns joined by AND.
+		/// </summary>
+		public static bool UpdateTableField(string tableName, string fieldName, string fieldValue, string WhereField1, string WhereValue1, string WhereField2, string WhereValue2)
+		{
+			try
+			{
+				#region Open SQL Connection
+
+				using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+				{
+					cnn.Open();
+
+					string UpdateSQLString = string.Format("UPDATE [dbo].[{0}] SET [{1}] = @fieldValue WHERE [{2}] = @whereValue1 AND [{3}] = @whereValue2;",
+            tableName, fieldName, WhereField1, WhereField2);
+
+					SqlCommand updateCommand = new SqlCommand(UpdateSQLString, cnn);
+
+					using (updateCommand)
+					{
+						updateCommand.Parameters.AddWithValue("@fieldValue", fieldValue.Trim());
+						updateCommand.Parameters.AddWithValue("@whereValue1", WhereValue1 ?? string.Empty);
+						updateCommand.Parameters.AddWithValue("@whereValue2", WhereValue2 ?? string.Empty);
+						updateCommand.ExecuteNonQuery();
+					}
+				}
+
+				#endregion
+			}
+			catch (System.Exception ex)
+			{
+				System.Console.WriteLine(string.Format("UpdateTableField Error:\n\n{0}", ex.Message));
+				return false;
+			}
+			return true;
+		}
+
+    #endregion Utility Functions
+  }
+}

@@ -1,0 +1,222 @@
+using PdfSharp.Pdf;
+using System;
+using System.Linq;
+namespace PurchaseManager.Utilities
+{
+    public partial class PDFFunctions
+    {
+        /// <summary>
+        /// Returns 0 only when there are no design entries and no parts; any caught exception falls
+        /// back to the current page count, starting at 1. slotsPerPage and freighttotal are not
+        /// read here; the page size comes from the static _SlotsPerPage.
+        /// </summary>
+        private static int GetLegacyTotalPagesForFR(int slotsPerPage, DataStructures.FreightQuoteRecordExt FreightReq, double freighttotal)
+        {
+            int Pages = 1;
+            try
+            {
+                // Each design entry costs 4 slots, so this is a slot count, not an entry count: 3
+                // entries give 12.
+                int DesignTabCount = FreightReq.DesignTabInfoList.Count() * 4;                
+                int PartsCount = FreightReq.PurchasesPartsList.Count();
+                int counter = 0;
+                // A full page holds _SlotsPerPage * 4 slots, e.g. 5 per page gives 20.
+                int FopSlots = _SlotsPerPage * 4;
+                int CurrentCount = FopSlots;
+                int CumulativeSlotsConsumed = 0;
+                // The branches cover the four combinations of zero and non-zero design slots and
+                // parts; the design-only and mixed branches return directly.
+                if (DesignTabCount == 0 && FreightReq.PurchasesPartsList.Count() > 0)
+                {
+                    foreach (var part in FreightReq.PurchasesPartsList)
+                    {
+                        int partSlotCount = GetSlotCostForSCPart(part);
+                        CumulativeSlotsConsumed += partSlotCount;
+                        // A part that does not fit the remaining space is skipped here: it neither
+                        // opens a page nor reduces CurrentCount.
+                        if (CurrentCount - partSlotCount >= 0)
+                        {
+                            CurrentCount -= partSlotCount;
+                            // Peeks at the next part's cost so the page can be closed early when
+                            // that part will not fit; the last part peeks at 0.
+                            int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
+                            if (CurrentCount == 0)
+                            {
+                                CurrentCount = FopSlots;
+                                ++Pages;
+                            }
+                            else
+                            {
+                                bool CondFlag1 = CurrentCount > 0;
+                                bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
+                                // A new page is counted when the next part would leave no space
+                                // (zero remaining counts as not fitting), or after the last part.
+                                // As a result, the page holding the last part is always added one
+                                // more time, on top of the starting page.
+                                if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                {
+                                    CurrentCount = FopSlots;
+                                    ++Pages;
+                                }
+                            }                            
+                        }
+                        counter++;                                                                        
+                    }
+                    return Pages;
+                }
+                else if (DesignTabCount > 0 && FreightReq.PurchasesPartsList.Count() == 0)
+                {
+                    //If there are underprints and no parts in the requisition, the only pages consumed will be by the IMPs
+                    Pages = 1;
+                    // Design entries that fit one page still report 2 pages; the extra page is
+                    // added on top of the design pages.
+                    if (DesignTabCount <= FopSlots) return 2;
+                    else
+                    {
+                        if (DesignTabCount > FopSlots)
+                        {                            
+                            // Pages rounds up: 25 design slots on a 20-slot page gives 2, so 3 is
+                            // returned.
+                            Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots));
+                            return Pages+1;
+                        }
+                    }                    
+                }
+                else if (DesignTabCount > 0 && FreightReq.PurchasesPartsList.Count() > 0)
+                {
+                    /*  DesignTabCount      -- number of underprints
+                        counter             -- number of parts in the requisition
+                    */
+                    Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots));
+                    //If the number of underprints are fewer than the maximum number of slots in a page, we can include parts in the same page
+                    if (DesignTabCount <= FopSlots)
+                    {
+                        // Parts start in the space left on the page after the design slots, e.g.
+                        // 20 - 12 = 8.
+                        CurrentCount = FopSlots - DesignTabCount;
+                        //We start calculating the parts of the requisition from the beginning as these will fill in the space available on the front
+                        foreach (var part in FreightReq.PurchasesPartsList)
+                        {
+                            int partSlotCount = GetSlotCostForSCPart(part);
+                            if (CurrentCount - partSlotCount >= 0)
+                            {
+                                CurrentCount -= partSlotCount;
+                                int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1 ? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
+                                if (CurrentCount == 0)
+                                {
+                                    CurrentCount = FopSlots;
+                                    ++Pages;
+                                }
+                                else
+                                {
+                                    bool CondFlag1 = CurrentCount > 0;
+                                    bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                    bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
+                                    if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                    {
+                                        CurrentCount = FopSlots;
+                                        ++Pages;
+                                    }
+                                }
+                            }
+                            else if (CurrentCount - partSlotCount < 0)
+                            {
+                                // A part that overflows opens a new page, but its own cost is not
+                                // taken from the fresh page.
+                                CurrentCount = FopSlots;
+                                ++Pages;
+                                int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1 ? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
+                                if (CurrentCount == 0)
+                                {
+                                    CurrentCount = FopSlots;
+                                    ++Pages;
+                                }
+                                else
+                                {
+                                    bool CondFlag1 = CurrentCount > 0;
+                                    bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                    bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
+                                    if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                    {
+                                        CurrentCount = FopSlots;
+                                        ++Pages;
+                                    }
+                                }
+                            }
+                            counter++;
+                        }
+                        return Pages;
+                    }
+                    else
+                    {
+                        if (DesignTabCount > FopSlots)
+                        {
+                            //Assume that all the underprints are in their own pages
+                            Pages = 1;
+                            double WIPPages = Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots);
+                            // Design slots left over on the last design page, e.g. 45 % 20 = 5.
+                            double UnderPrintRemainder = Convert.ToDouble(DesignTabCount) % FopSlots;
+                            // This is 4 whenever there is a remainder and 0 when the design slots
+                            // divide evenly, so the first part usually triggers the overflow check
+                            // with little or no space.
+                            CurrentCount = Convert.ToInt32(Math.Ceiling(UnderPrintRemainder / FopSlots)) * 4;
+                            foreach (var part in FreightReq.PurchasesPartsList)
+                            {
+                                int partSlotCount = GetSlotCostForSCPart(part);
+                                if (CurrentCount - partSlotCount >= 0)
+                                {
+                                    CurrentCount -= partSlotCount;
+                                    int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1 ? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
+                                    if (CurrentCount == 0)
+                                    {
+                                        CurrentCount = FopSlots;
+                                        ++Pages;
+                                    }
+                                    else
+                                    {
+                                        bool CondFlag1 = CurrentCount > 0;
+                                        bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                        bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
+                                        if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                        {
+                                            CurrentCount = FopSlots;
+                                            ++Pages;
+                                        }
+                                    }
+                                }
+                                counter++;
+                            }
+
+                            // This is always true in this branch, and DesignTabCount is always
+                            // above FopSlots here. So the part-based page count above is replaced
+                            // by the design pages plus 1; the final return is reached only if
+                            // these checks are bypassed.
+                            if (DesignTabCount > 0)
+                            {
+                                if (DesignTabCount <= FopSlots) return Pages;
+                                else
+                                {
+                                    if (DesignTabCount > FopSlots)
+                                    {
+                                        Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots));
+                                        return Pages + 1;
+                                    }
+                                }
+                            }
+                            return Pages;
+                        }
+                    }
+                }
+                else if (DesignTabCount == 0 && FreightReq.PurchasesPartsList.Count() == 0)
+                {
+                    return 0;
+                }
+            }
+            catch (Exception pdfex) { Console.WriteLine(pdfex.Message);  }
+            // Reached after an exception, or when the design-only branch falls through; Pages is
+            // already an int, so the conversion leaves it unchanged.
+            return Convert.ToInt32(Pages);
+        }
+    }
+}
