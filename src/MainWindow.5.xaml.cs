@@ -6,7 +6,6 @@ using System.Dynamic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Speech.Synthesis;
 using System.Threading;
 using System.Timers;
 using System.Windows;

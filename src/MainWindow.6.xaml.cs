@@ -1,8 +1,6 @@
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Reports;
-using PurchaseManager.UI.Windows;
 using PurchaseManager.Utilities;
-using SQLTables;
 using System;
 using System.Net.Mail;
 using System.Threading;
@@ -14,15 +12,12 @@ using MySql.Data.MySqlClient;
 using Renci.SshNet.Common;
 using MimeKit;
 using MailKit.Net.Smtp;
-using StringHelper;
 using System.Windows.Threading;
 using System.IO;
 using static PurchaseManager.Utilities.MySQL;
 using Action = System.Action;
 using Microsoft.Win32;
-using MySelect = PurchaseManager.Utilities.MySQL.MySelect;
 using MenuItem = System.Windows.Controls.MenuItem;
-using GraphicsHelper;
 using PurchaseManager.UI.Tools;
 
 namespace PurchaseManager

@@ -36,12 +36,10 @@ using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Brush = System.Windows.Media.Brush;
 using System.Media;
-using System.Speech.Synthesis;
 using System.Security.Permissions;
 using StringHelper;
 using System.Windows.Forms;
 using System.ServiceProcess;
-using System.Management;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 

@@ -13,7 +13,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-using AXTools;
 using MailKit.Net.Smtp;
 using MailKit.Security;
 using MimeKit;
@@ -26,18 +25,9 @@ using MySql.Data.MySqlClient;
 
 using Newtonsoft.Json;
 
-using DNH = PurchaseManager.DataStructures.DataStructureHelpers;
 using DS = PurchaseManager.DataStructures;
-using GH = PurchaseManager.GraphicsHelpers.GraphicsHelper;
-using PD_Commands = PurchaseManager.Commands.PD_Commands;
 using PDXML = PlayDesignerData.XML;
-using PrefParser = PlayDesignerData.Preferences.PreferenceParser;
-using PrintUnity = PurchaseManager.PDUnityPrint.CreatePrint;
-using SH = StringHelper.StringHelper;
 using UI = PurchaseManager.UI.Forms;
-using Ver = PurchaseManager.VersionCheckNet;
-using Google3D = PlayDesignerData.Google3D.DownloadGoogle3D;
-using GC = PurchaseManager.Converters.GraphicConversions;
 
 namespace PurchaseManager
 {

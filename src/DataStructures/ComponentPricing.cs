@@ -1,4 +1,3 @@
-using PlayDesignerData;
 using Renci.SshNet.Common;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
-using System.Management;
 using System.Xml.Linq;
 using PlayDesignerData;
 

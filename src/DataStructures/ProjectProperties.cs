@@ -1,4 +1,3 @@
-using ASTMv2;
 using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using SQLTables;
-using StringHelper;
 using System.Windows.Controls.Primitives;
 using Renci.SshNet;
 namespace PurchaseManager.DataStructures

@@ -1,5 +1,4 @@
 using PurchaseManager.Utilities;
-using PurchaseManager.UIFunctions;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;

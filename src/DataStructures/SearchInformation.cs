@@ -1,6 +1,5 @@
 namespace PurchaseManager.DataStructures
 {
-    using PurchaseManager.SearchClasses.Component;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

@@ -1,4 +1,3 @@
-using SQLTables;
 
 namespace PurchaseManager.DataStructures
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using PurchaseManager.DataStructures;
-using StringHelper;
 using PurchaseManager.Utilities;
 
 namespace PurchaseManager.UI

@@ -6,12 +6,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using PlayDesignerData.UTILITIES;
 
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 
-using GraphicsHelper;
 
 using PlayDesignerData;
 

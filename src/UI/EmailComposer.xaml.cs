@@ -1,10 +1,4 @@
-using GraphicsHelper;
-using PlayDesignerData;
-using PurchaseManager.AuxiliaryWindows;
-using PurchaseManager.CustomControls;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Helpers;
-using StringHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using PlayDesignerData.UTILITIES;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,10 +1,4 @@
-using PdfSharp.Xps;
-using PurchaseManager.DataTableExinsions;
-using PurchaseManager.Interactivity;
-using PurchaseManager.Tools;
-using PurchaseManager.ExtensionMethods;
 using PurchaseManager.DataStructures;
-using PurchaseManager.DataAccess;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,11 +1,7 @@
 using PlayDesignerData;
 using PlayDesignerData.COLOR;
-using PlayDesignerData.PLAYCRAFT;
 using PurchaseManager.DataStructures;
-using PurchaseManager.MainUI;
 using PurchaseManager.Utilities;
-using PurchaseManager.ViewModel;
-using StringHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Management;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Diagnostics;

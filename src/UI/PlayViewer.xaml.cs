@@ -18,20 +18,13 @@ using System.Security.Cryptography;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using DataAccess;
-using ReportUtilities;
 using PlayDesignerData.COLOR;
 using PlayDesignerData.XML;
 using PurchaseManager.DataStructures;
-using PlayDesignerUtilities;
 using GraphicsHelper;
-using StringHelper;
-using Exceptions;
-using AmortizationHelper;
 using System.Diagnostics.Eventing.Reader;
 using System.Security.RightsManagement;
 using PlayDesignerData;
-using PlayDesignerData.IO;
 
 using Clipboard = System.Windows.Clipboard; // To Disambiguate from System.Windows.Forms.Clipboard
 

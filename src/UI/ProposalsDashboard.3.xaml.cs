@@ -22,14 +22,11 @@ using static PurchaseManager.DataStructures.PDU;
 using static PurchaseManager.Utilities.GTPWEBSRV1;
 using System.Printing;
 using Color = System.Drawing.Color;
-using GraphicsHelper;
 using Pen = System.Drawing.Pen;
 using Brush = System.Drawing.Brush;
 using Brushes = System.Windows.Media.Brushes;
 using Rectangle = System.Drawing.Rectangle;
 using Renci.SshNet;
-using STRINGHELPER;
-using System.Speech;
 using Microsoft.Win32;
 
 namespace PurchaseManager.UI

@@ -22,9 +22,6 @@ using PdfSharp.Drawing;
 using MimeKit;
 using MailKit.Net.Smtp;
 using MailKit.Security;
-using PlayDesignerData;
-using GraphicsHelper;
-using StringHelper;
 using Newtonsoft.Json.Linq;
 
 namespace PurchaseManager.UI

@@ -11,12 +11,10 @@ using PdfSharp.Pdf;
 using PlayDesignerData;
 using System.Threading.Tasks;
 using PurchaseManager.UI;
-using PurchaseManager.CustomControls;
 using PurchaseManager.DataStructures;
 using System.Windows.Documents;
 using System.Windows.Automation.Peers;
 using PurchaseManager.Utilities;
-using PurchaseManager.Windows;
 
 namespace PurchaseManager.UI
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.IO.Ports;
-using System.Management;
 using System.Timers;
 using System.ComponentModel;
 using System.Threading;

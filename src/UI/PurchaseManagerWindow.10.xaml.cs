@@ -7,8 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Linq.Expressions;
 using PlayDesignerData;
-using StringHelper;
-using OutputHelper;
 using System.ComponentModel;
 using System.Collections;
 using PurchaseManager.Utilities;

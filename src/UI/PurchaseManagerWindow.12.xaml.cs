@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using Tables = SQLTables;
 using GraphicsHelper;
 
 using PlayDesignerData;

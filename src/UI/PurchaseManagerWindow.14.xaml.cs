@@ -1,4 +1,3 @@
-using GraphicsHelper;
 using Microsoft.CSharp;
 using Newtonsoft.Json;
 using PlayDesignerData.COLOR;
@@ -23,7 +22,6 @@ using Color = System.Windows.Media.Color;
 using Image = System.Windows.Controls.Image;
 using Math = System.Math;
 using PanelColor = System.Drawing.Color;
-using PlayDesignerData;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 using System.IO.Pipes;

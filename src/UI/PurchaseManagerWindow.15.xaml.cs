@@ -14,7 +14,6 @@ using System.Windows.Media.Media3D;
 using System.Xml.Linq;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
-using System.Management;
 
 using GraphicsHelper;
 using PurchaseManager.DataStructures;

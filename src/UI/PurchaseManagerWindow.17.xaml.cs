@@ -4,7 +4,6 @@ using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using SQLTables;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -22,7 +22,6 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using GraphicsHelper;
-using GraphicsHelper.ImageHelpers.Properties;
 using MailKit;
 using MailKit.Net.Imap;
 using MailKit.Net.Pop3;
@@ -38,8 +37,6 @@ using PdfSharp.Pdf.IO;
 using PlayDesignerData.COLOR;
 using PlayDesignerData.ROTO;
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI_Print;
-using PurchaseManager.UI_Print.Properties;
 using PurchaseManager.Utilities;
 using SD = System.Drawing;
 

@@ -3,13 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceProcess;
-using System.Speech.Synthesis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml.Linq;
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.Views;
 using PurchaseManager.Utilities;
 
 namespace PurchaseManager.UI

@@ -1,13 +1,8 @@
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using PlayDesignerData;
 using StringHelper;
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.Controls;
 using PurchaseManager.Utilities;
-using PurchaseManager.Utilities.AutoSuggest;
-using SQLTables;
-using SQLTables.ePlayData;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -7,7 +7,6 @@ using System.Data.OleDb;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Management;
 using System.Net.Mail;
 using System.Windows;
 using System.Windows.Controls;

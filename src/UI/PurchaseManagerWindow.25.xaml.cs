@@ -6,7 +6,6 @@ using PdfSharp.Pdf;
 using PlayDesignerData;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using SQLTables;
 using StringHelper;
 using StringHelper.Currency;
 using System;

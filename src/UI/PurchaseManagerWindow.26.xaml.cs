@@ -4,25 +4,19 @@ using System.IO.Pipes;
 using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using System.Speech.Synthesis;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using GraphicsHelper;
 using Image = System.Windows.Controls.Image;
 
 using Newtonsoft.Json;
 using Renci.SshNet;
-using StringHelper;
 using PurchaseManager.Utilities;
 using Utilities = PurchaseManager.Utilities.Utilities;
-using graphicshelper = GraphicsHelper.GraphicsHelper;
-using StringUtilities = PurchaseManager.Utilities.StringUtilities;
 using PurchaseManager.DataStructures;
 using MySql.Data.MySqlClient;
 using System.Windows.Controls;
-using SQLTables;
 using PurchaseManager.UI.Helpers;
 using Renci.SshNet.Messages;
 

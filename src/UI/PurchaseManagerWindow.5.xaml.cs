@@ -12,8 +12,6 @@ namespace PurchaseManager.UI
     using System.Windows;
     using System.Windows.Controls;
     using System.Xml.Linq;
-    using UI.UserControls;
-    using UI.Windows;
     using static DataStructures.DataEnumerations;
     using static PurchaseManager.UI.VideoPlayerControl;
 

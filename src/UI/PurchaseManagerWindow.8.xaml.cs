@@ -18,7 +18,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceProcess;
-using System.Speech.Synthesis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -32,8 +31,6 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xaml;
 using Renci.SshNet;
-using StringHelper;
-using GraphicsHelper;
 using System.Xml.Schema;
 
 namespace PurchaseManager.UI

@@ -7,28 +7,18 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using PDFGraphSVGData;
 
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 
-using PlayDesignerData;
 
-using PurchaseManager.Classes;
-using PurchaseManager.Data;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Designer;
-using PurchaseManager.ExcelHandling;
-using PurchaseManager.Sales_Approval;
-using PurchaseManager.UI.Menus;
 
 using Renci.SshNet;
 using Renci.SshNet.Sftp;
 
 using SQLTables;
 
-using StringHelpers;
-using TeamViewer.PlayDesignerRemote_UI.Classes;
 
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using TextBox = System.Windows.Controls.TextBox;

@@ -6,10 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using PurchaseManager;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Data;
 using PurchaseManager.Utilities;
-using PlayDesignerData.DataStructures;
-using JotterDataStructures = PlayDesignerData.DataStructures;
 
 namespace PurchaseManager.UI
 {

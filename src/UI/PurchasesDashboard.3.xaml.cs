@@ -10,7 +10,6 @@ using MySql.Data.MySqlClient;
 using System.Windows.Threading;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using System.Net.Mail;
-using DBTables = SQLTables.Tables;
 using PurchaseManager.DataStructures;
 using System.Windows.Media.Effects;
 using Orientation = System.Windows.Controls.Orientation;

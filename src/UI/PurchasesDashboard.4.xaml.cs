@@ -1,7 +1,6 @@
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;
-using SQLTables;
 using StringHelper;
 using System;
 using System.Collections.Generic;

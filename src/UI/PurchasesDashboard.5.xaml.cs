@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
-using GraphicsHelper;
 using StringHelper;
 
 using PurchaseManager.DataStructures;

@@ -14,7 +14,6 @@ using System.IO;
 using Renci.SshNet;
 using System.Windows.Input;
 using System.Net.NetworkInformation;
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.UI.Reports;
 using System.ComponentModel;
 using PurchaseManager.UI.Helpers;

@@ -1,4 +1,3 @@
-using SQLTables;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
@@ -6,14 +5,9 @@ using PurchaseManager.DataStructures;
 
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
-using PurchaseManager.MachineClasses;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using Renci.SshNet;
-using PurchaseManager.DataStructures.SQL;
-using PurchaseManager.DataStructures.MachineClasses;
-using StringHelperNS;
-using PurchaseManager.Pricing.BusinessObjects;
 using System.Security.Policy;
 
 namespace PurchaseManager.UI

@@ -9,12 +9,9 @@ using System.Windows.Media.TextFormatting;
 
 using PurchaseManager.Utilities;
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.Popups;
 
 using SQLTables;
 
-using GraphicsHelpers;
-using StringHelpers;
 
 namespace PurchaseManager.UI
 {

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using StringHelper;
 using System;
 using System.Collections;
 using System.Collections.Generic;

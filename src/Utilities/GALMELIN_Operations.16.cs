@@ -1,4 +1,3 @@
-using GraphicsHelper;
 using System;
 using System.Data.SqlClient;
 using System.IO;

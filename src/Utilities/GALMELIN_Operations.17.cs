@@ -6,9 +6,7 @@ using System.Data.SqlClient;
 using System.Windows;
 
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.Controls;
 using PurchaseManager.UI.Forms;
-using SQLTableLib;
 
 namespace PurchaseManager.Utilities
 {

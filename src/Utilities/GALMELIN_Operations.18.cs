@@ -1,15 +1,12 @@
 using MimeKit;
 using MimeKit.Text;
 using PurchaseManager.DataStructures;
-using SQLTables;
-using StringHelper;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Mail;
 using System.Windows;
-using Windows.QuoteBuilder.Data;
 using static Swordfish.Globals;
 using static SQLTables.SQLTable_Operations;
 using Rect = System.Windows.Rect;

@@ -1,13 +1,6 @@
 using Newtonsoft.Json;
-using PDTools.ClassLibrary;
-using PDTools.ClassLibrary.DataStructures;
-using PDTools.ClassLibrary.DataStructures.Tables;
-using PDTools.ClassLibrary.GraphicsHelper;
-using PDTools.ClassLibrary.MiscHelper;
 using PurchaseManager.DataStructures;
-using PurchaseManager.MainWindow;
-using PurchaseManager.PrintManager;
-using SMTools.ClassLibrary.StringHelper;
+using static PurchaseManager.MainWindow;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using PurchaseManager.DataStructures;
 using SQLTables;
-using GraphicsHelper;
 using Renci.SshNet;
 using static Security;
 using MySql.Data.MySqlClient;
@@ -19,7 +17,6 @@ using MimeKit;
 using MailKit.Net.Smtp;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using StringHelper;
 
 namespace PurchaseManager.Utilities
 {

@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
-using static PurchaseManager.DataStructures;
+using PurchaseManager.DataStructures;
 using static PurchaseManager.Utilities.G_Operations;
 
 namespace PurchaseManager.Utilities

@@ -10,15 +10,11 @@ using Microsoft.Win32;
 using System.Windows.Controls;
 using Renci.SshNet.Security;
 using PdfSharp.Pdf;
-using PurchaseManager.UI.Controls;
 
 using PurchaseManager;
 
-using PurchaseManager.Reports;
 using PurchaseManager.UI;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Reports.Sundry;
-using PurchaseManager.Rulings;
 using System.Runtime.CompilerServices;
 
 namespace PurchaseManager.Utilities

@@ -1,8 +1,6 @@
 using MySqlX.XDevAPI.Common;
 using PdfSharp;
-using PurchaseManager.DataServices;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Loggers;
 using PurchaseManager.Utilities;
 using System;
 using System.Collections.Generic;
@@ -10,10 +8,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
-using System.Management;
 using System.Security;
 using System.Security.Policy;
-using System.Speech.Synthesis;
 using System.Windows;
 
 

@@ -1,5 +1,4 @@
 using PurchaseManager.DataStructures;
-using SQLTables;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 
 using PurchaseManager.DataStructures;
-using PlayDesigner;
 using System.Net.Sockets;
 using System.Windows;
 using System.ServiceProcess;

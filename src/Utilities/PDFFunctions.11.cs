@@ -1,10 +1,8 @@
-using GraphicsHelper;
 using Microsoft.Win32;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
 using PurchaseManager.DataStructures;
-using StringHelper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

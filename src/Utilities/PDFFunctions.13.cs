@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
-using SQLTables;
 using System.Printing;
 
 namespace PurchaseManager.Utilities

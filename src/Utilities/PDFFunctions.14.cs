@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PdfSharp.Drawing;
-using GraphicsHelper;
-using PlayDesignerData;
 using PurchaseManager.DataStructures;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Fonts;

@@ -14,7 +14,6 @@ using static PurchaseManager.Utilities.Utilities;
 using System.Security.Cryptography;
 using System.Windows.Ink;
 using PurchaseManager.DataStructures;
-using PlayDesignerData;
 
 namespace PurchaseManager.Utilities
 {

@@ -2,7 +2,6 @@ using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
 using PurchaseManager.DataStructures;
-using StringHelper;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

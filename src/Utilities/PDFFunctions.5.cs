@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Drawing.Layout;
-using StringHelper.Utilities;
 
 
 namespace PurchaseManager.Utilities

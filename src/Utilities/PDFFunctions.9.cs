@@ -1,4 +1,3 @@
-using Quavivan;
 using StringHelper;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using PurchaseManager.DataStructures;
-using SQLTables;
 
 namespace PurchaseManager.Utilities
 {

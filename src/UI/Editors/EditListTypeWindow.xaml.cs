@@ -1,4 +1,3 @@
-using GraphicsHelper;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 using SQLTables;

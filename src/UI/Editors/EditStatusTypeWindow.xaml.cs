@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using PlayDesignerData;
 
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;

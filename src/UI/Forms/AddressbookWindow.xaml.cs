@@ -1,8 +1,6 @@
 using PurchaseManager.DataStructures;
-using PurchaseManager.Properties;
 using PurchaseManager.Utilities;
 using System;
-using System.ArrayExtensions;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.DesignerCanvasControls;
 using SQLTables;
 using System;
 using System.Collections.Generic;

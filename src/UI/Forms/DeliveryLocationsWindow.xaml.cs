@@ -7,7 +7,6 @@ using System.Windows.Threading;
 
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using PurchaseManager.UI.Windows;
 
 namespace PurchaseManager.UI.Forms
 {

@@ -1,26 +1,14 @@
 using MailKit;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PlayDesignerData.Models.Core.Statics;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Library;
-using PurchaseManager.Library.DataRequests;
-using PurchaseManager.Library.Misc;
-using PurchaseManager.Library.Printing;
-using PurchaseManager.UI.Classes;
-using PurchaseManager.UI.Workflows;
 using SQLTables;
-using SQLTables.Extended.ReturnObjects;
-using StringHelperLibrary;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static PurchaseManager.Library.Misc.Extensions;
 using Environment = System.Environment;
-using POPurchaseMgr = PurchaseManager.Library.DataRequests.POPurchaseMgr;
-using ReturnInfo = SQLTables.Extended.ReturnObjects.ReturnInfo;
 
 namespace PurchaseManager.UI.Forms
 {

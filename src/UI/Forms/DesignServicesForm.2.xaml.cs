@@ -1,15 +1,12 @@
 using Microsoft.CSharp.RuntimeBinder;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Forms;
 using PurchaseManager.Utilities;
 using SQLTables;
-using StringHelpers;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Management;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;

@@ -1,4 +1,3 @@
-using PlayDesignerData;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;

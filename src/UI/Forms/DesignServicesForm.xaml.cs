@@ -1,13 +1,9 @@
 using MimeKit;
-using PlayDesignerCanvas;
 using PlayDesignerData;
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Forms;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;
 using Renci.SshNet.Sftp;
-using SQLSupport;
 using SQLTables;
 using System;
 using System.Collections.Generic;

@@ -19,7 +19,6 @@ using Newtonsoft.Json;
 using PdfSharp.Pdf.IO;
 using MySql.Data.MySqlClient;
 using System.Windows.Documents;
-using SQLTables;
 using PlayDesignerData;
 using Newtonsoft.Json.Linq;
 using System.IO.Packaging;

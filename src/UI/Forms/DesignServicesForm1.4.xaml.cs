@@ -1,7 +1,5 @@
-using PlayDesignerData;
 using PlayDesignerData.COLOR;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Managers;
 using PurchaseManager.Utilities;
 using System;
 using System.Collections.Generic;

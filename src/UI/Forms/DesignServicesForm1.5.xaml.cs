@@ -14,9 +14,6 @@ using PurchaseManager.DataStructures;
 using System.Diagnostics;
 using System.Reflection;
 using Renci.SshNet;
-using PurchaseManager.ProgramData;
-using PurchaseManager.WindowsService;
-using PlayDesignerData;
 
 namespace PurchaseManager.UI.Forms
 {

@@ -5,12 +5,8 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Media;
 using MySql.Data.MySqlClient;
-using PurchaseManager.Utility;
 using PurchaseManager.UI;
-using PurchaseManager.Data;
 using PurchaseManager.DataStructures;
-using VELVEREL.PlaygroundDesignerGraphics;
-using UIControlLibrary;
 
 namespace PurchaseManager.UI.Forms
 {

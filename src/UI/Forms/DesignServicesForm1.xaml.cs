@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Management;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
@@ -20,7 +19,6 @@ using System.Xml.Linq;
 using GraphicsHelper;
 using PlayDesignerData;
 using PlayDesignerData.COLOR;
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 

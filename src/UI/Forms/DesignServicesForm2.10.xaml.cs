@@ -16,8 +16,6 @@ using Newtonsoft.Json.Linq;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 using static PurchaseManager.Utilities.Utilities;
-using static PurchaseManager.Utilities.StringUtilities;
-using SQLTables;
 using Image = System.Windows.Controls.Image;
 using TextBox = System.Windows.Controls.TextBox;
 using static System.Windows.Visibility;

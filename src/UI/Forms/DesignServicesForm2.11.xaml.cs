@@ -1,9 +1,6 @@
-using VALRELIO_Rhino;
-using VALRELIORhinoDialog.UI.Forms;
 using IOPath = System.IO.Path;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 using System;
@@ -15,15 +12,12 @@ using System.Linq;
 using System.Net.Mail;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Runtime.Remoting.Messaging;
-using System.Speech.Synthesis;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using OctreeQuantizer = VALRELIORhinoDialog.UI.Forms.OctreeQuantizer;
 
 namespace PurchaseManager.UI.Forms
 {

@@ -12,15 +12,11 @@ using System.Net.Mail;
 using System.Threading;
 using System.Windows.Documents;
 
-using PurchaseManager.Accessories;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using PurchaseManager.UI.Controls;
 using PurchaseManager.UI.Helpers;
 
 using PlayDesignerData;
-using PlayDesignerData.UTILITIES;
-using PlayDesignerData.DistributorData;
 
 using System.Xml.Linq;
 using System.Runtime.InteropServices.ComTypes;

@@ -1,13 +1,8 @@
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Messages;
-using PurchaseManager.UI.Controls;
-using PurchaseManager.UserControls;
 using SQLTables;
-using StringHelper;
 using System.Collections.Generic;
-using System.Management;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,17 +4,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using PurchaseManager;
-using QuaviVanLogger;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI;
-using PurchaseManager.UI.DialogWindows;
 using PurchaseManager.Utilities;
 using static PurchaseManager.Utilities.Constants;
-using PurchaseManager.DataStructures.UIStructures;
-using MidiParsing;
 using static PurchaseManager.UI.ToastContainer;
-using PurchaseManager.API;
-using EnhancedFileDialog = PurchaseManager.UI.DialogWindows.EnhancedFileDialog;
 
 
 namespace PurchaseManager.UI.Forms

@@ -10,20 +10,17 @@ using System.Xml.Linq;
 using System.Printing;
 using GraphicsHelper;
 using PdfSharp.Pdf;
-using PlayDesignerData.UTILITIES;
 using PlayDesignerData;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Helpers;
-using PurchaseManager.Properties;
 using PurchaseManager.Utilities;
-using static PlayDesignerData.COLOR;
+using PlayDesignerData.COLOR;
 using static PlayDesignerData.UTILITIES.Security;
 using static PurchaseManager.DataStructures.ColorDefinitions.ColorSchemes;
 using static PurchaseManager.DataStructures.PlaygroundProperties;
 using static PurchaseManager.Utilities.GALMELIN_Operations;
 using static PurchaseManager.Utilities.GALMELIN_Quavivan;
 using static PurchaseManager.Utilities.Utilities;
-using static PurchaseManager.Utilities.Utilities.UIorLogicOption;
 using Microsoft.CSharp.RuntimeBinder;
 
 namespace PurchaseManager.UI.Forms

@@ -10,8 +10,6 @@ namespace PurchaseManager.UI.Forms
     using System.Xml.Linq;
     using DataStructures;
     using Microsoft.Win32;
-    using PlayDesignerData.UTILITIES;
-    using SQLTables;
     using UI.Helpers;
     using Utilities;
 

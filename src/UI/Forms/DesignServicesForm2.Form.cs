@@ -1,28 +1,7 @@
-using GraphicsHelper;
 using Microsoft.Win32;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using PlayDesignerData.Auditing;
-using PlayDesignerData.DeviceManagement;
-using PlayDesignerData.ExportHelpers;
-using PlayDesignerData.ExportHelpers.AdobePDF;
-using PlayDesignerData.Geometry;
-using PlayDesignerData.GlobalConfiguration;
-using PlayDesignerData.Graphics;
-using PlayDesignerData.LocalConfiguration;
-using PlayDesignerData.Notifications;
-using PlayDesignerData.Popups;
-using PlayDesignerData.PropertySidebar;
-using PlayDesignerData.Serializers;
-using PlayDesignerData.Structures;
-using PlayDesignerData.Undo;
 using PurchaseManager.DataStructures;
-using PurchaseManager.DataStructures.DAO;
-using PurchaseManager.UI.Forms.PopupWindows;
-using PurchaseManager.UI.TemplateControls;
-using SQLTables.DatabaseHelpers.GenericBootstrapping;
-using SQLTables.Tables;
-using StringHelper;
 using System;
 using System.Drawing;
 using System.Globalization;
@@ -34,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Features = SQLTables.Tables.Features;
 
 namespace PurchaseManager.UI.Forms
 {

@@ -15,7 +15,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;
 using PurchaseManager.DataStructures;
-using ImageOperations = GraphicsHelper.ImageOperations;
 using PurchaseManager.Utilities;
 using PlayDesignerData.COLOR;
 

@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;

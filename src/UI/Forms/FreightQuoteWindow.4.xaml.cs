@@ -5,7 +5,6 @@ using PlayDesignerData;
 using PlayDesignerData.COLOR;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
-using PurchaseManager.UI.Windows;
 using PurchaseManager.Utilities;
 using Image = System.Windows.Controls.Image;
 using System.Windows;

@@ -2,9 +2,6 @@ using System;
 using MySqlX.XDevAPI;
 using System.Windows;
 using System.Windows.Controls;
-using PurchaseManager.UI.Utilities;
-using PurchaseManager.Models;
-using PurchaseManager.Business.Services;
 using System.Net.Security;
 using System.IO;
 using System.Net;
@@ -18,13 +15,11 @@ using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using static System.Net.Mime.MediaTypeNames;
 using System.CodeDom.Compiler;
-using System.Runtime.Remoting.Contexts;
 using PurchaseManager.Controls;
 using System.Runtime.CompilerServices;
 using PdfSharp;
 using static System.Net.WebRequestMethods;
 using File = System.IO.File;
-using PurchaseManager.DataStructures.Constants;
 
 
 

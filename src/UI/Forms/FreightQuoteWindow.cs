@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
-using System.Speech.Synthesis;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -22,7 +21,6 @@ using StringHelper;
 using GraphicsHelper;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using PlayDesignerData;
 using System.Data;
 
 namespace PurchaseManager.UI.Forms

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using GraphicsHelper;
 
 namespace PurchaseManager.UI.Forms
 {

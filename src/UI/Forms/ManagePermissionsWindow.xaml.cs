@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using SQLTables;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using SQLTables.GlobalObjects;
 
 namespace PurchaseManager.UI.Forms
 {

@@ -1,15 +1,10 @@
 using Newtonsoft.Json;
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.UpdateDbFiles;
 using PurchaseManager.Utilities;
-using PurchaseManager.Utilities.Helpers;
-using PurchaseManager.Utilities.JSON;
-using PurchaseManager.Utilities.Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Management;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,21 +1,13 @@
 using Microsoft.Win32;
 using MySqlX.XDevAPI.Relational;
 using MySqlX.XDevAPI.Common;
-using PlayDesignerData;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Models;
-using PurchaseManager.Models.Gallus_Apollo;
-using PurchaseManager.Structures;
 using PurchaseManager.Tables;
-using PurchaseManager.UI.Tables;
-using PurchaseManager.Utils;
-using PurchaseManager.Utils.Purchase;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using GraphicsHelper.Extensions;
 using System.Windows.Threading;
 
 namespace PurchaseManager.UI.Forms

@@ -3,12 +3,8 @@ using Newtonsoft.Json;
 using MySql.Data.MySqlClient;
 using PdfSharp.Pdf;
 using Renci.SshNet;
-using SQLTables;
-using StringHelper;
 using PlayDesignerData;
-using PlayDesignerData.XML;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Database;
 using PurchaseManager.Utilities;
 using System;
 using System.Collections.Generic;
@@ -25,11 +21,7 @@ using System.Windows.Media;
 using System.Xml.Linq;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.Imaging;
-using System.Management;
 using PlayDesignerData.COLOR;
-using PurchaseManager.DataStructures.XML;
-using PurchaseManager.Utilities.PDF;
-using PurchaseManager.Reports.ReportPanels;
 
 namespace PurchaseManager.UI.Forms
 {

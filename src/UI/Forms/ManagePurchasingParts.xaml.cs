@@ -12,7 +12,6 @@ using GraphicsHelper;
 using PurchaseManager.Utilities;
 using PurchaseManager.DataStructures;
 using System.Windows.Threading;
-using StringHelper;
 
 namespace PurchaseManager.UI.Forms
 {

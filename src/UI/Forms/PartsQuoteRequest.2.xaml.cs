@@ -13,7 +13,6 @@ using GraphicsHelper;
 using System.Windows.Markup;
 using PurchaseManager.Utilities;
 using System.Windows.Threading;
-using System.Windows.Hooks;
 using PurchaseManager.DataStructures;
 
 

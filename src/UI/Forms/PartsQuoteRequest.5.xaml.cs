@@ -12,7 +12,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Media.Effects;
 
 using System.Media;
-using System.Speech.Synthesis;
 
 using PurchaseManager.Utilities;
 using PurchaseManager.DataStructures;
@@ -21,11 +20,9 @@ using Microsoft.Win32;
 using System.Diagnostics.Eventing;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using ExtensionMethods;
 using System.Windows.Threading;
 using System.Security.Cryptography.X509Certificates;
 using System.Runtime.Serialization.Json;
-using GraphicsHelper;
 using PdfSharp.Pdf;
 
 namespace PurchaseManager.UI.Forms

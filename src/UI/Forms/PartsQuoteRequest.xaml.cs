@@ -1,13 +1,6 @@
-using PlayDesignerData;
 using PlayDesignerData.COLOR;
-using PlayDesignerData.HELPERS;
-using PlayDesignerData.PART;
-using PlayDesignerData.PURCHASE;
-using PlayDesignerData.UTILITIES;
 using Renci.SshNet;
 using Renci.SshNet.Common;
-using StringHelper;
-using SQLTables;
 using System.Windows.Threading;
 
 using System;
@@ -27,8 +20,6 @@ using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Xps;
-using System.Management;
-using MapleCookie;
 using PurchaseManager.DataStructures;
 using MimeKit;
 using MailKit.Security;

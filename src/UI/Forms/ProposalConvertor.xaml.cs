@@ -1,11 +1,8 @@
 using Microsoft.Win32;
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.Forms.Design_Services;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;
 using PlayDesignerData;
-using PlayDesignerData.COLOR;
-using PlayDesignerData.UTILITIES;
 using SQLTables;
 using System;
 using System.Collections.Generic;

@@ -13,22 +13,15 @@ using System.Windows.Xps.Packaging;
 using System.Windows.Forms;
 
 using PurchaseManager.DataStructures;
-using PurchaseManager.BuildFunctions;
-using PurchaseManager.PDFLib;
 using MySql.Data;
 using MySql.Data.MySqlClient;
 using System.Drawing.Printing;
-using PurchaseManager.Helpers;
 using Renci.SshNet;
 
 using Path = System.IO.Path;
 using ListView = System.Windows.Controls.ListView;
-using PurchaseManager.DataTables;
 using System.Linq.Expressions;
 using MailKit;
-using PurchaseManager.UI.Windows;
-using SalesManager.Utilities;
-using PdfSharp.Xps.XpsModel;
 
 
 namespace PurchaseManager.UI.Forms

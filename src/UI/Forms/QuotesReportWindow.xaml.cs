@@ -7,15 +7,8 @@ using System.Windows.Media;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using Renci.SshNet;
-using GraphicsHelper;
-using LIBRARY.Windows.Services;
-using HelperLibrary;
-using PlayDesigner;
-using PurchaseManager.Connections;
 using PurchaseManager.DataStructures;
 using System.Windows.Media.Animation;
-using SQLTables;
-using PurchaseManager.UI.Services;
 
 namespace PurchaseManager.UI.Forms
 {

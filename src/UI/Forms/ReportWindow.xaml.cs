@@ -10,8 +10,6 @@ using PdfSharp.Pdf;
 
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
-using StringHelper;
-using PlayDesignerData.UTILITIES;
 using System.Windows.Threading;
 using PurchaseManager.UI.Forms;
 

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Input;
-using GraphicsHelper;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 

@@ -13,7 +13,6 @@ using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;
 using PurchaseManagerUI;
-using static StringHelper.Numbers;
 
 namespace PurchaseManager.UI.Forms
 {

@@ -1,4 +1,3 @@
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 

@@ -4,9 +4,6 @@ using System.Windows.Controls;
 using System.Printing;
 using System.IO;
 using Microsoft.Win32;
-using PlayDesignerData;
-using PlayDesignerData.UTILITIES;
-using SQLTables;
 
 namespace PurchaseManager.UI.Help
 {

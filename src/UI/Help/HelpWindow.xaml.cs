@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using PurchaseManager.Data;
 using PurchaseManager.UI.Information;
 using PurchaseManager.Utilities;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using PurchaseManager;
-using static PurchaseManager.PDU;
 
 namespace PurchaseManager.UI.Information
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using StringHelper;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

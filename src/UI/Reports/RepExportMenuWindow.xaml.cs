@@ -1,5 +1,3 @@
-using SQLTables;
-using SQLTables.FileHelpers;
 using System.Windows;
 using System.Windows.Controls;
 
