@@ -114,7 +114,7 @@ namespace PurchaseManager
             else if (sec > 60 && mins > 1)
                 duration = mins.ToString() + " minutes";
 
-            InternetConnected = IsInternetAvailable;
+            InternetConnected = Utilities.Utilities.IsInternetAvailable;
 
             // The first failed check only starts the grace period. A second consecutive failed
             // check disables the grid and closes the window. In effect, the grace period lasts one
@@ -669,6 +669,109 @@ namespace PurchaseManager
             return images;
         }
 
+        /// <summary>
+        /// Downloads each support XML file whose version differs from the version the database
+        /// gives, into the support path chosen for this user's role.
+        /// </summary>
+        private void DownloadXMLFilesAsNeeded(string sftpFolder, PlayDesignerUserExt user)
+        {
+            VersionType versionData = GetPlayDesignerVersionFromDatabase();
+
+            string hostEnc = @"MB/cdhtu4ZmdUf7TDBcRV2LEu7l9IzoPGyJLylkBDy4=";
+            string userEnc = @"3I+9D2QBH5KZgRCCH/IICw==";
+            string passwordEnc = @"eEgSVr/NoIHpX0DCU11clTb9/ddLn1ZXO423NC9sDfj=";
+
+            SFTPCredentials credentials = new SFTPCredentials
+            {
+                Host = Security.Decrypt(hostEnc, GALMELIN_Quavivan.Salt),
+                Port = 22,
+                UserName = Security.Decrypt(userEnc, GALMELIN_Quavivan.Salt),
+                Password = Security.Decrypt(passwordEnc, GALMELIN_Quavivan.Salt)
+            };
+
+            Dictionary<string, string> databaseVersions = new Dictionary<string, string>
+            {
+                { "ComponentData", versionData.ComponentDataVersion },
+                { "ColorData", versionData.ColorDataVersion },
+                { "AXData", versionData.AXDataVersion },
+                { "RotoData", versionData.RotoDataVersion }
+            };
+
+            foreach (KeyValuePair<string, string> dv in databaseVersions)
+            {
+                string filepath = SupportPath + XML_Filenames[dv.Key];
+
+                // A missing local file has no version, so it is always downloaded.
+                if (GetXMLVersion(filepath) != dv.Value)
+                {
+                    try { File.Delete(filepath); } catch { /* The file will be replaced anyway. */ }
+
+                    GTPWEBSRV1.SFTPDownloadFile(credentials, XML_Filenames[dv.Key], sftpFolder, SupportPath);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The version of a support XML file, or an empty string when the file is missing or has
+        /// no version.
+        /// </summary>
+        private string GetXMLVersion(string filepath)
+        {
+            if (!File.Exists(filepath))
+                return string.Empty;
+
+            try
+            {
+                XDocument doc = XDocument.Load(filepath);
+                return doc.Root.Element("Library").FirstAttribute.Value;
+            }
+            catch
+            {
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Loads the data the launched windows work from. refreshPDUser reloads the PlayDesigner
+        /// users, getData the pricing, quote items and parts, and PM the support XML files.
+        /// </summary>
+        public void GetData(bool refreshPDUser = true, bool getData = false, bool PM = false)
+        {
+            if (refreshPDUser)
+            {
+                PlayDesignerUsers = GALMELIN_Quavivan.SelectPlayDesignerUsers();
+                while (PlayDesignerUsers == null)
+                {
+                    Utilities.Utilities.ThreadDelay();
+                    PlayDesignerUsers = GALMELIN_Quavivan.SelectPlayDesignerUsers();
+                }
+            }
+
+            if (getData)
+            {
+                // Pricing is loaded together with the quote items.
+                GetQuoteItemsData(true);
+
+                PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                while (PartsDictionary == null)
+                {
+                    Utilities.Utilities.ThreadDelay();
+                    PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                }
+            }
+
+            if (PM)
+            {
+                ComponentDataDictionary.Instance.ReadComponentDataXML(_ComponentDataPath);
+                if (File.Exists(_AXDataPath))
+                    ReadAXDataXML(_AXDataPath);
+                ReadRotoDataXML(_RotoDataPath);
+                GetReplacementLogFromXML(_ReplacementLogPath);
+            }
+
+            DataPolled = true;
+        }
+
         public void GetRequiredImage(string file)
         {
             if (UserInformation.UserType.ToUpper() == "REP")
@@ -743,7 +846,7 @@ namespace PurchaseManager
 
             PDU.InitializeUserInformation(UserInformation);
 
-            InternetConnected = IsInternetAvailable;
+            InternetConnected = Utilities.Utilities.IsInternetAvailable;
 
             // Unless PDU.PCU is set, Purchase Manager refuses to run alongside a PlayDesigner
             // process. It only sets the kill flag and message, and the caller acts on them.

@@ -325,6 +325,55 @@ namespace PurchaseManager
     }
 
     /// <summary>
+    /// Empties the cached announcements, images and lead times before they are loaded again.
+    /// </summary>
+    private void ClearAllData()
+    {
+      Announcements.Clear();
+      AnnoucementsVerticalStack.Children.Clear();
+      RequiredImageFiles.Clear();
+      LeadTimesDictionary.Clear();
+    }
+
+    /// <summary>
+    /// Loads the announcements and shows them, newest at the top.
+    /// </summary>
+    private void GetAnnouncements()
+    {
+      Announcements = GALMELIN_Operations.GetAnnouncementDataFromDatabase("PurchasesAnnouncements");
+
+      while (Announcements == null)
+      {
+        Utilities.Utilities.ThreadDelay();
+        Announcements = GALMELIN_Operations.GetAnnouncementDataFromDatabase("PurchasesAnnouncements");
+      }
+
+      // Each announcement goes in at the top, so they are created from oldest to newest.
+      foreach (AnnouncementData announcement in Announcements.OrderBy(a => DateTime.Parse(a.Date, System.Globalization.CultureInfo.GetCultureInfo("en-us"))))
+      {
+        CreateAnnouncement(announcement);
+      }
+    }
+
+    /// <summary>
+    /// A separate copy of the editor's document, so the editor keeps its own.
+    /// </summary>
+    private FlowDocument CopyFlowDocumentFromRTB(RichTextBox rtb)
+    {
+      FlowDocument copy = new FlowDocument();
+      TextRange source = new TextRange(rtb.Document.ContentStart, rtb.Document.ContentEnd);
+
+      using (MemoryStream ms = new MemoryStream())
+      {
+        source.Save(ms, DataFormats.XamlPackage);
+        TextRange target = new TextRange(copy.ContentStart, copy.ContentEnd);
+        target.Load(ms, DataFormats.XamlPackage);
+      }
+
+      return copy;
+    }
+
+    /// <summary>
     /// Rebuilds the long-prefix table, the post suffix lists and the sub-component corrections from
     /// one XML file. A missing file throws; any later error is caught, which can leave the tables
     /// partly filled.
@@ -482,12 +531,12 @@ namespace PurchaseManager
             {
               foreach (PlayDesignerData.ROTO.TubeDataClass t in d.Value.Values)
               {
-                // RotoTubePrefixDictionary is never cleared, so it merges with earlier loads;
+                // _RotoTubePrefixDictionary is never cleared, so it merges with earlier loads;
                 // within a file, the first TrimDrill seen for a prefix is kept.
-                if (!RotoTubePrefixDictionary.ContainsKey(d.Key)) RotoTubePrefixDictionary.Add(d.Key, new Dictionary<string, string> { { t.Prefix, t.TrimDrill } });
-                else if (RotoTubePrefixDictionary.ContainsKey(d.Key))
+                if (!_RotoTubePrefixDictionary.ContainsKey(d.Key)) _RotoTubePrefixDictionary.Add(d.Key, new Dictionary<string, string> { { t.Prefix, t.TrimDrill } });
+                else if (_RotoTubePrefixDictionary.ContainsKey(d.Key))
                 {
-                  if (!RotoTubePrefixDictionary[d.Key].ContainsKey(t.Prefix)) RotoTubePrefixDictionary[d.Key].Add(t.Prefix, t.TrimDrill);
+                  if (!_RotoTubePrefixDictionary[d.Key].ContainsKey(t.Prefix)) _RotoTubePrefixDictionary[d.Key].Add(t.Prefix, t.TrimDrill);
                 }
               }
             }

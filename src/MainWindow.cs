@@ -103,6 +103,31 @@ namespace PurchaseManager
 
         bool _LoadFromPublic = true;
 
+        string _ProgramName = "PurchaseManager";
+
+        /// <summary>
+        /// Empty, so the user is looked up by the hardware fingerprint and not by an ID.
+        /// </summary>
+        string _UID = String.Empty;
+
+        static bool _DebugMode = false;
+
+        string _SearchPath = String.Empty;
+
+        List<string> _DesignMgrs = new List<string>();
+
+        bool _CanEdit = false;
+
+        /// <summary>
+        /// The connection check runs every 15 minutes (see CheckConnectionMinutes in the
+        /// constructor); these give the same interval for the grace period message.
+        /// </summary>
+        int _TimerMinutes = 15;
+
+        int _TimerSeconds = 900;
+
+        private static System.Windows.Forms.Timer DelayTimer = new System.Windows.Forms.Timer();
+
         /// <summary>
         /// This value is in whatever unit its users apply to it. It is not used in this file.
         /// </summary>
@@ -181,6 +206,8 @@ namespace PurchaseManager
 
         Dictionary<string, Dictionary<string, string>> _RotoTubePrefixDictionary = new Dictionary<string, Dictionary<string, string>>();
 
+        Dictionary<string, Dictionary<string, string>> _GarriZaePrefixDictionary = new Dictionary<string, Dictionary<string, string>>();
+
         #endregion
 
         #region Exception Lists
@@ -232,6 +259,10 @@ namespace PurchaseManager
         string _ProjectName = String.Empty;
 
         List<string> _RequiredImageFiles = new List<string>();
+
+        Dictionary<string, PlayDesignerPricingExt> _PD_Pricing = new Dictionary<string, PlayDesignerPricingExt>();
+
+        Dictionary<string, Component3D> _Component3DDictionary = new Dictionary<string, Component3D>();
         
         public bool AddSurcharge = true;
 
@@ -242,6 +273,14 @@ namespace PurchaseManager
         public Dictionary<string, SwingSubData> SwingSubXML = new Dictionary<string, SwingSubData>();
 
         #endregion
+
+        static string _SupportPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\PlayDesigner\SUPPORT\";
+
+        static Dictionary<string, string> XML_Filenames = new Dictionary<string, string> { { "ComponentData", "ComponentData.xml" }, { "ColorData", "ColorData.xml" }, { "AXData", "AXData.xml" }, { "RotoData", "RotoData.xml" }, { "ReplacementLog", "ReplacementLog.xml" } };
+
+        private Dictionary<string, Dictionary<string, string>> QuoteDataSource = new Dictionary<string, Dictionary<string, string>> {
+            { "PDQuotes", new Dictionary<string, string>{ { "Quotes", "PDQuotes" }, { "Components", "PDQuoteComponents" } } }
+            };
         /// <summary>
         /// These initializers run before the constructor, so they use the support path as it is at
         /// that time. The role blocks later rebuild them.

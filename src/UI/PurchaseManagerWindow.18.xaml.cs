@@ -24,8 +24,6 @@ namespace PurchaseManager.UI
     /// </summary>
     public partial class PurchaseManagerWindow : Window
     {
-        MainWindow _MainWindow;
-
         /// <summary>
         /// Returns every component in the design tab whose PostLocations or RVPostLocations hold a
         /// post with the given id. A component with several matching posts is added once per match,
