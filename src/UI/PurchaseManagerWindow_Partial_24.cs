@@ -86,7 +86,7 @@ namespace PurchaseManager.UI
 
         #region Constructor
 
-        public PurchaseManagerWindow(MainWindow mw, WaitWindow ww, bool loadAnnoucements, List<string> FilesToOpen)
+        public PurchaseManagerWindow(MainWindow mw, WaitWindow ww, bool loadAnnoucements, List<string> FilesToOpen = null)
         {
             InitializeComponent();
             _MainWindow = mw;
