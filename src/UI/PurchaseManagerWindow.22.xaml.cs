@@ -330,6 +330,31 @@ namespace PurchaseManager.UI
         {
             KillApp("Close Button Click");
         }
+
+        /// <summary>
+        /// Ends the program at once; the message tells why.
+        /// </summary>
+        private void KillApp(string message = "")
+        {
+            Console.WriteLine(message);
+            System.Diagnostics.Process.GetCurrentProcess().Kill();
+            GC.Collect();
+            Application.Current.Shutdown();
+        }
+
+        /// <summary>
+        /// The index of the tab with this header, or the selected index when no tab has it.
+        /// </summary>
+        public int GetIndexForTabItemByName(string name)
+        {
+            for (int i = 0; i < PurchaseTabControl.Items.Count; i++)
+            {
+                if (PurchaseTabControl.Items[i] is TabItem tab && tab.Header != null && tab.Header.ToString() == name)
+                    return i;
+            }
+
+            return PurchaseTabControl.SelectedIndex;
+        }
         /// <summary>
         /// Tab index 1 is treated as the first page; index 0 is never reached by Previous. Next is
         /// only enabled here, never disabled on the last tab.

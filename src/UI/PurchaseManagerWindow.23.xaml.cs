@@ -29,6 +29,27 @@ namespace PurchaseManager.UI
       /// Permissions are written to the user record and the application is then killed, because the
       /// new permissions only take effect after a restart.
       /// </summary>
+      private void SetPermToDev()
+      {
+         string msg = string.Format("Changing permissions requires a total application restart. Continue?");
+         MessageBoxResult result = MessageBox.Show(msg, "Set Dev Permissions", MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+         if (result == MessageBoxResult.Yes)
+         {
+            PlayDesignerUserExt currUser = _MainWindow.UserInformation;
+            currUser.UserClass = "Quavivan";
+            currUser.UserType = "Rep";
+            currUser.TrueUserType = "Developer";
+            currUser.UserFeatures = "Dev";
+            currUser.UserLibrary = "Local";
+
+            GALMELIN_Quavivan.UpdatePlayDesignerUserEntry(currUser, "PlayDesignerUsers");
+            Speech.Say("Record Updated.", 2);
+            _CanClose = true;
+            KillApp("Changed Permissions");
+         }
+      }
+
       private void SetPermToRep()
       {
          string msg = string.Format("Changing permissions requires a total application restart. Continue?");

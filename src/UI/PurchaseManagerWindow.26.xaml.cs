@@ -28,7 +28,7 @@ namespace PurchaseManager.UI {
 
       /// <summary>
       /// Builds one PointsData per summary row and returns the combination chosen by
-      /// FindBestCombinationOfValue for the total points. It returns null when the total points
+      /// FindBestCombinationOfPoints for the total points. It returns null when the total points
       /// text does not parse to a positive number or when no row produces a component. With verbose
       /// set, it also shows the suggestion or a "no solution" message.
       /// </summary>
@@ -74,7 +74,7 @@ namespace PurchaseManager.UI {
             }
 
             if (componentsList.Count > 0) {
-               ReturnValue = FindBestCombinationOfValue(componentsList, totalPoints);
+               ReturnValue = FindBestCombinationOfPoints(componentsList, totalPoints);
 
                if (verbose) {
                   if (ReturnValue != null && ReturnValue.Count > 0) {
@@ -150,7 +150,7 @@ namespace PurchaseManager.UI {
             }
 
             if (componentsList.Count > 0) {
-               var bestComboList = FindBestCombinationOfValue(componentsList, totalPoints);
+               var bestComboList = FindBestCombinationOfPoints(componentsList, totalPoints);
                bestComboList.Sort((p1, p2) => p2.PointsApplied.CompareTo(p1.PointsApplied));
 
                // The list is sorted before insertion, so when a ComponentID appears more than
@@ -164,6 +164,34 @@ namespace PurchaseManager.UI {
 
          return ReturnValue;
 
+      }
+
+      /// <summary>
+      /// The button reads "Submit\nBackorder" while the form holds a back-order; otherwise it
+      /// submits the purchase. The multi-ship box only has to be checked while it is shown.
+      /// </summary>
+      private async void SubmitBtn_Click(object sender, RoutedEventArgs e) {
+         bool colorsConfirmed = ConfirmColorsCb.IsChecked == true;
+         bool multishipChecked = ConfirmMultiShipBorder.Visibility != Visibility.Visible || ConfirmMultiShipChkbox.IsChecked == true;
+
+         if (SubmitBtn.Content.ToString().Contains("Backorder"))
+            SubmitBackorder();
+         else
+            await SubmitPurchaseAsync(colorsConfirmed, multishipChecked);
+      }
+
+      /// <summary>
+      /// Submits the purchase and writes its submittal confirmation PDF.
+      /// </summary>
+      private void SubmitConfirmToPDF_Click(object sender, RoutedEventArgs e) {
+         bool colorsConfirmed = ConfirmColorsCb.IsChecked == true;
+         bool multishipChecked = ConfirmMultiShipBorder.Visibility != Visibility.Visible || ConfirmMultiShipChkbox.IsChecked == true;
+
+         SubmitPurchase(colorsConfirmed, multishipChecked);
+      }
+
+      private void SavePurchaseCommand_Click(object sender, RoutedEventArgs e) {
+         SavePurchase();
       }
 
       /// <summary>

@@ -20,6 +20,19 @@ namespace PurchaseManager.UI
     {
         #region Fields
 
+        private static string localappdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        private static string _SupportPath = localappdata + @"\PlayDesigner\SUPPORT\";
+        private static Dictionary<string, string> XML_Filenames = new() { { "ComponentData", "ComponentData.xml" } };
+        private static string _SFTP_Host = new PlayDesignerData.PlayDesignerConfig().SFTP_Host;
+        private static System.Windows.Forms.Timer DelayTimer = new System.Windows.Forms.Timer();
+        private string _LibraryPath = string.Empty;
+        private string _Username = string.Empty;
+        private string Salt = string.Empty;
+        private bool _ShowPointsColumn = false;
+        private bool _ShowSurchargeColumn = true;
+        private Dictionary<string, SQLTables.PurchaseVault> _PurchaseVault = new();
+        private Dictionary<string, FreightQuoteRecordExt> _FreightQuotes = new();
+        private Dictionary<string, Component3D> _Component3DDictionary = new();
         private bool _UpdateNeeded = false;
         private string _AppVersion = string.Empty;
         private string _Application_Version = string.Empty;
