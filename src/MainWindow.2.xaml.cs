@@ -431,7 +431,7 @@ namespace PurchaseManager
 
                             // "Proposal" and "Graphics" select the form mode. KCDFileList may be
                             // empty if the content contained no ".KCD".
-                            DesignServicesForm2 DSF = new DesignServicesForm2(this, ww, "Proposal", KCDFileList);
+                            DesignServicesForm2 DSF = new DesignServicesForm2(this, ww, "Proposal", KCDFileList, false);
                             WaitBorder.Visibility = Visibility.Collapsed;
                             DSF.ShowDialog();
                         }), DispatcherPriority.ContextIdle);
@@ -467,7 +467,7 @@ namespace PurchaseManager
                         {
                             GetData(refreshPDUser: false);
 
-                            DesignServicesForm2 DSF = new DesignServicesForm2(this, ww, "Graphics", KCDFileList);
+                            DesignServicesForm2 DSF = new DesignServicesForm2(this, ww, "Graphics", KCDFileList, false);
                             WaitBorder.Visibility = Visibility.Collapsed;
                             DSF.ShowDialog();
                         }), DispatcherPriority.ContextIdle);

@@ -26,8 +26,8 @@ namespace PurchaseManager.UI
         private static string _SFTP_Host = new PlayDesignerData.PlayDesignerConfig().SFTP_Host;
         private static System.Windows.Forms.Timer DelayTimer = new System.Windows.Forms.Timer();
         private string _LibraryPath = string.Empty;
-        private string _Username = string.Empty;
-        private string Salt = string.Empty;
+        private static string _Username = string.Empty;
+        private static string Salt = string.Empty;
         private bool _ShowPointsColumn = false;
         private bool _ShowSurchargeColumn = true;
         private Dictionary<string, SQLTables.PurchaseVault> _PurchaseVault = new();
