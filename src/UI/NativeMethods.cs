@@ -20,5 +20,12 @@ namespace PurchaseManager.UI
 
         [DllImport("user32.dll")]
         public static extern IntPtr MonitorFromWindow(IntPtr handle, int flags);
+
+        /// <summary>
+        /// The handle of the icon at nIconIndex in an executable, DLL or icon file; zero when the
+        /// file holds none.
+        /// </summary>
+        [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+        public static extern IntPtr ExtractIcon(IntPtr hInst, string lpszExeFileName, int nIconIndex);
     }
 }
