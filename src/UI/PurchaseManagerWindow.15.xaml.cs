@@ -651,6 +651,81 @@ namespace PurchaseManager.UI
             return returnValue;
         }
 
+        /// <summary>
+        /// Returns the lead time for a part number in the units used by the estimate, which
+        /// multiplies it by 7 days, so weeks. A part not in PD_Pricing gives 0. A part in
+        /// PD_Pricing never returns below its MinLeadTime.
+        /// </summary>
+        private int GetLeadTimeForPartNumber(string partNumber)
+        {
+            // Loads pricing lazily, because every lookup below depends on PD_Pricing.
+            if (_MainWindow.PD_Pricing.Count == 0) Utilities.Utilities.GetPDPricing(_MainWindow);
+
+            // The default group lead time comes from the "Quavivan" entry. A distributor value
+            // other than -1 overrides it, so -1 means "no distributor override".
+            int grandefault = Convert.ToInt32(_MainWindow.LeadTimesDictionary["Quavivan"].LeadTime);
+            if (_Distributor.QuavivanLeadtime != -1) grandefault = _Distributor.QuavivanLeadtime;
+
+            if (_MainWindow.PD_Pricing.ContainsKey(partNumber))
+            {
+                int days = 0;
+                string grandeGroup = _MainWindow.PD_Pricing[partNumber].LeadTime;
+
+                //Higher-level Override
+                if (_MainWindow.LeadTimesDictionary.ContainsKey(grandeGroup))
+                {
+                    // This applies when the part belongs to the default group and the distributor
+                    // override makes the default differ from the dictionary entry. The
+                    // distributor's value then wins, floored by MinLeadTime. Example: dictionary
+                    // 6, distributor 4, MinLeadTime 5 gives 5.
+                    if (grandeGroup == "Quavivan" && _MainWindow.LeadTimesDictionary[grandeGroup].LeadTime != grandefault.ToString())
+                    {
+                        PlayDesignerPricingExt compPdp = _MainWindow.PD_Pricing[partNumber];
+                        days = grandefault;
+                        if (compPdp.MinLeadTime > days) days = compPdp.MinLeadTime;
+
+                        return days;
+                    }
+                    else
+                    {
+                        // For any other known group, the group lead time is used, floored by
+                        // MinLeadTime. A non-numeric group value parses to 0, so the minimum alone
+                        // decides.
+                        PlayDesignerPricingExt compPdp = _MainWindow.PD_Pricing[partNumber];
+                        LeadTimes lt = _MainWindow.LeadTimesDictionary[grandeGroup];
+                        int pdlt;
+                        Int32.TryParse(lt.LeadTime, out pdlt);
+                        days = pdlt;
+                        if (compPdp.MinLeadTime > days) days = compPdp.MinLeadTime;
+
+                        return days;
+                    }
+                }
+                else
+                {
+                    //Partcode Lead Time
+                    PlayDesignerPricingExt compPdp = _MainWindow.PD_Pricing[partNumber];
+                    Int32.TryParse(compPdp.LeadTime, out days);
+
+                    if (compPdp.MinLeadTime > days) days = compPdp.MinLeadTime;
+
+                    return days;
+                }
+            }
+            else if (partNumber == "SURCHARGE")
+            {
+                return 0;
+            }
+            else if (_MainWindow.PD_Pricing.ContainsKey(partNumber))
+            {
+                return grandefault;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+
         private string GetCategoryFromPartNumber(string PartNumber)
         {
             string returnValue = string.Empty;

@@ -331,6 +331,27 @@ namespace PurchaseManager.UI
             KillApp("Close Button Click");
         }
 
+        public void CenterWindowOnLeftScreen()
+        {
+            Left = SystemParameters.PrimaryScreenWidth / 2 - Width / 2;
+            Top = SystemParameters.PrimaryScreenHeight / 2 - Height / 2;
+            UpdateLayout();
+        }
+
+        /// <summary>
+        /// Moves the window only when a second screen widens the desktop past 1920, as the main
+        /// window does.
+        /// </summary>
+        public void CenterWindowOnRightScreen()
+        {
+            if (SystemParameters.VirtualScreenWidth > 1920)
+            {
+                Left = (SystemParameters.PrimaryScreenWidth * 1.5) - Width / 2;
+                Top = SystemParameters.PrimaryScreenHeight / 2 - Height / 2;
+                UpdateLayout();
+            }
+        }
+
         /// <summary>
         /// Ends the program at once; the message tells why.
         /// </summary>
