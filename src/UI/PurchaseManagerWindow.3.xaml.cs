@@ -96,6 +96,69 @@ namespace PurchaseManager.UI
 
 
         /// <summary>
+        /// Fills the project type and contract combo boxes from the main window's list types.
+        /// With loadFromDatabase, or while a list is still empty, the list is read from its table
+        /// first. tableName "All" does every list.
+        /// </summary>
+        public void PopulateComboBoxes(bool loadFromDatabase, string tableName)
+        {
+            if (tableName == "All" || tableName == "ProjectType")
+            {
+                if (loadFromDatabase || _MainWindow.ProjectTypes.Count == 0)
+                    _MainWindow.ProjectTypes = GetListTypesFromDatabase("ProjectType");
+                PopulateListTypeComboBox(ProjectTypeCb, _MainWindow.ProjectTypes);
+            }
+
+            if (tableName == "All" || tableName == "ContractType")
+            {
+                if (loadFromDatabase || _MainWindow.ContractTypes.Count == 0)
+                    _MainWindow.ContractTypes = GetListTypesFromDatabase("ContractType");
+                PopulateListTypeComboBox(PurchasingContractCb, _MainWindow.ContractTypes);
+            }
+
+            if (tableName == "All" || tableName == "CustomerType")
+            {
+                if (loadFromDatabase || _MainWindow.CustomerTypes.Count == 0)
+                    _MainWindow.CustomerTypes = GetListTypesFromDatabase("CustomerType");
+            }
+
+            if (tableName == "All" || tableName == "InstallType")
+            {
+                if (loadFromDatabase || _MainWindow.InstallTypes.Count == 0)
+                    _MainWindow.InstallTypes = GetListTypesFromDatabase("InstallType");
+            }
+        }
+
+        private List<ListType> GetListTypesFromDatabase(string tableName)
+        {
+            List<ListType> listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase(tableName);
+            while (listTypes == null)
+            {
+                Utilities.Utilities.ThreadDelay();
+                listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase(tableName);
+            }
+
+            return listTypes;
+        }
+
+        /// <summary>
+        /// "Not Specified" is shown to Quavivan users only, so the positions match
+        /// GALMELIN_Operations.GetListTypeSelectedIndexFromValue.
+        /// </summary>
+        private void PopulateListTypeComboBox(ComboBox cb, List<ListType> listTypes)
+        {
+            cb.Items.Clear();
+            foreach (ListType listType in listTypes)
+            {
+                if (listType.Type == "Not Specified" && _MainWindow.UserInformation.UserClass.ToUpper() != "QUAVIVAN")
+                    continue;
+
+                cb.Items.Add(new ComboBoxItem() { Content = listType.Type });
+            }
+        }
+
+
+        /// <summary>
         /// Gets the full company name along with the other information pulled from the database for a given company name.
         /// </summary>
         /// <param name="companyname"></param>
