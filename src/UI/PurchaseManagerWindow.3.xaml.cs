@@ -129,9 +129,9 @@ namespace PurchaseManager.UI
             }
         }
 
-        private List<ListType> GetListTypesFromDatabase(string tableName)
+        private List<SQLTables.ListType> GetListTypesFromDatabase(string tableName)
         {
-            List<ListType> listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase(tableName);
+            List<SQLTables.ListType> listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase(tableName);
             while (listTypes == null)
             {
                 Utilities.Utilities.ThreadDelay();
@@ -145,10 +145,10 @@ namespace PurchaseManager.UI
         /// "Not Specified" is shown to Quavivan users only, so the positions match
         /// GALMELIN_Operations.GetListTypeSelectedIndexFromValue.
         /// </summary>
-        private void PopulateListTypeComboBox(ComboBox cb, List<ListType> listTypes)
+        private void PopulateListTypeComboBox(ComboBox cb, List<SQLTables.ListType> listTypes)
         {
             cb.Items.Clear();
-            foreach (ListType listType in listTypes)
+            foreach (SQLTables.ListType listType in listTypes)
             {
                 if (listType.Type == "Not Specified" && _MainWindow.UserInformation.UserClass.ToUpper() != "QUAVIVAN")
                     continue;
