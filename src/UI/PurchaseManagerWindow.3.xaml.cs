@@ -96,6 +96,46 @@ namespace PurchaseManager.UI
 
 
         /// <summary>
+        /// Puts one announcement (title, date and its read-only content) at the top of the
+        /// announcements list.
+        /// </summary>
+        private void CreateAnnouncement(AnnouncementData announcement)
+        {
+            StackPanel announcementBlock = new StackPanel { Orientation = System.Windows.Controls.Orientation.Vertical };
+            announcementBlock.Children.Add(new TextBlock { Text = announcement.Title, FontWeight = FontWeights.Bold, FontSize = 14 });
+            announcementBlock.Children.Add(new TextBlock { Text = announcement.Date, FontSize = 12 });
+
+            System.Windows.Controls.RichTextBox announcementContent = new System.Windows.Controls.RichTextBox
+            {
+                IsReadOnly = true,
+                BorderThickness = new Thickness(0),
+                Background = Brushes.Transparent
+            };
+
+            // A FlowDocument can belong to one RichTextBox only, so an earlier owner gets a blank
+            // one first.
+            if (announcement.ContentFD.Parent is System.Windows.Controls.RichTextBox owner)
+                owner.Document = new FlowDocument();
+            announcementContent.Document = announcement.ContentFD;
+            announcementBlock.Children.Add(announcementContent);
+
+            AnnoucementsVerticalStack.Children.Insert(0, announcementBlock);
+        }
+
+        /// <summary>
+        /// Shows the main window's announcements again, oldest first so the newest ends on top.
+        /// </summary>
+        private void ReloadAnnoucements()
+        {
+            AnnoucementsVerticalStack.Children.Clear();
+
+            foreach (AnnouncementData announcement in _MainWindow.Announcements.OrderBy(a => DateTime.Parse((a.Date), CultureInfo.GetCultureInfo("en-us"))))
+                CreateAnnouncement(announcement);
+
+            AnnoucementsScroller.ScrollToTop();
+        }
+
+        /// <summary>
         /// Fills the project type and contract combo boxes from the main window's list types.
         /// With loadFromDatabase, or while a list is still empty, the list is read from its table
         /// first. tableName "All" does every list.
