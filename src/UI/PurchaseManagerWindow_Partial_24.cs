@@ -570,6 +570,41 @@ namespace PurchaseManager.UI
             }
         }
 
+        /// <summary>
+        /// Opens a submitted purchase for review (the dashboards' review and preview).
+        /// </summary>
+        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, bool reviewBackOrder) : this(mw, null, false)
+        {
+            _ReviewPurchase = purchase;
+            _ReviewBackOrder = reviewBackOrder;
+            LoadPurchaseForReview(purchase);
+        }
+
+        /// <summary>
+        /// Opens a purchase to submit its back-order; status is the review status it is given.
+        /// </summary>
+        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, string status) : this(mw, null, false)
+        {
+            _BackorderPurchase = purchase;
+            _ReviewStatus = status;
+            LoadPurchaseForReview(purchase);
+        }
+
+        /// <summary>
+        /// Fills the form with the purchase, from its KCD file in the work folder when the caller
+        /// has fetched it there, else from the database alone.
+        /// </summary>
+        private void LoadPurchaseForReview(PurchasesExt purchase)
+        {
+            LoadedPurchase = purchase;
+            string kcdFilename = purchase.KCDFilename.Trim();
+            string localFile = string.Format(@"{0}\{1}.kcd", PDU.Instance.KCD_WORK_Path, kcdFilename);
+            if (kcdFilename == string.Empty || !File.Exists(localFile))
+                kcdFilename = string.Empty;
+
+            CreatePurchaseDataEntry(GALMELIN_Operations.GetSQLServerTime(), PDU.Instance.KCD_WORK_Path, kcdFilename, purchase, true, true, false);
+        }
+
         #endregion Constructor
     }
 }
