@@ -573,7 +573,7 @@ namespace PurchaseManager.UI
         /// <summary>
         /// Opens a submitted purchase for review (the dashboards' review and preview).
         /// </summary>
-        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, bool reviewBackOrder) : this(mw, null, false)
+        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, bool reviewBackOrder) : this(mw, (WaitWindow)null, false)
         {
             _ReviewPurchase = purchase;
             _ReviewBackOrder = reviewBackOrder;
@@ -583,7 +583,7 @@ namespace PurchaseManager.UI
         /// <summary>
         /// Opens a purchase to submit its back-order; status is the review status it is given.
         /// </summary>
-        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, string status) : this(mw, null, false)
+        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, string status) : this(mw, (WaitWindow)null, false)
         {
             _BackorderPurchase = purchase;
             _ReviewStatus = status;
