@@ -318,6 +318,96 @@ namespace PurchaseManager.UI
       }
 
       /// <summary>
+      /// Lists the active distributors by name and selects the given one, then lists that
+      /// distributor's contacts and selects the one named contactName. With loadFromDatabase the
+      /// distributors and contacts are read again first.
+      /// </summary>
+      public void PopulateCbDistributors(bool loadFromDatabase, DistributorCompanyExt distributor, string contactName)
+      {
+         if (loadFromDatabase) _MainWindow.LoadDistributorData();
+
+         cbDistributors.Items.Clear();
+         int index = -1;
+         foreach (DistributorCompanyExt company in _MainWindow.DistributorCompanies.Values.OrderBy(c => c.Company_Name))
+         {
+            if (company.Active == "1")
+            {
+               if (company.Company_Name_Abbrev == distributor.Company_Name_Abbrev) index = cbDistributors.Items.Count;
+               cbDistributors.Items.Add(company.Company_Name);
+            }
+         }
+         cbDistributors.SelectedIndex = index;
+
+         cbDistributorContact.Items.Clear();
+         if (_MainWindow.DistributorContacts.ContainsKey(distributor.Company_Name))
+         {
+            int contactIndex = -1;
+            foreach (DistributorContactExt contact in _MainWindow.DistributorContacts[distributor.Company_Name])
+            {
+               string name = string.Format("{0} {1}", contact.Contact_First_Name, contact.Contact_Last_Name);
+               if (name == contactName) contactIndex = cbDistributorContact.Items.Count;
+               cbDistributorContact.Items.Add(name);
+            }
+            cbDistributorContact.SelectedIndex = contactIndex;
+         }
+      }
+
+      public void RefreshCompaniesBtn_Click(object sender, RoutedEventArgs e)
+      {
+         PopulateCbDistributors(true, Distributor, DistContactNameTb.Text);
+      }
+
+      /// <summary>
+      /// Fills the distributor fields of pmw with the user's company and contact.
+      /// </summary>
+      public void PopulateCompanyContactFields(PurchaseManagerWindow pmw, SQLTables.PlayDesignerUser user)
+      {
+         PopulateCompanyFields(pmw, user);
+
+         DistributorContactExt contact = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, user.Contact_ID);
+         while (contact == null)
+         {
+            Utilities.Utilities.ThreadDelay();
+            contact = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, user.Contact_ID);
+         }
+
+         PopulateContactFields(pmw, contact);
+      }
+
+      public void PopulateCompanyFields(PurchaseManagerWindow pmw, SQLTables.PlayDesignerUser user)
+      {
+         pmw.DistCompanyNameTb.Text = user.Company_Name;
+         pmw.DistCompanyAbbrevTb.Text = user.Company_Abbrev;
+         pmw.DistCustAccountTb.Text = user.AccountNum;
+      }
+
+      public void PopulateContactFields(PurchaseManagerWindow pmw, DistributorContactExt contact)
+      {
+         pmw.DistContactNameTb.Text = string.Format("{0} {1}", contact.Contact_First_Name, contact.Contact_Last_Name);
+         pmw.ContactPhoneTb.Text = contact.Contact_Phone;
+         pmw.DistCompanyFaxTb.Text = contact.Contact_Fax;
+         pmw.ContactCellTb.Text = contact.Contact_Cell;
+         pmw.ContactEmailTb.Text = contact.Contact_Email;
+      }
+
+      /// <summary>
+      /// One entry per contact, showing the name (the e-mail address in review mode) with the
+      /// e-mail address in the Tag, as AddCC does for a single contact.
+      /// </summary>
+      private void PopulateContactsDropDown(ComboBox comboBox, List<DistributorContactExt> contacts)
+      {
+         comboBox.Items.Clear();
+         foreach (DistributorContactExt contact in contacts)
+         {
+            ComboBoxItem item = new ComboBoxItem() { Content = string.Format("{0} {1}", contact.Contact_First_Name, contact.Contact_Last_Name), Tag = contact.Contact_Email };
+            if (_ReviewPurchase != null)
+               item.Content = contact.Contact_Email;
+
+            comboBox.Items.Add(item);
+         }
+      }
+
+      /// <summary>
       /// This adds one CC row, made of an editable combo box and a remove button, to CCEmailStack.
       /// When a contact is given, it is the only entry and is selected. When no contact is given,
       /// the combo box is filled from Contacts, or left empty if there are none. In review mode the
