@@ -40,6 +40,61 @@ namespace PurchaseManager.UI
         #region Shipping Content
 
         /// <summary>
+        /// Lists the distributor's installers; each entry carries its installer in the Tag.
+        /// </summary>
+        private void PopulateInstallersCb(DistributorCompanyExt distributor)
+        {
+            InstallersCb.Items.Clear();
+
+            var installers = GALMELIN_Quavivan.GetDistributorInstallers("Distributor.Installers", distributor);
+            while (installers == null)
+            {
+                Utilities.Utilities.ThreadDelay();
+                installers = GALMELIN_Quavivan.GetDistributorInstallers("Distributor.Installers", distributor);
+            }
+
+            foreach (var installer in installers.Values)
+                InstallersCb.Items.Add(new ComboBoxItem { Content = installer.InstallerCompanyName, Tag = installer });
+        }
+
+        /// <summary>
+        /// Lists the distributor's customers; each entry carries its customer in the Tag.
+        /// </summary>
+        private void PopulateCustomersCb(DistributorCompanyExt distributor)
+        {
+            CustomersCb.Items.Clear();
+
+            var customers = GALMELIN_Quavivan.GetDistributorCustomers("Distributor.Customers", distributor);
+            while (customers == null)
+            {
+                Utilities.Utilities.ThreadDelay();
+                customers = GALMELIN_Quavivan.GetDistributorCustomers("Distributor.Customers", distributor);
+            }
+
+            foreach (var customer in customers.Values)
+                CustomersCb.Items.Add(new ComboBoxItem { Content = customer.CustomerCompanyName, Tag = customer });
+        }
+
+        /// <summary>
+        /// Lists the current distributor's delivery locations; each entry carries its location in
+        /// the Tag.
+        /// </summary>
+        private void PopulateDeliveryLocationsCb()
+        {
+            DeliveryLocationsCb.Items.Clear();
+
+            Dictionary<string, PurchasesDeliveryExt> locations = GALMELIN_Quavivan.GetDistributorDeliveryLocations("Distributor.DeliveryLocations", _Distributor);
+            while (locations == null)
+            {
+                Utilities.Utilities.ThreadDelay();
+                locations = GALMELIN_Quavivan.GetDistributorDeliveryLocations("Distributor.DeliveryLocations", _Distributor);
+            }
+
+            foreach (PurchasesDeliveryExt location in locations.Values)
+                DeliveryLocationsCb.Items.Add(new ComboBoxItem { Content = location.DeliveryName, Tag = location });
+        }
+
+        /// <summary>
         /// Reloads the installer choices for the current distributor without opening the editor.
         /// </summary>
         private void RefreshInstallersBtn_Click(object sender, RoutedEventArgs e)
