@@ -726,6 +726,22 @@ namespace PurchaseManager.UI
             }
         }
 
+        /// <summary>
+        /// The part number when the parts dictionary holds it, else an empty string.
+        /// </summary>
+        private string IsPartNumberInPartsDictionary(string PartNumber)
+        {
+            return _MainWindow.PartsDictionary.ContainsKey(PartNumber) ? PartNumber : string.Empty;
+        }
+
+        /// <summary>
+        /// Empties the attachments list; each entry holds its file in the Tag.
+        /// </summary>
+        private void ClearAttachments()
+        {
+            AttachmentListView.Items.Clear();
+        }
+
         private string GetCategoryFromPartNumber(string PartNumber)
         {
             string returnValue = string.Empty;
