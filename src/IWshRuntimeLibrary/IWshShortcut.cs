@@ -10,7 +10,6 @@ namespace IWshRuntimeLibrary
     /// exactly, or calls bind to the wrong member.
     /// </summary>
     [Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [DefaultMember("FullName")]
     [ComImport]
