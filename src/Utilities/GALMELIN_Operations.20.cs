@@ -32,7 +32,7 @@ namespace PurchaseManager.Utilities
         private static string _DBDC = Decrypt("Rmk1Mqj1YrbNGc6QuNsKIg==", salt);
         private static string _UDC = Decrypt("/uA0bR2AthPWompk1RWmQA==", salt);
         private static string _PDC = Decrypt("DYCJ2goQbAlci/h1/MHAw2vIICGFRSqD+LRR0vxrqfI=", salt);
-        private static string _SQL_Connection_String = $"Server={_SRVDC}; Database={_DBDC}; UID={_UDC}; Pwd={_PDC};Encrypt=True; TrustServerCertificate=True; ConnectRetryCount=3; ConnectRetryInterval=5; Connection Timeout=15;";
+        internal static string _SQL_Connection_String = $"Server={_SRVDC}; Database={_DBDC}; UID={_UDC}; Pwd={_PDC};Encrypt=True; TrustServerCertificate=True; ConnectRetryCount=3; ConnectRetryInterval=5; Connection Timeout=15;";
         private static string _FQTableName = "PartRequests.FreightQuotes";
         private static SqlConnection sqlConnection = new SqlConnection(); // Initialize the SQL connection
         #endregion
