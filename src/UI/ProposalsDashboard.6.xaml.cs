@@ -70,7 +70,7 @@ namespace PurchaseManager.UI
             if (sender is Button && (sender as Button).Tag is DesignServicesData)
             {
                 DesignServicesData dsd = (sender as Button).Tag as DesignServicesData;
-                ProposalExt proposal = GALMELIN_Operations.GetProposalByProposalNum("Proposals", dsd.ProposalNum);
+                DesignServicesData proposal = GALMELIN_Operations.GetProposalByProposalNum("Proposals", dsd.ProposalNum);
                 // This loop retries until a non-null result comes back, with no limit. It blocks
                 // the UI thread while it waits, and it never ends if the proposal number cannot be
                 // found.
