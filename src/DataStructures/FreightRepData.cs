@@ -28,7 +28,6 @@ namespace PurchaseManager.DataStructures
         private bool _New = false;
         public bool New { get { return _New; } set { _New = value; } }
 
-
         /// <summary>
         /// Territories split at the commas, upper-cased, read afresh on every call; empty when no
         /// territory is given (the group then holds for every territory).
