@@ -35,8 +35,8 @@ namespace PurchaseManager.DataStructures
         private string _FullPath = string.Empty;
         public string FullPath { get { return _FullPath; } set { _FullPath = value; } }
 
-        private long _FileSize = 0;
-        public long FileSize { get { return _FileSize; } set { _FileSize = value; } }
+        private double _FileSize = 0;
+        public double FileSize { get { return _FileSize; } set { _FileSize = value; } }
 
         private byte[] _ByteArray = null;
         public byte[] ByteArray { get { return _ByteArray; } set { _ByteArray = value; } }

@@ -31,8 +31,8 @@ namespace PurchaseManager.DataStructures
         private string _Filename = string.Empty;
         public string Filename { get { return _Filename; } set { _Filename = value; } }
 
-        private long _FileSize = 0;
-        public long FileSize { get { return _FileSize; } set { _FileSize = value; } }
+        private double _FileSize = 0;
+        public double FileSize { get { return _FileSize; } set { _FileSize = value; } }
 
         private AttachmentData _AttachedFile = null;
         public AttachmentData AttachedFile { get { return _AttachedFile; } set { _AttachedFile = value; } }

@@ -5,8 +5,8 @@ namespace PurchaseManager.DataStructures
     /// </summary>
     public class FileAttachmentInfoExt
     {
-        public int _ID = 0;
-        public int ID
+        public string _ID = string.Empty;
+        public string ID
         {
             get { return _ID; }
             set { _ID = value; }

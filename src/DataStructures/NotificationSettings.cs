@@ -111,17 +111,17 @@ namespace PurchaseManager.DataStructures
         private bool _CJ_Notification = false;
         public bool CJ_Notification { get { return _CJ_Notification; } set { _CJ_Notification = value; } }
 
-        private string _CJ1Name = string.Empty;
-        public string CJ1Name { get { return _CJ1Name; } set { _CJ1Name = value; } }
+        private string _CJName1 = string.Empty;
+        public string CJName1 { get { return _CJName1; } set { _CJName1 = value; } }
 
-        private string _CJ1Email = string.Empty;
-        public string CJ1Email { get { return _CJ1Email; } set { _CJ1Email = value; } }
+        private string _CJEmail1 = string.Empty;
+        public string CJEmail1 { get { return _CJEmail1; } set { _CJEmail1 = value; } }
 
-        private string _CJ2Name = string.Empty;
-        public string CJ2Name { get { return _CJ2Name; } set { _CJ2Name = value; } }
+        private string _CJName2 = string.Empty;
+        public string CJName2 { get { return _CJName2; } set { _CJName2 = value; } }
 
-        private string _CJ2Email = string.Empty;
-        public string CJ2Email { get { return _CJ2Email; } set { _CJ2Email = value; } }
+        private string _CJEmail2 = string.Empty;
+        public string CJEmail2 { get { return _CJEmail2; } set { _CJEmail2 = value; } }
 
         private bool _FR_Notification = false;
         public bool FR_Notification { get { return _FR_Notification; } set { _FR_Notification = value; } }
