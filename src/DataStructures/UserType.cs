@@ -1,3 +1,5 @@
+using PurchaseManager.Utilities;
+
 namespace PurchaseManager.DataStructures
 {
     /// <summary>

@@ -638,9 +638,9 @@ namespace PurchaseManager.UI
             if (sender is Button)
             {
                 Button button = sender as Button;
-                if (button.Tag != null && (button.Tag is ProposalData))
+                if (button.Tag != null && (button.Tag is DesignServicesData))
                 {
-                    ProposalData proposalData = button.Tag as ProposalData;
+                    DesignServicesData proposalData = button.Tag as DesignServicesData;
                 }
             }
         }

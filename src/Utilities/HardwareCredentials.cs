@@ -1,4 +1,4 @@
-namespace PurchaseManager.DataStructures
+namespace PurchaseManager.Utilities
 {
     /// <summary>
     /// The hardware fingerprint of a machine: CPU, disk and BIOS identifiers and the hardware ID
