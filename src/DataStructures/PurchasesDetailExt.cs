@@ -102,11 +102,12 @@ namespace PurchaseManager.DataStructures
             get { return _TotalCost; }
             set { _TotalCost = value; }
         }
-        public double _Price = 0;
+        /// <summary>
+        /// MSRP as a number ("$1,234.50" gives 1234.5), read from MSRP on every read.
+        /// </summary>
         public double Price
         {
-            get { return _Price; }
-            set { _Price = value; }
+            get { return StringHelper.Numbers.GetDoubleFromCurrency(MSRP); }
         }
         public double _Surcharge = 0;
         public double Surcharge
