@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Xml.Linq;
 using static GraphicsHelper.Converter;
 using static PurchaseManager.Utilities.AES;
-using static PurchaseManager.Utilities.StringUtilities;
 using PurchaseManager.Utilities;
 using PurchaseManager.DataStructures;
 

@@ -21,7 +21,6 @@ using PlayDesignerData;
 using PlayDesignerData.COLOR;
 using PlayDesignerData.XML;
 using PurchaseManager.DataStructures;
-using StringHelpers;
 using System.Data;
 using MySQLTables;
 using PurchaseManager.Utilities;

@@ -1,4 +1,3 @@
-using GraphicsHelpers;
 using Microsoft.Win32;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -7,7 +6,6 @@ using PlayDesignerData;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 using StringHelper;
-using StringHelper.Currency;
 using System;
 using System.Collections.Generic;
 using System.IO;

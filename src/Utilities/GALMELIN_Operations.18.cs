@@ -7,10 +7,9 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Mail;
 using System.Windows;
-using static Swordfish.Globals;
 using static SQLTables.SQLTable_Operations;
 using Rect = System.Windows.Rect;
-using StringUtilities = GraphicsHelper.StringUtilities;
+using StringUtilities = PurchaseManager.Utilities.StringUtilities;
 
 namespace PurchaseManager.Utilities
 {

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Mail;
 using System.Windows;
-using static PDTools.ClassLibrary.DataStructures.SQLOperations;
 
 namespace PurchaseManager.Utilities
 {

@@ -25,8 +25,6 @@ using MimeKit;
 using MailKit.Security;
 using Renci.SshNet.Sftp;
 using MySql.Data.MySqlClient;
-using static GraphicsHelper.PopUpCalendar;
-using static GraphicsHelper.CalculatorControl;
 using PurchaseManager.Utilities;
 using GraphicsHelper;
 using PurchaseManager.UI.Forms;
