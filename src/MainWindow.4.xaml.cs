@@ -23,7 +23,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using IO = System.IO;
 using PM = PurchaseManager;
-using PresentationUtility;
 using PurchaseManager.UI.Reports;
 
 namespace PurchaseManager

@@ -15,9 +15,7 @@ namespace GraphicsHelper
         /// </summary>
         public static Brush GetBrushFromHexString(string hexString)
         {
-            SolidColorBrush brush = new SolidColorBrush(GetColorFromHexString(hexString));
-            brush.Freeze();
-            return brush;
+            return new SolidColorBrush(GetColorFromHexString(hexString));
         }
 
         /// <summary>

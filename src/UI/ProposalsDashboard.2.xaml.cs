@@ -9,7 +9,6 @@ using System.IO;
 
 using SQLTables;
 using PurchaseManager.DataStructures;
-using Repository;
 using PurchaseManager.Utilities;
 using PurchaseManager.UI.Forms;
 using MySql.Data.MySqlClient;

@@ -22,7 +22,6 @@ using PlayDesignerData.COLOR;
 using PlayDesignerData.XML;
 using PurchaseManager.DataStructures;
 using System.Data;
-using MySQLTables;
 using PurchaseManager.Utilities;
 using System.Net.Mail;
 using System.Net.Sockets;

@@ -12,7 +12,6 @@ using System.IO;
 using System.Xml.Linq;
 using SQLTables;
 using MySql.Data.MySqlClient;
-using MySQLReader;
 using PurchaseManager.DataStructures;
 using StringHelper;
 using PurchaseManager.UTIL;

@@ -7,12 +7,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using GALMELIN;
 using PlayDesignerData.COLOR;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;
-using PurchaseManagerUI;
 
 namespace PurchaseManager.UI.Forms
 {
