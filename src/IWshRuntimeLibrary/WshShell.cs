@@ -6,11 +6,10 @@ namespace IWshRuntimeLibrary
 
     /// <summary>
     /// COM interop view of the WshShell class (CLSID 72C24DD5-D70A-438B-8A42-98424B88AFB8), whose default
-    /// interface is IWshShell3.
+    /// interface is IWshShell3. The object is made with Activator.CreateInstance from that CLSID.
     /// </summary>
     [Guid("41904400-BE18-11D3-A28B-00104BD35090")]
     [TypeIdentifier]
-    [CoClass(typeof(object))]
     [ComImport]
     public interface WshShell : IWshShell3
     {

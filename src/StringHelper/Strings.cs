@@ -13,7 +13,7 @@ namespace StringHelper
         /// </summary>
         public static int ConvertVersionToInt(string version)
         {
-            return PurchaseManager.Utilities.Utilities.ConvertVersionToInt(version.Trim(), 0);
+            return Int32.Parse(version.Trim().Replace(".", string.Empty), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace StringHelper
         /// </summary>
         public static string ConvertVersionIntToString(int number)
         {
-            return PurchaseManager.Utilities.Utilities.ConvertVersionIntToString(number);
+            return string.Join(".", number.ToString(CultureInfo.InvariantCulture).ToCharArray());
         }
 
         /// <summary>
@@ -40,11 +40,15 @@ namespace StringHelper
         }
 
         /// <summary>
-        /// Returns a friendly text of a size in bytes: "512 Bytes", "12.5 KB", "3.25 MB" (the project's Utilities.GetFileSizeTextFromLength).
+        /// Returns a friendly text of a size in bytes: "512 Bytes", "12.5 KB", "3.25 MB".
         /// </summary>
         public static string GetFileSizeTextFromLength(double length)
         {
-            return PurchaseManager.Utilities.Utilities.GetFileSizeTextFromLength(length);
+            if (Math.Round(length, 0) < 1000)
+                return Math.Round(length, 2).ToString() + " Bytes";
+            if (Math.Round(length * .001, 0) < 1000)
+                return Math.Round(length * .001, 2).ToString() + " KB";
+            return Math.Round(length * .000001, 2).ToString() + " MB";
         }
     }
 }

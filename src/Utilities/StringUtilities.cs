@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using PurchaseManager.DataStructures;
 
 namespace PurchaseManager.Utilities
@@ -244,11 +245,12 @@ namespace PurchaseManager.Utilities
         }
 
         /// <summary>
-        /// Replaces one or all instances of a string within a target string (see Utilities.SafeReplace).
+        /// Replaces every instance of find (a regular expression) in input; with matchWholeWord only whole words.
         /// </summary>
         public static string SafeReplace(string input, string find, string replace, bool matchWholeWord)
         {
-            return Utilities.SafeReplace(input, find, replace, matchWholeWord);
+            string textToFind = matchWholeWord ? string.Format(@"\b{0}\b", find) : find;
+            return Regex.Replace(input, textToFind, replace);
         }
 
         /// <summary>
