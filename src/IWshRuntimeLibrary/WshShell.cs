@@ -10,6 +10,7 @@ namespace IWshRuntimeLibrary
     /// </summary>
     [Guid("41904400-BE18-11D3-A28B-00104BD35090")]
     [TypeIdentifier]
+    [CoClass(typeof(object))]
     [ComImport]
     public interface WshShell : IWshShell3
     {
