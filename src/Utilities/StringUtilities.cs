@@ -282,7 +282,7 @@ namespace PurchaseManager.Utilities
         /// </summary>
         public static string ReturnSafeFileName(string name, bool replaceSpaces)
         {
-            char[] invalid = Path.GetInvalidFileNameChars();
+            char[] invalid = Path.GetInvalidFileNameChars().Union("\\/:*?\"<>|").ToArray();
             StringBuilder sb = new StringBuilder(name.Length);
             foreach (char c in name)
                 sb.Append(invalid.Contains(c) || (replaceSpaces && c == ' ') ? '_' : c);
