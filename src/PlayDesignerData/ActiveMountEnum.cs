@@ -1,0 +1,9 @@
+namespace PlayDesignerData
+{
+    public enum ActiveMountEnum
+    {
+        NONE,
+        IN_GROUND,
+        SURFACE_MOUNT
+    }
+}
