@@ -22,7 +22,6 @@ using MailKit.Security;
 using MimeKit;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using PlayDesignerData.KCD101;
 using PlayDesignerData.XML;
 using PurchaseManager.DataStructures;
 using PurchaseManager.KCD700;

@@ -1,5 +1,4 @@
 using PlayDesignerData;
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 using Renci.SshNet;

@@ -212,7 +212,7 @@ namespace PurchaseManager.UI
                     // Footing-based surface-mount pricing is used only when the tab has no
                     // explicit SurfaceMountList. Otherwise the list after the loop is priced
                     // instead.
-                    if (c2d.ActiveMount == ActiveMountEnum.SHOW_SURFACE_MOUNT)
+                    if (c2d.ActiveMount == ActiveMountEnum.SURFACE_MOUNT)
                     {
                         // Revision 1.1.37 - Surface mount logic properly calculates pricing based on quantity.
                         SurfaceMountedParts = new List<PartsTableExt>();
@@ -683,7 +683,7 @@ namespace PurchaseManager.UI
                 double SurfaceMountPartsPrice = 0;
 
                 // Revision 1.1.37 - Surface mount logic properly calculates pricing based on quantity.
-                if (c2d.ActiveMount == ActiveMountEnum.SHOW_SURFACE_MOUNT)
+                if (c2d.ActiveMount == ActiveMountEnum.SURFACE_MOUNT)
                 {
                     if (c2d.FootingPoints.Count() > 0)
                     {

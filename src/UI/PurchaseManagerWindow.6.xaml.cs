@@ -52,7 +52,7 @@ namespace PurchaseManager.UI
             double totalComponent = 0.0;
             PurchaseManager.DataStructures.DesignTabDataCounts dtCounts = dti.DT_Counts;
 
-            foreach (KeyValuePair<string, PlayDesignerData.SurfaceMountType> surfaceMount in dti.DT_Counts.SurfaceMountDictionary)
+            foreach (KeyValuePair<string, PurchaseManager.DataStructures.SurfaceMountType> surfaceMount in dti.DT_Counts.SurfaceMountDictionary)
             {
                 // This is a sentinel price. It survives when the mount is not in the price table,
                 // or when anything in the try block throws, and it is tested again after the price

@@ -257,7 +257,7 @@ namespace PurchaseManager.UI
                     {
                         string fileNameStr = comp2d.Element("FileName").Value;
                         string activemountStr = comp2d.Element("ActiveMount").Value;
-                        PlayDesignerData.ActiveMountEnum activeMount = PlayDesignerData.ActiveMountEnum.None;
+                        PlayDesignerData.ActiveMountEnum activeMount = PlayDesignerData.ActiveMountEnum.NONE;
                         // Unrecognised mount text leaves the mount as None.
                         switch (activemountStr.ToUpper())
                         {
@@ -268,7 +268,7 @@ namespace PurchaseManager.UI
                                 activeMount = PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT;
                                 break;
                             case "NONE":
-                                activeMount = PlayDesignerData.ActiveMountEnum.None;
+                                activeMount = PlayDesignerData.ActiveMountEnum.NONE;
                                 break;
                         }
                         string partNumber = comp2d.Element("PartNumber").Value.ToString();

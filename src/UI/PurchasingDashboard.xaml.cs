@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using static PlayDesignerData.LSECS;
 using Path = System.IO.Path;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using Button = System.Windows.Controls.Button;

@@ -302,9 +302,9 @@ namespace PurchaseManager.UI.Forms
 
                 List<PartsTableExt> surfaceMounts = new List<PartsTableExt>();
                 double surfaceMountTotal = 0;
-                // Surface-mount parts are priced only for components mounted as SurfaceMount that
+                // Surface-mount parts are priced only for components mounted as SURFACE_MOUNT that
                 // have footing points.
-                if ((xevent as Component2D).ActiveMount == ActiveMountEnum.SurfaceMount)
+                if ((xevent as Component2D).ActiveMount == ActiveMountEnum.SURFACE_MOUNT)
                 {
                     if ((xevent as Component2D).FootingPoints.Count() > 0)
                     {

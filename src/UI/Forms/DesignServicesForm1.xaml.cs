@@ -794,17 +794,17 @@ namespace PurchaseManager.UI.Forms
                                 {
                                     string filenameComponent2D = component2DElement.Element("FileName").Value;
                                     string activeMountComp2D = component2DElement.Element("ActiveMount").Value;
-                                    ActiveMountEnum ams = ActiveMountEnum.None;
+                                    ActiveMountEnum ams = ActiveMountEnum.NONE;
                                     switch (activeMountComp2D)
                                     {
                                         case "In_Ground":
-                                            ams = ActiveMountEnum.In_Ground;
+                                            ams = ActiveMountEnum.IN_GROUND;
                                             break;
                                         case "Surface_Mount":
-                                            ams = ActiveMountEnum.Surface_Mount;
+                                            ams = ActiveMountEnum.SURFACE_MOUNT;
                                             break;
                                         default:
-                                            ams = ActiveMountEnum.None;
+                                            ams = ActiveMountEnum.NONE;
                                             break;
                                     }
                                     string partNum = component2DElement.Element("PartNumber").Value.ToString();

@@ -789,15 +789,15 @@ namespace PurchaseManager.UI.Forms
                                     string filenameonly = s.Element("FileName").Value;
                                     string _activeMount = s.Element("ActiveMount").Value;
                                     // Any ActiveMount text other than the two matched values keeps
-                                    // AtUse.
-                                    ActiveMountEnum activeMount = ActiveMountEnum.AtUse;
+                                    // NONE.
+                                    ActiveMountEnum activeMount = ActiveMountEnum.NONE;
                                     switch (_activeMount)
                                     {
                                         case "In_Ground":
-                                            activeMount = ActiveMountEnum.In_Ground;
+                                            activeMount = ActiveMountEnum.IN_GROUND;
                                             break;
                                         case "Surface_Mount":
-                                            activeMount = ActiveMountEnum.Surface_Mount;
+                                            activeMount = ActiveMountEnum.SURFACE_MOUNT;
                                             break;
                                     }
                                     string partnumber = s.Element("PartNumber").Value.ToString();

@@ -272,7 +272,7 @@ namespace PurchaseManager.UI.Forms
                 var SMPartsList = new List<PartsTableExt>();
                 double SMPrice = 0;
 
-                if (a.ActiveMount == ActiveMountEnum.SurfaceMount)
+                if (a.ActiveMount == ActiveMountEnum.SURFACE_MOUNT)
                 {
                     // Only surface-mount components with footing points gather SM items;
                     // everything else keeps SMPrice 0.

@@ -302,14 +302,14 @@ namespace PurchaseManager.UI.Forms {
 
               var activeMnt = component.Element("ActiveMount").Value;
 
-              var convert = ActiveMountEnum.None;
+              var convert = ActiveMountEnum.NONE;
 
               switch (activeMnt) {
                 case "In_Ground":
-                  convert = ActiveMountEnum.In_Ground;
+                  convert = ActiveMountEnum.IN_GROUND;
                   break;
                 case "Surface_Mount":
-                  convert = ActiveMountEnum.Surface_Mount;
+                  convert = ActiveMountEnum.SURFACE_MOUNT;
                   break;
               }
 

@@ -590,17 +590,17 @@ namespace PurchaseManager.UI.Forms {
                                 {
                                     var fileNameX = xComponent.Element("FileName").Value;
                                     // Any ActiveMount text other than the two listed leaves the
-                                    // component Unmounted.
+                                    // component NONE.
                                     var activeMountX = xComponent.Element("ActiveMount").Value;
-                                    var activeMountValue = PlayDesignerData.ActiveMountEnum.Unmounted;
+                                    var activeMountValue = PlayDesignerData.ActiveMountEnum.NONE;
 
                                     switch (activeMountX)
                                     {
                                         case "In_Ground":
-                                            activeMountValue = PlayDesignerData.ActiveMountEnum.InGround;
+                                            activeMountValue = PlayDesignerData.ActiveMountEnum.IN_GROUND;
                                             break;
                                         case "Surface_Mount":
-                                            activeMountValue = PlayDesignerData.ActiveMountEnum.SurfaceMount;
+                                            activeMountValue = PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT;
                                             break;
                                         default:
                                             break;

@@ -165,7 +165,7 @@ namespace PurchaseManager.UI.Forms
                 List<PartsTableExt> SM_Item_List = new List<PartsTableExt>();
                 double SMItemTotalCost = 0.0;
 
-                if (component.ActiveMount == ActiveMountEnum.Surface) // == "Surface")
+                if (component.ActiveMount == ActiveMountEnum.SURFACE_MOUNT) // == "Surface")
                 {
                     // Surface-mount items are collected only for components mounted on a surface
                     // that have footing points.

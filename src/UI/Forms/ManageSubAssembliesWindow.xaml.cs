@@ -1,6 +1,5 @@
 using GraphicsHelper;
 using Newtonsoft.Json;
-using PlayDesignerData.Internal;
 using PlayDesignerData.ROTO;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
