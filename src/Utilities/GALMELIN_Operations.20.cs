@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using PurchaseManager.DataStructures;
 using SQLTables;
 using Renci.SshNet;
-using static Security;
+using static PurchaseManager.Utilities.Security;
 using MySql.Data.MySqlClient;
 using MimeKit;
 using MailKit.Net.Smtp;

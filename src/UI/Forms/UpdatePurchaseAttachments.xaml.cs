@@ -433,7 +433,7 @@ namespace PurchaseManager.UI.Forms
                 GALMELIN_Operations.CreatePurchasesAttachedFilesRow(_Purchase.PurchaseID, _Purchase.FileAttachments, "PurchasesAttachedFiles");
                 if (filesToAdd.Count > 0)
                 {
-                    PlayDesignerConfig config = new PlayDesignerConfig();
+                    PlayDesignerData.PlayDesignerConfig config = new PlayDesignerData.PlayDesignerConfig();
                     SFTPCredentials credentials = new SFTPCredentials()
                     {
                         Host = Security.Decrypt(config.SFTP_Host,

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Printing;
 using System.IO;
 using Microsoft.Win32;
+using PlayDesignerData.UTILITIES;
 
 namespace PurchaseManager.UI.Help
 {
