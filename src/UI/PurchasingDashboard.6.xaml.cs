@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace PurchaseManager.UI {
-	public partial class PurchasingDashboard : Window, IComponentConnector {
+	public partial class PurchasingDashboard : Window {
 		#region PDU
 		private Dictionary<string, List<POLineData>> GetPOLineData(string destinationTempPath, string filename) {
 			Dictionary<string, List<POLineData>> data = new Dictionary<string, List<POLineData>>();

@@ -7,7 +7,7 @@ namespace PurchaseManager.UI.Forms {
     /// <summary>
     /// Interaction logic for FreightQuoteWindow.xaml
     /// </summary>
-    public partial class FreightQuoteWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public partial class FreightQuoteWindow : System.Windows.Window {
         
         #region Methods
         /// <summary>

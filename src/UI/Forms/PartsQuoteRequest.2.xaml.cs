@@ -24,7 +24,7 @@ namespace PurchaseManager.UI.Forms
     /// <summary>
     /// Interaction logic for PartsQuoteRequest.xaml
     /// </summary>
-    public partial class PartsQuoteRequest : Window, IComponentConnector
+    public partial class PartsQuoteRequest : Window
     {
         private void GetPartsImagesAsNeeded()
         {
