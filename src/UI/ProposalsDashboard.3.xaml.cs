@@ -251,7 +251,7 @@ namespace PurchaseManager.UI
             }
         }
 
-        private TextBox CreateTextBoxInStackPanel(string text, FontWeight fontweight, System.Windows.Media.Brush fontColor, System.Windows.Media.Brush backgroundColor, string tagText, double width, string marginString, Button button, StackPanel destinationStack, Visibility visibility, string ProjectName)
+        private TextBox CreateTextBoxInStackPanel(string text, FontWeight fontweight, System.Windows.Media.Brush fontColor, System.Windows.Media.Brush backgroundColor, string tagText, double width, string marginString, Button button, StackPanel destinationStack, Visibility visibility = Visibility.Visible, string ProjectName = "")
         {
             // The margin defaults to the header button's margin, so the cell lines up with its
             // column heading. A non-empty marginString must hold four comma-separated numbers

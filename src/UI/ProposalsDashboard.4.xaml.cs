@@ -160,7 +160,7 @@ namespace PurchaseManager.UI
                         Utilities.Utilities.ThreadDelay();
                         _ProposalVault = GALMELIN_Operations.GetPurchaseVaultEntries(PDU.Instance.VaultTableName);
                     }
-                    PurchaseVault vlt = ProposalVault.ContainsKey(proposal.ProposalNum) ? ProposalVault[proposal.ProposalNum] : new PurchaseVault();
+                    PurchaseVault vlt = _ProposalVault.ContainsKey(proposal.ProposalNum) ? _ProposalVault[proposal.ProposalNum] : new PurchaseVault();
                     if (vlt.Status.ToUpper() == "CHECKED-IN")
                     {
                         proposal.RevisionsList = GALMELIN_Operations.GetRevisionsByProposalNum(PDU.Instance.RevTableName, proposal.ProposalNum);
