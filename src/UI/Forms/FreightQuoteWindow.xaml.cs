@@ -14,6 +14,109 @@ namespace PurchaseManager.UI.Forms
 {
     public partial class FreightQuoteWindow : Window
     {
+        private void RequestSearch(int pageNumber)
+        {
+            _PageNumber = pageNumber;
+            PopulateFreightQuoteDatabase(pageNumber);
+        }
+
+        private void CbDistributors_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            RequestSearch(1);
+        }
+
+        private void RefreshCompaniesBtn_Click(object sender, RoutedEventArgs e)
+        {
+            // Reloads the distributor companies and contacts from the database.
+            PopulateCbDistributors(true, _Distributor, false);
+        }
+
+        /// <summary>
+        /// Picking a company fills its abbreviation, account number and state, and lists its
+        /// contacts (Tag: the contact) in cbDistributorContact.
+        /// </summary>
+        private void CompanyNameCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (CompanyNameCb.SelectedIndex == -1) return;
+
+            string companyName = CompanyNameCb.SelectedItem.ToString();
+            if (_MainWindow.DistributorCompanies.ContainsKey(companyName))
+                _Distributor = _MainWindow.DistributorCompanies[companyName];
+
+            CompanyAbbrevTb.Text = _Distributor.Company_Name_Abbrev;
+            AccountNumTb.Text = _Distributor.AccountNum;
+            StateTerritoryTb.Text = _Distributor.Company_State;
+
+            cbDistributorContact.Items.Clear();
+            if (_MainWindow.DistributorContacts.ContainsKey(companyName))
+            {
+                foreach (DistributorContactExt dc in _MainWindow.DistributorContacts[companyName])
+                    cbDistributorContact.Items.Add(new ComboBoxItem { Content = string.Format("{0} {1}", dc.Contact_First_Name, dc.Contact_Last_Name).Trim(), Tag = dc });
+            }
+        }
+
+        /// <summary>
+        /// Quotes the freight for the order amount alone: the freight overrides of the listed
+        /// items and the freight table of the state / territory give the amount shown in
+        /// FQAmountTb ("Call" when there is no amount).
+        /// </summary>
+        private void FreightCalculation(double orderAmount)
+        {
+            string abbrev = CompanyAbbrevTb.Text;
+            string acct = AccountNumTb.Text;
+            string territory = StateTerritoryTb.Text;
+
+            if (orderAmount != 0 && territory != string.Empty && (abbrev != string.Empty || acct != string.Empty))
+            {
+                (double subtractAmount, double addAmount, double moundsTotal) = GetItemsWithFreightOverrides(0, 0, 0, abbrev, acct, territory);
+
+                FreightQuote fqData = new FreightQuote(_MainWindow, orderAmount, subtractAmount, addAmount, moundsTotal, abbrev, acct, territory);
+
+                FQAmountTb.Text = !fqData.Result.Contains("$") && !fqData.Result.Contains("Call") && fqData.Result != string.Empty ?
+                    fqData.Result : fqData.Result.Contains("$") ? fqData.Result.Replace("$", "").Trim().Replace(",", "").Trim() : "";
+                if (FQAmountTb.Text == string.Empty)
+                    FQAmountTb.Text = "Call";
+            }
+            else
+            {
+                FQAmountTb.Text = string.Empty;
+                FQAmountTb.ToolTip = null;
+            }
+        }
+
+        /// <summary>
+        /// Prints the freight request / quote of a listed line (Tag) to PDF.
+        /// </summary>
+        private void PrintFRBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (sender is Button && (sender as Button).Tag is FreightQuoteRecordExt)
+            {
+                FreightQuoteRecordExt fqdata = (sender as Button).Tag as FreightQuoteRecordExt;
+                PDFFunctions.CreateLegacyFRPDF(_MainWindow, _MainWindow.GetDistributorFromAbbrev(fqdata.CompanyAbbrev), fqdata, fqdata.FinalFreight);
+            }
+        }
+
+        private void LineItemStack_MouseEnter(object sender, MouseEventArgs e)
+        {
+            if (sender is StackPanel)
+                (sender as StackPanel).Background = Brushes.SkyBlue;
+        }
+
+        private void LineItemStack_MouseLeave(object sender, MouseEventArgs e)
+        {
+            if (sender is StackPanel)
+                (sender as StackPanel).Background = Brushes.Transparent;
+        }
+
+        /// <summary>
+        /// A click on a line shows its information, as its information button does.
+        /// </summary>
+        private void LineItemStack_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (sender is StackPanel && (sender as StackPanel).Tag is FreightQuoteRecordExt)
+                InfoBtn_Click(new Button() { Tag = (sender as StackPanel).Tag }, e);
+        }
+
         private void PopulateFreightQuoteDatabase(int pageNumber)
         {
             _ReportLinetems = new Dictionary<string, FreightQuoteRecordExt>();
