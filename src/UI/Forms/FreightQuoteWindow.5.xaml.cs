@@ -651,7 +651,7 @@ namespace PurchaseManager.UI.Forms
         /// Size, margin and alignment come from the header button, so the column lines up with its
         /// header.
         /// </summary>
-        private TextBox CreateTextBoxInStackPanel(string text, string tagText, Button button, StackPanel destinationStack, Brush foreground, Brush background, bool isreadonly, bool hitTestVisible, Visibility visibility)
+        private TextBox CreateTextBoxInStackPanel(string text, string tagText, Button button, StackPanel destinationStack, Brush foreground, Brush background, bool isreadonly, bool hitTestVisible, Visibility visibility = Visibility.Visible)
         {
             // Create pseudo free form text box column
             var tb = new TextBox
