@@ -235,13 +235,13 @@ namespace PurchaseManager.UI
                                             // The ORIGINAL and REVISIONS subfolders are created
                                             // before the upload. UploadKCDToVault writes into
                                             // ORIGINAL.
-                                            Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destPath);
+                                            Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destPath, false);
 
                                             var destPathOriginal = $"{destPath}ORIGINAL/";
-                                            Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destPathOriginal);
+                                            Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destPathOriginal, false);
 
                                             var destPathRevisions = $"{destPath}REVISIONS/";
-                                            Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destPathRevisions);
+                                            Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destPathRevisions, false);
 
                                             Utilities.GTPWEBSRV1.UploadKCDToVault(creds, sourceDestFile, sourceDest, destPathOriginal);
 
@@ -533,7 +533,7 @@ namespace PurchaseManager.UI
                                                                 {
                                                                     if (_ShowDebugLogs)
                                                                         Console.WriteLine($"Creating FTP directory {destinationDirectoryName}...");
-                                                                    Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destinationDirectoryName);
+                                                                    Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, destinationDirectoryName, false);
                                                                 }
                                                                 catch
                                                                 {
@@ -549,7 +549,7 @@ namespace PurchaseManager.UI
                                                                 {
                                                                     if (_ShowDebugLogs)
                                                                         Console.WriteLine($"Creating FTP directory {attachmentsDirectory}...");
-                                                                    Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, attachmentsDirectory);
+                                                                    Utilities.GTPWEBSRV1.CreateSFTPDirectory(creds, attachmentsDirectory, false);
                                                                 }
                                                                 catch
                                                                 {
