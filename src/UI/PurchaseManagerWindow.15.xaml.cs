@@ -735,6 +735,14 @@ namespace PurchaseManager.UI
         }
 
         /// <summary>
+        /// The part's regular discount from the parts dictionary; 0 for a part not in it.
+        /// </summary>
+        private double GetRegDiscountForPart(string PartNumber)
+        {
+            return _MainWindow.PartsDictionary.ContainsKey(PartNumber) ? _MainWindow.PartsDictionary[PartNumber].Discount : 0d;
+        }
+
+        /// <summary>
         /// Empties the attachments list; each entry holds its file in the Tag.
         /// </summary>
         private void ClearAttachments()
