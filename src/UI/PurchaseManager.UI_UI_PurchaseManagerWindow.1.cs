@@ -660,7 +660,7 @@ namespace PurchaseManager.UI
                 else
                 {
                     FreightTotalTb.Text = StringHelper.Numbers.ConvertToCurrencyText(_MainWindow.PurchaseData.FreightFinal);
-                    CalcFreightBtn.ToolTip = string.Format("Freight Quote {0} applied", _MainWindow.PurchaseData.FQNumber);
+                    FreightCalcBtn.ToolTip = string.Format("Freight Quote {0} applied", _MainWindow.PurchaseData.FQNumber);
                 }
             }
         }
