@@ -74,7 +74,7 @@ namespace PurchaseManager.DataStructures
 
         private int _ComponentCount = 0;
 
-        private Dictionary<string, Structures.XML.Component2D> _DesignTabComponentList = new Dictionary<string, Structures.XML.Component2D>();
+        private Dictionary<string, Component2D> _DesignTabComponentList = new Dictionary<string, Component2D>();
 
         private Dictionary<string, ColorableItem> _DesignTabColorScheme = new Dictionary<string, ColorableItem>();
         private Dictionary<string, SurfaceMountType> _SurfaceMountDictionary = new Dictionary<string, SurfaceMountType>();
@@ -266,7 +266,7 @@ namespace PurchaseManager.DataStructures
             get { return _ComponentCount; }
             set { _ComponentCount = value; }
         }
-        public Dictionary<string, Structures.XML.Component2D> DesignTabComponentList
+        public Dictionary<string, Component2D> DesignTabComponentList
         {
             get { return _DesignTabComponentList; }
             set { _DesignTabComponentList = value; }
@@ -374,8 +374,8 @@ namespace PurchaseManager.DataStructures
             set { _BOM = value; }
         }
 
-        private List<Structures.Product.PartsTableExt> _Parts = new List<Structures.Product.PartsTableExt>();
-        public List<Structures.Product.PartsTableExt> Parts
+        private List<PartsTableExt> _Parts = new List<PartsTableExt>();
+        public List<PartsTableExt> Parts
         {
             get { return _Parts; }
             set { _Parts = value; }

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+
+namespace PurchaseManager.DataStructures
+{
+    public class ADACountsType
+    {
+        public int OEC { get; set; }
+        public int OAC { get; set; }
+        public int ORC { get; set; }
+        public int OGC { get; set; }
+        public int OTC { get; set; }
+        public int EC { get; set; }
+        public int AC { get; set; }
+        public int RC { get; set; }
+        public int GC { get; set; }
+        public int TC { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace PurchaseManager.DataStructures
+{
+    public class AccessoryInformation
+    {
+        public Guid AccessoryID { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+
+namespace PurchaseManager.DataStructures
+{
+    public class BasicCompData
+    {
+        public string Filename { get; set; } = string.Empty;
+        public double Qty { get; set; }
+        public double Retail { get; set; }
+        public string PartNumber { get; set; } = string.Empty;
+        public string Description { get; set; } = string.Empty;
+        public List<string> RepAbbrevs { get; set; } = new List<string>();
+        public string PurchaseID { get; set; } = string.Empty;
+        public string Family { get; set; } = string.Empty;
+        public string RepAbbrev { get; set; } = string.Empty;
+        public DateTime Date { get; set; }
+        public bool Backordered { get; set; }
+        public string DictionaryKey { get; set; } = string.Empty;
+        public string ID { get; set; } = string.Empty;
+        public string Revision { get; set; } = string.Empty;
+        public double Discount { get; set; }
+        public double AdjRetail { get; set; }
+        public Guid PartID { get; set; }
+        public string ReferencePurchaseID { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace PurchaseManager.DataStructures
+{
+    public class ColorsType
+    {
+        public string Color_Value { get; set; } = string.Empty;
+        public int ID { get; set; }
+        public string Marketing_Color { get; set; } = string.Empty;
+        public string Color1 { get; set; } = string.Empty;
+        public string Color2 { get; set; } = string.Empty;
+    }
+}

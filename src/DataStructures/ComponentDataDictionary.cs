@@ -1,0 +1,7 @@
+namespace PurchaseManager.DataStructures
+{
+    public class ComponentDataDictionary
+    {
+        public static ComponentDataDictionary Instance { get; } = new ComponentDataDictionary();
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace PurchaseManager.DataStructures
+{
+    public class GeneralSpecType
+    {
+        public int SortOrder { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public string Specification { get; set; } = string.Empty;
+        public string TimeStamp { get; set; } = string.Empty;
+        public string ID { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace PurchaseManager.DataStructures
+{
+    public class Independent_SubData
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace PurchaseManager.DataStructures
+{
+    public class MatingRule
+    {
+        public MatingRuleType Type { get; set; }
+        public double Value { get; set; }
+    }
+}

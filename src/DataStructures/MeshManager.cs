@@ -1,0 +1,6 @@
+namespace PurchaseManager.DataStructures
+{
+    public class MeshManager
+    {
+    }
+}

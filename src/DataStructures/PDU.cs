@@ -1,0 +1,7 @@
+namespace PurchaseManager.DataStructures
+{
+    public class PDU
+    {
+        public static PDU Instance { get; } = new PDU();
+    }
+}

@@ -1,0 +1,6 @@
+namespace PurchaseManager.DataStructures
+{
+    public class WireLines : System.Windows.Media.Media3D.ModelVisual3D
+    {
+    }
+}
