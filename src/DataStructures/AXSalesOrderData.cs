@@ -1,10 +1,49 @@
 using System;
 using System.Collections.Generic;
+using PurchaseManager.UI;
 
 namespace PurchaseManager.DataStructures
 {
     public class AXSalesOrderData
     {
+        /// <summary>
+        /// The sales-order header of the AX export, taken from the project properties of the
+        /// purchase being exported. Fields the project properties don't hold stay empty.
+        /// </summary>
+        public AXSalesOrderData(MainWindow mw, PurchaseManagerWindow pmw)
+        {
+            ProjectProperties pp = ProjectProperties.Instance;
+            CustAccount = pp.AccountNum;
+            CustomerReference = pp.ProjectNumber;
+            CustGroup = pp.CustGroup;
+            DlvMode = pp.DlvMode;
+            DlvTerm = pp.DlvTerm;
+            ProjectType = pp.ProjectType;
+            ReceiptDateRequested = pp.RequestedRecieptDate;
+            ShippingDateRequested = pp.RequestedShipDate;
+            CustomerRequisition = pp.ProjectName;
+            ExternalItemDescription = pp.ProjectName;
+            DeliveryName = pp.DeliveryLocationName;
+            DeliveryStreet = pp.DeliveryStreetAddress2 == string.Empty ? pp.DeliveryStreetAddress : pp.DeliveryStreetAddress + "\n" + pp.DeliveryStreetAddress2;
+            DeliveryAddress = string.Format("{0}\n{1}, {2} {3}", DeliveryStreet, pp.DeliveryCity, pp.DeliveryState, pp.DeliveryZip);
+            DeliveryZipCode = pp.DeliveryZip;
+            DeliveryCity = pp.DeliveryCity;
+            DeliveryState = pp.DeliveryState;
+            DeliveryCountryRegionId = pp.DeliveryCountry;
+            PaymentTerms = pp.PaymentTerms;
+            SalesResponsibleFirstName = pp.SalesResponsibleFirstName;
+            SalesResponsibleLastName = pp.SalesResponsibleLastName;
+            SalesTakerFirstName = pp.SalesTakerFirstName;
+            SalesTakerLastName = pp.SalesTakerLastName;
+            Freight = pp.Freight;
+            AttachmentLineNumber = "1";
+            AttachmentCustomerReference = pp.ProjectNumber;
+            AttachmentType = "Notes";
+            AttachmentNotes = pp.ProjectNotes;
+            AttachmentNoteRestriction = pp.AttachmentNoteRestriction;
+            AttachmentNotesMemo = "quavivansystems";
+        }
+
         public string CustAccount { get; set; } = string.Empty;
         public string CustomerReference { get; set; } = string.Empty;
         public string CustGroup { get; set; } = string.Empty;

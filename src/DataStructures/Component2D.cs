@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 using System.Windows;
+using System.Xml.Linq;
+using PurchaseManager.UI;
 
 namespace PurchaseManager.DataStructures
 {
@@ -54,11 +56,91 @@ namespace PurchaseManager.DataStructures
         public double PriceOverride { get; set; }
         public DesignTabInformation DesignTab { get; set; }
         public string Name { get; set; } = string.Empty;
-        public string ExportDescription { get; set; } = string.Empty;
-        public string ExportPartNumber { get; set; } = string.Empty;
+        public string ExportDescription { get; set; }
+        public string ExportPartNumber { get; set; }
         public List<Guid> Posts { get; set; } = new List<Guid>();
         public List<AttachmentPoint> AttachmentPoints { get; set; } = new List<AttachmentPoint>();
         public string ExportPrefix { get; set; } = string.Empty;
         public double Weight { get; set; }
+
+        /// <summary>
+        /// Exact, case-sensitive key match against ColorOverrides, as on Component3D.
+        /// </summary>
+        public bool HasOverrideForPrefix(string prefix)
+        {
+            return ColorOverrides.ContainsKey(prefix);
+        }
+
+        /// <summary>
+        /// One BOM component line for the AX export: the part (or the sub-component part it is
+        /// exported as), its count plus QtyOverride, and its colours as AX colour codes. A
+        /// sub-component carries the colour of its ExportPrefix as ColorID; a whole component
+        /// carries one Attribute per colour override.
+        /// </summary>
+        public XElement AX_Save(MainWindow mw, PurchaseManagerWindow pmw, DesignTabInformation dt, int count)
+        {
+            XElement component = new XElement("Component");
+            component.Add(new XElement("PartNumber", ExportPartNumber ?? PartNumber));
+            component.Add(new XElement("Qty", count + QtyOverride));
+            component.Add(new XElement("Site", "GP"));
+            component.Add(new XElement("Warehouse", "Ship"));
+            AddAXColors(component, pmw, dt);
+            return component;
+        }
+
+        /// <summary>
+        /// One PCM item line for the AX export, in the layout of the product block's items, with
+        /// the given cost, price and line number.
+        /// </summary>
+        public XElement AX_PCMItem_Save(MainWindow mw, PurchaseManagerWindow pmw, DesignTabInformation dt, int count, string salesCost, string salesPrice, int lineNumber)
+        {
+            AXSalesOrderData SOData = new AXSalesOrderData(mw, pmw);
+            XElement pcmItem = new XElement("PCMItem",
+                new XElement("PartNumber", PartNumber),
+                new XElement("ExternalItemDescription", SOData.ExternalItemDescription),
+                new XElement("ReceiptDateRequested", SOData.ReceiptDateRequested),
+                new XElement("ShippingDateRequested", SOData.ShippingDateRequested),
+                new XElement("CostPrice", salesCost),
+                new XElement("DlvMode", SOData.DlvMode),
+                new XElement("LineAmount", ""),
+                new XElement("LineDisc", ""),
+                new XElement("LinePercent", ""),
+                new XElement("DeliveryName", SOData.DeliveryName),
+                new XElement("DeliveryAddress", SOData.DeliveryAddress),
+                new XElement("DeliveryStreet", SOData.DeliveryStreet),
+                new XElement("DeliveryZipCode", SOData.DeliveryZipCode),
+                new XElement("DeliveryCity", SOData.DeliveryCity),
+                new XElement("DeliveryCounty", ""),
+                new XElement("DeliveryState", SOData.DeliveryState),
+                new XElement("DeliveryCountryRegionId", SOData.DeliveryCountryRegionId),
+                new XElement("SalesPrice", salesPrice),
+                new XElement("Qty", count + QtyOverride),
+                new XElement("Site", "GP"),
+                new XElement("Warehouse", "Ship"),
+                new XElement("LineNumber", lineNumber));
+            AddAXColors(pcmItem, pmw, dt);
+            return pcmItem;
+        }
+
+        private void AddAXColors(XElement line, PurchaseManagerWindow pmw, DesignTabInformation dt)
+        {
+            if (!string.IsNullOrEmpty(ExportPrefix))
+            {
+                line.Add(new XElement("ColorID", pmw.GetAXColorByPrefix(ExportPrefix, GetColorForPrefix(dt, ExportPrefix))));
+                return;
+            }
+            foreach (KeyValuePair<string, string> colorOverride in ColorOverrides)
+                line.Add(new XElement("Attribute", new XAttribute("name", colorOverride.Key), pmw.GetAXColorByPrefix(colorOverride.Key, colorOverride.Value)));
+        }
+
+        /// <summary>
+        /// The component's own override for the prefix, else the design tab's colour for it.
+        /// </summary>
+        private string GetColorForPrefix(DesignTabInformation dt, string prefix)
+        {
+            if (ColorOverrides.ContainsKey(prefix)) return ColorOverrides[prefix];
+            if (dt != null && dt.DesignTabColorScheme.ContainsKey(prefix)) return dt.DesignTabColorScheme[prefix].ColorValue;
+            return string.Empty;
+        }
     }
 }

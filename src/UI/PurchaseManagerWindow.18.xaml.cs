@@ -59,7 +59,7 @@ namespace PurchaseManager.UI
         /// item found by prefix. When no lookup table has the name, the name itself is returned, so
         /// callers may get a plain colour name rather than a code.
         /// </summary>
-        string GetAXColorByPrefix(string prefix, string colorName)
+        internal string GetAXColorByPrefix(string prefix, string colorName)
         {
             bool functionCall = true;
             MainWindow mainWindow = _MainWindow;
