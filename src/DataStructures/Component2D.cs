@@ -7,7 +7,7 @@ using PurchaseManager.UI;
 
 namespace PurchaseManager.DataStructures
 {
-    public class Component2D
+    public class Component2D : FrameworkElement
     {
         public string Obsolete { get; set; } = string.Empty;
         public string Revision { get; set; } = string.Empty;
@@ -42,7 +42,6 @@ namespace PurchaseManager.DataStructures
         public int ZIndex { get; set; }
         public string EventType { get; set; } = string.Empty;
         public string GroundType { get; set; } = string.Empty;
-        public Transform RenderTransform { get; set; }
         public Point Position { get; set; }
         public double Rotation { get; set; }
         public Point InsertionPoint { get; set; }
@@ -55,7 +54,6 @@ namespace PurchaseManager.DataStructures
         public bool NEPIPBOX6 { get; set; }
         public double PriceOverride { get; set; }
         public DesignTabInformation DesignTab { get; set; }
-        public string Name { get; set; } = string.Empty;
         public string ExportDescription { get; set; }
         public string ExportPartNumber { get; set; }
         public List<Guid> Posts { get; set; } = new List<Guid>();
