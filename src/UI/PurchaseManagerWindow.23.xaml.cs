@@ -18,7 +18,6 @@ using PurchaseManager.Utilities;
 using StringHelper;
 using PurchaseManager.UI.Forms;
 using GraphicsHelper;
-using PurchaseManager.DataStructures.DistributorPackage;
 using PurchaseManager.UI.Helpers;
 
 namespace PurchaseManager.UI

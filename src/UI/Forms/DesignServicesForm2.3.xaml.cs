@@ -16,8 +16,6 @@ using PurchaseManager.Helpers;
 using PurchaseManager.Utilities;
 using PlayDesignerData.COLOR;
 using static PlayDesignerData.UTILITIES.Security;
-using static PurchaseManager.DataStructures.ColorDefinitions.ColorSchemes;
-using static PurchaseManager.DataStructures.PlaygroundProperties;
 using static PurchaseManager.Utilities.GALMELIN_Operations;
 using static PurchaseManager.Utilities.GALMELIN_Quavivan;
 using static PurchaseManager.Utilities.Utilities;

@@ -1,0 +1,6 @@
+namespace PurchaseManager.UI
+{
+    public class BOMDataType
+    {
+    }
+}
