@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// The ADA counts of a structure: elevated, accessible, ramp, ground and transfer, each also as original value.
+    /// </summary>
     public class ADACountsType
     {
         public int OEC { get; set; }

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One item of the AX items file.
+    /// </summary>
     public class AXItems
     {
         public string ItemName { get; set; } = string.Empty;

@@ -1,9 +1,11 @@
 using System;
-using System.Collections.Generic;
 using PurchaseManager.UI;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// The sales-order header fields of the AX export.
+    /// </summary>
     public class AXSalesOrderData
     {
         /// <summary>

@@ -1,8 +1,10 @@
-using System;
 using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A correction for AX sub-components: the new part number and item type, and the prefixes it applies to.
+    /// </summary>
     public class AXSubCompCorrection
     {
         public string NewItemType { get; set; } = string.Empty;

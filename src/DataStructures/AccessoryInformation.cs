@@ -1,8 +1,10 @@
 using System;
-using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// The ID of an accessory placed on a component.
+    /// </summary>
     public class AccessoryInformation
     {
         public Guid AccessoryID { get; set; }

@@ -1,8 +1,10 @@
-using System;
 using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// Per age group: whether a component suits it and its minimum, maximum and preferred design heights.
+    /// </summary>
     public class AgeAppropriateData
     {
         public Dictionary<string, string> AgeAppropriateFor { get; set; } = new Dictionary<string, string>();

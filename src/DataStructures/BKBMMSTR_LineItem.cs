@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One row of the BKBMMSTR bill-of-materials table.
+    /// </summary>
     public class BKBMMSTR_LineItem
     {
         public string BKBM_COMPONENT { get; set; } = string.Empty;

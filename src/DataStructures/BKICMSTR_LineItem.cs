@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One row of the BKICMSTR component master table.
+    /// </summary>
     public class BKICMSTR_LineItem
     {
         public string BKIC_PROD_TYPE { get; set; } = string.Empty;

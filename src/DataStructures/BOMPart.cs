@@ -1,9 +1,11 @@
-using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One line of a design tab's bill of materials, with the placed components it counts.
+    /// </summary>
     public class BOMPart
     {
         public string Item { get; set; } = string.Empty;

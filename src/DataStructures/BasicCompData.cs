@@ -3,6 +3,9 @@ using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A component line of a purchase in short: part, quantity, price and the purchase it came from.
+    /// </summary>
     public class BasicCompData
     {
         public string Filename { get; set; } = string.Empty;

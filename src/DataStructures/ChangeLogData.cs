@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One change-log entry of a purchase or proposal.
+    /// </summary>
     public class ChangeLogData
     {
         public int ID { get; set; }

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One colour of a colour table: its AX colour value and its marketing name.
+    /// </summary>
     public class ColorsType
     {
         public string Color_Value { get; set; } = string.Empty;

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A colour prefix of a 3D component and the colour value it takes.
+    /// </summary>
     public class Comp3DLookup
     {
         public string Prefix { get; set; } = string.Empty;

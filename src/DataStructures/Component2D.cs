@@ -7,6 +7,9 @@ using PurchaseManager.UI;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A component placed on a design tab's canvas: what it is (file, part number, family, system), where it sits, its colours and posts, and how it is exported to AX.
+    /// </summary>
     public class Component2D : FrameworkElement
     {
         public string Obsolete { get; set; } = string.Empty;

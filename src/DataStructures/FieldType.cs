@@ -1,8 +1,10 @@
-using System;
 using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One field of a prompt or setting: its name, label, width, value and the choices it offers.
+    /// </summary>
     public class FieldType
     {
         public string Name { get; set; } = string.Empty;

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A filler's height and whether it is the long one.
+    /// </summary>
     public class FillerInformation
     {
         public bool LongLength { get; set; }

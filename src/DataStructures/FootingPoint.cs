@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A footing of a component: its size and type, and the surface-mount part used instead.
+    /// </summary>
     public class FootingPoint
     {
         public double FootingLength { get; set; }

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A general specification text, with its sort order and time stamp.
+    /// </summary>
     public class GeneralSpecType
     {
         public int SortOrder { get; set; }

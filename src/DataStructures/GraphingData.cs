@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A count and an amount for one point of a graph.
+    /// </summary>
     public class GraphingData
     {
         public int Count { get; set; }

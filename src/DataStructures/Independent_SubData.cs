@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// Sub-data standing on its own, listed in MainWindow.IndependentSubDataDictionary.
+    /// </summary>
     public class Independent_SubData
     {
     }

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One entry of the KCD/DWG upload log.
+    /// </summary>
     public class KCDDWGLog
     {
         public int ID { get; set; }

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A lead-time setting: its name, manufacturer, lead time and who changed it last.
+    /// </summary>
     public class LeadTimes
     {
         public string LeadTime { get; set; } = string.Empty;

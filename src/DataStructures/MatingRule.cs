@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// How a component mates with another: the kind of rule and its value.
+    /// </summary>
     public class MatingRule
     {
         public MatingRuleType Type { get; set; }

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A Purchase Manager application version row.
+    /// </summary>
     public class PMVersion
     {
         public string Application_Version { get; set; } = string.Empty;

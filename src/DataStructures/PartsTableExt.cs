@@ -3,6 +3,9 @@ using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// One part of the parts table, with its sub-items and the values a purchase line adds (quantity, colour, promo code).
+    /// </summary>
     public class PartsTableExt
     {
         public string ID { get; set; } = string.Empty;

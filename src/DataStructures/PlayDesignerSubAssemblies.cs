@@ -1,8 +1,10 @@
-using System;
 using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A sub-assembly row: the assembly part number and one of its sub-components with its quantity.
+    /// </summary>
     public class PlayDesignerSubAssemblies
     {
         public string SubAssemblyPN { get; set; } = string.Empty;

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A sub-component row: part numbers, description, price, category and prefixes.
+    /// </summary>
     public class PlayDesignerSubComponents
     {
         public string AX_PartNumber { get; set; } = string.Empty;

@@ -1,8 +1,10 @@
 using System;
-using System.Collections.Generic;
 
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// A component's points: its point value and how much of it was applied.
+    /// </summary>
     public class PointsData
     {
         public Guid ComponentID { get; set; }

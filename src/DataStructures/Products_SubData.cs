@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// Sub-data of a product, listed per product in MainWindow.ProductSubDataDictionary.
+    /// </summary>
     public class Products_SubData
     {
     }

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// The project details shown for a KCD file, with the project price.
+    /// </summary>
     public class ProjectData
     {
         public string ProjectName { get; set; } = string.Empty;

@@ -1,8 +1,8 @@
-using System;
-using System.Collections.Generic;
-
 namespace PurchaseManager.DataStructures
 {
+    /// <summary>
+    /// The application and data-file versions, update paths and points settings of the PlayDesigner application table.
+    /// </summary>
     public class VersionType
     {
         public string ColorDataVersion { get; set; } = string.Empty;
