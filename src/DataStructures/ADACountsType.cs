@@ -1,7 +1,7 @@
 namespace PurchaseManager.DataStructures
 {
     /// <summary>
-    /// The ADA counts of a structure: elevated, accessible, ramp, ground and transfer, each also as original value.
+    /// The ADA counts of a structure (EC, AC, RC, GC, TC) and their O-prefixed counterparts.
     /// </summary>
     public class ADACountsType
     {

@@ -6,6 +6,6 @@ namespace PurchaseManager.DataStructures
     public class FillerInformation
     {
         public bool LongLength { get; set; }
-        public double Height { get; set; }
+        public int Height { get; set; }
     }
 }
