@@ -1,5 +1,4 @@
 using PlayDesignerData.COLOR;
-using PurchaseManager.Structures.XML;
 using PurchaseManager.UI;
 using PurchaseManager.Utilities;
 using Newtonsoft.Json;

@@ -5,7 +5,6 @@ using System.Linq;
 using PlayDesignerData;
 using SQLTables;
 using MySql.Data.MySqlClient;
-using PlayDesignerDataHelper;
 
 namespace PurchaseManager.DataStructures
 {
