@@ -21,7 +21,7 @@ namespace PurchaseManager.DataStructures
         public string UNIT { get; set; } = string.Empty;
         public string WEIGHT { get; set; } = string.Empty;
         public string PRICE { get; set; } = string.Empty;
-        public string ProductSubData { get; set; } = string.Empty;
+        public Products_SubData ProductSubData { get; set; } = new Products_SubData();
         public double BKIC_PROD_LSTC { get; set; }
         public double BKIC_PROD_AVGC { get; set; }
         public string BKIC_PROD_NOTE { get; set; } = string.Empty;
