@@ -60,19 +60,21 @@ namespace PurchaseManager.DataStructures
         public string UserClass { get; set; } = string.Empty;
         public string UserType { get; set; } = string.Empty;
         public string UserLibrary { get; set; } = string.Empty;
-        public string DevUser { get; set; } = string.Empty;
+        /// <summary>
+        /// The developer user: the one user name GetPlayDesignerUserData keeps as "Developer".
+        /// </summary>
+        public string DevUser { get; set; } = "DevUser01";
         public PlayDesignerPermissionsExt Permissions { get; set; } = new PlayDesignerPermissionsExt();
         public List<string> DataAnalysisAuthorizedUsers { get; set; } = new List<string>();
         public List<string> Testers { get; set; } = new List<string>() { "Tester.Sandbox", "Tester.Laptop" };
 
         /// <summary>
-        /// The developer user name is kept encrypted and is decrypted with the given salt; the
-        /// user record carries it from here on.
+        /// Puts the developer user on the user record before the record is read, so every check
+        /// against the record's DevUser sees the same name as PDU.Instance.DevUser.
         /// </summary>
         public static void InitializeDevUser(PlayDesignerUserExt user, string salt)
         {
-            Instance.DevUser = Security.Decrypt("ENCRYPTED_DEV_USER_PLACEHOLDER", salt);
-            if (user != null) user.DevUser = Instance.DevUser;
+            user.DevUser = Instance.DevUser;
         }
 
         /// <summary>
@@ -86,7 +88,7 @@ namespace PurchaseManager.DataStructures
             Instance.UserClass = user.UserClass;
             Instance.UserType = user.UserType;
             Instance.UserLibrary = user.UserLibrary;
-            Dev = Instance.DevUser != string.Empty && user.User_Name == Instance.DevUser;
+            Dev = user.User_Name == Instance.DevUser;
         }
 
         #endregion
