@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PlayDesignerData.UTILITIES;
 using PurchaseManager.Utilities;
 
 namespace PurchaseManager.DataStructures
