@@ -17,7 +17,7 @@ namespace PurchaseManager.DataStructures
         public string PurchaseID { get; set; } = string.Empty;
         public string Family { get; set; } = string.Empty;
         public string RepAbbrev { get; set; } = string.Empty;
-        public DateTime Date { get; set; }
+        public string Date { get; set; } = string.Empty;
         public bool Backordered { get; set; }
         public string DictionaryKey { get; set; } = string.Empty;
         public string ID { get; set; } = string.Empty;
