@@ -1,16 +1,10 @@
 namespace PurchaseManager.DataStructures
 {
     /// <summary>
-    /// Names used as keys into the settings read from the application table.
+    /// Enumerations whose names are used as keys, e.g. into MainWindow.SurchargeInformation.
     /// </summary>
     public static class DataEnumerations
     {
-        /// <summary>
-        /// Keys of MainWindow.SurchargeInformation.
-        /// </summary>
-        public enum SurchargeOptions
-        {
-            SurchargePercentage
-        }
+        public enum SurchargeOptions { SurchargePercentage }
     }
 }

@@ -1,11 +1,14 @@
 namespace PurchaseManager.DataStructures
 {
     /// <summary>
-    /// A count and an amount for one point of a graph.
+    /// Count and total amount of the purchases of one period, for the graphs.
     /// </summary>
     public class GraphingData
     {
-        public int Count { get; set; }
-        public double Amount { get; set; }
+        private int _Count = 0;
+        public int Count { get { return _Count; } set { _Count = value; } }
+
+        private double _Amount = 0;
+        public double Amount { get { return _Amount; } set { _Amount = value; } }
     }
 }
