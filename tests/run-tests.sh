@@ -5,5 +5,8 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 if [ "$(uname -s)" = "Linux" ]; then
   bash tests/install-wpf-runtime.sh
+  if [ ! -f /usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf ]; then
+    apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q fonts-liberation
+  fi
 fi
 dotnet test tests/PurchaseManager.Tests -nologo
