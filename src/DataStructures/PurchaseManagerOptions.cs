@@ -3,7 +3,7 @@ namespace PurchaseManager.DataStructures
     /// <summary>
     /// Application control settings of Purchase Manager: the BOM file, and a time window in which
     /// the users named are held (AffectedUsers: NONE, ALL, QUAVIVAN or REPS; white and black lists
-    /// of user names, comma separated).
+    /// of user names, comma separated), and the graphics message DesignServicesForm2 shows.
     /// </summary>
     public class PurchaseManagerOptions
     {
@@ -30,5 +30,14 @@ namespace PurchaseManager.DataStructures
 
         private string _UserBlackList = string.Empty;
         public string UserBlackList { get { return _UserBlackList; } set { _UserBlackList = value; } }
+
+        private string _GraphicsMsgLine1 = string.Empty;
+        public string GraphicsMsgLine1 { get { return _GraphicsMsgLine1; } set { _GraphicsMsgLine1 = value; } }
+
+        private string _GraphicsMsgLine2 = string.Empty;
+        public string GraphicsMsgLine2 { get { return _GraphicsMsgLine2; } set { _GraphicsMsgLine2 = value; } }
+
+        private bool _ShowGraphicsMsg = false;
+        public bool ShowGraphicsMsg { get { return _ShowGraphicsMsg; } set { _ShowGraphicsMsg = value; } }
     }
 }
