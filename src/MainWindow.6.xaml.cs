@@ -14,7 +14,6 @@ using MimeKit;
 using MailKit.Net.Smtp;
 using System.Windows.Threading;
 using System.IO;
-using static PurchaseManager.Utilities.MySQL;
 using Action = System.Action;
 using Microsoft.Win32;
 using MenuItem = System.Windows.Controls.MenuItem;

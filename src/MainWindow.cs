@@ -24,7 +24,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using PlayDesignerData.XML;
 using PurchaseManager.DataStructures;
-using PurchaseManager.KCD700;
 using PurchaseManager.UI;
 using PurchaseManager.UI.Forms;
 using PurchaseManager.UI.Helpers;
