@@ -148,13 +148,13 @@ namespace PurchaseManager.UI
                 {
                     _MainWindow.QuoteItemsDictionary =
                         GALMELIN_Quavivan.GetQuoteItemsFromDatabase(_MainWindow, PDU.Instance.QuoteItemsTableName,
-                                                                      "All");
+                                                                      "All", false, false);
                     while (_MainWindow.QuoteItemsDictionary == null)
                     {
                         Utilities.Utilities.ThreadDelay();
                         _MainWindow.QuoteItemsDictionary =
                             GALMELIN_Quavivan.GetQuoteItemsFromDatabase(_MainWindow, PDU.Instance.QuoteItemsTableName,
-                                                                          "All");
+                                                                          "All", false, false);
                     }
                 }
 
