@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using static PurchaseManager.DataStructures.ComponentDataDictionary;
-using static PurchaseManager.Utilities.API_Utilities;
 using static PurchaseManager.Utilities.StringUtilities;
 
 namespace PurchaseManager.UI

@@ -399,7 +399,7 @@ namespace PurchaseManager.UI
                     totalPoints = SubTotal;
                 }
 
-                double p = Utilities.MathHelper.GetPointsFromAmount(totalPoints);
+                double p = Utilities.Utilities.GetPointFromAmount(totalPoints);
                 // Points are set only for Structure tabs. Other product types keep whatever Points
                 // value DT_Counts already had.
                 dt.DT_Counts.Points = Convert.ToInt32(p);
