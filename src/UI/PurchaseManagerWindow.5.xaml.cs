@@ -13,7 +13,6 @@ namespace PurchaseManager.UI
     using System.Windows.Controls;
     using System.Xml.Linq;
     using static DataStructures.DataEnumerations;
-    using static PurchaseManager.UI.VideoPlayerControl;
 
     #endregion
 
