@@ -243,7 +243,7 @@ namespace PurchaseManager.UI.Forms
             if (_Distributor != null && _Distributor.Company_Name != string.Empty) { distributor = _Distributor.Company_Name_Abbrev; }
             else { distributor = "All"; }
 
-            var promos = GALMELIN_Operations.GetPromoCodesFromDatabase2("PromoCodes", ProjectNameSearchTb.Text.Trim(), PromoCodeSearchTb.Text.Trim(), StructureNumSearchTb.Text.Trim(), distributor, promoStatus);
+            var promos = GALMELIN_Operations.GetPromoCodesFromDatabase2("PromoCodes", ProjectNameSearchTb.Text.Trim(), PromoCodeSearchTb.Text.Trim(), StructureNumSearchTb.Text.Trim(), distributor, promoStatus, false);
 
             // A null result keeps the previous dictionary and rows on screen instead of clearing
             // them.
@@ -307,7 +307,7 @@ namespace PurchaseManager.UI.Forms
         private void GraphPromoData(string projectName = "", string promoCode = "", string structureNum = "")
         {
 
-            var promoData = GALMELIN_Operations.GetPromoCodesFromDatabase2("PromoCodes", projectName.Trim(), promoCode.Trim(), structureNum.Trim(), "All", "").Values.ToList();
+            var promoData = GALMELIN_Operations.GetPromoCodesFromDatabase2("PromoCodes", projectName.Trim(), promoCode.Trim(), structureNum.Trim(), "All", "", false).Values.ToList();
             if (promoData.Any())
             {
                 var colors = new List<Brush> { Brushes.Red, Brushes.Orange, Brushes.Yellow, Brushes.LawnGreen, Brushes.LightGreen, Brushes.LightBlue, Brushes.SkyBlue, Brushes.DeepSkyBlue, Brushes.CornflowerBlue, Brushes.MediumPurple, Brushes.Violet, Brushes.Pink, Brushes.Aquamarine };
