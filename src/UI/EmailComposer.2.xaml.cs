@@ -20,7 +20,7 @@ namespace PurchaseManager.UI
     /// </summary>
     public partial class EmailComposer : Window
     {
-        public EmailComposer(MainWindow mw, PurchasesExt purchase, EmailData emaildata, bool determineThirdParty, string thirdpartyitems, bool determineCustomItems, string customitems, string extra)
+        public EmailComposer(MainWindow mw, PurchasesExt purchase, EmailData emaildata, bool determineThirdParty = false, string thirdpartyitems = "", bool determineCustomItems = false, string customitems = "", string extra = "")
         {
             InitializeComponent();
 
