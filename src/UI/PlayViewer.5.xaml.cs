@@ -634,7 +634,7 @@ namespace PurchaseManager.UI
           return;
         // The current 3D selection is cleared before the components are rolled through, so nothing
         // stays selected from before the recolour.
-        this._playcraftViewport3D.ClearSelected();
+        this._quavivanViewport3D.ClearSelected();
         this.RollThroughComponent2DComponents();
       }
       catch (Exception ex)

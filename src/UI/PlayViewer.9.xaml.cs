@@ -1,0 +1,308 @@
+using PlayDesignerData.COLOR;
+using PurchaseManager.DataStructures;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace PurchaseManager.UI
+{
+    public partial class PlayViewer : Window
+    {
+        #region Camera
+
+        /// <summary>
+        /// Turns the camera so the whole model fits the view: the target moves to the centre of
+        /// the model's extents and the distance is the one at which the extents' bounding sphere
+        /// fills the camera's field of view.
+        /// </summary>
+        private void ZoomToExtents3D()
+        {
+            Rect3D extents = _quavivanViewport3D.Extents;
+
+            if (extents.IsEmpty)
+                return;
+
+            _quavivanViewport3D.Target = new Point3D(extents.X + extents.SizeX / 2, extents.Y + extents.SizeY / 2, extents.Z + extents.SizeZ / 2);
+            _quavivanViewport3D.CameraDistance = GetFitDistance(Math.Sqrt(extents.SizeX * extents.SizeX + extents.SizeY * extents.SizeY + extents.SizeZ * extents.SizeZ) / 2);
+
+            UpdateView3DTelemetry();
+        }
+
+        /// <summary>
+        /// The thumbnail keeps the target and distance that CalculateCameraZoom gave and only
+        /// brings the distance in when the model would not fit.
+        /// </summary>
+        private void ZoomToExtents3DForThumbnail()
+        {
+            Rect3D extents = _quavivanViewport3D.Extents;
+
+            if (extents.IsEmpty)
+                return;
+
+            double fitDistance = GetFitDistance(Math.Sqrt(extents.SizeX * extents.SizeX + extents.SizeY * extents.SizeY + extents.SizeZ * extents.SizeZ) / 2);
+
+            if (_quavivanViewport3D.CameraDistance < fitDistance)
+                _quavivanViewport3D.CameraDistance = fitDistance;
+        }
+
+        /// <summary>
+        /// Camera distance and target for a use zone of the given width and length: [0] the
+        /// distance at which the zone's diagonal fills the field of view, [1] the centre of the
+        /// structure. The angles do not change the distance of a sphere fit.
+        /// </summary>
+        private string[] CalculateCameraZoom(double zoneWidth, double zoneLength, double cameraAngle, double rotationAngle)
+        {
+            double distance = GetFitDistance(Math.Sqrt(zoneWidth * zoneWidth + zoneLength * zoneLength) / 2);
+
+            return new string[] { distance.ToString(), _quavivanViewport3D.Center.ToString() };
+        }
+
+        /// <summary>
+        /// The distance at which a sphere of the given radius fills the camera's field of view.
+        /// </summary>
+        private double GetFitDistance(double radius)
+        {
+            double fieldOfView = _quavivanViewport3D.Viewport3DPerspectiveCamera.FieldOfView;
+
+            return radius / Math.Sin(fieldOfView / 2 * Math.PI / 180);
+        }
+
+        /// <summary>
+        /// The 2D rectangle on the viewport that the model's visuals cover.
+        /// </summary>
+        private Rect Get2DBoundingBox(Viewport3D viewport3D)
+        {
+            Rect rect = Rect.Empty;
+
+            foreach (Visual3D child in viewport3D.Children)
+            {
+                if (child is ModelVisual3D && (child as ModelVisual3D).Content != null && !(child is GroundPlane))
+                {
+                    GeneralTransform3DTo2D transform = child.TransformToAncestor(viewport3D);
+
+                    if (transform != null)
+                        rect.Union(transform.TransformBounds((child as ModelVisual3D).Content.Bounds));
+                }
+            }
+
+            return rect;
+        }
+
+        private double HighestDouble(List<double> values)
+        {
+            return values.Max();
+        }
+
+        private void CameraRotate_Click(object sender, RoutedEventArgs e)
+        {
+            CameraRotate((sender as FrameworkElement).Tag.ToString());
+        }
+
+        private void Pan_Click(object sender, RoutedEventArgs e)
+        {
+            Pan((sender as FrameworkElement).Tag.ToString(), 100);
+        }
+
+        private void PresetView_Click(object sender, RoutedEventArgs e)
+        {
+            ResetCamera((sender as FrameworkElement).Tag.ToString());
+        }
+
+        private void ZoomToFit_Click(object sender, RoutedEventArgs e)
+        {
+            ZoomToExtents3D();
+        }
+
+        #endregion
+
+        #region Colour
+
+        /// <summary>
+        /// Colours every mesh of the component: the component's override for the mesh's prefix
+        /// when it has one, else the colour of the design tab's scheme. Meshes without a colour
+        /// prefix keep their material.
+        /// </summary>
+        private void ColorModel(Component3D component3D)
+        {
+            if (component3D == null || component3D.Content == null)
+                return;
+
+            foreach (GeometryModel3D model in GetGeometryModels(component3D.Content))
+            {
+                MeshGeometry3D mesh = model.Geometry as MeshGeometry3D;
+
+                if (mesh == null || !component3D.Geometry.ContainsKey(mesh))
+                    continue;
+
+                string prefix = ColorManager.Instance.GetPrefixFromMeshName(component3D.Geometry[mesh]);
+
+                if (prefix == null)
+                    continue;
+
+                string colorName = null;
+
+                if (component3D.ColorOverrides.ContainsKey(prefix))
+                    colorName = component3D.ColorOverrides[prefix];
+                else if (DesignTabColorSchemeList.Count > 0 && DesignTabColorSchemeList[0].ContainsKey(prefix))
+                    colorName = DesignTabColorSchemeList[0][prefix].ColorValue;
+
+                if (colorName == null)
+                    continue;
+
+                SolidColorBrush brush = ColorManager.Instance.GetBrushFromColorName(prefix, colorName);
+                model.Material = new DiffuseMaterial(brush);
+                model.BackMaterial = new DiffuseMaterial(brush);
+            }
+        }
+
+        /// <summary>
+        /// Colours every component in the viewport.
+        /// </summary>
+        private void ColorModels()
+        {
+            foreach (Visual3D child in _quavivanViewport3D.Children)
+            {
+                if (child is Component3D)
+                    ColorModel(child as Component3D);
+            }
+        }
+
+        private void ColorComponent3Ds(List<Component3D> component3Ds)
+        {
+            foreach (Component3D component3D in component3Ds)
+                ColorModel(component3D);
+        }
+
+        private List<GeometryModel3D> GetGeometryModels(Model3D model)
+        {
+            List<GeometryModel3D> models = new List<GeometryModel3D>();
+
+            if (model is GeometryModel3D)
+                models.Add(model as GeometryModel3D);
+            else if (model is Model3DGroup)
+            {
+                foreach (Model3D child in (model as Model3DGroup).Children)
+                    models.AddRange(GetGeometryModels(child));
+            }
+
+            return models;
+        }
+
+        /// <summary>
+        /// The colour prefixes of the component's meshes.
+        /// </summary>
+        private List<string> GetPrefixesForComponent3D(Component3D component3D)
+        {
+            List<List<string>> meshPrefixList = GetMeshPrefixesForComponent3D(component3D);
+
+            return meshPrefixList.Count > 1 ? meshPrefixList[1] : new List<string>();
+        }
+
+        /// <summary>
+        /// Removes the core override expanders (those that CreateSwatchesForCoreOverride makes,
+        /// whose swatches carry a colour pair) from the stack.
+        /// </summary>
+        private void RemoveOverrideExpanders(StackPanel stack)
+        {
+            List<Expander> overrideExpanders = new List<Expander>();
+
+            foreach (UIElement element in stack.Children)
+            {
+                if (element is Expander && (element as Expander).Content is WrapPanel)
+                {
+                    foreach (UIElement swatch in ((element as Expander).Content as WrapPanel).Children)
+                    {
+                        if (swatch is Rectangle && (swatch as Rectangle).Tag is List<object> && ((swatch as Rectangle).Tag as List<object>).Count > 6)
+                        {
+                            overrideExpanders.Add(element as Expander);
+                            break;
+                        }
+                    }
+                }
+            }
+
+            foreach (Expander expander in overrideExpanders)
+                stack.Children.Remove(expander);
+        }
+
+        /// <summary>
+        /// Sorts the colour expanders by the name in their header.
+        /// </summary>
+        private void SortActiveColorStack()
+        {
+            List<UIElement> elements = ActiveColorStack.Children.Cast<UIElement>().ToList();
+
+            List<UIElement> sorted = elements.OrderBy(element => GetExpanderHeaderText(element)).ToList();
+
+            ActiveColorStack.Children.Clear();
+
+            foreach (UIElement element in sorted)
+                ActiveColorStack.Children.Add(element);
+        }
+
+        private string GetExpanderHeaderText(UIElement element)
+        {
+            if (element is Expander && (element as Expander).Header is StackPanel)
+            {
+                StackPanel sp = (element as Expander).Header as StackPanel;
+
+                if (sp.Children.Count > 1 && sp.Children[1] is TextBox)
+                    return (sp.Children[1] as TextBox).Text;
+            }
+
+            return string.Empty;
+        }
+
+        private void ExpandAllBtn_Click(object sender, RoutedEventArgs e)
+        {
+            foreach (UIElement element in ActiveColorStack.Children)
+            {
+                if (element is Expander)
+                    (element as Expander).IsExpanded = true;
+            }
+        }
+
+        private void CollapseAllBtn_Click(object sender, RoutedEventArgs e)
+        {
+            foreach (UIElement element in ActiveColorStack.Children)
+            {
+                if (element is Expander)
+                    (element as Expander).IsExpanded = false;
+            }
+        }
+
+        private void ExportColorSchemeBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.SaveFileDialog sfd = new Microsoft.Win32.SaveFileDialog() { Filter = "XML Files (*.xml)|*.xml", DefaultExt = ".xml" };
+
+            if (sfd.ShowDialog() == true)
+                ExportColorScheme(sfd.FileName);
+        }
+
+        #endregion
+
+        #region File
+
+        private void SaveKCDAsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            SaveKCDAs();
+        }
+
+        private void CloseCommand_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        #endregion
+    }
+}
