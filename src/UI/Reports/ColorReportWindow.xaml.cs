@@ -44,10 +44,10 @@ namespace PurchaseManager.UI.Reports
 
         // font and color resources
 
-        private static XFont _BodyFont = new XFont("Arial", 10, XFontStyle.Regular);
-        private static XFont _BodyFontBold = new XFont("Arial", 10, XFontStyle.Bold);
-        private static XFont _TitleFont = new XFont("Arial", 18, XFontStyle.Bold);
-        private static XFont _HeadingFont = new XFont("Arial", 16, XFontStyle.Bold);
+        private static XFont _BodyFont = new XFont("Arial", 10, XFontStyleEx.Regular);
+        private static XFont _BodyFontBold = new XFont("Arial", 10, XFontStyleEx.Bold);
+        private static XFont _TitleFont = new XFont("Arial", 18, XFontStyleEx.Bold);
+        private static XFont _HeadingFont = new XFont("Arial", 16, XFontStyleEx.Bold);
         private static string _ImageSourcePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\PlayDesigner\\SUPPORT\\IMAGES\\";
         private static string _PDFDestinationPath = (Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
         private static XPen _BreakLineColor = XPens.Gray;
@@ -1010,7 +1010,7 @@ namespace PurchaseManager.UI.Reports
 
             var p = CreateColorReportPage(document, title, pages, pageno);
 
-            XFont _BodyFont = new XFont("Verdana", 10, XFontStyle.Regular);
+            XFont _BodyFont = new XFont("Verdana", 10, XFontStyleEx.Regular);
             XStringFormat _BodyXStringFormat = new XStringFormat();
             _BodyXStringFormat.Alignment = XStringAlignment.Center;
             _BodyXStringFormat.LineAlignment = XLineAlignment.Far;
@@ -1070,14 +1070,14 @@ namespace PurchaseManager.UI.Reports
 
                 XColor bluecolor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                 XColor black = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                XFont labelfont = new XFont("Arial", 18, XFontStyle.Bold);
+                XFont labelfont = new XFont("Arial", 18, XFontStyleEx.Bold);
                 XRect rect2a = new XRect(475, 10, 120, 26);
                 pdfpagegfx.DrawRectangle(new XSolidBrush(bluecolor), rect2a);
                 formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 formatter.DrawString("Color Report", labelfont, new XSolidBrush(black), rect2a, XStringFormats.TopLeft);
 
                 XColor white = new XColor { A = 255, R = 255, G = 255, B = 255 };
-                XFont lbl = new XFont("Arial", 14, XFontStyle.Bold);
+                XFont lbl = new XFont("Arial", 14, XFontStyleEx.Bold);
                 XRect rpg2 = new XRect(40, 65, 200, 26);
                 pdfpagegfx.DrawRectangle(new XSolidBrush(bluecolor), rpg2);
                 formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1113,7 +1113,7 @@ namespace PurchaseManager.UI.Reports
 
                         XColor blueline = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor black1 = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                        labelfont = new XFont("Arial", 10, XFontStyle.Regular);
+                        labelfont = new XFont("Arial", 10, XFontStyleEx.Regular);
                         XRect rect2f21 = new XRect(40, itemYpos, 200, 23);
                         pdfpagegfx.DrawRectangle(new XSolidBrush(blueline), rect2f21);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1121,7 +1121,7 @@ namespace PurchaseManager.UI.Reports
 
                         XColor blueline2 = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor black2 = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                        labelfont = new XFont("Arial", 10, XFontStyle.Regular);
+                        labelfont = new XFont("Arial", 10, XFontStyleEx.Regular);
                         XRect rect2f22 = new XRect(250, itemYpos, 120, 23);
                         pdfpagegfx.DrawRectangle(new XSolidBrush(blueline2), rect2f22);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1133,7 +1133,7 @@ namespace PurchaseManager.UI.Reports
 
                         XColor blueline3 = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor black3 = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                        labelfont = new XFont("Arial", 10, XFontStyle.Regular);
+                        labelfont = new XFont("Arial", 10, XFontStyleEx.Regular);
                         XRect rect2f24 = new XRect(416, itemYpos, 120, 18);
                         pdfpagegfx.DrawRectangle(new XSolidBrush(blueline3), rect2f24);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1152,7 +1152,7 @@ namespace PurchaseManager.UI.Reports
                         // far-aligned footer 10 points above the page bottom.
                         rect.Inflate(0, -10);
 
-                        XFont headerFont = new XFont("Verdana", 10, XFontStyle.Regular);
+                        XFont headerFont = new XFont("Verdana", 10, XFontStyleEx.Regular);
 
                         // Draw Footer
                         XStringFormat _HeaderFooterXStringFormat = new XStringFormat();
@@ -1169,7 +1169,7 @@ namespace PurchaseManager.UI.Reports
                         // Component name line
                         XColor nameBack = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor nameFore = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                        XFont nameFont = new XFont("Arial", 10, XFontStyle.Bold);
+                        XFont nameFont = new XFont("Arial", 10, XFontStyleEx.Bold);
                         XRect nameRect = new XRect(40, itemYpos, 450, 23);
                         pdfpagegfx.DrawRectangle(new XSolidBrush(nameBack), nameRect);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;

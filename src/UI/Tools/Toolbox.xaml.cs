@@ -99,7 +99,7 @@ namespace PurchaseManager.UI.Tools
                     // The listing is fully read before the client is disposed. Both loops below
                     // enumerate this same result, so the folders offered for deletion match the
                     // ones shown to the user.
-                    IEnumerable<Renci.SshNet.Sftp.SftpFile> listDirectory = _sftpClient.ListDirectory(directory);
+                    IEnumerable<Renci.SshNet.Sftp.ISftpFile> listDirectory = _sftpClient.ListDirectory(directory);
                     if (_sftpClient.IsConnected)
                     {
                         _sftpClient.Disconnect();
