@@ -1,13 +1,16 @@
+using PlayDesignerData;
 using PlayDesignerData.COLOR;
 using PurchaseManager.DataStructures;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
+using System.Xml.Linq;
 
 namespace PurchaseManager.UI
 {
@@ -301,6 +304,232 @@ namespace PurchaseManager.UI
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        #endregion
+
+        #region Design tab
+
+        /// <summary>
+        /// Reads the design tab's Component2D entries into DesignTabComponentList[dtNum] (each
+        /// component from the library, with the tab's ID, height, place, turn and colour
+        /// overrides), loads each one's 3D model into the viewport at its place on the plan (the
+        /// plan's X and Y on the ground, the design height up, turned about the vertical axis)
+        /// and files the model under each of its colour prefixes. Components that are not in the
+        /// component dictionary or the library are left out. materialxdef is not read.
+        /// </summary>
+        private void RollThroughComponent2DElements(int dtNum, Dictionary<string, string> materialxdef)
+        {
+            try
+            {
+                IEnumerable<XElement> comp2dList = from comp2d in _KCDxDesignTabList[dtNum].Elements()
+                                                   where comp2d.Name == "Component2D"
+                                                   select comp2d;
+
+                foreach (XElement xe in comp2dList)
+                {
+                    string fileName = xe.Element("FileName").Value;
+
+                    if (ReplacementLogXML.ContainsKey(fileName))
+                        fileName = ReplacementLogXML[fileName].NewFileName;
+
+                    if (!ComponentDataDictionary.Instance.ContainsKey(fileName))
+                        continue;
+
+                    string family = ComponentDataDictionary.Instance[fileName].Family;
+                    Component2D component = DownloadComponent(LibraryPath, fileName, family);
+
+                    if (component == null)
+                        continue;
+
+                    component.ID = new Guid(xe.Element("ID").Value);
+                    component.FileName = fileName;
+                    component.Family = family;
+                    component.PartNumber = ComponentDataDictionary.Instance[fileName].Partnumber;
+                    component.DesignHeight = xe.Element("DesignHeight") != null ? Convert.ToInt32(xe.Element("DesignHeight").Value) : 0;
+                    component.Position = xe.Element("Position") != null ? Point.Parse(xe.Element("Position").Value) : new Point();
+                    component.Rotation = xe.Element("Rotation") != null ? Convert.ToDouble(xe.Element("Rotation").Value) : 0;
+                    component.QtyOverride = xe.Element("QtyOverride") != null ? Convert.ToInt32(xe.Element("QtyOverride").Value) : 0;
+                    component.ColorOverrides = new Dictionary<string, string>();
+
+                    if (xe.Element("ColorOverrides") != null)
+                    {
+                        foreach (XElement overrideItem in xe.Element("ColorOverrides").Elements())
+                            component.ColorOverrides[overrideItem.Attribute("Prefix").Value] = overrideItem.Attribute("Color").Value;
+                    }
+
+                    if (!DesignTabComponentList[dtNum].ContainsKey(component.ID.ToString()))
+                        DesignTabComponentList[dtNum].Add(component.ID.ToString(), component);
+
+                    string file3D = string.Format("{0}{1}\\{2}\\{2}-3D.xaml", LibraryPath, family, fileName);
+
+                    if (!File.Exists(file3D))
+                        continue;
+
+                    Matrix3D matrix = Matrix3D.Identity;
+                    matrix.Rotate(new Quaternion(new Vector3D(0, 1, 0), -component.Rotation));
+                    matrix.Translate(new Vector3D(component.Position.X, component.DesignHeight, component.Position.Y));
+
+                    Component3D component3D = _quavivanViewport3D.Load3DComponent(component, file3D, matrix);
+                    component3D.Family = family;
+                    component3D.ColorOverrides = new Dictionary<string, string>(component.ColorOverrides);
+
+                    foreach (string prefix in GetPrefixesForComponent3D(component3D))
+                    {
+                        if (!_Component3DDictionary.ContainsKey(prefix))
+                            _Component3DDictionary.Add(prefix, new List<Component3D>());
+
+                        if (!_Component3DDictionary[prefix].Contains(component3D))
+                            _Component3DDictionary[prefix].Add(component3D);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("{0}\n{1}", "RollThroughComponent2DElements", ex.Message));
+            }
+        }
+
+        /// <summary>
+        /// Adds to the colour panel an expander for each colour prefix of the component that the
+        /// panel does not show yet (groupDict: display text to prefix): its header shows the
+        /// scheme's colour, its swatches the colours of the prefix's material.
+        /// </summary>
+        private void CreateSwatchesForPrefix(Dictionary<string, string> groupDict, Component3D component3D)
+        {
+            if (component3D == null)
+                return;
+
+            foreach (string prefix in GetPrefixesForComponent3D(component3D))
+            {
+                string displayText = ColorManager.Instance.GetColorNameByPrefix(prefix);
+
+                if (displayText == null || groupDict.ContainsKey(displayText) || !DesignTabColorSchemeList[0].ContainsKey(prefix))
+                    continue;
+
+                groupDict.Add(displayText, prefix);
+
+                ColorableItem active_color = DesignTabColorSchemeList[0][prefix];
+                ColorableItem default_color = ColorManager.Instance.GetColorableItemByPrefix(prefix);
+                if (default_color != null && default_color.Prefix == active_color.Prefix)
+                    active_color.Material = default_color.Material;
+
+                StackPanel panel = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Left };
+                Rectangle rect = new Rectangle() { Fill = ColorManager.Instance.GetBrushFromColorName(prefix, active_color.ColorValue), Width = 20, Height = 20, Margin = new Thickness(0, 0, 3, 3), Stroke = Brushes.Transparent, StrokeThickness = 2, ToolTip = active_color.ColorValue, Tag = prefix };
+                panel.Children.Add(rect);
+
+                TextBox textBox = new TextBox() { Text = displayText, Background = Brushes.Transparent, BorderThickness = new Thickness(0), Padding = new Thickness(3, 0, 3, 0), Margin = new Thickness(5, 0, 0, 0) };
+                panel.Children.Add(textBox);
+
+                Expander expander = new Expander()
+                {
+                    Name = prefix,
+                    ExpandDirection = ExpandDirection.Down,
+                    IsExpanded = false,
+                    Header = panel,
+                    Tag = displayText
+                };
+
+                WrapPanel wrapPanel = new WrapPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 5, 0, 0) };
+
+                if (active_color.Material != null && ColorManager.Instance.MaterialColorDictionary.ContainsKey(active_color.Material))
+                {
+                    foreach (KeyValuePair<string, MaterialColor> mat in ColorManager.Instance.MaterialColorDictionary[active_color.Material])
+                    {
+                        Rectangle rectCol = new Rectangle()
+                        {
+                            Fill = ColorManager.Instance.GetBrushFromColorName(prefix, mat.Value.Name),
+                            Width = 20,
+                            Height = 20,
+                            Margin = new Thickness(0, 0, 3, 3),
+                            Stroke = mat.Value.Name == active_color.ColorValue ? Brushes.White : Brushes.Transparent,
+                            StrokeThickness = 2,
+                            ToolTip = mat.Value.Name,
+                            Tag = new List<object>() { mat.Value.Name, active_color, prefix, expander, rect }
+                        };
+                        rectCol.MouseDown += Color_MouseDown;
+
+                        wrapPanel.Children.Add(rectCol);
+                    }
+                }
+
+                expander.Content = wrapPanel;
+                ActiveColorStack.Children.Add(expander);
+            }
+        }
+
+        /// <summary>
+        /// Shows in the colour panel only the prefixes of the given component, with an override
+        /// expander for each of its face/core colour pairs that has a core override (unless
+        /// hideColorOverrides). Without a component every prefix is shown again.
+        /// </summary>
+        private void FilterColorPanelByComponent(bool hideColorOverrides, Component3D component3D)
+        {
+            RemoveOverrideExpanders(ActiveColorStack);
+
+            if (component3D == null)
+            {
+                UnHideActivePrefixes(hideColorOverrides);
+                return;
+            }
+
+            List<string> prefixes = GetPrefixesForComponent3D(component3D);
+
+            foreach (UIElement element in ActiveColorStack.Children)
+            {
+                if (element is Expander)
+                    element.Visibility = prefixes.Contains((element as Expander).Name) ? Visibility.Visible : Visibility.Collapsed;
+            }
+
+            if (hideColorOverrides)
+                return;
+
+            foreach (string prefix in prefixes.Distinct())
+            {
+                List<ColorPairSetting> pairs = ColorManager.Instance.GetColorPairSettingsFromColorName(ColorManager.Instance.GetColorNameByPrefix(prefix));
+
+                if (pairs == null)
+                    continue;
+
+                foreach (ColorPairSetting pair in pairs)
+                {
+                    if (pair.FacePrefix != prefix)
+                        continue;
+
+                    Expander expander = CreateSwatchesForCoreOverride(pair, component3D);
+
+                    if (expander != null)
+                        ActiveColorStack.Children.Add(expander);
+                }
+            }
+        }
+
+        /// <summary>
+        /// "Override Color" on a swatch: the selected component takes the swatch's colour for the
+        /// swatch's prefix, in its design record and its model, and is recoloured.
+        /// </summary>
+        private void SetColorOverride_Click(object sender, RoutedEventArgs e)
+        {
+            if (sender is MenuItem && (sender as MenuItem).Tag is Rectangle && _SelectedComponent != null)
+            {
+                List<object> tag = ((sender as MenuItem).Tag as Rectangle).Tag as List<object>;
+
+                if (tag == null)
+                    return;
+
+                string colorName = tag[0].ToString();
+                string prefix = tag[2].ToString();
+                string id = _SelectedComponent.ID.ToString();
+
+                if (DesignTabComponentList[0].ContainsKey(id))
+                    DesignTabComponentList[0][id].ColorOverrides[prefix] = colorName;
+
+                _SelectedComponent.ColorOverrides[prefix] = colorName;
+
+                ColorModel(_SelectedComponent);
+                FilterColorPanelByComponent(false, _SelectedComponent);
+                SortActiveColorStack();
+            }
         }
 
         #endregion
