@@ -215,7 +215,7 @@ namespace PurchaseManager.UI
                     }
 
                     EmailComposer email = new EmailComposer(_MainWindow, _SelectedPurchaseLineItem, 
-                        switchShippingEmail, composingPending: false, string.Empty, false, string.Empty, 
+                        switchShippingEmail, false, string.Empty, false, string.Empty, 
                         string.Empty);
 
                     // The composer is always built but shown only when the user class is QUAVIVAN,
@@ -487,7 +487,7 @@ namespace PurchaseManager.UI
                     };
 
                     EmailComposer email = new EmailComposer(_MainWindow, _SelectedPurchaseLineItem, 
-                        freightRejectionEmail, composingPending: false, string.Empty, false, string.Empty, 
+                        freightRejectionEmail, false, string.Empty, false, string.Empty, 
                         string.Empty);
 
                     // Unlike PendingBtn_Click, this composer is shown for every user class.
