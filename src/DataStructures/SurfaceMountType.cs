@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace PurchaseManager.DataStructures {
     /// <summary>
     /// Defaults: text fields read "None" and SystemType "R5" until set. Quantity (int, 0) and Qty
@@ -29,10 +32,19 @@ namespace PurchaseManager.DataStructures {
             set { _Qty = value; }
         }
 
+        /// <summary>
+        /// The components (ID, name) that need this mount.
+        /// </summary>
+        public Dictionary<Guid, string> Dependents {
+            get { return _Dependents; }
+            set { _Dependents = value; }
+        }
+
         private string _PartNumber = "None";
         private string _Description = "None";
         private string _SystemType = "R5";
         private int _Quantity = 0;
         private double _Qty = 1;
+        private Dictionary<Guid, string> _Dependents = new Dictionary<Guid, string>();
     }
 }
