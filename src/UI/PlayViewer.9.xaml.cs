@@ -121,6 +121,42 @@ namespace PurchaseManager.UI
             ZoomToExtents3D();
         }
 
+        /// <summary>
+        /// Each click brings the camera a tenth nearer ("In") or takes it a tenth farther ("Out").
+        /// </summary>
+        private void ZoomBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if ((sender as FrameworkElement).Tag.ToString() == "In")
+                _quavivanViewport3D.CameraDistance *= 0.9;
+            else
+                _quavivanViewport3D.CameraDistance *= 1.1;
+
+            UpdateView3DTelemetry();
+        }
+
+        /// <summary>
+        /// A component picked in the viewport becomes the selected component, and the colour panel
+        /// shows its colours.
+        /// </summary>
+        private void QuavivanViewport3D_ComponentSelected(object sender, ModelVisual3D modelVisual3D)
+        {
+            if (modelVisual3D is Component3D)
+            {
+                SelectedComponent = modelVisual3D as Component3D;
+                FilterColorPanelByComponent(false, SelectedComponent);
+                SortActiveColorStack();
+            }
+        }
+
+        private void QuavivanViewport3D_ComponentDeselected(object sender, ModelVisual3D modelVisual3D)
+        {
+            if (SelectedComponent == modelVisual3D)
+            {
+                SelectedComponent = null;
+                FilterColorPanelByComponent(false, null);
+            }
+        }
+
         #endregion
 
         #region Colour
