@@ -11,16 +11,6 @@ namespace PurchaseManager.Utilities
     public partial class GALMELIN_Operations
     {
         /// <summary>
-        /// Doubles every closing bracket so the name stays inside the [ ] quoting of the INSERT
-        /// statements, for example "a]b" becomes "a]]b". A null name comes back as null, which
-        /// String.Format puts into the query as an empty table name.
-        /// </summary>
-        private static string EscapeTableName(string tableName)
-        {
-            return tableName == null ? null : tableName.Replace("]", "]]");
-        }
-
-        /// <summary>
         /// Create new Sql PurchasesDetail.PurchasesDetail By PurchaseID
         /// </summary>
         /// <param name="PurchaseID"></param>

@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using PurchaseManager.DataStructures;
 using SQLTables;
 using Renci.SshNet;
-using static Security;
+using static PurchaseManager.Utilities.Security;
 using MySql.Data.MySqlClient;
 using MimeKit;
 using MailKit.Net.Smtp;
@@ -38,6 +38,7 @@ namespace PurchaseManager.Utilities
         #endregion
         private static bool ShowConsoleMessages = false;
         private static Dictionary<string, List<Revisions>> _PurchaseRevisions = new Dictionary<string, List<Revisions>>();
+        internal static string ErrorMessage = string.Empty;
 
         #region Inventory Operations
         internal static Dictionary<string, List<PurchasingDashDetail>> GetAllPurchasingDashboardDetail(string tablename, string CompanyAbbrev)
@@ -630,6 +631,52 @@ namespace PurchaseManager.Utilities
         {
 
         }
+
+        public static string Salt { get => salt; set => salt = value; }
+
+        #region SQL Connection
+        private static Boolean OpenSQLConnection(SqlConnection connection)
+        {
+            try
+            {
+                if (connection.State != ConnectionState.Open) connection.Open();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                if (ShowConsoleMessages) Console.WriteLine(string.Format("OpenSQLConnection Error: {0}", ex.Message));
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Reads the current date and time from the SQL server, so every client stamps with the
+        /// same clock. Returns DateTime.MinValue when the server cannot be reached.
+        /// </summary>
+        public static DateTime GetSQLServerTime()
+        {
+            DateTime serverTime = DateTime.MinValue;
+            try
+            {
+                using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+                {
+                    if (OpenSQLConnection(cnn))
+                    {
+                        using (SqlCommand command = new SqlCommand("SELECT GETDATE()", cnn))
+                        {
+                            object result = command.ExecuteScalar();
+                            if (result != null && result != DBNull.Value) serverTime = (DateTime)result;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetSQLServerTime Error: {0}", ex.Message));
+            }
+            return serverTime;
+        }
+        #endregion
 
         #region FreightOperations
         private static int retryDelayMs = 500;

@@ -83,6 +83,64 @@ namespace PurchaseManager.Utilities
             }
 
         }
+
+        /// <summary>
+        /// Sets one field of the rows whose WhereField equals WhereValue. The names are bracketed
+        /// into the statement; both values are passed as parameters.
+        /// </summary>
+        public static bool UpdateTableField(string tableName, string fieldName, string fieldValue, string WhereField, string WhereValue)
+        {
+            try
+            {
+                using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+                {
+                    if (!OpenSQLConnection(cnn)) return false;
+
+                    string UpdateSQLString = string.Format("UPDATE [dbo].[{0}] SET [{1}] = @fieldValue WHERE [{2}] = @whereValue;", tableName, fieldName, WhereField);
+
+                    using (SqlCommand updateCommand = new SqlCommand(UpdateSQLString, cnn))
+                    {
+                        updateCommand.Parameters.AddWithValue("@fieldValue", fieldValue == null ? string.Empty : fieldValue.Trim());
+                        updateCommand.Parameters.AddWithValue("@whereValue", WhereValue ?? string.Empty);
+                        updateCommand.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("UpdateTableField Error:\n\n{0}", ex.Message));
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Reads the current date and time from the SQL server. Returns DateTime.MinValue when the
+        /// server cannot be reached.
+        /// </summary>
+        public static DateTime GetSQLServerTime()
+        {
+            DateTime serverTime = DateTime.MinValue;
+            try
+            {
+                using (SqlConnection cnn = new SqlConnection(_SQL_Connection_String))
+                {
+                    if (OpenSQLConnection(cnn))
+                    {
+                        using (SqlCommand command = new SqlCommand("SELECT GETDATE()", cnn))
+                        {
+                            object result = command.ExecuteScalar();
+                            if (result != null && result != DBNull.Value) serverTime = (DateTime)result;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetSQLServerTime Error: {0}", ex.Message));
+            }
+            return serverTime;
+        }
 #pragma warning restore CA1416 // Validate platform compatibility
         private static bool IsPricingUpdated(string tableName, DateTime currentLastModified)
         {

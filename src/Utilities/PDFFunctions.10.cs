@@ -313,7 +313,7 @@ namespace PurchaseManager.Utilities
                 // Shrinks the page box by 10 points top and bottom so the footer, aligned to the
                 // far edge, sits 10 points above the bottom.
                 FootMarkRect.Inflate(0, -10);
-                XFont font = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont font = new XFont("Verdana", 10, XFontStyleEx.Regular);
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;
                 format.LineAlignment = XLineAlignment.Far;
@@ -349,7 +349,7 @@ namespace PurchaseManager.Utilities
                 if (dt.ThumbnailByteArray != null && dt.ThumbnailByteArray.Count() > 0)
                 {
                     BitmapSource bitmapImage2 = GraphicsHelper.Imaging.LoadImage(dt.ThumbnailByteArray);
-                    XImage thumbNail = XImage.FromBitmapSource(bitmapImage2);
+                    XImage thumbNail = XImageFromBitmapSource(bitmapImage2);
 
                     XRect backWhiteXRect = new XRect(DX + 10, DY, ThumbNailWidth + 4, ThumbNailHeight + 11);
                     gfx.DrawRectangle(XBrushes.White, backWhiteXRect);

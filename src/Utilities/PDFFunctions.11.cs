@@ -59,7 +59,7 @@ namespace PurchaseManager.Utilities
                             ImagebitmapSource = bitmapImage;
                         }
 
-                        XImage xImage = ImagebitmapSource != null ? XImage.FromBitmapSource(ImagebitmapSource) : null;
+                        XImage xImage = ImagebitmapSource != null ? XImageFromBitmapSource(ImagebitmapSource) : null;
                         // Fixed thumbnail size in points; the image is stretched to it whatever
                         // its own aspect ratio.
                         double imageWidth = 90.2125895585424d;
@@ -494,7 +494,7 @@ namespace PurchaseManager.Utilities
                 PdfPage Pg1 = CreateLegacyPR_Pg1(Doc, partReq, freighttotal, surcharge);
                 List<PdfPage> DetailPgArray = CreateLegacyPRDetails(Doc, partReq);
 
-                XFont FooterFont10 = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont FooterFont10 = new XFont("Verdana", 10, XFontStyleEx.Regular);
                 XStringFormat Center = new XStringFormat();
                 Center.Alignment = XStringAlignment.Center;
                 Center.LineAlignment = XLineAlignment.Far;

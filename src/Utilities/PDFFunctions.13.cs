@@ -474,7 +474,7 @@ namespace PurchaseManager.Utilities
                         "DesignTabs",
                         _BodyFontBold10, new XSolidBrush(darkgrey), DesignTab_Name_Title_rect, XStringFormats.TopLeft);
 
-                    XFont titleboldcomment = new XFont("Arial", 12, XFontStyle.Bold);
+                    XFont titleboldcomment = new XFont("Arial", 12, XFontStyleEx.Bold);
                     XRect Part_Name_Title_rect = new XRect(nextnextwidth + totaltitlewidth, (0 + comment_title_y), 165, _BodyFont10.Size + 3);
                     graphics.DrawRectangle(_ContentBackColor, Part_Name_Title_rect);
                     tf.Alignment = XParagraphAlignment.Center;
@@ -484,7 +484,7 @@ namespace PurchaseManager.Utilities
 
                     if (FreightReq.FQNumber != string.Empty)
                     {
-                        XFont titlebold = new XFont("Arial", 12, XFontStyle.Bold);
+                        XFont titlebold = new XFont("Arial", 12, XFontStyleEx.Bold);
                         XRect freight_Name_Title_rect = new XRect(fourthwidth + totaltitlewidth, (0 + comment_title_y), 90, _BodyFont10.Size + 3);
                         graphics.DrawRectangle(_ContentBackColor, freight_Name_Title_rect);
                         tf.Alignment = XParagraphAlignment.Center;
@@ -570,7 +570,7 @@ namespace PurchaseManager.Utilities
 
                 double blankYOffset = requestLineOffset + 110;
 
-                XFont sizefont = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont sizefont = new XFont("Verdana", 10, XFontStyleEx.Regular);
 
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;

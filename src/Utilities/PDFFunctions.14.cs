@@ -386,7 +386,7 @@ namespace PurchaseManager.Utilities
                 // sits 10 pt above the bottom edge of the page.
                 box.Inflate(0, -10);
 
-                var footerFont = new XFont("Verdana", 10, XFontStyle.Regular);
+                var footerFont = new XFont("Verdana", 10, XFontStyleEx.Regular);
 
                 XStringFormat format = new XStringFormat
                 {
@@ -432,7 +432,7 @@ namespace PurchaseManager.Utilities
                 if (dt.ThumbnailByteArray != null && dt.ThumbnailByteArray.Count() > 0)
                 {
                     var imgSource = GraphicsHelper.Imaging.LoadImage(dt.ThumbnailByteArray);
-                    XImage img = XImage.FromBitmapSource(imgSource);
+                    XImage img = XImageFromBitmapSource(imgSource);
 
                     XRect rectImgBack = new XRect(DX + 10, DY, thumbnailWidth + 4, thumbnailHeight + 11);
 

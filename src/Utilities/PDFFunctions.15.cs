@@ -19,17 +19,17 @@ namespace PurchaseManager.Utilities
 
 
 
-        private static PdfSharp.Drawing.XFont _BodyFont10 = new PdfSharp.Drawing.XFont("Arial", 10, PdfSharp.Drawing.XFontStyle.Regular);
-        private static PdfSharp.Drawing.XFont _BodyFont9 = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyle.Regular);
-        private static PdfSharp.Drawing.XFont _BodyFont8 = new PdfSharp.Drawing.XFont("Arial", 8, PdfSharp.Drawing.XFontStyle.Regular);
-        private static PdfSharp.Drawing.XFont _BodyFont7 = new PdfSharp.Drawing.XFont("Arial", 7, PdfSharp.Drawing.XFontStyle.Regular);
-        private static PdfSharp.Drawing.XFont _BodyUniFont9 = new PdfSharp.Drawing.XFont("Consolas", 9, PdfSharp.Drawing.XFontStyle.Regular);
-        private static PdfSharp.Drawing.XFont _BodyFontItalic9 = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyle.Italic);
-        private static PdfSharp.Drawing.XFont _BodyFontItalic10 = new PdfSharp.Drawing.XFont("Arial", 10, PdfSharp.Drawing.XFontStyle.Italic);
-        private static PdfSharp.Drawing.XFont _BodyFontBold9 = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyle.Bold);
-        private static PdfSharp.Drawing.XFont _BodyFontBold10 = new PdfSharp.Drawing.XFont("Arial", 10, PdfSharp.Drawing.XFontStyle.Bold);
-        private static PdfSharp.Drawing.XFont _TitleFont18 = new PdfSharp.Drawing.XFont("Arial", 18, PdfSharp.Drawing.XFontStyle.Bold);
-        private static PdfSharp.Drawing.XFont _HeadingFont16 = new PdfSharp.Drawing.XFont("Arial", 16, PdfSharp.Drawing.XFontStyle.Bold);
+        private static PdfSharp.Drawing.XFont _BodyFont10 = new PdfSharp.Drawing.XFont("Arial", 10, PdfSharp.Drawing.XFontStyleEx.Regular);
+        private static PdfSharp.Drawing.XFont _BodyFont9 = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
+        private static PdfSharp.Drawing.XFont _BodyFont8 = new PdfSharp.Drawing.XFont("Arial", 8, PdfSharp.Drawing.XFontStyleEx.Regular);
+        private static PdfSharp.Drawing.XFont _BodyFont7 = new PdfSharp.Drawing.XFont("Arial", 7, PdfSharp.Drawing.XFontStyleEx.Regular);
+        private static PdfSharp.Drawing.XFont _BodyUniFont9 = new PdfSharp.Drawing.XFont("Consolas", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
+        private static PdfSharp.Drawing.XFont _BodyFontItalic9 = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Italic);
+        private static PdfSharp.Drawing.XFont _BodyFontItalic10 = new PdfSharp.Drawing.XFont("Arial", 10, PdfSharp.Drawing.XFontStyleEx.Italic);
+        private static PdfSharp.Drawing.XFont _BodyFontBold9 = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Bold);
+        private static PdfSharp.Drawing.XFont _BodyFontBold10 = new PdfSharp.Drawing.XFont("Arial", 10, PdfSharp.Drawing.XFontStyleEx.Bold);
+        private static PdfSharp.Drawing.XFont _TitleFont18 = new PdfSharp.Drawing.XFont("Arial", 18, PdfSharp.Drawing.XFontStyleEx.Bold);
+        private static PdfSharp.Drawing.XFont _HeadingFont16 = new PdfSharp.Drawing.XFont("Arial", 16, PdfSharp.Drawing.XFontStyleEx.Bold);
         private static PdfSharp.Drawing.XColor XLightGray = new PdfSharp.Drawing.XColor() { A = 160, R = 234, G = 234, B = 234 };
         private static PdfSharp.Drawing.XBrush _ContentBackColor = new PdfSharp.Drawing.XSolidBrush(XLightGray);
         private static PdfSharp.Drawing.XBrush _FieldBackColor = PdfSharp.Drawing.XBrushes.Transparent;
@@ -91,7 +91,7 @@ namespace PurchaseManager.Utilities
 
                         // When the thumbnail file is absent the white box is still drawn but left
                         // empty, keeping row heights consistent.
-                        PdfSharp.Drawing.XImage image = src != null ? PdfSharp.Drawing.XImage.FromBitmapSource(src) : null;
+                        PdfSharp.Drawing.XImage image = src != null ? XImageFromBitmapSource(src) : null;
 
                         Double w = 90.2125895585424;
                         Double h = 77.32507676056;

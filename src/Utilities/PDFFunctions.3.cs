@@ -528,7 +528,7 @@ namespace PurchaseManager.Utilities
 				// Pulls the footer rectangle 10 points in from the top and bottom edges, so the
 				// bottom-aligned text sits just above the page edge.
 				footerPageRect.Inflate(0, -10);
-				XFont font = new XFont("Verdana", 10, XFontStyle.Regular);
+				XFont font = new XFont("Verdana", 10, XFontStyleEx.Regular);
 				XStringFormat format = new XStringFormat
 				{
 					Alignment = XStringAlignment.Center,

@@ -45,7 +45,7 @@ namespace PurchaseManager.Utilities
                         img = img2;
                     }
 
-                    XImage Part_image = XImage.FromBitmapSource(img);
+                    XImage Part_image = XImageFromBitmapSource(img);
                     double width = 90.2125895585424;
                     double height = 77.32507676056;
                     // The frame is padded 4 points wider and 11 points taller than the image area
@@ -405,7 +405,7 @@ namespace PurchaseManager.Utilities
                         List<PdfPage> data_pages = CreateLegacyPurchaseDetails(document, purchase);
 
                         //Create a font
-                        XFont font = new XFont("Verdana", 10, XFontStyle.Regular);
+                        XFont font = new XFont("Verdana", 10, XFontStyleEx.Regular);
                         XStringFormat format = new XStringFormat();
                         format.Alignment = XStringAlignment.Center;
                         format.LineAlignment = XLineAlignment.Far;

@@ -1160,7 +1160,7 @@ namespace PurchaseManager.Utilities
                 // far line alignment, the text sits 10 pt above the bottom edge, centered
                 // horizontally.
                 footer.Inflate(0, -10);
-                XFont font = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont font = new XFont("Verdana", 10, XFontStyleEx.Regular);
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;
                 format.LineAlignment = XLineAlignment.Far;

@@ -373,7 +373,7 @@ namespace PurchaseManager.Utilities
                 // Shrinks the page box by 10 points top and bottom; with Far line alignment, the
                 // footer sits 10 points above the bottom edge.
                 PGbox.Inflate(0, -10);
-                XFont sectionFont = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont sectionFont = new XFont("Verdana", 10, XFontStyleEx.Regular);
 
                 var format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;
@@ -417,7 +417,7 @@ namespace PurchaseManager.Utilities
                 if (dt.ThumbnailByteArray != null && dt.ThumbnailByteArray.Count() > 0)
                 {
                     System.Windows.Media.Imaging.BitmapSource bitMap = GraphicsHelper.Imaging.LoadImage(dt.ThumbnailByteArray);
-                    XImage image = XImage.FromBitmapSource(bitMap);
+                    XImage image = XImageFromBitmapSource(bitMap);
                     // The white frame is 4 points wider and 11 points taller than the image, which
                     // is inset 6 points from the top. The image x is fixed at 12, which lines up
                     // with the frame only when DX is 0, as every call here passes.

@@ -63,7 +63,7 @@ namespace PurchaseManager.Utilities
 
                     // Any exception from loading or converting the image lands in the catch below,
                     // and then no part of this row is drawn.
-                    XImage dcImg = XImage.FromBitmapSource(img);
+                    XImage dcImg = XImageFromBitmapSource(img);
 
                     double imageWidth = 90.2125895585424;
                     double imageHeight = 77.32507676056;
@@ -384,7 +384,7 @@ namespace PurchaseManager.Utilities
                     kcdPagesList = CreateLegacyDCDetails(document, proposal);
 
                 // Set fonts
-                XFont font = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont font = new XFont("Verdana", 10, XFontStyleEx.Regular);
 
                 // Set string format
                 XStringFormat format = new XStringFormat();

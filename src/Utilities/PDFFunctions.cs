@@ -21,6 +21,20 @@ namespace PurchaseManager.Utilities
             get { return _Instance; }
         }
 
+        /// <summary>
+        /// PDFsharp 6 makes an XImage from a stream, so the bitmap is encoded to PNG in memory
+        /// first. The stream stays open for the XImage to read.
+        /// </summary>
+        private static PdfSharp.Drawing.XImage XImageFromBitmapSource(System.Windows.Media.Imaging.BitmapSource bitmapSource)
+        {
+            System.Windows.Media.Imaging.PngBitmapEncoder encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
+            encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmapSource));
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            encoder.Save(stream);
+            stream.Position = 0;
+            return PdfSharp.Drawing.XImage.FromStream(stream);
+        }
+
         #region Creating PDF Functions
 
         /// <summary>
