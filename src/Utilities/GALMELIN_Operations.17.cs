@@ -705,10 +705,10 @@ namespace PurchaseManager.Utilities
 
                     // The spoken result depends only on updated. It does not reflect whether the
                     // user declined an erase.
-                    Utilities.Speech.Say("Record updated.", 1);
+                    Speech.Say("Record updated.", 1);
                 }
                 else
-                    Utilities.Speech.Say("No changes recorded.", 1);
+                    Speech.Say("No changes recorded.", 1);
 
                 // Return good status
                 retVal = true;

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Mail;
 using System.Windows;
-using static PDTools.ClassLibrary.DataStructures.SQLOperations;
 
 namespace PurchaseManager.Utilities
 {
@@ -410,14 +409,14 @@ namespace PurchaseManager.Utilities
                     // The parts are reordered so the parameter text reads year/month/day. For
                     // example, "MM/DD/YYYY" becomes "YYYY/MM/DD".
                     fromd = $"{fyear}/{fmonth}/{fday}";
-                    fromDate = ConvertStringToDateTime(fromd);
+                    fromDate = StringHelper.Strings.ConvertStringToDateTime(fromd);
 
                     var splitToDate = dateRange[1].Split(new char[] { '/' }).ToList();
                     string tmonth = splitToDate[0].Trim();
                     string tday = splitToDate[1].Trim();
                     string tyear = splitToDate[2].Trim();
                     tod = $"{tyear}/{tmonth}/{tday}";
-                    toDate = ConvertStringToDateTime(tod);
+                    toDate = StringHelper.Strings.ConvertStringToDateTime(tod);
                 }
                 
 

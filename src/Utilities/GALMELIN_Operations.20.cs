@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using PurchaseManager.DataStructures;
 using SQLTables;
 using Renci.SshNet;
-using static PurchaseManager.Utilities.Security;
 using MySql.Data.MySqlClient;
 using MimeKit;
 using MailKit.Net.Smtp;
@@ -23,15 +22,15 @@ namespace PurchaseManager.Utilities
     public partial class GALMELIN_Operations
     {
         #region Private Funcionality vars
-        private static string sbase = Decrypt("5+qcdPvmF1I11eV2G8aFTLYpj63rVnD++ANvPMh+j4o=", "<decryption-key>");
+        private static string sbase = Security.Decrypt("5+qcdPvmF1I11eV2G8aFTLYpj63rVnD++ANvPMh+j4o=", "<decryption-key>");
         private static string[] sb1 = sbase.Split('!');
         private static string sb2 = "k" + sb1[0].Substring(1, sb1[0].Length - 1);
         private static string sb3 = "c" + sb1[1].Substring(1, sb1[1].Length - 1);
         private static string salt = sb3 + sb2;
-        private static string _SRVDC = Decrypt("/prsyqFH8NwKyHl40APBT2z2SPYW6bAIobP5VpQhc+4=", salt);
-        private static string _DBDC = Decrypt("Rmk1Mqj1YrbNGc6QuNsKIg==", salt);
-        private static string _UDC = Decrypt("/uA0bR2AthPWompk1RWmQA==", salt);
-        private static string _PDC = Decrypt("DYCJ2goQbAlci/h1/MHAw2vIICGFRSqD+LRR0vxrqfI=", salt);
+        private static string _SRVDC = Security.Decrypt("/prsyqFH8NwKyHl40APBT2z2SPYW6bAIobP5VpQhc+4=", salt);
+        private static string _DBDC = Security.Decrypt("Rmk1Mqj1YrbNGc6QuNsKIg==", salt);
+        private static string _UDC = Security.Decrypt("/uA0bR2AthPWompk1RWmQA==", salt);
+        private static string _PDC = Security.Decrypt("DYCJ2goQbAlci/h1/MHAw2vIICGFRSqD+LRR0vxrqfI=", salt);
         private static string _SQL_Connection_String = $"Server={_SRVDC}; Database={_DBDC}; UID={_UDC}; Pwd={_PDC};Encrypt=True; TrustServerCertificate=True; ConnectRetryCount=3; ConnectRetryInterval=5; Connection Timeout=15;";
         private static string _FQTableName = "PartRequests.FreightQuotes";
         private static SqlConnection sqlConnection = new SqlConnection(); // Initialize the SQL connection

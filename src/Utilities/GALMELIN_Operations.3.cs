@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using PurchaseManager.DataStructures;
-using static PurchaseManager.Utilities.G_Operations;
 
 namespace PurchaseManager.Utilities
 {

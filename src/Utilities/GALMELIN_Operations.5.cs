@@ -62,7 +62,7 @@ namespace PurchaseManager.Utilities
 
                         startOfDateString = string.Format("{0}/{1}/{2}", startDateYear, startDateMonth, startDateDay);
 
-                        startDate = ConvertStringToDateTime(startOfDateString);
+                        startDate = StringHelper.Strings.ConvertStringToDateTime(startOfDateString);
 
                         List<string> splitFinishDate = dateParams[1].Split('/').ToList();
 
@@ -72,7 +72,7 @@ namespace PurchaseManager.Utilities
 
                         endOfDateString = string.Format("{0}/{1}/{2}", finishDateYear, finishDateMonth, finishDateDay);
 
-                        endDate = ConvertStringToDateTime(endOfDateString);
+                        endDate = StringHelper.Strings.ConvertStringToDateTime(endOfDateString);
 
                         // The reordered strings, not the parsed DateTime values, are bound to
                         // @startDate and @endDate.

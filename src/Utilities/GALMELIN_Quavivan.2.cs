@@ -531,8 +531,8 @@ namespace PurchaseManager.Utilities
 						// The date argument is "from|to". A value with no '|' makes dates[1]
 						// throw, and the method then returns null.
 						string[] dates = date.Split('|');
-						FromDate = ConvertStringToDateTime(dates[0]);
-						ToDate = ConvertStringToDateTime(dates[1]);
+						FromDate = StringHelper.Strings.ConvertStringToDateTime(dates[0]);
+						ToDate = StringHelper.Strings.ConvertStringToDateTime(dates[1]);
 
 						// The end of the range is pushed to 23:59 so that quotes dated on the last
 						// day are included, e.g. "…|3/31/2020" keeps a quote dated 3/31/2020.
@@ -706,7 +706,7 @@ namespace PurchaseManager.Utilities
 							// The date filter runs on the normalized QuoteDate strings, so it
 							// depends on the month-first form built above. Any row whose date
 							// cannot be converted makes the query throw and the whole result null.
-							var items = dict.Where(lineitem => ConvertStringToDateTime(lineitem.Value.QuoteDate) >= FromDate && ConvertStringToDateTime(lineitem.Value.QuoteDate) <= ToDate).Select(lineitem => lineitem.Value);
+							var items = dict.Where(lineitem => StringHelper.Strings.ConvertStringToDateTime(lineitem.Value.QuoteDate) >= FromDate && StringHelper.Strings.ConvertStringToDateTime(lineitem.Value.QuoteDate) <= ToDate).Select(lineitem => lineitem.Value);
 
 							foreach (var item in items)
 							{

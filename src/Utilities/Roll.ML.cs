@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
-using PDUtilities;
 using SQLTables;
 using PlayDesignerData;
 using System.Windows;
