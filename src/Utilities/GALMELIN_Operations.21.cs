@@ -274,6 +274,103 @@ namespace PurchaseManager.Utilities
             return shippingData;
         }
 
+        /// <summary>
+        /// Reads the design tabs of one freight quote, each with the components stored for it in
+        /// the components table under the same key, structure number and structure name. The
+        /// columns are those UpdateFreightQuote writes. Null only after a failure.
+        /// </summary>
+        internal static List<DesignTabInformation> GetFreightQuotesDesignTabs(string tableName, string componentsTableName, string keyField, string Key)
+        {
+            List<DesignTabInformation> designTabs = new List<DesignTabInformation>();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        string commandString = string.Format("SELECT * FROM [{0}].[dbo].[{1}] WHERE [{2}] = @Key", _DBDC, EscapeTableName(tableName), keyField.Replace("]", "]]"));
+
+                        using (SqlCommand sqlcmd = new SqlCommand(commandString, sqlConnection))
+                        {
+                            sqlcmd.Parameters.AddWithValue("@Key", Key ?? string.Empty);
+
+                            using (SqlDataReader reader = sqlcmd.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        DesignTabInformation DTI = new DesignTabInformation();
+                                        DTI.StructureNumber = reader["StructureNum"].ToString().Trim();
+                                        DTI.StructureName = reader["StructureName"].ToString().Trim();
+                                        DTI.SystemType = reader["SystemType"].ToString().Trim();
+                                        DTI.MountingType = reader["InstallType"].ToString().Trim();
+                                        DTI.PostMaterial = reader["PostMaterial"].ToString().Trim();
+                                        DTI.UseZone = reader["UseZone"].ToString().Trim();
+                                        DTI.Qty = reader["Qty"].ToString().Trim();
+                                        DTI.CurrentPrice = reader["Price"].ToString().Trim();
+                                        DTI.LockState = reader["LockStatus"].ToString().Trim();
+                                        DTI.LockDate = reader["LockDate"].ToString().Trim();
+                                        string imageString = reader["ImageString"].ToString();
+                                        DTI.ByteArray = imageString != string.Empty ? Utilities.DecodeToBytes(imageString) : null;
+
+                                        designTabs.Add(DTI);
+                                    }
+                                }
+                            }
+                        }
+
+                        commandString = string.Format("SELECT * FROM [{0}].[dbo].[{1}] WHERE [{2}] = @Key", _DBDC, EscapeTableName(componentsTableName), keyField.Replace("]", "]]"));
+
+                        using (SqlCommand sqlcmd = new SqlCommand(commandString, sqlConnection))
+                        {
+                            sqlcmd.Parameters.AddWithValue("@Key", Key ?? string.Empty);
+
+                            using (SqlDataReader reader = sqlcmd.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        string structureNum = reader["StructureNum"].ToString().Trim();
+                                        string structureName = reader["StructureName"].ToString().Trim();
+                                        DesignTabInformation DTI = designTabs.Find(dt => dt.StructureNumber == structureNum && dt.StructureName == structureName);
+                                        if (DTI == null) continue;
+
+                                        Component2D comp = new Component2D();
+                                        comp.FileName = reader["Filename"].ToString().Trim();
+                                        comp.PartNumber = reader["PartNumber"].ToString().Trim();
+                                        comp.ComponentName = reader["ComponentName"].ToString().Trim();
+                                        comp.Family = reader["Family"].ToString().Trim();
+                                        comp.SystemType = reader["SystemType"].ToString().Trim();
+                                        comp.Qty = Convert.ToInt32(reader["Qty"].ToString().Trim());
+                                        comp.QtyOverride = Convert.ToInt32(reader["QtyOverride"].ToString().Trim());
+                                        comp.DesignHeight = Convert.ToInt32(reader["DesignHeight"].ToString().Trim());
+                                        PlayDesignerData.ActiveMountEnum activeMount;
+                                        if (Enum.TryParse(reader["ActiveMount"].ToString().Trim(), out activeMount))
+                                            comp.ActiveMount = activeMount;
+                                        comp.Revision = reader["Revision"].ToString().Trim();
+
+                                        DTI.DesignTabComponentList.Add(reader["ID"].ToString().Trim(), comp);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetFreightQuotesDesignTabs Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return designTabs;
+        }
+
         #endregion
 
         #region Promo Code Functions

@@ -1380,7 +1380,7 @@ if (filesize.Contains(" KB"))
             if (String.IsNullOrEmpty(destDir) || !Directory.Exists(destDir)) return false;
             try
             {
-                DirectorySecurity security = Directory.GetAccessControl(destDir);
+                DirectorySecurity security = new DirectoryInfo(destDir).GetAccessControl();
                 SecurityIdentifier users = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
                 SecurityIdentifier administrators = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
 
