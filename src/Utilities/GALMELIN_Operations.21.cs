@@ -2,6 +2,7 @@ using PurchaseManager.DataStructures;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Threading.Tasks;
 
 namespace PurchaseManager.Utilities
 {
@@ -461,6 +462,505 @@ namespace PurchaseManager.Utilities
             }
 
             return subItemsDictionary;
+        }
+
+        #endregion
+
+        #region Delete Functions
+
+        /// <summary>
+        /// Removes every row of the table whose whereField equals whereValue. The names are
+        /// bracketed into the statement and the value is passed as a parameter. Returns false
+        /// after an exception.
+        /// </summary>
+        private static bool DeleteRowsWhere(string tableName, string whereField, object whereValue, string caller)
+        {
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(_SQL_Connection_String))
+                {
+                    conn.Open();
+
+                    string query = string.Format("DELETE FROM [dbo].[{0}] WHERE [{1}] = @Value;", EscapeTableName(tableName), whereField.Replace("]", "]]"));
+
+                    using (SqlCommand command = new SqlCommand(query, conn))
+                    {
+                        command.Parameters.AddWithValue("@Value", whereValue ?? string.Empty);
+                        command.ExecuteNonQuery();
+                    }
+                }
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("{0} Error:\n\n{1}", caller, ex.Message));
+            }
+
+            return false;
+        }
+
+        internal static bool DeleteAddressBookEntry(string tableName, string ID)
+        {
+            return DeleteRowsWhere(tableName, "ID", ID, "DeleteAddressBookEntry");
+        }
+
+        internal static bool DeleteAllFileAttachmentsForPurchaseID(string tableName, string PurchaseID)
+        {
+            return DeleteRowsWhere(tableName, "PurchaseID", PurchaseID, "DeleteAllFileAttachmentsForPurchaseID");
+        }
+
+        internal static bool DeleteAwaitingParts(string PurchaseID, string tableName)
+        {
+            return DeleteRowsWhere(tableName, "PurchaseID", PurchaseID, "DeleteAwaitingParts");
+        }
+
+        internal static bool DeleteClaimsUser(string tableName, string ID)
+        {
+            return DeleteRowsWhere(tableName, "ID", ID, "DeleteClaimsUser");
+        }
+
+        internal static bool DeleteTimeData(string tableName, string ID)
+        {
+            return DeleteRowsWhere(tableName, "ID", ID, "DeleteTimeData");
+        }
+
+        internal static bool DeleteProposal(string ProposalNum, string tableName)
+        {
+            return DeleteRowsWhere(tableName, "ProposalNum", ProposalNum, "DeleteProposal");
+        }
+
+        /// <summary>
+        /// Removes the promo code row by its ID and its line items from the ".LineItems" table.
+        /// </summary>
+        internal static bool DeletePromoCode(string tableName, PromoCodeDataExt promo)
+        {
+            if (!DeleteRowsWhere(tableName, "ID", promo.ID, "DeletePromoCode"))
+                return false;
+
+            return DeletePromoCodeLineItems(tableName + ".LineItems", promo.PromoCode.Trim()) == string.Empty;
+        }
+
+        /// <summary>
+        /// Removes a freight quote: its child rows by FRNumber, then its row in FreightQuotes by
+        /// ID.
+        /// </summary>
+        internal static bool DeleteFreightQuote(FreightQuoteRecordExt fqr)
+        {
+            DeleteFreightQuotesData("FreightQuotesDetails", fqr.FRNumber);
+            DeleteFreightQuotesData("FreightQuotesShipData", fqr.FRNumber);
+            DeleteFreightQuotesData("FreightQuotesDesignTabs", fqr.FRNumber);
+            DeleteFreightQuotesData("FreightQuotesComponents", fqr.FRNumber);
+
+            return DeleteRowsWhere("FreightQuotes", "ID", fqr.ID, "DeleteFreightQuote");
+        }
+
+        /// <summary>
+        /// Removes the purchase's rows from each named table; an empty name is skipped.
+        /// </summary>
+        internal static bool DeleteRecordsforProductID(string PurchaseID, params string[] tableNames)
+        {
+            bool result = true;
+            foreach (string tableName in tableNames)
+            {
+                if (tableName == string.Empty) continue;
+
+                if (!DeleteRowsWhere(tableName, "PurchaseID", PurchaseID, "DeleteRecordsforProductID"))
+                    result = false;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Removes every row of each listed Type, as GALMELIN_Quavivan.DeleteListTypeFromTable does
+        /// for the Quavivan tables. An empty list returns false.
+        /// </summary>
+        internal static bool DeleteListTypeFromTable(List<SQLTables.ListType> itemsToDelete, string tableName, string User)
+        {
+            if (itemsToDelete.Count == 0) return false;
+
+            bool result = true;
+            foreach (SQLTables.ListType listType in itemsToDelete)
+            {
+                if (!DeleteRowsWhere(tableName, "Type", listType.Type, "DeleteListTypeFromTable"))
+                    result = false;
+            }
+            return result;
+        }
+
+        #endregion
+
+        #region Get Functions
+
+        /// <summary>
+        /// Returns the CC contacts stored for the purchase as (name, email) pairs. Null only after
+        /// an exception.
+        /// </summary>
+        internal static List<(string, string)> GetCCListForPurchase(string tableName, string PurchaseID)
+        {
+            List<(string, string)> ccList = new List<(string, string)>();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        string query = string.Format("SELECT * FROM [dbo].[{0}] WHERE [PurchaseID] = @PurchaseID", EscapeTableName(tableName));
+
+                        using (SqlCommand command = new SqlCommand(query, sqlConnection))
+                        {
+                            command.Parameters.AddWithValue("@PurchaseID", PurchaseID ?? string.Empty);
+
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        ccList.Add((reader["Name"].ToString().Trim(), reader["Email"].ToString().Trim()));
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetCCListForPurchase Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return ccList;
+        }
+
+        /// <summary>
+        /// Maps each part number to its color lookups keyed by prefix. An empty part number or
+        /// prefix leaves that filter off. Null only after an exception.
+        /// </summary>
+        internal static Dictionary<string, Dictionary<string, Comp3DLookup>> GetComponent3DLookup(string tableName, string PartNumber, string Prefix)
+        {
+            Dictionary<string, Dictionary<string, Comp3DLookup>> lookup = new Dictionary<string, Dictionary<string, Comp3DLookup>>();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        List<string> where = new List<string>();
+                        if (PartNumber != string.Empty) where.Add("[PartNumber] = @PartNumber");
+                        if (Prefix != string.Empty) where.Add("[Prefix] = @Prefix");
+
+                        string query = string.Format("SELECT * FROM [dbo].[{0}]", EscapeTableName(tableName));
+                        if (where.Count > 0) query += " WHERE " + string.Join(" AND ", where);
+
+                        using (SqlCommand command = new SqlCommand(query, sqlConnection))
+                        {
+                            command.Parameters.AddWithValue("@PartNumber", PartNumber ?? string.Empty);
+                            command.Parameters.AddWithValue("@Prefix", Prefix ?? string.Empty);
+
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        Comp3DLookup item = new Comp3DLookup
+                                        {
+                                            PartNumber = reader["PartNumber"].ToString().Trim(),
+                                            Prefix = reader["Prefix"].ToString().Trim(),
+                                            Value = reader["Value"].ToString().Trim()
+                                        };
+
+                                        if (!lookup.ContainsKey(item.PartNumber))
+                                            lookup.Add(item.PartNumber, new Dictionary<string, Comp3DLookup>());
+
+                                        if (!lookup[item.PartNumber].ContainsKey(item.Prefix))
+                                            lookup[item.PartNumber].Add(item.Prefix, item);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetComponent3DLookup Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return lookup;
+        }
+
+        /// <summary>
+        /// Returns each company name that has a freight quote, once. Null only after an
+        /// exception.
+        /// </summary>
+        internal static List<string> GetFQCompanies(string tableName)
+        {
+            List<string> companies = new List<string>();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        string query = string.Format("SELECT DISTINCT [CompanyName] FROM [dbo].[{0}]", EscapeTableName(tableName));
+
+                        using (SqlCommand command = new SqlCommand(query, sqlConnection))
+                        {
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        string company = reader["CompanyName"].ToString().Trim();
+                                        if (!companies.Contains(company))
+                                            companies.Add(company);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetFQCompanies Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return companies;
+        }
+
+        /// <summary>
+        /// Returns the purchases whose parts list holds the part number, keyed by PurchaseID.
+        /// Null only after an exception.
+        /// </summary>
+        internal static Dictionary<string, PurchasesExt> GetPurchasesByPartNumber(string tableName, string PartNumber)
+        {
+            Dictionary<string, PurchasesExt> purchases = new Dictionary<string, PurchasesExt>();
+            List<string> purchaseIDs = new List<string>();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        string query = "SELECT DISTINCT [PurchaseID] FROM [dbo].[PurchasesParts] WHERE [PartNumber] = @PartNumber";
+
+                        using (SqlCommand command = new SqlCommand(query, sqlConnection))
+                        {
+                            command.Parameters.AddWithValue("@PartNumber", PartNumber ?? string.Empty);
+
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        purchaseIDs.Add(reader["PurchaseID"].ToString().Trim());
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                foreach (string PurchaseID in purchaseIDs)
+                {
+                    PurchasesExt purchase = GetPurchases(tableName, PurchaseID, false);
+                    if (purchase != null && purchase.PurchaseID != null && purchase.PurchaseID != string.Empty && !purchases.ContainsKey(PurchaseID))
+                        purchases.Add(PurchaseID, purchase);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetPurchasesByPartNumber Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return purchases;
+        }
+
+        /// <summary>
+        /// Loads the purchasing parts keyed by part number, each with its sub-items. Inactive
+        /// parts are included only when showInactive is true. Null only after an exception.
+        /// </summary>
+        internal static Dictionary<string, PartsTableExt> GetPurchasingPartsFromDatabase(string tableName, bool showInactive = false)
+        {
+            Dictionary<string, List<PurchasesPartsDetailExt>> subItems = GetPurchasingPartsSubItemsFromDatabase("PurchasingPartsSubItems");
+            while (subItems == null)
+            {
+                Utilities.ThreadDelay();
+                subItems = GetPurchasingPartsSubItemsFromDatabase("PurchasingPartsSubItems");
+            }
+
+            Dictionary<string, PartsTableExt> partsDictionary = new Dictionary<string, PartsTableExt>();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        string sql1 = showInactive ? string.Format("SELECT * FROM [dbo].[{0}]", tableName) : string.Format("SELECT * FROM [dbo].[{0}] WHERE [Active]='1'", tableName);
+
+                        using (SqlCommand command = new SqlCommand(sql1, sqlConnection))
+                        {
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        PartsTableExt part = new PartsTableExt();
+                                        part.ID = reader["ID"].ToString().Trim();
+                                        part.PartNumber = reader["PartNumber"] != null ? reader["PartNumber"].ToString().Trim() : string.Empty;
+                                        part.Name = reader["Name"] != null ? reader["Name"].ToString().Trim() : string.Empty;
+                                        part.Description = reader["Description"] != null ? reader["Description"].ToString().Trim() : string.Empty;
+                                        part.Weight = reader["Weight"] != null ? Convert.ToDouble(reader["Weight"].ToString().Trim()) : 0;
+                                        part.Qty = reader["Qty"] != null ? Convert.ToDouble(reader["Qty"].ToString().Trim()) : 0;
+                                        part.Material = reader["Material"] != null ? reader["Material"].ToString().Trim() : string.Empty;
+                                        part.Category = reader["Category"] != null ? reader["Category"].ToString().Trim() : string.Empty;
+                                        part.Manufacturer = reader["Manufacturer"] != null ? reader["Manufacturer"].ToString().Trim() : string.Empty;
+                                        part.Selectable = reader["Selectable"] != null ? reader["Selectable"].ToString().Trim() : string.Empty;
+                                        part.Active = reader["Active"] != null ? reader["Active"].ToString().Trim() : string.Empty;
+
+                                        if (subItems.ContainsKey(part.PartNumber))
+                                            part.SubItemsExt = subItems[part.PartNumber];
+
+                                        if (!partsDictionary.ContainsKey(part.PartNumber))
+                                            partsDictionary.Add(part.PartNumber, part);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetPurchasingPartsFromDatabase Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return partsDictionary;
+        }
+
+        #endregion
+
+        #region Claims Users
+
+        /// <summary>
+        /// Loads the claims users keyed by user name. Null only after an exception.
+        /// </summary>
+        internal static Dictionary<string, ClaimsUser> GetPurchasesClaimsUsers(string tableName)
+        {
+            Dictionary<string, ClaimsUser> users = new Dictionary<string, ClaimsUser>();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        string query = string.Format("SELECT * FROM [dbo].[{0}]", EscapeTableName(tableName));
+
+                        using (SqlCommand command = new SqlCommand(query, sqlConnection))
+                        {
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        ClaimsUser user = new ClaimsUser
+                                        {
+                                            ID = Convert.ToInt32(reader["ID"].ToString().Trim()),
+                                            User_Name = reader["User_Name"].ToString().Trim(),
+                                            Warranty = reader["Warranty"].ToString().Trim() == "1",
+                                            Goodwill = reader["Goodwill"].ToString().Trim() == "1",
+                                            Admin = reader["Admin"].ToString().Trim() == "1",
+                                            Active = reader["Active"].ToString().Trim() == "1"
+                                        };
+
+                                        if (!users.ContainsKey(user.User_Name))
+                                            users.Add(user.User_Name, user);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetPurchasesClaimsUsers Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return users;
+        }
+
+        /// <summary>
+        /// Writes the columns CreateClaimUser writes, by the user's ID.
+        /// </summary>
+        internal static bool UpdateClaimUser(string tableName, ClaimsUser user)
+        {
+            string key = user.ID.ToString();
+            bool result = UpdateTableField(tableName, "User_Name", user.User_Name, "ID", key);
+            result &= UpdateTableField(tableName, "Warranty", user.Warranty ? "1" : "0", "ID", key);
+            result &= UpdateTableField(tableName, "Goodwill", user.Goodwill ? "1" : "0", "ID", key);
+            result &= UpdateTableField(tableName, "Admin", user.Admin ? "1" : "0", "ID", key);
+            result &= UpdateTableField(tableName, "Active", user.Active ? "1" : "0", "ID", key);
+            return result;
+        }
+
+        #endregion
+
+        #region FreightOperations
+
+        /// <summary>
+        /// Runs the fetch until it returns a result, waiting delayMs after each empty result or
+        /// exception.
+        /// </summary>
+        internal static async Task<T> FetchUntilSuccessfulAsync<T>(Func<Task<T>> fetchFunc, string dataType, int delayMs)
+        {
+            while (true)
+            {
+                try
+                {
+                    T result = await fetchFunc();
+                    if (result != null)
+                        return result;
+
+                    if (ShowConsoleMessages) Console.WriteLine(string.Format("FetchUntilSuccessfulAsync: no {0} yet", dataType));
+                    await Task.Delay(delayMs);
+                }
+                catch (Exception)
+                {
+                    await Task.Delay(delayMs);
+                }
+            }
         }
 
         #endregion
