@@ -128,36 +128,6 @@ namespace PurchaseManager.Utilities
         }
 
         /// <summary>
-        /// Removes the child rows of one freight quote from the given table by their [Key]
-        /// (the FRNumber).
-        /// </summary>
-        private static bool DeleteFreightQuotesData(string tableName, string FRNumber)
-        {
-            try
-            {
-                using (SqlConnection conn = new SqlConnection(_SQL_Connection_String))
-                {
-                    conn.Open();
-
-                    string query = string.Format("DELETE FROM [dbo].[{0}] WHERE [Key] = @Key", EscapeTableName(tableName));
-
-                    using (SqlCommand command = new SqlCommand(query, conn))
-                    {
-                        command.Parameters.AddWithValue("@Key", FRNumber == null ? string.Empty : FRNumber.Trim());
-                        command.ExecuteNonQuery();
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(string.Format("DeleteFreightQuotesData Error:\n\n{0}", ex.Message));
-                return false;
-            }
-
-            return true;
-        }
-
-        /// <summary>
         /// Returns one PurchasesPartsExt per line item stored for the freight quote, in reader
         /// order. Price maps to MSRP and AdjPrice to TotalCost. Null only after a failure.
         /// </summary>
@@ -547,10 +517,10 @@ namespace PurchaseManager.Utilities
         /// </summary>
         internal static bool DeleteFreightQuote(FreightQuoteRecordExt fqr)
         {
-            DeleteFreightQuotesData("FreightQuotesDetails", fqr.FRNumber);
-            DeleteFreightQuotesData("FreightQuotesShipData", fqr.FRNumber);
-            DeleteFreightQuotesData("FreightQuotesDesignTabs", fqr.FRNumber);
-            DeleteFreightQuotesData("FreightQuotesComponents", fqr.FRNumber);
+            SQLTables.SQLTable_Operations.DeleteFreightQuotesData("FreightQuotesDetails", fqr.FRNumber);
+            SQLTables.SQLTable_Operations.DeleteFreightQuotesData("FreightQuotesShipData", fqr.FRNumber);
+            SQLTables.SQLTable_Operations.DeleteFreightQuotesData("FreightQuotesDesignTabs", fqr.FRNumber);
+            SQLTables.SQLTable_Operations.DeleteFreightQuotesData("FreightQuotesComponents", fqr.FRNumber);
 
             return DeleteRowsWhere("FreightQuotes", "ID", fqr.ID, "DeleteFreightQuote");
         }
