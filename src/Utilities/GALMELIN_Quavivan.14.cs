@@ -532,7 +532,7 @@ namespace PurchaseManager.Utilities
         /// <summary>
         /// Writes the link fields of the rows stored for the part number.
         /// </summary>
-        internal static bool UpdateSpecLinkByPartNumber(string tableName, SpecLookupData speclink)
+        internal static bool UpdateSpecLinkByPartNumber(string tableName, PlayDesignerData.SpecLookupData speclink)
         {
             try
             {

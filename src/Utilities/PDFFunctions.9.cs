@@ -24,7 +24,7 @@ namespace PurchaseManager.Utilities
             string cName = _MainWindow.UserInformation.Company_Name;
             // The server clock, not the local one, supplies the fallback date when the record has
             // none.
-            DateTime serverTime = PurchaseManager.GALMELIN_Operations.GetSQLServerTime();
+            DateTime serverTime = GALMELIN_Operations.GetSQLServerTime();
             // Added outside the try block, so a drawing failure still leaves this page in the
             // document and returns it.
             PdfSharp.Pdf.PdfPage page = document.AddPage();
