@@ -45,7 +45,7 @@ namespace PurchaseManager.UI.Tools
             // button for the "^"/"#" case in PopulatePurchaseDetails.
             _Dev = ( _MainWindow.UserInformation.User_Name == PDU.Instance.DevUser );
 
-            _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsForTool("PurchasesDetail", false, false, false);
+            _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsFromDatabase("PurchasesDetail", false, false, false);
 
             // A null result means the load did not succeed, so it waits and tries again. There is
             // no retry limit, so the window does not open until a load returns data.
@@ -53,7 +53,7 @@ namespace PurchaseManager.UI.Tools
             {
                 Utilities.Utilities.ThreadDelay();
 
-                _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsForTool("PurchasesDetail", false, false, false);
+                _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsFromDatabase("PurchasesDetail", false, false, false);
             }
 
             // The full set is shown until a filter narrows it.
@@ -266,7 +266,7 @@ namespace PurchaseManager.UI.Tools
                                 GALMELIN_Operations.UpdateTableField("PurchasesDetail", "Components", pde.ComponentsListString, "ID", pde.ID);
                             }
 
-                            _PurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsForTool("PurchasesDetail", false, false, false);
+                            _PurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsFromDatabase("PurchasesDetail", false, false, false);
 
                             // Waits and retries until the reload returns data, as the constructor
                             // does.
@@ -274,7 +274,7 @@ namespace PurchaseManager.UI.Tools
                             {
                                 Utilities.Utilities.ThreadDelay();
 
-                                _PurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsForTool("PurchasesDetail", false, false, false);
+                                _PurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsFromDatabase("PurchasesDetail", false, false, false);
                             }
 
                             PopulatePurchaseDetails(1);
@@ -459,13 +459,13 @@ namespace PurchaseManager.UI.Tools
         /// </summary>
         private void RefreshDataBtn_Click(object sender, RoutedEventArgs e)
         {
-            _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsForTool("PurchasesDetail", false, false, false);
+            _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsFromDatabase("PurchasesDetail", false, false, false);
 
             while (_AllPurchaseDetails == null)
             {
                 Utilities.Utilities.ThreadDelay();
 
-                _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsForTool("PurchasesDetail", false, false, false);
+                _AllPurchaseDetails = GALMELIN_Operations.GetAllPurchasesDetailsFromDatabase("PurchasesDetail", false, false, false);
             }
 
             _PurchaseDetails = _AllPurchaseDetails;
