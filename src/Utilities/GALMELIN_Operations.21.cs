@@ -934,5 +934,196 @@ namespace PurchaseManager.Utilities
         }
 
         #endregion
+
+        #region Purchases Functions
+
+        /// <summary>
+        /// Create new Purchases.PurchasesDelivery by PurchaseID, with the columns
+        /// GetDeliveryDataByPurchaseID reads. The MK delivery columns are written only when
+        /// includeMKDelivery is true.
+        /// </summary>
+        /// <returns>
+        /// String.Empty = Success
+        /// Not null or empty = Error
+        /// </returns>
+        public static string CreatePurchasesDeliveryRow(PurchasesDeliveryExt DeliveryData, string tableName, bool includeMKDelivery)
+        {
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(_SQL_Connection_String))
+                {
+                    conn.Open();
+
+                    string query = string.Empty;
+
+                    if (tableName == String.Empty)
+                        tableName = "PurchasesDelivery";
+
+                    if (includeMKDelivery)
+                        query = String.Format("INSERT INTO [dbo].[{0}] ([PurchaseID], [Date], [DeliveryName], [DeliveryAddress1], [DeliveryAddress2], [DeliveryCity], [DeliveryState], [DeliveryZip], [DeliveryCountry], [DeliveryContactName], [DeliveryContactPhone], [DeliveryNotes], [MKDeliveryName], [MKDeliveryAddress1], [MKDeliveryAddress2], [MKDeliveryCity], [MKDeliveryState], [MKDeliveryZip], [MKDeliveryCountry], [MKDeliveryContactName], [MKDeliveryContactPhone]) VALUES (@PurchaseID, @Date, @DeliveryName, @DeliveryAddress1, @DeliveryAddress2, @DeliveryCity, @DeliveryState, @DeliveryZip, @DeliveryCountry, @DeliveryContactName, @DeliveryContactPhone, @DeliveryNotes, @MKDeliveryName, @MKDeliveryAddress1, @MKDeliveryAddress2, @MKDeliveryCity, @MKDeliveryState, @MKDeliveryZip, @MKDeliveryCountry, @MKDeliveryContactName, @MKDeliveryContactPhone)", EscapeTableName(tableName));
+                    else
+                        query = String.Format("INSERT INTO [dbo].[{0}] ([PurchaseID], [Date], [DeliveryName], [DeliveryAddress1], [DeliveryAddress2], [DeliveryCity], [DeliveryState], [DeliveryZip], [DeliveryCountry], [DeliveryContactName], [DeliveryContactPhone], [DeliveryNotes]) VALUES (@PurchaseID, @Date, @DeliveryName, @DeliveryAddress1, @DeliveryAddress2, @DeliveryCity, @DeliveryState, @DeliveryZip, @DeliveryCountry, @DeliveryContactName, @DeliveryContactPhone, @DeliveryNotes)", EscapeTableName(tableName));
+
+                    using (SqlCommand command = new SqlCommand(query, conn))
+                    {
+                        command.Parameters.AddWithValue("@PurchaseID", DeliveryData.PurchaseID);
+                        command.Parameters.AddWithValue("@Date", DeliveryData.Date);
+                        command.Parameters.AddWithValue("@DeliveryName", DeliveryData.DeliveryName);
+                        command.Parameters.AddWithValue("@DeliveryAddress1", DeliveryData.DeliveryAddress1);
+                        command.Parameters.AddWithValue("@DeliveryAddress2", DeliveryData.DeliveryAddress2);
+                        command.Parameters.AddWithValue("@DeliveryCity", DeliveryData.DeliveryCity);
+                        command.Parameters.AddWithValue("@DeliveryState", DeliveryData.DeliveryState);
+                        command.Parameters.AddWithValue("@DeliveryZip", DeliveryData.DeliveryZip);
+                        command.Parameters.AddWithValue("@DeliveryCountry", DeliveryData.DeliveryCountry);
+                        command.Parameters.AddWithValue("@DeliveryContactName", DeliveryData.DeliveryContactName);
+                        command.Parameters.AddWithValue("@DeliveryContactPhone", DeliveryData.DeliveryContactPhone);
+                        command.Parameters.AddWithValue("@DeliveryNotes", DeliveryData.DeliveryNotes);
+
+                        if (includeMKDelivery)
+                        {
+                            command.Parameters.AddWithValue("@MKDeliveryName", DeliveryData.MKDeliveryName);
+                            command.Parameters.AddWithValue("@MKDeliveryAddress1", DeliveryData.MKDeliveryAddress1);
+                            command.Parameters.AddWithValue("@MKDeliveryAddress2", DeliveryData.MKDeliveryAddress2);
+                            command.Parameters.AddWithValue("@MKDeliveryCity", DeliveryData.MKDeliveryCity);
+                            command.Parameters.AddWithValue("@MKDeliveryState", DeliveryData.MKDeliveryState);
+                            command.Parameters.AddWithValue("@MKDeliveryZip", DeliveryData.MKDeliveryZip);
+                            command.Parameters.AddWithValue("@MKDeliveryCountry", DeliveryData.MKDeliveryCountry);
+                            command.Parameters.AddWithValue("@MKDeliveryContactName", DeliveryData.MKDeliveryContactName);
+                            command.Parameters.AddWithValue("@MKDeliveryContactPhone", DeliveryData.MKDeliveryContactPhone);
+                        }
+
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                return String.Format("CreatePurchasesDeliveryRow Error:\n\n{0}", e.Message);
+            }
+
+            return String.Empty;
+        }
+
+        /// <summary>
+        /// Reads the Purchase Manager options from the row with ID 1. Null only after an
+        /// exception.
+        /// </summary>
+        internal static PurchaseManagerOptions GetPurchaseManagerOptions(string tableName)
+        {
+            PurchaseManagerOptions options = new PurchaseManagerOptions();
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    using (sqlConnection)
+                    {
+                        string query = string.Format("SELECT * FROM [dbo].[{0}] WHERE [ID] = @ID", EscapeTableName(tableName));
+
+                        using (SqlCommand command = new SqlCommand(query, sqlConnection))
+                        {
+                            command.Parameters.AddWithValue("@ID", "1");
+
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null && reader.Read())
+                                {
+                                    options.BOMFilename = reader["BOMFilename"].ToString().Trim();
+                                    options.Start_Date = reader["Start_Date"].ToString().Trim();
+                                    options.Start_Time = reader["Start_Time"].ToString().Trim();
+                                    options.End_Date = reader["End_Date"].ToString().Trim();
+                                    options.End_Time = reader["End_Time"].ToString().Trim();
+                                    options.AffectedUsers = reader["AffectedUsers"].ToString().Trim();
+                                    options.UserWhiteList = reader["UserWhiteList"].ToString().Trim();
+                                    options.UserBlackList = reader["UserBlackList"].ToString().Trim();
+                                    options.GraphicsMsgLine1 = reader["GraphicsMsgLine1"].ToString().Trim();
+                                    options.GraphicsMsgLine2 = reader["GraphicsMsgLine2"].ToString().Trim();
+                                    options.ShowGraphicsMsg = reader["ShowGraphicsMsg"].ToString().Trim() == "1";
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("GetPurchaseManagerOptions Error:\n\n{0}", ex.Message));
+                return null;
+            }
+
+            return options;
+        }
+
+        #endregion
+
+        #region Freight Quote Functions
+
+        /// <summary>
+        /// Checks a freight quote number before it is applied to a purchase: "Invalid" when no
+        /// quote of that number belongs to the company, "Applied" when it was applied already,
+        /// "Expired" when an Active quote is more than 30 days old by the server clock, "Valid"
+        /// for an Active quote. Any other status is "Invalid".
+        /// </summary>
+        internal static string ValidateFQNumber(string tableName, string FQNumber, string CompanyAbbrev)
+        {
+            string result = "Invalid";
+
+            try
+            {
+                sqlConnection = new SqlConnection(_SQL_Connection_String);
+
+                if (OpenSQLConnection(sqlConnection))
+                {
+                    string status = string.Empty;
+                    string date = string.Empty;
+                    bool found = false;
+
+                    using (sqlConnection)
+                    {
+                        string query = string.Format("SELECT * FROM [dbo].[{0}] WHERE [FQNumber] = @FQNumber AND [CompanyAbbrev] = @CompanyAbbrev", EscapeTableName(tableName));
+
+                        using (SqlCommand command = new SqlCommand(query, sqlConnection))
+                        {
+                            command.Parameters.AddWithValue("@FQNumber", FQNumber == null ? string.Empty : FQNumber.Trim());
+                            command.Parameters.AddWithValue("@CompanyAbbrev", CompanyAbbrev == null ? string.Empty : CompanyAbbrev.Trim());
+
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader != null && reader.Read())
+                                {
+                                    found = true;
+                                    status = reader["FQStatus"].ToString().Trim().ToUpper();
+                                    date = reader["Date"].ToString().Trim();
+                                }
+                            }
+                        }
+                    }
+
+                    if (found)
+                    {
+                        if (status == "APPLIED")
+                            result = "Applied";
+                        else if (status == "ACTIVE")
+                        {
+                            DateTime fqDate;
+                            if (DateTime.TryParse(date, out fqDate) && fqDate.AddDays(30) < GetSQLServerTime())
+                                result = "Expired";
+                            else
+                                result = "Valid";
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("ValidateFQNumber Error:\n\n{0}", ex.Message));
+            }
+
+            return result;
+        }
+
+        #endregion
     }
 }
