@@ -1125,5 +1125,84 @@ namespace PurchaseManager.Utilities
         }
 
         #endregion
+
+        #region Part Request Functions
+
+        /// <summary>
+        /// Writes the header row of a part request into the table, with the columns GetPartRequests
+        /// reads, under the given PRNumber. A non-empty status replaces the record's own. The child
+        /// rows stay in the shared child tables, keyed by the PRNumber.
+        /// </summary>
+        internal static bool CreatePartRequestRecord(string PRNumber, string tableName, string status, DataStructures.PartRequestRecordExt prr)
+        {
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(_SQL_Connection_String))
+                {
+                    conn.Open();
+
+                    string query = string.Format("INSERT INTO [dbo].[{0}] ([PRNumber], [PQNumber], [Status], [ProjectName], [Date], [CompanyName], [CompanyAbbrev], [CompanyAccountNum], [ContactID], [StateTerritory], [ExistingPG], [YearOrdered], [SystemType], [ReqReason], [SalesResponsibleFirstName], [SalesResponsibleLastName], [Notes]) " +
+                        "VALUES (@PRNumber, @PQNumber, @Status, @ProjectName, @Date, @CompanyName, @CompanyAbbrev, @CompanyAccountNum, @ContactID, @StateTerritory, @ExistingPG, @YearOrdered, @SystemType, @ReqReason, @SalesResponsibleFirstName, @SalesResponsibleLastName, @Notes)", EscapeTableName(tableName));
+
+                    using (SqlCommand cmd = new SqlCommand(query, conn))
+                    {
+                        cmd.Parameters.AddWithValue("@PRNumber", PRNumber.Trim());
+                        cmd.Parameters.AddWithValue("@PQNumber", prr.PQNumber.Trim());
+                        cmd.Parameters.AddWithValue("@Status", status != string.Empty ? status : prr.Status.Trim());
+                        cmd.Parameters.AddWithValue("@ProjectName", prr.ProjectName.ToUpper().Trim());
+                        cmd.Parameters.AddWithValue("@Date", prr.Date.Trim());
+                        cmd.Parameters.AddWithValue("@CompanyName", prr.CompanyName.Trim());
+                        cmd.Parameters.AddWithValue("@CompanyAbbrev", prr.CompanyAbbrev.Trim());
+                        cmd.Parameters.AddWithValue("@CompanyAccountNum", prr.CompanyAccountNum.Trim());
+                        cmd.Parameters.AddWithValue("@ContactID", prr.ContactID.Trim());
+                        cmd.Parameters.AddWithValue("@StateTerritory", prr.StateTerritory.Trim());
+                        cmd.Parameters.AddWithValue("@ExistingPG", prr.ExistingPG ? "1" : "0");
+                        cmd.Parameters.AddWithValue("@YearOrdered", prr.YearOrdered.Trim());
+                        cmd.Parameters.AddWithValue("@SystemType", prr.SystemType.Trim());
+                        cmd.Parameters.AddWithValue("@ReqReason", prr.ReqReason.Trim());
+                        cmd.Parameters.AddWithValue("@SalesResponsibleFirstName", prr.SalesResponsibleFirstName.Trim());
+                        cmd.Parameters.AddWithValue("@SalesResponsibleLastName", prr.SalesResponsibleLastName.Trim());
+                        cmd.Parameters.AddWithValue("@Notes", prr.Notes);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("CreatePartRequestRecord Error:\n\n{0}", ex.Message));
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Removes the header row of a part request from the table by its ID. With deleteData,
+        /// its child rows go too (details, files, ship data, site data), and the freight quote
+        /// row filed under its PRNumber and, when given, under ReferenceFQ.
+        /// </summary>
+        internal static bool DeletePartsRequest(string tableName, bool deleteData, string ReferenceFQ, DataStructures.PartRequestRecordExt prr)
+        {
+            if (!DeleteRowsWhere(tableName, "ID", prr.ID, "DeletePartsRequest"))
+                return false;
+
+            if (deleteData)
+            {
+                string key = prr.PRNumber.Trim();
+                DeletePartRequestData("PartRequestDetails", key);
+                DeletePartRequestData("PartRequestFiles", key);
+                DeletePartRequestData("PartRequestShipData", key);
+                DeletePartRequestData("PartRequestSiteData", key);
+                DeletePartFQRecord(key);
+
+                if (ReferenceFQ != string.Empty)
+                    DeleteRowsWhere(_FQTableName, "FQNumber", ReferenceFQ, "DeletePartsRequest");
+            }
+
+            return true;
+        }
+
+        #endregion
     }
 }
