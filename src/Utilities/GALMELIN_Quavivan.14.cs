@@ -1036,6 +1036,88 @@ namespace PurchaseManager.Utilities
 
         #endregion
 
+        #region Application Data
+
+        /// <summary>
+        /// Writes the application data back to the rows GetPlayDesignerApplicationData reads them
+        /// from, each row chosen by its User column: Rep, Internal, IT, Launcher, Points and the
+        /// path rows (their value in Description). The Points multipliers keep the two-character
+        /// prefixes the stored text has before each number.
+        /// </summary>
+        internal static bool UpdatePlayDesignerAppData(VersionType PLApp, string tableName)
+        {
+            try
+            {
+                UpdateTableField(tableName, "Application_Version", PLApp.Rep_Application_Version, "User", "Rep");
+                UpdateTableField(tableName, "Alpha", PLApp.Application_Alpha, "User", "Rep");
+                UpdateTableField(tableName, "Application_Updated", PLApp.Application_Updated, "User", "Rep");
+                UpdateTableField(tableName, "Application_Filename", PLApp.Rep_Application_Filename, "User", "Rep");
+                UpdateTableField(tableName, "Application_Update_Size", PLApp.Rep_Application_FileSize, "User", "Rep");
+                UpdateTableField(tableName, "ComponentData", PLApp.ComponentDataVersion, "User", "Rep");
+                UpdateTableField(tableName, "FreightData", PLApp.FreightDataVersion, "User", "Rep");
+                UpdateTableField(tableName, "FillerData", PLApp.FillerDataVersion, "User", "Rep");
+                UpdateTableField(tableName, "ColorData", PLApp.ColorDataVersion, "User", "Rep");
+                UpdateTableField(tableName, "MateTypeRules", PLApp.MateTypeRulesVersion, "User", "Rep");
+                UpdateTableField(tableName, "ReplacementLog", PLApp.ReplacementLogVersion, "User", "Rep");
+                UpdateTableField(tableName, "RevisionNotes", PLApp.RevisionNotesVersion, "User", "Rep");
+                UpdateTableField(tableName, "AXData", PLApp.AXDataVersion, "User", "Rep");
+
+                UpdateTableField(tableName, "Application_Version", PLApp.Internal_Application_Version, "User", "Internal");
+                UpdateTableField(tableName, "Alpha", PLApp.Internal_Alpha, "User", "Internal");
+                UpdateTableField(tableName, "Application_Updated", PLApp.Internal_Application_Date, "User", "Internal");
+                UpdateTableField(tableName, "Application_Filename", PLApp.Internal_Application_Filename, "User", "Internal");
+                UpdateTableField(tableName, "Application_Update_Size", PLApp.Internal_Application_FileSize, "User", "Internal");
+                UpdateTableField(tableName, "ComponentData", PLApp.ComponentDataInternalVersion, "User", "Internal");
+                UpdateTableField(tableName, "FreightData", PLApp.FreightDataInternalVersion, "User", "Internal");
+                UpdateTableField(tableName, "FillerData", PLApp.FillerDataInternalVersion, "User", "Internal");
+                UpdateTableField(tableName, "ColorData", PLApp.ColorDataInternalVersion, "User", "Internal");
+                UpdateTableField(tableName, "MateTypeRules", PLApp.MateTypeRulesInternalVersion, "User", "Internal");
+                UpdateTableField(tableName, "ReplacementLog", PLApp.ReplacementLogInternalVersion, "User", "Internal");
+                UpdateTableField(tableName, "CustomData", PLApp.CustomDataInternalVersion, "User", "Internal");
+                UpdateTableField(tableName, "RotoData", PLApp.RotoDataInternalVersion, "User", "Internal");
+
+                UpdateTableField(tableName, "Application_Version", PLApp.IT_Application_Version, "User", "IT");
+                UpdateTableField(tableName, "Alpha", PLApp.IT_Alpha, "User", "IT");
+                UpdateTableField(tableName, "Application_Updated", PLApp.IT_Application_Date, "User", "IT");
+                UpdateTableField(tableName, "Application_Filename", PLApp.IT_Application_Filename, "User", "IT");
+                UpdateTableField(tableName, "Application_Update_Size", PLApp.IT_Application_FileSize, "User", "IT");
+                UpdateTableField(tableName, "ComponentData", PLApp.ComponentDataITVersion, "User", "IT");
+                UpdateTableField(tableName, "FreightData", PLApp.FreightDataITVersion, "User", "IT");
+                UpdateTableField(tableName, "FillerData", PLApp.FillerDataITVersion, "User", "IT");
+                UpdateTableField(tableName, "ColorData", PLApp.ColorDataITVersion, "User", "IT");
+                UpdateTableField(tableName, "MateTypeRules", PLApp.MateTypeRulesITVersion, "User", "IT");
+                UpdateTableField(tableName, "ReplacementLog", PLApp.ReplacementLogITVersion, "User", "IT");
+                UpdateTableField(tableName, "CustomData", PLApp.CustomDataITVersion, "User", "IT");
+                UpdateTableField(tableName, "RotoData", PLApp.RotoDataITVersion, "User", "IT");
+
+                UpdateTableField(tableName, "Description", PLApp.Internal_XML_Path, "User", "XML_Path_Internal");
+                UpdateTableField(tableName, "Description", PLApp.IT_XML_Path, "User", "XML_Path_IT");
+                UpdateTableField(tableName, "Description", PLApp.Update_Path_Internal, "User", "Update_Path_Internal");
+                UpdateTableField(tableName, "Description", PLApp.Update_Path_IT, "User", "Update_Path_IT");
+
+                UpdateTableField(tableName, "Application_Version", PLApp.Launcher_Version, "User", "Launcher");
+                UpdateTableField(tableName, "Application_Updated", PLApp.Launcher_Date, "User", "Launcher");
+                UpdateTableField(tableName, "Application_Filename", PLApp.Launcher_Filename, "User", "Launcher");
+                UpdateTableField(tableName, "Application_Update_Size", PLApp.Launcher_FileSize, "User", "Launcher");
+
+                UpdateTableField(tableName, "Application_Version", PLApp.Points, "User", "Points");
+                string[] multipliers = GetTableFieldValue(tableName, "Application_Updated", "User", "Points").Split('-');
+                string multiplierText = string.Format("{0}{1}-{2}{3}",
+                    multipliers[0].Substring(0, 2), PLApp.Freestanding_Multiplier.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                    multipliers[1].Substring(0, 2), PLApp.SiteFurnishings_Multiplier.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                UpdateTableField(tableName, "Application_Updated", multiplierText, "User", "Points");
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("UpdatePlayDesignerAppData Error:\n\n{0}", ex.Message));
+                return false;
+            }
+        }
+
+        #endregion
+
         #region PlayDesigner Pricing Functions
 
         /// <summary>
