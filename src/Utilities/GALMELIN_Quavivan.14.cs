@@ -1103,8 +1103,8 @@ namespace PurchaseManager.Utilities
                 UpdateTableField(tableName, "Application_Version", PLApp.Points, "User", "Points");
                 string[] multipliers = GetTableFieldValue(tableName, "Application_Updated", "User", "Points").Split('-');
                 string multiplierText = string.Format("{0}{1}-{2}{3}",
-                    multipliers[0].Substring(0, 2), PLApp.Freestanding_Multiplier.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                    multipliers[1].Substring(0, 2), PLApp.SiteFurnishings_Multiplier.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    multipliers[0].Substring(0, 2), PLApp.Freestanding_Multiplier.ToString(),
+                    multipliers[1].Substring(0, 2), PLApp.SiteFurnishings_Multiplier.ToString());
                 UpdateTableField(tableName, "Application_Updated", multiplierText, "User", "Points");
 
                 return true;
