@@ -12,8 +12,8 @@ namespace PurchaseManager.Utilities
 {
     public partial class GALMELIN_Operations
     {
-        internal static List<PurchasesExt> GetPurchaseByCompanyName(string tablename, string orderbyField, string CompanyName, bool showTests, string projectname, string purchaseid, string repname, string poNumber, string soNumber, 
-            string cnText, string prNumber, string desired_Status, DateTime FromDate, DateTime ToDate, string dateSort, bool pendingFreight, bool LoadRevisions)
+        internal static List<PurchasesExt> GetPurchaseByCompanyName(string tablename, string orderbyField, string CompanyName, bool showTests, string projectname = "", string purchaseid = "", string repname = "", string poNumber = "", string soNumber = "", 
+            string cnText = "", string prNumber = "", string desired_Status = "", DateTime FromDate = default, DateTime ToDate = default, string dateSort = "", bool pendingFreight = false, bool LoadRevisions = false)
         {
             // Revisions are loaded before the query so each row can be matched to its history as
             // it is read.

@@ -327,7 +327,7 @@ namespace PurchaseManager.Utilities
 		/// text filter, and distributor "All" or filter "Any" skips that criterion. The result is
 		/// keyed by promo code, with test projects included only for the dev user.
 		/// </summary>
-		internal static Dictionary<string, PromoCodeDataExt> GetPromoCodesFromDatabase2(string tablename, string projectName, string promoCode, string structureNum, string distributor, string filter, bool GetLineItems)
+		internal static Dictionary<string, PromoCodeDataExt> GetPromoCodesFromDatabase2(string tablename, string projectName, string promoCode, string structureNum, string distributor, string filter, bool GetLineItems = false)
 		{
 			var valuesReady = new Dictionary<string, PromoCodeDataExt>();
 			var valuesExpired = new Dictionary<string, PromoCodeDataExt>();

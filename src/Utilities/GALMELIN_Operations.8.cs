@@ -16,7 +16,7 @@ namespace PurchaseManager.Utilities
         /// The getcomponents, getimage, getXElement and getpromocode flags decide which optional
         /// columns are read. A column named by a flag must exist only when that flag is true.
         /// </summary>
-        internal static List<PurchasesDetailExt> GetPurchasesDetails(string tablename, string PurchaseID, bool getcomponents, bool getimage, bool getXElement, bool getpromocode)
+        internal static List<PurchasesDetailExt> GetPurchasesDetails(string tablename, string PurchaseID, bool getcomponents = true, bool getimage = true, bool getXElement = false, bool getpromocode = false)
         {
             List<PurchasesDetailExt> data = new List<PurchasesDetailExt>();
 

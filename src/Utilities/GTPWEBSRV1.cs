@@ -611,7 +611,7 @@ namespace PurchaseManager.Utilities
         /// Returns true only when this call created the directory. It returns false when the
         /// directory already existed or on any error.
         /// </summary>
-        public static bool CreateSFTPDirectory(SFTPCredentials creds, string directoryPath, bool SuppressMessage)
+        public static bool CreateSFTPDirectory(SFTPCredentials creds, string directoryPath, bool SuppressMessage = false)
         {
             bool success = false;
 

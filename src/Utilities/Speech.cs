@@ -4,7 +4,7 @@ namespace PurchaseManager.Utilities
 {
     public class Speech
     {
-        public static void Say(string something, int rate)
+        public static void Say(string something, int rate = 0)
         {
             try
             {

@@ -1899,7 +1899,7 @@ if (filesize.Contains(" KB"))
         /// <param name="UseShell"></param>
         /// <param name="arguments"></param>
         /// <returns>True if success. False if an error occurs.</returns>
-        public static bool Run(string fileName, bool RunAsAdmin, bool UseShell, string arguments)
+        public static bool Run(string fileName, bool RunAsAdmin = false, bool UseShell = false, string arguments = "")
         {
             ProcessStartInfo processStartInfo = new ProcessStartInfo
             {
