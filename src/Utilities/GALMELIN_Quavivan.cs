@@ -100,7 +100,7 @@ namespace PurchaseManager.Utilities
 
                     using (SqlCommand updateCommand = new SqlCommand(UpdateSQLString, cnn))
                     {
-                        updateCommand.Parameters.AddWithValue("@fieldValue", fieldValue == null ? string.Empty : fieldValue.Trim());
+                        updateCommand.Parameters.AddWithValue("@fieldValue", fieldValue.Trim());
                         updateCommand.Parameters.AddWithValue("@whereValue", WhereValue ?? string.Empty);
                         updateCommand.ExecuteNonQuery();
                     }
