@@ -1204,5 +1204,78 @@ namespace PurchaseManager.Utilities
         }
 
         #endregion
+
+        #region Pending Approval Functions
+
+        /// <summary>
+        /// Accepts the final freight of a purchase waiting for freight approval: the final freight
+        /// is copied to the freight estimate, the Est. Ship Date the caller set on the purchase is
+        /// written, and with updateStatus the status goes from Pending Freight to Pending. The
+        /// purchase date is not changed.
+        /// </summary>
+        internal static bool AcceptFinalFreightForPurchase(MainWindow mw, PurchasesExt purchase, bool updateStatus, string tableName)
+        {
+            try
+            {
+                string key = purchase.PurchaseID;
+
+                purchase.FreightEstimate = purchase.FreightFinal;
+                bool result = UpdateTableField(tableName, "FreightEstimate", purchase.FreightEstimate.ToString(), "PurchaseID", key);
+                result &= UpdateTableField(tableName, "ProjectEstShipDate", purchase.ProjectEstShipDate, "PurchaseID", key);
+
+                if (updateStatus)
+                {
+                    purchase.Status = "Pending";
+                    result &= UpdateTableField(tableName, "Status", purchase.Status, "PurchaseID", key);
+                }
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("AcceptFinalFreightForPurchase Error:\n\n{0}", ex.Message));
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Accepts a parts update and its freight: the purchase date, Est. Ship Date and totals the
+        /// caller set on the purchase are written, a final freight (when there is one) is copied
+        /// to the freight estimate, and with updateStatus the status goes to Pending, or On Hold
+        /// when hold is true.
+        /// </summary>
+        internal static bool AcceptPartsUpdateAndFreight(MainWindow mw, PurchasesExt purchase, bool updateStatus, bool hold, string tableName)
+        {
+            try
+            {
+                string key = purchase.PurchaseID;
+
+                if (purchase.FreightFinal != 0)
+                    purchase.FreightEstimate = purchase.FreightFinal;
+
+                bool result = UpdateTableField(tableName, "Date", purchase.Date, "PurchaseID", key);
+                result &= UpdateTableField(tableName, "ProjectEstShipDate", purchase.ProjectEstShipDate, "PurchaseID", key);
+                result &= UpdateTableField(tableName, "FreightEstimate", purchase.FreightEstimate.ToString(), "PurchaseID", key);
+                result &= UpdateTableField(tableName, "PartsTotal", purchase.PartsTotal.ToString(), "PurchaseID", key);
+                result &= UpdateTableField(tableName, "PartsDPTotal", purchase.PartsDPTotal.ToString(), "PurchaseID", key);
+                result &= UpdateTableField(tableName, "PurchaseTotal", purchase.PurchaseTotal.ToString(), "PurchaseID", key);
+                result &= UpdateTableField(tableName, "PurchaseDPTotal", purchase.PurchaseDPTotal.ToString(), "PurchaseID", key);
+
+                if (updateStatus)
+                {
+                    purchase.Status = hold ? "On Hold" : "Pending";
+                    result &= UpdateTableField(tableName, "Status", purchase.Status, "PurchaseID", key);
+                }
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(string.Format("AcceptPartsUpdateAndFreight Error:\n\n{0}", ex.Message));
+                return false;
+            }
+        }
+
+        #endregion
     }
 }
