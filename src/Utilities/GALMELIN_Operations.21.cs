@@ -1277,5 +1277,63 @@ namespace PurchaseManager.Utilities
         }
 
         #endregion
+
+        #region Purchase Vault
+
+        /// <summary>
+        /// Writes the first vault entry of a newly submitted purchase: its KCD file as the
+        /// original (revision 0), checked in by the purchase's user at the server time, with the
+        /// status "CHECKED-IN" that the dashboards look for. The other columns keep the
+        /// PurchaseVault defaults.
+        /// </summary>
+        public static string CreateInitialPurchaseVaultEntry(PurchasesExt purchase)
+        {
+            try
+            {
+                SQLTables.PurchaseVault entry = new SQLTables.PurchaseVault
+                {
+                    PurchaseID = purchase.PurchaseID,
+                    Filename = purchase.KCDFilename,
+                    Revision = 0,
+                    Status = "CHECKED-IN",
+                    CheckInDate = GetSQLServerTime().ToString(),
+                    CheckIn_User = purchase.PDUserName
+                };
+
+                using (SqlConnection conn = new SqlConnection(_SQL_Connection_String))
+                {
+                    conn.Open();
+
+                    string query = string.Format("INSERT INTO [dbo].[{0}] ([PurchaseID], [Filename], [Revision], [Status], [Notes], [CheckInDate], [CheckIn_User], [CheckIn_Notes], [CheckOutDate], [CheckOut_User], [CheckOut_Notes], [UserDeletable], [UserModifiable]) " +
+                        "VALUES (@PurchaseID, @Filename, @Revision, @Status, @Notes, @CheckInDate, @CheckIn_User, @CheckIn_Notes, @CheckOutDate, @CheckOut_User, @CheckOut_Notes, @UserDeletable, @UserModifiable)", EscapeTableName(PDU.Instance.VaultTableName));
+
+                    using (SqlCommand command = new SqlCommand(query, conn))
+                    {
+                        command.Parameters.AddWithValue("@PurchaseID", entry.PurchaseID);
+                        command.Parameters.AddWithValue("@Filename", entry.Filename);
+                        command.Parameters.AddWithValue("@Revision", entry.Revision);
+                        command.Parameters.AddWithValue("@Status", entry.Status);
+                        command.Parameters.AddWithValue("@Notes", entry.Notes);
+                        command.Parameters.AddWithValue("@CheckInDate", entry.CheckInDate);
+                        command.Parameters.AddWithValue("@CheckIn_User", entry.CheckIn_User);
+                        command.Parameters.AddWithValue("@CheckIn_Notes", entry.CheckIn_Notes);
+                        command.Parameters.AddWithValue("@CheckOutDate", entry.CheckOutDate);
+                        command.Parameters.AddWithValue("@CheckOut_User", entry.CheckOut_User);
+                        command.Parameters.AddWithValue("@CheckOut_Notes", entry.CheckOut_Notes);
+                        command.Parameters.AddWithValue("@UserDeletable", entry.UserDeletable);
+                        command.Parameters.AddWithValue("@UserModifiable", entry.UserModifiable);
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                return string.Format("CreateInitialPurchaseVaultEntry Error:\n\n{0}", e.Message);
+            }
+
+            return string.Empty;
+        }
+
+        #endregion
     }
 }
