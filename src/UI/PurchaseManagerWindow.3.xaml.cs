@@ -96,6 +96,109 @@ namespace PurchaseManager.UI
 
 
         /// <summary>
+        /// Puts one announcement (title, date and its read-only content) at the top of the
+        /// announcements list.
+        /// </summary>
+        private void CreateAnnouncement(AnnouncementData announcement)
+        {
+            StackPanel announcementBlock = new StackPanel { Orientation = System.Windows.Controls.Orientation.Vertical };
+            announcementBlock.Children.Add(new TextBlock { Text = announcement.Title, FontWeight = FontWeights.Bold, FontSize = 14 });
+            announcementBlock.Children.Add(new TextBlock { Text = announcement.Date, FontSize = 12 });
+
+            System.Windows.Controls.RichTextBox announcementContent = new System.Windows.Controls.RichTextBox
+            {
+                IsReadOnly = true,
+                BorderThickness = new Thickness(0),
+                Background = Brushes.Transparent
+            };
+
+            // A FlowDocument can belong to one RichTextBox only, so an earlier owner gets a blank
+            // one first.
+            if (announcement.ContentFD.Parent is System.Windows.Controls.RichTextBox owner)
+                owner.Document = new FlowDocument();
+            announcementContent.Document = announcement.ContentFD;
+            announcementBlock.Children.Add(announcementContent);
+
+            AnnoucementsVerticalStack.Children.Insert(0, announcementBlock);
+        }
+
+        /// <summary>
+        /// Shows the main window's announcements again, oldest first so the newest ends on top.
+        /// </summary>
+        private void ReloadAnnoucements()
+        {
+            AnnoucementsVerticalStack.Children.Clear();
+
+            foreach (AnnouncementData announcement in _MainWindow.Announcements.OrderBy(a => DateTime.Parse((a.Date), CultureInfo.GetCultureInfo("en-us"))))
+                CreateAnnouncement(announcement);
+
+            AnnoucementsScroller.ScrollToTop();
+        }
+
+        /// <summary>
+        /// Fills the project type and contract combo boxes from the main window's list types.
+        /// With loadFromDatabase, or while a list is still empty, the list is read from its table
+        /// first. tableName "All" does every list.
+        /// </summary>
+        public void PopulateComboBoxes(bool loadFromDatabase, string tableName)
+        {
+            if (tableName == "All" || tableName == "ProjectType")
+            {
+                if (loadFromDatabase || _MainWindow.ProjectTypes.Count == 0)
+                    _MainWindow.ProjectTypes = GetListTypesFromDatabase("ProjectType");
+                PopulateListTypeComboBox(ProjectTypeCb, _MainWindow.ProjectTypes);
+            }
+
+            if (tableName == "All" || tableName == "ContractType")
+            {
+                if (loadFromDatabase || _MainWindow.ContractTypes.Count == 0)
+                    _MainWindow.ContractTypes = GetListTypesFromDatabase("ContractType");
+                PopulateListTypeComboBox(PurchasingContractCb, _MainWindow.ContractTypes);
+            }
+
+            if (tableName == "All" || tableName == "CustomerType")
+            {
+                if (loadFromDatabase || _MainWindow.CustomerTypes.Count == 0)
+                    _MainWindow.CustomerTypes = GetListTypesFromDatabase("CustomerType");
+            }
+
+            if (tableName == "All" || tableName == "InstallType")
+            {
+                if (loadFromDatabase || _MainWindow.InstallTypes.Count == 0)
+                    _MainWindow.InstallTypes = GetListTypesFromDatabase("InstallType");
+            }
+        }
+
+        private List<SQLTables.ListType> GetListTypesFromDatabase(string tableName)
+        {
+            List<SQLTables.ListType> listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase(tableName);
+            while (listTypes == null)
+            {
+                Utilities.Utilities.ThreadDelay();
+                listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase(tableName);
+            }
+
+            return listTypes;
+        }
+
+        /// <summary>
+        /// "Not Specified" is shown to Quavivan users only, so the positions match
+        /// GALMELIN_Operations.GetListTypeSelectedIndexFromValue.
+        /// </summary>
+        private void PopulateListTypeComboBox(ComboBox cb, List<SQLTables.ListType> listTypes)
+        {
+            cb.Items.Clear();
+            foreach (SQLTables.ListType listType in listTypes)
+            {
+                if (listType.Type == "Not Specified" && _MainWindow.UserInformation.UserClass.ToUpper() != "QUAVIVAN")
+                    continue;
+
+                cb.Items.Add(new ComboBoxItem() { Content = listType.Type });
+            }
+        }
+
+
+        /// <summary>
         /// Gets the full company name along with the other information pulled from the database for a given company name.
         /// </summary>
         /// <param name="companyname"></param>

@@ -20,6 +20,19 @@ namespace PurchaseManager.UI
     {
         #region Fields
 
+        private static string localappdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        private static string _SupportPath = localappdata + @"\PlayDesigner\SUPPORT\";
+        private static Dictionary<string, string> XML_Filenames = new() { { "ComponentData", "ComponentData.xml" } };
+        private static string _SFTP_Host = new PlayDesignerData.PlayDesignerConfig().SFTP_Host;
+        private static System.Windows.Forms.Timer DelayTimer = new System.Windows.Forms.Timer();
+        private string _LibraryPath = string.Empty;
+        private static string _Username = string.Empty;
+        private static string Salt = string.Empty;
+        private bool _ShowPointsColumn = false;
+        private bool _ShowSurchargeColumn = true;
+        private Dictionary<string, SQLTables.PurchaseVault> _PurchaseVault = new();
+        private Dictionary<string, FreightQuoteRecordExt> _FreightQuotes = new();
+        private Dictionary<string, Component3D> _Component3DDictionary = new();
         private bool _UpdateNeeded = false;
         private string _AppVersion = string.Empty;
         private string _Application_Version = string.Empty;
@@ -86,7 +99,7 @@ namespace PurchaseManager.UI
 
         #region Constructor
 
-        public PurchaseManagerWindow(MainWindow mw, WaitWindow ww, bool loadAnnoucements, List<string> FilesToOpen)
+        public PurchaseManagerWindow(MainWindow mw, WaitWindow ww, bool loadAnnoucements, List<string> FilesToOpen = null)
         {
             InitializeComponent();
             _MainWindow = mw;
@@ -555,6 +568,41 @@ namespace PurchaseManager.UI
             {
                 KillApp("Permission Issue");
             }
+        }
+
+        /// <summary>
+        /// Opens a submitted purchase for review (the dashboards' review and preview).
+        /// </summary>
+        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, bool reviewBackOrder) : this(mw, (WaitWindow)null, false)
+        {
+            _ReviewPurchase = purchase;
+            _ReviewBackOrder = reviewBackOrder;
+            LoadPurchaseForReview(purchase);
+        }
+
+        /// <summary>
+        /// Opens a purchase to submit its back-order; status is the review status it is given.
+        /// </summary>
+        public PurchaseManagerWindow(MainWindow mw, PurchasesExt purchase, string status) : this(mw, (WaitWindow)null, false)
+        {
+            _BackorderPurchase = purchase;
+            _ReviewStatus = status;
+            LoadPurchaseForReview(purchase);
+        }
+
+        /// <summary>
+        /// Fills the form with the purchase, from its KCD file in the work folder when the caller
+        /// has fetched it there, else from the database alone.
+        /// </summary>
+        private void LoadPurchaseForReview(PurchasesExt purchase)
+        {
+            LoadedPurchase = purchase;
+            string kcdFilename = purchase.KCDFilename.Trim();
+            string localFile = string.Format(@"{0}\{1}.kcd", PDU.Instance.KCD_WORK_Path, kcdFilename);
+            if (kcdFilename == string.Empty || !File.Exists(localFile))
+                kcdFilename = string.Empty;
+
+            CreatePurchaseDataEntry(GALMELIN_Operations.GetSQLServerTime(), PDU.Instance.KCD_WORK_Path, kcdFilename, purchase, true, true, false);
         }
 
         #endregion Constructor
