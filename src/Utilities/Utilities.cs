@@ -1380,7 +1380,7 @@ if (filesize.Contains(" KB"))
             if (String.IsNullOrEmpty(destDir) || !Directory.Exists(destDir)) return false;
             try
             {
-                DirectorySecurity security = Directory.GetAccessControl(destDir);
+                DirectorySecurity security = new DirectoryInfo(destDir).GetAccessControl();
                 SecurityIdentifier users = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
                 SecurityIdentifier administrators = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
 
@@ -1899,7 +1899,7 @@ if (filesize.Contains(" KB"))
         /// <param name="UseShell"></param>
         /// <param name="arguments"></param>
         /// <returns>True if success. False if an error occurs.</returns>
-        public static bool Run(string fileName, bool RunAsAdmin, bool UseShell, string arguments)
+        public static bool Run(string fileName, bool RunAsAdmin = false, bool UseShell = false, string arguments = "")
         {
             ProcessStartInfo processStartInfo = new ProcessStartInfo
             {
