@@ -299,6 +299,12 @@ namespace PurchaseManager.DataStructures
             get { return _IsWarrantyOrder; }
             set { _IsWarrantyOrder = value; }
         }
+        public bool _PlaygroundAdventures = false;
+        public bool PlaygroundAdventures
+        {
+            get { return _PlaygroundAdventures; }
+            set { _PlaygroundAdventures = value; }
+        }
         public bool _HasCustom = false;
         public bool HasCustom
         {
