@@ -19,21 +19,10 @@ namespace PurchaseManager.UI.Forms
     {
         #region Fields
 
-        private MainWindow _MainWindow;
-        private int _KCDCount;
-        private List<TextBox> _ReqProjectTextBoxes;
-        private List<TextBox> _ReqDistributorTextBoxes;
-        private List<TextBox> _ReqDeliveryTextBoxes;
-        private List<TextBox> _ReqInstallTextBoxes;
-        private List<ComboBox> _ReqProjectComboBoxes;
-        private List<ComboBox> _ReqGraphicsComboBoxes;
-        private PurchaseManager.DataStructures.DistributorCompanyExt Distributor;
         #endregion
 
         #region Properties
 
-        private static Dictionary<string, FileAttachmentInfoExt> _AttachedFiles;
-        public Dictionary<string, FileAttachmentInfoExt> AttachedFiles { get; set; }
         #endregion
 
         #region Methods

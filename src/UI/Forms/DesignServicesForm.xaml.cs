@@ -18,10 +18,7 @@ namespace PurchaseManager.UI.Forms
     /// </summary>
     public partial class DesignServicesForm2 : Window
     {
-        private MainWindow _MainWindow;
-        private List<string> _FilesToDelete;
 
-        public Dictionary<string, PurchaseVault> ProposalVault { get; set; }
 
         /// <summary>
         /// Loads the proposal's design file into the window, from the local work folder when local

@@ -589,9 +589,9 @@ namespace PurchaseManager.UI.Forms
 
             #region Clear Validataion TabItem ComboBoxes
 
-            // Structure tabs are reset only while NoGALREDORStack is visible and at least one tab
+            // Structure tabs are reset only while NoKCDStack is visible and at least one tab
             // exists.
-            if (NoGALREDORStack.Visibility == Visibility.Visible &&
+            if (NoKCDStack.Visibility == Visibility.Visible &&
                 ManualEntryStructureTabControl.Items.Count >= 1)
             {
                 foreach (var tabItem in ManualEntryStructureTabControl.Items)

@@ -66,7 +66,7 @@ namespace PurchaseManager.UI.Forms
                     else xDoc = XDocument.Load(fn);
                     // The structure index is keyed by the filename as passed in, not by the
                     // extended name in fn. Structure numbers are added to this list further down.
-                    if (!DesignServicesForm1.KCDStructureIndex.ContainsKey(filename)) DesignServicesForm1.KCDStructureIndex.Add(filename, new List<string>());
+                    if (!KCDStructureIndex.ContainsKey(filename)) KCDStructureIndex.Add(filename, new List<string>());
                     XElement genOut = xDoc.Root.Element("GeneralOutput");
 
                     string DesignToolVersion = "Unknown";
@@ -444,8 +444,8 @@ namespace PurchaseManager.UI.Forms
 
                                 // Each structure number is listed at most once per file, even if
                                 // several tabs share it.
-                                if (!DesignServicesForm1.KCDStructureIndex[filename].Contains(dTab.StructureNumber))
-                                    DesignServicesForm1.KCDStructureIndex[filename].Add(dTab.StructureNumber);
+                                if (!KCDStructureIndex[filename].Contains(dTab.StructureNumber))
+                                    KCDStructureIndex[filename].Add(dTab.StructureNumber);
 
                                 dTab.DrawnBy = dictionary["DrawnBy"];
                                 dTab.SystemType = dictionary["SystemType"];

@@ -24,13 +24,13 @@ namespace PurchaseManager.UI.Forms
         /// by one instance stay listed after it closes unless they are cleared.
         /// </summary>
         private static List<TextBox> _ProjectInfoTextBoxes = new List<TextBox>();
-        private static List<TextBox> _NoGALREDORTextBoxes = new List<TextBox>();
+        private static List<TextBox> _NoKCDTextBoxes = new List<TextBox>();
         private static List<TextBox> _ConsultantInfoTextBoxes = new List<TextBox>();
         private static List<TextBox> _ShippingInfoTextBoxes = new List<TextBox>();
         private static List<TextBox> _InstallInfoTextBoxes = new List<TextBox>();
         private static List<ComboBox> _ComboBoxes = new List<ComboBox>();
-        private static List<ComboBox> _NoGALREDORComboBoxes = new List<ComboBox>();
-        private static List<CheckBox> _NoGALREDORCheckBoxes = new List<CheckBox>();
+        private static List<ComboBox> _NoKCDComboBoxes = new List<ComboBox>();
+        private static List<CheckBox> _NoKCDCheckBoxes = new List<CheckBox>();
         /// <summary>
         /// This value is static like the dictionaries and is not recalculated from them here, so it
         /// must be updated whenever an entry is added to or removed from them.

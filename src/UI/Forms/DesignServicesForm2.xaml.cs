@@ -35,8 +35,6 @@ namespace PurchaseManager.UI.Forms
         private XDocument _KCD_XDocument = null;
         private Dictionary<string, PlayDesignerUserExt> _PlayDesignerUsers = new Dictionary<string, PlayDesignerUserExt>();      
         private List<string> _FilesToDelete = new List<string>();
-        private static Dictionary<string, FileAttachmentInfoExt> _AttachedFiles;
-        private static Dictionary<string, AttachmentData> _AttachedByteArrays;
         private XElement _ClientLetter = null;
         private XElement _Underlay = null;
         private XElement _Custom3DViews = null;
@@ -52,7 +50,6 @@ namespace PurchaseManager.UI.Forms
         private List<ComboBox> _ReqProjectComboBoxes = new List<ComboBox>();
         private List<ComboBox> _ReqGraphicsComboBoxes = new List<ComboBox>();
         private Dictionary<string, List<String>> _KCDStructureIndex = new Dictionary<string, List<String>>();
-        private static Dictionary<string, PurchaseVault> _ProposalVault;
         public bool LoadingPR { get => _LoadingPR; set => _LoadingPR = value; }
         public System.Collections.Generic.Dictionary<string, PurchaseManager.DataStructures.FileAttachmentInfoExt> AttachedFiles { get => _AttachedFiles; set => _AttachedFiles = value; }
         public System.Collections.Generic.Dictionary<string, PurchaseManager.DataStructures.AttachmentData> AttachedByteArrays { get => _AttachedByteArrays; set => _AttachedByteArrays = value; }

@@ -53,14 +53,14 @@ namespace PurchaseManager.UI.Forms
         private int MaxLinesPerAdditionalPage = 34;
         private double _LineItemVSpacing = 15.5;
         public double LineItemVSpacing { get => _LineItemVSpacing; set => _LineItemVSpacing = value; }
-        private XFont xFont_A18B = new XFont("Arial", 18, XFontStyle.Bold);
-        private XFont xFont_A14B = new XFont("Arial", 14, XFontStyle.Bold);
-        private XFont xFont_A10B = new XFont("Arial", 10, XFontStyle.Bold);
-        private XFont xFont_A10 = new XFont("Arial", 10, XFontStyle.Regular);
-        private XFont xFont_A9 = new XFont("Arial", 9, XFontStyle.Regular);
-        private XFont xFont_C9 = new XFont("Courier New", 9, XFontStyle.Regular);
-        private XFont xFont_C8i = new XFont("Courier New", 8, XFontStyle.Italic);
-        private XFont xFont_C8 = new XFont("Courier New", 8, XFontStyle.Regular);
+        private XFont xFont_A18B = new XFont("Arial", 18, XFontStyleEx.Bold);
+        private XFont xFont_A14B = new XFont("Arial", 14, XFontStyleEx.Bold);
+        private XFont xFont_A10B = new XFont("Arial", 10, XFontStyleEx.Bold);
+        private XFont xFont_A10 = new XFont("Arial", 10, XFontStyleEx.Regular);
+        private XFont xFont_A9 = new XFont("Arial", 9, XFontStyleEx.Regular);
+        private XFont xFont_C9 = new XFont("Courier New", 9, XFontStyleEx.Regular);
+        private XFont xFont_C8i = new XFont("Courier New", 8, XFontStyleEx.Italic);
+        private XFont xFont_C8 = new XFont("Courier New", 8, XFontStyleEx.Regular);
         private double LineItemRowHeight = 26;
         private Order _CurrentOrder = new Order();
         public Order CurrentOrder { get => _CurrentOrder; set => _CurrentOrder = value; }

@@ -1161,7 +1161,7 @@ namespace PurchaseManager.UI.Forms
                                 B = 255
                             };
 
-                            XFont fnt = new XFont("Arial", 9, XFontStyle.Regular);
+                            XFont fnt = new XFont("Arial", 9, XFontStyleEx.Regular);
                             // The legend sits at the right end of the first two terms lines (y =
                             // 695 and 705). Each line is limited to 150 pt, so it is split across
                             // two lines.
@@ -1187,7 +1187,7 @@ namespace PurchaseManager.UI.Forms
                                 B = 255
                             };
 
-                            fnt = new XFont("Arial", 9, XFontStyle.Regular);
+                            fnt = new XFont("Arial", 9, XFontStyleEx.Regular);
                             rect = new XRect(460 + x, 705 + y, 150, 10);
 
                             gfx.DrawRectangle(new XSolidBrush(bgWhite), rect);
