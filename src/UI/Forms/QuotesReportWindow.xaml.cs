@@ -79,6 +79,7 @@ namespace PurchaseManager.UI.Forms
             // Throws KeyNotFoundException unless sourceTableName is one of the three keys in
             // QuoteDataSource, so the table selector's tags and this map must stay in step.
             _SourceIndex = Convert.ToInt32(QuoteDataSource[sourceTableName]["Index"]);
+            TableCb.SelectedIndex = _SourceIndex;
             // Only the developer user and design managers see the table selector. Hidden keeps its
             // layout space, unlike Collapsed.
             if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser || _MainWindow.DesignMgrs.Contains(_MainWindow.UserInformation.User_Name))
