@@ -7,8 +7,6 @@ using PurchaseManager;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI;
 using PurchaseManager.Utilities;
-using static PurchaseManager.Utilities.Constants;
-using static PurchaseManager.UI.ToastContainer;
 
 
 namespace PurchaseManager.UI.Forms
@@ -99,7 +97,7 @@ namespace PurchaseManager.UI.Forms
         }
 
 
-        private void AdjustMinHeightForGALREDOR() {
+        private void AdjustMinHeightForKCD() {
         }
 
 

@@ -12,12 +12,9 @@ using GraphicsHelper;
 using PdfSharp.Pdf;
 using PlayDesignerData;
 using PurchaseManager.DataStructures;
-using PurchaseManager.Helpers;
 using PurchaseManager.Utilities;
 using PlayDesignerData.COLOR;
 using static PlayDesignerData.UTILITIES.Security;
-using static PurchaseManager.DataStructures.ColorDefinitions.ColorSchemes;
-using static PurchaseManager.DataStructures.PlaygroundProperties;
 using static PurchaseManager.Utilities.GALMELIN_Operations;
 using static PurchaseManager.Utilities.GALMELIN_Quavivan;
 using static PurchaseManager.Utilities.Utilities;
@@ -1096,7 +1093,7 @@ namespace PurchaseManager.UI.Forms
                                     PostMaterial = _postMaterial,
                                     UseZoneWidth = _useZone.Split('x')[0].Trim().Replace("'", ""),
                                     UseZoneLength = _useZone.Split('x')[1].Trim().Replace("'", ""),
-                                    Image = dpi.ByteArray.EncodeToString(),
+                                    Image = EncodeToString(dpi.ByteArray),
                                     SurfacingType = _surfaceType,
                                     SurfacingDepth = _surfaceDepth,
                                     AgeRange = _ageRange,

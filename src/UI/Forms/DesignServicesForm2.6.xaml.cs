@@ -496,7 +496,7 @@ namespace PurchaseManager.UI.Forms
                         AddKCD(null);
                         break;
                     case "Save KCD":
-                        SaveKCD();
+                        await SaveKCD(GetDesignServicesDataFromForm(), true, string.Empty);
                         break;
                     case "Print KCD to PDF":
                         CreateDesignServiceOutputPDF(true);

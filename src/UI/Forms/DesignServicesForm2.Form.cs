@@ -347,8 +347,8 @@ namespace PurchaseManager.UI.Forms
 
         /// <summary>
         /// Returns the menu bar with the preview title caption to its right. Entries made by
-        /// CreateMenuItem all share MenuItem_Click, so that handler has to tell them apart by their
-        /// header text. Renaming a header such as "_Open" or "Settings" changes what it receives.
+        /// CreateMenuItem all share MenuItem_Click, so that handler has to tell them apart by the
+        /// command each carries in its Tag.
         /// The TeamViewer, distributor data, bug report, graphics message and force update entries
         /// each have their own handler and are not routed through MenuItem_Click.
         /// </summary>
@@ -356,20 +356,20 @@ namespace PurchaseManager.UI.Forms
         {
             FileMenu = new MenuItem { Header = "_File" };
             FileMenu.Items.Add(CreateMenuItem("_New"));
-            FileMenu.Items.Add(CreateMenuItem("_Open"));
-            FileMenu.Items.Add(CreateMenuItem("_Save"));
+            FileMenu.Items.Add(CreateMenuItem("_Open", "Open Proposal"));
+            FileMenu.Items.Add(CreateMenuItem("_Save", "Save Proposal"));
             FileMenu.Items.Add(CreateMenuItem("Save _As"));
-            FileMenu.Items.Add(CreateMenuItem("_Print"));
+            FileMenu.Items.Add(CreateMenuItem("_Print", "Print KCD to PDF"));
             FileMenu.Items.Add(CreateMenuItem("E_xit"));
 
             ImportMenu = new MenuItem { Header = "_Import" };
-            ImportMenu.Items.Add(CreateMenuItem("Import Proposal"));
+            ImportMenu.Items.Add(CreateMenuItem("Import Proposal", "Load Proposal"));
 
             HelpMenu = new MenuItem { Header = "_Help" };
             HelpMenu.Items.Add(CreateMenuItem("_About"));
             // The field keeps a reference to this entry, unlike the other shared-handler entries,
             // so code elsewhere can reach it. It still goes through MenuItem_Click.
-            HelpMenu.Items.Add(InsertTestDataCommand = CreateMenuItem("Insert Test Data"));
+            HelpMenu.Items.Add(InsertTestDataCommand = CreateMenuItem("Insert Test Data", "Test Data"));
             HelpMenu.Items.Add(CreateMenuItem("Settings"));
 
             TeamViewerCmd = new MenuItem { Header = "TeamViewer" };
@@ -879,11 +879,12 @@ namespace PurchaseManager.UI.Forms
         }
 
         /// <summary>
-        /// Every item made here shares the single MenuItem_Click handler.
+        /// Every item made here shares the single MenuItem_Click handler, which tells them apart
+        /// by their Tag: the command named, or else the header without its access-key marks.
         /// </summary>
-        private MenuItem CreateMenuItem(string header)
+        private MenuItem CreateMenuItem(string header, string command = null)
         {
-            var item = new MenuItem { Header = header };
+            var item = new MenuItem { Header = header, Tag = command ?? header.Replace("_", string.Empty) };
             item.Click += MenuItem_Click;
             return item;
         }

@@ -829,9 +829,10 @@ namespace PurchaseManager.UI.Forms
 
         #region 4 Output Methods
         /// <summary>
-        /// Creates the text output for the Design Services Proposal on upload of a KCD file
+        /// Creates the text output for the Design Services Proposal on upload of a KCD file. The
+        /// design service names the request in the PDF ("Graphics Request", "Proposal Request", ...).
         /// </summary>
-        private void CreateDesignServiceOutputPDF(bool validate, DesignServicesData FormData)
+        internal static void CreateDesignServiceOutputPDF(MainWindow mw, DesignServicesData FormData, string designService)
         {
             #region Creating the output PDF
             List<PurchasesDetailExt> purchasedetaillist = new List<PurchasesDetailExt>();
@@ -902,28 +903,26 @@ namespace PurchaseManager.UI.Forms
             PurchasesDeliveryExt purchasedelivery =
                 new PurchasesDeliveryExt()
                 {
-                    DeliveryName = _Proposal.DeliveryLocationName,
-                    DeliveryAddress1 = _Proposal.DeliveryStreetAddress,
-                    DeliveryAddress2 = _Proposal.DeliveryStreetAddress2,
-                    DeliveryCity = _Proposal.DeliveryCity,
-                    DeliveryState = _Proposal.DeliveryState,
-                    DeliveryZip = _Proposal.DeliveryZip,
-                    DeliveryCountry = _Proposal.DeliveryCountry
+                    DeliveryName = FormData.DeliveryLocationName,
+                    DeliveryAddress1 = FormData.DeliveryStreetAddress,
+                    DeliveryAddress2 = FormData.DeliveryStreetAddress2,
+                    DeliveryCity = FormData.DeliveryCity,
+                    DeliveryState = FormData.DeliveryState,
+                    DeliveryZip = FormData.DeliveryZip,
+                    DeliveryCountry = FormData.DeliveryCountry
                 };
 
             PurchasesInstall installinfo =
                 new PurchasesInstall()
                 {
-                    InstallName = _Proposal.InstallLocationName,
-                    InstallAddress1 = _Proposal.InstallStreetAddress,
-                    InstallAddress2 = _Proposal.InstallStreetAddress2,
-                    InstallCity = _Proposal.InstallCity,
-                    InstallState = _Proposal.InstallState,
-                    InstallZip = _Proposal.InstallZip,
-                    InstallCountry = _Proposal.InstallCountry
+                    InstallName = FormData.InstallLocationName,
+                    InstallAddress1 = FormData.InstallStreetAddress,
+                    InstallAddress2 = FormData.InstallStreetAddress2,
+                    InstallCity = FormData.InstallCity,
+                    InstallState = FormData.InstallState,
+                    InstallZip = FormData.InstallZip,
+                    InstallCountry = FormData.InstallCountry
                 };
-
-            string designService = "Graphics Request";
 
             Dictionary<string, FileAttachmentInfoExt> attachments = new Dictionary<string, FileAttachmentInfoExt>();
             foreach (KeyValuePair<string, FileAttachmentInfoExt> kv in FormData.AttachedFiles)
@@ -934,7 +933,7 @@ namespace PurchaseManager.UI.Forms
 
             // User and contact lookups must return rows. A null result throws here and stops the
             // PDF from being created.
-            PlayDesignerUser user = GALMELIN_Quavivan.GetPlayDesignerUserByUserName("PlayDesignerUsers", _Proposal.UserName);
+            PlayDesignerUser user = GALMELIN_Quavivan.GetPlayDesignerUserByUserName("PlayDesignerUsers", FormData.UserName);
             DistributorContactExt contact = GALMELIN_Quavivan.GetDistributorContactByID("DistributorContacts", user.Contact_ID);
 
             string cname = string.Empty;
@@ -998,8 +997,8 @@ namespace PurchaseManager.UI.Forms
             {
                 // The distributor company is optional. An unknown company name passes null to the
                 // PDF builder.
-                DistributorCompanyExt dc = _MainWindow.DistributorCompanies.ContainsKey(pData.CompanyName) ? _MainWindow.DistributorCompanies[pData.CompanyName] : null;
-                PurchaseManager.Utilities.PDFFunctions.CreateLegacyDCPDF(_MainWindow, dc, pData);
+                DistributorCompanyExt dc = mw.DistributorCompanies.ContainsKey(pData.CompanyName) ? mw.DistributorCompanies[pData.CompanyName] : null;
+                PurchaseManager.Utilities.PDFFunctions.CreateLegacyDCPDF(mw, dc, pData);
             }
             #endregion
         }
@@ -1990,7 +1989,7 @@ namespace PurchaseManager.UI.Forms
                             MessageBox.Show(successmessage, "Submittal Successful", MessageBoxButton.OK);
                             #endregion
 
-                            CreateDesignServiceOutputPDF(true, _Proposal);
+                            CreateDesignServiceOutputPDF(_MainWindow, _Proposal, "Graphics Request");
                         }
                         else
                         {
@@ -2058,7 +2057,7 @@ namespace PurchaseManager.UI.Forms
                             smb.ShowDialog();
                             #endregion
 
-                            CreateDesignServiceOutputPDF(true, _Proposal);
+                            CreateDesignServiceOutputPDF(_MainWindow, _Proposal, "Graphics Request");
                         }
                         #endregion
 
