@@ -496,7 +496,9 @@ namespace PurchaseManager.UI.Forms
                         AddKCD(null);
                         break;
                     case "Save KCD":
-                        await SaveKCD(GetDesignServicesDataFromForm(), true, string.Empty);
+                        // The form data is null when the form does not validate, and nothing is saved.
+                        DesignServicesData kcdData = GetDesignServicesDataFromForm();
+                        if (kcdData != null) await SaveKCD(kcdData, true, string.Empty);
                         break;
                     case "Print KCD to PDF":
                         CreateDesignServiceOutputPDF(true);
