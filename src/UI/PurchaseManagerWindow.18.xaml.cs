@@ -24,8 +24,6 @@ namespace PurchaseManager.UI
     /// </summary>
     public partial class PurchaseManagerWindow : Window
     {
-        MainWindow _MainWindow;
-
         /// <summary>
         /// Returns every component in the design tab whose PostLocations or RVPostLocations hold a
         /// post with the given id. A component with several matching posts is added once per match,
@@ -59,7 +57,7 @@ namespace PurchaseManager.UI
         /// item found by prefix. When no lookup table has the name, the name itself is returned, so
         /// callers may get a plain colour name rather than a code.
         /// </summary>
-        string GetAXColorByPrefix(string prefix, string colorName)
+        internal string GetAXColorByPrefix(string prefix, string colorName)
         {
             bool functionCall = true;
             MainWindow mainWindow = _MainWindow;
