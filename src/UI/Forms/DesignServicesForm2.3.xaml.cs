@@ -488,7 +488,7 @@ namespace PurchaseManager.UI.Forms
                                         // The server time is only a starting value. The tab counts
                                         // as locked only when the decrypted date text is non-empty
                                         // and Convert.ToDateTime accepts it.
-                                        DateTime lockDT = GetSQLServerTime();
+                                        DateTime lockDT = GALMELIN_Operations.GetSQLServerTime();
                                         // Validate the Lock Date
                                         try
                                         {
