@@ -367,6 +367,7 @@ namespace PurchaseManager.UI.Forms
 
             HelpMenu = new MenuItem { Header = "_Help" };
             HelpMenu.Items.Add(CreateMenuItem("_About"));
+            HelpMenu.Items.Add(CreateMenuItem("Design Services _Help"));
             // The field keeps a reference to this entry, unlike the other shared-handler entries,
             // so code elsewhere can reach it. It still goes through MenuItem_Click.
             HelpMenu.Items.Add(InsertTestDataCommand = CreateMenuItem("Insert Test Data", "Test Data"));
