@@ -17,14 +17,6 @@ namespace PurchaseManager.UI.Forms
     /// </summary>
     public partial class DesignServicesForm1 : Window
     {
-        #region Fields
-
-        #endregion
-
-        #region Properties
-
-        #endregion
-
         #region Methods
 
         /// <summary>

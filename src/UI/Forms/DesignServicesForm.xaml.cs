@@ -18,8 +18,6 @@ namespace PurchaseManager.UI.Forms
     /// </summary>
     public partial class DesignServicesForm2 : Window
     {
-
-
         /// <summary>
         /// Loads the proposal's design file into the window, from the local work folder when local
         /// is true or from the SFTP server otherwise. Returns true only when a non-empty file was
