@@ -630,7 +630,7 @@ namespace PurchaseManager.UI.Forms {
                 PostMaterial = postMaterialText,
                 UseZoneWidth = useZoneText.Split('x')[0].Trim().Replace("'", ""),
                 UseZoneLength = useZoneText.Split('x')[1].Trim().Replace("'", ""),
-                Image = dti.ByteArray.EncodeToString(),
+                Image = Utilities.Utilities.EncodeToString(dti.ByteArray),
                 ThumbnailByteArray = dti.ByteArray,
                 SurfacingType = surfaceTypeText,
                 SurfacingDepth = surfacingDepthText,

@@ -141,7 +141,7 @@ namespace PurchaseManager.UI.Forms
                         l.Add(mk.Value.FullName);
                     }
 
-                    cb = CreateComboBoxInStackPanel(l, PtColor, sp, Brushes.WhiteSmoke, false, operative: true);
+                    cb = CreateComboBoxInStackPanel(l, PtColor, sp, Brushes.WhiteSmoke, false, hitTestVisible: true);
                     if (part.Color != String.Empty)
                     {
                         // The stored colour text is matched against the drop-down items to
@@ -222,7 +222,7 @@ namespace PurchaseManager.UI.Forms
                     {
                         l.Add(mk.Value.FullName);
                     }
-                    cb = CreateComboBoxInStackPanel(l, PtColor, sp, ltgray, false, operative: true);
+                    cb = CreateComboBoxInStackPanel(l, PtColor, sp, ltgray, false, hitTestVisible: true);
                     if (subpart.Color != String.Empty)
                     {
                         cb.SelectedIndex = Utilities.Utilities.GetSelectedIndexFromTextValue(cb, subpart.Color);

@@ -681,7 +681,7 @@ namespace PurchaseManager.UI.Forms
             return tb;
         }
 
-        private ComboBox CreateComboBoxInStackPanel(List<string> cbItems, Button button, StackPanel destinationStack, Brush background, bool isreadonly, bool hitTestVisible, Visibility visibility)
+        private ComboBox CreateComboBoxInStackPanel(List<string> cbItems, Button button, StackPanel destinationStack, Brush background, bool isreadonly, bool hitTestVisible, Visibility visibility = Visibility.Visible)
         {
             // Create custom color combo box
             var cb = new ComboBox

@@ -223,7 +223,7 @@ namespace PurchaseManager.UI.Forms
                             FRParent = "Freight Quote";
 
                         if (Verbose)
-                            Utilities.Speech.Say(string.Format("Updating existing {0} {1}", FRParent, this.FRNumberTb.Text.Trim()), 1);
+                            Speech.Say(string.Format("Updating existing {0} {1}", FRParent, this.FRNumberTb.Text.Trim()), 1);
 
                         GALMELIN_Operations.UpdateFreightQuote("FreightQuotes", FRQRecord);
 
@@ -397,7 +397,7 @@ namespace PurchaseManager.UI.Forms
                     else
                     {
                         if (Verbose)
-                            Utilities.Speech.Say(string.Format("No changes found. Update cancelled."), 1);
+                            Speech.Say(string.Format("No changes found. Update cancelled."), 1);
                     }
                 }
                 else if (this.CompanyNameCb.SelectedIndex != -1 && !this._ReportLinetems.ContainsKey(this.FRNumberTb.Text.Trim()))
@@ -409,7 +409,7 @@ namespace PurchaseManager.UI.Forms
                         FRParent = "Freight Quote";
 
                     if (Verbose)
-                        Utilities.Speech.Say(string.Format("Creating a new {0}", FRParent), 1);
+                        Speech.Say(string.Format("Creating a new {0}", FRParent), 1);
 
 
                     //// Create Data to print
@@ -830,7 +830,7 @@ namespace PurchaseManager.UI.Forms
             string FileName = PDU.Instance.BinariesPath + "PCFeedback.exe";
 
             if (File.Exists(FileName))
-                Utilities.Utilities.Run(FileName, false, false, "Freight_Quote_Request");
+                Utilities.Run(FileName, false, false, "Freight_Quote_Request");
             else
                 MessageBox.Show("Cannot find the [User Feedback / Report Bug] application in your PlayDesigner folder. Please contact the Quavivan Software Development Department to resolve this issue.");
         }

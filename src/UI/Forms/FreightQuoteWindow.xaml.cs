@@ -451,7 +451,7 @@ namespace PurchaseManager.UI.Forms
 
                 if (deleteResult == System.Windows.MessageBoxResult.Yes)
                 {
-                    int x = GALMELIN_Operations.UpdateTableField("FreightQuotes","FQStatus", "Active", "FRNumber", fqdata.FRNumber);
+                    bool x = GALMELIN_Operations.UpdateTableField("FreightQuotes","FQStatus", "Active", "FRNumber", fqdata.FRNumber);
                     if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN") _SelectedCompany = "All";
                     PopulateFreightQuoteDatabase(1);
                 }
@@ -471,7 +471,7 @@ namespace PurchaseManager.UI.Forms
 
                 if (deleteResult == System.Windows.MessageBoxResult.Yes)
                 {
-                    int x = GALMELIN_Operations.UpdateTableField("FreightQuotes", "FQStatus", "Cancelled", "FRNumber", fqdata.FRNumber);
+                    bool x = GALMELIN_Operations.UpdateTableField("FreightQuotes", "FQStatus", "Cancelled", "FRNumber", fqdata.FRNumber);
                     if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN") _SelectedCompany = "All";
                     PopulateFreightQuoteDatabase(1);
                 }

@@ -1,5 +1,4 @@
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.Controls;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;
 using System;

@@ -91,7 +91,7 @@ namespace PurchaseManager.UI.Forms
 
             // _AffectMain is always false in this file, so the main window is left as it is.
             // Window_Closed restores it under the same test.
-            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != Security.UserPermissionLevelsEnum.None)
+            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != (int)PermissionLevel.None)
                 _MainWindow.WindowState = WindowState.Minimized;
 
             PartNumberSearchTb.KeyDown += SearchTb_KeyDown;
@@ -132,7 +132,7 @@ namespace PurchaseManager.UI.Forms
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != Security.UserPermissionLevelsEnum.None)
+            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != (int)PermissionLevel.None)
                 _MainWindow.WindowState = WindowState.Normal;
         }
 
