@@ -330,6 +330,8 @@ namespace PurchaseManager.UI.Forms
 
             SourceSelectionStack = AddStack(searchPanel, System.Windows.Controls.Orientation.Horizontal);
             cbSourceTable = Add(SourceSelectionStack, new System.Windows.Controls.ComboBox());
+            cbSourceTable.Items.Add(new ComboBoxItem { Content = "Active" });
+            cbSourceTable.Items.Add(new ComboBoxItem { Content = "Archive" });
             ProjectSearchTb = Add(SourceSelectionStack, new System.Windows.Controls.TextBox());
             ProjectSearchTb.KeyDown += CheckEnter_KeyDown;
             PartReqSearchTb = Add(SourceSelectionStack, new System.Windows.Controls.TextBox());
@@ -340,6 +342,8 @@ namespace PurchaseManager.UI.Forms
             cbDistributors = Add(DistributorSelectionStack, new System.Windows.Controls.ComboBox());
             SearchBtn = AddButton(DistributorSelectionStack, "Search", SearchBtn_Click);
             DateSearchCb = Add(DistributorSelectionStack, new SliderSwitch());
+            DateSearchCb.Checked += DateSearchCb_Checked;
+            DateSearchCb.Unchecked += DateSearchCb_Unchecked;
 
             DateStack = AddStack(searchPanel, System.Windows.Controls.Orientation.Horizontal);
             FromDateTb = Add(DateStack, new System.Windows.Controls.TextBox());
@@ -349,6 +353,8 @@ namespace PurchaseManager.UI.Forms
             ToDateCalendarBtn = AddButton(DateStack, "...", ToDateCalendarBtn_Click);
 
             LinesCb = Add(searchPanel, new System.Windows.Controls.ComboBox());
+            foreach (string lines in new[] { "50", "100", "200", "500" })
+                LinesCb.Items.Add(new ComboBoxItem { Content = lines });
             LinesCb.SelectionChanged += LinesCb_SelectionChanged;
 
             NavigationButtons = AddStack(searchPanel, System.Windows.Controls.Orientation.Horizontal);
@@ -404,6 +410,8 @@ namespace PurchaseManager.UI.Forms
             ProjectNameTb = new System.Windows.Controls.TextBox();
             ProjectNameBorder = AddBorder(PartReqStack, ProjectNameTb);
             Q1Cb = new System.Windows.Controls.ComboBox();
+            Q1Cb.Items.Add(new ComboBoxItem { Content = "No" });
+            Q1Cb.Items.Add(new ComboBoxItem { Content = "Yes" });
             Q1Cb.SelectionChanged += Q1Cb_SelectionChanged;
             Q1Border = AddBorder(PartReqStack, Q1Cb);
 
@@ -414,6 +422,9 @@ namespace PurchaseManager.UI.Forms
             SystemTypeCb.SelectionChanged += CompanyNameCb_SelectionChanged;
 
             Q2Cb = new System.Windows.Controls.ComboBox();
+            Q2Cb.Items.Add(new ComboBoxItem { Content = "Replacement Parts" });
+            Q2Cb.Items.Add(new ComboBoxItem { Content = "Warranty Claim", Visibility = Visibility.Collapsed });
+            Q2Cb.Items.Add(new ComboBoxItem { Content = "Other" });
             Q2Cb.SelectionChanged += Q2Cb_SelectionChanged;
             Q2Border = AddBorder(PartReqStack, Q2Cb);
 
@@ -467,6 +478,7 @@ namespace PurchaseManager.UI.Forms
             SiteCityTb = new System.Windows.Controls.TextBox();
             SiteCityBorder = AddBorder(siteStack, SiteCityTb);
             SiteStateCb = new System.Windows.Controls.ComboBox();
+            AddStateItems(SiteStateCb);
             SiteStateBorder = AddBorder(siteStack, SiteStateCb);
             SiteZipTb = new System.Windows.Controls.TextBox();
             SiteZipBorder = AddBorder(siteStack, SiteZipTb);
@@ -485,6 +497,7 @@ namespace PurchaseManager.UI.Forms
             CityTb = new System.Windows.Controls.TextBox();
             CityBorder = AddBorder(freightStack, CityTb);
             StateCb = new System.Windows.Controls.ComboBox();
+            AddStateItems(StateCb);
             StateBorder = AddBorder(freightStack, StateCb);
             ZipTb = new System.Windows.Controls.TextBox();
             ZipBorder = AddBorder(freightStack, ZipTb);
@@ -619,6 +632,16 @@ namespace PurchaseManager.UI.Forms
             WaitTb = new System.Windows.Controls.TextBox();
             WaitBorder = new System.Windows.Controls.Border { Child = WaitTb, Visibility = Visibility.Collapsed };
             root.Children.Add(WaitBorder);
+        }
+
+        /// <summary>
+        /// Lists the state abbreviations in the order of Utilities.StateAbbrevToInt, so an index
+        /// found there selects the same state here.
+        /// </summary>
+        private static void AddStateItems(System.Windows.Controls.ComboBox cb)
+        {
+            foreach (string state in Utilities.Utilities.StateAbbrevToInt.Keys)
+                cb.Items.Add(new ComboBoxItem { Content = state });
         }
 
         /// <summary>
