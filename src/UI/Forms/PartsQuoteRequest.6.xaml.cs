@@ -393,16 +393,34 @@ namespace PurchaseManager.UI.Forms
         }
 
         /// <summary>
-        /// The text of a part line's column: a text box's text, or a colour combo box's selection.
+        /// The text box of a part line's column, found by the column name it is tagged with
+        /// ("Qty|3"); null when the line has none.
         /// </summary>
-        private static string GetLineText(StackPanel line, int index)
+        private static TextBox GetLineTextBox(StackPanel line, string column)
         {
-            if (line.Children.Count <= index)
-                return string.Empty;
-            if (line.Children[index] is TextBox)
-                return (line.Children[index] as TextBox).Text.Trim();
-            if (line.Children[index] is ComboBox && (line.Children[index] as ComboBox).SelectedItem is ComboBoxItem)
-                return ((line.Children[index] as ComboBox).SelectedItem as ComboBoxItem).Content.ToString().Trim();
+            foreach (var ctrl in line.Children)
+            {
+                if (ctrl is TextBox && (ctrl as TextBox).Tag != null && (ctrl as TextBox).Tag.ToString().Split('|')[0] == column)
+                    return ctrl as TextBox;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The text of a part line's column; the colour column may be a combo box, whose selection
+        /// is read.
+        /// </summary>
+        private static string GetLineText(StackPanel line, string column)
+        {
+            TextBox tb = GetLineTextBox(line, column);
+            if (tb != null)
+                return tb.Text.Trim();
+
+            foreach (var ctrl in line.Children)
+            {
+                if (column == "Color" && ctrl is ComboBox)
+                    return (ctrl as ComboBox).SelectedItem is ComboBoxItem ? ((ctrl as ComboBox).SelectedItem as ComboBoxItem).Content.ToString().Trim() : string.Empty;
+            }
             return string.Empty;
         }
 
@@ -421,16 +439,16 @@ namespace PurchaseManager.UI.Forms
                     continue;
 
                 StackPanel line = child as StackPanel;
-                string pn = GetLineText(line, 0);
+                string pn = GetLineText(line, "PartNumber");
                 if (pn == string.Empty)
                     continue;
 
                 PurchasesPartsExt ppe = new PurchasesPartsExt()
                 {
                     PartNumber = pn,
-                    Description = GetLineText(line, 1),
-                    Color = GetLineText(line, 2),
-                    Qty = GetLineText(line, 3)
+                    Description = GetLineText(line, "Description"),
+                    Color = GetLineText(line, "Color"),
+                    Qty = GetLineText(line, "Qty")
                 };
 
                 if (line.Tag is List<object>)
@@ -445,9 +463,9 @@ namespace PurchaseManager.UI.Forms
                 {
                     ppe.ParentPN = pn;
                     ppe.ParentID = line.Tag != null ? line.Tag.ToString() : string.Empty;
-                    ppe.MSRP = GetLineText(line, 4);
-                    ppe.Discount = GetLineText(line, 5);
-                    ppe.TotalCost = GetLineText(line, 7);
+                    ppe.MSRP = GetLineText(line, "Price");
+                    ppe.Discount = GetLineText(line, "Discount");
+                    ppe.TotalCost = GetLineText(line, "AdjPrice");
                 }
 
                 if (_PurchasePartsDictionary.ContainsKey(pn))
@@ -500,10 +518,12 @@ namespace PurchaseManager.UI.Forms
                 {
                     pnTb.Foreground = Brushes.Black;
 
-                    if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN" && !(line.Tag is List<object>) && line.Children.Count > 5 && line.Children[4] is TextBox && line.Children[5] is TextBox)
+                    TextBox priceTb = GetLineTextBox(line, "Price");
+                    TextBox discountTb = GetLineTextBox(line, "Discount");
+                    if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN" && !(line.Tag is List<object>) && priceTb != null && discountTb != null)
                     {
-                        (line.Children[4] as TextBox).Text = _PurchasePartsDictionary[pn].Price.ToString();
-                        (line.Children[5] as TextBox).Text = _PurchasePartsDictionary[pn].Discount.ToString();
+                        priceTb.Text = _PurchasePartsDictionary[pn].Price.ToString();
+                        discountTb.Text = _PurchasePartsDictionary[pn].Discount.ToString();
                     }
                 }
                 else
