@@ -1378,7 +1378,7 @@ namespace PurchaseManager.UI.Forms
             double.TryParse(prr.ShippingDataExt.FQAmount, out double FQPrice);
 
             this.Topmost = false;
-            PDFFunctions.CreateLegacyPRPDF(_MainWindow, _Distributor, prr, FQPrice, surcharge);
+            PDFFunctions.CreateLegacyPRPDF(_MainWindow, _MainWindow.GetDistributorFromAbbrev(prr.CompanyAbbrev), prr, FQPrice, surcharge);
         }
 
         #endregion
