@@ -554,7 +554,7 @@ namespace PurchaseManager.UI
                                     // silently.
                                     if (ExistsSFTPFile(SFTPWelriTecProposals, fileAttachment.Filename, RemotePath))
                                     {
-                                        SFTPDownloadFile(SFTPWelriTecProposals, fileAttachment.Filename,
+                                        GTPWEBSRV1.SFTPDownloadFile(SFTPWelriTecProposals, fileAttachment.Filename,
                                                                           RemotePath, LocalPath);
                                     }
                                 }
@@ -675,7 +675,7 @@ namespace PurchaseManager.UI
                         {
                             if (ExistsSFTPFile(SFTPWelriTecProposals, fileAttachment.Filename, RemotePath))
                             {
-                                SFTPDownloadFile(SFTPWelriTecProposals, fileAttachment.Filename,
+                                GTPWEBSRV1.SFTPDownloadFile(SFTPWelriTecProposals, fileAttachment.Filename,
                                                                   RemotePath, LocalPath);
                             }
                         }

@@ -108,7 +108,7 @@ namespace PurchaseManager.UI
                                     }
                                 }
                                 string title = string.Format("{0} - {1}", partDes, detail.ParentPartNum);
-                                ScrollerMsgBox messageBox = new ScrollerMsgBox(title: title, message: message, fontName: "Courier New", fontSize: 12, fontBrush: System.Windows.Media.Brushes.White, width: 500, height: 200);
+                                ScrollerMsgBox messageBox = new ScrollerMsgBox(title, message, "Courier New", 12, System.Windows.Media.Brushes.White, 500, 200);
                                 messageBox.ShowDialog();
                             } else {
                                 string title = string.Format("{0} - {1}", partDes, detail.ParentPartNum);
@@ -451,7 +451,7 @@ namespace PurchaseManager.UI
                         // ComponentDataDictionary throws here.
                         message          += string.Format("({0}) {1}\n", entry.Value, ComponentDataDictionary.Instance[entry.Key].Name);
                     }
-                    ScrollerMsgBox dlg = new ScrollerMsgBox(title: "Components", message: message, fontName: "Courier New", fontBrush: System.Windows.Media.Brushes.WhiteSmoke, width: 500, height: 250);
+                    ScrollerMsgBox dlg = new ScrollerMsgBox("Components", message, "Courier New", System.Windows.Media.Brushes.WhiteSmoke, 500, 250);
                     dlg.Topmost = true;
                     dlg.ShowDialog();
                 }

@@ -1213,7 +1213,7 @@ namespace PurchaseManager.Utilities
         /// written, and with updateStatus the status goes from Pending Freight to Pending. The
         /// purchase date is not changed.
         /// </summary>
-        internal static bool AcceptFinalFreightForPurchase(MainWindow mw, PurchasesExt purchase, bool updateStatus, string tableName)
+        internal static bool AcceptFinalFreightForPurchase(MainWindow mw, PurchasesExt purchase, bool updateStatus = true, string tableName = "Purchases")
         {
             try
             {

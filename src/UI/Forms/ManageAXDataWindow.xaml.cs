@@ -14,7 +14,6 @@ using SQLTables;
 using MySql.Data.MySqlClient;
 using PurchaseManager.DataStructures;
 using StringHelper;
-using PurchaseManager.UTIL;
 
 #endregion
 

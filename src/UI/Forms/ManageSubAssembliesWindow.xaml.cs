@@ -4,7 +4,6 @@ using PlayDesignerData.ROTO;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI.Helpers;
 using PurchaseManager.Utilities;
-using PurchaseManager.Utilities.Internal;
 using System;
 using System.Collections.Generic;
 using System.IO;
