@@ -271,7 +271,7 @@ namespace PurchaseManager.UI
                   MessageBoxResult result = MessageBox.Show(msg, "Distributor Data Manager", MessageBoxButton.YesNo, MessageBoxImage.Question);
                   if (result == MessageBoxResult.Yes)
                   {
-                     DistributorDataManager btw2 = new PurchaseManager.UI.Forms.DistributorDataManager(_MainWindow);
+                     ManageDistributorData btw2 = new PurchaseManager.UI.Forms.ManageDistributorData(_MainWindow);
                      btw2.ShowDialog();
                   }
                   else
@@ -282,7 +282,7 @@ namespace PurchaseManager.UI
                }
                else
                {
-                  DistributorDataManager btw2 = new PurchaseManager.UI.Forms.DistributorDataManager(_MainWindow);
+                  ManageDistributorData btw2 = new PurchaseManager.UI.Forms.ManageDistributorData(_MainWindow);
                   btw2.ShowDialog();
                }
 
