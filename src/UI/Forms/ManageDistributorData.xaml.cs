@@ -473,7 +473,7 @@ namespace PurchaseManager.UI.Forms
         /// </summary>
         /// <param name="supportpath">Path to file</param>
         /// <param name="filename">The filename</param>
-        public Dictionary<string, AXCustomer> ReadDataIntoAXCustomersDictionary(string supportpath, string filename)
+        public static Dictionary<string, AXCustomer> ReadDataIntoAXCustomersDictionary(string supportpath, string filename)
         {
             try
             {
