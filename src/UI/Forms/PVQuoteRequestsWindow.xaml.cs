@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
@@ -14,7 +15,7 @@ namespace PurchaseManager.UI.Forms
     /// </summary>
     public partial class PVQuoteRequestsWindow : Window
     {
-        private string _TableName = "PlayViewerUsers";
+        private string _TableName = "PlayViewerQuoteRequests";
         private MainWindow _MainWindow = null;
         private List<PlayViewerUser> _Results = new List<PlayViewerUser>();
 
@@ -39,6 +40,8 @@ namespace PurchaseManager.UI.Forms
             }
 
             _Results = GALMELIN_Operations.GetPlayViewerQuoteRequests(_TableName, SearchTb.Text.Trim(), fromDate, toDate) ?? new List<PlayViewerUser>();
+            // The most recent entries come first.
+            _Results = _Results.OrderByDescending(u => u.DateTime).ToList();
             UsersGrid.ItemsSource = _Results;
             StatusTb.Text = string.Format("{0} records", _Results.Count);
         }

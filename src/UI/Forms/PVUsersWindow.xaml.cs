@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
@@ -42,6 +43,8 @@ namespace PurchaseManager.UI.Forms
                 _Results = GALMELIN_Operations.GetAllPlayViewerUsers(_TableName) ?? new List<PlayViewerUser>();
             else
                 _Results = GALMELIN_Operations.GetPlayViewerUser(_TableName, name, fromDate, toDate) ?? new List<PlayViewerUser>();
+            // The most recent entries come first.
+            _Results = _Results.OrderByDescending(u => u.DateTime).ToList();
             UsersGrid.ItemsSource = _Results;
             StatusTb.Text = string.Format("{0} records", _Results.Count);
         }
