@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -11,15 +12,17 @@ using PurchaseManager.Utilities;
 namespace PurchaseManager.UI.Forms
 {
     /// <summary>
-    /// Lists the PlayDesigner pricing table; edited items are written with Save Changes, new items
-    /// are added, and the annual price increase raises every listed price by a percentage, keeping
-    /// the old price as the legacy price.
+    /// Lists the PlayDesigner pricing table, filtered by text and manufacturer, and exports it.
+    /// Edited items are written with Save Changes, new items are added, and the annual price
+    /// increase raises every listed price by a percentage, keeping the old price as the legacy
+    /// price.
     /// </summary>
     public partial class ManagePDPricing : Window
     {
         private MainWindow _MainWindow = null;
         private List<PlayDesignerPricingExt> _PricingList = new List<PlayDesignerPricingExt>();
         private List<PlayDesignerPricingExt> _ChangedItems = new List<PlayDesignerPricingExt>();
+        private bool _Populating = false;
 
         public ManagePDPricing(MainWindow mw)
         {
@@ -33,14 +36,24 @@ namespace PurchaseManager.UI.Forms
             _ChangedItems.Clear();
             Dictionary<string, PlayDesignerPricingExt> pricing = GALMELIN_Quavivan.GetUpdatedPricing(PDU.Instance.PricingTableName);
             _PricingList = pricing != null ? pricing.Values.OrderBy(p => p.Part_Number).ToList() : new List<PlayDesignerPricingExt>();
+
+            string manufacturer = ManufacturerCb.SelectedItem as string ?? "All";
+            _Populating = true;
+            ManufacturerCb.Items.Clear();
+            ManufacturerCb.Items.Add("All");
+            foreach (string name in _PricingList.Select(p => p.Manufacturer).Where(m => m != string.Empty).Distinct().OrderBy(m => m)) ManufacturerCb.Items.Add(name);
+            ManufacturerCb.SelectedItem = ManufacturerCb.Items.Contains(manufacturer) ? manufacturer : "All";
+            _Populating = false;
+
             ApplyFilter();
         }
 
         private void ApplyFilter()
         {
             string filter = FilterTb.Text.Trim().ToUpper();
-            List<PlayDesignerPricingExt> shown = filter == string.Empty ? _PricingList :
-                _PricingList.Where(p => p.Part_Number.ToUpper().Contains(filter) || p.Name.ToUpper().Contains(filter) || p.ItemCategory.ToUpper().Contains(filter)).ToList();
+            string manufacturer = ManufacturerCb.SelectedItem as string ?? "All";
+            List<PlayDesignerPricingExt> shown = _PricingList.Where(p => (manufacturer == "All" || p.Manufacturer == manufacturer)
+                                                                      && (filter == string.Empty || p.Part_Number.ToUpper().Contains(filter) || p.Name.ToUpper().Contains(filter) || p.ItemCategory.ToUpper().Contains(filter))).ToList();
             PricingGrid.ItemsSource = shown;
             StatusTb.Text = string.Format("{0} of {1} items", shown.Count, _PricingList.Count);
         }
@@ -53,6 +66,23 @@ namespace PurchaseManager.UI.Forms
         private void FilterBtn_Click(object sender, RoutedEventArgs e)
         {
             ApplyFilter();
+        }
+
+        private void ManufacturerCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!_Populating && IsLoaded) ApplyFilter();
+        }
+
+        /// <summary>
+        /// Copies the listed items to the clipboard as tab-separated lines with a header line.
+        /// </summary>
+        private void ExportBtn_Click(object sender, RoutedEventArgs e)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine(string.Join("\t", "Part Number", "Name", "Category", "Price", "Legacy Price", "Weight", "Discount", "Discount Type", "Manufacturer", "Lead Time", "Min. Lead Time", "Freight Override", "Surcharge", "Eng."));
+            foreach (PlayDesignerPricingExt p in (PricingGrid.ItemsSource as List<PlayDesignerPricingExt>) ?? new List<PlayDesignerPricingExt>())
+                sb.AppendLine(string.Join("\t", p.Part_Number, p.Name, p.ItemCategory, p.Price, p.LegacyPrice, p.Weight, p.Discount, p.DiscountType, p.Manufacturer, p.LeadTime, p.MinLeadTime, p.FreightOverride, p.Surcharge, p.EngFlag ? "Y" : "N"));
+            Clipboard.SetText(sb.ToString());
         }
 
         private void RefreshBtn_Click(object sender, RoutedEventArgs e)
