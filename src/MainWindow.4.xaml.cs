@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PlayDesignerData.Windows;
 using PurchaseManager.DataStructures;
 using PurchaseManager.UI;
 using PurchaseManager.UI.Forms;
