@@ -93,7 +93,7 @@ namespace PurchaseManager.UI
                                     };
                                     if (purchase.CCList.Count > 0)
                                     {
-                                        foreach (var cc in purchase.CCList)
+                                        foreach ((string DisplayName, string Email) cc in purchase.CCList)
                                         {
                                             if (cc.DisplayName != string.Empty && cc.Email != string.Empty)
                                             {
@@ -639,7 +639,7 @@ namespace PurchaseManager.UI
                                         };
                                         if (purchase.CCList.Count > 0)
                                         {
-                                            foreach (var cc in purchase.CCList)
+                                            foreach ((string DisplayName, string Email) cc in purchase.CCList)
                                             {
                                                 if (cc.DisplayName != string.Empty && cc.Email != string.Empty)
                                                 {

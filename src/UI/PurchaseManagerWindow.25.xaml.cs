@@ -110,7 +110,7 @@ namespace PurchaseManager.UI
 
                                 if (Purchases.CCList.Count > 0)
                                 {
-                                    foreach (var cc in Purchases.CCList)
+                                    foreach ((string Name, string Email) cc in Purchases.CCList)
                                     {
                                         if (cc.Name != string.Empty && cc.Email != string.Empty)
                                         {
@@ -699,7 +699,7 @@ namespace PurchaseManager.UI
 
                                     if (Purchases.CCList.Count > 0)
                                     {
-                                        foreach (var cc in Purchases.CCList)
+                                        foreach ((string Name, string Email) cc in Purchases.CCList)
                                         {
                                             if (cc.Name != string.Empty && cc.Email != string.Empty)
                                             {

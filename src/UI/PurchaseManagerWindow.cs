@@ -654,7 +654,7 @@ namespace PurchaseManager.UI
                 _ENGItemsDictionary.Clear();
                 ShippingPrefStack.Visibility = Visibility.Collapsed;
                 ShipPrefCb.SelectedIndex = 0;
-                FreightCalc();
+                FreightCalcFunction();
                 LeadTimeCalcBtn_Click(null, null);
                 DesignTabsTotalTb.Text = StringUtilities.ConvertToCurrencyText(0);
                 DesignTabsCostTotalTb.Text = StringUtilities.ConvertToCurrencyText(0);
@@ -704,7 +704,7 @@ namespace PurchaseManager.UI
                     _ThirdPartyItemsDictionary.Clear();
                     _ENGItemsDictionary.Clear();
                     ShippingPrefStack.Visibility = Visibility.Collapsed;
-                    FreightCalc();
+                    FreightCalcFunction();
                     LeadTimeCalcBtn_Click(null, null);
                     DesignTabsTotalTb.Text = StringUtilities.ConvertToCurrencyText(0);
                     DesignTabsCostTotalTb.Text = StringUtilities.ConvertToCurrencyText(0);
