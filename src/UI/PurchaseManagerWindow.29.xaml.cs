@@ -33,9 +33,7 @@ namespace PurchaseManager.UI
         {
             string abbrev = _Distributor.Company_Name_Abbrev ?? string.Empty;
             string acct = _Distributor.AccountNum ?? string.Empty;
-            string state = DeliveryStateCb.SelectedIndex != -1
-                ? ((DeliveryStateCb.Items[DeliveryStateCb.SelectedIndex] as ComboBoxItem).Content.ToString()).Trim()
-                : (_Distributor.Company_State ?? string.Empty);
+            string state = DeliveryStateCb.SelectedIndex != -1 ? GetStateAbbrev(DeliveryStateCb) : (_Distributor.Company_State ?? string.Empty);
 
             if (retailTotal <= 0 || state == string.Empty || (abbrev == string.Empty && acct == string.Empty))
                 return 0;
@@ -98,8 +96,9 @@ namespace PurchaseManager.UI
             double costTotal = StringUtilities.GetDoubleFromCurrency(CostPriceTotalTb.Text.Trim());
             CostPriceFreightTotalTb.Text = StringUtilities.ConvertToCurrencyText(costTotal + freight);
 
+            // Nothing to ship leaves the box empty; a total without an estimate is "Call".
             if (freightTb != null)
-                freightTb.Text = freight > 0 ? StringUtilities.ConvertToCurrencyText(freight) : "Call";
+                freightTb.Text = freight > 0 ? StringUtilities.ConvertToCurrencyText(freight) : retailTotal > 0 ? "Call" : string.Empty;
 
             if (freightButton != null)
             {
@@ -238,7 +237,7 @@ namespace PurchaseManager.UI
 
             if (purchase.AwaitingParts || SubmitBtn.Content.ToString().Contains("Pending Parts"))
                 purchase.Status = "Pending Parts";
-            else if (purchase.FreightFinal == 0 && purchase.FreightEstimate == 0)
+            else if (cbPurchaseMode.SelectedIndex == 0 && purchase.FreightFinal == 0 && purchase.FreightEstimate == 0)
                 purchase.Status = "Pending Freight";
             else if (purchase.OrderHold == 1)
                 purchase.Status = "On Hold";
@@ -270,7 +269,7 @@ namespace PurchaseManager.UI
                 Address1 = CustomerAddressLine1Tb.Text.Trim(),
                 Address2 = CustomerAddressLine2Tb.Text.Trim(),
                 City = CustomerCityTb.Text.Trim(),
-                State = GetComboBoxText(CustomerStateCb),
+                State = GetStateAbbrev(CustomerStateCb),
                 Zip = CustomerZipTb.Text.Trim(),
                 Country = CustomerCountryTb.Text.Trim(),
                 Phone = CustomerPhoneTb.Text.Trim(),
@@ -286,7 +285,7 @@ namespace PurchaseManager.UI
                 DeliveryAddress1 = DeliveryAddressLine1Tb.Text.Trim(),
                 DeliveryAddress2 = DeliveryAddressLine2Tb.Text.Trim(),
                 DeliveryCity = DeliveryCityTb.Text.Trim(),
-                DeliveryState = GetComboBoxText(DeliveryStateCb),
+                DeliveryState = GetStateAbbrev(DeliveryStateCb),
                 DeliveryZip = DeliveryZipTb.Text.Trim(),
                 DeliveryCountry = DeliveryCountryTb.Text.Trim(),
                 DeliveryContactName = DeliveryContactNameTb.Text.Trim(),
@@ -296,7 +295,7 @@ namespace PurchaseManager.UI
                 MKDeliveryAddress1 = MKDeliveryAddressLine1Tb.Text.Trim(),
                 MKDeliveryAddress2 = MKDeliveryAddressLine2Tb.Text.Trim(),
                 MKDeliveryCity = MKDeliveryCityTb.Text.Trim(),
-                MKDeliveryState = GetComboBoxText(MKDeliveryStateCb),
+                MKDeliveryState = GetStateAbbrev(MKDeliveryStateCb),
                 MKDeliveryZip = MKDeliveryZipTb.Text.Trim(),
                 MKDeliveryCountry = MKDeliveryCountryTb.Text.Trim(),
                 MKDeliveryContactName = MKDeliveryContactNameTb.Text.Trim(),
@@ -311,7 +310,7 @@ namespace PurchaseManager.UI
                 InstallAddress1 = InstallAddressLine1Tb.Text.Trim(),
                 InstallAddress2 = InstallAddressLine2Tb.Text.Trim(),
                 InstallCity = InstallCityTb.Text.Trim(),
-                InstallState = GetComboBoxText(InstallStateCb),
+                InstallState = GetStateAbbrev(InstallStateCb),
                 InstallZip = InstallZipTb.Text.Trim(),
                 InstallCountry = InstallCountryTb.Text.Trim(),
                 InstallContactName = InstallContactNameTb.Text.Trim(),
@@ -326,7 +325,7 @@ namespace PurchaseManager.UI
                 InstallerAddress1 = InstallerAddressLine1Tb.Text.Trim(),
                 InstallerAddress2 = InstallerAddressLine2Tb.Text.Trim(),
                 InstallerCity = InstallerCityTb.Text.Trim(),
-                InstallerState = GetComboBoxText(InstallerStateCb),
+                InstallerState = GetStateAbbrev(InstallerStateCb),
                 InstallerZip = InstallerZipTb.Text.Trim(),
                 InstallerCountry = InstallerCountryTb.Text.Trim(),
                 InstallerContactName = InstallerContactNameTb.Text.Trim(),
@@ -348,6 +347,16 @@ namespace PurchaseManager.UI
             if (cb == null || cb.SelectedIndex == -1) return string.Empty;
             object item = cb.Items[cb.SelectedIndex];
             return (item is ComboBoxItem cbi ? cbi.Content?.ToString() : item?.ToString() ?? string.Empty).Trim();
+        }
+
+        /// <summary>
+        /// The state or territory a state combo box stands at, as it is stored (the abbreviation
+        /// whose index StateAbbrevToInt gives), or an empty string when nothing is selected.
+        /// </summary>
+        private string GetStateAbbrev(ComboBox cb)
+        {
+            if (cb.SelectedIndex == -1) return string.Empty;
+            return Utilities.Utilities.StateAbbrevToInt.FirstOrDefault(pair => pair.Value == cb.SelectedIndex).Key ?? string.Empty;
         }
 
         /// <summary>
@@ -459,7 +468,8 @@ namespace PurchaseManager.UI
                 ToolTip = fullPath,
                 Tag = new List<object> { file, attachment, fileContent }
             };
-            lvi.MouseDoubleClick += (s, e) =>
+            // "Click on the files listed to open them for viewing" (InstTb).
+            lvi.PreviewMouseLeftButtonUp += (s, e) =>
             {
                 if (File.Exists(fullPath))
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fullPath) { UseShellExecute = true });
