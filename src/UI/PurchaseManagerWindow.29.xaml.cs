@@ -134,7 +134,6 @@ namespace PurchaseManager.UI
                 _MainWindow.PurchaseData.FreightEstimate = 0;
                 _MainWindow.PurchaseData.FreightFinal = 0;
                 _MainWindow.PurchaseData.FQNumber = string.Empty;
-                FQNumberTb.Text = string.Empty;
                 FreightCalculation(retailTotal, FreightCalcBtn, FreightTotalTb);
             }
             else
@@ -163,8 +162,13 @@ namespace PurchaseManager.UI
             detail = includeLineItems ? CreatePurchaseDetails() : new List<PurchasesDetailExt>();
             parts = includeLineItems ? CreatePurchasePartDetails() : new List<PurchasesPartsExt>();
 
-            DateTime now = GALMELIN_Operations.GetSQLServerTime();
-            string date = PurchaseDateTb.Text.Trim() != string.Empty ? PurchaseDateTb.Text.Trim() : string.Format("{0}/{1}/{2}", now.Month, now.Day, now.Year);
+            // The purchase date shown, else today by the server's clock (M/d/yyyy).
+            string date = PurchaseDateTb.Text.Trim();
+            if (date == string.Empty)
+            {
+                DateTime now = GALMELIN_Operations.GetSQLServerTime();
+                date = string.Format("{0}/{1}/{2}", now.Month, now.Day, now.Year);
+            }
 
             purchase = new PurchasesExt
             {
