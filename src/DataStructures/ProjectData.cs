@@ -2,7 +2,7 @@ namespace PurchaseManager.DataStructures
 {
     /// <summary>
     /// The project of an opened KCD file: its name, number, company, sales contact, whether it is a
-    /// Playground Adventures project, and its total price.
+    /// Playground Adventures project, its total price, notes, type, sales responsible and standard.
     /// </summary>
     public class ProjectData
     {
@@ -23,5 +23,23 @@ namespace PurchaseManager.DataStructures
 
         private double _ProjectPrice = 0;
         public double ProjectPrice { get { return _ProjectPrice; } set { _ProjectPrice = value; } }
+
+        private string _ProjectNotes = string.Empty;
+        public string ProjectNotes { get { return _ProjectNotes; } set { _ProjectNotes = value; } }
+
+        private string _ProjectType = string.Empty;
+        public string ProjectType { get { return _ProjectType; } set { _ProjectType = value; } }
+
+        private string _SalesResponsibleFirstName = string.Empty;
+        public string SalesResponsibleFirstName { get { return _SalesResponsibleFirstName; } set { _SalesResponsibleFirstName = value; } }
+
+        private string _SalesResponsibleLastName = string.Empty;
+        public string SalesResponsibleLastName { get { return _SalesResponsibleLastName; } set { _SalesResponsibleLastName = value; } }
+
+        /// <summary>
+        /// The play standard the design was drawn to; "ASTM" when the file uses the ASTM use zone.
+        /// </summary>
+        private string _Standard = string.Empty;
+        public string Standard { get { return _Standard; } set { _Standard = value; } }
     }
 }

@@ -190,7 +190,7 @@ namespace PurchaseManager.UI
                 if (_ShowPoints)
                 {
                     if (data.ProductType == "Structure")
-                        _TotalPoints += MathHelper.GetPointsFromAmount(tabPrice);
+                        _TotalPoints += Utilities.Utilities.GetPointFromAmount(tabPrice);
                     _TotalStructurePrice += tabPrice;
                 }
                 else
@@ -756,7 +756,7 @@ namespace PurchaseManager.UI
                 TotalPrice.Text = StringUtilities.FormatCurrency(_TotalProjectPrice, false);
                 if (_ShowPoints)
                 {
-                    TabPoints.Text = (MathHelper.GetPointsFromAmount(dataTabTotal).ToString());
+                    TabPoints.Text = (Utilities.Utilities.GetPointFromAmount(dataTabTotal).ToString());
                 }
                 string totalPoints = _TotalPoints.ToString();
                 if (PriceWarning.Visibility == Visibility.Visible)
@@ -1090,7 +1090,7 @@ namespace PurchaseManager.UI
                 default:
                     break;
             }
-            TabPoints.Text = MathHelper.GetPointsFromAmount(_BOMdataList[tabIndex].TotalPrice).ToString();
+            TabPoints.Text = Utilities.Utilities.GetPointFromAmount(_BOMdataList[tabIndex].TotalPrice).ToString();
             TabPrice.Text = StringUtilities.FormatCurrency(_BOMdataList[tabIndex].TotalPrice, false);
         }
         private void TabControl_BOM_SelectionChanged(object sender, SelectionChangedEventArgs e)
