@@ -13,12 +13,12 @@ using PurchaseManager.DataStructures;
 using PurchaseManager.Utilities;
 using Brushes = System.Windows.Media.Brushes;
 
-namespace PurchaseManager.UI.Forms
+namespace PurchaseManager.UI
 {
     /// <summary>
-    /// Interaction logic for ManagePromoCodes2.xaml
+    /// Interaction logic for PurchaseManagerWindow.xaml
     /// </summary>
-    public partial class ManagePromoCodes2 : Window
+    public partial class PurchaseManagerWindow : Window
     {      
         /// <summary>
         /// Load KCD file contents into projectproperties
