@@ -409,7 +409,12 @@ namespace PurchaseManager.UI
                 PointsData pointsData = component != null ? GetPointsDataForComponent(designTabInfo, component) : null;
                 int spentPoints = PointsDictionary.Values.Sum(p => p.PointValue);
 
-                if (pointsData == null || pointsData.PointValue > totalPoints - spentPoints)
+                if (pointsData == null)
+                {
+                    pointsButton.IsChecked = false;
+                    return;
+                }
+                if (pointsData.PointValue > totalPoints - spentPoints)
                 {
                     pointsButton.IsChecked = false;
                     if (userClick) MessageBox.Show("There are not enough points available for this item.", "Points", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -510,6 +515,12 @@ namespace PurchaseManager.UI
 
         #region Design Tabs
 
+        /// <summary>
+        /// Builds the panel of one design tab read from a KCD file (image, data, colours, prices
+        /// and its buttons), appends it to PurchaseDataStack and records the tab in
+        /// PurchasesDesignTabDictionary under "itemKey|timestamp". The tab's XML is the element of
+        /// that header, else the count-th one.
+        /// </summary>
         private void processDesignTabs(string KCDFilename, int count, System.DateTime timestamp, string itemKey, PurchaseManager.DataStructures.DesignTabInformation item, System.Collections.Generic.List<System.Xml.Linq.XElement> designTabsXList, System.Collections.Generic.Dictionary<string, System.Xml.Linq.XElement> designTabsXelements) {
             // Stack Panels
             System.Windows.Controls.StackPanel dtStack = new StackPanel() { Orientation = DT_Template_VStack.Orientation };
