@@ -11,7 +11,7 @@ namespace PurchaseManager.UI {
     /// PurchaseManagerWindow
     /// </summary>
     public partial class PurchaseManagerWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
-        private void processBODesignTabs(string KCDFilename, int count, System.DateTime timestamp, string itemKey, PurchaseManager.DataStructures.DesignTabInformation item, System.Collections.Generic.List<System.Xml.Linq.XElement> designTabsXList, System.Collections.Generic.Dictionary<string, System.Xml.Linq.XElement> designTabsXelements) {
+        private void processDesignTabs(string KCDFilename, int count, System.DateTime timestamp, string itemKey, PurchaseManager.DataStructures.DesignTabInformation item, System.Collections.Generic.List<System.Xml.Linq.XElement> designTabsXList, System.Collections.Generic.Dictionary<string, System.Xml.Linq.XElement> designTabsXelements) {
             // Stack Panels
             System.Windows.Controls.StackPanel dtStack = new StackPanel() { Orientation = DT_Template_VStack.Orientation };
             if (PurchaseManager.DataStructures.PDU.Instance.Alphabet.Contains(item.StructureNumber.Substring(0, 1))) { dtStack.Name = System.Text.RegularExpressions.Regex.Replace((!item.StructureNumber.Contains(" ")) ? $"{item.StructureNumber}" : item.StructureNumber.Replace(" ", ""), "[^0-9a-zA-Z ]+", ""); }
