@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+using PdfSharp.Pdf;
+using PurchaseManager.DataStructures;
+using PurchaseManager.Utilities;
+using Xunit;
+
+namespace PurchaseManager.Tests
+{
+    // The documents the program writes without a server. Every public PDF maker (freight request, part
+    // request, design services, submittal confirmation) needs the launcher window and the SQL server's clock,
+    // so only the freight quote's detail pages, which need neither, are drawn here, through the program's
+    // own page builder.
+    public class DocumentTests
+    {
+        static readonly BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
+
+        static string TempPath(string name)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "pm-docs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, name);
+        }
+
+        // The logo the program reads from its support folder: a 1x1 BMP at 72 dpi.
+        static string Logo()
+        {
+            var bmp = new byte[58];
+            bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
+            BitConverter.GetBytes(58).CopyTo(bmp, 2);
+            BitConverter.GetBytes(54).CopyTo(bmp, 10);
+            BitConverter.GetBytes(40).CopyTo(bmp, 14);
+            BitConverter.GetBytes(1).CopyTo(bmp, 18);
+            BitConverter.GetBytes(1).CopyTo(bmp, 22);
+            BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+            BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
+            BitConverter.GetBytes(4).CopyTo(bmp, 34);
+            BitConverter.GetBytes(2835).CopyTo(bmp, 38);
+            BitConverter.GetBytes(2835).CopyTo(bmp, 42);
+            var path = TempPath("logo.bmp");
+            File.WriteAllBytes(path, bmp);
+            return path;
+        }
+
+        // A design tab as the KCD reader fills it. Its constructor makes a WPF Image, which can't be made here,
+        // so the tab is made without it and given every field the freight pages read.
+        static DesignTabInformation Tab(string productType, string number)
+        {
+            var tab = (DesignTabInformation)RuntimeHelpers.GetUninitializedObject(typeof(DesignTabInformation));
+            tab.ProductType = productType;
+            tab.StructureNumber = number;
+            tab.AgeRange = "5-12";
+            tab.PostMaterial = string.Empty;
+            tab.ColorScheme = "Natural";
+            tab.Qty = "3";
+            tab.SystemType = "Round-5";
+            tab.MountingType = "In_Ground";
+            tab.UseZone = "Standard";
+            return tab;
+        }
+
+        static FreightQuoteRecordExt Quote(params DesignTabInformation[] tabs)
+        {
+            return new FreightQuoteRecordExt { FQNumber = "FQ-1001", ProjectName = "Maple Park", DesignTabInfoList = tabs.ToList() };
+        }
+
+        static List<PdfPage> FreightDetails(PdfDocument document, FreightQuoteRecordExt quote)
+        {
+            TestFonts.Use();
+            typeof(PDFFunctions).GetField("_LogoPath", Private).SetValue(null, Logo());
+            return (List<PdfPage>)typeof(PDFFunctions).GetMethod("CreateLegacyFRDetails", Private).Invoke(null, new object[] { document, quote });
+        }
+
+        [Fact]
+        public void FreightQuoteDetailPageShowsEachDesignTab()
+        {
+            var document = new PdfDocument();
+            FreightDetails(document, Quote(Tab("Structure", "S-101"), Tab("Site_Furnishings", "B-200")));
+            var path = TempPath("FreightQuote.pdf");
+            document.Save(path);
+
+            string text = PdfText.Read(path);
+            Assert.Contains("S-101", text);
+            Assert.Contains("Steel", text);      // an empty post material prints as Steel
+            Assert.Contains("Natural", text);
+            Assert.Contains("B-200", text);
+            Assert.Contains("Round-5", text);
+            Assert.Contains("Maple Park - Page 2 of 2", text);
+        }
+
+        [Fact]
+        public void FreightQuoteFirstPageCountsItsDetailPages()
+        {
+            var quote = Quote(Enumerable.Range(1, 8).Select(i => Tab("Structure", "S-" + i)).ToArray());
+            var pages = FreightDetails(new PdfDocument(), quote);
+
+            int total = (int)typeof(PDFFunctions).GetMethod("GetLegacyTotalPagesForFR", Private).Invoke(null, new object[] { 7, quote, 0d });
+            Assert.Equal(2, pages.Count);
+            Assert.Equal(pages.Count + 1, total);
+        }
+
+        // The purchase editor saves a KCD file with AES.EncryptFile; every KCD reader opens it with
+        // AES.DecryptKCDToMemory.
+        [Fact]
+        public void EncryptedKcdFileReadsBackAsItsXml()
+        {
+            var plain = TempPath("design.xml");
+            File.WriteAllText(plain, "<KCD><DesignTab Name=\"Tab 1\" StructureNumber=\"S-101\" /></KCD>");
+            var kcd = TempPath("design.kcd");
+
+            Assert.True(AES.EncryptFile(plain, kcd, "PMTest01"));
+            Assert.NotEqual(File.ReadAllBytes(plain), File.ReadAllBytes(kcd));
+
+            XDocument xdoc = AES.DecryptKCDToMemory(kcd, "PMTest01");
+            Assert.Equal("S-101", xdoc.Root.Element("DesignTab").Attribute("StructureNumber").Value);
+        }
+    }
+}
