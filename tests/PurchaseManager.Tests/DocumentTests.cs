@@ -76,6 +76,13 @@ namespace PurchaseManager.Tests
             return (List<PdfPage>)typeof(PDFFunctions).GetMethod("CreateLegacyFRDetails", Private).Invoke(null, new object[] { document, quote });
         }
 
+        // The count that page 1 prints as "Page 1 of N".
+        static int TotalPages(string method, params object[] args)
+        {
+            TestFonts.Use();
+            return (int)typeof(PDFFunctions).GetMethod(method, Private).Invoke(null, args);
+        }
+
         [Fact]
         public void FreightQuoteDetailPageShowsEachDesignTab()
         {
@@ -99,9 +106,20 @@ namespace PurchaseManager.Tests
             var quote = Quote(Enumerable.Range(1, 8).Select(i => Tab("Structure", "S-" + i)).ToArray());
             var pages = FreightDetails(new PdfDocument(), quote);
 
-            int total = (int)typeof(PDFFunctions).GetMethod("GetLegacyTotalPagesForFR", Private).Invoke(null, new object[] { 7, quote, 0d });
             Assert.Equal(2, pages.Count);
-            Assert.Equal(pages.Count + 1, total);
+            Assert.Equal(pages.Count + 1, TotalPages("GetLegacyTotalPagesForFR", 7, quote, 0d));
+        }
+
+        // The design-services and submittal-confirmation detail pages can't be drawn here (their design tabs need
+        // WPF images, their promo lookups the server), but they too hold seven design tabs a page: eight tabs take
+        // two detail pages after page 1.
+        [Fact]
+        public void ProposalAndSubmittalFirstPagesCountSevenTabsADetailPage()
+        {
+            var detail = Enumerable.Range(1, 8).Select(i => new PurchasesDetailExt { PartNumber = "S-" + i }).ToList();
+
+            Assert.Equal(3, TotalPages("GetLegacyTotalPagesForDC", 7, new ProposalExt { Detail = detail }));
+            Assert.Equal(3, TotalPages("GetLegacyTotalPagesForSC", 7, new PurchasesExt { Detail = detail }));
         }
 
         // The purchase editor saves a KCD file with AES.EncryptFile; every KCD reader opens it with
