@@ -12,10 +12,10 @@ using Xunit;
 
 namespace PurchaseManager.Tests
 {
-    // The documents the program writes without a server. Every public PDF maker (freight request, part
-    // request, design services, submittal confirmation) needs the launcher window and the SQL server's clock,
-    // so only the freight quote's detail pages, which need neither, are drawn here, through the program's
-    // own page builder.
+    // The documents the program writes without a server, and the data layer's rule that runs without one. Every
+    // public PDF maker (freight request, part request, design services, submittal confirmation) needs the launcher
+    // window and the SQL server's clock, so only the freight quote's detail pages, which need neither, are drawn
+    // here, through the program's own page builder.
     public class DocumentTests
     {
         static readonly BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
@@ -120,6 +120,15 @@ namespace PurchaseManager.Tests
 
             Assert.Equal(3, TotalPages("GetLegacyTotalPagesForDC", 7, new ProposalExt { Detail = detail }));
             Assert.Equal(3, TotalPages("GetLegacyTotalPagesForSC", 7, new PurchasesExt { Detail = detail }));
+        }
+
+        // The data layer formats table names into [dbo].[{0}]: a closing bracket in a name is doubled so that it
+        // can't end the quoting. (Its other rules need the SQL server.)
+        [Fact]
+        public void TableNameStaysInsideItsBrackets()
+        {
+            var escape = typeof(GALMELIN_Operations).GetMethod("EscapeTableName", Private);
+            Assert.Equal("Promo]];DROP TABLE Purchases--", escape.Invoke(null, new object[] { "Promo];DROP TABLE Purchases--" }));
         }
 
         // The purchase editor saves a KCD file with AES.EncryptFile; every KCD reader opens it with
