@@ -76,13 +76,6 @@ namespace PurchaseManager.Tests
             return (List<PdfPage>)typeof(PDFFunctions).GetMethod("CreateLegacyFRDetails", Private).Invoke(null, new object[] { document, quote });
         }
 
-        // The count that page 1 prints as "Page 1 of N".
-        static int TotalPages(string method, params object[] args)
-        {
-            TestFonts.Use();
-            return (int)typeof(PDFFunctions).GetMethod(method, Private).Invoke(null, args);
-        }
-
         [Fact]
         public void FreightQuoteDetailPageShowsEachDesignTab()
         {
@@ -107,19 +100,40 @@ namespace PurchaseManager.Tests
             var pages = FreightDetails(new PdfDocument(), quote);
 
             Assert.Equal(2, pages.Count);
-            Assert.Equal(pages.Count + 1, TotalPages("GetLegacyTotalPagesForFR", 7, quote, 0d));
+            int total = (int)typeof(PDFFunctions).GetMethod("GetLegacyTotalPagesForFR", Private).Invoke(null, new object[] { 7, quote, 0d });
+            Assert.Equal(pages.Count + 1, total);
         }
 
-        // The design-services and submittal-confirmation detail pages can't be drawn here (their design tabs need
-        // WPF images, their promo lookups the server), but they too hold seven design tabs a page: eight tabs take
-        // two detail pages after page 1.
+        // Page 1 of the submittal confirmation, as CreateLegacySubmittalConfirmationPDF makes it before its save
+        // dialog. (The server's clock can't be had here; the purchase's own date is what is printed.)
         [Fact]
-        public void ProposalAndSubmittalFirstPagesCountSevenTabsADetailPage()
+        public void SubmittalConfirmationFirstPageShowsThePurchaseAndItsTotal()
         {
-            var detail = Enumerable.Range(1, 8).Select(i => new PurchasesDetailExt { PartNumber = "S-" + i }).ToList();
+            TestFonts.Use();
+            typeof(PDFFunctions).GetField("_LogoPath", Private).SetValue(null, Logo());
+            var purchase = new PurchasesExt
+            {
+                PurchaseID = "P2041",
+                Date = "3/4/2026",
+                ProjectName = "Maple Park",
+                ProjectNumber = "J-77",
+                PurchaseDPTotal = 10000,
+                FreightEstimate = 500,
+                FreightFinal = 750,
+                Detail = Enumerable.Range(1, 8).Select(i => new PurchasesDetailExt { PartNumber = "S-" + i }).ToList()
+            };
 
-            Assert.Equal(3, TotalPages("GetLegacyTotalPagesForDC", 7, new ProposalExt { Detail = detail }));
-            Assert.Equal(3, TotalPages("GetLegacyTotalPagesForSC", 7, new PurchasesExt { Detail = detail }));
+            var document = new PdfDocument();
+            typeof(PDFFunctions).GetMethod("CreateLegacySubmittalConfirmation_Pg1", Private).Invoke(null, new object[] { document, purchase, true });
+            var path = TempPath("SubmittalConfirmation.pdf");
+            document.Save(path);
+
+            string text = PdfText.Read(path);
+            Assert.Contains("P2041", text);
+            Assert.Contains("3/4/2026", text);
+            Assert.Contains("Total Distributor Price w/ Freight", text);
+            Assert.Contains("$10,750.00", text);              // the final freight, not the estimate, is added
+            Assert.Contains("Maple Park - Page 1 of 3", text); // eight design tabs, seven a detail page
         }
 
         // The data layer formats table names into [dbo].[{0}]: a closing bracket in a name is doubled so that it
