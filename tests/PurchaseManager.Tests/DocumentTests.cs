@@ -12,10 +12,11 @@ using Xunit;
 
 namespace PurchaseManager.Tests
 {
-    // The documents the program writes without a server, and the data layer's rule that runs without one. Every
-    // public PDF maker (freight request, part request, design services, submittal confirmation) needs the launcher
-    // window and the SQL server's clock, so only the freight quote's detail pages, which need neither, are drawn
-    // here, through the program's own page builder.
+    // The documents the program writes without a server, and the data layer's rule that runs without one. The public
+    // PDF makers need the launcher window and a save dialog, so the pages are made by the program's own page
+    // builders, as those makers call them. Where the SQL server's clock is asked for, the program's own fallback
+    // (no time) is taken. Freight- and part-request first pages need the launcher's user, part-request and parts
+    // rows its parts catalogue, design-services detail pages a WPF image: none of those is made here.
     public class DocumentTests
     {
         static readonly BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
