@@ -105,36 +105,54 @@ namespace PurchaseManager.Tests
             Assert.Equal(pages.Count + 1, total);
         }
 
-        // Page 1 of the submittal confirmation, as CreateLegacySubmittalConfirmationPDF makes it before its save
-        // dialog. (The server's clock can't be had here; the purchase's own date is what is printed.)
-        [Fact]
-        public void SubmittalConfirmationFirstPageShowsThePurchaseAndItsTotal()
+        static PurchasesExt Purchase(string projectNumber)
         {
-            TestFonts.Use();
-            typeof(PDFFunctions).GetField("_LogoPath", Private).SetValue(null, Logo());
-            var purchase = new PurchasesExt
+            return new PurchasesExt
             {
                 PurchaseID = "P2041",
                 Date = "3/4/2026",
                 ProjectName = "Maple Park",
-                ProjectNumber = "J-77",
+                ProjectNumber = projectNumber,
                 PurchaseDPTotal = 10000,
                 FreightEstimate = 500,
                 FreightFinal = 750,
                 Detail = Enumerable.Range(1, 8).Select(i => new PurchasesDetailExt { PartNumber = "S-" + i }).ToList()
             };
+        }
 
+        // Page 1 of the submittal (or backorder) confirmation, as CreateLegacySubmittalConfirmationPDF makes it
+        // before its save dialog. (The server's clock can't be had here; the purchase's own date is printed.)
+        static string SubmittalFirstPage(PurchasesExt purchase)
+        {
+            TestFonts.Use();
+            typeof(PDFFunctions).GetField("_LogoPath", Private).SetValue(null, Logo());
             var document = new PdfDocument();
             typeof(PDFFunctions).GetMethod("CreateLegacySubmittalConfirmation_Pg1", Private).Invoke(null, new object[] { document, purchase, true });
             var path = TempPath("SubmittalConfirmation.pdf");
             document.Save(path);
+            return PdfText.Read(path);
+        }
 
-            string text = PdfText.Read(path);
+        [Fact]
+        public void SubmittalConfirmationFirstPageShowsThePurchaseAndItsTotal()
+        {
+            string text = SubmittalFirstPage(Purchase("J-77"));
+
             Assert.Contains("P2041", text);
             Assert.Contains("3/4/2026", text);
             Assert.Contains("Total Distributor Price w/ Freight", text);
             Assert.Contains("$10,750.00", text);              // the final freight, not the estimate, is added
             Assert.Contains("Maple Park - Page 1 of 3", text); // eight design tabs, seven a detail page
+        }
+
+        [Fact]
+        public void BackorderConfirmationFirstPageShowsNoPrices()
+        {
+            string text = SubmittalFirstPage(Purchase("J-77 [B/O]"));
+
+            Assert.Contains("Maple Park - Page 1 of 3", text);
+            Assert.DoesNotContain("Total Distributor Price", text);
+            Assert.DoesNotContain("$10,750.00", text);
         }
 
         // The data layer formats table names into [dbo].[{0}]: a closing bracket in a name is doubled so that it
