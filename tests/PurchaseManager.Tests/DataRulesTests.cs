@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using PlayDesignerData.COLOR;
+using PurchaseManager.DataStructures;
+using SQLTables;
+using Xunit;
+
+namespace PurchaseManager.Tests
+{
+    // The rules in the data types that the jobs rest on. Colours as WPF values (System.Windows.Media)
+    // can't be made here: PresentationCore's module initializer loads a Windows-only C++ module.
+
+    // GetStatusTypesFromDatabase drops a row it has read before with List.Contains.
+    public class StatusTypeRules
+    {
+        [Fact]
+        public void RepeatedRowIsFoundAndChangedRowIsNot()
+        {
+            StatusType Row() => new StatusType { RepStatus = "Submitted", InternalStatus = "Pending", Abbrev = "SUB", Foreground = "#FF000000", Background = "#FFFFFFFF", Active = 1, UserModifiable = 1 };
+            var read = new List<StatusType> { Row() };
+
+            Assert.Contains(Row(), read);
+            var changed = Row();
+            changed.Active = 0;
+            Assert.DoesNotContain(changed, read);
+        }
+    }
+
+    // Dates are stored as "M/d/yyyy" texts (with a time from the server); the date filters, sorts and
+    // the 30-day quote expiry read them through DateTime.
+    public class StoredDateRules
+    {
+        [Fact]
+        public void DatesAreReadMonthFirstAndUndatedIsTheEarliest()
+        {
+            var expected = new DateTime(2020, 12, 1, 16, 5, 0);
+            const string stored = "12/1/2020 4:05:00 PM";
+
+            Assert.Equal(expected, new PurchasesExt { Date = stored }.DateTime);
+            Assert.Equal(expected, new PartRequestRecordExt { Date = stored }.DateTime);
+            Assert.Equal(new DateTime(), new PurchasesExt().DateTime);
+            Assert.Equal(new DateTime(), new PartRequestRecordExt().DateTime);
+
+            // The promo code's creation date is read in the culture of the machine (US).
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+            try
+            {
+                Assert.Equal(expected, new PromoCodeDataExt { DateCreated = stored }.DateTimeCreated);
+                Assert.Equal(DateTime.MinValue, new PromoCodeDataExt().DateTimeCreated);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+    }
+
+    // A purchase line's Components column: the old "file#qty^retail|..." text or the JSON list that
+    // ComponentsListString writes (PurchaseDetailTool rewrites old lines in the new form).
+    public class ComponentStringRules
+    {
+        [Fact]
+        public void OldStyleLineIsRewrittenAsJsonThatReadsBack()
+        {
+            var old = new PurchasesDetailExt { ComponentsString = "H29328#1^45|E34900#18^396.5|H29328#2^90" };
+
+            Assert.Equal(new[] { "H29328", "E34900" }, old.ComponentsDictionary.Keys);
+            Assert.Equal(18, old.ComponentsDictionary["E34900"].Qty);
+            Assert.Equal(396.5, old.ComponentsDictionary["E34900"].Retail);
+
+            string json = old.ComponentsListString;
+            // The tool offers to fill in part numbers while the JSON holds empty ones.
+            Assert.Contains(@"""PartNumber"":""""", json);
+
+            var reread = new PurchasesDetailExt { ComponentsString = json };
+            Assert.Equal(json, reread.ComponentsListString);
+            Assert.Equal(1, reread.ComponentsDictionary["H29328"].Qty);
+        }
+    }
+
+    // Line prices are shown as currency text and read back from it.
+    public class CurrencyRules
+    {
+        [Fact]
+        public void LinePricesAreCurrencyTextThatReadsBack()
+        {
+            var line = new OrderDetail { UnitPrice = 1250, Discount = 15, Qty = 3 };
+
+            Assert.Equal("$1,250.00", line.ListPrice);
+            Assert.Equal("$1,062.50", line.DiscountPrice);
+            Assert.Equal("$3,187.50", line.ExtendedPrice);
+            Assert.Equal(3187.5, StringHelper.Numbers.GetDoubleFromCurrency(line.ExtendedPrice));
+        }
+
+        [Fact]
+        public void NegativeAndEmptyCurrencyTexts()
+        {
+            Assert.Equal(-500, StringHelper.Numbers.GetDoubleFromCurrency(StringHelper.Numbers.ConvertToCurrencyText(-500)));
+            Assert.Equal("($500.00)", Utilities.StringUtilities.FormatCurrency(-500));
+            Assert.Equal(-500, StringHelper.Numbers.GetDoubleFromCurrency("($500.00)"));
+            // A backordered design tab's price is shown as "---".
+            Assert.Equal(0, StringHelper.Numbers.GetDoubleFromCurrency("---"));
+        }
+    }
+
+    // ColorData.xml as the program reads it: colourable items, palettes, pairs and schemes.
+    // ColorManager is one instance for the whole program, so its tests stand in this one class.
+    public class ColorDataRules
+    {
+        static void ReadColorData()
+        {
+            string support = Path.Combine(Path.GetTempPath(), "pm-colordata-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(support);
+            File.WriteAllText(support + "ColorData.xml", @"<ColorData>
+  <ColorableItems>
+    <ColorableItem Name=""Posts"" Prefix=""KCP_"" Material=""Powdercoat"" Color=""Green"" />
+    <ColorableItem Name=""Collars R35"" Prefix=""KCR35_"" Material=""Powdercoat"" Color=""Blue"" />
+    <ColorableItem Name=""Panel Face"" Prefix=""KCF_"" Material=""PlayTuff"" Color=""Red"" />
+    <ColorableItem Name=""Panel Core"" Prefix=""KCC_"" Material=""PlayTuffCore"" Color=""White"" />
+  </ColorableItems>
+  <Materials>
+    <Material Name=""Powdercoat""><Color Name=""Green"" Value=""#FF00A000"" /><Color Name=""Blue"" FullName=""Royal Blue"" Value=""#FF0000C0"" /></Material>
+    <Material Name=""PlayTuffCore""><Color Name=""White"" Value=""#FFFFFFFF"" /><Color Name=""Black"" Value=""#FF000000"" /></Material>
+  </Materials>
+  <ColorPairs>
+    <ColorPair Name=""Panels"" FaceName=""Panel Face"" FaceMaterial=""PlayTuff"" FacePrefix=""KCF_"" CoreName=""Panel Core"" CoreMaterial=""PlayTuffCore"" CorePrefix=""KCC_"">
+      <Pair Face=""Red"" Core=""White"" /><Pair Face=""Red"" Core=""Black"" /><Pair Face=""Tan"" Core=""Black"" />
+    </ColorPair>
+  </ColorPairs>
+  <ColorSchemes>
+    <Scheme Name=""Nature"" Default=""True""><ColorSetting Name=""Posts"" Color=""Green"" /></Scheme>
+  </ColorSchemes>
+</ColorData>");
+            ColorManager.ReadColorSchemesFromXML(support);
+        }
+
+        [Fact]
+        public void ItemsPalettesAndSchemesAreFoundByNameAndPrefix()
+        {
+            ReadColorData();
+            var cm = ColorManager.Instance;
+
+            Assert.Equal("Collars R35", cm.GetColorNameByPrefix("KCR35_"));
+            Assert.Equal("KCP_", cm.GetColorableItemByName("Posts").Prefix);
+            // The R35 collar count looks for meshes named after the collar prefix.
+            Assert.Equal("KCR35_", cm.GetPrefixFromMeshName("KCR35_Collar_12"));
+            Assert.Null(cm.GetPrefixFromMeshName("kcr35_collar"));
+            Assert.Equal("Royal Blue", cm.GetColorDictionaryForMaterial("Powdercoat")["Blue"].FullName);
+            Assert.Null(cm.GetColorDictionaryForMaterial("Wood"));
+
+            var setting = cm.ColorSchemeDictionary["Nature"].Single();
+            Assert.Equal(("KCP_", "Powdercoat", "Green"), (setting.Prefix, setting.Material, setting.ColorName));
+        }
+
+        [Fact]
+        public void PairSettingsAnswerTheColorPairListLookups()
+        {
+            ReadColorData();
+            var pairs = new ColorPairList();
+            pairs.AddRange(ColorManager.Instance.GetColorPairSettingsFromColorName("Panel Face"));
+
+            Assert.True(pairs.HasColorPairFacePrefix("KCF_"));
+            Assert.Equal("Panel Core", pairs.LookupCoreNameFromFacePrefix("KCF_"));
+            Assert.Equal("KCC_", pairs.LookupCorePrefixFromFacePrefix("KCF_"));
+            Assert.Equal("PlayTuffCore", pairs.LookupCoreMaterialFromFacePrefix("KCF_"));
+            Assert.Equal(string.Empty, pairs.LookupCoreNameFromFacePrefix("KCP_"));
+            Assert.Equal(new[] { "White", "Black" }, pairs.GetCoreColorNamebyFace("Red", "Panel Core"));
+            Assert.True(pairs.FilteredFaceColorList("KCF_", "Tan"));
+            Assert.False(pairs.FilteredFaceColorList("KCF_", "Blue"));
+        }
+    }
+}
