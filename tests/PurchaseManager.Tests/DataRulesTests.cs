@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using PlayDesignerData.COLOR;
 using PurchaseManager.DataStructures;
+using PurchaseManager.UI.Forms;
 using SQLTables;
 using Xunit;
 
@@ -41,8 +44,10 @@ namespace PurchaseManager.Tests
 
             Assert.Equal(expected, new PurchasesExt { Date = stored }.DateTime);
             Assert.Equal(expected, new PartRequestRecordExt { Date = stored }.DateTime);
+            Assert.Equal(expected, new FreightQuoteRecordExt { Date = stored }.DateTime);
             Assert.Equal(new DateTime(), new PurchasesExt().DateTime);
             Assert.Equal(new DateTime(), new PartRequestRecordExt().DateTime);
+            Assert.Equal(new DateTime(), new FreightQuoteRecordExt().DateTime);
 
             // The promo code's creation date is read in the culture of the machine (US).
             var culture = CultureInfo.CurrentCulture;
@@ -82,6 +87,40 @@ namespace PurchaseManager.Tests
         }
     }
 
+    // A design tab as read from a purchase. Its constructor makes WPF controls (3D view, image), which
+    // can't be made here: the tab is made without it and given the dictionary its initializer makes.
+    public class DesignTabRules
+    {
+        static DesignTabInformation Tab()
+        {
+            var tab = (DesignTabInformation)RuntimeHelpers.GetUninitializedObject(typeof(DesignTabInformation));
+            tab.ComponentsDictionary = new Dictionary<string, BasicCompData>();
+            return tab;
+        }
+
+        [Fact]
+        public void JsonComponentListIsRead()
+        {
+            // Part of the sample the class itself gives.
+            var tab = Tab();
+            tab.ComponentsString = @"[{""Filename"":""H29328"",""Qty"":1.0,""Retail"":45.0},{""Filename"":""E34900"",""Qty"":18.0,""Retail"":396.0},{""Filename"":""A30641"",""Qty"":1.0,""Retail"":0.01}]";
+
+            Assert.Equal(new[] { "H29328", "E34900", "A30641" }, tab.ComponentsDictionary.Keys);
+            Assert.Equal((18.0, 396.0), (tab.ComponentsDictionary["E34900"].Qty, tab.ComponentsDictionary["E34900"].Retail));
+        }
+
+        [Fact]
+        public void CurrentPriceIsReadFromItsText()
+        {
+            var tab = Tab();
+            tab.CurrentPrice = Utilities.StringUtilities.ConvertToCurrencyText(12345.67);
+            Assert.Equal(12345.67, tab.CurrentPriceValue);
+            // A backordered tab's price is shown as "---".
+            tab.CurrentPrice = "---";
+            Assert.Equal(0, tab.CurrentPriceValue);
+        }
+    }
+
     // Line prices are shown as currency text and read back from it.
     public class CurrencyRules
     {
@@ -102,8 +141,34 @@ namespace PurchaseManager.Tests
             Assert.Equal(-500, StringHelper.Numbers.GetDoubleFromCurrency(StringHelper.Numbers.ConvertToCurrencyText(-500)));
             Assert.Equal("($500.00)", Utilities.StringUtilities.FormatCurrency(-500));
             Assert.Equal(-500, StringHelper.Numbers.GetDoubleFromCurrency("($500.00)"));
-            // A backordered design tab's price is shown as "---".
-            Assert.Equal(0, StringHelper.Numbers.GetDoubleFromCurrency("---"));
+        }
+    }
+
+    // The freight group of a distributor: a distributor listed for some territories holds only those
+    // (typed as "TX,OK"), one listed without territories holds every territory.
+    public class FreightTerritoryRules
+    {
+        static string Group(Dictionary<string, FreightData> freightData, string abbrev, string territory)
+        {
+            // The quote is worked out from tables the constructor reads from the server.
+            var quote = (FreightQuote)RuntimeHelpers.GetUninitializedObject(typeof(FreightQuote));
+            typeof(FreightQuote).GetMethod("Calculate", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(quote, new object[] { freightData, 1000.0, 0.0, 0.0, 0.0, abbrev, string.Empty, territory });
+            return quote.Group;
+        }
+
+        [Fact]
+        public void TerritoriesPickTheGroup()
+        {
+            var freightData = new Dictionary<string, FreightData>
+            {
+                ["South"] = new FreightData { Distributors = { ["1"] = new FreightRepData { Abbrev = "ABC", Territories = "TX,OK" } } },
+                ["Rest"] = new FreightData { Distributors = { ["2"] = new FreightRepData { Abbrev = "ABC" } } },
+            };
+
+            Assert.Equal("South", Group(freightData, "abc", "OK"));
+            Assert.Equal("Rest", Group(freightData, "abc", "CA"));
+            Assert.Equal(string.Empty, Group(freightData, "XYZ", "OK"));
         }
     }
 

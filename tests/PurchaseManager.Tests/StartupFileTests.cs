@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Windows;
@@ -14,8 +15,16 @@ namespace PurchaseManager.Tests
         {
             var data = Path.Combine(Path.GetTempPath(), "pm-startup-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            Startup(data, args);
             var local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+
+            return File.ReadAllText($@"{local}\PurchaseManager\PurchaseManager.startup");
+        }
+
+        // Runs App.OnStartup with the local application data folder at data.
+        static void Startup(string data, string[] args)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
 
             var e = (StartupEventArgs)Activator.CreateInstance(typeof(StartupEventArgs), true);
             typeof(StartupEventArgs).GetField("_args", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(e, args);
@@ -29,8 +38,22 @@ namespace PurchaseManager.Tests
             il.Emit(OpCodes.Call, onStartup);
             il.Emit(OpCodes.Ret);
             call.Invoke(null, new object[] { e });
+        }
 
-            return File.ReadAllText($@"{local}\PurchaseManager\PurchaseManager.startup");
+        // The value a field initializer gives: the string its class's constructor stores in the field
+        // (ldstr then stfld).
+        static string InitialValue(Type type, string fieldName)
+        {
+            var field = type.GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic);
+            var ctor = type.GetConstructors().First();
+            byte[] il = ctor.GetMethodBody().GetILAsByteArray();
+            for (int i = 0; i + 10 <= il.Length; i++)
+            {
+                // ldstr <string token 0x70......>, stfld <field token 0x04......>
+                if (il[i] == 0x72 && il[i + 4] == 0x70 && il[i + 5] == 0x7D && il[i + 9] == 0x04 && type.Module.ResolveField(BitConverter.ToInt32(il, i + 6)) == field)
+                    return type.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
+            }
+            return null;
         }
 
         [Fact]
@@ -43,6 +66,28 @@ namespace PurchaseManager.Tests
         public void SeveralArgumentsAreJoinedWithBarsAndOthersDropped()
         {
             Assert.Equal("**[ADD_DESIGNTABS]|a.KCD|b.kcd", RunStartup("**[ADD_DESIGNTABS]", "a.KCD", "notes.txt", "b.kcd"));
+        }
+
+        [Fact]
+        public void LauncherReadsTheFileAppWrites()
+        {
+            // The launcher builds the path from the program's folder settings and its program name,
+            // as OpenKCDFilesWithPurchaseManager does.
+            string programData = PurchaseManager.DataStructures.PDU.Instance.LocalApplicationDataPath;
+            // typeof(MainWindow) in a test's code would load WPF's native parts: the type is looked up by name.
+            Type mainWindow = typeof(App).Assembly.GetType("PurchaseManager.MainWindow");
+            string startupFile = string.Format("{0}\\{0}.startup", InitialValue(mainWindow, "_ProgramName"));
+            string strFile = string.Format("{0}\\{1}", programData, startupFile);
+
+            Startup(programData, new[] { "C:\\a.kcd" });
+            try
+            {
+                Assert.Equal("**[ADD_DESIGNTABS] C:\\a.kcd", File.ReadAllText(strFile));
+            }
+            finally
+            {
+                File.Delete(strFile);
+            }
         }
     }
 }
