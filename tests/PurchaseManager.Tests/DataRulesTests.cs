@@ -172,8 +172,13 @@ namespace PurchaseManager.Tests
         }
     }
 
+    // ColorManager is one instance for the whole program: the tests that read a colour file into it run
+    // alone, with no other test class beside them.
+    [CollectionDefinition("ColorManager", DisableParallelization = true)]
+    public class ColorManagerCollection { }
+
     // ColorData.xml as the program reads it: colourable items, palettes, pairs and schemes.
-    // ColorManager is one instance for the whole program, so its tests stand in this one class.
+    [Collection("ColorManager")]
     public class ColorDataRules
     {
         static void ReadColorData()
