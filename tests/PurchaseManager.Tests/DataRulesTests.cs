@@ -172,6 +172,38 @@ namespace PurchaseManager.Tests
         }
     }
 
+    // The component catalogue (one instance for the whole program, so its test runs alone): quote and
+    // purchase lines take part numbers and names from it by file name, and the points rules and
+    // reports read its family groups.
+    [CollectionDefinition("ComponentData", DisableParallelization = true)]
+    public class ComponentDataCollection { }
+
+    [Collection("ComponentData")]
+    public class ComponentDataRules
+    {
+        [Fact]
+        public void ComponentsAreFoundByFileNameAndFamilyGroupsAreUpperCase()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "pm-componentdata-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(file, @"<ComponentData>
+  <FreestandingFamilyNames><Family>Slides</Family></FreestandingFamilyNames>
+  <DisqualifiedFamiliesFromPoints><Family>Benches</Family></DisqualifiedFamiliesFromPoints>
+  <Components>
+    <Component Name=""Tube Slide"" FileName=""F34622R"" PartNumber=""10-3462""><Family>Slides</Family><Category>Slides</Category></Component>
+    <Component Name=""Park Bench"" FileName=""H25044"" PartNumber=""20-2504""><Family>Benches</Family></Component>
+  </Components>
+</ComponentData>");
+            var data = ComponentDataDictionary.Instance;
+            data.ReadComponentDataXML(file);
+
+            Assert.Equal(("10-3462", "Tube Slide"), (data["F34622R"].Partnumber, data["F34622R"].Name));
+            Assert.Equal(new[] { "SLIDES" }, data.FreestandingFamilyNames);
+            Assert.Equal(new[] { "Benches" }, data.DisqualifiedFamiliesFromPoints);
+            // The points reports list the components of the (upper-case) freestanding families.
+            Assert.Equal(new[] { "F34622R" }, data.GetComponentsForFamily(data.FreestandingFamilyNames).Select(c => c.FileName));
+        }
+    }
+
     // ColorManager is one instance for the whole program: the tests that read a colour file into it run
     // alone, with no other test class beside them.
     [CollectionDefinition("ColorManager", DisableParallelization = true)]
