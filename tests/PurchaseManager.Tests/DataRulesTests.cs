@@ -136,7 +136,7 @@ namespace PurchaseManager.Tests
         }
 
         [Fact]
-        public void NegativeAndEmptyCurrencyTexts()
+        public void NegativeCurrencyTextsReadBack()
         {
             Assert.Equal(-500, StringHelper.Numbers.GetDoubleFromCurrency(StringHelper.Numbers.ConvertToCurrencyText(-500)));
             Assert.Equal("($500.00)", Utilities.StringUtilities.FormatCurrency(-500));
