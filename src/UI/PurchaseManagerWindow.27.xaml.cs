@@ -800,4 +800,28 @@ public partial class PurchaseManagerWindow : Window
             lmb.ShowDialog();
         }
     }
+
+    /// <summary>
+    /// The purchases of the selected distributor that wait for the rep to approve the freight.
+    /// </summary>
+    private void PendingFreightApprovalCmd_Click(object sender, RoutedEventArgs e)
+    {
+        new UI.Forms.PendingFreightApproval(_MainWindow, _Distributor).ShowDialog();
+    }
+
+    /// <summary>
+    /// The purchases of the selected distributor that wait for the rep to approve their parts.
+    /// With none the window closes in its constructor, and a closed window cannot be shown.
+    /// </summary>
+    private void PendingPartsApprovalCmd_Click(object sender, RoutedEventArgs e)
+    {
+        try
+        {
+            new UI.Forms.PendingPartsApproval(_MainWindow, _Distributor, false, true).ShowDialog();
+        }
+        catch (InvalidOperationException)
+        {
+            MessageBox.Show("There are no purchases pending parts approval.", "Pending Parts Approval", MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+    }
 }

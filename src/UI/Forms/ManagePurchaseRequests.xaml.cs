@@ -55,6 +55,9 @@ namespace PurchaseManager.UI.Forms
             UpdateDeliveryAddressBtn.Visibility = _MainWindow.UserPermissions.CanModifyDeliveryAddress > 0 ? Visibility.Visible : Visibility.Collapsed;
             UpdateMKAddressBtn.Visibility = UpdateDeliveryAddressBtn.Visibility;
             UpdateInstallAddressBtn.Visibility = _MainWindow.UserPermissions.CanModifyInstallAddress > 0 ? Visibility.Visible : Visibility.Collapsed;
+            // Parts and back-orders change the purchase; the parts window itself closes for anyone
+            // but a full processor.
+            ProcessStack.Visibility = _Mode == "Process" && _MainWindow.UserPermissions.ProcessPurchaseRequests == 1 ? Visibility.Visible : Visibility.Collapsed;
 
             // Index 0 is "Any"; the statuses follow in the order the table gives them.
             _Populating = true;
@@ -326,6 +329,39 @@ namespace PurchaseManager.UI.Forms
             ReportDataSelector selector = new ReportDataSelector(this, "Purchase Data Report");
             selector.ShowDialog();
             if (selector.SubmitClicked) CopyToClipboard(_Purchases);
+        }
+
+        /// <summary>
+        /// Opens the window the button names for the selected purchase; the back-order buttons
+        /// name the back-order mode in their Tag. The parts window leaves the freight final to
+        /// its caller, which stores it when the parts were saved.
+        /// </summary>
+        private void PurchaseWindowBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (!(PurchasesGrid.SelectedItem is PurchasesExt purchase)) return;
+
+            Button btn = sender as Button;
+            switch (btn.Name)
+            {
+                case "UpdatePartsBtn":
+                    UpdatePartsWindow upw = new UpdatePartsWindow(_MainWindow, purchase, purchase.FreightFinal.ToString());
+                    upw.ShowDialog();
+                    if (upw.Save) GALMELIN_Operations.UpdateTableField(_TableName, "FreightFinal", upw.FreightFinal, "PurchaseID", purchase.PurchaseID);
+                    break;
+                case "AttachmentsBtn": new UpdatePurchaseAttachments(_MainWindow, purchase).ShowDialog(); break;
+                case "TimeStampsBtn": new TimeStampsWindow(purchase, _MainWindow).ShowDialog(); break;
+                default: new BackorderWindow(_MainWindow, purchase, (BackorderMode)Enum.Parse(typeof(BackorderMode), btn.Tag.ToString())).ShowDialog(); break;
+            }
+            ProjectSearch(PageNumber);
+        }
+
+        /// <summary>
+        /// Graphs the purchases found, counted and totalled by month.
+        /// </summary>
+        private void PurchasesGraphBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var months = _Purchases.GroupBy(p => new DateTime(p.DateTime.Year, p.DateTime.Month, 1)).ToList();
+            new GraphWindow(months.ToDictionary(g => g.Key, g => g.Count()), months.ToDictionary(g => g.Key, g => g.Sum(p => p.PurchaseTotal))).Show();
         }
 
         private void CopyBtn_Click(object sender, RoutedEventArgs e)
