@@ -91,6 +91,7 @@ namespace PurchaseManager.Tests
             Assert.Equal("Call", Quote(3000, 0, 0, 500, "ABC", string.Empty, "NY").Result);     // mounds
             Assert.Equal("Call", Quote(25000, 0, 0, 0, "ABC", string.Empty, "NY").Result);      // only a Manual row
             Assert.Equal("Call", Quote(3000, 3000, 0, 0, "ABC", string.Empty, "NY").Result);    // nothing left to ship
+            Assert.Equal("Call", Quote(3000, 0, 0, 0, "QQQ", "9001", "TX").Result);             // the abbreviation rules out the account
             FreightQuote outside = Quote(3000, 0, 0, 0, "ABC", string.Empty, "FL");            // no group holds FL
             Assert.Equal(string.Empty, outside.Group);
             Assert.Equal("Call", outside.Result);
