@@ -140,6 +140,7 @@ namespace PurchaseManager.Tests
         [Fact]
         public void ColorReportFindsTheColourablePrefixOfAMesh()
         {
+            List<ColorableItem> read = ColorManager.Instance.ColorableItemsList;
             ColorManager.Instance.ColorableItemsList = new List<ColorableItem>
             {
                 new ColorableItem { Name = "Deck", Prefix = "DK" },
@@ -147,10 +148,16 @@ namespace PurchaseManager.Tests
                 new ColorableItem { Name = "Post", Prefix = "PST" }
             };
             const string Report = "PurchaseManager.UI.Reports.ColorReportWindow";
-
-            Assert.Equal("DK", WindowCode.Run(Report, "GetPrefixFromMeshName", "DKT_Rail_01"));
-            Assert.Equal("PST", WindowCode.Run(Report, "GetPrefixFromMeshName", "PST_Cap"));
-            Assert.Null(WindowCode.Run(Report, "GetPrefixFromMeshName", "pst_cap"));
+            try
+            {
+                Assert.Equal("DK", WindowCode.Run(Report, "GetPrefixFromMeshName", "DKT_Rail_01"));
+                Assert.Equal("PST", WindowCode.Run(Report, "GetPrefixFromMeshName", "PST_Cap"));
+                Assert.Null(WindowCode.Run(Report, "GetPrefixFromMeshName", "pst_cap"));
+            }
+            finally
+            {
+                ColorManager.Instance.ColorableItemsList = read;
+            }
         }
 
         // Issue 14: the message that EmailComposer.Send hands to SMTP: sender, recipients, copies,
