@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using MimeKit;
 using PdfSharp.Pdf;
 using PurchaseManager.DataStructures;
@@ -133,6 +134,23 @@ namespace PurchaseManager.Tests
             Assert.Equal("Acme Play", byAbbrev.CompanyName);
             Assert.NotNull(none);
             Assert.Equal(string.Empty, none.CompanyName);
+        }
+
+        // Issue 13: a promo code is imported from a KCD that the purchase window saved encrypted; the
+        // promo window's reader gives back the document that was written (the salt here is the test's
+        // own).
+        [Fact]
+        public void PromoImportReadsAnEncryptedKcdBack()
+        {
+            string plain = Path.Combine(Path.GetTempPath(), "pm-promo-" + Guid.NewGuid().ToString("N") + ".xml");
+            string kcd = Path.ChangeExtension(plain, ".kcd");
+            new XDocument(new XElement("KCDFile",
+                new XElement("ProjectProperties", new XAttribute("ProjectName", "Riverside Park")))).Save(plain);
+
+            Assert.True(AES.EncryptFile(plain, kcd, "TestSalt"));
+            var read = (XDocument)WindowCode.Run("PurchaseManager.UI.Forms.ManagePromoCodes2", "DecryptKCDToMemory", kcd, "TestSalt");
+
+            Assert.Equal("Riverside Park", read.Root.Element("ProjectProperties").Attribute("ProjectName").Value);
         }
 
         // Issue 14: the colour report names each mesh of a component by the first colourable item (in
