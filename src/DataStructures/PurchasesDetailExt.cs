@@ -78,13 +78,16 @@ namespace PurchaseManager.DataStructures
             get { return _Qty; }
             set { _Qty = value; }
         }
-        public string _MSRP = string.Empty;
+        /// <summary>
+        /// "---" until a price is set: the documents and back-orders read "---" as no price.
+        /// </summary>
+        public string _MSRP = "---";
         public string MSRP
         {
             get { return _MSRP; }
             set { _MSRP = value; }
         }
-        public string _Discount = string.Empty;
+        public string _Discount = "---";
         public string Discount
         {
             get { return _Discount; }
