@@ -29,7 +29,7 @@ namespace PurchaseManager.DataStructures
         /// <summary>
         /// Developer user names, each encrypted with the first 11 characters of the config salt.
         /// </summary>
-        public static List<string> DevUserNames { get; set; } = new List<string>() { "ENCRYPTED_DEV_USER_NAME_PLACEHOLDER" };
+        public static List<string> DevUserNames { get; set; } = new List<string>();
 
         public static PDU Instance
         {

@@ -52,8 +52,8 @@ namespace PlayDesignerData
 
         #region Fields
         private String _SFTP_Host = "MB/cdhtu4ZmdUf7TDBcRV2LEu7l9IzoPGyJLylkBDy4=";
-        private String _SPECS_SFTP_Username = "<ENCRYPTED_SPECS_SFTP_USERNAME>";
-        private String _SPECS_SFTP_Password = "<ENCRYPTED_SPECS_SFTP_PASSWORD>";
+        private String _SPECS_SFTP_Username = "<ENCRYPTED_SFTP_USERNAME>";
+        private String _SPECS_SFTP_Password = "<ENCRYPTED_SFTP_PASSWORD>";
         private String _Salt = null;
         private String _CPUproperties = string.Empty;
         private String _HDDproperties = string.Empty;

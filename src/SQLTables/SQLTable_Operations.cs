@@ -21,7 +21,7 @@ namespace SQLTables
                 {
                     connection.Open();
 
-                    string query = string.Format("DELETE FROM [dbo].[{0}] WHERE [Key] = @Key;", tableName);
+                    string query = string.Format("DELETE FROM [dbo].[{0}] WHERE [Key] = @Key;", tableName.Replace("]", "]]"));
 
                     using (SqlCommand command = new SqlCommand(query, connection))
                     {

@@ -631,7 +631,7 @@ namespace PurchaseManager.Utilities
 
         }
 
-        public static string Salt { get => salt; set => salt = value; }
+        public static string Salt { get => salt; }
 
         #region SQL Connection
         private static Boolean OpenSQLConnection(SqlConnection connection)

@@ -394,7 +394,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string sql1 = string.Format("SELECT * FROM [dbo].[{0}]", tableName);
+                        string sql1 = string.Format("SELECT * FROM [dbo].[{0}]", EscapeTableName(tableName));
 
                         using (SqlCommand command = new SqlCommand(sql1, sqlConnection))
                         {
@@ -790,7 +790,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string sql1 = showInactive ? string.Format("SELECT * FROM [dbo].[{0}]", tableName) : string.Format("SELECT * FROM [dbo].[{0}] WHERE [Active]='1'", tableName);
+                        string sql1 = showInactive ? string.Format("SELECT * FROM [dbo].[{0}]", EscapeTableName(tableName)) : string.Format("SELECT * FROM [dbo].[{0}] WHERE [Active]='1'", EscapeTableName(tableName));
 
                         using (SqlCommand command = new SqlCommand(sql1, sqlConnection))
                         {

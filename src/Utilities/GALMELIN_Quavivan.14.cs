@@ -88,7 +88,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = string.Format("SELECT * FROM [dbo].[{0}]", tableName);
+                        string query = string.Format("SELECT * FROM [dbo].[{0}]", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             using (SqlDataReader reader = sqlCommand.ExecuteReader())
@@ -130,7 +130,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = string.Format("SELECT [FQNumber] FROM [dbo].[{0}]", tableName);
+                        string query = string.Format("SELECT [FQNumber] FROM [dbo].[{0}]", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             using (SqlDataReader reader = sqlCommand.ExecuteReader())
@@ -222,7 +222,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = showInactive ? string.Format("SELECT * FROM [dbo].[{0}]", tableName) : string.Format("SELECT * FROM [dbo].[{0}] WHERE [Active]='1'", tableName);
+                        string query = showInactive ? string.Format("SELECT * FROM [dbo].[{0}]", tableName.Replace("]", "]]")) : string.Format("SELECT * FROM [dbo].[{0}] WHERE [Active]='1'", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             using (SqlDataReader reader = sqlCommand.ExecuteReader())
@@ -423,7 +423,7 @@ namespace PurchaseManager.Utilities
                 {
                     connection.Open();
 
-                    string query = string.Format("DELETE FROM [dbo].[{0}] WHERE [SubAssemblyPN] = @SubAssemblyPN AND [ID] = @ID;", tableName);
+                    string query = string.Format("DELETE FROM [dbo].[{0}] WHERE [SubAssemblyPN] = @SubAssemblyPN AND [ID] = @ID;", tableName.Replace("]", "]]"));
 
                     using (SqlCommand command = new SqlCommand(query, connection))
                     {
@@ -651,7 +651,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = showInactive ? string.Format("SELECT * FROM [dbo].[{0}] WHERE [PartNumber]=@PartNumber", tableName) : string.Format("SELECT * FROM [dbo].[{0}] WHERE [PartNumber]=@PartNumber AND [Active]='1'", tableName);
+                        string query = showInactive ? string.Format("SELECT * FROM [dbo].[{0}] WHERE [PartNumber]=@PartNumber", tableName.Replace("]", "]]")) : string.Format("SELECT * FROM [dbo].[{0}] WHERE [PartNumber]=@PartNumber AND [Active]='1'", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             sqlCommand.Parameters.AddWithValue("@PartNumber", (object)partNumber ?? string.Empty);
@@ -687,7 +687,7 @@ namespace PurchaseManager.Utilities
                 {
                     if (OpenSQLConnection(cnn))
                     {
-                        string query = string.Format("SELECT [{1}] FROM [dbo].[{0}] WHERE [{2}] = @whereValue;", tableName, fieldName, WhereField);
+                        string query = string.Format("SELECT [{1}] FROM [dbo].[{0}] WHERE [{2}] = @whereValue;", tableName.Replace("]", "]]"), fieldName.Replace("]", "]]"), WhereField.Replace("]", "]]"));
                         using (SqlCommand command = new SqlCommand(query, cnn))
                         {
                             command.Parameters.AddWithValue("@whereValue", WhereValue ?? string.Empty);
@@ -767,7 +767,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = string.Format("SELECT * FROM [dbo].[{0}] WHERE [User_Name] = @User_Name", tableName);
+                        string query = string.Format("SELECT * FROM [dbo].[{0}] WHERE [User_Name] = @User_Name", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             sqlCommand.Parameters.AddWithValue("@User_Name", (object)userName ?? string.Empty);
@@ -839,7 +839,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string selectString = string.Format("SELECT [QuoteNumber] FROM [{0}].[dbo].[{1}] WHERE [Active]='1' AND [QuoteDate] LIKE '%' + @Year + '%'", _DBDC, tableName);
+                        string selectString = string.Format("SELECT [QuoteNumber] FROM [{0}].[dbo].[{1}] WHERE [Active]='1' AND [QuoteDate] LIKE '%' + @Year + '%'", _DBDC, tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(selectString, sqlConnection))
                         {
                             sqlCommand.Parameters.AddWithValue("@Year", (object)year ?? string.Empty);
@@ -882,7 +882,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = string.Format("SELECT * FROM [dbo].[{0}]", tableName);
+                        string query = string.Format("SELECT * FROM [dbo].[{0}]", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             using (SqlDataReader reader = sqlCommand.ExecuteReader())
@@ -946,7 +946,7 @@ namespace PurchaseManager.Utilities
                     conn.Open();
 
                     string newQueryCompany = string.Format("INSERT INTO [dbo].[{0}] ([AccountNum], [Company_Name], [Company_Name_Abbrev], [Company_Foreign], [Company_Address], [Company_Address_Line2], [Company_City], [Company_State], [Company_Zip], [Company_Country], [Company_Territories], [Company_Notes], [Company_TollFree], [Company_Phone], [Company_Fax], [Company_Email], [Company_Website], [Company_MailTo_Address], [Company_MailTo_City], [Company_MailTo_State], [Company_MailTo_Zip], [Company_MailTo_Country], [Company_FreightTo_Address], [Company_FreightTo_City], [Company_FreightTo_State], [Company_FreightTo_Zip], [Company_FreightTo_Country], [DiscountAdjustment], [SFDiscountAdjustment], [QuavivanLeadtime], [Active]) " +
-                        "VALUES (@AccountNum, @Company_Name, @Company_Name_Abbrev, @Company_Foreign, @Company_Address, @Company_Address_Line2, @Company_City, @Company_State, @Company_Zip, @Company_Country, @Company_Territories, @Company_Notes, @Company_TollFree, @Company_Phone, @Company_Fax, @Company_Email, @Company_Website, @Company_MailTo_Address, @Company_MailTo_City, @Company_MailTo_State, @Company_MailTo_Zip, @Company_MailTo_Country, @Company_FreightTo_Address, @Company_FreightTo_City, @Company_FreightTo_State, @Company_FreightTo_Zip, @Company_FreightTo_Country, @DiscountAdjustment, @SFDiscountAdjustment, @QuavivanLeadtime, @Active)", tableName);
+                        "VALUES (@AccountNum, @Company_Name, @Company_Name_Abbrev, @Company_Foreign, @Company_Address, @Company_Address_Line2, @Company_City, @Company_State, @Company_Zip, @Company_Country, @Company_Territories, @Company_Notes, @Company_TollFree, @Company_Phone, @Company_Fax, @Company_Email, @Company_Website, @Company_MailTo_Address, @Company_MailTo_City, @Company_MailTo_State, @Company_MailTo_Zip, @Company_MailTo_Country, @Company_FreightTo_Address, @Company_FreightTo_City, @Company_FreightTo_State, @Company_FreightTo_Zip, @Company_FreightTo_Country, @DiscountAdjustment, @SFDiscountAdjustment, @QuavivanLeadtime, @Active)", tableName.Replace("]", "]]"));
 
                     using (SqlCommand comm = new SqlCommand(newQueryCompany, conn))
                     {
@@ -1012,7 +1012,7 @@ namespace PurchaseManager.Utilities
 
                     foreach (TerritoryType tt in territories.Values)
                     {
-                        string query = string.Format("INSERT INTO [dbo].[{0}] ([DistKey], [AccountNum], [Company_Name], [TerritoryKey]) VALUES (@DistKey, @AccountNum, @Company_Name, @TerritoryKey)", tableName);
+                        string query = string.Format("INSERT INTO [dbo].[{0}] ([DistKey], [AccountNum], [Company_Name], [TerritoryKey]) VALUES (@DistKey, @AccountNum, @Company_Name, @TerritoryKey)", tableName.Replace("]", "]]"));
                         using (SqlCommand comm = new SqlCommand(query, conn))
                         {
                             comm.Parameters.AddWithValue("@DistKey", (object)tt.DistKey ?? string.Empty);
@@ -1176,7 +1176,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = string.Format("SELECT * FROM [dbo].[{0}]", tableName);
+                        string query = string.Format("SELECT * FROM [dbo].[{0}]", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             using (SqlDataReader reader = sqlCommand.ExecuteReader())
@@ -1219,7 +1219,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string query = string.Format("SELECT * FROM [dbo].[{0}] WHERE [ID] = @ID", tableName);
+                        string query = string.Format("SELECT * FROM [dbo].[{0}] WHERE [ID] = @ID", tableName.Replace("]", "]]"));
                         using (SqlCommand sqlCommand = new SqlCommand(query, sqlConnection))
                         {
                             sqlCommand.Parameters.AddWithValue("@ID", ID ?? string.Empty);

@@ -96,7 +96,7 @@ namespace PurchaseManager.Utilities
                 {
                     if (!OpenSQLConnection(cnn)) return false;
 
-                    string UpdateSQLString = string.Format("UPDATE [dbo].[{0}] SET [{1}] = @fieldValue WHERE [{2}] = @whereValue;", tableName, fieldName, WhereField);
+                    string UpdateSQLString = string.Format("UPDATE [dbo].[{0}] SET [{1}] = @fieldValue WHERE [{2}] = @whereValue;", tableName.Replace("]", "]]"), fieldName.Replace("]", "]]"), WhereField.Replace("]", "]]"));
 
                     using (SqlCommand updateCommand = new SqlCommand(UpdateSQLString, cnn))
                     {
