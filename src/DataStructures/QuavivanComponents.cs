@@ -696,9 +696,13 @@ namespace PurchaseManager.DataStructures
             set { _DatabaseName = value; }
         }
 
+        /// <summary>
+        /// The MySQL server that MySQL_NS1 connects to: the setting PURCHASEMANAGER_MYSQL_SERVER, else this
+        /// machine. The fixed address in _ServerIP is not called.
+        /// </summary>
         public string ServerIP
         {
-            get { return _ServerIP; }
+            get { return Environment.GetEnvironmentVariable("PURCHASEMANAGER_MYSQL_SERVER") ?? "127.0.0.1"; }
             set { _ServerIP = value; }
         }
 
