@@ -15,12 +15,13 @@ namespace PurchaseManager.UI.Forms
     /// <summary>
     /// The development user's PlayDesigner users manager: lists the users by company, edits their
     /// fields in the list (written with Save Changes), sets a user's department, edits the
-    /// department list, and edits a user's permissions with admin rights.
+    /// department list, and edits a user's permissions with admin rights (ManagePDUsersWindow2:
+    /// without them).
     /// </summary>
     public partial class ManagePDUsersWindow : Window
     {
         private const string _UsersTable = "PlayDesignerUsers";
-        private const bool _AdminRights = true;
+        private readonly bool _AdminRights = true;
         private MainWindow _MainWindow = null;
         private List<PlayDesignerUserExt> _Users = new List<PlayDesignerUserExt>();
         private List<PlayDesignerUserExt> _ChangedUsers = new List<PlayDesignerUserExt>();
@@ -32,10 +33,15 @@ namespace PurchaseManager.UI.Forms
         /// <summary>
         /// companyName and userName preselect the company and the user filter; null shows all.
         /// </summary>
-        public ManagePDUsersWindow(MainWindow mw, string companyName, string userName)
+        public ManagePDUsersWindow(MainWindow mw, string companyName, string userName) : this(mw, companyName, userName, true)
+        {
+        }
+
+        protected ManagePDUsersWindow(MainWindow mw, string companyName, string userName, bool adminRights)
         {
             InitializeComponent();
             _MainWindow = mw;
+            _AdminRights = adminRights;
             HardwareIDColumn.IsReadOnly = !_AdminRights;
             UserFilterTb.Text = userName ?? string.Empty;
 
