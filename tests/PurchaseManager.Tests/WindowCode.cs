@@ -20,13 +20,19 @@ namespace PurchaseManager.Tests
             Type type = typeof(Utilities.PDFFunctions).Assembly.GetType(window);
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                 .Single(m => m.Name == name && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args.Select(a => a.GetType())));
+            if (!method.IsStatic)
+                args = new object[] { null }.Concat(args).ToArray();
+            return Copy(method, new Dictionary<MethodInfo, DynamicMethod>()).Invoke(null, args);
+        }
+
+        // A call to another method of the same window goes to a copy of that method too.
+        static DynamicMethod Copy(MethodInfo method, Dictionary<MethodInfo, DynamicMethod> copies)
+        {
             IEnumerable<Type> parameters = method.GetParameters().Select(p => p.ParameterType);
             if (!method.IsStatic)
-            {
                 parameters = new[] { typeof(object) }.Concat(parameters);
-                args = new object[] { null }.Concat(args).ToArray();
-            }
-            var copy = new DynamicMethod(name, method.ReturnType, parameters.ToArray(), typeof(WindowCode), true);
+            var copy = new DynamicMethod(method.Name, method.ReturnType, parameters.ToArray(), typeof(WindowCode), true);
+            copies.Add(method, copy);
             DynamicILInfo info = copy.GetDynamicILInfo();
             MethodBody body = method.GetMethodBody();
 
@@ -52,6 +58,12 @@ namespace PurchaseManager.Tests
                         break;
                     case OperandType.InlineMethod:
                         MethodBase target = module.ResolveMethod(token);
+                        if (target.DeclaringType == method.DeclaringType && target is MethodInfo sibling && (code == OpCodes.Call || code == OpCodes.Callvirt))
+                        {
+                            il[i - 1] = (byte)OpCodes.Call.Value;
+                            copyToken = info.GetTokenFor(copies.TryGetValue(sibling, out DynamicMethod known) ? known : Copy(sibling, copies));
+                            break;
+                        }
                         copyToken = target.DeclaringType.IsGenericType ? info.GetTokenFor(target.MethodHandle, target.DeclaringType.TypeHandle) : info.GetTokenFor(target.MethodHandle);
                         break;
                     case OperandType.InlineField:
@@ -95,7 +107,7 @@ namespace PurchaseManager.Tests
                 info.SetExceptions(section.ToArray());
             }
 
-            return copy.Invoke(null, args);
+            return copy;
         }
     }
 }
