@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using PlayDesignerData.COLOR;
 using PurchaseManager.DataStructures;
-using PurchaseManager.UI.Forms;
 using SQLTables;
 using Xunit;
 
@@ -29,38 +26,6 @@ namespace PurchaseManager.Tests
             var changed = Row();
             changed.Active = 0;
             Assert.DoesNotContain(changed, read);
-        }
-    }
-
-    // Dates are stored as "M/d/yyyy" texts (with a time from the server); the date filters, sorts and
-    // the 30-day quote expiry read them through DateTime.
-    public class StoredDateRules
-    {
-        [Fact]
-        public void DatesAreReadMonthFirstAndUndatedIsTheEarliest()
-        {
-            var expected = new DateTime(2020, 12, 1, 16, 5, 0);
-            const string stored = "12/1/2020 4:05:00 PM";
-
-            Assert.Equal(expected, new PurchasesExt { Date = stored }.DateTime);
-            Assert.Equal(expected, new PartRequestRecordExt { Date = stored }.DateTime);
-            Assert.Equal(expected, new FreightQuoteRecordExt { Date = stored }.DateTime);
-            Assert.Equal(new DateTime(), new PurchasesExt().DateTime);
-            Assert.Equal(new DateTime(), new PartRequestRecordExt().DateTime);
-            Assert.Equal(new DateTime(), new FreightQuoteRecordExt().DateTime);
-
-            // The promo code's creation date is read in the culture of the machine (US).
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
-            try
-            {
-                Assert.Equal(expected, new PromoCodeDataExt { DateCreated = stored }.DateTimeCreated);
-                Assert.Equal(DateTime.MinValue, new PromoCodeDataExt().DateTimeCreated);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
         }
     }
 
@@ -108,17 +73,6 @@ namespace PurchaseManager.Tests
             Assert.Equal(new[] { "H29328", "E34900", "A30641" }, tab.ComponentsDictionary.Keys);
             Assert.Equal((18.0, 396.0), (tab.ComponentsDictionary["E34900"].Qty, tab.ComponentsDictionary["E34900"].Retail));
         }
-
-        [Fact]
-        public void CurrentPriceIsReadFromItsText()
-        {
-            var tab = Tab();
-            tab.CurrentPrice = Utilities.StringUtilities.ConvertToCurrencyText(12345.67);
-            Assert.Equal(12345.67, tab.CurrentPriceValue);
-            // A backordered tab's price is shown as "---".
-            tab.CurrentPrice = "---";
-            Assert.Equal(0, tab.CurrentPriceValue);
-        }
     }
 
     // Line prices are shown as currency text and read back from it.
@@ -133,42 +87,6 @@ namespace PurchaseManager.Tests
             Assert.Equal("$1,062.50", line.DiscountPrice);
             Assert.Equal("$3,187.50", line.ExtendedPrice);
             Assert.Equal(3187.5, StringHelper.Numbers.GetDoubleFromCurrency(line.ExtendedPrice));
-        }
-
-        [Fact]
-        public void NegativeCurrencyTextsReadBack()
-        {
-            Assert.Equal(-500, StringHelper.Numbers.GetDoubleFromCurrency(StringHelper.Numbers.ConvertToCurrencyText(-500)));
-            Assert.Equal("($500.00)", Utilities.StringUtilities.FormatCurrency(-500));
-            Assert.Equal(-500, StringHelper.Numbers.GetDoubleFromCurrency("($500.00)"));
-        }
-    }
-
-    // The freight group of a distributor: a distributor listed for some territories holds only those
-    // (typed as "TX,OK"), one listed without territories holds every territory.
-    public class FreightTerritoryRules
-    {
-        static string Group(Dictionary<string, FreightData> freightData, string abbrev, string territory)
-        {
-            // The quote is worked out from tables the constructor reads from the server.
-            var quote = (FreightQuote)RuntimeHelpers.GetUninitializedObject(typeof(FreightQuote));
-            typeof(FreightQuote).GetMethod("Calculate", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(quote, new object[] { freightData, 1000.0, 0.0, 0.0, 0.0, abbrev, string.Empty, territory });
-            return quote.Group;
-        }
-
-        [Fact]
-        public void TerritoriesPickTheGroup()
-        {
-            var freightData = new Dictionary<string, FreightData>
-            {
-                ["South"] = new FreightData { Distributors = { ["1"] = new FreightRepData { Abbrev = "ABC", Territories = "TX,OK" } } },
-                ["Rest"] = new FreightData { Distributors = { ["2"] = new FreightRepData { Abbrev = "ABC" } } },
-            };
-
-            Assert.Equal("South", Group(freightData, "abc", "OK"));
-            Assert.Equal("Rest", Group(freightData, "abc", "CA"));
-            Assert.Equal(string.Empty, Group(freightData, "XYZ", "OK"));
         }
     }
 

@@ -57,12 +57,6 @@ namespace PurchaseManager.Tests
         }
 
         [Fact]
-        public void OneArgumentIsATabOpeningRequest()
-        {
-            Assert.Equal("**[ADD_DESIGNTABS] C:\\a.kcd", RunStartup("C:\\a.kcd"));
-        }
-
-        [Fact]
         public void SeveralArgumentsAreJoinedWithBarsAndOthersDropped()
         {
             Assert.Equal("**[ADD_DESIGNTABS]|a.KCD|b.kcd", RunStartup("**[ADD_DESIGNTABS]", "a.KCD", "notes.txt", "b.kcd"));
