@@ -212,8 +212,8 @@ namespace PurchaseManager.Tests
             }
         }
 
-        // Issue 14: when the SMTP server cannot be reached, Send gets the error text to show rather
-        // than an exception.
+        // Issue 14: when the SMTP server cannot be reached, Send gets the failure's own message to show
+        // rather than an exception.
         [Fact]
         public void MailThatCannotBeSentGivesTheErrorText()
         {
@@ -231,7 +231,10 @@ namespace PurchaseManager.Tests
 
             string result = MailKitFunctions.MailKitSendEmail(data);
 
-            Assert.NotEqual(string.Empty, result);
+            // Send shows this text under "The email could not be sent.": the refused connection's own
+            // message, as this machine words it.
+            var refused = new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.ConnectionRefused);
+            Assert.Equal(refused.Message, result);
         }
 
         // Issue 15: the date filter of ManagePurchaseRequests reads its dates month first whatever the
