@@ -5,6 +5,7 @@ using System.Linq;
 namespace PurchaseManager {
     public partial class App : Application {
         protected override void OnStartup(StartupEventArgs e) {
+            PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
             if (e.Args.Length != 0) {
                 var process_dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
                 var app_name = "PurchaseManager";
