@@ -587,7 +587,8 @@ namespace PurchaseManager
                 // Purchase Manager image folder only when the REP branch has set imgPath.
                 ProcessStartInfo startInfo = new ProcessStartInfo
                 {
-                    FileName = imgPath + @"segmdl2.ttf"
+                    FileName = imgPath + @"segmdl2.ttf",
+                    UseShellExecute = true
                 };
                 Process.Start(startInfo);
             }

@@ -1017,7 +1017,7 @@ namespace PurchaseManager.UI
         /// </summary>
         private static bool Run(string fileName)
         {
-            var info = new ProcessStartInfo();
+            var info = new ProcessStartInfo { UseShellExecute = true };
             info.FileName = fileName;
 
             try

@@ -338,7 +338,8 @@ namespace PurchaseManager.UI
         {
             var startInfo = new ProcessStartInfo
             {
-                FileName = fileName
+                FileName = fileName,
+                UseShellExecute = true
             };
 
             try

@@ -1908,7 +1908,7 @@ if (filesize.Contains(" KB"))
             };
 
             if (RunAsAdmin) processStartInfo.Verb = "runas";
-            if (UseShell) processStartInfo.UseShellExecute = true;
+            processStartInfo.UseShellExecute = true;
 
             try
             {

@@ -451,7 +451,7 @@ namespace PurchaseManager.UI.Forms {
 		/// </summary>
 		private void OpenDataFolderBtn_Click(object sender, RoutedEventArgs e) {
 			if (Directory.Exists(_DataFolderPath)) {
-				Process.Start(_DataFolderPath);
+				Process.Start(new ProcessStartInfo(_DataFolderPath) { UseShellExecute = true });
 			} else {
 				MessageBox.Show("The directory " + _DataFolderPath + " does not exist.", "Directory not found", MessageBoxButton.OK);
 			}

@@ -341,7 +341,7 @@ namespace PurchaseManager.UI.Help
         private void MakingaPurchase_Click(object sender, RoutedEventArgs e)
         {
             // The link opens in the default browser through the shell.
-            Process.Start("https://youtu.be/DUdqUxt8GXM");
+            Process.Start(new ProcessStartInfo("https://youtu.be/DUdqUxt8GXM") { UseShellExecute = true });
         }
     }
 }

@@ -1034,7 +1034,7 @@ namespace PurchaseManager.UI.Reports
                             document.Save(@dlg.FileName);
 
                             // ...and start a viewer.
-                            Process.Start(@dlg.FileName);
+                            Process.Start(new ProcessStartInfo(@dlg.FileName) { UseShellExecute = true });
                         }
             }
             catch
