@@ -410,6 +410,7 @@ namespace PurchaseManager
 
                 NS = GALMELIN_Operations.GetNotificationSettings("Notification.Settings");
             }
+            eNotif = NS;
 
             #endregion
 
@@ -928,7 +929,10 @@ namespace PurchaseManager
             // The lock ends the program during construction, before any window content has been
             // shown.
             if (!CanUse)
+            {
+                _KillSwitch = true;
                 KillApp("PM_Options_Kill");
+            }
         }
         #endregion
     }
