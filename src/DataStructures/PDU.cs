@@ -139,7 +139,7 @@ namespace PurchaseManager.DataStructures
         public string DistributorCompaniesTable { get; set; } = "DistributorCompanies";
         public string DistributorContactsTable { get; set; } = "DistributorContacts";
         public string QuoteItemsTableName { get; set; } = "QuoteItems";
-        public string NotificationsTable { get; set; } = "Notifications";
+        public string NotificationsTable { get; set; } = "Notification.Settings";
         public string PermissionTableName { get; set; } = "PlayDesignerPermissions";
         public string PM_OptionsTableName { get; set; } = "PurchaseManagerOptions";
         public string PartsTableName { get; set; } = "Parts";
