@@ -25,6 +25,7 @@ namespace PurchaseManager.UI
             InitializeComponent();
 
             _MainWindow = mw;
+            UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
 
             // The attachment controls are shown only to the configured developer user.
             if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser)

@@ -23,6 +23,7 @@ namespace PurchaseManager.UI
             InitializeComponent();
 
             _MainWindow = mw;
+            UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
 
             // The attachment panel is shown only to the configured development user. Every other
             // user gets it collapsed, so it takes no space.

@@ -32,6 +32,7 @@ namespace PurchaseManager.UI
         {
             InitializeComponent();
             _MainWindow = mw;
+            UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
             // The attachment area is shown only when the logged-in user name equals
             // PDU.Instance.DevUser. All other users get it collapsed.
             if(_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser) AttachmentStack.Visibility = Visibility.Visible;

@@ -23,6 +23,7 @@ namespace PurchaseManager.UI
             InitializeComponent();
 
             _MainWindow = mw;
+            UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
 
             if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser)
                 AttachmentStack.Visibility = Visibility.Visible;
@@ -212,6 +213,7 @@ namespace PurchaseManager.UI
             if (_MainWindow.UserPermissions.ManagePromoCodes == 1)
             {
                 InitializeComponent();
+                UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
                 bool emailchange = true;
 
                 // emailchange is always true, so Arial is always applied to the body.

@@ -11,7 +11,7 @@ namespace PurchaseManager.UI
         /// <summary>
         /// Sends what the window shows: the recipient rows, subject, body and attachments, through
         /// the SMTP server of the notification settings. The sender is the one the e-mail data
-        /// names, else the SMTP account. TLS is read from the TLS button's label.
+        /// names, else the SMTP account. TLS is read from the TLS button's label, which starts from NS.TLS.
         /// </summary>
         private void Send()
         {

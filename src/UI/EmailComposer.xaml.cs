@@ -50,6 +50,7 @@ namespace PurchaseManager.UI
 			InitializeComponent();
 
 			_MainWindow = mw;
+			UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
 
 			// Attachment controls are shown only when the signed-in user is the developer account.
 			if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser)
@@ -68,6 +69,7 @@ namespace PurchaseManager.UI
 			InitializeComponent();
 
 			_MainWindow = mw;
+			UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
 
 			if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser)
 				{
@@ -131,6 +133,7 @@ namespace PurchaseManager.UI
 			InitializeComponent();
 
 			_MainWindow = mw;
+			UseTLSBtn.Content = mw.NS.TLS ? "TLS On" : "TLS Off";
 
 			if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser)
 				{
