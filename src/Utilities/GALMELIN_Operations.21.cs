@@ -1108,7 +1108,7 @@ namespace PurchaseManager.Utilities
                         else if (status == "ACTIVE")
                         {
                             DateTime fqDate;
-                            if (DateTime.TryParse(date, out fqDate) && fqDate.AddDays(30) < GetSQLServerTime())
+                            if (DateTime.TryParse(date, System.Globalization.CultureInfo.GetCultureInfo("en-US"), System.Globalization.DateTimeStyles.None, out fqDate) && fqDate.AddDays(30) < GetSQLServerTime())
                                 result = "Expired";
                             else
                                 result = "Valid";
