@@ -67,6 +67,14 @@ namespace PurchaseManager.UI
             }
         }
         /// <summary>
+        /// Loads the KCD files handed over at start-up once the window has loaded.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_FilesToOpen.Count > 0)
+                LoadDesignTabsFromKCD(_FilesToOpen);
+        }
+        /// <summary>
         /// Returns false without doing anything when no internet connection is reported; exceptions
         /// inside are written to the console and also yield false.
         /// </summary>
