@@ -361,14 +361,18 @@ namespace PurchaseManager.UI
         }
 
         /// <summary>
-        /// Ends the program at once; the message tells why.
+        /// Ends the program, as the main window's KillApp does, only once _CanClose is set; the
+        /// message tells why.
         /// </summary>
         private void KillApp(string message = "")
         {
-            Console.WriteLine(message);
-            System.Diagnostics.Process.GetCurrentProcess().Kill();
-            GC.Collect();
-            Application.Current.Shutdown();
+            if (_CanClose)
+            {
+                Console.WriteLine(message);
+                System.Diagnostics.Process.GetCurrentProcess().Kill();
+                GC.Collect();
+                Application.Current.Shutdown();
+            }
         }
 
         /// <summary>

@@ -205,7 +205,11 @@ namespace PurchaseManager.UI
                 // Users other than Quavivan see the form as a modal dialog, so this line runs only
                 // after they close it. Those without PM permission then have the application shut
                 // down.
-                if(_MainWindow.UserInformation.UserClass != "Quavivan" && _MainWindow.UserInformation.PM == "0") KillApp("No PM Permission");
+                if(_MainWindow.UserInformation.UserClass != "Quavivan" && _MainWindow.UserInformation.PM == "0")
+                {
+                    _CanClose = true;
+                    KillApp("No PM Permission");
+                }
          }), System.Windows.Threading.DispatcherPriority.ContextIdle);
       }
 

@@ -142,6 +142,7 @@ namespace PurchaseManager.UI
                 ownerWindow.Close();
                 // The app is ended here, so the remaining setup runs only when the installed
                 // version is current.
+                _CanClose = true;
                 KillApp();
             }
 
@@ -566,6 +567,7 @@ namespace PurchaseManager.UI
             }
             else
             {
+                _CanClose = true;
                 KillApp("Permission Issue");
             }
         }
