@@ -67,6 +67,14 @@ namespace PurchaseManager.UI
             }
         }
         /// <summary>
+        /// Loads the KCD files handed over at start-up once the window has loaded.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_FilesToOpen.Count > 0)
+                LoadDesignTabsFromKCD(_FilesToOpen);
+        }
+        /// <summary>
         /// Returns false without doing anything when no internet connection is reported; exceptions
         /// inside are written to the console and also yield false.
         /// </summary>
@@ -353,14 +361,18 @@ namespace PurchaseManager.UI
         }
 
         /// <summary>
-        /// Ends the program at once; the message tells why.
+        /// Ends the program, as the main window's KillApp does, only once _CanClose is set; the
+        /// message tells why.
         /// </summary>
         private void KillApp(string message = "")
         {
-            Console.WriteLine(message);
-            System.Diagnostics.Process.GetCurrentProcess().Kill();
-            GC.Collect();
-            Application.Current.Shutdown();
+            if (_CanClose)
+            {
+                Console.WriteLine(message);
+                System.Diagnostics.Process.GetCurrentProcess().Kill();
+                GC.Collect();
+                Application.Current.Shutdown();
+            }
         }
 
         /// <summary>
