@@ -374,6 +374,7 @@ namespace PurchaseManager.UI
                 else
                 {
                     CompanyDropdownBtn.Visibility = Visibility.Collapsed;
+                    Distributor = mw.GetDistributorFromAbbrev(mw.UserInformation.Company_Abbrev);
                 }
 
                 BottomColorConfimation.Visibility = Visibility.Hidden;
@@ -448,8 +449,8 @@ namespace PurchaseManager.UI
                 }
 
                 PopulateCompanyContactFields(this, _UI);
-                // Distributor must be set before this line. Only the company branch above assigns
-                // it here, so other users rely on a value set elsewhere.
+                // Distributor must be set before this line; both branches above set it from the
+                // user's company.
                 StructureDiscTb.Text = string.Format("{0}", Distributor.DiscountAdjustment);
                 SiteFurnishingsDiscTb.Text = string.Format("{0}", Distributor.SFDiscountAdjustment);
                 ColorConversions(_MainWindow);
