@@ -588,7 +588,7 @@ namespace PurchaseManager.UI
         {
             _BackorderPurchase = purchase;
             _ReviewStatus = status;
-            LoadPurchaseForReview(purchase);
+            CreateBOPurchaseDataEntry(GALMELIN_Operations.GetSQLServerTime(), PDU.Instance.KCD_WORK_Path, purchase.KCDFilename.Trim(), purchase);
         }
 
         /// <summary>
