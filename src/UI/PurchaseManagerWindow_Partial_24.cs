@@ -592,14 +592,16 @@ namespace PurchaseManager.UI
         }
 
         /// <summary>
-        /// Fills the form with the purchase, from its KCD file in the work folder when the caller
-        /// has fetched it there, else from the database alone.
+        /// Fills the form with the purchase, from its KCD file fetched into the work folder as the
+        /// purchases dashboard fetches it, else from the database alone.
         /// </summary>
         private void LoadPurchaseForReview(PurchasesExt purchase)
         {
             LoadedPurchase = purchase;
             string kcdFilename = purchase.KCDFilename.Trim();
             string localFile = string.Format(@"{0}\{1}.kcd", PDU.Instance.KCD_WORK_Path, kcdFilename);
+            if (kcdFilename != string.Empty)
+                PurchasesDashboard.DownloadPurchaseKCD(purchase, PurchasesDashboard.GetPurchaseKCDRevision(_MainWindow, _PurchaseVault, purchase));
             if (kcdFilename == string.Empty || !File.Exists(localFile))
                 kcdFilename = string.Empty;
 

@@ -31,9 +31,6 @@ namespace PurchaseManager.UI
 		#region METHODS.PRIVATE
 		private void LoadPurchaseData(PurchasesExt purchase, bool local, StackPanel targetRow)
 		{
-			/// set this to true if you need to allow a programmer to bypass the revision selection prompt for testing purposes.
-			bool _DevOverride = false;
-
 			LoadingKCDBorder.Visibility = Visibility.Visible;
 
 			// Each database helper below returns null while the call cannot complete, so every
@@ -76,64 +73,7 @@ namespace PurchaseManager.UI
 				DateTime oDateTime = GALMELIN_Operations.GetSQLServerTime();
 				string dateStamp = oDateTime.ToString();
 
-				// "Original" is kept unless the vault status is CHECKED-IN; that string is what
-				// later selects the ORIGINAL folder instead of a revision subfolder.
-				string revision = "Original";
-
-				/// get vault entry if service running
-				PurchaseVault entry = _PurchaseVault.ContainsKey(purchase.PurchaseID) ? _PurchaseVault[purchase.PurchaseID] : new PurchaseVault();
-
-				/// only get available revision listing if the purchase is currently in CHECKED-IN
-				if (entry.Status.ToUpper() == "CHECKED-IN")
-				{
-					purchase.RevisionsList = PurchaseManager.Utilities.GALMELIN_Operations.GetRevisionsByPurchaseID(PDU.Instance.RevTableName, purchase.PurchaseID);
-					while (purchase.RevisionsList == null)
-					{
-						Utilities.Utilities.ThreadDelay();
-						purchase.RevisionsList = PurchaseManager.Utilities.GALMELIN_Operations.GetRevisionsByPurchaseID(PDU.Instance.RevTableName, purchase.PurchaseID);
-					}
-
-					// The listing always starts with "0", standing for the original. For revisions
-					// 1, 2 and 3 it reads "0, 1, 2, 3" and maxRev is 3; with no revisions it stays
-					// "0" and maxRev stays 0.
-					int maxRev = 0;
-					List<int> versionList = new List<int>();
-					string listStr = "0";
-					if (purchase.RevisionsList.Count > 0)
-					{
-						foreach (Revisions rev in purchase.RevisionsList)
-						{
-							versionList.Add(rev.Revision);
-							if (listStr == "0") listStr += ", ";
-							listStr += rev.Revision.ToString();
-							if (rev != purchase.RevisionsList.Last()) listStr += ", ";
-							if (rev.Revision > maxRev) maxRev = rev.Revision;
-						}
-					}
-
-
-					// The prompt is shown only when both the dev user matches and _DevOverride is
-					// true; with the flag false, every user gets the highest revision number.
-					if ((_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser) && (_DevOverride))
-					{
-						List<FieldType> fields = new List<FieldType>()
-						{
-							new FieldType(){ Name = "AvailableRevs", Description = "Available Revisions", FieldWidth = 300, Value = listStr, ReadOnly = true },
-							new FieldType() { Name = "RevSelection", Description = "Rev. Selection", FieldWidth = 60, Value = maxRev.ToString() }
-						};
-						UserPromptWindow upw = new UserPromptWindow("Select Revision", fields, true, true);
-						upw.Topmost = true;
-						upw.ShowDialog();
-						// If the prompt is cancelled, revision keeps "Original" rather than
-						// falling back to maxRev.
-						if (upw.Cancel == false)
-						{
-							revision = upw.Fields["RevSelection"].Value;
-						}
-					}
-					else
-						revision = maxRev.ToString();
-				}
+				string revision = GetPurchaseKCDRevision(_MainWindow, _PurchaseVault, purchase);
 
 				// The three branches depend only on whether the trimmed KCD filename is empty and
 				// on the local flag, so exactly one of them runs for each purchase.
@@ -152,37 +92,7 @@ namespace PurchaseManager.UI
 				{
 					string strLocalFile = string.Format(@"{0}\{1}.kcd", PDU.Instance.KCD_WORK_Path, purchase.KCDFilename.Trim());
 
-					PlayDesignerConfig config = new PlayDesignerConfig();
-					SFTPCredentials credentials = new SFTPCredentials
-					{
-						Host = Security.Decrypt(config.SFTP_Host, config.Salt),
-						Port = 22,
-						UserName = Security.Decrypt("l9m78wFy3SKAQGn1f/dDWqLVBGAgbdFpI82wmbsIHa4=", config.Salt),
-						Password = Security.Decrypt("SVd6xXTVgENS1jr+g3crdG==", config.Salt)
-					};
-
-					// The remote layout is /KCD/<PurchaseID>/ORIGINAL/ with revisions under
-					// REVISIONS/<n>/. For purchase P1 at revision 2 that gives
-					// /KCD/P1/REVISIONS/2/.
-					string filename = string.Format("{0}.kcd", purchase.KCDFilename.Trim());
-					string basePath = string.Format("/KCD/{0}/", purchase.PurchaseID);
-					string originalPath = string.Format("{0}ORIGINAL/", basePath);
-					string revisionPath = string.Format("{0}REVISIONS/", basePath);
-
-					if (revision != "Original")
-					{
-						revisionPath = string.Format("{0}REVISIONS/{1}/", basePath, revision);
-					}
-
-					/// download 'original' version of the file
-					if (PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, originalPath) && (!PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, revisionPath)))
-					{
-						PurchaseManager.Utilities.GTPWEBSRV1.SFTPDownloadFile(credentials, filename, originalPath, PDU.Instance.KCD_WORK_Path);
-					}
-					else if (PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, originalPath) && PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, revisionPath))
-					{
-						PurchaseManager.Utilities.GTPWEBSRV1.SFTPDownloadFile(credentials, filename, revisionPath, PDU.Instance.KCD_WORK_Path);
-					}
+					DownloadPurchaseKCD(purchase, revision);
 
 					// This reads the same local path the download writes to, so a file already in
 					// the work folder from an earlier load is used if this download did not
@@ -221,6 +131,115 @@ namespace PurchaseManager.UI
 				_PurchaseManagerWindow.PopulateCbDistributors(false, dist, purchase.ContactName);
 
 			}, DispatcherPriority.Normal);
+		}
+
+		/// <summary>
+		/// The purchase's KCD revision to fetch: the highest when the vault has the purchase
+		/// CHECKED-IN, else "Original".
+		/// </summary>
+		public static string GetPurchaseKCDRevision(MainWindow mw, Dictionary<string, PurchaseVault> purchaseVault, PurchasesExt purchase)
+		{
+			/// set this to true if you need to allow a programmer to bypass the revision selection prompt for testing purposes.
+			bool _DevOverride = false;
+
+			// "Original" is kept unless the vault status is CHECKED-IN; that string is what
+			// later selects the ORIGINAL folder instead of a revision subfolder.
+			string revision = "Original";
+
+			/// get vault entry if service running
+			PurchaseVault entry = purchaseVault.ContainsKey(purchase.PurchaseID) ? purchaseVault[purchase.PurchaseID] : new PurchaseVault();
+
+			/// only get available revision listing if the purchase is currently in CHECKED-IN
+			if (entry.Status.ToUpper() == "CHECKED-IN")
+			{
+				purchase.RevisionsList = PurchaseManager.Utilities.GALMELIN_Operations.GetRevisionsByPurchaseID(PDU.Instance.RevTableName, purchase.PurchaseID);
+				while (purchase.RevisionsList == null)
+				{
+					Utilities.Utilities.ThreadDelay();
+					purchase.RevisionsList = PurchaseManager.Utilities.GALMELIN_Operations.GetRevisionsByPurchaseID(PDU.Instance.RevTableName, purchase.PurchaseID);
+				}
+
+				// The listing always starts with "0", standing for the original. For revisions
+				// 1, 2 and 3 it reads "0, 1, 2, 3" and maxRev is 3; with no revisions it stays
+				// "0" and maxRev stays 0.
+				int maxRev = 0;
+				List<int> versionList = new List<int>();
+				string listStr = "0";
+				if (purchase.RevisionsList.Count > 0)
+				{
+					foreach (Revisions rev in purchase.RevisionsList)
+					{
+						versionList.Add(rev.Revision);
+						if (listStr == "0") listStr += ", ";
+						listStr += rev.Revision.ToString();
+						if (rev != purchase.RevisionsList.Last()) listStr += ", ";
+						if (rev.Revision > maxRev) maxRev = rev.Revision;
+					}
+				}
+
+
+				// The prompt is shown only when both the dev user matches and _DevOverride is
+				// true; with the flag false, every user gets the highest revision number.
+				if ((mw.UserInformation.User_Name == PDU.Instance.DevUser) && (_DevOverride))
+				{
+					List<FieldType> fields = new List<FieldType>()
+					{
+						new FieldType(){ Name = "AvailableRevs", Description = "Available Revisions", FieldWidth = 300, Value = listStr, ReadOnly = true },
+						new FieldType() { Name = "RevSelection", Description = "Rev. Selection", FieldWidth = 60, Value = maxRev.ToString() }
+					};
+					UserPromptWindow upw = new UserPromptWindow("Select Revision", fields, true, true);
+					upw.Topmost = true;
+					upw.ShowDialog();
+					// If the prompt is cancelled, revision keeps "Original" rather than
+					// falling back to maxRev.
+					if (upw.Cancel == false)
+					{
+						revision = upw.Fields["RevSelection"].Value;
+					}
+				}
+				else
+					revision = maxRev.ToString();
+			}
+
+			return revision;
+		}
+
+		/// <summary>
+		/// Downloads the purchase's KCD (the given revision, else the original) into the work folder.
+		/// </summary>
+		public static void DownloadPurchaseKCD(PurchasesExt purchase, string revision)
+		{
+			PlayDesignerConfig config = new PlayDesignerConfig();
+			SFTPCredentials credentials = new SFTPCredentials
+			{
+				Host = Security.Decrypt(config.SFTP_Host, config.Salt),
+				Port = 22,
+				UserName = Security.Decrypt("l9m78wFy3SKAQGn1f/dDWqLVBGAgbdFpI82wmbsIHa4=", config.Salt),
+				Password = Security.Decrypt("SVd6xXTVgENS1jr+g3crdG==", config.Salt)
+			};
+
+			// The remote layout is /KCD/<PurchaseID>/ORIGINAL/ with revisions under
+			// REVISIONS/<n>/. For purchase P1 at revision 2 that gives
+			// /KCD/P1/REVISIONS/2/.
+			string filename = string.Format("{0}.kcd", purchase.KCDFilename.Trim());
+			string basePath = string.Format("/KCD/{0}/", purchase.PurchaseID);
+			string originalPath = string.Format("{0}ORIGINAL/", basePath);
+			string revisionPath = string.Format("{0}REVISIONS/", basePath);
+
+			if (revision != "Original")
+			{
+				revisionPath = string.Format("{0}REVISIONS/{1}/", basePath, revision);
+			}
+
+			/// download 'original' version of the file
+			if (PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, originalPath) && (!PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, revisionPath)))
+			{
+				PurchaseManager.Utilities.GTPWEBSRV1.SFTPDownloadFile(credentials, filename, originalPath, PDU.Instance.KCD_WORK_Path);
+			}
+			else if (PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, originalPath) && PurchaseManager.Utilities.GTPWEBSRV1.ExistsSFTPFile(credentials, filename, revisionPath))
+			{
+				PurchaseManager.Utilities.GTPWEBSRV1.SFTPDownloadFile(credentials, filename, revisionPath, PDU.Instance.KCD_WORK_Path);
+			}
 		}
 		#endregion
 
