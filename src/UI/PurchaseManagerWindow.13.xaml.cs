@@ -58,8 +58,8 @@ public partial class PurchaseManagerWindow : Window
     {
         if (sender is Button butt)
         {
-            // The report is built for its constructor's side effects; the instance is not kept.
             var report = new ColorReportWindow(_MainWindow, butt.Tag as DesignTabInformation, false);
+            report.ShowDialog();
         }
     }
 
