@@ -193,6 +193,7 @@ namespace PurchaseManager.UI
                         // A null component is passed; the selection is left to
                         // CreatePurchaseDataEntry.
                         CreatePurchaseDataEntry(SQLServerTime, CurrentSelectedComponent);
+                        WaitBorder.Visibility = Visibility.Hidden;
                         if (_MainWindow.PurchasesPartsDictionary.Count > 0 || _MainWindow.PurchasesDesignTabDictionary.Count > 0)
                         {
                             SubmitConfirmToPDF.IsEnabled = true;
