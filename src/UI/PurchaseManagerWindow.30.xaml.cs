@@ -143,10 +143,11 @@ namespace PurchaseManager.UI
         }
 
         /// <summary>
-        /// Reads the listed design tabs of a KCD file into design tab records keyed by header.
+        /// Reads the design tabs of a KCD file chosen in MergeWindow into design tab records keyed
+        /// by header. Without MergeAllDesignTabs the user picks them ("ADD_DESIGNTAB"); with it
+        /// all are taken without asking ("ADDFULLKCD", which closes the window by itself).
         /// designHeaderLists gives the order, and only headers the file holds (kitDesignHeaders)
-        /// are read. Without MergeAllDesignTabs a tab whose header the purchase already shows is
-        /// left out, so opening the same file twice adds nothing twice.
+        /// are read.
         /// </summary>
         private Dictionary<string, DesignTabInformation> AddKCDToPurchase(List<string> designHeaderLists, List<string> kitDesignHeaders, string filepath, bool MergeAllDesignTabs)
         {
@@ -154,10 +155,13 @@ namespace PurchaseManager.UI
             Dictionary<string, XElement> kitDesigns = GetDesignTabsFromKCD(string.Empty, filepath);
             if (kitDesigns == null) return designTabs;
 
+            MergeWindow mergeWindow = new MergeWindow(this, designHeaderLists, filepath, MergeAllDesignTabs ? "ADDFULLKCD" : "ADD_DESIGNTAB");
+            if (!MergeAllDesignTabs) mergeWindow.ShowDialog();
+            List<string> selectedHeaders = mergeWindow.Selection != string.Empty ? new List<string>() { mergeWindow.Selection } : mergeWindow.MergeList;
+
             foreach (string header in designHeaderLists)
             {
-                if (!kitDesignHeaders.Contains(header) || !kitDesigns.ContainsKey(header) || designTabs.ContainsKey(header)) continue;
-                if (!MergeAllDesignTabs && _MainWindow.PurchasesDesignTabDictionary.Values.Any(tab => tab.Header == header)) continue;
+                if (!selectedHeaders.Contains(header) || !kitDesignHeaders.Contains(header) || !kitDesigns.ContainsKey(header) || designTabs.ContainsKey(header)) continue;
 
                 designTabs.Add(header, AddXElementToPurchase(header, kitDesigns[header]).First().Value);
             }
@@ -228,8 +232,8 @@ namespace PurchaseManager.UI
         }
 
         /// <summary>
-        /// Moves the design tab panel in the button's Tag one place up in the design tabs, and
-        /// rebuilds the summary, which follows the panels' order.
+        /// Moves the design tab panel in the button's Tag one place up in the design tabs (to the
+        /// top with SHIFT held), and rebuilds the summary, which follows the panels' order.
         /// </summary>
         private void MoveUpButton_Click(object sender, RoutedEventArgs e)
         {
@@ -237,7 +241,8 @@ namespace PurchaseManager.UI
         }
 
         /// <summary>
-        /// Moves the design tab panel in the button's Tag one place down.
+        /// Moves the design tab panel in the button's Tag one place down (to the bottom with SHIFT
+        /// held).
         /// </summary>
         private void MoveDownButton_Click(object sender, RoutedEventArgs e)
         {
@@ -249,6 +254,8 @@ namespace PurchaseManager.UI
             if (designTabStack == null) return;
             int index = PurchaseDataStack.Children.IndexOf(designTabStack);
             int newIndex = index + step;
+            if (System.Windows.Input.Keyboard.Modifiers.HasFlag(System.Windows.Input.ModifierKeys.Shift))
+                newIndex = step < 0 ? 0 : PurchaseDataStack.Children.Count - 1;
             // The first panel cannot move up and the last cannot move down.
             if (index < 0 || newIndex < 0 || newIndex >= PurchaseDataStack.Children.Count) return;
 
