@@ -375,6 +375,7 @@ namespace PurchaseManager.UI
                 else
                 {
                     CompanyDropdownBtn.Visibility = Visibility.Collapsed;
+                    Distributor = mw.GetDistributorFromAbbrev(mw.UserInformation.Company_Abbrev);
                 }
 
                 BottomColorConfimation.Visibility = Visibility.Hidden;
@@ -449,8 +450,8 @@ namespace PurchaseManager.UI
                 }
 
                 PopulateCompanyContactFields(this, _UI);
-                // Distributor must be set before this line. Only the company branch above assigns
-                // it here, so other users rely on a value set elsewhere.
+                // Distributor must be set before this line; both branches above set it from the
+                // user's company.
                 StructureDiscTb.Text = string.Format("{0}", Distributor.DiscountAdjustment);
                 SiteFurnishingsDiscTb.Text = string.Format("{0}", Distributor.SFDiscountAdjustment);
                 ColorConversions(_MainWindow);
@@ -589,18 +590,20 @@ namespace PurchaseManager.UI
         {
             _BackorderPurchase = purchase;
             _ReviewStatus = status;
-            LoadPurchaseForReview(purchase);
+            CreateBOPurchaseDataEntry(GALMELIN_Operations.GetSQLServerTime(), PDU.Instance.KCD_WORK_Path, purchase.KCDFilename.Trim(), purchase);
         }
 
         /// <summary>
-        /// Fills the form with the purchase, from its KCD file in the work folder when the caller
-        /// has fetched it there, else from the database alone.
+        /// Fills the form with the purchase, from its KCD file fetched into the work folder as the
+        /// purchases dashboard fetches it, else from the database alone.
         /// </summary>
         private void LoadPurchaseForReview(PurchasesExt purchase)
         {
             LoadedPurchase = purchase;
             string kcdFilename = purchase.KCDFilename.Trim();
             string localFile = string.Format(@"{0}\{1}.kcd", PDU.Instance.KCD_WORK_Path, kcdFilename);
+            if (kcdFilename != string.Empty)
+                PurchasesDashboard.DownloadPurchaseKCD(purchase, PurchasesDashboard.GetPurchaseKCDRevision(_MainWindow, _PurchaseVault, purchase));
             if (kcdFilename == string.Empty || !File.Exists(localFile))
                 kcdFilename = string.Empty;
 
