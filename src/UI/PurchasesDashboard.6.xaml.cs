@@ -615,12 +615,12 @@ namespace PurchaseManager.UI
 			{
 				switch (menu.ReportName)
 				{
-					case "Purchases Data Report":
+					case "PurchasesDataReport":
 						// The export takes the full _ReportLinetems list, not just the page
 						// currently shown.
 						PurchaseDataReport(_ReportLinetems);
 						break;
-					case "PlayDesigner User Report":
+					case "PlayDesignerUserReport":
 						PlayDesignerUsersReport();
 						break;
 				}

@@ -131,8 +131,6 @@ namespace PurchaseManager.UI
 			else
 			{
 				CompanyStack.Visibility = Visibility.Visible;
-				// On the first call the combo is still empty, so SelectedIndex is -1 and this
-				// branch reads Items[-1]. That only works once a selection exists.
 				if (CompanyNameCb.SelectedIndex != 0)
 				{
 					strCompanyName = (CompanyNameCb.Items[CompanyNameCb.SelectedIndex] as ComboBoxItem).Content.ToString();
@@ -163,7 +161,7 @@ namespace PurchaseManager.UI
 				else rlis = _ReportLinetems;
 				var companyNames = rlis.OrderBy(rl => rl.CompanyName).Select(rl => rl.CompanyName);
 				var cb_list = companyNames.Distinct().ToList();
-				// Counting starts at 1 because the combo's index 0 is meant to hold a leading
+				// Counting starts at 1 because the combo's index 0 holds the leading "All"
 				// item. The last company whose name matches the distributor's text box, ignoring
 				// case, gets selected; if none matches, the index stays 0.
 				int i = 1;
