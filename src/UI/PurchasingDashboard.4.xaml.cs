@@ -73,6 +73,9 @@ namespace PurchaseManager.UI
             ToDateTb.Text = string.Format("12/31/{0}", year);
 
             PopulateListTypeComboBoxes();
+            PopulateStatusComboBox(PurchasingStatusCb, PurchasingStatusList);
+            PurchasingStatusCb.SelectedIndex = 0;
+            PurchasingStatusCb.SelectionChanged += PurchasingStatusCb_SelectionChanged;
             _open = true;
             RequestSearch(_PageNumber);
         }
@@ -830,6 +833,7 @@ namespace PurchaseManager.UI
             if (SearchProjectNameTb.Text.Trim() != string.Empty) criteria.Add(new SearchCriteria() { Name = "ProjectName", Value = SearchProjectNameTb.Text.Trim() });
             if (SearchDesignerTb.Text.Trim() != string.Empty) criteria.Add(new SearchCriteria() { Name = "PDUserName", Value = SearchDesignerTb.Text.Trim() });
             if (CompanyNameCb.SelectedIndex > 0) criteria.Add(new SearchCriteria() { Name = "CompanyAbbrev", Value = (CompanyNameCb.Items[CompanyNameCb.SelectedIndex] as ComboBoxItem).Content.ToString() });
+            if (PurchasingStatusCb.SelectedIndex > 0) criteria.Add(new SearchCriteria() { Name = "PurchaseStatus", Value = (PurchasingStatusCb.Items[PurchasingStatusCb.SelectedIndex] as ComboBoxItem).Content.ToString() });
             string date = (DateSearchCb.IsChecked == true) ? string.Format("{0}|{1}", FromDateTb.Text.Trim(), ToDateTb.Text.Trim()) : string.Empty;
 
             _DashboardLines = GALMELIN_Operations.GetAllPurchasingDashboardData(_PurchasingDataTable, criteria, date, false);
@@ -862,7 +866,7 @@ namespace PurchaseManager.UI
                 CompanyNameCb.SelectionChanged += new SelectionChangedEventHandler(CompanyNameCb_SelectionChanged);
             }
 
-            IEnumerable<PurchasingDashData> lines = _DashboardLines.Values.Where(l => !_ShowActive || !l.Completed);
+            IEnumerable<PurchasingDashData> lines = _DashboardLines.Values.Where(l => !_ShowActive || l.Active);
             Func<PurchasingDashData, object> key;
             switch (_SortBy.ToUpper())
             {
@@ -918,7 +922,10 @@ namespace PurchaseManager.UI
                 PurchasingLineItemStack.Children.Add(verticalStack);
 
                 if (_DashboardMonitor.ContainsKey(line.PurchaseID) && _DashboardMonitor[line.PurchaseID].Expanded)
+                {
+                    _DashboardMonitor[line.PurchaseID] = line;
                     ExpandLineItem(line, verticalStack);
+                }
             }
 
             int lastPage = Math.Max(1, Convert.ToInt32(Math.Ceiling(Convert.ToDouble(_RecordCount) / _PageSize)));
