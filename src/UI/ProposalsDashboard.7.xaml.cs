@@ -130,6 +130,7 @@ namespace PurchaseManager.UI
         public ProposalsDashboard(MainWindow mw, string proposalsTableName, bool showProposalStatus, bool openedFromDesignServices)
         {
             InitializeComponent();
+            projectnameRepWidth = ProjectNameBtn.Width + DesignTimeBtn.Width;
             _MainWindow = mw;
             _ProposalsTableName = proposalsTableName;
             _ShowProposalStatus = showProposalStatus;
@@ -158,6 +159,7 @@ namespace PurchaseManager.UI
             DesignServiceCb.SelectionChanged += DesignServiceCb_SelectionChanged;
 
             PopulateRequestsScroller(_MainWindow, _PageNumber, true);
+            LinesCb.SelectionChanged += LinesCb_SelectionChanged;
             _open = true;
         }
 
