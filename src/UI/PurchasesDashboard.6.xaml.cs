@@ -532,7 +532,7 @@ namespace PurchaseManager.UI
 			this.Close();
 		}
 
-		private void PurchaseDataReport(List<PurchasesExt> purchases)
+		internal static void PurchaseDataReport(List<PurchasesExt> purchases)
 		{
 			List<string> headerList = new List<string>() { "ID", "PDUserName", "PurchaseID", "ProjectName", "Date", "CompanyName", "CompanyAbbrev", "ContactName", "ContactPhone", "ContactFax", "ContactCell", "ContactEmail", "SalesResponsibleFirstName", "SalesResponsibleLastName", "CCEmailName", "CCEmailAddress", "ProjectNumber", "OrderHold", "ShipPref", "ProjectStandard", "ProjectType", "CustomerType", "ProjectContract", "ProjectPONum", "ProjectEstShipDate", "HoldToDate", "AdjShipDate", "StatusStart", "StatusFinish", "AcceptTimestamp", "DesignReviewStart", "DesignReviewFinish", "OrderReviewStart", "OrderReviewFinish", "ReleaseDateTime", "OnDockDateTime", "ShipDateTime", "ProjectNotes", "LockTotal", "DesignTabsTotal", "DesignTabsDPTotal", "PartsTotal", "PartsDPTotal", "FreightEstimate", "FreightFinal", "PurchaseTotal", "PurchaseDPTotal", "KCDFilename", "HasCustom", "HasThirdParty", "HasPromoCodes", "PromoBoxSelection", "InternalNotes", "GeneralNotes", "ShippingCompany", "TrackingNumber", "Status" };
 			string reportData = string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}\t{13}\t{14}\t{15}\t{16}\t{17}\t{18}\t{19}\t{20}\t{21}\t{22}\t{23}\t{24}\t{25}\t{26}\t{27}\t{28}\t{29}\t{30}\t{31}\n", "#", "Date", "PDUserName", "ContactName", "SalesPerson", "CompanyAbbrev", "PurchaseID", "SO#", "ProjectType", "ProjectName", "ProjectNumber", "ProjectEstShipDate", "HoldToDate", "AdjShipDate", "ShipDate", "DesignTabsTotal", "DesignTabsDPTotal", "PartsTotal", "PartsDPTotal", "FreightEstimate", "FreightFinal", "InstallCity", "InstallState", "InstallZip", "PurchaseTotal", "PurchaseDPTotal", "KCDFilename", "HasCustom", "HasThirdParty", "HasPromoCodes", "PromoBoxSelection", "ShippingCompany", "TrackingNumber", "Status");
@@ -634,12 +634,12 @@ namespace PurchaseManager.UI
 			{
 				switch (menu.ReportName)
 				{
-					case "Purchases Data Report":
+					case "PurchasesDataReport":
 						// The export takes the full _ReportLinetems list, not just the page
 						// currently shown.
 						PurchaseDataReport(_ReportLinetems);
 						break;
-					case "PlayDesigner User Report":
+					case "PlayDesignerUserReport":
 						PlayDesignerUsersReport();
 						break;
 				}
