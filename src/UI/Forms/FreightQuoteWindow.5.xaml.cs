@@ -214,7 +214,7 @@ namespace PurchaseManager.UI.Forms
                 ShipAddress1 = AddressLine1Tb.Text,
                 ShipAddress2 = AddressLine2Tb.Text,
                 ShipCity = CityTb.Text,
-                ShipState = StateCb.SelectedIndex != -1 ? (StateCb.Items[StateCb.SelectedIndex] as ComboBoxItem).Content.ToString().Trim().Split('-').ToList()[1].Trim() : "",
+                ShipState = StateCb.SelectedIndex != -1 ? Utilities.Utilities.StateAbbrevToInt.FirstOrDefault(pair => pair.Value == StateCb.SelectedIndex).Key : "",
                 ShipPostalCode = ZipTb.Text,
                 ShipCountry = CountryTb.Text,
                 ContactName = ShipContactNameTb.Text,

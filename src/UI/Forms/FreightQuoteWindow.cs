@@ -448,13 +448,14 @@ namespace PurchaseManager.UI.Forms
 
         /// <summary>
         /// Adds the active companies except one excluded name, in dictionary order, to
-        /// CompanyNameCb. With an empty abbreviation the selection is left as it is; when no
+        /// CompanyNameCb once emptied. With an empty abbreviation nothing is selected; when no
         /// company matches, the selection is set to -1.
         /// </summary>
         private void PopulateCompanyNameCb(String companyabbrev)
         {
             int i = 0;
             int idx = -1;
+            CompanyNameCb.Items.Clear();
 
             // Now load the combobox which for a distributor should only have a single entry
             foreach (DistributorCompanyExt distCompany in _MainWindow.DistributorCompanies.Values)

@@ -22,6 +22,8 @@ namespace PurchaseManager.UI.Forms
 
         private void CbDistributors_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Index 0 ("All") lists every company.
+            _SelectedCompany = cbDistributors.SelectedIndex > 0 ? cbDistributors.SelectedItem.ToString() : "All";
             RequestSearch(1);
         }
 
@@ -85,13 +87,13 @@ namespace PurchaseManager.UI.Forms
         }
 
         /// <summary>
-        /// Prints the freight request / quote of a listed line (Tag) to PDF.
+        /// Prints the full freight request / quote of a listed line (Tag) to PDF.
         /// </summary>
         private void PrintFRBtn_Click(object sender, RoutedEventArgs e)
         {
             if (sender is Button && (sender as Button).Tag is FreightQuoteRecordExt)
             {
-                FreightQuoteRecordExt fqdata = (sender as Button).Tag as FreightQuoteRecordExt;
+                FreightQuoteRecordExt fqdata = GetFreightQuoteRecord(((sender as Button).Tag as FreightQuoteRecordExt).FRNumber);
                 PDFFunctions.CreateLegacyFRPDF(_MainWindow, _MainWindow.GetDistributorFromAbbrev(fqdata.CompanyAbbrev), fqdata, fqdata.FinalFreight);
             }
         }
@@ -109,12 +111,99 @@ namespace PurchaseManager.UI.Forms
         }
 
         /// <summary>
-        /// A click on a line shows its information, as its information button does.
+        /// Reads a freight request / quote with its parts, ship-to data and design tabs, retrying
+        /// until the server answers.
+        /// </summary>
+        private FreightQuoteRecordExt GetFreightQuoteRecord(string frNumber)
+        {
+            FreightQuoteRecordExt fqr = GALMELIN_Operations.GetFreightQuoteByID("FreightQuotes", "FRNumber", frNumber, true);
+            while (fqr == null)
+            {
+                Utilities.Utilities.ThreadDelay();
+                fqr = GALMELIN_Operations.GetFreightQuoteByID("FreightQuotes", "FRNumber", frNumber, true);
+            }
+            return fqr;
+        }
+
+        /// <summary>
+        /// A click on a line loads its full record into the form (and into _ReportLinetems, which
+        /// Submit compares against to update it). A cancelled or expired one has its tabs and
+        /// Submit disabled.
         /// </summary>
         private void LineItemStack_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (sender is StackPanel && (sender as StackPanel).Tag is FreightQuoteRecordExt)
-                InfoBtn_Click(new Button() { Tag = (sender as StackPanel).Tag }, e);
+            {
+                FreightQuoteRecordExt fqr = GetFreightQuoteRecord(((sender as StackPanel).Tag as FreightQuoteRecordExt).FRNumber);
+                _ReportLinetems[fqr.FRNumber] = fqr;
+                ClearFreightQuote(true);
+
+                CompanyNameCb.SelectedIndex = Utilities.Utilities.GetComboBoxIndexForStringValue(fqr.CompanyName, CompanyNameCb);
+                cbDistributorContact.SelectedIndex = GetSelectedIndexFromValue(cbDistributorContact, string.Format("{0} {1}", fqr.ContactFirstName, fqr.ContactLastName).Trim());
+                ContactEmailTb.Text = fqr.ContactEmail;
+                CompanyAbbrevTb.Text = fqr.CompanyAbbrev;
+                AccountNumTb.Text = fqr.CompanyAccountNum;
+                StateTerritoryTb.Text = fqr.StateTerritory;
+                FRNumberTb.Text = fqr.FRNumber;
+                FQNumberTb.Text = fqr.FQNumber;
+                PurchaseIDTb.Text = fqr.PurchaseID;
+                ProjectNameTb.Text = fqr.ProjectName;
+                FQDateTb.Text = fqr.DateTime.ToShortDateString();
+                ShippingCoCb.SelectedIndex = GetSelectedIndexFromValue(ShippingCoCb, fqr.Carrier);
+                ShippingCoTb.Text = fqr.Carrier;
+                NotesTb.Text = fqr.Notes;
+                FQNotesTb.Text = fqr.FQNotes;
+
+                LocationNameTb.Text = fqr.ShippingData.ShipName;
+                AddressLine1Tb.Text = fqr.ShippingData.ShipAddress1;
+                AddressLine2Tb.Text = fqr.ShippingData.ShipAddress2;
+                CityTb.Text = fqr.ShippingData.ShipCity;
+                StateCb.SelectedIndex = Utilities.Utilities.StateAbbrevToInt.ContainsKey(fqr.ShippingData.ShipState) ? Utilities.Utilities.StateAbbrevToInt[fqr.ShippingData.ShipState] : -1;
+                ZipTb.Text = fqr.ShippingData.ShipPostalCode;
+                CountryTb.Text = fqr.ShippingData.ShipCountry;
+                ShipContactNameTb.Text = fqr.ShippingData.ContactName;
+                ShipContactPhoneTb.Text = fqr.ShippingData.ContactPhone;
+
+                // Sub-part rows (ParentPN not their own part number) go beneath the part before them.
+                StackPanel partSp = null;
+                PartsTableExt parentPart = null;
+                foreach (PurchasesPartsExt pp in fqr.PurchasesPartsList)
+                {
+                    if (pp.PartNumber == pp.ParentPN || partSp == null)
+                    {
+                        parentPart = new PartsTableExt { PartNumber = pp.PartNumber, Description = pp.Description, Color = pp.Color,
+                            Qty = pp.Qty != String.Empty ? Convert.ToDouble(pp.Qty) : 1.0, Price = pp.MSRP != String.Empty ? StringHelper.Numbers.GetDoubleFromCurrency(pp.MSRP) : 0.0 };
+                        partSp = AddPart(parentPart, false);
+                    }
+                    else
+                        AddSubPart(new PurchasesPartsDetailExt { PartNumber = pp.PartNumber, Description = pp.Description, Color = pp.Color, Qty = (int)Convert.ToDouble(pp.Qty) }, parentPart, partSp);
+                }
+
+                // The key is the one DeleteDesignTabBtn_Click falls back to for these cards.
+                foreach (DesignTabInformation dti in fqr.DesignTabInfoList)
+                {
+                    CreateDesignTabVisual(dti);
+                    _DesignTabDictionary[string.Format("{0}|{0}", dti.StructureNumber)] = dti;
+                }
+                if (fqr.DesignTabInfoList.Count > 0) KCDContentControl.Visibility = Visibility.Visible;
+
+                OrderAmountTb.Text = String.Format("{0}", fqr.OrderAmount);
+                FQAmountTb.Text = fqr.FQAmount.ToString();
+                FinalFreightTb.Text = fqr.FinalFreight.ToString();
+
+                bool isExpired = fqr.FQStatus.ToUpper() == "ACTIVE" && fqr.DateTime.AddDays(30) < DateTime.Now;
+                FQStatusTb.Text = isExpired ? "EXPIRED" : fqr.FQStatus.ToUpper();
+                if (isExpired || fqr.FQStatus == "Cancelled")
+                {
+                    foreach (var tab in FreightTabControl.Items)
+                    {
+                        if (tab is TabItem && (tab as TabItem).Content is StackPanel)
+                            ((tab as TabItem).Content as StackPanel).IsEnabled = false;
+                    }
+                    SubmitBtn.Opacity = 0.3;
+                    SubmitBtn.IsEnabled = false;
+                }
+            }
         }
 
         private void PopulateFreightQuoteDatabase(int pageNumber)
