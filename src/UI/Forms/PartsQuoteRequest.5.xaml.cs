@@ -422,7 +422,6 @@ namespace PurchaseManager.UI.Forms
             SystemTypeCb.SelectionChanged += CompanyNameCb_SelectionChanged;
 
             Q2Cb = new System.Windows.Controls.ComboBox();
-            Q2Cb.Items.Add(new ComboBoxItem { Content = "Replacement Parts" });
             Q2Cb.Items.Add(new ComboBoxItem { Content = "Warranty Claim", Visibility = Visibility.Collapsed });
             Q2Cb.Items.Add(new ComboBoxItem { Content = "Other" });
             Q2Cb.SelectionChanged += Q2Cb_SelectionChanged;

@@ -317,6 +317,14 @@ namespace PurchaseManager.UI.Forms
                 MessageBoxResult answer = MessageBox.Show($"Delete the Part Request {PartRequest.PRNumber} and all of its data?", "Delete Part Request", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (answer == MessageBoxResult.Yes)
                 {
+                    // The list row is loaded without its ship data, which holds the FQ # to delete.
+                    PartRequest.ShippingDataExt = GALMELIN_Operations.GetPartRequestShipDataExt("PartRequestShipData", PartRequest.PRNumber);
+                    while (PartRequest.ShippingDataExt == null)
+                    {
+                        Utilities.Utilities.ThreadDelay();
+                        PartRequest.ShippingDataExt = GALMELIN_Operations.GetPartRequestShipDataExt("PartRequestShipData", PartRequest.PRNumber);
+                    }
+
                     GALMELIN_Operations.DeletePartsRequest(PQTableName, true, PartRequest.ShippingDataExt.FQNumber, PartRequest);
 
                     if (_LoadedPartRequest != null && _LoadedPartRequest.PRNumber == PartRequest.PRNumber)
@@ -1138,11 +1146,10 @@ namespace PurchaseManager.UI.Forms
         }
 
         /// <summary>
-        /// A right click on the test button empties the form again.
+        /// The view wires a right click on the test button to this; it does nothing.
         /// </summary>
         private void TestBtn_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ClearPartRequest();
         }
 
         #endregion
