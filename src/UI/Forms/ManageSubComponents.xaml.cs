@@ -11,7 +11,7 @@ namespace PurchaseManager.UI.Forms
 {
     /// <summary>
     /// Lists the PlayDesigner subcomponents table; edited rows are written with Save Changes and
-    /// new subcomponents are added.
+    /// new subcomponents are added (with a ManageSubComponents permission of 1; otherwise view-only).
     /// </summary>
     public partial class ManageSubComponents : Window
     {
@@ -23,6 +23,17 @@ namespace PurchaseManager.UI.Forms
         {
             InitializeComponent();
             _MainWindow = mw;
+            // Only a ManageSubComponents permission of exactly 1 grants editing. Any other value
+            // opens view-only.
+            if (mw.UserPermissions.ManageSubComponents != 1)
+            {
+                Title = "View SubComponents";
+                SubComponentsGrid.IsReadOnly = true;
+                SaveBtn.IsHitTestVisible = false;
+                SaveBtn.Opacity = 0.3;
+                AddBtn.IsHitTestVisible = false;
+                AddBtn.Opacity = 0.3;
+            }
             LoadSubComponents();
         }
 
