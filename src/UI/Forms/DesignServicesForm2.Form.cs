@@ -432,6 +432,11 @@ namespace PurchaseManager.UI.Forms
         private UIElement BuildControlArea()
         {
             DesignServicesCb = new ComboBox { MinWidth = 200 };
+            // The code picks the service by index: 0 Proposal Request, 1 Graphics Request,
+            // 2 Audit/Re-Lock.
+            DesignServicesCb.Items.Add(new ComboBoxItem { Content = "Proposal Request" });
+            DesignServicesCb.Items.Add(new ComboBoxItem { Content = "Graphics Request" });
+            DesignServicesCb.Items.Add(new ComboBoxItem { Content = "Audit/Re-Lock" });
             AddDesignTabBtn = CreateButton("Add Design Tab", AddDesignTabBtn_Click);
 
             ProposalNumStack = CreateStack(Orientation.Horizontal,
@@ -521,13 +526,13 @@ namespace PurchaseManager.UI.Forms
         private UIElement BuildProjectInformation()
         {
             UZBorder = CreateBorder(CreateStack(Orientation.Horizontal,
-                UZ_WidthTb = new TextBox { MinWidth = 60 },
-                UZ_LengthTb = new TextBox { MinWidth = 60 }));
+                UZ_WidthTb = new TextBox { Name = "UZ_WidthTb", MinWidth = 60 },
+                UZ_LengthTb = new TextBox { Name = "UZ_LengthTb", MinWidth = 60 }));
             SiteUZInfoStack = CreateStack(Orientation.Horizontal, UZBorder);
 
             BidSubmissionCalendarBtn = CreateButton("...", BidSubmissionCalendarBtn_Click);
 
-            ProposalReqTypeStack = CreateStack(Orientation.Horizontal, RequestTypeCb = new ComboBox { MinWidth = 160 });
+            ProposalReqTypeStack = CreateStack(Orientation.Horizontal, RequestTypeCb = new ComboBox { Name = "RequestTypeCb", MinWidth = 160 });
             OptionCbStack = CreateStack(Orientation.Horizontal,
                 OptionLbl = CreateCaption("Option"),
                 OptionCb = new ComboBox { MinWidth = 100 });
@@ -542,18 +547,18 @@ namespace PurchaseManager.UI.Forms
             KCDStack = CreateStack(Orientation.Vertical,
                 ProjectNameTb = new TextBox(),
                 ProjectNumberTb = new TextBox(),
-                ProjectStandardCb = new ComboBox(),
+                ProjectStandardCb = new ComboBox { Name = "ProjectStandardCb" },
                 SiteUZInfoStack,
-                ProjectTypeCb = new ComboBox(),
+                ProjectTypeCb = new ComboBox { Name = "ProjectTypeCb" },
                 AgeRangeLbl = CreateCaption("Age Range"),
-                ProjectAgeRangeCb = new ComboBox(),
+                ProjectAgeRangeCb = new ComboBox { Name = "ProjectAgeRangeCb" },
                 CreateStack(Orientation.Horizontal,
                     BidSubmissionDateTb = new TextBox { MinWidth = 120 },
                     BidSubmissionCalendarBtn),
                 ProposalReqTypeStack,
                 OptionCbStack,
                 PhaseCbStack,
-                PurchaseContractCb = new ComboBox(),
+                PurchaseContractCb = new ComboBox { Name = "PurchaseContractCb" },
                 RetailBudgetBorder,
                 AuditRelockInst = CreateDescription(),
                 BuildProposalOptions());
@@ -647,13 +652,13 @@ namespace PurchaseManager.UI.Forms
         /// </summary>
         private UIElement BuildManualEntry()
         {
-            StructureNumCb = new ComboBox { MinWidth = 80 };
+            StructureNumCb = new ComboBox { Name = "StructureNumCb", MinWidth = 80 };
             // Changing the selected structure count raises StructureNumCb_SelectionChanged, which
             // is the handler that acts on the number of structures.
             StructureNumCb.SelectionChanged += StructureNumCb_SelectionChanged;
             MultipleStructuresStack1 = CreateStack(Orientation.Horizontal, StructureNumCb);
 
-            S1SystemTypeCb = new ComboBox { MinWidth = 160 };
+            S1SystemTypeCb = new ComboBox { Name = "S1SystemTypeCb", MinWidth = 160 };
             S1SystemTypeCb.SelectionChanged += S1SystemTypeCb_SelectionChanged;
             StackH2 = CreateStack(Orientation.Horizontal,
                 S1SystemTypeLbl = CreateCaption("System Type"),
@@ -661,18 +666,18 @@ namespace PurchaseManager.UI.Forms
 
             StackH3 = CreateStack(Orientation.Horizontal,
                 S1PostMaterialLbl = CreateCaption("Post Material"),
-                S1PostMaterialBorder = CreateBorder(S1PostMaterialCb = new ComboBox { MinWidth = 160 }));
+                S1PostMaterialBorder = CreateBorder(S1PostMaterialCb = new ComboBox { Name = "S1PostMaterialCb", MinWidth = 160 }));
 
             StackH4 = CreateStack(Orientation.Horizontal,
                 S1AgeRangeLbl = CreateCaption("Age Range"),
-                S1AgeRangeBorder = CreateBorder(S1AgeRangeCb = new ComboBox { MinWidth = 160 }));
+                S1AgeRangeBorder = CreateBorder(S1AgeRangeCb = new ComboBox { Name = "S1AgeRangeCb", MinWidth = 160 }));
 
             StackV2 = CreateStack(Orientation.Vertical, StackH2, StackH3, StackH4);
             StackH1 = CreateStack(Orientation.Horizontal, StackV2);
 
             StackH5 = CreateStack(Orientation.Horizontal,
                 S1InstallTypeLbl = CreateCaption("Install Type"),
-                S1InstallTypeBorder = CreateBorder(S1InstallTypeCb = new ComboBox { MinWidth = 160 }),
+                S1InstallTypeBorder = CreateBorder(S1InstallTypeCb = new ComboBox { Name = "S1InstallTypeCb", MinWidth = 160 }),
                 InstallTypeOtherTb = new TextBox { MinWidth = 120 });
 
             StackH6 = CreateStack(Orientation.Horizontal,
@@ -685,7 +690,7 @@ namespace PurchaseManager.UI.Forms
                 S1StructureBudgetLbl = CreateCaption("Structure Budget"),
                 S1StructureBudgetBorder = CreateBorder(S1StructureBudgetTb = new TextBox { MinWidth = 120 }));
 
-            S1SurfacingTypeCb = new ComboBox { MinWidth = 160 };
+            S1SurfacingTypeCb = new ComboBox { Name = "S1SurfacingTypeCb", MinWidth = 160 };
             // Changing the surfacing type raises its own handler. The depth box next to it has no
             // handler here.
             S1SurfacingTypeCb.SelectionChanged += SurfacingTypeCb_SelectionChanged;
@@ -693,18 +698,18 @@ namespace PurchaseManager.UI.Forms
                 S1SurfacingTypeLbl = CreateCaption("Surfacing Type"),
                 S1SurfacingTypeBorder = CreateBorder(S1SurfacingTypeCb),
                 S1SurfacingDepthLbl = CreateCaption("Surfacing Depth"),
-                S1SurfacingDepthBorder = CreateBorder(S1SurfacingDepthCb = new ComboBox { MinWidth = 100 }));
+                S1SurfacingDepthBorder = CreateBorder(S1SurfacingDepthCb = new ComboBox { Name = "S1SurfacingDepthCb", MinWidth = 100 }));
 
             StackH8 = CreateStack(Orientation.Horizontal,
                 S1ColorSchemeLbl = CreateCaption("Color Scheme"),
-                ColorSchemeCb = new ComboBox { MinWidth = 160 });
+                ColorSchemeCb = new ComboBox { Name = "ColorSchemeCb", MinWidth = 160 });
 
             // These three check boxes come from CreateItemCheckBox, so all of them share
             // Chkb_Checked and Chkb_Unchecked. Those handlers must work out which box fired. Each
             // box is placed directly above its item text box.
-            FreestandingChkb = CreateItemCheckBox("Freestanding");
-            SwingsChkb = CreateItemCheckBox("Swings");
-            OtherChkb = CreateItemCheckBox("Other");
+            FreestandingChkb = CreateItemCheckBox("FreestandingChkb", "Freestanding");
+            SwingsChkb = CreateItemCheckBox("SwingsChkb", "Swings");
+            OtherChkb = CreateItemCheckBox("OtherChkb", "Other");
 
             StackV3 = CreateStack(Orientation.Vertical,
                 StackH5,
@@ -749,9 +754,9 @@ namespace PurchaseManager.UI.Forms
 
             GraphicsDataStack = CreateStack(Orientation.Vertical,
                 GraphicsReqLbl = CreateCaption("Graphics Request"),
-                GraphicsTypeCb = new ComboBox(),
-                GraphicsFormatCb = new ComboBox(),
-                PerimeterCb = new ComboBox(),
+                GraphicsTypeCb = new ComboBox { Name = "GraphicsTypeCb" },
+                GraphicsFormatCb = new ComboBox { Name = "GraphicsFormatCb" },
+                PerimeterCb = new ComboBox { Name = "PerimeterCb" },
                 FlyThruSwitchStack,
                 DigiDeckSwitchStack,
                 GraphicsNotesTb = new TextBox { AcceptsReturn = true, TextWrapping = TextWrapping.Wrap });
@@ -890,9 +895,9 @@ namespace PurchaseManager.UI.Forms
             return item;
         }
 
-        private CheckBox CreateItemCheckBox(string content)
+        private CheckBox CreateItemCheckBox(string name, string content)
         {
-            var checkBox = new CheckBox { Content = content };
+            var checkBox = new CheckBox { Name = name, Content = content };
             checkBox.Checked += Chkb_Checked;
             checkBox.Unchecked += Chkb_Unchecked;
             return checkBox;
