@@ -751,6 +751,8 @@ namespace PurchaseManager.UI.Forms
 
         private void CopyPromoCodeBtn_Click(object sender, RoutedEventArgs e)
         {
+            // The promo shown is also kept for Paste, as ManageParts keeps a copied part.
+            if (DeletePromoCodeBtn.Tag is PromoCodeDataExt promo) _ClipboardItem = promo;
             Clipboard.SetData(DataFormats.Text, PromoCodeTb.Text.Trim());
             // The second argument is passed through to Speech.Say as given.
             Speech.Say("Promo Code copied to clipboard.", 1);
