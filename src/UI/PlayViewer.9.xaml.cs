@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
@@ -132,6 +133,55 @@ namespace PurchaseManager.UI
                 _quavivanViewport3D.CameraDistance *= 1.1;
 
             UpdateView3DTelemetry();
+        }
+
+        /// <summary>
+        /// The wheel zooms as the zoom buttons do: a tenth nearer forward, a tenth farther back.
+        /// </summary>
+        private void Window_MouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            _quavivanViewport3D.CameraDistance *= e.Delta > 0 ? 0.9 : 1.1;
+
+            UpdateView3DTelemetry();
+        }
+
+        /// <summary>
+        /// The telemetry shows the window's size.
+        /// </summary>
+        private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            UpdateView3DTelemetry();
+        }
+
+        /// <summary>
+        /// A click on the label laid over the viewport goes through to the viewport's selection.
+        /// </summary>
+        private void PassthroughViewport_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            _quavivanViewport3D.MouseDown(e);
+        }
+
+        /// <summary>
+        /// Keeps LeftShiftButtonPressed, CtrlButtonPressed and AltButtonPressed with the keys.
+        /// </summary>
+        private void Window_KeyDown(object sender, KeyEventArgs e)
+        {
+            SetModifierKeyState(e, true);
+        }
+
+        private void Window_KeyUp(object sender, KeyEventArgs e)
+        {
+            SetModifierKeyState(e, false);
+        }
+
+        private void SetModifierKeyState(KeyEventArgs e, bool pressed)
+        {
+            // Alt comes as a system key.
+            Key key = e.Key == Key.System ? e.SystemKey : e.Key;
+
+            if (key == Key.LeftShift) LeftShiftButtonPressed = pressed;
+            if (key == Key.LeftCtrl || key == Key.RightCtrl) CtrlButtonPressed = pressed;
+            if (key == Key.LeftAlt || key == Key.RightAlt) AltButtonPressed = pressed;
         }
 
         /// <summary>
@@ -313,6 +363,28 @@ namespace PurchaseManager.UI
                 if (element is Expander)
                     (element as Expander).IsExpanded = false;
             }
+        }
+
+        /// <summary>
+        /// Shows or hides the colour sidebar. ReadyInterface hides it and gives its 200 to the
+        /// viewport's border, so the border gives them back while the sidebar shows.
+        /// </summary>
+        private void ToggleColorsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            bool show = ColorSideBar.Visibility != Visibility.Visible;
+
+            ColorSideBar.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+            PV_Border.Width += show ? -200 : 200;
+        }
+
+        /// <summary>
+        /// Builds the colour swatches again from the design tab's components and recolours their
+        /// models; the selection is cleared first, as the panel then lists every component.
+        /// </summary>
+        private void RefreshColorSwatchesBtn_Click(object sender, RoutedEventArgs e)
+        {
+            _quavivanViewport3D.ClearSelected();
+            RollThroughComponent2DComponents();
         }
 
         private void ExportColorSchemeBtn_Click(object sender, RoutedEventArgs e)
