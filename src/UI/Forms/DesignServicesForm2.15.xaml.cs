@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -188,23 +187,11 @@ namespace PurchaseManager.UI.Forms
         }
 
         /// <summary>
-        /// Revolution systems take no post material, so the post material row is hidden and its
-        /// choice cleared for them; every other system type shows it.
+        /// A system type changes nothing on the form: a Revolution system only needs no post
+        /// material when the form is validated (ValidateForm), so the post material row stays.
         /// </summary>
         private void TriggerSystemTypeChanges(ComboBox systemTypeCb, StackPanel postMaterialStack)
         {
-            string systemType = systemTypeCb.SelectedItem is ComboBoxItem item && item.Content != null ? item.Content.ToString() : string.Empty;
-
-            if (systemType == "Revolution")
-            {
-                postMaterialStack.Visibility = Visibility.Collapsed;
-                foreach (Border border in postMaterialStack.Children.OfType<Border>())
-                {
-                    if (border.Child is ComboBox postMaterialCb) postMaterialCb.SelectedIndex = -1;
-                }
-            }
-            else
-                postMaterialStack.Visibility = Visibility.Visible;
         }
 
         /// <summary>

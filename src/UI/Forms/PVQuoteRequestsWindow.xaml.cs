@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using PurchaseManager.DataStructures;
@@ -54,18 +53,6 @@ namespace PurchaseManager.UI.Forms
         private void SearchBtn_Click(object sender, RoutedEventArgs e)
         {
             Search();
-        }
-
-        /// <summary>
-        /// Puts the listed records on the clipboard as tab-separated lines with a header line.
-        /// </summary>
-        private void CopyBtn_Click(object sender, RoutedEventArgs e)
-        {
-            StringBuilder sb = new StringBuilder();
-            sb.AppendLine("ID\tDate\tFirst Name\tLast Name\tEmail\tAddress\tCity\tState\tZip Code\tCountry\tFile\tMessage");
-            foreach (PlayViewerUser user in _Results)
-                sb.AppendLine(string.Join("\t", user.ID, user.Date, user.FirstName, user.LastName, user.Email, user.Address, user.City, user.State, user.ZipCode, user.Country, user.Filename, user.Message));
-            Clipboard.SetText(sb.ToString());
         }
     }
 }
