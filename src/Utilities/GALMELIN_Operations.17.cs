@@ -19,7 +19,7 @@ namespace PurchaseManager.Utilities
         /// changed or every erase prompt was refused. Returns false only when an exception is
         /// caught.
         /// </summary>
-        internal static bool UpdateNotificationSettings(string tablename, NotificationsWindow nw, NotificationSettings settings, string username)
+        internal static bool UpdateNotificationSettings(string tablename, NotificationsWindow settings, NotificationSettings nw, string username)
         {
             bool retVal = false;
 
