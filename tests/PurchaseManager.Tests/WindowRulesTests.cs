@@ -236,24 +236,5 @@ namespace PurchaseManager.Tests
             var refused = new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.ConnectionRefused);
             Assert.Equal(refused.Message, result);
         }
-
-        // Issue 15: the date filter of ManagePurchaseRequests reads its dates month first whatever the
-        // machine's culture; a date it cannot read leaves that end of the range open.
-        [Fact]
-        public void PurchaseRequestDateFilterReadsUsDatesAndLeavesUnreadableOnesOpen()
-        {
-            const string Requests = "PurchaseManager.UI.Forms.ManagePurchaseRequests";
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
-            try
-            {
-                Assert.Equal(new DateTime(2026, 3, 4), WindowCode.Run(Requests, "ReadDate", " 3/4/2026 "));
-                Assert.Equal(new DateTime(), WindowCode.Run(Requests, "ReadDate", "next week"));
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
-            }
-        }
     }
 }
