@@ -88,6 +88,13 @@ namespace PurchaseManager.Utilities
                 string frEmail = settings.FREmail;
                 bool frNotification = settings.FR_Notification;
 
+                // CJ
+                string cj1Name = settings.CJ1Name;
+                string cj1Email = settings.CJ1Email;
+                string cj2Name = settings.CJ2Name;
+                string cj2Email = settings.CJ2Email;
+                bool cjNotification = settings.CJ_Notification;
+
                 #region Check for changes and update
 
                 // Check for Dev notification change
@@ -168,6 +175,15 @@ namespace PurchaseManager.Utilities
                 if (nw.FR_Notification != frNotification)
                 {
                     UpdateTableField(tablename, "FRNotification", frNotification ? "1" : "0", "ID", "1");
+
+                    // So we know later if DateModified field needs to be updated
+                    updated = true;
+                }
+
+                // Check for CJ notification change
+                if (nw.CJ_Notification != cjNotification)
+                {
+                    UpdateTableField(tablename, "CJNotification", cjNotification ? "1" : "0", "ID", "1");
 
                     // So we know later if DateModified field needs to be updated
                     updated = true;
@@ -685,6 +701,82 @@ namespace PurchaseManager.Utilities
                     }
                     else
                         UpdateTableField(tablename, "FREmail", frEmail, "ID", "1");
+                }
+
+                // Check for CJ 1 name change
+                if (nw.CJName1 != cj1Name)
+                {
+                    updated = true;
+
+                    if (cj1Name == string.Empty)
+                    {
+                        string text = string.Format("Erase the name {0}?", nw.CJName1);
+                        MessageBoxResult reply = MessageBox.Show(text, "Erase Name", MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+                        if (reply == MessageBoxResult.Yes)
+                        {
+                            UpdateTableField(tablename, "CJName1", cj1Name, "ID", "1");
+                        }
+                    }
+                    else
+                        UpdateTableField(tablename, "CJName1", cj1Name, "ID", "1");
+                }
+
+                // Check for CJ 1 email change
+                if (nw.CJEmail1 != cj1Email)
+                {
+                    updated = true;
+
+                    if (cj1Email == string.Empty)
+                    {
+                        string text = string.Format("Erase the email address {0}?", nw.CJEmail1);
+                        MessageBoxResult reply = MessageBox.Show(text, "Erase Email Address", MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+                        if (reply == MessageBoxResult.Yes)
+                        {
+                            UpdateTableField(tablename, "CJEmail1", cj1Email, "ID", "1");
+                        }
+                    }
+                    else
+                        UpdateTableField(tablename, "CJEmail1", cj1Email, "ID", "1");
+                }
+
+                // Check for CJ 2 name change
+                if (nw.CJName2 != cj2Name)
+                {
+                    updated = true;
+
+                    if (cj2Name == string.Empty)
+                    {
+                        string text = string.Format("Erase the name {0}?", nw.CJName2);
+                        MessageBoxResult reply = MessageBox.Show(text, "Erase Name", MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+                        if (reply == MessageBoxResult.Yes)
+                        {
+                            UpdateTableField(tablename, "CJName2", cj2Name, "ID", "1");
+                        }
+                    }
+                    else
+                        UpdateTableField(tablename, "CJName2", cj2Name, "ID", "1");
+                }
+
+                // Check for CJ 2 email change
+                if (nw.CJEmail2 != cj2Email)
+                {
+                    updated = true;
+
+                    if (cj2Email == string.Empty)
+                    {
+                        string text = string.Format("Erase the email address {0}?", nw.CJEmail2);
+                        MessageBoxResult reply = MessageBox.Show(text, "Erase Email Address", MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+                        if (reply == MessageBoxResult.Yes)
+                        {
+                            UpdateTableField(tablename, "CJEmail2", cj2Email, "ID", "1");
+                        }
+                    }
+                    else
+                        UpdateTableField(tablename, "CJEmail2", cj2Email, "ID", "1");
                 }
 
                 #endregion Check for changes and update
