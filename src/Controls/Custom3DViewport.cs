@@ -54,9 +54,8 @@ namespace PurchaseManager.Controls
         public PerspectiveCamera Viewport3DPerspectiveCamera
         {
             get { return _Camera; }
-            // Replaces only the instance this class steers. The viewport's Camera property is
-            // assigned once, in EndInit.
-            set { _Camera = value; }
+            // Replaces the instance this class steers and the one the viewport shows.
+            set { _Camera = value; this.Camera = value; }
         }
 
         private AmbientLight _AmbientViewportLight = new AmbientLight();
@@ -530,13 +529,16 @@ namespace PurchaseManager.Controls
         {
             // The camera must exist before ResetCamera runs, because ResetCamera reads and writes
             // it.
-            _Camera = new PerspectiveCamera();
-            _Camera.UpDirection = new Vector3D(0, 1, 0);
-            _Camera.FieldOfView = 45;
-            // The far plane is ten times the maximum camera distance, so the scene is not clipped
-            // even at full zoom-out.
-            _Camera.NearPlaneDistance = 5;
-            _Camera.FarPlaneDistance = 100000;
+            if (_Camera == null)
+            {
+                _Camera = new PerspectiveCamera();
+                _Camera.UpDirection = new Vector3D(0, 1, 0);
+                _Camera.FieldOfView = 45;
+                // The far plane is ten times the maximum camera distance, so the scene is not clipped
+                // even at full zoom-out.
+                _Camera.NearPlaneDistance = 5;
+                _Camera.FarPlaneDistance = 100000;
+            }
             // No lights exist yet, so the light update inside ResetCamera does nothing. The
             // explicit UpdateLights below aims the directional light.
             ResetCamera();
@@ -599,6 +601,7 @@ namespace PurchaseManager.Controls
                 }
                 this.Children.RemoveAt(i);
             }
+            _selectedComponents.Clear();
         }
 
         /// <summary>
