@@ -9,7 +9,7 @@ namespace PurchaseManager.DataStructures
 /// </summary>
 public class AttachmentPoint
     {
-        private Guid _ID = new Guid();
+        private Guid _ID = Guid.NewGuid();
         public Guid ID
         {
             get { return _ID; }
