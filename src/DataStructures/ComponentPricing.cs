@@ -18,9 +18,10 @@ namespace PurchaseManager.DataStructures
         /// </summary>
         public static void AddList(List<PlayDesignerPricingExt> prices)
         {
-            // Only the price table is cleared here. Discounts and lead times keep entries from
-            // earlier calls, so an older value for a part number is kept over the new one.
+            // All three tables are cleared here, so no entries from earlier calls are kept.
             ComponentPrices.Clear();
+            ComponentDiscounts.Clear();
+            ComponentLeadTimes.Clear();
             foreach (PlayDesignerPricingExt p in prices)
             {
                 // If a part number appears more than once, the first row's value wins and later
