@@ -141,8 +141,8 @@ namespace PurchaseManager.DataStructures
         private string _installCountry = string.Empty;
         private string _installContact = string.Empty;
         private string _installContactPhone = string.Empty;
-        private static Dictionary<string, FileAttachmentInfoExt> _AttachedFiles = new Dictionary<string, FileAttachmentInfoExt>();
-        private static Dictionary<string, FileAttachmentInfoExt> _KCDFiles = new Dictionary<string, FileAttachmentInfoExt>();
+        private Dictionary<string, FileAttachmentInfoExt> _AttachedFiles = new Dictionary<string, FileAttachmentInfoExt>();
+        private Dictionary<string, FileAttachmentInfoExt> _KCDFiles = new Dictionary<string, FileAttachmentInfoExt>();
         /// <summary>
         /// Starts at -1 until a sort position is assigned.
         /// </summary>
@@ -275,8 +275,8 @@ namespace PurchaseManager.DataStructures
         public string DeliveryCityStateZip { get { return string.Format("{0}, {1} {2}", DeliveryCity, DeliveryState, DeliveryZip); } set { } }
 
         /// <summary>
-        /// Assigning this property, whether true or false, copies the delivery name, street, city,
-        /// state, zip, contact and phone into the install fields at that moment. Any install values
+        /// Assigning this property, whether true or false, copies the delivery name, both street
+        /// lines, city, state, zip, country, contact and phone into the install fields at that moment. Any install values
         /// entered before the assignment are overwritten. Later edits to the delivery fields are
         /// not carried over unless this property is assigned again.
         /// </summary>
@@ -291,9 +291,11 @@ namespace PurchaseManager.DataStructures
                 // fields as direct assignment does.
                 InstallLocationName = DeliveryLocationName;
                 InstallStreetAddress = DeliveryStreetAddress;
+                InstallStreetAddress2 = DeliveryStreetAddress2;
                 InstallCity = DeliveryCity;
                 InstallState = DeliveryState;
                 InstallZip = DeliveryZip;
+                InstallCountry = DeliveryCountry;
                 InstallContact = DeliveryContact;
                 InstallContactPhone = DeliveryContactPhone;
             }
