@@ -465,11 +465,10 @@ namespace PurchaseManager.DataStructures
                 }
                 else // new style
                 {
-                    // An empty string deserializes to null, so the loop below throws on an empty
-                    // value.
+                    // An empty string deserializes to null, which is treated as an empty list.
                     ComponentsDictionary.Clear();
                     // [{"Filename":"H29328","Qty":1.0,"Retail":45.0},{"Filename":"E34900","Qty":18.0,"Retail":396.0},{"Filename":"C34503","Qty":1.0,"Retail":6020.0},{"Filename":"F34622R","Qty":1.0,"Retail":6995.0},{"Filename":"C39131","Qty":1.0,"Retail":1374.0},{"Filename":"F36025","Qty":1.0,"Retail":7700.0},{"Filename":"A30641","Qty":1.0,"Retail":0.01},{"Filename":"B30808","Qty":1.0,"Retail":400.02},{"Filename":"E35001","Qty":7.0,"Retail":1190.0},{"Filename":"F34000","Qty":1.0,"Retail":35520.0},{"Filename":"H25044","Qty":2.0,"Retail":39.6},{"Filename":"H25045","Qty":1.0,"Retail":22.2},{"Filename":"H25079","Qty":1.0,"Retail":53.4},{"Filename":"H27013","Qty":1.0,"Retail":15.0},{"Filename":"H27024","Qty":2.0,"Retail":23.0}]
-                    var x = JsonConvert.DeserializeObject<List<BasicCompData>>(value);
+                    var x = JsonConvert.DeserializeObject<List<BasicCompData>>(value) ?? new List<BasicCompData>();
                     foreach (BasicCompData bcd in x)
                     {
                         // As in the old style, only the first entry per filename is kept.
