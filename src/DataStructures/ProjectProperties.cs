@@ -185,21 +185,22 @@ namespace PurchaseManager.DataStructures
 
         private bool _installSameAsShipping = false;
         /// <summary>
-        /// Setting this to either true or false copies the current delivery name, street, city,
-        /// state, zip, contact and phone over the install fields. Set the delivery fields first, or
+        /// Setting this to either true or false copies the current delivery name, street, second
+        /// street line, city, state, zip, country, contact and phone over the install fields. Set the delivery fields first, or
         /// the install fields get the old values.
         /// </summary>
         public bool InstallSameAsShipping { get { return _installSameAsShipping; } 
             set 
             { 
                 _installSameAsShipping = value; 
-                // InstallStreetAddress2 and InstallCountry are not copied here, so they keep
-                // whatever they held before.
+                // InstallStreetAddress2 and InstallCountry are copied along with the rest.
                 InstallLocationName = DeliveryLocationName;
                 InstallStreetAddress = DeliveryStreetAddress;
+                InstallStreetAddress2 = DeliveryStreetAddress2;
                 InstallCity = DeliveryCity;
                 InstallState = DeliveryState;
                 InstallZip = DeliveryZip;
+                InstallCountry = DeliveryCountry;
                 InstallContact = DeliveryContact;
                 InstallContactPhone = DeliveryContactPhone;
             } 
@@ -324,8 +325,7 @@ namespace PurchaseManager.DataStructures
         /// Resets most of the fields for a new order. The following keep their values: PurchaseID,
         /// Rev, RevDate, RevBy, RevNotes, PlaygroundAventures, ProjectNotes, ProjectType,
         /// AccountNum, CustGroup, Contract, the DealerInformation_ subfields, the
-        /// AttachmentNotesDictionary entries, the automatic options, and both StreetAddress2
-        /// fields.
+        /// AttachmentNotesDictionary entries and the automatic options.
         /// </summary>
         public void ClearProperties()
         {
@@ -379,6 +379,7 @@ namespace PurchaseManager.DataStructures
             // Delivery Address
             DeliveryLocationName = string.Empty;
             DeliveryStreetAddress = string.Empty;
+            DeliveryStreetAddress2 = string.Empty;
             DeliveryCity = string.Empty;
             DeliveryState = string.Empty;
             DeliveryZip = string.Empty;
@@ -389,6 +390,7 @@ namespace PurchaseManager.DataStructures
             // Mulch/Kits Delivery Address
             MKDeliveryLocationName = string.Empty;
             MKDeliveryStreetAddress = string.Empty;
+            MKDeliveryStreetAddress2 = string.Empty;
             MKDeliveryCity = string.Empty;
             MKDeliveryState = string.Empty;
             MKDeliveryZip = string.Empty;
