@@ -3,6 +3,7 @@ using System.Xml.Linq;
 using PurchaseManager.Interfaces;
 using System.Windows.Media.Media3D;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace PurchaseManager.DataStructures {
     public class ViewInformation : INotifyPropertyChanged, IXmlSerializable {
@@ -97,9 +98,9 @@ namespace PurchaseManager.DataStructures {
                 if (element.Element("Render") != null) Render = Convert.ToBoolean(element.Element("Render").Value);
                 if (element.Element("Resolution") != null) Resolution = element.Element("Resolution").Value;
                 if (element.Element("Target") != null) Target = Point3D.Parse(element.Element("Target").Value);
-                if (element.Element("CameraDistance") != null) CameraDistance = Double.Parse(element.Element("CameraDistance").Value);
-                if (element.Element("CameraAngle") != null) CameraAngle = Double.Parse(element.Element("CameraAngle").Value);
-                if (element.Element("RotationAngle") != null) RotationAngle = Double.Parse(element.Element("RotationAngle").Value);
+                if (element.Element("CameraDistance") != null) CameraDistance = Double.Parse(element.Element("CameraDistance").Value, CultureInfo.InvariantCulture);
+                if (element.Element("CameraAngle") != null) CameraAngle = Double.Parse(element.Element("CameraAngle").Value, CultureInfo.InvariantCulture);
+                if (element.Element("RotationAngle") != null) RotationAngle = Double.Parse(element.Element("RotationAngle").Value, CultureInfo.InvariantCulture);
             } catch (Exception e) {
             }
         }
