@@ -93,6 +93,9 @@ namespace PurchaseManager
         // are whatever the editor holds at that point.
         newAnnouncementWindow.ShowDialog();
 
+        // Closing the editor with no header and no content creates nothing.
+        if (string.IsNullOrWhiteSpace(editorControl.AnnouncementHeader) && string.IsNullOrWhiteSpace(new TextRange(editorControl.RichTextControl.Document.ContentStart, editorControl.RichTextControl.Document.ContentEnd).Text)) return;
+
         StackPanel AnnouncementBlock = new StackPanel
         {
           Orientation = Orientation.Vertical,
