@@ -221,12 +221,12 @@ namespace PurchaseManager
                             {
                                 // If the dialog throws, for example on the suggested name, it is
                                 // shown again with an empty name.
-                                saveFileDialog1.ShowDialog();
+                                if (saveFileDialog1.ShowDialog() != true) saveFileDialog1.FileName = string.Empty;
                             }
                             catch
                             {
                                 saveFileDialog1.FileName = string.Empty;
-                                saveFileDialog1.ShowDialog();
+                                if (saveFileDialog1.ShowDialog() != true) saveFileDialog1.FileName = string.Empty;
                             }
 
                             try
@@ -709,9 +709,9 @@ namespace PurchaseManager
                     {
                         // Runs only when an internet connection is reported available.
                         PerformComponentDataAnalysis();
-
-                        WaitBorder.Visibility = Visibility.Hidden;
                     }
+
+                    WaitBorder.Visibility = Visibility.Hidden;
                 }, DispatcherPriority.ContextIdle);
             }
             else
@@ -737,8 +737,8 @@ namespace PurchaseManager
                         if (Utilities.Utilities.IsInternetAvailable)
                         {
                             ComponentDataReport1();
-                            WaitBorder.Visibility = Visibility.Hidden;
                         }
+                        WaitBorder.Visibility = Visibility.Hidden;
                     }, DispatcherPriority.ContextIdle);
                 }
             }
