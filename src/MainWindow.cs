@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -343,8 +344,6 @@ namespace PurchaseManager
             // Load User Information
             UserInformation = GALMELIN_Quavivan.GetPlayDesignerUserData(UserInformation, _UID);
 
-            TrueUserName = UserInformation.User_Name.ToString();
-
             // This retries without any limit, so start-up blocks on the UI thread until the
             // database returns a user.
             while (UserInformation == null)
@@ -353,6 +352,8 @@ namespace PurchaseManager
 
                 UserInformation = GALMELIN_Quavivan.GetPlayDesignerUserData(UserInformation, _UID);
             }
+
+            TrueUserName = UserInformation.User_Name.ToString();
 
             if (UserInformation.UserClass.ToUpper() == "QUAVIVAN")
             {
@@ -617,11 +618,11 @@ namespace PurchaseManager
                     }
                     else
                     {                        
-                        // TryParse writes 0 to temparse when parsing fails, so a missing or
-                        // invalid adjustment gives a multiplier of 0, not 1.
+                        // A missing or invalid adjustment gives a multiplier of 1.
                         double temparse = 1.00;
 
-                        double.TryParse(UserInformation.PriceAdjustment, out temparse);
+                        if (!double.TryParse(UserInformation.PriceAdjustment, out temparse))
+                            temparse = 1.00;
 
                         PriceAdjustment = temparse;
                       
@@ -847,8 +848,8 @@ namespace PurchaseManager
             // The date is rebuilt from MM/dd/yyyy text plus the time of day and parsed back. Any
             // fraction of a second is dropped from the formatted date part, but TimeOfDay keeps
             // it.
-            DateTime actual_start = DateTime.Parse(start_date.ToString("MM/dd/yyyy") + " " + start_date.TimeOfDay.ToString());
-            DateTime actual_end = DateTime.Parse(end_date.ToString("MM/dd/yyyy") + " " + end_date.TimeOfDay.ToString());
+            DateTime actual_start = DateTime.Parse(start_date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " " + start_date.TimeOfDay.ToString(), CultureInfo.InvariantCulture);
+            DateTime actual_end = DateTime.Parse(end_date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " " + end_date.TimeOfDay.ToString(), CultureInfo.InvariantCulture);
 
             return ServerTime >= actual_start && ServerTime <= actual_end;
         }
@@ -867,11 +868,10 @@ namespace PurchaseManager
             var start_date = DateTime.Parse(PM_Options.Start_Date + " " + PM_Options.Start_Time);
             var end_date = DateTime.Parse(PM_Options.End_Date + " " + PM_Options.End_Time);
 
-            // A list is split only when it contains a comma, so a list holding a single name with
-            // no comma gives an empty list. Entries are matched exactly, so a space after a comma
-            // stays part of the following name.
-            List<string> UserBlackList = PM_Options.UserBlackList.Contains(",") ? PM_Options.UserBlackList.Split(',').ToList() : new List<string>();
-            List<string> UserWhiteList = PM_Options.UserWhiteList.Contains(",") ? PM_Options.UserWhiteList.Split(',').ToList() : new List<string>();
+            // A blank list setting gives an empty list. Entries are matched exactly, so a space
+            // after a comma stays part of the following name.
+            List<string> UserBlackList = !string.IsNullOrWhiteSpace(PM_Options.UserBlackList) ? PM_Options.UserBlackList.Split(',').ToList() : new List<string>();
+            List<string> UserWhiteList = !string.IsNullOrWhiteSpace(PM_Options.UserWhiteList) ? PM_Options.UserWhiteList.Split(',').ToList() : new List<string>();
 
             bool Developer = UserInformation.User_Name == PDU.Instance.DevUser;
 
