@@ -972,13 +972,12 @@ namespace PurchaseManager.UI
 					{
 						if (leadTimeDesc == "Quavivan" && _MainWindow.LeadTimesDictionary[leadTimeDesc].LeadTime != selectedLeadTime.ToString())
 						{
-							// This branch reads PD_Pricing[partNumber], but the outer branch was
-							// entered because PD_Pricing lacks that key. So it throws
-							// KeyNotFoundException, which reaches the caller's catch.
-							PlayDesignerPricingExt partDesc = _MainWindow.PD_Pricing[partNumber];
+							// The outer branch was entered because PD_Pricing lacks this key, so
+							// the pricing entry is looked up without throwing and may be null.
+							_MainWindow.PD_Pricing.TryGetValue(partNumber, out PlayDesignerPricingExt partDesc);
 							LeadTime = selectedLeadTime;
 							// use the Min Leadtime if needed
-							if (partDesc.MinLeadTime > LeadTime) LeadTime = partDesc.MinLeadTime;
+							if (partDesc != null && partDesc.MinLeadTime > LeadTime) LeadTime = partDesc.MinLeadTime;
 						}
 						else
 						{
