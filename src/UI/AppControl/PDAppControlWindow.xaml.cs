@@ -60,15 +60,27 @@ namespace PurchaseManager.UI.AppControl
          AppBaseFilenameTb.Text = "PD_Update";
          AppLauncherFilenameTb.Text = "PlayDesignerLauncher_";
 
-         PlayDesignerApplicationData = GALMELIN_Quavivan.GetPlayDesignerApplicationData(PDU.Instance.PlayDesignerApplicationTableName);
-         // Retries until the lookup returns a record. The retries run on the UI thread, so the
-         // window stays frozen for as long as the data cannot be read.
-         while (PlayDesignerApplicationData == null)
+         VersionType loadedData = GALMELIN_Quavivan.GetPlayDesignerApplicationData(PDU.Instance.PlayDesignerApplicationTableName);
+         // Retries while the user asks to. Declining leaves the fields as they are and makes the
+         // window read-only, since there is no record to save from.
+         while (loadedData == null)
          {
+            MessageBoxResult retry = MessageBox.Show("The application data could not be read. Try again?", "Application Data", MessageBoxButton.YesNo, MessageBoxImage.Warning);
+            if (retry != MessageBoxResult.Yes)
+            {
+               ErrorMessage = "The application data could not be read.";
+               ButtonStack.IsHitTestVisible = false;
+               ButtonStack.IsEnabled = false;
+               MainStack.IsHitTestVisible = false;
+               MainStack.IsEnabled = false;
+               return;
+            }
+
             Utilities.Utilities.ThreadDelay();
 
-            PlayDesignerApplicationData = GALMELIN_Quavivan.GetPlayDesignerApplicationData(PDU.Instance.PlayDesignerApplicationTableName);
+            loadedData = GALMELIN_Quavivan.GetPlayDesignerApplicationData(PDU.Instance.PlayDesignerApplicationTableName);
          }
+         PlayDesignerApplicationData = loadedData;
 
          (string RemoteForceUpdate, string DevForceUpdate) = GALMELIN_Quavivan.GetPlayDesignerForceUpdateData(PDU.Instance.PlayDesignerApplicationTableName);
          // The force-update names replace the loaded ones only when both are non-empty. If either
