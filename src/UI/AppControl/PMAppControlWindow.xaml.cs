@@ -30,13 +30,15 @@ namespace PurchaseManager.UI.AppControl
       InitializeComponent();
       _MainWindow = mw;
       // Anyone but the developer account gets a read-only view: the inputs and buttons are dimmed
-      // and stop taking mouse input, but the fields are still filled so the values can be read.
+      // and stop taking mouse and keyboard input, but the fields are still filled so the values can be read.
       if (_MainWindow.UserInformation.User_Name != PDU.Instance.DevUser)
       {
         ButtonStack.Opacity = 0.2;
         ButtonStack.IsHitTestVisible = false;
+        ButtonStack.IsEnabled = false;
 
         MainStack.IsHitTestVisible = false;
+        MainStack.IsEnabled = false;
         MainStack.Opacity = 0.5;
       }
       PopulateFields();
@@ -76,6 +78,8 @@ namespace PurchaseManager.UI.AppControl
 
     private void Apply()
     {
+      if (_MainWindow.UserInformation.User_Name != PDU.Instance.DevUser)
+        return;
       ApplicationDBVersion NewApplicationData = new ApplicationDBVersion()
       {
         Description = DescriptionTb.Text.Trim(),
