@@ -105,7 +105,7 @@ namespace PurchaseManager.UI
             DistributorContactExt dc = new DistributorContactExt();
             string distName = string.Empty;
             // Users of the hard-coded company look up contacts under the substitute distributor
-            // name. The indexer throws KeyNotFoundException when the name is not a key.
+            // name. A name that is not a key leaves dc at its default values.
             if (_MainWindow.UserInformation.Company_Name == "Belrerio Craft, Inc.")
                 distName = "Quavivan Systems";
             else
@@ -113,6 +113,7 @@ namespace PurchaseManager.UI
 
             // The loop stops at the first ID match. With no match, dc keeps its default values and
             // the contact fields show them.
+            if (_MainWindow.DistributorContacts.ContainsKey(distName))
             foreach (DistributorContactExt contact in _MainWindow.DistributorContacts[distName])
             {
                 if ((contact.ID == _MainWindow.UserInformation.Contact_ID))
