@@ -38,9 +38,9 @@ namespace PurchaseManager.UI.Dashboards
                 double deltaY = currentPoint.Y - startPoint.Y;
 
                 // Update the position of the dragged item
-                FrameworkElement element = draggedItem.Parent as FrameworkElement;
-                // Thickness is a struct, so the copy is edited and assigned back. The parent is
-                // the wrap panel, so all three cards shift together.
+                FrameworkElement element = draggedItem;
+                // Thickness is a struct, so the copy is edited and assigned back. Only the
+                // dragged card's own margin changes, so the other cards stay in place.
                 Thickness newMargin = element.Margin;
                 newMargin.Left += deltaX;
                 newMargin.Top += deltaY;
