@@ -37,8 +37,8 @@ namespace PurchaseManager.UI.Editors
 
         /// <summary>
         /// Fills _ListTypeList keyed by name. US states with no saved territory go in as inactive.
-        /// Each saved territory goes in as active only if its name is also a key in _US_States;
-        /// otherwise it is inactive. Dictionary.Add throws on a duplicate key, so a name may enter
+        /// Each saved territory goes in as active, whether or not its name is a key in _US_States.
+        /// Dictionary.Add throws on a duplicate key, so a name may enter
         /// only once.
         /// </summary>
         private void GetData(string companyAbbrev)
@@ -65,7 +65,7 @@ namespace PurchaseManager.UI.Editors
             }
             foreach (KeyValuePair<string, TerritoryType> tit in TerritoryList)
             {
-                int act = _US_States.ContainsKey(tit.Value.TerritoryName) ? 1 : 0;
+                int act = 1;
                 _ListTypeList.Add(tit.Value.TerritoryName, new ListType() { Type = tit.Value.TerritoryName, UserDeletable = 0, UserModifiable = 1, Active = act });
             }
         }
