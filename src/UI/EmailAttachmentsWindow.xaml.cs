@@ -57,7 +57,7 @@ namespace PurchaseManager.UI
             // stands for.
             StackPanel currentStack = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 5, 0, 0), Tag = att };
 
-            TextBox tb = new TextBox() { Text = string.Format($"{att.Filename}"), Width = 250, Margin = new Thickness(0, 0, 0, 0), HorizontalContentAlignment = HorizontalAlignment.Left, VerticalContentAlignment = VerticalAlignment.Center, FontSize = 12, FontWeight = FontWeights.Normal, FontFamily = new System.Windows.Media.FontFamily("Calibri"), BorderThickness = new Thickness(0), Background = Brushes.Transparent };
+            TextBox tb = new TextBox() { Text = att.Filename, Width = 250, Margin = new Thickness(0, 0, 0, 0), HorizontalContentAlignment = HorizontalAlignment.Left, VerticalContentAlignment = VerticalAlignment.Center, FontSize = 12, FontWeight = FontWeights.Normal, FontFamily = new System.Windows.Media.FontFamily("Calibri"), BorderThickness = new Thickness(0), Background = Brushes.Transparent };
             currentStack.Children.Add(tb);
 
             TextBox sizeTb = new TextBox() { Text = string.Format($"({(StringHelper.Strings.GetFileSizeTextFromLength(att.FileSize))})"), Width = 70, Margin = new Thickness(0, 0, 0, 0), HorizontalContentAlignment = HorizontalAlignment.Left, VerticalContentAlignment = VerticalAlignment.Center, FontSize = 12, FontWeight = FontWeights.Normal, FontFamily = new System.Windows.Media.FontFamily("Calibri"), BorderThickness = new Thickness(0), Background = Brushes.Transparent };
