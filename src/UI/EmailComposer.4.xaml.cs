@@ -89,10 +89,9 @@ namespace PurchaseManager.UI
                             // The lookup uses the logged-in user's Contact_ID. prr.ContactID only
                             // decides whether the lookup runs at all.
                             DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
-                            // The call is repeated after a delay until it returns a non-null
-                            // contact. There is no retry limit, so the constructor cannot finish
-                            // until a contact is found.
-                            while (dist == null)
+                            // The call is repeated once after a delay when it returns null. If it
+                            // is still null, no contact line is produced.
+                            if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
@@ -100,7 +99,7 @@ namespace PurchaseManager.UI
                             
                             // If the first name is empty, no contact line is produced, even when a
                             // last name exists.
-                            if (dist.Contact_First_Name != string.Empty)
+                            if (dist != null && dist.Contact_First_Name != string.Empty)
                             {
                                 salesertext = string.Format("Contact Name: {0} {1}", dist.Contact_First_Name, dist.Contact_Last_Name);
                             }
@@ -224,16 +223,16 @@ namespace PurchaseManager.UI
                         if (prr.ContactID != string.Empty)
                         {
                             // This name fallback is the same as in the cancellation case. It reads
-                            // the logged-in user's contact and retries until the result is not
+                            // the logged-in user's contact and retries once when the result is
                             // null.
                             DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
-                            while (dist == null)
+                            if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
                             }
 
-                            if (dist.Contact_First_Name != string.Empty)
+                            if (dist != null && dist.Contact_First_Name != string.Empty)
                             {
                                 salesertext2 = string.Format("Contact Name: {0} {1}", dist.Contact_First_Name, dist.Contact_Last_Name);
                             }
@@ -309,14 +308,16 @@ namespace PurchaseManager.UI
                     if (prr.AttachedFilesList.Count == 0)
                     {
                         //! get filenames that exist for the PR#.
+                        var noFiles = prr.AttachedFilesList;
                         prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
-                        // A null result means the fetch did not complete. It is retried after a
-                        // delay with no upper bound. An empty list ends the loop and skips the
+                        // A null result means the fetch did not complete. It is retried once after
+                        // a delay. If it is still null, the empty list is kept, which skips the
                         // attachment section.
-                        while (prr.AttachedFilesList == null)
+                        if (prr.AttachedFilesList == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
+                            if (prr.AttachedFilesList == null) prr.AttachedFilesList = noFiles;
                         }
                     }
 
@@ -373,15 +374,15 @@ namespace PurchaseManager.UI
                     {
                         if (prr.ContactID != string.Empty)
                         {
-                            // The same unbounded retry on the contact lookup applies here.
+                            // The same single retry on the contact lookup applies here.
                             DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
-                            while (dist == null)
+                            if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
                             }
 
-                            if (dist.Contact_First_Name != string.Empty)
+                            if (dist != null && dist.Contact_First_Name != string.Empty)
                             {
                                 salesertext3 = string.Format("Contact Name: {0} {1}", dist.Contact_First_Name, dist.Contact_Last_Name);
                             }
@@ -457,13 +458,15 @@ namespace PurchaseManager.UI
                     if (prr.AttachedFilesList.Count == 0)
                     {
                         //! get filenames that exist for the PR#.
+                        var noFiles = prr.AttachedFilesList;
                         prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
-                        // The retry continues while the service returns null. An empty list stops
-                        // it.
-                        while (prr.AttachedFilesList == null)
+                        // A null result is retried once. If it is still null, the empty list is
+                        // kept.
+                        if (prr.AttachedFilesList == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
+                            if (prr.AttachedFilesList == null) prr.AttachedFilesList = noFiles;
                         }
                     }
 
@@ -524,13 +527,13 @@ namespace PurchaseManager.UI
                             // The same contact fallback applies to quotes, keyed by the logged-in
                             // user.
                             DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
-                            while (dist == null)
+                            if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
                             }
 
-                            if (dist.Contact_First_Name != string.Empty)
+                            if (dist != null && dist.Contact_First_Name != string.Empty)
                             {
                                 salesertext4 = string.Format("Contact Name: {0} {1}", dist.Contact_First_Name, dist.Contact_Last_Name);
                             }
@@ -607,13 +610,15 @@ namespace PurchaseManager.UI
                     if (prr.AttachedFilesList.Count == 0)
                     {
                         //! get filenames that exist for the PR#.
+                        var noFiles = prr.AttachedFilesList;
                         prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
-                        // The retry continues while the service returns null. An empty list stops
-                        // it.
-                        while (prr.AttachedFilesList == null)
+                        // A null result is retried once. If it is still null, the empty list is
+                        // kept.
+                        if (prr.AttachedFilesList == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
+                            if (prr.AttachedFilesList == null) prr.AttachedFilesList = noFiles;
                         }
                     }
 
@@ -668,16 +673,16 @@ namespace PurchaseManager.UI
                     {
                         if (prr.ContactID != string.Empty)
                         {
-                            // The same contact fallback applies here, and it can block until a
+                            // The same contact fallback applies here, with a single retry when no
                             // contact is returned.
                             DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
-                            while (dist == null)
+                            if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
                             }
 
-                            if (dist.Contact_First_Name != string.Empty)
+                            if (dist != null && dist.Contact_First_Name != string.Empty)
                             {
                                 salesertext5 = string.Format("Contact Name: {0} {1}", dist.Contact_First_Name, dist.Contact_Last_Name);
                             }
@@ -747,18 +752,20 @@ namespace PurchaseManager.UI
                         Message += string.Format("FQ Notes: {0}\n", prr.ShippingDataExt.FQNotes);
                     }
 
-                    // This fetch and the null retry loop work the same as in the other cases. The
+                    // This fetch and the null retry work the same as in the other cases. The
                     // result replaces the list on the shared record.
                     if (prr.AttachedFilesList.Count == 0)
                     {
                         //! get filenames that exist for the PR#.
+                        var noFiles = prr.AttachedFilesList;
                         prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
-                        // The retry continues while the service returns null. An empty list stops
-                        // it.
-                        while (prr.AttachedFilesList == null)
+                        // A null result is retried once. If it is still null, the empty list is
+                        // kept.
+                        if (prr.AttachedFilesList == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             prr.AttachedFilesList = GALMELIN_Operations.GetPartRequestFiles("PartRequestFiles", prr.PRNumber);
+                            if (prr.AttachedFilesList == null) prr.AttachedFilesList = noFiles;
                         }
                     }
 
