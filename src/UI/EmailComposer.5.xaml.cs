@@ -312,7 +312,7 @@ namespace PurchaseManager.UI
 
                 SubjectTb.Focus();
             }
-            else Close();
+            else Loaded += (s, e) => Close();
         }
 
         /// <summary>
