@@ -20,6 +20,7 @@ namespace PurchaseManager.UI.Forms
         /// window is constructed.
         /// </summary>
         private static bool _debugBeep = false;
+        private bool _SaveSucceeded = false;
 
         private List<DistAddressBookRecord> _AddressBook = new();
         private Dictionary<string, DistAddressBookRecord> _AddressBookDictionary = new();
@@ -90,15 +91,14 @@ namespace PurchaseManager.UI.Forms
             // An ID of -1 marks a record that has no database row yet and is shown as an empty ID
             // box.
             IDTb.Text = _Contact.ID != -1 ? _Contact.ID.ToString() : string.Empty;
-            // An empty field in the record leaves the text box as it is, so the previous contact's
-            // value stays visible where the new one has none; only the ID is always replaced or
-            // blanked.
-            PositionTb.Text = _Contact.Position != string.Empty ? _Contact.Position : PositionTb.Text;
-            FirstNameTb.Text = _Contact.FirstName != string.Empty ? _Contact.FirstName : FirstNameTb.Text;
-            LastNameTb.Text = _Contact.LastName != string.Empty ? _Contact.LastName : LastNameTb.Text;
-            PhoneTb.Text = _Contact.Phone != string.Empty ? _Contact.Phone : PhoneTb.Text;
-            CellTb.Text = _Contact.Cell != string.Empty ? _Contact.Cell : CellTb.Text;
-            EmailTb.Text = _Contact.Email != string.Empty ? _Contact.Email : EmailTb.Text;
+            // Every field, like the ID, is replaced by the record's value, so an empty field in the
+            // record blanks its text box.
+            PositionTb.Text = _Contact.Position;
+            FirstNameTb.Text = _Contact.FirstName;
+            LastNameTb.Text = _Contact.LastName;
+            PhoneTb.Text = _Contact.Phone;
+            CellTb.Text = _Contact.Cell;
+            EmailTb.Text = _Contact.Email;
         }
         private void ClearDistAddressBookRecord()
         {
@@ -143,6 +143,7 @@ namespace PurchaseManager.UI.Forms
         }
         private void SaveContactInformation()
         {
+            _SaveSucceeded = false;
             // The raw text is checked here before trimming, so a name made only of spaces passes
             // this test and is saved as an empty string.
             if (FirstNameTb.Text != string.Empty && LastNameTb.Text != string.Empty)
@@ -165,6 +166,7 @@ namespace PurchaseManager.UI.Forms
                 {
                     ErrorMessage = "GetAddressBookForCompany Error. Unable to connect to the Quavivan database server.";
                     if (_debugBeep) Console.Beep();
+                    MessageBox.Show(ErrorMessage, "Save Contact");
                 }
                 else
                 {
@@ -190,6 +192,7 @@ namespace PurchaseManager.UI.Forms
                         bool success = GALMELIN_Operations.CreateDistAddressBookRecord(_Contact, "Distributor.AddressBook") == string.Empty;
                         if (success)
                         {
+                            _SaveSucceeded = true;
                             if (_debugBeep)
                             {
                                 Console.Beep(1000, 40);
@@ -205,6 +208,7 @@ namespace PurchaseManager.UI.Forms
                             string yy = $"{FirstNameTb.Text.Trim()} {LastNameTb.Text.Trim()}";
                             if (_AddressBookDictionary.ContainsKey(yy)) IDTb.Text = _AddressBookDictionary[yy].ID.ToString();
                         }
+                        else MessageBox.Show("The contact could not be saved to the database.", "Save Contact");
                     }
                     else if (!_NewContact && _Contact.ID != -1)
                     {
@@ -219,6 +223,7 @@ namespace PurchaseManager.UI.Forms
                             bool success = GALMELIN_Operations.UpdateDistAddressBookRecord(_Contact, "Distributor.AddressBook") == string.Empty;
                             if (success)
                             {
+                                _SaveSucceeded = true;
                                 if (_debugBeep)
                                 {
                                     Console.Beep(1200, 40);
@@ -228,6 +233,7 @@ namespace PurchaseManager.UI.Forms
                                 string yy = $"{FirstNameTb.Text.Trim()} {LastNameTb.Text.Trim()}";
                                 if (_AddressBookDictionary.ContainsKey(yy)) IDTb.Text = _AddressBookDictionary[yy].ID.ToString();
                             }
+                            else MessageBox.Show("The contact could not be saved to the database.", "Save Contact");
                         }
                     }
                 }
@@ -251,7 +257,7 @@ namespace PurchaseManager.UI.Forms
             if (result == MessageBoxResult.Yes)
             {
                 SaveContactInformation();
-                Close();
+                if (_SaveSucceeded) Close();
             }
         }
         private void SaveBtn_Click(object sender, RoutedEventArgs e)
@@ -296,8 +302,8 @@ namespace PurchaseManager.UI.Forms
             }
         }
         /// <summary>
-        /// When the fields hold any text and the user chooses Yes, the entries are sent as an
-        /// update and left in the fields; clearing happens only when the user chooses No or when
+        /// When the fields hold any text and the user chooses Yes, the entries are saved as an
+        /// update or new contact and left in the fields; clearing happens only when the user chooses No or when
         /// every field is already empty.
         /// </summary>
         private void AddContactBtn_Click(object sender, RoutedEventArgs e) // Clear and save old data if modified
@@ -319,20 +325,10 @@ namespace PurchaseManager.UI.Forms
                     );
                 if (result == MessageBoxResult.Yes)
                 {
-                    // This record is built without an ID, unlike SaveContactInformation, which
-                    // looks the ID up by name first.
-                    DistAddressBookRecord record = new()
-                    {
-                        CompanyID = _Company.AccountNum,
-                        CompanyName = _Company.Company_Name,
-                        Position = PositionTb.Text.Trim(),
-                        FirstName = FirstNameTb.Text.Trim(),
-                        LastName = LastNameTb.Text.Trim(),
-                        Phone = PhoneTb.Text.Trim(),
-                        Cell = CellTb.Text.Trim(),
-                        Email = EmailTb.Text.Trim()
-                    };
-                    bool success = GALMELIN_Operations.UpdateDistAddressBookRecord(record, "Distributor.AddressBook") == string.Empty;
+                    // Saved the same way as the Save button: the names are required, the ID is
+                    // looked up by name and an existing contact is overwritten only on confirmation.
+                    // Without admin rights the fields are read-only and nothing is saved.
+                    if (_AdminRights) SaveContactInformation();
                 }
                 else ClearDistAddressBookRecord();
             }
