@@ -409,8 +409,8 @@ namespace PurchaseManager.UI.Forms
             if (discQuavivanLeadTime == 0)
                 discQuavivanLeadTime = -1;         // If discQuavivanLeadTime = 0 then set to -1 (-1 = Blank)
 
-            // A fresh record is built from the UI. Fields not set here, such as Company_Notes and
-            // ID, are not taken from the loaded record. ID is added below only for updates.
+            // A fresh record is built from the UI. Fields not set here, such as ID, are not taken
+            // from the loaded record. ID is added below only for updates.
             DistributorCompanyExt company = new DistributorCompanyExt()
             {
                 Company_Name = CompanyNameTb.Text.Trim(),
@@ -438,6 +438,7 @@ namespace PurchaseManager.UI.Forms
                 Company_FreightTo_State = FreightStateTb.Text.Trim(),
                 Company_FreightTo_Zip = FreightZipTb.Text.Trim(),
                 Company_FreightTo_Country = FreightCountryTb.Text.Trim(),
+                Company_Notes = CompanyNotesTb.Text.Trim(),
                 DiscountAdjustment = tmpDouble,
                 SFDiscountAdjustment = tmpDouble2,
                 QuavivanLeadtime = discQuavivanLeadTime,
@@ -458,8 +459,12 @@ namespace PurchaseManager.UI.Forms
                         Console.Beep(1200, 40);
                     }
                 }
-                // The window reports saved and closes even when the update returns false. The
-                // result only controls the debug beep.
+                // The window reports saved and closes only when the update succeeds.
+                if (!result)
+                {
+                    MessageBox.Show("The Distributor Company could not be saved.", "Save Company", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 _CompanySaved = true;
                 this.Close();
             }
@@ -477,6 +482,11 @@ namespace PurchaseManager.UI.Forms
                             Console.Beep(1000, 40);
                             Console.Beep(1200, 40);
                         }
+                    }
+                    if (!result)
+                    {
+                        MessageBox.Show("The Distributor Company could not be created.", "Create Company", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
                     }
                     _CompanySaved = true;
                     this.Close();
