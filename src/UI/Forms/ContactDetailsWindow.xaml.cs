@@ -200,8 +200,8 @@ namespace PurchaseManager.UI.Forms
         /// <summary>
         /// Builds a fresh record from the form rather than editing _Contact in place. Company,
         /// company ID and territory are carried over from the loaded contact, and Department is
-        /// always cleared. The beeps only signal success in debug mode; the window closes whether
-        /// or not the database call succeeded.
+        /// always cleared. The beeps only signal success in debug mode; the window closes only
+        /// when the database call succeeded, otherwise an error is shown and the form stays open.
         /// </summary>
         private void SaveAndExitBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -247,7 +247,8 @@ namespace PurchaseManager.UI.Forms
                         Console.Beep(1200, 40);
                     }
                 }
-                this.Close();
+                if (bSuccess) this.Close();
+                else MessageBox.Show("The Distributor Contact could not be saved.", "Save Contact", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else
             {
@@ -262,7 +263,8 @@ namespace PurchaseManager.UI.Forms
                             Console.Beep(1200, 40);
                         }
                     }
-                    this.Close();
+                    if (bSuccess) this.Close();
+                    else MessageBox.Show("The Distributor Contact could not be created.", "Create Contact", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 else MessageBox.Show("A Distributor Contact cannot created unless at least the first and last name fields are properly filled out.", "Create Contact", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
@@ -332,8 +334,8 @@ namespace PurchaseManager.UI.Forms
         /// <summary>
         /// Parses a tab-separated clipboard copy of the sign-up form where each label cell is
         /// followed by its value cell. Only the first match per key is kept. Matching uses Contains
-        /// on the upper-cased label, so a broad label such as ADDRESS also matches EMAIL ADDRESS
-        /// and STATE also matches a label like STATEMENT; whichever label comes first in the text
+        /// on the upper-cased label, so a broad label such as STATE also matches a label like
+        /// STATEMENT (EMAIL labels are not taken as ADDRESS); whichever label comes first in the text
         /// wins. With 27 cells or fewer, nothing on the form changes.
         /// </summary>
         private void ImportFromNewUserFormBtn_Click(object sender, RoutedEventArgs e)
@@ -361,7 +363,7 @@ namespace PurchaseManager.UI.Forms
                         if (item.ToUpper().Trim().Contains("FIRST NAME")        && items.Count > (i + 1)) if (!contact.ContainsKey("First Name"))      contact.Add("First Name", items[i + 1]);
                         if (item.ToUpper().Trim().Contains("LAST NAME")         && items.Count > (i + 1)) if (!contact.ContainsKey("Last Name"))       contact.Add("Last Name", items[i + 1]);
                         if (item.ToUpper().Trim().Contains("POSITION/TITLE")    && items.Count > (i + 1)) if (!contact.ContainsKey("Position"))        contact.Add("Position", items[i + 1]);
-                        if (item.ToUpper().Trim().Contains("ADDRESS")           && items.Count > (i + 1)) if (!contact.ContainsKey("Address"))         contact.Add("Address", items[i + 1]);
+                        if (item.ToUpper().Trim().Contains("ADDRESS") && !item.ToUpper().Trim().Contains("EMAIL") && items.Count > (i + 1)) if (!contact.ContainsKey("Address"))         contact.Add("Address", items[i + 1]);
                         if (item.ToUpper().Trim().Contains("CITY")              && items.Count > (i + 1)) if (!contact.ContainsKey("City"))            contact.Add("City", items[i + 1]);
                         if (item.ToUpper().Trim().Contains("STATE")             && items.Count > (i + 1)) if (!contact.ContainsKey("State"))           contact.Add("State", items[i + 1]);
                         if (item.ToUpper().Trim().Contains("ZIP CODE")          && items.Count > (i + 1)) if (!contact.ContainsKey("Zip"))             contact.Add("Zip", items[i + 1]);
