@@ -176,15 +176,20 @@ namespace PurchaseManager.UI.Forms
 
                         // The shared contact list is reloaded after the modal details window
                         // closes, so edits made there show up in the management window.
+                        var previousContacts = this._ContactManagementWindow.DistributorContacts;
                         this._ContactManagementWindow.DistributorContacts = Utilities.GALMELIN_Quavivan.GetDistributorContacts(DataStructures.PDU.Instance.DistributorContactsTable, true);
 
-                        // A null result is retried with a delay between tries and no limit on the
-                        // count. This runs on the UI thread, so the window stops responding until
-                        // the reload succeeds.
-                        while (this._ContactManagementWindow.DistributorContacts == null)
+                        // A null result is retried once after a delay. If it is still null, the
+                        // previous list is kept so the window stays responsive.
+                        if (this._ContactManagementWindow.DistributorContacts == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             this._ContactManagementWindow.DistributorContacts = Utilities.GALMELIN_Quavivan.GetDistributorContacts(DataStructures.PDU.Instance.DistributorContactsTable, true);
+                        }
+
+                        if (this._ContactManagementWindow.DistributorContacts == null)
+                        {
+                            this._ContactManagementWindow.DistributorContacts = previousContacts;
                         }
 
                         // The results are cleared rather than rebuilt, because the old rows may
