@@ -70,15 +70,15 @@ namespace PurchaseManager.UI.Forms
             if (CustomersCb != null)
             {
                 CustomersCb.Items.Clear();
-                // Blocks the UI thread until a non-null result comes back; there is no retry
-                // limit, so a source that keeps returning null leaves the window frozen. An empty
-                // dictionary ends the loop and shows a count of [0].
+                // Waits once and tries again when no result comes back; if it is still null the
+                // list is left empty. An empty dictionary shows a count of [0].
                 var data = GALMELIN_Quavivan.GetDistributorCustomers("Distributor.Customers", distributor);
-                while (data == null)
+                if (data == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     data = GALMELIN_Quavivan.GetDistributorCustomers("Distributor.Customers", distributor);
                 }
+                if (data == null) return;
                 if (data.Count > 0)
                 {
                     foreach (var item in data.Values)
