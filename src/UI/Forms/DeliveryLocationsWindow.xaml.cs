@@ -67,13 +67,15 @@ namespace PurchaseManager.UI.Forms
                 Dictionary<string, PurchasesDeliveryExt> LocationsDict = GALMELIN_Quavivan.GetDistributorDeliveryLocations("Distributor.DeliveryLocations", distributor);
 
                 // A null result is taken to mean the read did not complete, so the call is
-                // repeated after each delay until a dictionary comes back. The window waits here
-                // for as long as that takes.
-                while (LocationsDict == null)
+                // repeated once after a delay. If it still fails, the list is left empty.
+                if (LocationsDict == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     LocationsDict = GALMELIN_Quavivan.GetDistributorDeliveryLocations("Distributor.DeliveryLocations", distributor);
                 }
+
+                if (LocationsDict == null)
+                    return;
 
                 if (LocationsDict.Count > 0)
                 {
