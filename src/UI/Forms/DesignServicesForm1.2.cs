@@ -249,6 +249,7 @@ namespace PurchaseManager.UI.Forms
                     else
                     {
                         CompanyNameTb.Text = _MainWindow.UserInformation.Company_Name;
+                        StructureNumCb.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(StructureNumCb_SelectionChanged);
                         return;
                     }
                 }
