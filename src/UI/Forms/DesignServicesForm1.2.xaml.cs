@@ -425,8 +425,8 @@ namespace PurchaseManager.UI.Forms
             return 99999;
         }
         /// <summary>
-        /// GZip-compresses the element's XML text and returns the compressed bytes as a string in
-        /// the default encoding. DecompressString reverses this using that same encoding.
+        /// GZip-compresses the element's XML text and returns the compressed bytes as a Base64
+        /// string. DecompressString reverses this.
         /// </summary>
         private String CompressXElement(XElement elem)
         {
@@ -447,7 +447,7 @@ namespace PurchaseManager.UI.Forms
 
                 array = mStream.ToArray();
             }
-            string message = System.Text.Encoding.Default.GetString(array);
+            string message = Convert.ToBase64String(array);
 
             return message;
         }
@@ -456,9 +456,17 @@ namespace PurchaseManager.UI.Forms
         {
             byte[] array;
 
-            // The input has to come from CompressXElement on a machine with the same default
-            // encoding. Otherwise the bytes do not rebuild the GZip data and decompression throws.
-            byte[] byteArray = System.Text.Encoding.Default.GetBytes(inputString.ToCharArray(), 0, inputString.Length);
+            // The input is normally the Base64 text from CompressXElement. Text stored earlier in
+            // the default encoding is still read back with that encoding.
+            byte[] byteArray;
+            try
+            {
+                byteArray = Convert.FromBase64String(inputString);
+            }
+            catch (FormatException)
+            {
+                byteArray = System.Text.Encoding.Default.GetBytes(inputString.ToCharArray(), 0, inputString.Length);
+            }
             Stream stream = new MemoryStream(byteArray);
             GZipStream gZipStream = new GZipStream(stream, CompressionMode.Decompress);
 
