@@ -290,10 +290,10 @@ namespace PurchaseManager.UI.Forms
 
                                 string xPRotocolType = "Proposals.Saved";
 
-                                // This status is replaced on the next line, so a CreateProposal
-                                // error message is lost unless CreateProposalExt also fails.
+                                // The extension status is appended to this status, so an error
+                                // message from either call is kept.
                                 xStatus = GALMELIN_Operations.CreateProposal(_DSDTemp, _MainWindow.UserInformation.User_Name, xPRotocolType);
-                                xStatus = GALMELIN_Operations.CreateProposalExt(_DSDTemp, "ProposalsExt.Saved");
+                                xStatus += GALMELIN_Operations.CreateProposalExt(_DSDTemp, "ProposalsExt.Saved");
 
                                 // Child records are written only when there is data. The matching
                                 // status then stays empty, which counts as success.
