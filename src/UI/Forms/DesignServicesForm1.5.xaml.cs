@@ -66,6 +66,7 @@ namespace PurchaseManager.UI.Forms
                     }
                     else
                     {
+                        f = string.Empty;
                         this.Cursor = Cursors.Arrow;
                         _CanClose = true;
                     }
@@ -513,9 +514,9 @@ namespace PurchaseManager.UI.Forms
                             string localPath = PDU.Instance.KCD_WORK_Path + "PROPOSALS\\";
                             if (!Directory.Exists(localPath)) Directory.CreateDirectory(localPath);
 
-                            // An existing file at f is never overwritten. In that case nothing is
-                            // written, and the document is still returned.
-                            if (!File.Exists(f))
+                            // An existing file at f is overwritten only when it was chosen in the
+                            // dialog. Otherwise nothing is written, and the document is still returned.
+                            if (!File.Exists(f) || result == true)
                             {
                                 kdDoc.Save(f);
                                 this.UpdateLayout();
@@ -532,12 +533,13 @@ namespace PurchaseManager.UI.Forms
                         _CanClose = true;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
                 }
             }
             // The wait cursor is cleared on every exit path, including when the guard at the top
-            // fails or an exception was swallowed.
+            // fails or an exception was caught.
             this.Cursor = Cursors.Arrow;
             return kdDoc;
         }
