@@ -356,9 +356,15 @@ namespace PurchaseManager.UI.Forms
                             }
                         }
 
-                        // Whatever was found, only the first tab is kept and the control is
-                        // hidden. That first tab is the one ClearValidation handles through the S1
-                        // named controls.
+                        // When extra tabs exist or entered values were found, the user confirms
+                        // first; answering No leaves every tab in place. Otherwise only the first
+                        // tab is kept and the control is hidden. That first tab is the one
+                        // ClearValidation handles through the S1 named controls.
+                        if ((existsData || ManualEntryStructureTabControl.Items.Count > 1) &&
+                            MessageBox.Show("Would you like to reduce the number of Structure Tabs?", "Reduce Structure Tabs",
+                                MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                            return;
+
                         TabItem orgTabItem = ManualEntryStructureTabControl.Items[0] as TabItem;
                         ManualEntryStructureTabControl.Items.Clear();
                         ManualEntryStructureTabControl.Items.Add(orgTabItem);
