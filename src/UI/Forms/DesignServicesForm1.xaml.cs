@@ -345,12 +345,12 @@ namespace PurchaseManager.UI.Forms
 
                     //load structures
                     bool loadKCDInfo = false;
-                    // The first file loaded becomes the master document. Either branch sets
-                    // loadKCDInfo to true, so every file's design tabs are appended to it.
+                    // The first file loaded becomes the master document. Later files set
+                    // loadKCDInfo to true, so their design tabs are appended to it.
                     if (_xKCD == null)
                     {
                         _xKCD = xDoc;
-                        loadKCDInfo = true;
+                        loadKCDInfo = false;
                     }
                     else
                     {
@@ -690,6 +690,7 @@ namespace PurchaseManager.UI.Forms
                                         // The counter keeps each line item paired with the
                                         // database log entry at the same index.
                                         int qualityControl = 0;
+                                        dTab.DT_Counts.PricingOverrides = new List<PricingOverride>();
                                         foreach (XElement item20 in pricingOverridesList.Elements("LineItem"))
                                         {
                                             PricingOverride pO = new PricingOverride()
@@ -781,10 +782,9 @@ namespace PurchaseManager.UI.Forms
 
 
 
-                                            // The list is replaced for every line item, not
-                                            // appended to, so only the last line item of a tab
-                                            // survives.
-                                            dTab.DT_Counts.PricingOverrides = new List<PricingOverride>() { pO };
+                                            // Each line item is appended to the tab's override
+                                            // list.
+                                            dTab.DT_Counts.PricingOverrides.Add(pO);
                                             qualityControl++;
                                         }
                                     }
