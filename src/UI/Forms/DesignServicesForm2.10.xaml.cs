@@ -226,8 +226,8 @@ namespace PurchaseManager.UI.Forms
 
                 // The structure count handler is detached while tabs are rebuilt, since setting
                 // StructureNumCb below would otherwise fire it and build tabs again; it is
-                // reattached further down, but an early return on a failed calculation load skips
-                // that.
+                // reattached further down, or just before the early return on a failed
+                // calculation load.
                 StructureNumCb.SelectionChanged -= StructureNumCb_SelectionChanged;
 
                 if (dsd.ManualStructuresList.Count > 0)
@@ -312,13 +312,14 @@ namespace PurchaseManager.UI.Forms
                 }
 
                 // When calculation data is present and fails to load, the company name is reset to
-                // the signed-in user's company and the method returns at once, so attachments, the
-                // structure count handler and preview locking are all skipped.
+                // the signed-in user's company. Outside preview the structure count handler is
+                // reattached and the method returns, so attachments are skipped; a preview goes on
+                // so that it is still locked.
                 if (dsd.DesignTabDataList.Count > 0)
                 {
                     bool successCalculationLoad = LoadProposalData(dsd, false);
                     if (successCalculationLoad) { KCDContentControl.Visibility = Visible; }
-                    else { CompanyNameTb.Text = _MainWindow.UserInformation.Company_Name; return; }
+                    else { CompanyNameTb.Text = _MainWindow.UserInformation.Company_Name; if (!preview) { StructureNumCb.SelectionChanged += StructureNumCb_SelectionChanged; return; } }
                 }
 
                 // The saved count can be above zero while the files themselves were not loaded;
@@ -330,9 +331,9 @@ namespace PurchaseManager.UI.Forms
                         var attachedFiles = GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.AttachedFiles", dsd.ProposalNum);
                         dsd.AttachedFiles = attachedFiles;
 
-                        // A null result is retried after ThreadDelay with no limit, so this call
-                        // blocks until the fetch returns a dictionary, even an empty one.
-                        while (dsd.AttachedFiles == null)
+                        // A null result is retried once after ThreadDelay; if it is still null no
+                        // attachment lines are created.
+                        if (dsd.AttachedFiles == null)
                         {
                             ThreadDelay();
                             attachedFiles = GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.AttachedFiles", dsd.ProposalNum);
@@ -340,7 +341,7 @@ namespace PurchaseManager.UI.Forms
                         }
                     }
 
-                    if (dsd.AttachedFiles.Count > 0)
+                    if (dsd.AttachedFiles?.Count > 0)
                     {
                         foreach (KeyValuePair<string, FileAttachmentInfoExt> kvp in dsd.AttachedFiles) CreateAttachmentLineItem(kvp.Value);
                     }
@@ -354,7 +355,7 @@ namespace PurchaseManager.UI.Forms
                         var kcdFiles = GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.KCDFiles", dsd.ProposalNum);
                         dsd.KCDFiles = kcdFiles;
 
-                        while (dsd.KCDFiles == null)
+                        if (dsd.KCDFiles == null)
                         {
                             ThreadDelay();
                             kcdFiles = GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.KCDFiles", dsd.ProposalNum);
