@@ -76,7 +76,8 @@ namespace PurchaseManager.UI.Forms
                     else
                     {
                         // On cancel, the cursor is reset and the form is allowed to close.
-                        // KCD_Filename keeps its default "P" plus proposal number value.
+                        // KCD_Filename is cleared so that nothing is built or written.
+                        KCD_Filename = string.Empty;
                         this.Cursor = Cursors.Arrow;
                         _CanClose = true;
                     }
@@ -99,12 +100,13 @@ namespace PurchaseManager.UI.Forms
                             {
                                 // With a single KCD the in-memory stream is written as it is, not
                                 // rebuilt from the form. The write happens only when no file
-                                // exists at KCD_Filename. The existence check uses the bare name,
-                                // while the write goes to PROPOSALS with ".kcd" appended.
+                                // exists at KCD_Filename. A full path is written as it is; for a
+                                // bare name the existence check uses the bare name, while the
+                                // write goes to PROPOSALS with ".kcd" appended.
                                 if (!File.Exists(KCD_Filename))
                                 {
                                     string targetfilename = KCD_Filename + ".kcd";
-                                    string targetfile = DataStructures.PDU.Instance.KCD_WORK_Path + "\\PROPOSALS\\" + targetfilename;
+                                    string targetfile = IOPath.IsPathRooted(KCD_Filename) ? KCD_Filename : DataStructures.PDU.Instance.KCD_WORK_Path + "\\PROPOSALS\\" + targetfilename;
                                     await SaveMemoryStreamToFileAsync(_KCD_MemoryStream, targetfile);
                                     // The file is reloaded from disk so that the returned document
                                     // matches what was written.
@@ -155,33 +157,32 @@ namespace PurchaseManager.UI.Forms
                             string salesContactName = cbDistributorContact.SelectedIndex != -1 ? cbDistributorContact.SelectionBoxItem.ToString() : string.Empty;
                             if (salesContactName == string.Empty)
                             {
-                                if (_PlayDesignerUsers.Count == 0)
+                                if (_PlayDesignerUsers == null || _PlayDesignerUsers.Count == 0)
                                 {
                                     // Load DesignerUser dictionary
                                     _PlayDesignerUsers = GALMELIN_Quavivan.GetPlayDesignerUserExtDictionary("PlayDesignerUsers", "User_Name");
-                                    // Retries with a delay until the lookup returns a non-null
-                                    // value. If the lookup keeps failing, this blocks the save
-                                    // indefinitely.
-                                    while (_PlayDesignerUsers == null)
+                                    // Retries once with a delay. If the lookup still fails, the
+                                    // fallback is skipped.
+                                    if (_PlayDesignerUsers == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
                                         _PlayDesignerUsers = GALMELIN_Quavivan.GetPlayDesignerUserExtDictionary("PlayDesignerUsers", "User_Name");
                                     }
                                 }
-                                if (_PlayDesignerUsers.ContainsKey(FormData.UserName))
+                                if (_PlayDesignerUsers != null && _PlayDesignerUsers.ContainsKey(FormData.UserName))
                                 {
                                     PlayDesignerUserExt PDUser = _PlayDesignerUsers[FormData.UserName];
                                     DistributorContactExt contactInfo = GALMELIN_Quavivan.GetDistributorContactByID("DistributorContacts", PDUser.Contact_ID);
-                                    // Same blocking retry, this time for the contact record linked
+                                    // Same single retry, this time for the contact record linked
                                     // to the designer user.
-                                    while (contactInfo == null)
+                                    if (contactInfo == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
                                         contactInfo = GALMELIN_Quavivan.GetDistributorContactByID("DistributorContacts", PDUser.Contact_ID);
                                     }
                                     // An empty contact first name leaves the sales contact name
                                     // empty, even when a last name exists.
-                                    if (contactInfo.Contact_First_Name != string.Empty)
+                                    if (contactInfo != null && contactInfo.Contact_First_Name != string.Empty)
                                     {
                                         salesContactName = string.Format("{0} {1}", contactInfo.Contact_First_Name, contactInfo.Contact_Last_Name);
                                     }
