@@ -386,7 +386,15 @@ namespace PurchaseManager.UI.Forms
                                             string message5 = $"Copying file:\n{attachmentFullPath}\nto the copy path:\n{copylocation}" + $"\n\n";
                                             SubmitLog += message5;
                                             if (debug) Console.WriteLine(message5);
-                                            File.Copy(attachmentFullPath, copylocation);
+                                            try
+                                            {
+                                                Directory.CreateDirectory(proposalsPath);
+                                                File.Copy(attachmentFullPath, copylocation);
+                                            }
+                                            catch
+                                            {
+                                                SubmitLog += $"ERROR: Unable to copy the file:\n{attachmentFullPath}to the path:{copylocation}\n\n";
+                                            }
                                             string message6 = $"Adding file:\n{copylocation}\nto TempFilesToDelete List" + $"\n\n";
                                             SubmitLog += message6;
                                             TempFilesToDelete.Add(copylocation);
