@@ -58,8 +58,9 @@ namespace PurchaseManager.UI.Forms
             PopulateCbContacts(distributor.Company_Name);
 
             string userContact = string.Empty;
-            // Contacts are indexed directly by the company name, so a company missing from the
-            // dictionary throws here, unlike PopulateCbContacts, which checks the key first.
+            // Contacts are indexed by the company name; like PopulateCbContacts, the key is
+            // checked first, so a company missing from the dictionary leaves userContact empty.
+            if (_MainWindow.DistributorContacts.ContainsKey(distributor.Company_Name))
             foreach (DistributorContactExt c in _MainWindow.DistributorContacts[distributor.Company_Name]) {
                 if (c.ID == _MainWindow.UserInformation.Contact_ID) {
                     // Names are trimmed and scrubbed before matching, but PopulateCbContacts adds
