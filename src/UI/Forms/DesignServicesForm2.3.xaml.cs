@@ -146,6 +146,25 @@ namespace PurchaseManager.UI.Forms
                     {
                     }
 
+                    // Shared delivery and install values as they were before this read, so a
+                    // "No" answer can put them back.
+                    string[] savedLocation =
+                    {
+                        ProjectProperties.Instance.DeliveryLocationName,
+                        ProjectProperties.Instance.DeliveryStreetAddress,
+                        ProjectProperties.Instance.DeliveryStreetAddress2,
+                        ProjectProperties.Instance.DeliveryCity,
+                        ProjectProperties.Instance.DeliveryState,
+                        ProjectProperties.Instance.DeliveryZip,
+                        ProjectProperties.Instance.DeliveryCountry,
+                        ProjectProperties.Instance.InstallLocationName,
+                        ProjectProperties.Instance.InstallStreetAddress,
+                        ProjectProperties.Instance.InstallStreetAddress2,
+                        ProjectProperties.Instance.InstallCity,
+                        ProjectProperties.Instance.InstallState,
+                        ProjectProperties.Instance.InstallZip,
+                        ProjectProperties.Instance.InstallCountry
+                    };
                     string DeliveryLocationName = string.Empty;
                     string DeliveryStreetAddress = string.Empty;
                     string DeliveryStreetAddress2 = string.Empty;
@@ -161,8 +180,8 @@ namespace PurchaseManager.UI.Forms
                         if (xDeliveryLocation.Attribute("Name") != null)
                         {
                             // ProjectProperties.Instance is updated here as each attribute is
-                            // found, before the prompt below. A "No" answer therefore does not
-                            // undo these values.
+                            // found, before the prompt below. A "No" answer puts back the values
+                            // saved before this read.
                             ProjectProperties.Instance.DeliveryLocationName = xDeliveryLocation.Attribute("Name").Value;
                             DeliveryLocationName = ProjectProperties.Instance.DeliveryLocationName;
                         }
@@ -319,19 +338,33 @@ namespace PurchaseManager.UI.Forms
                     }
                     else
                     {
+                        ProjectProperties.Instance.DeliveryLocationName = savedLocation[0];
+                        ProjectProperties.Instance.DeliveryStreetAddress = savedLocation[1];
+                        ProjectProperties.Instance.DeliveryStreetAddress2 = savedLocation[2];
+                        ProjectProperties.Instance.DeliveryCity = savedLocation[3];
+                        ProjectProperties.Instance.DeliveryState = savedLocation[4];
+                        ProjectProperties.Instance.DeliveryZip = savedLocation[5];
+                        ProjectProperties.Instance.DeliveryCountry = savedLocation[6];
+                        ProjectProperties.Instance.InstallLocationName = savedLocation[7];
+                        ProjectProperties.Instance.InstallStreetAddress = savedLocation[8];
+                        ProjectProperties.Instance.InstallStreetAddress2 = savedLocation[9];
+                        ProjectProperties.Instance.InstallCity = savedLocation[10];
+                        ProjectProperties.Instance.InstallState = savedLocation[11];
+                        ProjectProperties.Instance.InstallZip = savedLocation[12];
+                        ProjectProperties.Instance.InstallCountry = savedLocation[13];
                         _ClientLetter = null;
                         _Underlay = null;
                         _Custom3DViews = null;
                         _GeneralOutput = null;
                     }
 
-                    // startedNew ends up true on both branches, so the design tabs of this file
-                    // are always appended to _xKCD.
+                    // startedNew is true only when _xKCD already existed, so the design tabs of
+                    // this file are appended to _xKCD only in that case.
                     bool startedNew = false;
                     if (_xKCD == null)
                     {
                         _xKCD = xKCD;
-                        startedNew = true;
+                        startedNew = false;
                     }
                     else
                     {
@@ -686,6 +719,7 @@ namespace PurchaseManager.UI.Forms
                                         }
 
                                         int l = 0;
+                                        List<PricingOverride> lineOverrides = new List<PricingOverride>();
                                         foreach (var p in priOverrides.Elements("LineItem"))
                                         {
                                             // The DesignTab field receives the element name, so it
@@ -771,9 +805,10 @@ namespace PurchaseManager.UI.Forms
                                             }
                                             else { poverride.Percent = Convert.ToDouble(per); }
 
-                                            // The list is replaced on every pass, so after the
-                                            // loop it holds only the last LineItem.
-                                            dpi.DT_Counts.PricingOverrides = new List<PricingOverride>() { poverride };
+                                            // Each LineItem is added to the list, so after the
+                                            // loop it holds every LineItem.
+                                            lineOverrides.Add(poverride);
+                                            dpi.DT_Counts.PricingOverrides = lineOverrides;
                                             l++;
                                         }
                                     }
