@@ -459,9 +459,8 @@ namespace PurchaseManager.UI.Forms
                 output = outputStream.ToArray();
             }
 
-            // The decompressed bytes are UTF-8 from CompressXElement, but are decoded here with
-            // the default encoding, so non-ASCII characters can differ from the original XML.
-            return System.Text.Encoding.Default.GetString(output);
+            // The decompressed bytes are UTF-8 from CompressXElement, so they are decoded as UTF-8.
+            return System.Text.Encoding.UTF8.GetString(output);
         }
 
         #region Attachment Routines
