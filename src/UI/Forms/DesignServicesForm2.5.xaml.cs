@@ -369,13 +369,15 @@ namespace PurchaseManager.UI.Forms
 				}
 				List<ListType> ltlist = Utilities.GALMELIN_Quavivan.GetAllListTypesFromDatabase(tablename);
 
-				// Retries with a delay for as long as the query returns null. The UI thread is
-				// blocked until a list comes back.
-				while (ltlist == null)
+				// Retries once with a delay if the query returns null. If it is still null, the
+				// combo box is left empty.
+				if (ltlist == null)
 				{
 					Utilities.Utilities.ThreadDelay();
 					ltlist = Utilities.GALMELIN_Quavivan.GetAllListTypesFromDatabase(tablename);
 				}
+				if (ltlist == null)
+					return;
 
 				foreach (ListType lt in ltlist)
 				{
@@ -440,7 +442,15 @@ namespace PurchaseManager.UI.Forms
 				MemoryStream ms = null;
 				if (!ExecutableFileTypes.Contains(file_ext))
 				{
-					ms = new MemoryStream(File.ReadAllBytes(getKCD.FileName));
+					try
+					{
+						ms = new MemoryStream(File.ReadAllBytes(getKCD.FileName));
+					}
+					catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+					{
+						MessageBox.Show(ex.Message, "Add KCD Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+						return;
+					}
 				}
 
 				if (ms != null && fi.Name.ToUpper().Contains(".KCD"))
@@ -451,7 +461,15 @@ namespace PurchaseManager.UI.Forms
 					string targetfile = $"{PDU.Instance.KCD_WORK_Path}\\PROPOSALS\\" + targetfilename;
 
 					// Write the memory stream to a file
-					await SaveMemoryStreamToFileAsync(ms, targetfile);
+					try
+					{
+						await SaveMemoryStreamToFileAsync(ms, targetfile);
+					}
+					catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+					{
+						MessageBox.Show(ex.Message, "Add KCD Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+						return;
+					}
 
 					// An absent or empty copy is treated as local security blocking the file, and
 					// the user is told so.
