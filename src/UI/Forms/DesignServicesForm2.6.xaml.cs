@@ -78,15 +78,11 @@ namespace PurchaseManager.UI.Forms
 
                                 try
                                 {
-                                    // The source comes from the row's FileAttachmentInfoExt tag
-                                    // under the work folder, not from fi.FullName. So this branch
-                                    // needs a FileAttachmentInfoExt on the ListViewItem, and a
-                                    // null tag here is caught and silently ignored.
-                                    string filepath = PDU.Instance.KCD_WORK_Path + (lvi.Tag as FileAttachmentInfoExt).Filename;
-                                    // An existing destination is never overwritten. Choosing a
-                                    // file that already exists does nothing, with no message, and
-                                    // copy failures are swallowed.
-                                    if (filename != string.Empty && File.Exists(filepath) && !File.Exists(filename)) { File.Copy(filepath, filename); }
+                                    // The source is the locally picked file itself, fi.FullName.
+                                    string filepath = fi.FullName;
+                                    // An existing destination is overwritten once the dialog has
+                                    // confirmed it, and copy failures are swallowed.
+                                    if (filename != string.Empty && File.Exists(filepath)) { File.Copy(filepath, filename, true); }
                                 }
                                 catch { }
                             }
@@ -134,9 +130,9 @@ namespace PurchaseManager.UI.Forms
                                         try
                                         {
                                             string filepath = PDU.Instance.KCD_WORK_Path + (lvi.Tag as FileAttachmentInfoExt).Filename;
-                                            // As in the local branch, the copy is skipped when the
-                                            // target exists, and errors are swallowed.
-                                            if (file != string.Empty && File.Exists(filepath) && !File.Exists(file)) { File.Copy(filepath, file); }
+                                            // As in the local branch, an existing target confirmed
+                                            // in the dialog is overwritten, and errors are swallowed.
+                                            if (file != string.Empty && File.Exists(filepath)) { File.Copy(filepath, file, true); }
                                         }
                                         catch { }
                                     }
@@ -467,7 +463,7 @@ namespace PurchaseManager.UI.Forms
                                 databaseError = GALMELIN_Operations.CreateProposal(FormData, _MainWindow.UserInformation.User_Name, tablename);
                                 
                                 // write to the extension table for the extended data
-                                databaseError = GALMELIN_Operations.CreateProposalExt(FormData, "ProposalsExt.Saved");
+                                databaseError += GALMELIN_Operations.CreateProposalExt(FormData, "ProposalsExt.Saved");
                                 
                                 // Detail, attachment and KCD rows are written only when their
                                 // lists are non-empty. An empty list leaves its error string
