@@ -198,11 +198,12 @@ namespace PurchaseManager.UI.Forms
                 {
                     int ix = 0;
                     // The ranges of the edited group are copied position by position onto every
-                    // group. This assumes each group has at least as many rows as the edited one.
+                    // group. Rows past the end of the edited group keep their own ranges.
                     // For example, if the edited group has 11 rows, row 3 of every group takes
                     // that group's row-3 Min and Max.
                     foreach(var fd in this._FreightData[key].Rows)
                     {
+                        if (ix >= newdata.Count) break;
                         fd.Min = newdata[ix].Min;
                         fd.Max = newdata[ix].Max;
                         ix++;
@@ -343,11 +344,12 @@ namespace PurchaseManager.UI.Forms
         }
         /// <summary>
         /// Reloading replaces every in-memory edit with database contents. The combo items
-        /// themselves are not rebuilt here.
+        /// are rebuilt from the reloaded groups.
         /// </summary>
         private void RefreshData()
         {
             GetFreightDataFromDatabase();
+            PopulateComboBoxes();
 
             this.FreightGroupCb.SelectedIndex = 0;
             this.GroupCb.SelectedIndex = 0;
@@ -355,6 +357,10 @@ namespace PurchaseManager.UI.Forms
         }
         private void RefreshBtn_Click(object sender, RoutedEventArgs e)
         {
+            // Refresh also discards the pending deletes; after Save Changes they are kept for retry.
+            this._FreightDataToDelete.Clear();
+            this._FreightGroupDataToDelete.Clear();
+            this._FreightRepDataToDelete.Clear();
             RefreshData();
         }
         private void FreightGroupCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1254,9 +1260,9 @@ namespace PurchaseManager.UI.Forms
                             frepchangedata.Add(rowindex.Value.ID, rowindex.Value);
                         }
                     }
-                    else if(rowindex.Value.ID == -1)
+                    else if(rowindex.Value.ID == -1 && !newdata.ContainsKey(grp.Key))
                     {
-                        frepchangedata.Add(rowindex.Value.ID, rowindex.Value);
+                        frepchangedata.Add(-1 - frepchangedata.Count, rowindex.Value);
                     }
                 }
             }
