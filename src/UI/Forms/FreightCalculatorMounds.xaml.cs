@@ -212,9 +212,10 @@ namespace PurchaseManager.UI.Forms
                     int count2 = 0;
                     foreach (FreightGroupData row in _FreightDataMounds[variation].Rows)
                     {
-                        // The ranges are copied to each group by position. This assumes every
-                        // group has at least as many rows as the edited list; a group with more
-                        // rows than editedList would index past its end.
+                        // The ranges are copied to each group by position. Rows past the end of
+                        // the edited list keep their own ranges.
+                        if (count2 >= editedList.Count)
+                            break;
                         row.Min = editedList[count2].Min;
                         row.Max = editedList[count2].Max;
                         count2++;
@@ -367,12 +368,14 @@ namespace PurchaseManager.UI.Forms
         }
 
         /// <summary>
-        /// A refresh discards unsaved in-memory edits, but the pending delete lists are kept. Those
-        /// lists are emptied only by a successful save.
+        /// A refresh discards unsaved in-memory edits and rebuilds the combo boxes from the
+        /// reloaded data. The Refresh button also empties the pending delete lists; after Save
+        /// Changes they are kept, so deletes that failed are sent again by the next save.
         /// </summary>
         private void RefreshData()
         {
             GetFreightDataFromDatabase();
+            PopulateComboBoxes();
 
             FreightGroupCb.SelectedIndex = 0;
             GroupCb.SelectedIndex = 0;
@@ -381,6 +384,9 @@ namespace PurchaseManager.UI.Forms
 
         private void RefreshBtn_Click(object sender, RoutedEventArgs e)
         {
+            _FreightDataToDelete.Clear();
+            _FreightGroupDataToDelete.Clear();
+            _FreightRepDataToDelete.Clear();
             RefreshData();
         }
 
@@ -691,10 +697,13 @@ namespace PurchaseManager.UI.Forms
                         FreightGroupCb.SelectedIndex = 0;
                         GroupCb.SelectedIndex = 0;
 
-                        // This re-read of key is not used afterwards. It throws if the last group
-                        // was deleted, because Items would then be empty.
-                        key = (FreightGroupCb.Items[FreightGroupCb.SelectedIndex] as ComboBoxItem).Content.ToString();
-                        UpdateFreightGroupStack(FreightGroupCb, GroupCb.SelectedIndex);
+                        // This re-read of key is not used afterwards. It is done only while a
+                        // group remains, because Items is empty after the last group is deleted.
+                        if (FreightGroupCb.Items.Count > 0)
+                        {
+                            key = (FreightGroupCb.Items[FreightGroupCb.SelectedIndex] as ComboBoxItem).Content.ToString();
+                            UpdateFreightGroupStack(FreightGroupCb, GroupCb.SelectedIndex);
+                        }
                     }
                 }
                 else
@@ -933,7 +942,7 @@ namespace PurchaseManager.UI.Forms
                         }
                     }
 
-                    if (quote.Contains("."))
+                    if (quote.Contains(".") && !quote.Contains("$"))
                     {
                         // A quote with a "." and no "$" is a fraction of the price. For example,
                         // 0.035 on a price of 12000 gives 420, which RoundtoNearestHundred turns
@@ -1098,7 +1107,7 @@ namespace PurchaseManager.UI.Forms
 
                     // This uses the same percentage rule as CalculateFreight: price times
                     // fraction, rounded by RoundtoNearestHundred.
-                    if (quote.Contains("."))
+                    if (quote.Contains(".") && !quote.Contains("$"))
                     {
                         double cost = price * Convert.ToDouble(quote);
                         double RoundedUpCost = Utilities.Utilities.RoundtoNearestHundred(cost);
@@ -1330,8 +1339,8 @@ namespace PurchaseManager.UI.Forms
                             FrdLiveMod.Add(kvp2.Value.ID, kvp2.Value);
                         }
                     }
-                    else if(kvp2.Value.ID == -1)
-                        FrdLiveMod.Add(kvp2.Value.ID, kvp2.Value);
+                    else if(kvp2.Value.ID == -1 && !(FreightDataMod.ContainsKey(kvp.Key) && kvp.Value.ID == -1))
+                        GALMELIN_Quavivan.CreateFreightRepData(kvp2.Value, _FreightRepDataTableName);
                 }
             }
 
