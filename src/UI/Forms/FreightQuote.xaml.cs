@@ -235,6 +235,7 @@ namespace PurchaseManager.UI.Forms {
 
                   {
                     //Load price override items
+                    var poList = new List<PricingOverride>();
                     foreach (var lineitem in poCollection.Elements("LineItem")) {
                       var po = new PricingOverride() {
                         DesignTab = lineitem.Name.ToString()
@@ -290,7 +291,8 @@ namespace PurchaseManager.UI.Forms {
                         po.Percent = Convert.ToDouble(pop);
                       }
 
-                      dti.DT_Counts.PricingOverrides = new List<PricingOverride>() {po};
+                      poList.Add(po);
+                      dti.DT_Counts.PricingOverrides = poList;
                     }
                   }
                 }
