@@ -358,16 +358,19 @@ namespace PurchaseManager.UI.Forms
                 {
                     List<TextBox> values = priceTb.Tag as List<TextBox>;
 
-                    // The price handler writes qty × price, with no discount applied, to index 4.
+                    // The price handler writes qty × price, less the discount, to index 4.
                     // That is the same box the qty handler fills with the discounted value.
                     TextBox qtyTb = values[0];
+                    TextBox discountTb = values[2];
                     TextBox totalTb = values[4];
 
                     double qty;
                     Double.TryParse(qtyTb.Text.Trim(), out qty);
                     double cost;
                     Double.TryParse(priceTb.Text.Trim(), out cost);
-                    double total = cost * qty;
+                    double discountPer;
+                    Double.TryParse(discountTb.Text.Trim(), out discountPer);
+                    double total = cost * qty * ((100 - discountPer) / 100);
                     totalTb.Text = total.ToString();
 
                     CalcOrderAmountTb();
