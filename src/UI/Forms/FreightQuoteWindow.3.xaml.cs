@@ -269,13 +269,13 @@ namespace PurchaseManager.UI.Forms {
                         _GeneralOutput = null;
                     }
 
-                    // loadKCD ends up true on both paths. On the first file xRoot becomes _xKCD,
-                    // and its own DesignTabs are then re-added to it below.
+                    // loadKCD is true only when a merged document already exists. On the first
+                    // file xRoot becomes _xKCD and already holds its own DesignTabs.
                     var loadKCD = false;
                     if (_xKCD == null)
                     {
                         _xKCD = xRoot;
-                        loadKCD = true;
+                        loadKCD = false;
                     }
                     else
                     {
@@ -294,8 +294,7 @@ namespace PurchaseManager.UI.Forms {
                         if (loadKCD)
                         {
                             // Adding an XElement that already has a parent clones it, so _xKCD
-                            // gets copies and designTabCol still holds the originals. When _xKCD
-                            // is this same document, the tabs are duplicated inside it.
+                            // gets copies and designTabCol still holds the originals.
                             foreach (var att in designTabCol) _xKCD.Root.Add(att);
                             loadKCD = false;
                         }
@@ -512,6 +511,7 @@ namespace PurchaseManager.UI.Forms {
                                         }
 
                                         var priceOverCount = 0;
+                                        var priceOverList = new List<PlayDesignerData.PricingOverride>();
                                         foreach (var lineItem in contPriceOverrides.Elements("LineItem"))
                                         {
                                             // DesignTab is set to the element name, which is
@@ -573,11 +573,12 @@ namespace PurchaseManager.UI.Forms {
                                                 priceO.Percent = Convert.ToDouble(poPercentVal);
                                             }
 
-                                            // The list is replaced on each line item, so only the
-                                            // last override survives. The list is also built
+                                            // Each line item is added to the list, so all
+                                            // overrides are kept. The list is also built
                                             // before GetDesignTabCounts replaces DT_Counts further
                                             // down.
-                                            DT.DT_Counts.PricingOverrides = new List<PlayDesignerData.PricingOverride>() { priceO };
+                                            priceOverList.Add(priceO);
+                                            DT.DT_Counts.PricingOverrides = priceOverList;
                                             priceOverCount++;
                                         }
                                     }
