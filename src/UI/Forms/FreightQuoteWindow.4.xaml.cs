@@ -33,22 +33,22 @@ namespace PurchaseManager.UI.Forms
                 DesignTabData dt = (sender as Border).Tag as DesignTabData;
                 string components = String.Empty;
                 Dictionary<string, Component2D> names = new Dictionary<string, Component2D>();
+                Dictionary<string, int> extras = new Dictionary<string, int>();
                 if (sel_di != null && sel_di.DesignTabComponentList.Count > 0)
                 {
                     foreach (KeyValuePair<string, Component2D> dlc in sel_di.DesignTabComponentList)
                     {
-                        // Parts are grouped by part number by raising Qty on the first component
-                        // seen with that number. This writes into the shared Component2D, so each
-                        // time the dialog is opened the counts grow again unless Qty is reset
-                        // elsewhere.
-                        if (!names.ContainsKey(dlc.Value.PartNumber)) names.Add(dlc.Value.PartNumber, dlc.Value);
-                        else names[dlc.Value.PartNumber].Qty += 1;
+                        // Parts are grouped by part number by counting further components seen
+                        // with that number on top of the first component's Qty, without writing
+                        // into the shared Component2D.
+                        if (!names.ContainsKey(dlc.Value.PartNumber)) { names.Add(dlc.Value.PartNumber, dlc.Value); extras.Add(dlc.Value.PartNumber, 0); }
+                        else extras[dlc.Value.PartNumber] += 1;
                     }
                     foreach(Component2D di in names.Values)
                     {
                         // Example line: "(3) ABC-1 - Slide" for three components sharing part
                         // number ABC-1.
-                        components += String.Format("({0}) {1} - {2}\n", di.Qty, di.PartNumber, di.ComponentName);
+                        components += String.Format("({0}) {1} - {2}\n", di.Qty + extras[di.PartNumber], di.PartNumber, di.ComponentName);
                     }
                     ScrollerMsgBox sb = new ScrollerMsgBox("Components", components, "Arial", Brushes.Transparent, 400, 600);
                     sb.ShowDialog();
