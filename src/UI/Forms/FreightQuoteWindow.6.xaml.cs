@@ -752,9 +752,8 @@ namespace PurchaseManager.UI.Forms
             // Reads every freight quote number already stored, so a new number can be checked
             // against them before it is handed out.
             List<string> frNumbersList = GALMELIN_Operations.GetFRNumbers("FreightQuotes");
-            // Keeps asking the server until it returns a list; a null list ends the loop only when
-            // a later call succeeds.
-            while (frNumbersList == null)
+            // Asks the server once more if the first call returns no list.
+            if (frNumbersList == null)
             {
                 // Need a slight delay for certain error conditions
                 Utilities.Utilities.ThreadDelay();
