@@ -532,9 +532,8 @@ namespace PurchaseManager.UI.Forms
                 // never runs.
                 this.FQNumberTb2.Text = this.FQNumberTb.Text;
 
-                // Each pass overwrites the colour and the mirror text. The final state therefore
-                // depends only on the last record in the dictionary, not on whether any record
-                // matches.
+                // Each pass overwrites the colour and the mirror text until a record matches,
+                // which ends the loop so that the match decides the final state.
                 foreach (FreightQuoteRecordExt Item in this._ReportLinetems.Values)
                 {
                     // The match ignores case: "fq100" matches "FQ100". Blue marks an FQ number
@@ -543,6 +542,7 @@ namespace PurchaseManager.UI.Forms
                     {
                         this.FQNumberTb2.Text = string.Empty;
                         this.FQNumberTb.Foreground = Brushes.Blue;
+                        break;
                     }
                     else
                     {
