@@ -515,10 +515,9 @@ namespace PurchaseManager.UI.Forms
             else
             {
                 // When the company is not in the cache, the contact is fetched by ID and retried
-                // until found, which blocks the calling thread for as long as the lookup returns
-                // null.
+                // once after a delay; null is returned if it is still not found.
                 _DistributorContact = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
-                while (_DistributorContact == null)
+                if (_DistributorContact == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     _DistributorContact = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
