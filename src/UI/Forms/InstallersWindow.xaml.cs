@@ -63,14 +63,16 @@ namespace PurchaseManager.UI.Forms
                 InstallersCb.Items.Clear();
 
                 var installers = GALMELIN_Quavivan.GetDistributorInstallers("Distributor.Installers", distributor);
-                // A null result is treated as not ready yet, and the lookup is retried after a
-                // delay on the UI thread until it returns something; an empty dictionary counts as
-                // a result and ends the loop.
-                while (installers == null)
+                // A null result is treated as not ready yet, and the lookup is retried once after a
+                // delay on the UI thread; if it is still null the list is left empty. An empty
+                // dictionary counts as a result.
+                if (installers == null)
                 {
                     Utilities.ThreadDelay();
                     installers = GALMELIN_Quavivan.GetDistributorInstallers("Distributor.Installers", distributor);
                 }
+
+                if (installers == null) return;
 
                 if (installers.Count > 0)
                 {
@@ -159,11 +161,13 @@ namespace PurchaseManager.UI.Forms
 			if (InstallersCompanyNameTb.Text != string.Empty)
 			{
                 var installers = GALMELIN_Quavivan.GetDistributorInstallers("Distributor.Installers", this._Distributor);
-                while (installers == null)
+                if (installers == null)
                 {
                     Utilities.ThreadDelay();
                     installers = GALMELIN_Quavivan.GetDistributorInstallers("Distributor.Installers", this._Distributor);
                 }
+
+                if (installers == null) return;
 
                 PurchaseInstaller NewInstaller;
 
