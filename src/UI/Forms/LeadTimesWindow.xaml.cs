@@ -67,13 +67,15 @@ namespace PurchaseManager.UI.Forms
 
                 PriceItems = GALMELIN_Quavivan.GetPlayDesignerPricingByLeadTimeCategory(PDU.Instance.PricingTableName);
 
-                // Retries until the query returns a dictionary. There is no retry limit, so the
-                // window waits here for as long as the lookup keeps returning null.
-                while (PriceItems == null)
+                // Retries once after a delay. If the lookup still returns null, an empty
+                // dictionary is used so the window does not wait indefinitely.
+                if (PriceItems == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     PriceItems = GALMELIN_Quavivan.GetPlayDesignerPricingByLeadTimeCategory(PDU.Instance.PricingTableName);
                 }
+                if (PriceItems == null)
+                    PriceItems = new Dictionary<string, List<PlayDesignerPricingExt>>();
 
                 sw.Stop();
                 double sec = Math.Round(sw.Elapsed.TotalSeconds, 2);
@@ -146,7 +148,7 @@ namespace PurchaseManager.UI.Forms
         {
             Button btn = new Button()
             {
-                Name = name.Replace(" ", ""),
+                Name = ToElementName(name),
                 Content = content,
                 Width = width,
                 Height = height,
@@ -168,6 +170,26 @@ namespace PurchaseManager.UI.Forms
             };
 
             return btn;
+        }
+
+        /// <summary>
+        /// Makes a key usable as a WPF element name. Spaces are dropped, other characters that
+        /// are not letters, digits or underscores become underscores, and a leading digit gets
+        /// an underscore prefix.
+        /// </summary>
+        private static string ToElementName(string key)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (char c in key)
+            {
+                if (char.IsLetterOrDigit(c) || c == '_')
+                    sb.Append(c);
+                else if (c != ' ')
+                    sb.Append('_');
+            }
+            if (sb.Length > 0 && char.IsDigit(sb[0]))
+                sb.Insert(0, '_');
+            return sb.ToString();
         }
 
         private void PopulateHeaders()
@@ -232,9 +254,9 @@ namespace PurchaseManager.UI.Forms
                 int leadtimeint = 0;
                 if (_CurrentLeadTimes.ContainsKey(kvp.Key))
                 {
-                    // A category with no lead time keeps 0. Convert.ToInt32 turns a null string
-                    // into 0 but throws on text that is not a whole number.
-                    if (leadtimeint == 0) leadtimeint = Convert.ToInt32(_CurrentLeadTimes[kvp.Key].LeadTime);
+                    // A category with no lead time keeps 0. A null string or text that is not a
+                    // whole number also gives 0.
+                    if (leadtimeint == 0) int.TryParse(_CurrentLeadTimes[kvp.Key].LeadTime, out leadtimeint);
                 }
 
                 added.Add(kvp.Key);
@@ -245,12 +267,12 @@ namespace PurchaseManager.UI.Forms
                     Margin = new Thickness(0, 0, 5, 0)
                 };
 
-                // The Name drops spaces because WPF element names cannot contain them. The Tag
+                // The Name is turned into a valid WPF element name. The Tag
                 // keeps the raw key, which is what FieldTb_TextChanged uses to find the dictionary
                 // entry.
                 TextBox mintb_tb = new TextBox()
                 {
-                    Name = kvp.Key.Replace(" ", "") + "Tb",
+                    Name = ToElementName(kvp.Key) + "Tb",
                     Text = leadtimeint.ToString(),
                     Width = 56.0,
                     Height = 26.0,
@@ -285,28 +307,28 @@ namespace PurchaseManager.UI.Forms
 
                 Button add_btn = new Button()
                 {
-                    Name = string.Format("{0}Btn_Plus", kvp.Key.Replace(" ", "")),
+                    Name = string.Format("{0}Btn_Plus", ToElementName(kvp.Key)),
                     Content = "\xE010",
                     FontFamily = new System.Windows.Media.FontFamily("Segoe MDL2 Assets"),
                     Height = 12,
                     Margin = new Thickness(0, 0, 0, 0),
                     BorderThickness = new Thickness(0, 0, 0, 0),
                     Style = PlusBtnTemplate.Style,
-                    Tag = string.Format("{0}Tb+", kvp.Key.Replace(" ", ""))
+                    Tag = string.Format("{0}Tb+", ToElementName(kvp.Key))
                 };
                 add_btn.Click += new RoutedEventHandler(Button_Click);
                 sp_plusminus.Children.Add(add_btn);
 
                 Button subtract_btn = new Button()
                 {
-                    Name = string.Format("{0}Btn_Minus", kvp.Key.Replace(" ", "")),
+                    Name = string.Format("{0}Btn_Minus", ToElementName(kvp.Key)),
                     Content = "\xE099",
                     FontFamily = new System.Windows.Media.FontFamily("Segoe MDL2 Assets"),
                     Height = 12,
                     Margin = new Thickness(0, 2, 0, 0),
                     BorderThickness = new Thickness(0, 0, 0, 0),
                     Style = PlusBtnTemplate.Style,
-                    Tag = string.Format("{0}Tb-", kvp.Key.Replace(" ", ""))
+                    Tag = string.Format("{0}Tb-", ToElementName(kvp.Key))
                 };
                 subtract_btn.Click += new RoutedEventHandler(Button_Click);
                 sp_plusminus.Children.Add(subtract_btn);
@@ -339,7 +361,7 @@ namespace PurchaseManager.UI.Forms
 
                 TextBox min2_tb = new TextBox()
                 {
-                    Name = kvp.Key.Replace(" ", "") + "Tb",
+                    Name = ToElementName(kvp.Key) + "Tb",
                     Text = kvp.Value.LeadTime,
                     Width = 56.0,
                     Height = 26.0,
@@ -372,28 +394,28 @@ namespace PurchaseManager.UI.Forms
 
                 Button add_btn = new Button()
                 {
-                    Name = string.Format("{0}Btn_Plus", kvp.Key.Replace(" ", "")),
+                    Name = string.Format("{0}Btn_Plus", ToElementName(kvp.Key)),
                     Content = "\xE010",
                     FontFamily = new System.Windows.Media.FontFamily("Segoe MDL2 Assets"),
                     Height = 12,
                     Margin = new Thickness(0, 0, 0, 0),
                     BorderThickness = new Thickness(0, 0, 0, 0),
                     Style = PlusBtnTemplate.Style,
-                    Tag = string.Format("{0}Tb+", kvp.Key.Replace(" ", ""))
+                    Tag = string.Format("{0}Tb+", ToElementName(kvp.Key))
                 };
                 add_btn.Click += new RoutedEventHandler(Button_Click);
                 sp_plusminus.Children.Add(add_btn);
 
                 Button subtract_btn2 = new Button()
                 {
-                    Name = string.Format("{0}Btn_Minus", kvp.Key.Replace(" ", "")),
+                    Name = string.Format("{0}Btn_Minus", ToElementName(kvp.Key)),
                     Content = "\xE099",
                     FontFamily = new System.Windows.Media.FontFamily("Segoe MDL2 Assets"),
                     Height = 12,
                     Margin = new Thickness(0, 2, 0, 0),
                     BorderThickness = new Thickness(0, 0, 0, 0),
                     Style = PlusBtnTemplate.Style,
-                    Tag = string.Format("{0}Tb-", kvp.Key.Replace(" ", ""))
+                    Tag = string.Format("{0}Tb-", ToElementName(kvp.Key))
                 };
                 subtract_btn2.Click += new RoutedEventHandler(Button_Click);
                 sp_plusminus.Children.Add(subtract_btn2);
@@ -483,11 +505,13 @@ namespace PurchaseManager.UI.Forms
 
             PriceItems = GALMELIN_Quavivan.GetPlayDesignerPricingByLeadTimeCategory(PDU.Instance.PricingTableName);
             
-            while (PriceItems == null)
+            if (PriceItems == null)
             {
                 Utilities.Utilities.ThreadDelay();
                 PriceItems = GALMELIN_Quavivan.GetPlayDesignerPricingByLeadTimeCategory(PDU.Instance.PricingTableName);
             }
+            if (PriceItems == null)
+                PriceItems = new Dictionary<string, List<PlayDesignerPricingExt>>();
 
             Utilities.Utilities.GetLeadTimes(_MainWindow);
             
@@ -648,14 +672,14 @@ namespace PurchaseManager.UI.Forms
                 }
             }
 
-            // When changes were found but neither the update nor the creates succeeded, no message
+            // When changes were found but the update or any create failed, no message
             // is shown and the window stays open.
             if (!bChanged && addVals.Count == 0)
             {
                 MessageBox.Show("No changes detected. Lead Times not updated.", "Submit", MessageBoxButton.OK, MessageBoxImage.Information);
                 Close();
             }
-            else if (result1 || results2result)
+            else if ((!bChanged || result1) && results2result)
             {
                 // The main window now holds this window's dictionary instance rather than a copy
                 // of it.
