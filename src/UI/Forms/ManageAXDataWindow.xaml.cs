@@ -312,7 +312,10 @@ namespace PurchaseManager.UI.Forms
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                throw new InvalidDataException(xmlFilename + " could not be read.", ex);
+            }
         }
 
         private void ActiveBtn_Click(object sender, RoutedEventArgs e)
