@@ -210,6 +210,7 @@ namespace PurchaseManager.UI.Forms
                 else if (PartNumberSearchTb.Text.Trim() != string.Empty && DescripitionSearchTb.Text.Trim() != string.Empty)
                     searchListDictionary = SortedBOMs.Where(b => b.Key.Contains(PartNumberSearchTb.Text.Trim()) ? AXItemsDictionary.ContainsKey(b.Key) ? AXItemsDictionary[b.Key].ItemName.Contains(DescripitionSearchTb.Text.Trim()) : false : false).ToDictionary(kvp => kvp.Key, kvp => kvp.Value.ToList());
             }
+            _RecordCount = searchListDictionary.Keys.Count();
 
             // Pages are 1-based. For example, page 3 with 100 lines skips 200 keys and shows keys
             // 201 to 300.
@@ -251,7 +252,7 @@ namespace PurchaseManager.UI.Forms
             }, System.Windows.Threading.DispatcherPriority.ContextIdle);
 
             // Shows rows on this page, then the unfiltered total, e.g. "100 [2345]".
-            BOM_CountTb.Text = string.Format("{0} [{1}]", ppCount.ToString(), _RecordCount);
+            BOM_CountTb.Text = string.Format("{0} [{1}]", ppCount.ToString(), SortedBOMs.Keys.Count());
         }
 
         private void PopulateSubItemsStack(List<BOMDataType> SubItems, StackPanel SubItemsStack)
@@ -575,6 +576,7 @@ namespace PurchaseManager.UI.Forms
 
         private void SearchFunction(bool silent)
         {
+            _PageNumber = 1;
             PopulateBOMsList(_MainWindow.BOMDataDictionary, "", _PageNumber);
         }
 
