@@ -367,10 +367,8 @@ namespace PurchaseManager.UI.Forms
 
         private async void RefreshBtn_Click(object sender, RoutedEventArgs e)
         {
-            // InitializeAsync skips the database when users are already loaded, so Refresh
-            // re-renders the cached list. When the list is non-empty, rows are built twice, the
-            // second pass replacing the first.
-            await InitializeAsync();
+            // Refresh always reloads users from the database, then rebuilds the rows once.
+            await GetClaimUsers();
             await PopulateUserLineItemsStackAsync();
 
         }
