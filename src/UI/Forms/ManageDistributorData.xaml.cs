@@ -208,7 +208,7 @@ namespace PurchaseManager.UI.Forms
                 // The sync file is read only once per process, because the dictionary is static
                 // and is only filled while it is still empty.
                 if (AXCustomersDictionary.Count == 0 && Directory.Exists(PDU.Instance.ZalviRiaCustSyncPath))
-                    AXCustomersDictionary = ReadDataIntoAXCustomersDictionary(PDU.Instance.ZalviRiaCustSyncPath, "CustSyncs.csv");
+                    AXCustomersDictionary = ReadDataIntoAXCustomersDictionary(PDU.Instance.ZalviRiaCustSyncPath, "CustSyncs.csv") ?? new Dictionary<string, AXCustomer>();
             }
 
             ToggleInactiveBtn.IsChecked = _ShowInactive;
@@ -317,7 +317,7 @@ namespace PurchaseManager.UI.Forms
             {
                 // refresh the AX Customer Syncs list data
                 if (!PDU.Dev || (PDU.Dev && PDU.Instance.UserLibrary != "Local"))
-                    AXCustomersDictionary = ReadDataIntoAXCustomersDictionary(PDU.Instance.ZalviRiaCustSyncPath, "CustSyncs.csv");
+                    AXCustomersDictionary = ReadDataIntoAXCustomersDictionary(PDU.Instance.ZalviRiaCustSyncPath, "CustSyncs.csv") ?? new Dictionary<string, AXCustomer>();
             }
 
             // The list is rebuilt with the current filter text and page number, so a refresh keeps
@@ -747,8 +747,9 @@ namespace PurchaseManager.UI.Forms
         /// </summary>
         private void ApplyFilter(bool hidebutton)
         {
-            // This uses the current _PageNumber as it is. A filter applied while on a later page
-            // keeps that page number.
+            // A non-empty filter starts at page 1, because the filtered list fits on one page.
+            // Without a filter the current _PageNumber is kept.
+            if (FilterTb.Text != string.Empty) _PageNumber = 1;
             PopulateCompanyListView(FilterTb.Text, _PageNumber);
 
             if (hidebutton)
@@ -939,8 +940,7 @@ namespace PurchaseManager.UI.Forms
                             _DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts(PDU.Instance.DistributorContactsTable, true);
                         }
 
-                        // The company row itself is deleted only inside this branch, so it is
-                        // deleted only when it has at least one contact.
+                        // Any contacts of the company are deleted first, then the company row.
                         if (_DistributorContacts.ContainsKey(CompanyNameTb.Text))
                         {
                             var delcontacts = _DistributorContacts[CompanyNameTb.Text];
@@ -961,13 +961,13 @@ namespace PurchaseManager.UI.Forms
                             {
                                 GALMELIN_Quavivan.DeleteRepContact(PDU.Instance.DistributorContactsTable, delcontact.ID);
                             }
-
-                            // after deleting the contracts, finally delete the distributor
-                            var deldist = GALMELIN_Quavivan.DeleteDistributorCompany(PDU.Instance.DistributorCompaniesTable, CompanyIDTb.Text);
-
-                            // After a successful delete the window closes; it is not refreshed.
-                            if (deldist) Close();
                         }
+
+                        // after deleting the contracts, finally delete the distributor
+                        var deldist = GALMELIN_Quavivan.DeleteDistributorCompany(PDU.Instance.DistributorCompaniesTable, CompanyIDTb.Text);
+
+                        // After a successful delete the window closes; it is not refreshed.
+                        if (deldist) Close();
                     }
                 }
 
@@ -1422,7 +1422,7 @@ namespace PurchaseManager.UI.Forms
             // This runs only when one of the earlier conditions is false, so it reads UserContact
             // only if the user is not the dev user and does not have permission level 1.
             // UserContact is filled asynchronously and may still be null at that point.
-            if (PDU.Instance.User_Name == PDU.Instance.DevUser || PDU.Instance.Permissions.ManageDistributorData == 1 || UserContact.Admin == true)
+            if (PDU.Instance.User_Name == PDU.Instance.DevUser || PDU.Instance.Permissions.ManageDistributorData == 1 || UserContact?.Admin == true)
             {
                 salesone.Checked += new RoutedEventHandler(SalesPerChkBox_Checked);
                 salesone.Unchecked += new RoutedEventHandler(SalesPerChkBox_Unchecked);
@@ -1458,7 +1458,7 @@ namespace PurchaseManager.UI.Forms
 
             // The admin check compares MainWindow's user name, while the sales check above
             // compares PDU.Instance.User_Name.
-            if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser || PDU.Instance.Permissions.ManageDistributorData == 1 || UserContact.Admin == true)
+            if (_MainWindow.UserInformation.User_Name == PDU.Instance.DevUser || PDU.Instance.Permissions.ManageDistributorData == 1 || UserContact?.Admin == true)
             {
                 adminchk.Checked += new RoutedEventHandler(AdminChkBox_Checked);
                 adminchk.Unchecked += new RoutedEventHandler(AdminChkBox_Unchecked);
@@ -1558,7 +1558,7 @@ namespace PurchaseManager.UI.Forms
                         {
                             // This updates the cached copy so that a rebuild without a reload
                             // shows the new flag.
-                            for (int c = DistributorContacts.Values.Count, i = 0; i < c; i++)
+                            for (int c = DistributorContacts[contact.Company_Name].Count, i = 0; i < c; i++)
                             {
                                 if (DistributorContacts[contact.Company_Name][i].ContactID == contact.ContactID)
                                 {
@@ -1598,7 +1598,7 @@ namespace PurchaseManager.UI.Forms
 
                         if (DistributorContacts.ContainsKey(contact.Company_Name))
                         {
-                            for (int c = DistributorContacts.Values.Count, i = 0; i < c; i++)
+                            for (int c = DistributorContacts[contact.Company_Name].Count, i = 0; i < c; i++)
                             {
                                 if (DistributorContacts[contact.Company_Name][i].ContactID == contact.ContactID)
                                 {
@@ -1645,7 +1645,7 @@ namespace PurchaseManager.UI.Forms
 
                         if (DistributorContacts.ContainsKey(contact.Company_Name))
                         {
-                            for (int c = DistributorContacts.Values.Count, i = 0; i < c; i++)
+                            for (int c = DistributorContacts[contact.Company_Name].Count, i = 0; i < c; i++)
                             {
                                 if (DistributorContacts[contact.Company_Name][i].ContactID == contact.ContactID)
                                 {
@@ -1684,7 +1684,7 @@ namespace PurchaseManager.UI.Forms
 
                         if (DistributorContacts.ContainsKey(contact.Company_Name))
                         {
-                            for (int c = DistributorContacts.Values.Count, i = 0; i < c; i++)
+                            for (int c = DistributorContacts[contact.Company_Name].Count, i = 0; i < c; i++)
                             {
                                 if (DistributorContacts[contact.Company_Name][i].ContactID == contact.ContactID)
                                 {
@@ -1901,9 +1901,9 @@ namespace PurchaseManager.UI.Forms
                 if (ReadCustSyncs) axname = dist.Value.AccountNum != "---" ? AXCustomersDictionary.ContainsKey(dist.Value.AccountNum) ? AXCustomersDictionary[dist.Value.AccountNum].Name : "---" : "---";
 
 
-                // Without the inactive toggle on, inactive companies are left out of the first
-                // section, and they are listed separately below.
-                if (!_ShowInactive && dist.Value.Active == "0") continue;
+                // Inactive companies are left out of the first section, and they are listed
+                // separately below.
+                if (dist.Value.Active == "0") continue;
 
                 // A territory query is run for each company, so exporting a long list makes one
                 // database call per row.
@@ -1929,9 +1929,8 @@ namespace PurchaseManager.UI.Forms
 
             foreach (var dist in _DistributorCompanies)
             {
-                // When the inactive toggle is on, this filter is skipped and the second section
-                // lists every company, active ones included.
-                if (!_ShowInactive && dist.Value.Active == "1") continue;
+                // Active companies are left out of the second section.
+                if (dist.Value.Active == "1") continue;
 
                 // Here the AX name is looked up whether or not ReadCustSyncs is set, but it is
                 // written only when it is set.
