@@ -405,6 +405,7 @@ namespace PurchaseManager.UI.Forms
 
         private void ApplyFilter(bool hidebutton)
         {
+            if (FilterTb.Text != string.Empty) _PageNumber = 1;
             PopulateListView(FilterTb.Text, _PageNumber);
 
             if (hidebutton)
@@ -660,6 +661,7 @@ namespace PurchaseManager.UI.Forms
             // Clearing the selection makes the next Save take the create path instead of the
             // update path.
             _SelectedListViewItem = null;
+            _TaggedItem = string.Empty;
             DeleteGenSpecBtn.Opacity      = 0.5;
             DeleteGenSpecBtn.IsEnabled    = false;
             AddGenSpecBtn.Opacity         = 1.0;
