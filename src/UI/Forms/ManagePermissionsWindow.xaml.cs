@@ -117,7 +117,7 @@ namespace PurchaseManager.UI.Forms
             ModifySliderValue(CanModifyInstallAddressSlider, CanModifyInstallAddressValue, pdp.CanModifyInstallAddress, 2);
 
             // Admin rows are only hidden, never removed. Their sliders are still filled above, and
-            // clones and pastes still copy the admin values.
+            // clones still copy the admin values; a paste without admin rights keeps the current ones.
             if (!_AllowAdminRights)
                 this.AdminPermissionsStack.Visibility = System.Windows.Visibility.Collapsed;
 
@@ -820,11 +820,22 @@ namespace PurchaseManager.UI.Forms
                 // raises Slider_ValueChanged, which writes into the object currently held in
                 // _PlayDesignerPermissions, so the values land in the old set first and the pasted
                 // object then replaces it.
-                PopulatePermissions(_PlayDesignerUser, _PlayDesignerPermissions, CopiedPDPermissions, false);
+                PlayDesignerPermissionsExt pasted = Clone(CopiedPDPermissions, false, _PlayDesignerPermissions.User_ID, _PlayDesignerPermissions.User_Name);
+                pasted.ID = _PlayDesignerPermissions.ID;
+                if (!_AllowAdminRights)
+                {
+                    pasted.ManagePermissions = _PlayDesignerPermissions.ManagePermissions;
+                    pasted.EditTables = _PlayDesignerPermissions.EditTables;
+                    pasted.Announcements = _PlayDesignerPermissions.Announcements;
+                    pasted.PDMAccess = _PlayDesignerPermissions.PDMAccess;
+                    pasted.ManagePlayDesignerVersionData = _PlayDesignerPermissions.ManagePlayDesignerVersionData;
+                    pasted.ManagePlayDesignerUsers = _PlayDesignerPermissions.ManagePlayDesignerUsers;
+                }
+                PopulatePermissions(_PlayDesignerUser, _PlayDesignerPermissions, pasted, false);
 
-                // From here on the window edits the same instance the caller passed in as the
-                // clipboard. Later slider moves also change that object.
-                _PlayDesignerPermissions = CopiedPDPermissions;
+                // From here on the window edits a copy of the clipboard set that keeps this
+                // user's record ID and user fields. The clipboard object itself is not changed.
+                _PlayDesignerPermissions = pasted;
 
                 Utilities.Speech.Say("Permissions pasted", 1);
             }
