@@ -47,7 +47,7 @@ namespace PurchaseManager.UI.Forms
             if (RestorePromoBtn.Tag != null)
             {
                 PromoCodeDataExt promo = GetPromoCodeDataFromDetails(true);
-                string strMsg = string.Format("Are you sure you want to Restore the\nPromo Code {0} ?", promo.PromoCode);
+                string strMsg = string.Format("Are you sure you want to Restore the\nPromo Code {0} ?", promo?.PromoCode);
                 MessageBoxResult result = MessageBox.Show(strMsg, "Restore Promo Code", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (result == MessageBoxResult.Yes)
                 {
