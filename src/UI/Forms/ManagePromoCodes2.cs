@@ -20,8 +20,11 @@ namespace PurchaseManager.UI.Forms
             // locked one does not inherit its read-only state. The used branch below re-locks them
             // when needed.
             ToggleEditStack(false, true, string.Empty);
-            promo.PromoLineItems.Clear();
-            promo.PromoLineItems = GALMELIN_Operations.GetPromoLineItemFromPromoCode("PromoCodes.LineItems", promo.PromoCode);
+            if (promo.PromoCode != string.Empty)
+            {
+                promo.PromoLineItems.Clear();
+                promo.PromoLineItems = GALMELIN_Operations.GetPromoLineItemFromPromoCode("PromoCodes.LineItems", promo.PromoCode);
+            }
 
             PromoCodeSwitch.IsChecked = promo.Active;
 
@@ -650,7 +653,10 @@ namespace PurchaseManager.UI.Forms
                         PromoLineItem lineItem = new PromoLineItem();
                         lineItem.ItemNumber = itemNumberTb.Text.Trim();
                         lineItem.ItemDescription = itemDescriptionTb.Text.Trim();
-                        lineItem.ItemQty = Convert.ToInt32(itemQtyTb.Text.Trim());
+                        int itemQty;
+                        // A quantity that does not parse leaves itemQty at 0 rather than throwing.
+                        int.TryParse(itemQtyTb.Text.Trim(), out itemQty);
+                        lineItem.ItemQty = itemQty;
                         lineItem.ItemType = (itemTypeCb.Items[itemTypeCb.SelectedIndex] as ComboBoxItem).Content.ToString();
                         lineItem.ItemDiscountPercent = discountPercentTb.Text.Trim();
                         lineItem.ItemDiscountAmount = discountAmountTb.Text.Trim();
