@@ -56,6 +56,7 @@ namespace PurchaseManager.UI.Forms
         Dictionary<string, List<SpecLookupData>> TempPartNumberDictionary = new Dictionary<string, List<SpecLookupData>>();
         //
         bool _ShowInactive = false;
+        bool _ComponentDataLoaded = false;
         //
         static Brush _TextColor = Brushes.Black;
         #endregion
@@ -199,6 +200,12 @@ namespace PurchaseManager.UI.Forms
                     ComponentAttachmentsDictionary.Add(kvp.Value.Partnumber, (kvp.Value.AllowedAttachments.Count > 0));
                 if (!ComponentPartNumberDictionary.ContainsKey(kvp.Value.Description))
                     ComponentPartNumberDictionary.Add(kvp.Value.Description, kvp.Value.Partnumber);
+            }
+            // The first load redraws the list once the component lookups are filled.
+            if (!_ComponentDataLoaded)
+            {
+                _ComponentDataLoaded = true;
+                SearchFunction(true);
             }
         }
 
@@ -711,9 +718,9 @@ namespace PurchaseManager.UI.Forms
             this.PartNumberTb.Text = string.Empty;
             this.DescriptionTb.Text = string.Empty;
             GetData();
-            // Reset redraws page 1 from the full dictionary but leaves TempPartNumberDictionary as
-            // it was, so the paging buttons keep moving through the last search's results until a
-            // new search runs.
+            // Reset redraws page 1 from the full dictionary and points TempPartNumberDictionary at
+            // it, so the paging buttons move through the full list.
+            TempPartNumberDictionary = SpecDataByPartNumber;
             PopulateSpecAssemblyList(SpecDataByPartNumber, 1, _ActiveSearch, _PageSize);
         }
         //
@@ -886,7 +893,7 @@ namespace PurchaseManager.UI.Forms
                     bool zeroLength = false;
                     // The file is opened only to read its length; the stream is closed before any
                     // delete.
-                    using (FileStream fs = System.IO.File.Open(destinationPath, FileMode.Open))
+                    using (FileStream fs = System.IO.File.Open(destinationPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         Int32 fileLength = (int)fs.Length;
                         if (fileLength == 0) zeroLength = true;
