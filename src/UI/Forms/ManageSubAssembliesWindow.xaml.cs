@@ -1293,7 +1293,8 @@ namespace PurchaseManager.UI.Forms
 			if(sender is TextBox)
 			{
 				TextBox tb = sender as TextBox;
-				double qty = tb.Text != string.Empty ? Convert.ToDouble(tb.Text) : 1;
+				double qty = 1;
+				if (tb.Text != string.Empty && !double.TryParse(tb.Text, out qty)) return;
 				if (tb.Tag != null)
 				{
 					List<UIElement> tbList = tb.Tag as List<UIElement>;
@@ -1302,8 +1303,9 @@ namespace PurchaseManager.UI.Forms
 						Brush background = Converter.GetBrushFromHexString("#FFFFFF7B");
 						tb.Background = background;
 						// The price cell's currency text is parsed back by stripping "$" and ",".
-						// Roto rows hold "---" here, so editing their quantity throws.
-						double unitPrice = Convert.ToDouble((tbList[0] as TextBox).Text.Replace("$", "").Replace(",", "").Trim());
+						// Roto rows hold "---" here, so their total is left as it is.
+						double unitPrice;
+						if (!double.TryParse((tbList[0] as TextBox).Text.Replace("$", "").Replace(",", "").Trim(), out unitPrice)) return;
 						double totalPrice = unitPrice * qty;
 						(tbList[1] as TextBox).Text = (totalPrice).ConvertToCurrencyText();
 					}
