@@ -163,8 +163,8 @@ namespace PurchaseManager.UI.Forms
             DistCompanyAbbrevTb.Text = distributor.Company_Name_Abbrev;
 
             DistributorContactExt content = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
-            // This retries until a contact is found. A Contact_ID with no matching row keeps the
-            // UI thread in this loop.
+            // This retries while the lookup fails (null). A Contact_ID with no matching row gets
+            // the empty placeholder contact, not null, so it ends the loop.
             while (content == null)
             {
                 Utilities.Utilities.ThreadDelay();
@@ -293,11 +293,11 @@ namespace PurchaseManager.UI.Forms
 
                     string abbrev = _Distributor != null ? _Distributor.Company_Name_Abbrev : string.Empty;
                     // The second clause is already covered by the first, because it needs the same
-                    // index 0 and Quavivan user class. It also dereferences _Distributor without a
-                    // null check. Only the first clause decides the outcome.
+                    // index 0 and Quavivan user class. It reads _Distributor only when one is set.
+                    // Only the first clause decides the outcome.
                     if (
                         (this.cbDistributors.SelectedIndex == 0 && this._MainWindow.UserInformation.UserClass == "Quavivan")||
-                        (_Distributor.Company_Name_Abbrev == "SOLVALIA" && cbDistributors.SelectedIndex == 0 && this._MainWindow.UserInformation.UserClass == "Quavivan"))
+                        (_Distributor?.Company_Name_Abbrev == "SOLVALIA" && cbDistributors.SelectedIndex == 0 && this._MainWindow.UserInformation.UserClass == "Quavivan"))
                     {
                         // An empty abbreviation is passed to GetPartRequests when a Quavivan user
                         // picks the first distributor entry, so no single distributor is selected.
@@ -333,10 +333,14 @@ namespace PurchaseManager.UI.Forms
                         if (this.DateSearchCb.IsChecked == true)
                         {
                             // Both dates are parsed as en-US, so "03/04/2024" reads as March 4.
-                            // Text that does not parse throws here, inside the dispatcher
-                            // callback, and nothing catches it.
-                            from = DateTime.Parse(this.FromDateTb.Text, CultureInfo.GetCultureInfo("en-us"));
-                            to = DateTime.Parse(this.ToDateTb.Text, CultureInfo.GetCultureInfo("en-us"));
+                            // Text that does not parse stops the load with a message.
+                            if (!DateTime.TryParse(this.FromDateTb.Text, CultureInfo.GetCultureInfo("en-us"), DateTimeStyles.None, out from) ||
+                                !DateTime.TryParse(this.ToDateTb.Text, CultureInfo.GetCultureInfo("en-us"), DateTimeStyles.None, out to))
+                            {
+                                WaitBorder.Visibility = Visibility.Collapsed;
+                                MessageBox.Show("Please enter valid dates.", "Date Search", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                return;
+                            }
                         }
 
                         Dictionary<string, PartRequestRecordExt> filteredLineItems = new Dictionary<string, PartRequestRecordExt>();
