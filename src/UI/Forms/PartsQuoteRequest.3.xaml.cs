@@ -269,8 +269,8 @@ namespace PurchaseManager.UI.Forms
             {
                 ComboBox cb = null;
 
-                // The material prefix picks the colour set; when nothing matches, no colour
-                // control is added and the row has one fewer column.
+                // The material prefix picks the colour set; when nothing matches, a colour
+                // text box is added instead so the row keeps its columns.
                 ColorableItem ci = ColorManager.Instance.GetColorableItemByPrefix(part.Material);
                 Dictionary<string, MaterialColor> cd = ci != null ? ColorManager.Instance.GetColorDictionaryForMaterial(ci.Material) : null;
 
@@ -311,6 +311,10 @@ namespace PurchaseManager.UI.Forms
                     {
                         cb.SelectedIndex = Utilities.Utilities.GetSelectedIndexFromTextValue(cb, part.Color);
                     }
+                }
+                else
+                {
+                    clTb = CreateTextBoxInStackPanel(part.Color, $"Color|{spIndex}", PtColor, spLine, pnfg, Brushes.White, true, true);
                 }
             }
             else
@@ -463,12 +467,18 @@ namespace PurchaseManager.UI.Forms
 
                 _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
 
-                // Retries until the parts table loads; it blocks the UI thread and never ends if
-                // the database stays unreachable.
-                while (_MainWindow.PartsDictionary == null)
+                // Retries once if the parts table does not load; if it is still unavailable the
+                // user is told and nothing is added.
+                if (_MainWindow.PartsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                }
+
+                if (_MainWindow.PartsDictionary == null)
+                {
+                    MessageBox.Show("The parts table could not be loaded.", "Cannot Add Part");
+                    return;
                 }
 
                 UpdateListedPartsList();
