@@ -178,7 +178,7 @@ namespace PurchaseManager.UI.Forms
                 // Any failure closes the window, including a lookup error or a date string that
                 // will not parse. Fields already filled in before the failure are discarded with
                 // it.
-                Close();
+                Loaded += (s, e) => Close();
             }
         }
 
