@@ -17,10 +17,9 @@ namespace PurchaseManager.UI.Forms
         private DesignServicesData _DesignService = null;
         private Dictionary<int, ProposalsTimeData> _TimeData = new Dictionary<int, ProposalsTimeData>();
         /// <summary>
-        /// Static, so a value set by one window stays for later windows until a constructor sets it
-        /// again.
+        /// Per window, so each window keeps the table its constructor chose.
         /// </summary>
-        private static string _TimeTableName = "Proposals.TimeData.Design";
+        private string _TimeTableName = "Proposals.TimeData.Design";
         private DateTime _ServerDateTime;
         private System.Windows.Media.Brush linebreakGray = GraphicsHelper.Converter.GetBrushFromHexString("#FFBABABA");
 
@@ -90,9 +89,8 @@ namespace PurchaseManager.UI.Forms
             }
             InternalNotesTb.Text = _DesignService.InternalNotes;
 
-            // _TimeTableName is static, so the table chosen here is shared by every TimerWindow. A
-            // department that matches no case keeps whatever table the last window set, and a new
-            // window starts with the Design table.
+            // _TimeTableName belongs to this window only. A department that matches no case keeps
+            // the Design table.
             switch (dept)
             {
                 case TimeDataEnum.Design:
@@ -1974,14 +1972,15 @@ namespace PurchaseManager.UI.Forms
 
                         if (!HasError)
                         {
-                            _TimeData = GALMELIN_Operations.GetTimeDataForProposal(_TimeTableName, _DesignService.ProposalNum);
+                            Dictionary<int, ProposalsTimeData> reloaded = GALMELIN_Operations.GetTimeDataForProposal(_TimeTableName, _DesignService.ProposalNum);
+                            _TimeData = reloaded ?? _TimeData;
                             _DesignService.TimeData = _TimeData;
 
                             // A newly created record has no ID in the row, so the row is rebuilt
                             // from the last entry of the reloaded dictionary. This expects the
                             // record just created to come back last in enumeration order. If it
                             // does not, the rebuilt row shows another entry's data.
-                            if (ID == -1)
+                            if (ID == -1 && reloaded != null)
                             {
                                 TimeLineItemStack.Children.Remove(HStack);
                                 // The rebuilt panel goes to the end of the list, not to the old
@@ -2027,7 +2026,7 @@ namespace PurchaseManager.UI.Forms
                     if (PropCustData.ID != -1)
                     {
                         GALMELIN_Operations.DeleteTimeData(_TimeTableName, PropCustData.ID.ToString());
-                        _TimeData = GALMELIN_Operations.GetTimeDataForProposal(_TimeTableName, _DesignService.ProposalNum);
+                        _TimeData = GALMELIN_Operations.GetTimeDataForProposal(_TimeTableName, _DesignService.ProposalNum) ?? _TimeData;
                         TimelineCountTb.Text = _TimeData.Count.ToString();
 
                         double totalSeconds = GetTotalSecondsFromProposalTimeData(_TimeData);
