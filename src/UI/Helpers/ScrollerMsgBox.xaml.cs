@@ -30,7 +30,7 @@ namespace PurchaseManager.UI.Helpers
         /// <summary>
         /// A governor to close the timed message after x minutes and y seconds
         /// </summary>
-        private static System.Windows.Forms.Timer DelayTimer = new System.Windows.Forms.Timer();
+        private System.Windows.Forms.Timer DelayTimer = new System.Windows.Forms.Timer();
         private string _TimedMessage = string.Empty;
         private int _TimerMinutes = 0;
         private int _TimerSeconds = 0;
@@ -273,10 +273,13 @@ namespace PurchaseManager.UI.Helpers
             else tb.FontFamily = new System.Windows.Media.FontFamily(font);
             Scroller.Content = tb;
             Title = title;
-            // This runs after the branch above, so Width and MaxWidth become the passed width even
-            // in the sizing-to-content case. The earlier MaxWidth of 300 is overwritten.
-            this.Width = width;
-            this.MaxWidth = width;
+            // This runs after the branch above, so a non-zero width sets Width and MaxWidth even
+            // in the sizing-to-content case. A width of 0 keeps the earlier MaxWidth of 300.
+            if (width != 0)
+            {
+                this.Width = width;
+                this.MaxWidth = width;
+            }
             this.Margin = new Thickness(5);
             YesBtn.Visibility = System.Windows.Visibility.Collapsed;
             NoBtn.Visibility = System.Windows.Visibility.Collapsed;
@@ -317,10 +320,13 @@ namespace PurchaseManager.UI.Helpers
             else tb.FontFamily = new System.Windows.Media.FontFamily(font);
             Scroller.Content = tb;
             Title = title;
-            // Same as the font-size variant: this overrides the earlier 300 cap with the passed
-            // width, even when sizing to content.
-            this.Width = width;
-            this.MaxWidth = width;
+            // Same as the font-size variant: a non-zero width overrides the earlier 300 cap, even
+            // when sizing to content.
+            if (width != 0)
+            {
+                this.Width = width;
+                this.MaxWidth = width;
+            }
             this.Margin = new Thickness(5);
             YesBtn.Visibility = System.Windows.Visibility.Collapsed;
             NoBtn.Visibility = System.Windows.Visibility.Collapsed;
@@ -744,9 +750,7 @@ namespace PurchaseManager.UI.Helpers
                 // 90000. The Interval is assigned after Enabled is set to true, so the timer
                 // restarts with this value.
                 DelayTimer.Interval = _TimerMinutes * 60 * 1000 + _TimerSeconds * 1000;// convert minutes to seconds to ms
-                // DelayTimer is static and shared by every instance, so each timed window adds
-                // another Tick handler to the same timer. A tick then runs the handler of every
-                // timed window that has subscribed, including windows that are already closed.
+                // Each timed window has its own DelayTimer, so a tick closes only this window.
                 DelayTimer.Tick += DelayTimer_Tick;
                 ScrollerMsgBoxTb.Text = _TimedMessage;
                 DelayTimer.Start();
@@ -754,8 +758,7 @@ namespace PurchaseManager.UI.Helpers
         }
         private void DelayTimer_Tick(Object myObject, EventArgs myEventArgs)
         {
-            // The timer is stopped before Close so the shared timer does not tick again for this
-            // window.
+            // The timer is stopped before Close so it does not tick again for this window.
             DelayTimer.Stop();
             Close();
         }
