@@ -130,9 +130,8 @@ namespace PurchaseManager.UI
                             var byteArrayQuery = elem.Elements("ThumbnailImage");
                             string viewName = string.Empty;
                             // Tabs without a ThumbnailImage get no entry in MainTabImages, so
-                            // their keys skip that number. The tile loop below counts tiles
-                            // itself, so once a tab has no thumbnail, later tiles take captions
-                            // from earlier tab names.
+                            // their keys skip that number. The tile loop below uses each key,
+                            // so every tile keeps its own tab's caption and number.
                             if (byteArrayQuery?.Count() > 0)
                             {
                                 foreach (var item in byteArrayQuery.First().Attributes())
@@ -180,7 +179,7 @@ namespace PurchaseManager.UI
                                 Width = 263,
                                 MinHeight = 100,
                                 MaxHeight = 197,
-                                Tag = designValue,
+                                Tag = item.Key,
                             };
                             border.Child = image;
 
@@ -188,7 +187,7 @@ namespace PurchaseManager.UI
 
                             TextBox textBox = new TextBox()
                             {
-                                Text = MainTabName[designValue],
+                                Text = MainTabName[item.Key],
                                 BorderThickness = new Thickness(0),
                                 Background = Converter.GetBrushFromHexString("#FFEBEBEB"),
                                 Margin = new Thickness(0, 3, 0, 0),
