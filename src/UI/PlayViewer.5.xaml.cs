@@ -241,11 +241,12 @@ namespace PurchaseManager.UI
                         // through the same Tag layout.
                         rectangle2.MouseDown += new MouseButtonEventHandler(this.Color_MouseDown);
                         // Swatches whose brush string contains "#00", which includes fully
-                        // transparent fills, are left out of the panel. The header preview still
-                        // takes the last visible colour.
+                        // transparent fills, are left out of the panel. The header preview takes
+                        // the last visible colour only when no colour was selected.
                         if (!rectangle2.Fill.ToString().Contains("#00"))
                         {
-                          rectangle1.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting2.CorePrefix, keyValuePair.Value.Name);
+                          if (!flag1)
+                            rectangle1.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting2.CorePrefix, keyValuePair.Value.Name);
                           content.Children.Add((UIElement) rectangle2);
                         }
                         ++num;
