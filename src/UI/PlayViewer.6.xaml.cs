@@ -172,20 +172,20 @@ namespace PurchaseManager.UI
                                 List<KeyValuePair<string, Color>> coreList = ColorManager.Instance.GetCoreColors(
                                     DesignTabColorSchemeList[0][colorPairSetting.FacePrefix].ColorValue,
                                     colorPairSetting.CoreName, colorPairSetting.CoreMaterial);
-                                DesignTabComponentList[0][cID].ColorOverrides.Add(colorPairSetting.CorePrefix, colorOverride);
+                                DesignTabComponentList[0][cID].ColorOverrides[colorPairSetting.CorePrefix] = colorOverride;
                             }
                             else
                                 DesignTabComponentList[0][cID].ColorOverrides.Add(original3DColorPrefix, colorOverride);
                         }
 
                         // Add is only reached when original3DColorPrefix is absent. For a colour
-                        // pair, the key added is CorePrefix. If CorePrefix is already present, Add
-                        // throws.
+                        // pair, the key set is CorePrefix, whether or not it is already
+                        // present.
                         if (!colorSwatchComponent.ColorOverrides.ContainsKey(original3DColorPrefix))
                         {
                             if (colorPairSetting != null)
                             {
-                                colorSwatchComponent.ColorOverrides.Add(colorPairSetting.CorePrefix, colorOverride);
+                                colorSwatchComponent.ColorOverrides[colorPairSetting.CorePrefix] = colorOverride;
                             }
                             else
                                 colorSwatchComponent.ColorOverrides.Add(original3DColorPrefix, colorOverride);
@@ -340,7 +340,7 @@ namespace PurchaseManager.UI
                                 List<KeyValuePair<string, Color>> coreList = ColorManager.Instance.GetCoreColors(
                                     DesignTabColorSchemeList[0][colorPairSetting.FacePrefix].ColorValue,
                                     colorPairSetting.CoreName, colorPairSetting.CoreMaterial);
-                                DesignTabComponentList[0][cID].ColorOverrides.Add(colorPairSetting.CorePrefix, colorOverride);
+                                DesignTabComponentList[0][cID].ColorOverrides[colorPairSetting.CorePrefix] = colorOverride;
                             }
                             else
                                 DesignTabComponentList[0][cID].ColorOverrides.Add(original3DColorPrefix, colorOverride);
@@ -350,7 +350,7 @@ namespace PurchaseManager.UI
                         {
                             if (colorPairSetting != null)
                             {
-                                colorSwatchComponent.ColorOverrides.Add(colorPairSetting.CorePrefix, colorOverride);
+                                colorSwatchComponent.ColorOverrides[colorPairSetting.CorePrefix] = colorOverride;
                             }
                             else
                                 colorSwatchComponent.ColorOverrides.Add(original3DColorPrefix, colorOverride);
@@ -456,9 +456,8 @@ namespace PurchaseManager.UI
                         if(DesignTabComponentList[0].ContainsKey(comp3d.ID.ToString()))
                             comp2d = DesignTabComponentList[0][comp3d.ID.ToString()];
                         // comp2d is null when the selected component has no design record. The
-                        // Count check and the DependentComponents loop then throw and fall into
-                        // the catch.
-                        if (comp3d != null && (comp2d.ColorOverrides.Count > 0 || comp3d.ColorOverrides.Count > 0))
+                        // Count check and the DependentComponents loop then skip it.
+                        if (comp3d != null && ((comp2d != null && comp2d.ColorOverrides.Count > 0) || comp3d.ColorOverrides.Count > 0))
                         {
                             List<string> Prefixes = GetPrefixesForComponent3D(comp3d);
                             if (Prefixes.Contains("Posts_"))
@@ -470,6 +469,7 @@ namespace PurchaseManager.UI
                             // If any dependent component has a mesh whose name contains "POSTS_"
                             // (case-insensitive), the single-prefix override is kept on this
                             // component. This leaves the posts' colour intact.
+                            if (comp2d != null)
                             foreach (Guid guidID in comp2d.DependentComponents)
                             {
                                 Component3D comp3dTemp = GetComponent3DFromID(guidID, _quavivanViewport3D);
@@ -561,10 +561,10 @@ namespace PurchaseManager.UI
 
                             // remove the material from the comp3d colorOverrides property (which hides the associated button)
                             string compID = comp3d.ID.ToString();
-                            // For a colour pair, both face and core keys are removed. The gate is
-                            // still whether original3DColorPrefix is present.
-                            if (DesignTabComponentList[0].ContainsKey(compID) &&
-                                DesignTabComponentList[0][compID].ColorOverrides.ContainsKey(original3DColorPrefix))
+                            // For a colour pair, both face and core keys are removed. Otherwise the
+                            // gate is whether original3DColorPrefix is present.
+                            if (DesignTabComponentList[0].ContainsKey(compID) && (colorPairSetting != null ||
+                                DesignTabComponentList[0][compID].ColorOverrides.ContainsKey(original3DColorPrefix)))
                             {
                                 if (colorPairSetting != null)
                                 {
@@ -580,7 +580,7 @@ namespace PurchaseManager.UI
                                 }
                             }
 
-                            if (comp3d.ColorOverrides.ContainsKey(original3DColorPrefix))
+                            if (colorPairSetting != null || comp3d.ColorOverrides.ContainsKey(original3DColorPrefix))
                             {
                                 if (colorPairSetting != null)
                                 {
@@ -607,9 +607,9 @@ namespace PurchaseManager.UI
                                             Component2D comp2dPost = DesignTabComponentList[0][postInfo.PostID.ToString()];
                                             Component3D comp3dPost =
                                                 GetComponent3DFromID(postInfo.PostID, _quavivanViewport3D);
-                                            // Only the post's 3D model is updated. Its design
-                                            // record (comp2dPost) is fetched but keeps its
-                                            // override.
+                                            // Both the post's design record (comp2dPost) and its
+                                            // 3D model lose the override.
+                                            comp2dPost.ColorOverrides.Remove(original3DColorPrefix);
                                             comp3dPost.ColorOverrides.Remove(original3DColorPrefix);
                                             ColorModel(comp3dPost);
                                         }
