@@ -728,7 +728,7 @@ namespace PurchaseManager.UI
                 }
 
                 // Options, close and refresh are dimmed and disabled while the file reloads. They
-                // are only re-enabled on success, so a failed read leaves them disabled.
+                // are re-enabled after the read, whether or not it succeeds.
                 OptionsStack.Opacity = 0.50;
                 OptionsStack.IsHitTestVisible = false;
                 CloseCommand.Opacity = 0.50;
@@ -770,6 +770,17 @@ namespace PurchaseManager.UI
                         WaitBorder.Visibility = Visibility.Collapsed;
                         WaitTb.Text = "Please wait..";
                     }, DispatcherPriority.ContextIdle);
+                }
+                else
+                {
+                    OptionsStack.Opacity = 1;
+                    OptionsStack.IsHitTestVisible = true;
+                    CloseCommand.Opacity = 1;
+                    CloseCommand.IsHitTestVisible = true;
+                    RefreshCommand.Opacity = 1;
+                    RefreshCommand.IsHitTestVisible = true;
+
+                    MessageBox.Show("The DesignTab could not be read from the KCD file.", "Reload DesignTab", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }
