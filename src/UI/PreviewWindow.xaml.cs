@@ -257,9 +257,10 @@ namespace PurchaseManager.UI
                 string selectedFilePath = string.Empty;
                 foreach (string pathandfilename in _MatchingFullnames)
                 {
-                    if (pathandfilename.Contains(_SelectedFile))
+                    if (Path.GetFileName(pathandfilename) == _SelectedFile)
                     {
                         selectedFilePath = pathandfilename;
+                        break;
                     }
                 }
                 
@@ -302,9 +303,10 @@ namespace PurchaseManager.UI
                 string selectedFilePath = string.Empty;
                 foreach (string pathandfilename in _MatchingFullnames)
                 {
-                    if (pathandfilename.Contains(_SelectedFile))
+                    if (Path.GetFileName(pathandfilename) == _SelectedFile)
                     {
                         selectedFilePath = pathandfilename;
+                        break;
                     }
                 }
 
@@ -479,6 +481,7 @@ namespace PurchaseManager.UI
 
         private void Submit()
         {
+            int previousDT = this._currentDT;
             try
             {
                 // Unparsable text gives 0, and the decrement makes -1. The image lookup fails
@@ -501,6 +504,7 @@ namespace PurchaseManager.UI
             }
             catch
             {
+                this._currentDT = previousDT;
                 this.NavTb.Text = string.Empty;
                 return;
             }
@@ -532,12 +536,13 @@ namespace PurchaseManager.UI
                 NavTb.Text = (this._currentDT + 1).ToString();
 
                 string selectedFilePath = string.Empty;
-                // The last full path that contains the chosen name wins.
+                // The first full path whose file name equals the chosen name is used.
                 foreach (string pathandfilename in this._MatchingFullnames)
                 {
-                    if (pathandfilename.Contains(this._SelectedFile))
+                    if (Path.GetFileName(pathandfilename) == this._SelectedFile)
                     {
                         selectedFilePath = pathandfilename;
+                        break;
                     }
                 }
 
@@ -591,7 +596,7 @@ namespace PurchaseManager.UI
             ComponentData component = cbox.Tag as ComponentData;
 
             // Adding the same part number twice throws, because the dictionary key must be unique.
-            if (cbox.IsChecked.GetValueOrDefault()) this._specificEventsList.Add(component.Partnumber, component);
+            if (cbox.IsChecked.GetValueOrDefault()) this._specificEventsList[component.Partnumber] = component;
             else this._specificEventsList.Remove(component.Partnumber);
         }
 
@@ -1783,7 +1788,8 @@ namespace PurchaseManager.UI
                             if (percent == string.Empty) po.Percent = Convert.ToDouble(lineItem.Attribute("Percent").Value);
                             else po.Percent = Convert.ToDouble(percent);
 
-                            dtd.DT_Counts.PricingOverrides = new List<PricingOverride>() { po };
+                            if (lineIndex == 0) dtd.DT_Counts.PricingOverrides = new List<PricingOverride>();
+                            dtd.DT_Counts.PricingOverrides.Add(po);
                             lineIndex++;
                         }
                     }
@@ -1797,11 +1803,11 @@ namespace PurchaseManager.UI
                     string fileName = compElement.Element("FileName").Value;
                     string revision = "0";
                     // The library copy supplies revision, family, footings and post locations. If
-                    // the library file is missing, libraryComponent is null and the later member
-                    // accesses throw.
+                    // the library file is missing, libraryComponent is null and the library
+                    // values are skipped.
                     Component2D libraryComponent = Utilities.Utilities.LoadComponent2D(fileName, libraryPath);
                     if (libraryComponent != null) revision = libraryComponent.Revision;
-                    string family = ComponentDataDictionary.Instance[fileName].Family;
+                    string family = ComponentDataDictionary.Instance.ContainsKey(fileName) ? ComponentDataDictionary.Instance[fileName].Family : string.Empty;
                     string activeMountText = compElement.Element("ActiveMount").Value;
                     int designHeight = Convert.ToInt32(compElement.Element("DesignHeight").Value.ToString());
                     int qtyOverride = compElement.Element("QtyOverride") != null ? Convert.ToInt32(compElement.Element("QtyOverride").Value.ToString()) : 0;
@@ -1830,7 +1836,7 @@ namespace PurchaseManager.UI
                     // new one.
                     if (_Mainwindow.ReplacementLogXML.ContainsKey(fileName)) fileName = _Mainwindow.ReplacementLogXML[fileName].NewFileName;
 
-                    if (activeMount == ActiveMountEnum.SURFACE_MOUNT)
+                    if (activeMount == ActiveMountEnum.SURFACE_MOUNT && libraryComponent != null)
                     {
                         // Surface-mount hardware is collected for every non-post family. For posts
                         // it is collected only for "-SM" files or a MountingType of "Any".
@@ -1898,8 +1904,8 @@ namespace PurchaseManager.UI
                         DesignHeight = designHeight,
                         QtyOverride = qtyOverride,
                         ActiveMount = activeMount,
-                        FootingPoints = libraryComponent.FootingPoints != null ? libraryComponent.FootingPoints : new List<FootingPoint>(),
-                        PostLocations = libraryComponent.PostLocations != null ? libraryComponent.PostLocations : new List<PostInformation>()
+                        FootingPoints = libraryComponent != null && libraryComponent.FootingPoints != null ? libraryComponent.FootingPoints : new List<FootingPoint>(),
+                        PostLocations = libraryComponent != null && libraryComponent.PostLocations != null ? libraryComponent.PostLocations : new List<PostInformation>()
                     };
 
                     if (nepipBox != "0")
