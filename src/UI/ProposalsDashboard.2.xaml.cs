@@ -184,7 +184,7 @@ namespace PurchaseManager.UI
           _PreviewProposal = ( Bttn.Parent as StackPanel ).Tag as DesignServicesData;
           var proposalNum = _PreviewProposal.ProposalNum;
           _PreviewProposal = GALMELIN_Operations.GetProposalByProposalNum( ProposalDataSource[ _ProposalsTableName ][ "Proposals" ], proposalNum );
-          while ( _PreviewProposal == null )
+          if ( _PreviewProposal == null )
           {
             Utilities.Utilities.ThreadDelay();
             _PreviewProposal = GALMELIN_Operations.GetProposalByProposalNum( ProposalDataSource[ _ProposalsTableName ][ "Proposals" ], proposalNum );
@@ -195,7 +195,7 @@ namespace PurchaseManager.UI
           // Options come from the shared PDU data source rather than this dashboard's table set.
           _PreviewProposal = GALMELIN_Operations.GetProposalOptions( PDU.Instance.ProposalDataSource[ "Proposals" ][ "Options" ], _PreviewProposal );
           List<DesignTabData> PDTList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "Details" ], _PreviewProposal.ProposalNum );
-          while ( PDTList == null )
+          if ( PDTList == null )
           {
             Utilities.Utilities.ThreadDelay();
             PDTList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "Details" ], _PreviewProposal.ProposalNum );
@@ -204,7 +204,7 @@ namespace PurchaseManager.UI
             return;
 
           List<DesignTabData> KCDList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "KCD" ], _PreviewProposal.ProposalNum );
-          while ( KCDList == null )
+          if ( KCDList == null )
           {
             Utilities.Utilities.ThreadDelay();
             KCDList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "KCD" ], _PreviewProposal.ProposalNum );
@@ -295,7 +295,7 @@ namespace PurchaseManager.UI
           _SelectedProposal = ( Bttn.Parent as StackPanel ).Tag as DesignServicesData;
           var proposalNum = _SelectedProposal.ProposalNum;
           _SelectedProposal = GALMELIN_Operations.GetProposalByProposalNum( ProposalDataSource[ _ProposalsTableName ][ "Proposals" ], proposalNum );
-          while ( _SelectedProposal == null )
+          if ( _SelectedProposal == null )
           {
             Utilities.Utilities.ThreadDelay();
             _SelectedProposal = GALMELIN_Operations.GetProposalByProposalNum( ProposalDataSource[ _ProposalsTableName ][ "Proposals" ], proposalNum );
@@ -305,7 +305,7 @@ namespace PurchaseManager.UI
 
           _SelectedProposal = GALMELIN_Operations.GetProposalOptions( PDU.Instance.ProposalDataSource[ "Proposals" ][ "Options" ], _SelectedProposal );
           List<DesignTabData> PDTList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "Details" ], _SelectedProposal.ProposalNum );
-          while ( PDTList == null )
+          if ( PDTList == null )
           {
             Utilities.Utilities.ThreadDelay();
             PDTList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "Details" ], _SelectedProposal.ProposalNum );
@@ -314,7 +314,7 @@ namespace PurchaseManager.UI
             return;
 
           List<DesignTabData> KCDList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "KCD" ], _SelectedProposal.ProposalNum );
-          while ( KCDList == null )
+          if ( KCDList == null )
           {
             Utilities.Utilities.ThreadDelay();
             KCDList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "KCD" ], _SelectedProposal.ProposalNum );
@@ -474,13 +474,13 @@ namespace PurchaseManager.UI
           if ( LO[ 0 ] is string s ) startstop = s;
 
           DesignServicesData td = new DesignServicesData();
+          if ( LO[ 1 ] is DesignServicesData dsd ) td = dsd;
           td.TimeData = GALMELIN_Operations.GetTimeDataForProposal( _TimeTableName, td.ProposalNum );
-          while ( td.TimeData == null )
+          if ( td.TimeData == null )
           {
             Utilities.Utilities.ThreadDelay();
             td.TimeData = GALMELIN_Operations.GetTimeDataForProposal( _TimeTableName, td.ProposalNum );
           }
-          if ( LO[ 1 ] is DesignServicesData dsd ) td = dsd;
 
           switch ( startstop.ToUpper() )
           {
@@ -532,7 +532,7 @@ namespace PurchaseManager.UI
           var proposalNum = lineitem.ProposalNum;
           // The record is reloaded by ProposalNum so the conversion works from the stored data.
           lineitem = GALMELIN_Operations.GetProposalByProposalNum( ProposalDataSource[ _ProposalsTableName ][ "Proposals" ], proposalNum );
-          while ( lineitem == null )
+          if ( lineitem == null )
           {
             Utilities.Utilities.ThreadDelay();
             lineitem = GALMELIN_Operations.GetProposalByProposalNum( ProposalDataSource[ _ProposalsTableName ][ "Proposals" ], proposalNum );
@@ -542,7 +542,7 @@ namespace PurchaseManager.UI
             bool OK = true;
 
             List<DesignTabData> PDTList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "Details" ], lineitem.ProposalNum );
-            while ( PDTList == null )
+            if ( PDTList == null )
             {
               Utilities.Utilities.ThreadDelay();
               PDTList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "Details" ], lineitem.ProposalNum );
@@ -555,7 +555,7 @@ namespace PurchaseManager.UI
             }
 
             List<DesignTabData> KCDList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "KCD" ], lineitem.ProposalNum );
-            while ( KCDList == null )
+            if ( KCDList == null )
             {
               Utilities.Utilities.ThreadDelay();
               KCDList = GALMELIN_Operations.GetProposalDetails( ProposalDataSource[ _ProposalsTableName ][ "KCD" ], lineitem.ProposalNum );
