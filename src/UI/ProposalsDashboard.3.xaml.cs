@@ -69,6 +69,8 @@ namespace PurchaseManager.UI
 
                         UpdateTableField(ProposalDataSource[_ProposalsTableName]["Proposals"], "ModifiedDate", modifiedDate, "ProposalNum", proposal.ProposalNum);
                         UpdateTableField(ProposalDataSource[_ProposalsTableName]["Proposals"], "ModifiedTime", modifiedTime, "ProposalNum", proposal.ProposalNum);
+                        proposal.ModifiedDate = modifiedDate;
+                        proposal.ModifiedTime = modifiedTime;
                     }
                     if(status == "In Progress" || status == "Completed")
                     {
@@ -203,6 +205,8 @@ namespace PurchaseManager.UI
 
                         UpdateTableField(ProposalDataSource[_ProposalsTableName]["Proposals"], "PosterModDate", modifiedDate, "ProposalNum", proposal.ProposalNum);
                         UpdateTableField(ProposalDataSource[_ProposalsTableName]["Proposals"], "PosterModTime", modifiedTime, "ProposalNum", proposal.ProposalNum);
+                        proposal.PosterModDate = modifiedDate;
+                        proposal.PosterModTime = modifiedTime;
                     }
                     if(status == "In Progress" || status == "Completed")
                     {
