@@ -347,9 +347,9 @@ namespace PurchaseManager.UI
                                             MessageBox.Show(string.Format("Cannot overwrite the file:\n {0}\n\nTry Deleting the existing file and download the file again.", saveDestination), "Download Cancelled", MessageBoxButton.OK, MessageBoxImage.Hand);
                                         }
                                     }
-                                    catch
+                                    catch (Exception ex)
                                     {
-
+                                        MessageBox.Show(string.Format("Unable to save the file:\n {0}\n\n{1}", saveDestination, ex.Message), "Download Failed", MessageBoxButton.OK, MessageBoxImage.Hand);
                                     }
                                 }
                                 else
@@ -397,9 +397,9 @@ namespace PurchaseManager.UI
                 DesignServicesData proposal = targetRow.Tag as DesignServicesData;
                 string proposalNum = proposal.ProposalNum;
                 proposal = GALMELIN_Operations.GetProposalByProposalNum(ProposalDataSource[_ProposalsTableName]["Proposals"], proposalNum);
-                // Each lookup retries until it returns non-null. The null checks that follow the
-                // loops can only be reached once a value exists.
-                while (proposal == null)
+                // Each lookup is retried once if it returns null. If it is still null, the check
+                // that follows records the error and the method returns.
+                if (proposal == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     proposal = GALMELIN_Operations.GetProposalByProposalNum(ProposalDataSource[_ProposalsTableName]["Proposals"], proposalNum);
@@ -410,7 +410,7 @@ namespace PurchaseManager.UI
                     return;
                 }
                 List<DesignTabData> data = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["Details"], proposal.ProposalNum);
-                while (data == null)
+                if (data == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     data = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["Details"], proposal.ProposalNum);
@@ -421,7 +421,7 @@ namespace PurchaseManager.UI
                     return;
                 }
                 List<DesignTabData> dataKCD = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["KCD"], proposal.ProposalNum);
-                while (dataKCD == null)
+                if (dataKCD == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     dataKCD = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["KCD"], proposal.ProposalNum);
