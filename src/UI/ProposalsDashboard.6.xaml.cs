@@ -71,10 +71,9 @@ namespace PurchaseManager.UI
             {
                 DesignServicesData dsd = (sender as Button).Tag as DesignServicesData;
                 DesignServicesData proposal = GALMELIN_Operations.GetProposalByProposalNum("Proposals", dsd.ProposalNum);
-                // This loop retries until a non-null result comes back, with no limit. It blocks
-                // the UI thread while it waits, and it never ends if the proposal number cannot be
-                // found.
-                while (proposal == null)
+                // A failed lookup is retried once. It blocks the UI thread while it waits, and if
+                // the proposal still cannot be found the error branch below runs.
+                if (proposal == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     proposal = GALMELIN_Operations.GetProposalByProposalNum("Proposals", dsd.ProposalNum);
@@ -283,17 +282,18 @@ namespace PurchaseManager.UI
                                 // time. After that, later calls reuse the cached copy.
                                 if (_MainWindow.DistributorContacts.Count == 0)
                                 {
-                                    _MainWindow.DistributorContacts = GALMELIN_Quavivan.GetDistributorContactsDictionary(PDU.Instance.DistributorContactsTable, true, true);
-                                    while (_MainWindow.DistributorContacts == null)
+                                    var contactsDict = GALMELIN_Quavivan.GetDistributorContactsDictionary(PDU.Instance.DistributorContactsTable, true, true);
+                                    if (contactsDict == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
-                                        _MainWindow.DistributorContacts = GALMELIN_Quavivan.GetDistributorContactsDictionary(PDU.Instance.DistributorContactsTable, true, true);
+                                        contactsDict = GALMELIN_Quavivan.GetDistributorContactsDictionary(PDU.Instance.DistributorContactsTable, true, true);
                                     }
+                                    if (contactsDict != null) _MainWindow.DistributorContacts = contactsDict;
                                 }
 
-                                // This lookup assumes the user's company is already a key in the
-                                // cache. If it is missing, the dictionary indexer throws.
-                                List<DistributorContactExt> contacts = _MainWindow.DistributorContacts[_MainWindow.UserInformation.Company_Name];
+                                // When the cache is filled, this lookup assumes the user's company
+                                // is already a key in it. If it is missing, the dictionary indexer throws.
+                                List<DistributorContactExt> contacts = _MainWindow.DistributorContacts.Count > 0 ? _MainWindow.DistributorContacts[_MainWindow.UserInformation.Company_Name] : new List<DistributorContactExt>();
                                 foreach (DistributorContactExt r in contacts)
                                 {
                                     if (r.ID == _MainWindow.UserInformation.Contact_ID)
@@ -347,14 +347,14 @@ namespace PurchaseManager.UI
 
                                     // get the DistCo Name and ID from play des user table by User_Name
                                     DistributorContactExt con2 = GALMELIN_Quavivan.GetDistributorContactByID("DistributorContacts", pdu.Contact_ID);
-                                    // This retries without limit, the same as the other lookups,
-                                    // so an ID that has no contact would hang the UI thread.
-                                    while (con2 == null)
+                                    // A failed lookup is retried once. If there is still no
+                                    // contact, the contact details above are kept.
+                                    if (con2 == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
                                         con2 = GALMELIN_Quavivan.GetDistributorContactByID("DistributorContacts", pdu.Contact_ID);
                                     }
-                                    if (con2.Contact_First_Name != string.Empty)
+                                    if (con2 != null && con2.Contact_First_Name != string.Empty)
                                     {
                                         proposalExt.ContactName = string.Format("{0} {1}", con2.Contact_First_Name, con2.Contact_Last_Name);
                                         proposalExt.ContactPhone = con2.Contact_Phone;
