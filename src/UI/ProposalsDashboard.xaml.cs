@@ -171,10 +171,10 @@ namespace PurchaseManager.UI
                 else
                 {
                     // The date test here only chooses a branch of the conditional and does not
-                    // filter on its own. The loop below does the real date-range filtering. Each
-                    // DateTime.Parse throws if a line's Date is empty or can't be parsed.
+                    // filter on its own. The loop below does the real date-range filtering. Lines
+                    // with an empty Date are left out, and each DateTime.Parse throws if a Date can't be parsed.
                     var linq = from line in _ReportLineitems.Values
-                               where (DateTime.Parse(line.Date) >= FromDate && DateTime.Parse(line.Date) <= ToDate && propnum != string.Empty) ? line.ProposalNum.ToUpper().Contains(propnum.ToUpper()) :
+                               where (line.Date != string.Empty && DateTime.Parse(line.Date) >= FromDate && DateTime.Parse(line.Date) <= ToDate && propnum != string.Empty) ? line.ProposalNum.ToUpper().Contains(propnum.ToUpper()) :
                                      (line.ProposalNum != string.Empty && propname != string.Empty) ? line.ProjectName.ToUpper().Contains(propname.ToUpper()) :
                                      (line.ProjectName != string.Empty && companyname != string.Empty && companyname.ToUpper() != "ALL") ? line.CompanyName.ToUpper().Contains(companyname.ToUpper()) :
                                      (line.ProjectName != string.Empty && dsText != "All") ? line.DesignService.ToUpper() == dsText.ToUpper() : line.ProjectName != string.Empty
@@ -185,7 +185,7 @@ namespace PurchaseManager.UI
                     {
                         // Both ends of the range are inclusive. Date is parsed with the current
                         // culture.
-                        if (DateTime.Parse(data.Date) >= FromDate && DateTime.Parse(data.Date) <= ToDate)
+                        if (data.Date != string.Empty && DateTime.Parse(data.Date) >= FromDate && DateTime.Parse(data.Date) <= ToDate)
                             datelist.Add(data);
                     }
                     list = datelist;
@@ -375,17 +375,17 @@ namespace PurchaseManager.UI
                             // The culture name is compared without regard to case. en-US uses the
                             // default Parse overload, and other cultures parse with the culture
                             // looked up by that name. Time is the second sort key after Date.
-                            // Either parse throws on a line whose Date or Time is empty.
+                            // An empty Date or Time sorts as the earliest value.
                             if (ci.ToString().ToUpper() == "EN-US")
                             {
                                 var linq = (from line in list
                                             where !line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                            orderby DateTime.Parse(line.Date) descending,
-                                                    DateTime.Parse(line.Time) descending
+                                            orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date)) descending,
+                                                    (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time)) descending
                                             select line).Union(from line in list
                                                                where line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                                               orderby DateTime.Parse(line.Date) descending,
-                                                                       DateTime.Parse(line.Time) descending
+                                                               orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date)) descending,
+                                                                       (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time)) descending
                                                                select line);
                                 list = linq.ToList();
                             }
@@ -393,12 +393,12 @@ namespace PurchaseManager.UI
                             {
                                 var linq = (from line in list
                                             where !line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                            orderby DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString())) descending,
-                                                    DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString())) descending
+                                            orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString()))) descending,
+                                                    (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString()))) descending
                                             select line).Union(from line in list
                                                                where line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                                               orderby DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString())) descending,
-                                                                       DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString())) descending
+                                                               orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString()))) descending,
+                                                                       (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString()))) descending
                                                                select line);
                                 list = linq.ToList();
                             }
@@ -409,12 +409,12 @@ namespace PurchaseManager.UI
                             {
                                 var linq = (from line in list
                                             where !line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                            orderby DateTime.Parse(line.Date) ascending,
-                                                    DateTime.Parse(line.Time) ascending
+                                            orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date)) ascending,
+                                                    (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time)) ascending
                                             select line).Union(from line in list
                                                                where line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                                               orderby DateTime.Parse(line.Date) ascending,
-                                                                       DateTime.Parse(line.Time) ascending
+                                                               orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date)) ascending,
+                                                                       (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time)) ascending
                                                                select line);
                                 list = linq.ToList();
                             }
@@ -422,12 +422,12 @@ namespace PurchaseManager.UI
                             {
                                 var linq = (from line in list
                                             where !line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                            orderby DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString())) ascending,
-                                                    DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString())) ascending
+                                            orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString()))) ascending,
+                                                    (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString()))) ascending
                                             select line).Union(from line in list
                                                                where line.ProjectName.ToUpper().Contains("DO NOT PROCESS")
-                                                               orderby DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString())) ascending,
-                                                                       DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString())) ascending
+                                                               orderby (line.Date == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Date, CultureInfo.GetCultureInfo(ci.ToString()))) ascending,
+                                                                       (line.Time == string.Empty ? DateTime.MinValue : DateTime.Parse(line.Time, CultureInfo.GetCultureInfo(ci.ToString()))) ascending
                                                                select line);
                                 list = linq.ToList();
                             }
