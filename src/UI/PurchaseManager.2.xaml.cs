@@ -143,10 +143,10 @@ namespace PurchaseManager.UI
                                             // The prompt appears only when points exist but none
                                             // have been spent. Answering Yes cancels the whole
                                             // submit before any upload or database write.
-                                            if (TotalPoints > 0 && SpentPoints == 0)
+                                            if (TotalPoints > 0)
                                             {
                                                 string message = $"You have not applied any points yet, would you like\nto cancel the Submit to apply points?";
-                                                MessageBoxResult confirmAutoApply = System.Windows.MessageBox.Show(message, "Auto-Apply Points", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                                                MessageBoxResult confirmAutoApply = SpentPoints == 0 ? System.Windows.MessageBox.Show(message, "Auto-Apply Points", MessageBoxButton.YesNo, MessageBoxImage.Question) : MessageBoxResult.No;
                                                 if (confirmAutoApply == MessageBoxResult.Yes)
                                                 {
                                                     System.Windows.MessageBox.Show("Submit Cancelled. Please make any adjustments needed and click\nthe Submit button again to submit your purchase.", "Submit Cancelled");
@@ -348,10 +348,10 @@ namespace PurchaseManager.UI
                                         {
                                             string tablename = "PromoCodes";
                                             PromoCodeDataExt pcode = GALMELIN_Operations.GetPromoCodeByPromoCode(tablename, promocode);
-                                            // The lookup is repeated with a delay between attempts
-                                            // until the promo code row is returned. The code marks
+                                            // The lookup is repeated once after a delay when the
+                                            // promo code row is not returned. The code marks
                                             // the comment as "needed for timing issues".
-                                            while (pcode == null)
+                                            if (pcode == null)
                                             {
                                                 // needed for timing issues
                                                 Utilities.Utilities.ThreadDelay();
@@ -545,9 +545,10 @@ namespace PurchaseManager.UI
                                 }
                                 catch (Exception ex)
                                 {
-                                    // Errors outside a single upload are only logged, so the
-                                    // submit carries on to the output step.
+                                    // Errors outside a single upload are logged and flagged as
+                                    // attachment errors, and the submit carries on to the output step.
                                     System.Console.WriteLine(ex.Message);
+                                    fileattachmentsError = true;
                                 }
 
                                 // Cleared before the output step, whichever branch follows.
