@@ -173,10 +173,10 @@ namespace PurchaseManager.UI
                 {
                     Component2D c2d = co2d;
                     // GetComponent3DFromID returns a fresh empty Component3D rather than null when
-                    // the ID is unknown, so the null check never skips it. That empty component
-                    // has no geometry, so only its overrides are counted.
+                    // the ID is unknown, so the component is only counted when the returned ID
+                    // also has an entry in the BOM.
                     Component3D c3d = GetComponent3DFromID(dt, c2d.ID);
-                    if (c3d != null)
+                    if (c3d != null && GetComponent2DFromID(dt, c3d.ID) != null)
                         UpdateColorCountsByComponent(dt, c3d);
                 }
             }
