@@ -36,12 +36,14 @@ namespace PurchaseManager.UI
                 QuavivanLeadtime = _Distributor.QuavivanLeadtime;
             Dictionary<string, List<PlayDesignerData.SpecLookupData>> SpecificationLinksDictionary = new Dictionary<string, List<PlayDesignerData.SpecLookupData>>();
             SpecificationLinksDictionary = GALMELIN_Quavivan.GetSpecLinksDictionaryByPartNumber("PlayDesigner.SpecLinks", false, "PartNumber");
-            // This loop retries with no delay or limit until the spec link lookup returns
-            // non-null.
-            while (SpecificationLinksDictionary == null)
+            // The spec link lookup is retried once. If it still returns null, the bill is built
+            // without spec links.
+            if (SpecificationLinksDictionary == null)
             {
                 SpecificationLinksDictionary = GALMELIN_Quavivan.GetSpecLinksDictionaryByPartNumber("PlayDesigner.SpecLinks", false, "PartNumber");
             }
+            if (SpecificationLinksDictionary == null)
+                SpecificationLinksDictionary = new Dictionary<string, List<PlayDesignerData.SpecLookupData>>();
             List<BOMData> BillOfMaterialsList = new List<BOMData>();
             #region Build Bill of Materials Report
             bool _ObsoleteComponentFound = false;
