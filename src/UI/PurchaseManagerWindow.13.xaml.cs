@@ -434,9 +434,9 @@ public partial class PurchaseManagerWindow : Window
                 // upcharge. It is saved only the first time, so repeated edits keep measuring
                 // tiers against the same pre-upcharge price.
                 double oldBasePrice = Numbers.GetDoubleFromCurrency(sellingBox.Text);
-                oldBasePrice -= TabInfo.DT_Counts.PowdercoatFinishUpcharge;
-                oldBasePrice -= TabInfo.DT_Counts.PowdercoatSurcharge;
-                oldBasePrice -= TabInfo.DT_Counts.PlayTuffSurcharge;
+                oldBasePrice -= finishCharge;
+                oldBasePrice -= fabCharge;
+                oldBasePrice -= playtuffCharge;
                 if (TabInfo.SavedCurrentPriceValue == 0)
                     TabInfo.SavedCurrentPriceValue = oldBasePrice;
                 // Charges are zeroed so they can be recomputed from the new colors; any that no
