@@ -21,8 +21,8 @@ namespace PurchaseManager.UI
         /// <summary>
         /// Builds a project file from the purchase form and hands it to SaveKCDFile. Returns the
         /// file name it settled on, which may be a full path chosen in the dialog, or an empty
-        /// string when there are no design tabs. Exceptions inside the build are swallowed, so a
-        /// non-empty return does not prove the file was saved.
+        /// string when there are no design tabs. Exceptions inside the build are swallowed, and an
+        /// empty string is returned then as well.
         /// </summary>
         private string SaveKCD(bool manualSave, string UniquePurchaseID)
         {
@@ -102,14 +102,13 @@ namespace PurchaseManager.UI
                 try
                 {
                     // If the dialog throws on the suggested FileName, it is shown again with an
-                    // empty name. The result of that second showing is not captured, so
-                    // dialogResult stays false and the save is treated as cancelled.
+                    // empty name. The result of that second showing is used in its place.
                     dialogResult = savefiledialog.ShowDialog();
                 }
                 catch
                 {
                     savefiledialog.FileName = string.Empty;
-                    savefiledialog.ShowDialog();
+                    dialogResult = savefiledialog.ShowDialog();
                 }
 
                 if (dialogResult == true)
@@ -510,7 +509,7 @@ namespace PurchaseManager.UI
             }
             catch
             {
-
+                kcd_filename = string.Empty;
             }
 
             Cursor = Cursors.Arrow;
