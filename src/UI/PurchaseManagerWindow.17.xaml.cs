@@ -430,8 +430,10 @@ namespace PurchaseManager.UI
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    System.Windows.MessageBox.Show(string.Format("Cannot produce the AX output file:\n{0}", ex.Message),
+                    "Cannot Produce AX Output File", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }
