@@ -39,8 +39,10 @@ namespace PurchaseManager.UI.AppControl
          {
             ButtonStack.Opacity = 0.2;
             ButtonStack.IsHitTestVisible = false;
+            ButtonStack.IsEnabled = false;
 
             MainStack.IsHitTestVisible = false;
+            MainStack.IsEnabled = false;
             MainStack.Opacity = 0.5;
          }
 
@@ -1140,6 +1142,8 @@ namespace PurchaseManager.UI.AppControl
       /// </summary>
       private void Apply()
       {
+         if (_MainWindow.UserInformation.User_Name != PDU.Instance.DevUser)
+            return;
          // Both the distributor date and the updated timestamp come from the one timestamp box.
          VersionType PLApp = new VersionType()
          {
