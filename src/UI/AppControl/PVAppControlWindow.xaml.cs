@@ -29,13 +29,15 @@ namespace PurchaseManager.UI.AppControl
       InitializeComponent();
       _MainWindow = mw;
       // Anyone but the developer account gets a read-only view: the inputs and buttons are dimmed
-      // and ignore the mouse, but the values are still loaded and shown.
+      // and ignore the mouse and keyboard, but the values are still loaded and shown.
       if (_MainWindow.UserInformation.User_Name != PDU.Instance.DevUser)
       {
         ButtonStack.Opacity = 0.2;
         ButtonStack.IsHitTestVisible = false;
+        ButtonStack.IsEnabled = false;
 
         MainStack.IsHitTestVisible = false;
+        MainStack.IsEnabled = false;
         MainStack.Opacity = 0.5;
       }
       PopulateFields();
@@ -67,6 +69,8 @@ namespace PurchaseManager.UI.AppControl
 
     private void Apply()
     {
+      if (_MainWindow.UserInformation.User_Name != PDU.Instance.DevUser)
+        return;
       ApplicationDBVersion NewApplicationData = new ApplicationDBVersion()
       {
         Description = DescriptionTb.Text.Trim(),
