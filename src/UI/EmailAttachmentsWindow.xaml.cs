@@ -80,7 +80,7 @@ namespace PurchaseManager.UI
             {
                 AttachmentData att = ((sender as Button).Parent as StackPanel).Tag as AttachmentData;
 
-                string msg = string.Format($"Are you sure you want to remove the attachment: {att.Filename}?");
+                string msg = $"Are you sure you want to remove the attachment: {att.Filename}?";
                 MessageBoxResult result = MessageBox.Show(msg, "Remove Attachment", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
                 if (result == MessageBoxResult.Yes)
