@@ -169,11 +169,12 @@ namespace PurchaseManager.UI.Forms
             if (CustomerCompanyNameTb.Text != string.Empty)
             {
                 var dictCustomers = GALMELIN_Quavivan.GetDistributorCustomers("Distributor.Customers", _Distributor);
-                while (dictCustomers == null)
+                if (dictCustomers == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     dictCustomers = GALMELIN_Quavivan.GetDistributorCustomers("Distributor.Customers", _Distributor);
                 }
+                if (dictCustomers == null) return;
                 // The trimmed company name is the key that decides between insert and update, so
                 // changing the name of an existing customer creates a new row instead of renaming
                 // the old one.
