@@ -174,11 +174,14 @@ namespace PurchaseManager.UI.Forms
                 // so a location added elsewhere since the last refresh is treated as an update.
                 Dictionary<string, PurchasesDeliveryExt> LocationsDict = GALMELIN_Quavivan.GetDistributorDeliveryLocations("Distributor.DeliveryLocations", _Distributor);
 
-                while (LocationsDict == null)
+                if (LocationsDict == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     LocationsDict = GALMELIN_Quavivan.GetDistributorDeliveryLocations("Distributor.DeliveryLocations", _Distributor);
                 }
+
+                if (LocationsDict == null)
+                    return;
 
                 // The trimmed name is the key. If no saved location has that name a new one is
                 // created, otherwise the existing one is updated.
