@@ -541,14 +541,14 @@ namespace PurchaseManager.UI.Forms
                 if (result == MessageBoxResult.Yes)
                 {
                     // The contact list is reloaded fresh before deleting. A null result is retried
-                    // after a delay until data arrives, which blocks the UI thread in the
-                    // meantime.
+                    // once after a delay; if it is still null, nothing is deleted.
                     _DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts(PDU.Instance.DistributorContactsTable, true);
-                    while (_DistributorContacts == null)
+                    if (_DistributorContacts == null)
                     {
                         Utilities.Utilities.ThreadDelay();
                         _DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts(PDU.Instance.DistributorContactsTable, true);
                     }
+                    if (_DistributorContacts == null) return;
                     // Contacts are grouped by company name and looked up by the current text in
                     // the name box. If the name was edited or no contacts exist, nothing is
                     // deleted, including the company itself.
