@@ -1592,9 +1592,9 @@ namespace PurchaseManager.UI.Forms
 
                     #region Proposals Database Table
                     databaseError = PurchaseManager.Utilities.GALMELIN_Operations.CreateProposal(_Proposal, _MainWindow.UserInformation.User_Name, "Proposals");
-                    // The second call overwrites the first result, so an error from CreateProposal
-                    // alone is not seen.
-                    databaseError = PurchaseManager.Utilities.GALMELIN_Operations.CreateProposalExt(_Proposal, "ProposalsExt");
+                    // The second call's result is appended to the first, so an error from either
+                    // call is seen.
+                    databaseError += PurchaseManager.Utilities.GALMELIN_Operations.CreateProposalExt(_Proposal, "ProposalsExt");
                     #endregion
 
                     #region Proposal Details Database Table
