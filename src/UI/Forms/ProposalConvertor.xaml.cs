@@ -1864,6 +1864,7 @@ namespace PurchaseManager.UI.Forms
                                             SubmitLog += Message + string.Format("\n\n");
                                             if (debug) Console.WriteLine(Message);
 
+                                            Directory.CreateDirectory(proposalsPath);
                                             File.Copy(attachmentFullPath, copylocation);
 
                                             string MessageB = string.Format("Adding file:\n{0}\nto TempFilesToDelete List", copylocation);
