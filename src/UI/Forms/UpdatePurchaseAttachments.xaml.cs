@@ -242,12 +242,12 @@ namespace PurchaseManager.UI.Forms
                                 }
                                 try
                                 {
-                                    // An existing file at the target path is never overwritten,
-                                    // and a failed copy is ignored.
-                                    if (filename != string.Empty && !File.Exists(filename))
+                                    // An existing file at the target path is overwritten only
+                                    // when the dialog confirmed it, and a failed copy is ignored.
+                                    if (filename != string.Empty && (result == true || !File.Exists(filename)))
                                     {
                                         string fileToSave = PDU.Instance.KCD_WORK_Path + attachment.Filename;
-                                        File.Copy(fileToSave, filename);
+                                        File.Copy(fileToSave, filename, true);
                                     }
                                 }
                                 catch { }
