@@ -100,10 +100,11 @@ namespace PurchaseManager.UI.Forms
                             {
                                 // With a single KCD the in-memory stream is written as it is, not
                                 // rebuilt from the form. The write happens only when no file
-                                // exists at KCD_Filename. A full path is written as it is; for a
+                                // exists at KCD_Filename or the dialog confirmed overwriting it.
+                                // A full path is written as it is; for a
                                 // bare name the existence check uses the bare name, while the
                                 // write goes to PROPOSALS with ".kcd" appended.
-                                if (!File.Exists(KCD_Filename))
+                                if (!File.Exists(KCD_Filename) || Okay == true)
                                 {
                                     string targetfilename = KCD_Filename + ".kcd";
                                     string targetfile = IOPath.IsPathRooted(KCD_Filename) ? KCD_Filename : DataStructures.PDU.Instance.KCD_WORK_Path + "\\PROPOSALS\\" + targetfilename;
@@ -566,9 +567,10 @@ namespace PurchaseManager.UI.Forms
                                 String proposalsPath = DataStructures.PDU.Instance.KCD_WORK_Path + @"PROPOSALS\";
                                 if (!Directory.Exists(proposalsPath)) Directory.CreateDirectory(proposalsPath);
 
-                                // An existing file is never overwritten. In that case the document
-                                // is still built and returned, but nothing is written.
-                                if (!File.Exists(KCD_Filename))
+                                // An existing file is overwritten only when the dialog confirmed
+                                // it. Otherwise the document is still built and returned, but
+                                // nothing is written.
+                                if (!File.Exists(KCD_Filename) || Okay == true)
                                 {
                                     doc.Save(KCD_Filename);
                                     this.UpdateLayout();
