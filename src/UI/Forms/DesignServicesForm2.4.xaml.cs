@@ -434,9 +434,8 @@ namespace PurchaseManager.UI.Forms
                 compressedBytes = compressedStream.ToArray();
             }
 
-            // Bytes become text through the system default code page; DecompressString must use
-            // the same encoding to get the bytes back.
-            return System.Text.Encoding.Default.GetString(compressedBytes);
+            // Bytes become Base64 text, so DecompressString gets the same bytes back.
+            return Convert.ToBase64String(compressedBytes);
         }
 
         // decompress string
@@ -444,9 +443,9 @@ namespace PurchaseManager.UI.Forms
         private string DecompressString(string inputString)
         {
             byte[] output;
-            // Reverses CompressXElement's default-encoding conversion to recover the gzip bytes
-            // before decompressing.
-            byte[] input = System.Text.Encoding.Default.GetBytes(inputString.ToCharArray(), 0, inputString.Length);
+            // Reverses CompressXElement's Base64 conversion to recover the gzip bytes before
+            // decompressing.
+            byte[] input = Convert.FromBase64String(inputString);
 
             Stream inputStream = new MemoryStream(input);
             GZipStream decompressionStream = new GZipStream(inputStream, CompressionMode.Decompress);
