@@ -238,9 +238,9 @@ namespace PurchaseManager.UI.Forms
                 if (dsd.DesignTabDataList.Count > 0)
                 {
                     // The illustration data is loaded only when the request has design tabs. If it
-                    // fails to load, the company name is reset to the signed-in user's company and
-                    // the method returns at once. Attachments, file lists and preview setup are
-                    // all skipped in that case.
+                    // fails to load, the company name is reset to the signed-in user's company.
+                    // Outside preview the method then returns, so attachments and file lists are
+                    // skipped; a preview goes on so that it is still locked.
                     bool loaded = LoadProposalData(dsd);
                     if (loaded)
                     {
@@ -249,8 +249,11 @@ namespace PurchaseManager.UI.Forms
                     else
                     {
                         CompanyNameTb.Text = _MainWindow.UserInformation.Company_Name;
-                        StructureNumCb.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(StructureNumCb_SelectionChanged);
-                        return;
+                        if (!preview)
+                        {
+                            StructureNumCb.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(StructureNumCb_SelectionChanged);
+                            return;
+                        }
                     }
                 }
 
@@ -262,17 +265,16 @@ namespace PurchaseManager.UI.Forms
                     if (dsd.AttachedFiles.Count == 0)
                     {
                         dsd.AttachedFiles = Utilities.GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.AttachedFiles", dsd.ProposalNum);
-                        // A null result is treated as "not ready yet". The call is repeated after
-                        // a delay and keeps going until a non-null list comes back, so the UI
-                        // thread waits here.
-                        while (dsd.AttachedFiles == null)
+                        // A null result is retried once after a delay; if it is still null no
+                        // attachment lines are created.
+                        if (dsd.AttachedFiles == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             dsd.AttachedFiles = Utilities.GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.AttachedFiles", dsd.ProposalNum);
                         }
                     }
 
-                    if (dsd.AttachedFiles.Count > 0)
+                    if (dsd.AttachedFiles?.Count > 0)
                     {
                         foreach (KeyValuePair<string, DataStructures.FileAttachmentInfoExt> file in dsd.AttachedFiles) CreateAttachmentLineItem(file.Value);
                     }
@@ -285,7 +287,7 @@ namespace PurchaseManager.UI.Forms
                     if (dsd.KCDFiles.Count == 0)
                     {
                         dsd.KCDFiles = Utilities.GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.KCDFiles", dsd.ProposalNum);
-                        while (dsd.KCDFiles == null)
+                        if (dsd.KCDFiles == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             dsd.KCDFiles = Utilities.GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.KCDFiles", dsd.ProposalNum);
