@@ -115,25 +115,25 @@ namespace PurchaseManager.UI.Forms
                         if (sn == string.Empty)
                         {
                             // The user dictionary is loaded only once and kept for later saves.
-                            if (_PlayDesignerUsers.Count == 0)
+                            if (_PlayDesignerUsers == null || _PlayDesignerUsers.Count == 0)
                             {
                                 _PlayDesignerUsers = GALMELIN_Quavivan.GetPlayDesignerUserExtDictionary("PlayDesignerUsers", "User_Name");
-                                // A null result is retried after a delay with no limit. While the
-                                // service returns null, the save blocks on this thread.
-                                while (_PlayDesignerUsers == null)
+                                // A null result is retried once after a delay. If it is still
+                                // null, the fallback is skipped.
+                                if (_PlayDesignerUsers == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
                                     _PlayDesignerUsers = GALMELIN_Quavivan.GetPlayDesignerUserExtDictionary("PlayDesignerUsers", "User_Name");
                                 }
                             }
 
-                            if (_PlayDesignerUsers.ContainsKey(FormData.UserName))
+                            if (_PlayDesignerUsers != null && _PlayDesignerUsers.ContainsKey(FormData.UserName))
                             {
                                 PlayDesignerUserExt pdu = _PlayDesignerUsers[FormData.UserName];
                                 DistributorContactExt dc = GALMELIN_Quavivan.GetDistributorContactByID("DistributorContacts", pdu.Contact_ID);
-                                // The contact lookup uses the same unbounded retry as the user
+                                // The contact lookup uses the same single retry as the user
                                 // lookup.
-                                while (dc == null)
+                                if (dc == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
                                     dc = GALMELIN_Quavivan.GetDistributorContactByID("DistributorContacts", pdu.Contact_ID);
@@ -141,7 +141,7 @@ namespace PurchaseManager.UI.Forms
 
                                 // A contact with an empty first name leaves sn empty, even when a
                                 // last name exists.
-                                if (dc.Contact_First_Name != string.Empty)
+                                if (dc != null && dc.Contact_First_Name != string.Empty)
                                     sn = string.Format("{0} {1}", dc.Contact_First_Name, dc.Contact_Last_Name);
                             }
                         }
