@@ -647,12 +647,15 @@ namespace PurchaseManager.UI.Forms
 
                         // Refresh everything, repopulate the boxes, getting data and reset ui
                         this.PopulateComboBoxes();
-                        // After a delete, both selectors return to the first remaining group. This
-                        // assumes at least one group remains.
+                        // After a delete, both selectors return to the first remaining group, if
+                        // any remains; Items is empty after the last group is deleted.
                         this.FreightGroupCb.SelectedIndex = 0;
                         this.GroupCb.SelectedIndex = 0;
-                        name = (this.FreightGroupCb.Items[this.FreightGroupCb.SelectedIndex] as ComboBoxItem).Content.ToString();
-                        this.UpdateFreightGroupStack(this.FreightGroupCb, this.GroupCb.SelectedIndex);
+                        if (this.FreightGroupCb.Items.Count > 0)
+                        {
+                            name = (this.FreightGroupCb.Items[this.FreightGroupCb.SelectedIndex] as ComboBoxItem).Content.ToString();
+                            this.UpdateFreightGroupStack(this.FreightGroupCb, this.GroupCb.SelectedIndex);
+                        }
                     }
                 }
                 else MessageBox.Show(string.Format("Cannot delete {0} because this Freight Group is not user-deleteable", name));
