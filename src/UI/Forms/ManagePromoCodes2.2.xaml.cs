@@ -666,8 +666,9 @@ namespace PurchaseManager.UI
 
                                 int x = 0;
 
-                                // Each line item replaces the whole PricingOverrides list, so only
-                                // the last line item remains on the design.
+                                // Each line item is added to the PricingOverrides list, so every
+                                // line item remains on the design.
+                                List<PlayDesignerData.PricingOverride> usePricingOverides = new List<PlayDesignerData.PricingOverride>();
                                 foreach (var priceoverride in pricingoverrides.Elements("LineItem"))
                                 {
                                     PlayDesignerData.PricingOverride usePricingOveride = new PlayDesignerData.PricingOverride()
@@ -779,7 +780,8 @@ namespace PurchaseManager.UI
 
 
                                     //Set PricingOverride List in DesignTab
-                                    designTabInfoTemp.DT_Counts.PricingOverrides = new List<PlayDesignerData.PricingOverride> { usePricingOveride };
+                                    usePricingOverides.Add(usePricingOveride);
+                                    designTabInfoTemp.DT_Counts.PricingOverrides = usePricingOverides;
 
                                     x++;
                                 }
