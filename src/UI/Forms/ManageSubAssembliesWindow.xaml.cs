@@ -1613,6 +1613,7 @@ namespace PurchaseManager.UI.Forms
 
 		private void ApplyFilter(bool hidebutton)
 		{
+			if (FilterTb.Text != string.Empty) _PageNumber = 1;
 			PopulateComponentsListView(FilterTb.Text, _PageNumber);
 			if (hidebutton)
 			{
