@@ -980,7 +980,7 @@ namespace PurchaseManager.UI
                     bool zerolen = false;
                     // A zero-length file is treated as a failed earlier download and is fetched
                     // again.
-                    using (FileStream fs = File.Open(destinationPath, FileMode.Open))
+                    using (FileStream fs = File.Open(destinationPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         // The cast to int is only used for the zero-length test.
                         int fileLength = (int)fs.Length;
