@@ -1040,7 +1040,7 @@ namespace PurchaseManager.UI.Forms
 
                 var POSQuoteItems = GALMELIN_Quavivan.GetQuoteItemsFromDatabase(_MainWindow, PDU.Instance.QuoteItemsTableName, "All", false, getRetailPrices);
 
-                while (POSQuoteItems == null)
+                if (POSQuoteItems == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     POSQuoteItems = GALMELIN_Quavivan.GetQuoteItemsFromDatabase(_MainWindow, PDU.Instance.QuoteItemsTableName, "All", false, getRetailPrices);
@@ -1048,10 +1048,17 @@ namespace PurchaseManager.UI.Forms
 
                 _MainWindow.PartsDictionary = (Dictionary<string, PartsTableExt>)GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
 
-                while (_MainWindow.PartsDictionary == null)
+                if (_MainWindow.PartsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     _MainWindow.PartsDictionary = (Dictionary<string, PartsTableExt>)GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                }
+
+                // Each table is retried once; if either is still unavailable nothing is added.
+                if (POSQuoteItems == null || _MainWindow.PartsDictionary == null)
+                {
+                    MessageBox.Show("The parts table could not be loaded.", "Cannot Add Part");
+                    return;
                 }
 
                 AddPartWindow apw = new AddPartWindow(_MainWindow, POSQuoteItems, true);
