@@ -271,7 +271,7 @@ namespace PurchaseManager.UI
                                     // If the dialog throws, it is shown again with an empty file
                                     // name.
                                     dlg.FileName = string.Empty;
-                                    dlg.ShowDialog();
+                                    result = dlg.ShowDialog();
                                 }
                                 if (result == true)
                                 {
