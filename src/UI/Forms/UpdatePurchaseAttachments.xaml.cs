@@ -230,7 +230,7 @@ namespace PurchaseManager.UI.Forms
                                     catch
                                     {
                                         dialog.FileName = string.Empty;
-                                        dialog.ShowDialog();
+                                        result = dialog.ShowDialog();
                                     }
 
                                     // Only when the user confirms does filename become the full
