@@ -1030,13 +1030,13 @@ namespace PurchaseManager.UI.Forms
                         FileName = sKCDFilename
                     };
 
-                    // If the dialog throws, it is shown again with no file name. The result of
-                    // that second dialog is not captured, so result stays false.
+                    // If the dialog throws, it is shown again with no file name, and the result
+                    // of that second dialog is used.
                     try { result = sfd.ShowDialog(); }
                     catch
                     {
                         sfd.FileName = string.Empty;
-                        sfd.ShowDialog();
+                        result = sfd.ShowDialog();
                     }
 
                     if (result == true)
