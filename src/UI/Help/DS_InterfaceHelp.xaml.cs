@@ -61,7 +61,7 @@ namespace PurchaseManager.UI.Help
 						catch
 						{
 							SaveFile.FileName = String.Empty;
-							SaveFile.ShowDialog();
+							result = SaveFile.ShowDialog();
 						}
 
 						if (result == true)
