@@ -152,15 +152,14 @@ namespace PurchaseManager.UI
                                         int.TryParse(SpentPointsTb.Text.Trim(), out int SpentPoints);
                                         double discount = StringHelper.Numbers.GetDoubleFromCurrency(SavingsTb.Text.Trim());
 
-                                        // Points are copied onto the purchase only when none were
-                                        // spent and the user declines to cancel. When SpentPoints
-                                        // > 0 nothing is copied, so the SpentPoints > 0 check
-                                        // inside cannot be met from this branch.
-                                        if (TotalPoints > 0 && SpentPoints == 0)
+                                        // Points are copied onto the purchase unless the user
+                                        // cancels. The prompt to cancel appears only when no
+                                        // points were spent.
+                                        if (TotalPoints > 0)
                                         {
                                             // No spent points - offer to cancel
                                             string strPrompt = $"You have not applied any points yet, would you like\nto cancel the Submit to apply points?";
-                                            var result = MessageBox.Show(strPrompt, "Auto-Apply Points", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                                            var result = SpentPoints == 0 ? MessageBox.Show(strPrompt, "Auto-Apply Points", MessageBoxButton.YesNo, MessageBoxImage.Question) : MessageBoxResult.No;
                                             if (result == MessageBoxResult.Yes)
                                             {
                                                 MessageBox.Show($"Submit Cancelled. Please make any adjustments needed and click\nthe Submit button again to submit your purchase.", "Submit Cancelled");
@@ -379,17 +378,14 @@ namespace PurchaseManager.UI
                                         var pqdTable = "PromoCodes";
                                         var outPromoCode = Utilities.GALMELIN_Operations.GetPromoCodeByPromoCode(pqdTable, c);
 
-                                        // This loops until the lookup returns non-null, with no
-                                        // retry limit. A code that never resolves keeps the UI
-                                        // thread in this loop.
-                                        while (outPromoCode == null)
+                                        // A failed lookup is retried once. A code that still does
+                                        // not resolve is skipped.
+                                        if (outPromoCode == null)
                                         {
                                             Utilities.Utilities.ThreadDelay();
                                             outPromoCode = Utilities.GALMELIN_Operations.GetPromoCodeByPromoCode(pqdTable, c);
                                         }
 
-                                        // This is always true after the loop above; it is reached
-                                        // only with a non-null result.
                                         if (outPromoCode != null)
                                         {
                                             outPromoCode.UsedBy = _MainWindow.UserInformation.User_Name;
