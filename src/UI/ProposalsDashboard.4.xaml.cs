@@ -548,7 +548,7 @@ namespace PurchaseManager.UI
                             // The attachments are reloaded on every row iteration. The header
                             // label uses AttachedFilesCount after the loop.
                             proposal.AttachedFiles = GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.AttachedFiles", proposal.ProposalNum);
-                            while (proposal.AttachedFiles == null)
+                            if (proposal.AttachedFiles == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 proposal.AttachedFiles = GALMELIN_Operations.GetProposalFileAttachmentsExt("Proposals.AttachedFiles", proposal.ProposalNum);
