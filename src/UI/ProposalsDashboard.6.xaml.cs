@@ -91,7 +91,7 @@ namespace PurchaseManager.UI
                     // KCD structures and manual structures are read from separate tables and then
                     // merged into one detail list. KCD rows always come first.
                     List<DesignTabData> kcdStructs = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["KCD"], proposal.ProposalNum);
-                    while (kcdStructs == null)
+                    if (kcdStructs == null)
                     {
                         Utilities.Utilities.ThreadDelay();
                         kcdStructs = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["KCD"], proposal.ProposalNum);
@@ -103,7 +103,7 @@ namespace PurchaseManager.UI
                     else
                     {
                         List<DesignTabData> manStructs = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["Details"], proposal.ProposalNum);
-                        while (manStructs == null)
+                        if (manStructs == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             manStructs = GALMELIN_Operations.GetProposalDetails(ProposalDataSource[_ProposalsTableName]["Details"], proposal.ProposalNum);
