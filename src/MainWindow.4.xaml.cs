@@ -71,13 +71,14 @@ namespace PurchaseManager
                     PurchaseManagerOpen = true;
 
                     // Connectivity is checked again after the data load. If it dropped, the
-                    // overlay stays visible and no window opens.
+                    // overlay is hidden and no window opens.
                     if (Utilities.Utilities.IsInternetAvailable)
                     {
                         PurchaseManagerWindow PurchaseManagerWindow = new PurchaseManagerWindow(this, null, true, null);
                         WaitBorder.Visibility = Visibility.Collapsed;
                         PurchaseManagerWindow.ShowDialog();
                     }
+                    else WaitBorder.Visibility = Visibility.Collapsed;
                 }), DispatcherPriority.ContextIdle, null);
             }
         }
@@ -413,6 +414,7 @@ namespace PurchaseManager
                                     WaitBorder.Visibility = Visibility.Collapsed;
                                     PlayViewer.ShowDialog();
                                 }
+                                else WaitBorder.Visibility = Visibility.Collapsed;
                             }), DispatcherPriority.ContextIdle, null);
                         }
 
