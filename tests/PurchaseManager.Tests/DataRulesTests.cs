@@ -73,6 +73,16 @@ namespace PurchaseManager.Tests
             Assert.Equal(new[] { "H29328", "E34900", "A30641" }, tab.ComponentsDictionary.Keys);
             Assert.Equal((18.0, 396.0), (tab.ComponentsDictionary["E34900"].Qty, tab.ComponentsDictionary["E34900"].Retail));
         }
+
+        [Fact]
+        public void EmptyComponentListIsRead()
+        {
+            // ComponentsListString gives an empty string for a tab with no components.
+            var tab = Tab();
+            tab.ComponentsString = string.Empty;
+
+            Assert.Empty(tab.ComponentsDictionary);
+        }
     }
 
     // Line prices are shown as currency text and read back from it.
