@@ -56,6 +56,23 @@ namespace PurchaseManager.Tests
             return null;
         }
 
+        // The PM options lock window read on a day-first machine: 25 July is not read as month 25.
+        [Fact]
+        public void LockWindowIsReadOnADayFirstMachine()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                Assert.True((bool)WindowCode.Run("PurchaseManager.MainWindow", "IsWithinDateTimeRange",
+                    new DateTime(2024, 7, 26, 12, 0, 0), new DateTime(2024, 7, 25, 8, 0, 0), new DateTime(2024, 7, 27, 17, 0, 0)));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void SeveralArgumentsAreJoinedWithBarsAndOthersDropped()
         {
