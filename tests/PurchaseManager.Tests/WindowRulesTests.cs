@@ -74,6 +74,19 @@ namespace PurchaseManager.Tests
             Assert.Contains("Riverside Park - Page 1 of 2", text);
         }
 
+        // Files attached to one design-services request stay with that request.
+        [Fact]
+        public void AttachedFilesBelongToTheirOwnRequest()
+        {
+            var first = new DesignServicesData();
+            var second = new DesignServicesData();
+            first.AttachedFiles.Add("site.pdf", new FileAttachmentInfoExt());
+            first.KCDFiles.Add("play.kcd", new FileAttachmentInfoExt());
+
+            Assert.Empty(second.AttachedFiles);
+            Assert.Empty(second.KCDFiles);
+        }
+
         // Issue 12: the time total of a proposal in the timer window is the sum of its entries, written
         // out in hours, minutes and seconds.
         [Fact]
