@@ -62,14 +62,13 @@ namespace PurchaseManager.UI.Forms
                             try
                             {
                                 // If the dialog throws, the catch shows it again with a blank
-                                // name. That second result is discarded, so result stays false and
-                                // nothing is copied.
+                                // name, and that second result is used.
                                 result = dialog.ShowDialog();
                             }
                             catch
                             {
                                 dialog.FileName = string.Empty;
-                                dialog.ShowDialog();
+                                result = dialog.ShowDialog();
                             }
 
                             if (result == true)
@@ -120,7 +119,7 @@ namespace PurchaseManager.UI.Forms
                                     catch
                                     {
                                         dialog.FileName = string.Empty;
-                                        dialog.ShowDialog();
+                                        result = dialog.ShowDialog();
                                     }
 
                                     if (result == true)
