@@ -58,15 +58,14 @@ namespace PurchaseManager.UI.Forms
                     // Display the SaveFileDialog box and get the file name
                     try
                     {
-                        // If ShowDialog throws, it is shown once more with an empty file name. The
-                        // result of that second call is not read, so Okay stays false and the save
-                        // is treated as cancelled.
+                        // If ShowDialog throws, it is shown once more with an empty file name, and
+                        // the result of that second call is used.
                         Okay = dlg.ShowDialog();
                     }
                     catch
                     {
                         dlg.FileName = string.Empty;
-                        dlg.ShowDialog();
+                        Okay = dlg.ShowDialog();
                     }
 
                     if (Okay ?? false)
