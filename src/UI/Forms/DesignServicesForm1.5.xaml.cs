@@ -48,14 +48,13 @@ namespace PurchaseManager.UI.Forms
                     Dlg.Filter = "KCD Files |*.kcd";
                     Dlg.RestoreDirectory = true;
                     Dlg.FileName = f;
-                    // If ShowDialog throws, the dialog is opened again with an empty file name.
-                    // That second call's return value is not assigned, so result stays false and
-                    // the cancel branch below runs.
+                    // If ShowDialog throws, the dialog is opened again with an empty file name,
+                    // and that second call's return value is used.
                     try { result = Dlg.ShowDialog(); }
                     catch
                     {
                         Dlg.FileName = string.Empty;
-                        Dlg.ShowDialog();
+                        result = Dlg.ShowDialog();
                     }
 
                     // Only an explicit OK replaces f with the chosen path. On cancel the cursor is
