@@ -355,13 +355,13 @@ namespace PurchaseManager.UI
                                             {
                                                 // Prefixes are accumulated per stripped part number
                                                 // across all slides in the design. A part seen with
-                                                // prefix A and then B becomes "A, B". A later slide
-                                                // of the same file appends its prefixes again.
+                                                // prefix A and then B becomes "A, B". A prefix
+                                                // already recorded is not appended again.
                                                 if (!Twister_AXPN.ContainsKey(RotoData.TwisterPNFromName[kvp.Value.Name]))
                                                 {
                                                     Twister_AXPN.Add(RotoData.TwisterPNFromName[kvp.Value.Name], kvp.Value.Prefix);
                                                 }
-                                                else if (Twister_AXPN.ContainsKey(RotoData.TwisterPNFromName[kvp.Value.Name]))
+                                                else if (!Twister_AXPN[RotoData.TwisterPNFromName[kvp.Value.Name]].Split(',').Select(s => s.Trim()).Contains(kvp.Value.Prefix))
                                                 {
                                                     Twister_AXPN[RotoData.TwisterPNFromName[kvp.Value.Name]] += String.Format(", {0}", kvp.Value.Prefix);
                                                 }
@@ -794,6 +794,7 @@ namespace PurchaseManager.UI
                             List<String> pqwaholhe = oixpoix.Split(',').ToList<String>();
                             foreach (String hla in pqwaholhe)
                             {
+                                if (!dghret.Key.Contains(String.Format("Prefix: {0},", hla.Trim()))) continue;
                                 XElement ky6kr_ = new XElement("BOMComponents");
                                 if (comments)
                                 {
@@ -870,6 +871,7 @@ namespace PurchaseManager.UI
                             List<String> pqwaholhe = oixpoix.Split(',').ToList<String>();
                             foreach (String hla in pqwaholhe)
                             {
+                                if (!dghret.Key.Contains(String.Format("Prefix: {0},", hla.Trim()))) continue;
                                 XElement ky6kr_ = new XElement("BOMComponents");
                                 if (comments)
                                 {
