@@ -246,8 +246,7 @@ public partial class PurchaseManagerWindow : Window
                             // The server time is cut to its date so the day comparison below
                             // ignores the time of day.
                             var ServerDate =
-                                DateTime.Parse(ServerDateTime.ToShortDateString(),
-                                    CultureInfo.GetCultureInfo("en-us"));
+                                ServerDateTime.Date;
                             var IsExpired = false;
                             var FromDiff = (FromDate - ServerDate).TotalDays;
                             var ToDiff = (ToDate - ServerDate).TotalDays;
@@ -465,8 +464,8 @@ public partial class PurchaseManagerWindow : Window
                                         PriceCodeDescription, item.Value);
                             }
 
-                            // Errors collected here are not shown by this method; the caller only
-                            // sees false.
+                            // Errors collected here are shown once all checks are done; the
+                            // caller sees false.
                             Error += string.Format(
                                 "The PromoCode line items do not match the purchase line items!\n\n" +
                                 "{0}", strError);
@@ -483,6 +482,11 @@ public partial class PurchaseManagerWindow : Window
                                 "The Promo Code {0} has already been applied to a previous purchase on {1}.\n",
                                 PC.PromoCode, PC.DateUsed);
                     }
+
+                    if (Error != string.Empty)
+                        MessageBox.Show(
+                            string.Format("Cannot apply the Promo Code {0}.\n\n{1}", PC.PromoCode, Error),
+                            "Promo Code");
                 }
                 else
                 {
@@ -570,8 +574,7 @@ public partial class PurchaseManagerWindow : Window
                             CultureInfo.GetCultureInfo("en-us"));
                         var ServerDateTime = GALMELIN_Operations.GetSQLServerTime();
                         var ServerDate =
-                            DateTime.Parse(ServerDateTime.ToShortDateString(),
-                                CultureInfo.GetCultureInfo("en-us"));
+                            ServerDateTime.Date;
                         var diffFromDate = (FromDate - ServerDate).TotalDays;
                         var diffToDate = (ToDate - ServerDate).TotalDays;
                         // Same window as in ApplyPromoCode: FromDate must not be after today and
