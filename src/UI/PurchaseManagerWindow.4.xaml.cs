@@ -308,6 +308,7 @@ namespace PurchaseManager.UI
                 SubTotal += SurfaceMountPartsPrice;
 
                 FS_SubTotal += SurfaceMountPartsPrice;
+                SurfaceMountPartsPrice = 0;
                 DesignTabRowIndex++;
             }
 
@@ -661,9 +662,11 @@ namespace PurchaseManager.UI
             foreach (DataStructures.Component2D c2d in BOM)
             {
                 StackPanel stack = new StackPanel() { Orientation = Orientation.Horizontal };
-                // The component dictionary is indexed without a ContainsKey check, so every BOM
-                // file name must be present there.
-                string ComponentName = DataStructures.ComponentDataDictionary.Instance[c2d.FileName].Name;
+                // If the file is not in the component dictionary, the name falls back to the
+                // component's own name.
+                string ComponentName = c2d.ComponentName;
+                if (DataStructures.ComponentDataDictionary.Instance.ContainsKey(c2d.FileName))
+                    ComponentName = DataStructures.ComponentDataDictionary.Instance[c2d.FileName].Name;
                 string FileName = c2d.FileName;
                 string Height = c2d.DesignHeight.ToString();
                 string Rev = c2d.Revision;
