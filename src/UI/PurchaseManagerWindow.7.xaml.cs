@@ -213,9 +213,8 @@ namespace PurchaseManager.UI
                 }
                 else
                 {
-                    var curCost = StringUtilities.GetDoubleFromCurrency(cost);
-                    // Without discounts the total is based on the unadjusted item price parsed
-                    // back from its currency text, not on the adjusted list price.
+                    var curCost = origPrice;
+                    // Without discounts the total is based on the adjusted list price.
                     POParts_TotalLblTb = new TextBox() { Text = _BackorderPurchase != null ? "---" : curCost != 0 ? StringUtilities.ConvertToCurrencyText(curCost * Convert.ToDouble(qty)) : "---", BorderThickness = Parts_TotalLblTb1.BorderThickness, FontWeight = Parts_TotalLblTb1.FontWeight, Width = POS_TotalTb.Width, Height = Parts_TotalLblTb1.Height, Margin = Parts_TotalLblTb1.Margin, Background = Parts_TotalLblTb1.Background, VerticalContentAlignment = Parts_TotalLblTb1.VerticalContentAlignment, HorizontalContentAlignment = Parts_TotalLblTb1.HorizontalContentAlignment, IsHitTestVisible = Parts_TotalLblTb1.IsHitTestVisible, IsReadOnly = true, IsTabStop = false };
                 }
 
