@@ -101,8 +101,9 @@ namespace PurchaseManager.UI
             // for the initial description. At that point the item is not yet in
             // PurchasesPartsDictionary.
             PartsDescription.TextChanged += DescriptionTb_TextChanged;
-            // The box shows the incoming description, while item.Description is reset further
-            // down, so the box and the stored item can differ until the user edits the text.
+            // The box shows the incoming description, while a "HEADER" item.Description is replaced
+            // further down, so for that marker the box and the stored item can differ until the
+            // user edits the text.
             PartsDescription.Text = item.Description;
 
             var PartsColor = new TextBox
@@ -170,8 +171,8 @@ namespace PurchaseManager.UI
             item.Category = "---";
             item.PartNumber = "---";
             // "HEADER" is a marker value. It is stored as "Part Request", and any other
-            // description is cleared.
-            item.Description = item.Description == "HEADER" ? "Part Request" : String.Empty;
+            // description is kept.
+            item.Description = item.Description == "HEADER" ? "Part Request" : item.Description;
             item.Price = 0;
             item.Discount = 0;
             item.Manufacturer = "Contoso";
@@ -413,7 +414,7 @@ namespace PurchaseManager.UI
             PartsOrderStack.Children.Add(itemStack);
             item.Category = "---";
             item.PartNumber = "---";
-            // As in CreateEditablePartsLineItem, a "HEADER" item is stored as "Part Request" and
+            // Here a "HEADER" item is stored as "Part Request" and
             // any other description is cleared.
             item.Description = item.Description == "HEADER" ? "Part Request" : String.Empty;
             item.Price = 0;
