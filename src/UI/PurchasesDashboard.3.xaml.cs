@@ -47,6 +47,11 @@ namespace PurchaseManager.UI
                 // down. _RecordCount therefore holds the total across all pages, not the size of
                 // the page being shown.
                 List<PurchasesExt> purchases = GetPurchasesByCompanyFromReportLines(false, ProjectNameTb.Text, PurchaseIDSearchTb.Text, RepNameSearchTb.Text, PONumSearchTb.Text, string.Empty, desired_status, _PageNumber);
+                if (purchases == null)
+                {
+                    loadcomplete = true;
+                    return;
+                }
                 double purchasesCount = 0;
 
                 _RecordCount = purchases.Count();
