@@ -324,7 +324,7 @@ namespace PurchaseManager.UI
                                 CompanyAbbrev = Purchase.CompanyAbbrev,
                                 Description = pe.Description,
                                 Manufacturer = pp.Manufacturer,
-                                Qty = pe.Qty.ToString(),
+                                Qty = pp.Qty.ToString(),
                                 ThirdParty = process_flag,
                                 Custom = pp.Custom
                             };
@@ -345,8 +345,6 @@ namespace PurchaseManager.UI
                         if (component.Manufacturer.ToUpper() != string.Empty && component.Manufacturer.ToUpper() != "QUAVIVAN"
                             && pp.PartNumber.ToUpper() != "SURCHARGE")
                         {
-                            // In this branch the quantity comes from the purchase part, while the
-                            // parts-table branch above takes it from the parts table entry.
                             process_flag = true;
 
                             // create a new line item object
