@@ -36,7 +36,7 @@ namespace PurchaseManager.UI
         {
             // The old visual is removed before loading, so if reading or parsing the file fails
             // the component is left out of the viewport.
-            Children.Remove(component3D);
+            DeleteComponent3D(component3D);
             Rect3D rect = Rect3D.Empty;
 
             using (StreamReader stream = new StreamReader(fileName))
@@ -59,8 +59,7 @@ namespace PurchaseManager.UI
                 MeshManager.Instance.AddMesh(fileName, modelObject);
 
                 // A fresh component replaces the argument, so the caller's reference still points
-                // at the removed instance and any selection outline held for it is not carried
-                // over.
+                // at the removed instance, and the new one starts unselected.
                 component3D = new Component3D(id);
 
                 component3D.Content = obj.Content;
