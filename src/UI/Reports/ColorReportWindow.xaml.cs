@@ -724,8 +724,10 @@ namespace PurchaseManager.UI.Reports
             foreach (var elem in cnvelems)
             {
                 var comp = elem as Component2D;
-                // The indexer requires every Component2D to have an entry in
-                // Component3DDictionary.
+                // Components without an entry in Component3DDictionary are skipped, as in the
+                // on-screen list.
+                if (!this._MainWindow.Component3DDictionary.ContainsKey(comp.ID.ToString()))
+                    continue;
                 var component = this._MainWindow.Component3DDictionary[comp.ID.ToString()];
                 listText += string.Format("- - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - \n");
                 listText += string.Format("Component Name: {0}\n", comp.ComponentName);
@@ -829,6 +831,8 @@ namespace PurchaseManager.UI.Reports
             foreach (var elem in cnvelems)
             {
                 var comp = elem as Component2D;
+                if (!mw.Component3DDictionary.ContainsKey(comp.ID.ToString()))
+                    continue;
                 var component = mw.Component3DDictionary[comp.ID.ToString()];
                 listText += string.Format("- - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - \n");
                 listText += string.Format("Component Name: {0}\n", comp.ComponentName);
