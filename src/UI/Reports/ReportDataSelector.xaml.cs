@@ -217,6 +217,9 @@ namespace PurchaseManager.UI.Reports
 
         private void MonthSelectionCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (MonthSelectionCb.SelectedIndex < 1)
+                return;
+
             // Convert.ToInt32 throws on an empty year list, unlike the TryParse used elsewhere.
             int selectedYear = Convert.ToInt32(YearSelectionCb.SelectionBoxItem.ToString());
 
