@@ -312,19 +312,21 @@ namespace PurchaseManager.Utilities
                 {
                     // New seven-digit numbers from 1000000 to 9999999 are drawn until one is not
                     // in the list read above.
-                    while (FrNums.Contains(FrNum))
+                    while (FrNum == string.Empty || FrNums.Contains(FrNum))
                     {
                         System.Threading.Thread.Sleep(100);
                         FrNum = Utilities.GetRandomNumber(1000000, 9999999).ToString();
                     }
                 }
 
+                using (var scope = new System.Transactions.TransactionScope())
+                {
                 // FreightQuotes Table
                 using (var sqlConnection = new SqlConnection(_SQL_Connection_String))
                 {
-                    // Each table group opens its own connection, and there is no transaction. An
-                    // exception partway through returns false, but the rows written before it stay
-                    // in place.
+                    // Each table group opens its own connection inside one transaction scope. An
+                    // exception partway through returns false, and the rows written before it are
+                    // rolled back.
                     sqlConnection.Open();
 
                     string sqlQuery = string.Empty;
@@ -496,8 +498,11 @@ namespace PurchaseManager.Utilities
                     }
                 }
 
-                // True means every group was written. False only means some step threw, and it may
-                // have been after earlier rows were written.
+                    scope.Complete();
+                }
+
+                // True means every group was written. False means some step threw, and no rows of
+                // this quote were kept.
                 return true;
             }
             catch (Exception error)
