@@ -199,11 +199,11 @@ namespace PurchaseManager.Utilities {
                         }
                     }
                     // Attachments are written only after the e-mail row succeeds, on their own
-                    // connection. The error string that call returns is discarded, so an
-                    // attachment failure leaves the e-mail row in place while this method reports
-                    // success.
+                    // connection. An attachment failure leaves the e-mail row in place, and the
+                    // error string that call returns is passed back to the caller.
                     if (data.Attachments.Count > 0) {
-                        CreateEmailAttachmentsRecord(attachmentsTable, timestamp, data);
+                        string attachmentsError = CreateEmailAttachmentsRecord(attachmentsTable, timestamp, data);
+                        if (attachmentsError != string.Empty) return attachmentsError;
                     }
                 }
             }
@@ -404,10 +404,10 @@ namespace PurchaseManager.Utilities {
                         }
                     }
                     // The options row is written after the proposal row, on a separate connection
-                    // with no shared transaction. Its returned error string is ignored, so an
-                    // options failure leaves a proposal without options while this method returns
-                    // an empty string.
-                    CreateProposalOptions(proposal, PDU.Instance.ProposalDataSource[tableName]["Options"]);
+                    // with no shared transaction. An options failure leaves a proposal without
+                    // options, and its returned error string is passed back to the caller.
+                    string optionsError = CreateProposalOptions(proposal, PDU.Instance.ProposalDataSource[tableName]["Options"]);
+                    if (optionsError != string.Empty) return optionsError;
                 } catch (Exception ex) {
                     return string.Format("CreateProposal Error:\n\n{0}", ex.Message);
                 }
