@@ -24,16 +24,15 @@ namespace PurchaseManager.Utilities
             {
                 string ID = fqr.ID.ToString();
                 FreightQuoteRecordExt fqrold = GetFreightQuoteByID(tableName, "ID", ID, false);
-                // This loop repeats until a record comes back, with no retry limit, so an ID that
-                // has no row, or a server that never answers, keeps the caller here indefinitely.
-                while (fqrold == null)
+                // One retry is made if the first read fails, so a read that keeps failing falls
+                // through to the error branch below.
+                if (fqrold == null)
                 {
                     Utilities.ThreadDelay();
                     fqrold = GetFreightQuoteByID(tableName, "ID", ID, false);
                 }
 
-                // The loop above exits only once fqrold is non-null, so this branch cannot be
-                // reached as the code stands.
+                // This branch is reached when the retry above also returns no record.
                 if (fqrold == null)
                 {
                     ErrorMessage = "GetFreightQuoteByID Error. Unable to connect to the Quavivan database server.";
