@@ -121,12 +121,13 @@ namespace PurchaseManager.Utilities
                         }
                     }
                 }
+                else return false;
             }
             catch
             {
-                // After an exception the list stays empty or partly filled. An empty list is
-                // reported as unique.
+                // After an exception the id is reported as not unique.
                 Console.WriteLine($"Error in function EmailIDUnique");
+                return false;
             }
             if (list.Count == 0) return true;
             else return false;
@@ -158,9 +159,9 @@ namespace PurchaseManager.Utilities
                                 {
                                     while (reader.Read())
                                     {
-                                        // ByteArray is rebuilt from the column's text form using
-                                        // the system's default code page, so the bytes depend on
-                                        // the machine's locale settings.
+                                        // A binary ByteArray value is used as stored. A text value
+                                        // is rebuilt using the system's default code page, so its
+                                        // bytes depend on the machine's locale settings.
                                         var attachment = new AttachmentData
                                         {
                                             ID = Convert.ToInt32(reader["ID"].ToString().Trim()),
@@ -172,7 +173,7 @@ namespace PurchaseManager.Utilities
                                             SMTPTimestamp = reader["SMTPTimestamp"].ToString().Trim(),
                                             Filename = reader["Filename"].ToString().Trim(),
                                             FullPath = reader["FullPath"].ToString().Trim(),
-                                            ByteArray = Encoding.Default.GetBytes(reader["ByteArray"].ToString().Trim()),
+                                            ByteArray = reader["ByteArray"] as byte[] ?? Encoding.Default.GetBytes(reader["ByteArray"].ToString().Trim()),
                                         };
                                         // A missing or unparsable FileSize leaves size at 0, so
                                         // the row is still returned.
