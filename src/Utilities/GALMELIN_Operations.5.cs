@@ -112,9 +112,11 @@ namespace PurchaseManager.Utilities
                             {
                                 if (searchCriteria.First().Name == "ShowCompleted" && searchCriteria.First().Value == "Yes")
                                 {
-                                    // "Yes" restores the active-only query, so later checks see
-                                    // "[Active]" in the text and do not add it again.
-                                    sqlCommand = string.Format("SELECT * FROM [{0}].[dbo].[{1}] WHERE [Active]='1'", _DBDC, tableName);
+                                    // "Yes" restores the Active filter chosen from the flags, so
+                                    // later checks see "[Active]" in the text and do not add it again.
+                                    sqlCommand = showActive && showInactive
+                                        ? string.Format("SELECT * FROM [{0}].[dbo].[{1}] ", _DBDC, tableName)
+                                        : string.Format("SELECT * FROM [{0}].[dbo].[{1}] WHERE [Active]='{2}'", _DBDC, tableName, showActive ? "1" : "0");
                                 }
                                 else if (searchCriteria.First().Name == "ShowCompleted" && searchCriteria.First().Value == "No")
                                 {
