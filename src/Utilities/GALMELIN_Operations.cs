@@ -36,7 +36,7 @@ namespace PurchaseManager.Utilities
                         if (projectname != string.Empty)
                         {
                             //projectname
-                            if (showTests == false)
+                            if (showTests == true)
                             {
                                 // A project name with a double quote in it means an exact match.
                                 // The quotes are stripped and the rest is trimmed, so "\"ALPHA\""
@@ -163,13 +163,11 @@ namespace PurchaseManager.Utilities
                                 {
                                     while (dataReader.Read())
                                     {
-                                        // A NULL ID or OrderAmount reads as DBNull, which is not
-                                        // null, so the check never falls back. Its empty text then
-                                        // fails Convert, and the catch returns null for the whole
-                                        // call.
+                                        // A NULL ID or OrderAmount reads as DBNull, so the check
+                                        // compares with DBNull.Value and falls back to -1 or 0.
                                         FreightQuoteRecordExt data = new FreightQuoteRecordExt
                                         {                                            
-                                            ID = dataReader["ID"] != null ? Convert.ToInt32(dataReader["ID"].ToString().Trim()) : -1,
+                                            ID = dataReader["ID"] != DBNull.Value ? Convert.ToInt32(dataReader["ID"].ToString().Trim()) : -1,
                                             FRNumber = dataReader["FRNumber"].ToString().Trim(),
                                             FQNumber = dataReader["FQNumber"].ToString().Trim(),
                                             PurchaseID = dataReader["PurchaseID"].ToString().Trim(),
@@ -185,7 +183,7 @@ namespace PurchaseManager.Utilities
                                             ContactEmail = dataReader["ContactEmail"].ToString().Trim(),
                                             Carrier = dataReader["Carrier"].ToString().Trim(),
                                             StateTerritory = dataReader["StateTerritory"].ToString().Trim(),
-                                            OrderAmount = dataReader["OrderAmount"] != null ? Convert.ToDouble(dataReader["OrderAmount"].ToString().Trim()) : 0, 
+                                            OrderAmount = dataReader["OrderAmount"] != DBNull.Value ? Convert.ToDouble(dataReader["OrderAmount"].ToString().Trim()) : 0, 
                                             Notes = dataReader["Notes"].ToString().Trim(),
                                             FQNotes = dataReader["FQNotes"].ToString().Trim(),
                                             FQStatus = dataReader["FQStatus"].ToString().Trim(),
