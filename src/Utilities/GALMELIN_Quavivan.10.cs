@@ -72,8 +72,8 @@ namespace PurchaseManager.Utilities
                                             Company_Main_Contact = reader["Company_Main_Contact"].ToString().Trim(),
                                             Company_Counties_Exclusive = reader["Company_Counties_Exclusive"].ToString().Trim(),
                                             Company_Counties_NonExclusive = reader["Company_Counties_NonExclusive"].ToString().Trim(),
-                                            DiscountAdjustment = reader["DiscountAdjustment"] != null ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1.0,
-                                            SFDiscountAdjustment = reader["SFDiscountAdjustment"] != null ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1.0,
+                                            DiscountAdjustment = reader["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1.0,
+                                            SFDiscountAdjustment = reader["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1.0,
                                             Active = reader["Active"].ToString().Trim()
                                         };
                                         int leadtime;
@@ -164,8 +164,8 @@ namespace PurchaseManager.Utilities
                                             Company_Main_Contact = reader["Company_Main_Contact"].ToString().Trim(),
                                             Company_Counties_Exclusive = reader["Company_Counties_Exclusive"].ToString().Trim(),
                                             Company_Counties_NonExclusive = reader["Company_Counties_NonExclusive"].ToString().Trim(),
-                                            DiscountAdjustment = reader["DiscountAdjustment"] != null ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1.0,
-                                            SFDiscountAdjustment = reader["SFDiscountAdjustment"] != null ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1.0,
+                                            DiscountAdjustment = reader["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1.0,
+                                            SFDiscountAdjustment = reader["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1.0,
                                             Active = reader["Active"].ToString().Trim()
                                         };
                                         int leadtime;
@@ -251,8 +251,8 @@ namespace PurchaseManager.Utilities
                                         // exception reaches the catch and the whole call returns
                                         // null, not a partial dictionary.
                                         if (pa_stringval != string.Empty) pa = Convert.ToDouble(reader["PriceAdjustment"].ToString().Trim());
-                                        double da = reader["DiscountAdjustment"] != null ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1;
-                                        double sfda = reader["SFDiscountAdjustment"] != null ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1;
+                                        double da = reader["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1;
+                                        double sfda = reader["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1;
                                         string active = reader["Active"].ToString().Trim();
                                         DistributorCompanyExt distributorCompany = new DistributorCompanyExt
                                         {
