@@ -604,9 +604,10 @@ namespace PurchaseManager.Utilities
                     // the part used.
                     if (part.SubItemsExt.Count() > 0)
                     {
-                        // The result of this call is ignored: if the sub-items fail, the part row
-                        // stays and this method still returns true.
-                        CreateSubItems("PartsSubItems", part);
+                        // If the sub-items fail, the part row stays and this method returns
+                        // false.
+                        if (!CreateSubItems("PartsSubItems", part))
+                            return false;
                     }
                 }
             }
