@@ -218,9 +218,9 @@ namespace PurchaseManager.Utilities
         {
             try
             {
-                // The quote number is drawn at random and turned into text with ToString, so
-                // whatever text that produces is what gets stored as FQNumber and used as the key
-                // for the detail and ship-to rows.
+                // The quote number is drawn at random and turned into text with ToString, unless
+                // the record already carries one. The result is stored as FQNumber and used as the
+                // key for the detail and ship-to rows.
                 string newFQNumber = Utilities.GetRandomNumber(1000000.0, 9999999.9).ToString();
 
                 Thread.Sleep(30);
@@ -229,9 +229,10 @@ namespace PurchaseManager.Utilities
                 // below checks new draws only against this list.
                 List<string> fqNumbers = GetFQNumbers("FreightQuotes");
 
-                // The uniqueness loop runs only when the record has no FQNumber of its own. The
-                // value written is always newFQNumber, never fqr.FQNumber.
-                if (fqr.FQNumber == string.Empty)
+                // A number already on the record is used in place of the drawn one. Either way
+                // the uniqueness loop runs, and the value written is always newFQNumber.
+                if (!string.IsNullOrEmpty(fqr.FQNumber)) newFQNumber = fqr.FQNumber;
+
                 {
                     // Keeps drawing until the number is not in the list fetched above. An empty
                     // list accepts the first draw.
