@@ -665,11 +665,9 @@ namespace PurchaseManager.Utilities
 											}
 											else
 											{
-												// Unlike GetAllPDQuotes, only '/' is split here. A
-												// dash date such as "2019-08-10" gives a single
-												// part, so split[1] throws and the whole search
-												// returns null.
-												List<string> split = qoutedate.Split('/').ToList();
+												// The date is split on '/', '-' or '.', as in
+												// GetAllPDQuotes.
+												List<string> split = qoutedate.Split('/', '-', '.').ToList();
 
 												// YYY/MM/DD
 												if ((split[0].Length == 4 && Convert.ToInt32(split[1]) <= 12) && (Convert.ToInt32(split[2]) >= 1 && Convert.ToInt32(split[2]) <= 31))
@@ -730,13 +728,14 @@ namespace PurchaseManager.Utilities
 						sw = new System.Diagnostics.Stopwatch();
 						sw.Start();
 						Dictionary<string, List<OrderDetail>> dictLineItems = GetPDQuoteDetails("PDQuoteDetails");
-						// This retries until line items load and never gives up, so a database
-						// that stays unreachable keeps this call blocked for good.
-						while (dictLineItems == null)
+						// This retries once; if line items still cannot be loaded, null is returned.
+						if (dictLineItems == null)
 						{
 							Utilities.ThreadDelay();
 							dictLineItems = GetPDQuoteDetails("PDQuoteDetails");
 						}
+						if (dictLineItems == null)
+							return null;
 
 						// Quotes with no matching line items keep whatever LineItems they already
 						// had. Matching is by QuoteNumber only.
