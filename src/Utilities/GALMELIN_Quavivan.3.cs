@@ -119,9 +119,10 @@ namespace PurchaseManager.Utilities
 												List<string> tmpDateParts = OrderDateString.Split('/').ToList();
 												// This handles year-first dates. For example,
 												// "2021/03/05" becomes "03/05/2021" and leading
-												// zeros are kept. A non-numeric part throws, and the
-												// catch then makes the whole call return null.
-												if (tmpDateParts[0].Length == 4 // YYYY/MM/DD
+												// zeros are kept. Dates that are not three numeric
+												// parts are left as they are.
+												if (tmpDateParts.Count != 3 || !tmpDateParts.All(p => { int n; return int.TryParse(p, out n); })) { }
+												else if (tmpDateParts[0].Length == 4 // YYYY/MM/DD
 													&& Convert.ToInt32(tmpDateParts[1]) <= 12
 													&& Convert.ToInt32(tmpDateParts[2]) >= 1 && Convert.ToInt32(tmpDateParts[2]) <= 31)
 												{
@@ -628,13 +629,13 @@ namespace PurchaseManager.Utilities
 											ProductNum = rdr["PartNumber"].ToString().Trim(),
 											Filename = rdr["Filename"].ToString().Trim(),											
 											Description = rdr["Description"].ToString().Trim(),
-											Qty = Convert.ToDouble(rdr["Qty"].ToString().Trim()),
+											Qty = ParseQuoteDetailDouble(rdr["Qty"].ToString().Trim()),
 											NonPDItem = true,
 											BasePrice = rdr["BasePrice"].ToString().Trim(),
-											PriceOverride = Convert.ToDouble(rdr["PriceOverrides"].ToString().Trim()),
-											UnitPrice = Convert.ToDouble(rdr["UnitPrice"].ToString().Trim()),
-											UnitWeight = Convert.ToDouble(rdr["UnitWeight"].ToString().Trim()),
-											Discount = Convert.ToDouble(rdr["Discount"].ToString().Trim()),
+											PriceOverride = ParseQuoteDetailDouble(rdr["PriceOverrides"].ToString().Trim()),
+											UnitPrice = ParseQuoteDetailDouble(rdr["UnitPrice"].ToString().Trim()),
+											UnitWeight = ParseQuoteDetailDouble(rdr["UnitWeight"].ToString().Trim()),
+											Discount = ParseQuoteDetailDouble(rdr["Discount"].ToString().Trim()),
 											Notes = rdr["Notes"].ToString().Trim(),
 										};
 										
@@ -662,6 +663,12 @@ namespace PurchaseManager.Utilities
 				return null;
 			}
 			return retList;
+		}
+
+		private static double ParseQuoteDetailDouble(string value)
+		{
+			double result;
+			return double.TryParse(value, out result) ? result : 0.0d;
 		}
 
 		// used to select a specific quote...
