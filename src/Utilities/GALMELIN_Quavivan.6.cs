@@ -106,7 +106,7 @@ namespace PurchaseManager.Utilities
                                         // Defaults used when a pricing column has no value:
                                         // PriceAdjustment "1" (a neutral multiplier), and Pricing,
                                         // AX, PM and Active "0".
-                                        if (reader["PriceAdjustment"] != null) users.PriceAdjustment = reader["PriceAdjustment"].ToString().Trim(); else users.PriceAdjustment = "1";
+                                        if (reader["PriceAdjustment"] != System.DBNull.Value) users.PriceAdjustment = reader["PriceAdjustment"].ToString().Trim(); else users.PriceAdjustment = "1";
                                         if (reader["Pricing"] != null) users.Pricing = reader["Pricing"].ToString().Trim(); else users.Pricing = "0";
                                         if (reader["AX"] != null) users.AX = reader["AX"].ToString().Trim(); else users.AX = "0";
                                         if (reader["PM"] != null) users.PM = reader["PM"].ToString().Trim(); else users.PM = "0";
@@ -357,8 +357,8 @@ namespace PurchaseManager.Utilities
                                         // empty or non-numeric value throws, and the whole list is
                                         // lost because the catch returns null.
                                         users.Pricing = System.Convert.ToInt32(reader["Pricing"].ToString().Trim());
-                                        users.AX = reader["AX"] != null ? System.Convert.ToInt32(reader["AX"].ToString().Trim()) : 0;
-                                        users.PM = reader["PM"] != null ? System.Convert.ToInt32(reader["PM"].ToString().Trim()) : 0;
+                                        users.AX = reader["AX"] != System.DBNull.Value ? System.Convert.ToInt32(reader["AX"].ToString().Trim()) : 0;
+                                        users.PM = reader["PM"] != System.DBNull.Value ? System.Convert.ToInt32(reader["PM"].ToString().Trim()) : 0;
                                         // KCDDWG is true only for the trimmed text "1".
                                         users.KCDDWG = reader["KCDDWG"] != null && reader["KCDDWG"].ToString().Trim() == "1" ? true : false;
                                         users.Active = System.Convert.ToInt32(reader["Active"].ToString().Trim());
