@@ -119,19 +119,17 @@ namespace PurchaseManager.Utilities
                                         part.PartNumber = reader["PartNumber"] != null ? reader["PartNumber"].ToString().Trim() : string.Empty;
                                         part.Name = reader["Name"] != null ? reader["Name"].ToString().Trim() : string.Empty;
                                         part.Description = reader["Description"] != null ? reader["Description"].ToString().Trim() : string.Empty;
-                                        // The 28-day default applies only when the column object
-                                        // is null. A DBNull value gives an empty string, and
-                                        // Convert.ToInt32 throws on that, which makes the whole
-                                        // method return null.
-                                        part.LeadTimeDays = reader["LeadTimeDays"] != null ? Convert.ToInt32(reader["LeadTimeDays"].ToString().Trim()) : 28; // forcing all parts to have a default leadtime of 28 days
-                                        part.Price = reader["Price"] != null ? Convert.ToDouble(reader["Price"].ToString().Trim()) : 0.0;
-                                        part.Weight = reader["Weight"] != null ? Convert.ToDouble(reader["Weight"].ToString().Trim()) : 0.0;
-                                        part.Discount = reader["Discount"] != null ? Convert.ToDouble(reader["Discount"].ToString().Trim()) : 0.0;
-                                        // MaxQty is the only numeric column guarded against blank
-                                        // text. Other numeric columns that are DB null throw at
-                                        // Convert, and the method returns null.
+                                        // The 28-day default applies when the column is DB
+                                        // null. Any other value must convert, or the whole
+                                        // method returns null.
+                                        part.LeadTimeDays = reader["LeadTimeDays"] != DBNull.Value ? Convert.ToInt32(reader["LeadTimeDays"].ToString().Trim()) : 28; // forcing all parts to have a default leadtime of 28 days
+                                        part.Price = reader["Price"] != DBNull.Value ? Convert.ToDouble(reader["Price"].ToString().Trim()) : 0.0;
+                                        part.Weight = reader["Weight"] != DBNull.Value ? Convert.ToDouble(reader["Weight"].ToString().Trim()) : 0.0;
+                                        part.Discount = reader["Discount"] != DBNull.Value ? Convert.ToDouble(reader["Discount"].ToString().Trim()) : 0.0;
+                                        // MaxQty is also guarded against blank text. Other
+                                        // numeric columns that are DB null take their defaults.
                                         part.MaxQty = reader["MaxQty"] != null && reader["MaxQty"].ToString().Trim() != string.Empty ? Convert.ToDouble(reader["MaxQty"].ToString().Trim()) : 0;
-                                        part.Qty = reader["Qty"] != null ? Convert.ToDouble(reader["Qty"].ToString().Trim()) : 0;
+                                        part.Qty = reader["Qty"] != DBNull.Value ? Convert.ToDouble(reader["Qty"].ToString().Trim()) : 0;
                                         part.Material = reader["Material"] != null ? reader["Material"].ToString().Trim() : string.Empty;
                                         part.Category = reader["Category"] != null ? reader["Category"].ToString().Trim() : string.Empty;
                                         part.Manufacturer = reader["Manufacturer"] != null ? reader["Manufacturer"].ToString().Trim() : string.Empty;
@@ -387,10 +385,10 @@ namespace PurchaseManager.Utilities
                                         part.Name = reader["Name"] != null ? reader["Name"].ToString().Trim() : string.Empty;
                                         part.Description = reader["Description"] != null ? reader["Description"].ToString().Trim() : string.Empty;
                                         part.Material = reader["Material"] != null ? reader["Material"].ToString().Trim() : string.Empty;
-                                        part.Weight = reader["Weight"] != null ? Convert.ToDouble(reader["Weight"].ToString().Trim()) : 0.00;
-                                        part.Qty = reader["Qty"] != null ? Convert.ToInt32(reader["Qty"].ToString().Trim()) : 0;
-                                        part.MSRP = reader["Price"] != null ? Convert.ToDouble(reader["Price"].ToString().Trim()) : 0.00;
-                                        part.Discount = reader["Discount"] != null ? Convert.ToDouble(reader["Discount"].ToString().Trim()) : 0.00;
+                                        part.Weight = reader["Weight"] != null ? ReadSubItemDouble(reader["Weight"]) : 0.00;
+                                        part.Qty = reader["Qty"] != null ? ReadSubItemInt(reader["Qty"]) : 0;
+                                        part.MSRP = reader["Price"] != null ? ReadSubItemDouble(reader["Price"]) : 0.00;
+                                        part.Discount = reader["Discount"] != null ? ReadSubItemDouble(reader["Discount"]) : 0.00;
 
                                         // Sub-items are grouped by parent part number in read
                                         // order. A blank parent number groups under the
@@ -516,13 +514,13 @@ namespace PurchaseManager.Utilities
                                             Active = Convert.ToInt32(reader["Active"].ToString().Trim()),
                                         };
 
-                                        // Membership is tested with SubComponentPN, and line 458
-                                        // adds AX_SubComponentPN. On a freshly built row the list
+                                        // Membership is tested and recorded with SubComponentPN.
+                                        // On a freshly built row the list
                                         // is taken to start empty, so this check passes and every
                                         // row goes on to be merged.
                                         if (!subAssembly.SubComponent_PN_List.Contains(subAssembly.SubComponentPN))
                                         {
-                                            subAssembly.SubComponent_PN_List.Add(subAssembly.AX_SubComponentPN);
+                                            subAssembly.SubComponent_PN_List.Add(subAssembly.SubComponentPN);
 
                                             // A blank SubComponentQty counts as 1 rather than 0,
                                             // so a row with no quantity still adds one unit. Any
@@ -759,6 +757,22 @@ namespace PurchaseManager.Utilities
                 return null;
             }
             return colorsDictionary;
+        }
+
+        // Reads a numeric sub-item column; blank, DB null or malformed text gives 0.
+        private static double ReadSubItemDouble(object value)
+        {
+            double result;
+            double.TryParse(value.ToString().Trim(), out result);
+            return result;
+        }
+
+        // Reads an integer sub-item column; blank, DB null or malformed text gives 0.
+        private static int ReadSubItemInt(object value)
+        {
+            int result;
+            int.TryParse(value.ToString().Trim(), out result);
+            return result;
         }
 
         #endregion Internal Methods
