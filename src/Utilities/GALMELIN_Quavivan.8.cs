@@ -264,9 +264,9 @@ public partial class GALMELIN_Quavivan
         return retVal;
     }
     /// <summary>
-    /// Reads every row of tableName and keeps overwriting retVal, so the last row read is returned.
-    /// The result is null when the table is empty, the connection does not open, or a row fails to
-    /// convert.
+    /// Reads the rows of tableName whose ID matches and keeps overwriting retVal, so the last
+    /// matching row read is returned. The result is null when no row matches, the connection does
+    /// not open, or a row fails to convert.
     /// </summary>
     internal static FreightData GetFreightData(string tableName, string ID)
     {
@@ -279,10 +279,12 @@ public partial class GALMELIN_Quavivan
             {
                 using (sqlConnection)
                 {
-                    var commandText = $"SELECT * FROM [{_DBDC}].[dbo].[{tableName}]";
+                    var commandText = $"SELECT * FROM [{_DBDC}].[dbo].[{tableName}] WHERE [ID]=@ID";
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
+                        sql_Command.Parameters.AddWithValue("@ID", ID);
+
                         using var sql_ReturnValue = sql_Command.ExecuteReader();
 
                         if (sql_ReturnValue != null)
@@ -846,9 +848,9 @@ public partial class GALMELIN_Quavivan
                                         TollFreeNumber = sql_ReturnValue["Company_TollFree"] != null ? sql_ReturnValue["Company_TollFree"].ToString()!.Trim() : string.Empty,
                                         FaxNumber = sql_ReturnValue["Company_Fax"] != null ? sql_ReturnValue["Company_Fax"].ToString()!.Trim() : string.Empty,
                                         Email = sql_ReturnValue["Company_Email"] != null ? sql_ReturnValue["Company_Email"].ToString()!.Trim() : string.Empty,
-                                        PriceAdjustment = sql_ReturnValue["PriceAdjustment"] != null ? Convert.ToDouble(sql_ReturnValue["PriceAdjustment"].ToString()!.Trim()) : 1.0,
-                                        DiscountAdjustment = sql_ReturnValue["DiscountAdjustment"] != null ? Convert.ToDouble(sql_ReturnValue["DiscountAdjustment"].ToString()!.Trim()) : 1.0,
-                                        SFDiscountAdjustment = sql_ReturnValue["SFDiscountAdjustment"] != null ? Convert.ToDouble(sql_ReturnValue["SFDiscountAdjustment"].ToString()!.Trim()) : 1.0,
+                                        PriceAdjustment = sql_ReturnValue["PriceAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_ReturnValue["PriceAdjustment"].ToString()!.Trim()) : 1.0,
+                                        DiscountAdjustment = sql_ReturnValue["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_ReturnValue["DiscountAdjustment"].ToString()!.Trim()) : 1.0,
+                                        SFDiscountAdjustment = sql_ReturnValue["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_ReturnValue["SFDiscountAdjustment"].ToString()!.Trim()) : 1.0,
 
                                         PrimaryContact = sql_ReturnValue["Company_Main_Contact"] != null ? sql_ReturnValue["Company_Main_Contact"].ToString()!.Trim() : string.Empty,
 
