@@ -337,9 +337,9 @@ namespace PurchaseManager.Utilities
                                          string Company_FreightTo_City = reader["Company_FreightTo_City"].ToString().Trim();
                                          string Company_FreightTo_State = reader["Company_FreightTo_State"].ToString().Trim();
                                          string Company_FreightTo_Zip = reader["Company_FreightTo_Zip"].ToString().Trim();
-                                         double DiscountAdjustment = reader["DiscountAdjustment"] != null ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1.0;
+                                         double DiscountAdjustment = reader["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim()) : 1.0;
                                          // Same conversion rule as DiscountAdjustment above.
-                                         double SFDiscountAdjustment = reader["SFDiscountAdjustment"] != null ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1.0;
+                                         double SFDiscountAdjustment = reader["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim()) : 1.0;
                                          // The default of 1.0 is kept when the stored value is
                                          // empty. For example, a NULL column gives "" after
                                          // ToString(), so the factor stays 1.0.
