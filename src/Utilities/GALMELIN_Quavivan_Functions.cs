@@ -27,15 +27,16 @@ namespace PurchaseManager.Utilities
 
             try
             {
-                // Waits until the row can be read before comparing. Each retry pauses through
-                // Utilities.ThreadDelay, and the loop has no retry limit, so a row that is never
-                // found keeps this call spinning and the catch below is never reached.
+                // Retries the read once, after a pause through Utilities.ThreadDelay, if the row
+                // cannot be read. A row that is still not found ends the call with no writes.
                 PlayDesignerPricingExt pricing = GetPlayDesignerPricingByID(tableName, ID);
-                while (pricing == null)
+                if (pricing == null)
                 {
                     Utilities.ThreadDelay();
                     pricing = GetPlayDesignerPricingByID(tableName, ID);
                 }
+                if (pricing == null)
+                    return;
 
                 if (pricing.Part_Number != Item.Part_Number)
                     UpdateTableField(tableName, "Part_Number", Item.Part_Number, "ID", ID);
@@ -322,11 +323,10 @@ namespace PurchaseManager.Utilities
             {
                 string ID = freightData.ID.ToString();
 
-                // Same wait-until-found loop as the pricing update, with no retry limit. After it,
-                // calculator is never null, so the false at the end of the method is reached only
-                // through the catch.
+                // Same single retry as the pricing update. If the row is still not found,
+                // calculator stays null and the method returns false.
                 FreightData calculator = GetFreightData(tableName, ID);
-                while (calculator == null)
+                if (calculator == null)
                 {
                     Utilities.ThreadDelay();
                     calculator = GetFreightData(tableName, ID);
