@@ -80,10 +80,11 @@ namespace PurchaseManager.Utilities
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.Message);
+                        return false;
                     }
                 }
                 else
-                    return true;
+                    return false;
             }
             catch
             {
@@ -91,7 +92,7 @@ namespace PurchaseManager.Utilities
             }
 
             // Reached after the copy branch has run.
-            return false;
+            return true;
         }
 
         /// <summary>
@@ -208,11 +209,18 @@ namespace PurchaseManager.Utilities
                         {
                             // The thread disposes the buffer itself, because the method may
                             // already have returned while the upload is still running.
-                            using (ms)
-                            using (var sftp = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                            try
                             {
-                                sftp.Connect();
-                                sftp.UploadFile(ms, uploadPath);
+                                using (ms)
+                                using (var sftp = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                                {
+                                    sftp.Connect();
+                                    sftp.UploadFile(ms, uploadPath);
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                Console.WriteLine(ex.Message);
                             }
                         });
                 t.Start();
@@ -243,11 +251,18 @@ namespace PurchaseManager.Utilities
                 // local disk. The upload result is not reported back to the caller.
                 var t = new System.Threading.Thread(() =>
                 {
-                    using (ms)
-                    using (var sftp = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                    try
                     {
-                        sftp.Connect();
-                        sftp.UploadFile(ms, uploadPath);
+                        using (ms)
+                        using (var sftp = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                        {
+                            sftp.Connect();
+                            sftp.UploadFile(ms, uploadPath);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.Message);
                     }
                 });
                 t.Start();
@@ -395,11 +410,18 @@ namespace PurchaseManager.Utilities
                 // for.
                 var t = new System.Threading.Thread(() =>
                 {
-                    using (ms)
-                    using (var sftp = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                    try
                     {
-                        sftp.Connect();
-                        sftp.UploadFile(ms, uploadPath);
+                        using (ms)
+                        using (var sftp = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                        {
+                            sftp.Connect();
+                            sftp.UploadFile(ms, uploadPath);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.Message);
                     }
                 });
                 t.Start();
