@@ -159,10 +159,12 @@ namespace PurchaseManager.Utilities
             catch (FileNotFoundException fnfex)
             {
                 Console.WriteLine(fnfex.Message);
+                throw;
             }
             catch (Exception x)
             {
                 Console.WriteLine("Exception found: {0}", x.Message);
+                throw;
             }
         }
         #endregion
