@@ -520,7 +520,7 @@ namespace PurchaseManager.Utilities
             }
             return dict;
          }
-         catch (MySqlException e)
+         catch (Exception e)
          {
             MessageBox.Show(e.Message);
             try
@@ -1241,7 +1241,7 @@ namespace PurchaseManager.Utilities
       public static List<BKICMSTR_LineItem> Get_BKICMSTR_Data_By_SubComponent(string BKIC_COMP, string BKIC_KEY)
       {
          List<BKICMSTR_LineItem> bkicList = new List<BKICMSTR_LineItem>();
-         Dictionary<string, BKBMMSTR_LineItem> Data = Get_BKBMMSTR_Data(BKIC_COMP, BKIC_KEY);
+         Dictionary<string, BKBMMSTR_LineItem> Data = Get_BKBMMSTR_Data(BKIC_KEY, BKIC_COMP);
 
          IEnumerable<string> MyBKBM_Children = Data.Select(BKBM_Item => BKBM_Item.Value.BKBM_KEY);
 
