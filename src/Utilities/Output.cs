@@ -33,8 +33,8 @@ namespace PurchaseManager.Utilities
                 // another process holds the file open, which sends control to the outer catch.
                 using (FileStream fs = File.Create(outputPath))
                 {
-                    // Errors raised during conversion are only logged here, so the method still
-                    // returns true after a failed conversion.
+                    // Errors raised during conversion are logged here, and the method returns
+                    // false after a failed conversion.
                     try
                     {
 	                    Generator.ConvertToXps(_outputDocument, fs);
@@ -42,6 +42,7 @@ namespace PurchaseManager.Utilities
                     catch (Exception ex)
                     {
                         Console.WriteLine(string.Format("{0}", ex.Message));
+                        return false;
                     }
                 }
             }
