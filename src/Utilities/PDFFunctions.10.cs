@@ -80,9 +80,24 @@ namespace PurchaseManager.Utilities
             List<DesignTabInformation> dt1 = new List<DesignTabInformation>();
             foreach (var part in partsToParentIDDictionary)
             {
-                // One group per parent; groups are the unit of paging and are never split across
-                // pages.
-                DesignTabInformation newParentPartReq = new DesignTabInformation { ProductType = "Parts", Parts = part.Value, Tag = part.Key.ToString() };
+                // Groups are the unit of paging and are never split across pages; each parent
+                // makes one group, or several that each fit one page when its parts cost more
+                // than a full page.
+                List<PartsTableExt> chunk = new List<PartsTableExt>();
+                int chunkCost = 0;
+                foreach (var p in part.Value)
+                {
+                    int cost = (p.Thumbnail != string.Empty && p.Thumbnail != "---") ? 4 : 1;
+                    if (chunk.Count > 0 && chunkCost + cost > _SlotsPerPage * 4)
+                    {
+                        dt1.Add(new DesignTabInformation { ProductType = "Parts", Parts = chunk, Tag = part.Key.ToString() });
+                        chunk = new List<PartsTableExt>();
+                        chunkCost = 0;
+                    }
+                    chunk.Add(p);
+                    chunkCost += cost;
+                }
+                DesignTabInformation newParentPartReq = new DesignTabInformation { ProductType = "Parts", Parts = chunk, Tag = part.Key.ToString() };
                 dt1.Add(newParentPartReq);
             }
 
@@ -103,9 +118,9 @@ namespace PurchaseManager.Utilities
                 {
                     int slotCost1 = GetSlotCostForPart(part);
 
-                    // A group is placed only if its whole cost fits the room left; a group costing
-                    // more than a full page is never placed and never rendered, and a group that
-                    // does not fit skips without starting a new page.
+                    // A group is placed only if its whole cost fits the room left; groups are built
+                    // to cost no more than a full page, and a group that does not fit skips
+                    // without starting a new page.
                     if (slotsPerPage - slotCost1 >= 0)
                     {
                         slotsPerPage -= slotCost1;
