@@ -122,10 +122,11 @@ namespace PurchaseManager.Utilities
                             }
                             else if (CurrentCount - partSlotCount < 0)
                             {
-                                // A part that overflows opens a new page, but its own cost is not
+                                // A part that overflows opens a new page, and its own cost is
                                 // taken from the fresh page.
                                 CurrentCount = FopSlots;
                                 ++Pages;
+                                CurrentCount -= partSlotCount;
                                 int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1 ? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
                                 if (CurrentCount == 0)
                                 {
@@ -152,18 +153,19 @@ namespace PurchaseManager.Utilities
                     {
                         if (DesignTabCount > FopSlots)
                         {
-                            //Assume that all the underprints are in their own pages
+                            //Parts start in the space left on the last underprint page
                             Pages = 1;
                             double WIPPages = Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots);
                             // Design slots left over on the last design page, e.g. 45 % 20 = 5.
                             double UnderPrintRemainder = Convert.ToDouble(DesignTabCount) % FopSlots;
-                            // This is 4 whenever there is a remainder and 0 when the design slots
-                            // divide evenly, so the first part usually triggers the overflow check
-                            // with little or no space.
-                            CurrentCount = Convert.ToInt32(Math.Ceiling(UnderPrintRemainder / FopSlots)) * 4;
+                            // The space left on the last design page, or a full page when the
+                            // design slots divide evenly.
+                            CurrentCount = FopSlots - Convert.ToInt32(UnderPrintRemainder);
                             foreach (var part in FreightReq.PurchasesPartsList)
                             {
                                 int partSlotCount = GetSlotCostForSCPart(part);
+                                // A part that overflows closes the page and starts on a fresh one.
+                                if (CurrentCount - partSlotCount < 0) { CurrentCount = FopSlots; ++Pages; }
                                 if (CurrentCount - partSlotCount >= 0)
                                 {
                                     CurrentCount -= partSlotCount;
@@ -189,8 +191,8 @@ namespace PurchaseManager.Utilities
                             }
 
                             // This is always true in this branch, and DesignTabCount is always
-                            // above FopSlots here. So the part-based page count above is replaced
-                            // by the design pages plus 1; the final return is reached only if
+                            // above FopSlots here. So the full design pages are added to the
+                            // part-based page count above; the final return is reached only if
                             // these checks are bypassed.
                             if (DesignTabCount > 0)
                             {
@@ -199,8 +201,8 @@ namespace PurchaseManager.Utilities
                                 {
                                     if (DesignTabCount > FopSlots)
                                     {
-                                        Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots));
-                                        return Pages + 1;
+                                        Pages = DesignTabCount / FopSlots + Pages;
+                                        return Pages;
                                     }
                                 }
                             }
