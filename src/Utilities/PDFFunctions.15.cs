@@ -340,15 +340,20 @@ namespace PurchaseManager.Utilities
 
                 _LogoPath = mw.SupportPath + "Images\\QuavivanBWLogo320x76.png";
 
-                if (_MainWindow.PartsDictionary.Count == 0)
+                if (_MainWindow.PartsDictionary == null || _MainWindow.PartsDictionary.Count == 0)
                 {
                     _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
-                    // Retries until the database returns a dictionary. A null result keeps this
-                    // loop running with no upper bound.
-                    while (_MainWindow.PartsDictionary == null)
+                    // Retries once after a delay if the database returns no dictionary; if it is
+                    // still missing, only a warning box is shown.
+                    if (_MainWindow.PartsDictionary == null)
                     {
                         Utilities.ThreadDelay();
                         _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                    }
+                    if (_MainWindow.PartsDictionary == null)
+                    {
+                        MessageBox.Show(String.Format("Unable to create the PDF at this time"), "Unable to create PDF", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        return;
                     }
                 }
 
