@@ -76,8 +76,8 @@ namespace PurchaseManager.Utilities
                 {
                     // The "[B/O]" marker in the project number selects the backorder title here.
                     // It also suppresses the whole totals block further down. A null ProjectNumber
-                    // or GoodwillWarranty throws, and the catch below then returns the page half
-                    // drawn.
+                    // or GoodwillWarranty throws, and the catch below logs the error and passes it
+                    // on to the caller.
                     if (!(purchase.ProjectNumber.Contains("[B/O]")))
                     {
                         XRect rc = new XRect(fixX + 42, 10d, 241d, _TitleFont18.Size + 3d);
@@ -915,10 +915,10 @@ namespace PurchaseManager.Utilities
             }
             catch (Exception e)
             {
-                // Any exception is only written to the console. The page has already been added to
-                // the document, so the caller always gets it back, drawn up to the point of
-                // failure.
+                // Any exception is written to the console and then passed on, so the caller does
+                // not treat a page drawn only up to the point of failure as complete.
                 Console.WriteLine(e.Message);
+                throw;
             }
             return page;
         }
