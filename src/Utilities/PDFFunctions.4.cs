@@ -293,6 +293,7 @@ namespace PurchaseManager.Utilities
             else
             {
               var T3_L2_1 = string.Format("{0}%", PromoCode * 100);
+              dt.Discount = PromoCode * 100;
               tf.DrawString(T3_L2_1, _BodyFont10, XBrushes.Black, T3_L2, XStringFormats.TopLeft);
             }
           }
