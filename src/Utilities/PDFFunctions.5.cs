@@ -331,16 +331,20 @@ namespace PurchaseManager.Utilities
                     _Distributor = distributor;
                     _LogoPath = mw.SupportPath + "Images\\QuavivanBWLogo320x76.png";
 
-                    // The parts catalogue is loaded only when it is empty. The loop waits and
-                    // retries until the load returns non-null, so it blocks for as long as loading
-                    // keeps failing.
-                    if (_MainWindow.PartsDictionary.Count == 0)
+                    // The parts catalogue is loaded only when it is missing or empty. A failed load
+                    // is retried once after a delay; if it still fails, the PDF is not generated.
+                    if (_MainWindow.PartsDictionary == null || _MainWindow.PartsDictionary.Count == 0)
                     {
                         _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
-                        while (_MainWindow.PartsDictionary == null)
+                        if (_MainWindow.PartsDictionary == null)
                         {
                             Utilities.ThreadDelay();
                             _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                        }
+                        if (_MainWindow.PartsDictionary == null)
+                        {
+                            MessageBox.Show($"Cannot generate PDF because the parts list could not be loaded", "Parts Load Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                            return;
                         }
                     }
                     Boolean colorcheckpass = true;
