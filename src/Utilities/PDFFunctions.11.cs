@@ -491,7 +491,14 @@ namespace PurchaseManager.Utilities
                 PdfDocument Doc = new PdfDocument();
                 Doc.Info.Title = "Part Request";
 
-                PdfPage Pg1 = CreateLegacyPR_Pg1(Doc, partReq, freighttotal, surcharge);
+                // A first page that fails to draw stops the PDF instead of saving it half drawn.
+                PdfPage Pg1;
+                try { Pg1 = CreateLegacyPR_Pg1(Doc, partReq, freighttotal, surcharge); }
+                catch (Exception)
+                {
+                    MessageBox.Show("Unable to create the PDF at this time", "Unable to create PDF", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
                 List<PdfPage> DetailPgArray = CreateLegacyPRDetails(Doc, partReq);
 
                 XFont FooterFont10 = new XFont("Verdana", 10, XFontStyleEx.Regular);

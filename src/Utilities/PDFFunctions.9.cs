@@ -12,8 +12,8 @@ namespace PurchaseManager.Utilities
         #region PR_Legacy
         /// <summary>
         /// Draws page one of a legacy parts request or quote onto a new page of the document and
-        /// returns that page. The page is added before the try block, so it stays in the document
-        /// even if drawing fails partway. freighttotal feeds the freight box, the combined total
+        /// returns that page. The page is added before the try block and is removed from the
+        /// document again if drawing fails partway. freighttotal feeds the freight box, the combined total
         /// and the page count. surcharge switches on the surcharge column, the combined label and
         /// the warning lines at the bottom.
         /// </summary>
@@ -25,8 +25,8 @@ namespace PurchaseManager.Utilities
             // The server clock, not the local one, supplies the fallback date when the record has
             // none.
             DateTime serverTime = GALMELIN_Operations.GetSQLServerTime();
-            // Added outside the try block, so a drawing failure still leaves this page in the
-            // document and returns it.
+            // Added outside the try block. A drawing failure removes this page from the document
+            // again and passes the error on.
             PdfSharp.Pdf.PdfPage page = document.AddPage();
             try
             {
@@ -819,9 +819,11 @@ namespace PurchaseManager.Utilities
             }
             catch (Exception ex)
             {
-                // Any drawing error is only written to the console. The caller still gets the
-                // page, which may be partly drawn.
+                // Any drawing error is written to the console, the partly drawn page is taken out
+                // of the document and the error is passed on to the caller.
                 Console.WriteLine(ex.Message);
+                document.Pages.Remove(page);
+                throw;
             }
             return page;
         }
