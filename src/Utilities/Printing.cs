@@ -94,8 +94,8 @@ namespace PurchaseManager.Utilities
 
         /// <summary>
         /// Merges every file in filesDirectory, in the order GetFiles returns them, into one XPS
-        /// file. Each file is opened as XPS, so a non-XPS file throws and aborts the merge after
-        /// only a console message.
+        /// file. Each file is opened as XPS, so a non-XPS file throws, aborts the merge and is
+        /// passed on to the caller after a console message.
         /// </summary>
         public static void Rollup(string newFile, string filesDirectory)
         {
@@ -145,6 +145,7 @@ namespace PurchaseManager.Utilities
             catch (Exception ex)
             {
                 Console.WriteLine("Exception found: {0}", ex.Message);
+                throw;
             }
         }
 
