@@ -323,7 +323,7 @@ namespace PurchaseManager.UI
                                                         false, true
                                                         );
 
-                        while (list == null)
+                        if (list == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             // RETRY SQL COMMAND
