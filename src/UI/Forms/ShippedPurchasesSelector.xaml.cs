@@ -267,6 +267,9 @@ namespace PurchaseManager.UI.Forms
 
         private void MonthSelectionCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (MonthSelectionCb.SelectedIndex < 1)
+                return;
+
             // Convert.ToInt32 throws on non-numeric text, unlike the TryParse calls elsewhere.
             int YearSelection = Convert.ToInt32(YearSelectionCb.SelectionBoxItem.ToString());
 
