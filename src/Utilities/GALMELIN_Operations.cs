@@ -590,7 +590,7 @@ namespace PurchaseManager.Utilities
                                     {
                                         FreightQuote = new FreightQuoteRecordExt
                                         {
-                                            ID = dataReader["ID"] != null ? Convert.ToInt32(dataReader["ID"].ToString().Trim()) : -1,
+                                            ID = dataReader["ID"] != DBNull.Value ? Convert.ToInt32(dataReader["ID"].ToString().Trim()) : -1,
                                             FRNumber = dataReader["FRNumber"].ToString().Trim(),
                                             FQNumber = dataReader["FQNumber"].ToString().Trim(),
                                             PurchaseID = dataReader["PurchaseID"].ToString().Trim(),
@@ -606,7 +606,7 @@ namespace PurchaseManager.Utilities
                                             ContactEmail = dataReader["ContactEmail"].ToString().Trim(),
                                             Carrier = dataReader["Carrier"].ToString().Trim(),
                                             StateTerritory = dataReader["StateTerritory"].ToString().Trim(),
-                                            OrderAmount = dataReader["OrderAmount"] != null ? Convert.ToDouble(dataReader["OrderAmount"].ToString().Trim()) : 0,                                            
+                                            OrderAmount = dataReader["OrderAmount"] != DBNull.Value ? Convert.ToDouble(dataReader["OrderAmount"].ToString().Trim()) : 0,                                            
                                             Notes = dataReader["Notes"].ToString().Trim(),
                                             FQNotes = dataReader["FQNotes"].ToString().Trim(),
                                             FQStatus = dataReader["FQStatus"].ToString().Trim(),
