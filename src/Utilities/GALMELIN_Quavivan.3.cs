@@ -165,15 +165,16 @@ namespace PurchaseManager.Utilities
 						Stopwatch sw2 = new Stopwatch();
 						sw2.Start();
 						// Line items for every quote are loaded in one read of the whole
-						// PDQuoteDetails table. A null result means that read failed, and it is
-						// retried after each ThreadDelay until it succeeds, so this call blocks
-						// while the database stays unreachable.
+						// PDQuoteDetails table. A null result means that read failed; it is
+						// retried once, and if it still fails, null is returned.
 						Dictionary<string, List<OrderDetail>> tmpOrderDetails = GetPDQuoteDetails(string.Format("PDQuoteDetails"));
-						while(tmpOrderDetails == null)
+						if(tmpOrderDetails == null)
 						{
 							Utilities.ThreadDelay();
 							tmpOrderDetails = GetPDQuoteDetails(string.Format("PDQuoteDetails"));
 						}
+						if(tmpOrderDetails == null)
+							return null;
 						foreach (KeyValuePair<string, PDQuotesType> kp in retList)
 						{
 							// Quotes with no detail rows keep whatever LineItems PDQuotesType sets
