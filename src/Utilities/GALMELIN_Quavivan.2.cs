@@ -669,8 +669,10 @@ namespace PurchaseManager.Utilities
 												// GetAllPDQuotes.
 												List<string> split = qoutedate.Split('/', '-', '.').ToList();
 
+												// Dates that are not three numeric parts are left as they are.
+												if (split.Count != 3 || !split.All(p => { int n; return int.TryParse(p, out n); })) { }
 												// YYY/MM/DD
-												if ((split[0].Length == 4 && Convert.ToInt32(split[1]) <= 12) && (Convert.ToInt32(split[2]) >= 1 && Convert.ToInt32(split[2]) <= 31))
+												else if ((split[0].Length == 4 && Convert.ToInt32(split[1]) <= 12) && (Convert.ToInt32(split[2]) >= 1 && Convert.ToInt32(split[2]) <= 31))
 												{
 													qoutedate = string.Format("{0}/{1}/{2}", split[1], split[2], split[0]);
 													if (PDU.Instance.DebugBeep) Console.Beep();
