@@ -169,12 +169,12 @@ namespace PurchaseManager.Utilities
             part.PartNumber = reader["PartNumber"] != null ? reader["PartNumber"].ToString().Trim() : string.Empty;
             part.Name = reader["Name"] != null ? reader["Name"].ToString().Trim() : string.Empty;
             part.Description = reader["Description"] != null ? reader["Description"].ToString().Trim() : string.Empty;
-            part.LeadTimeDays = reader["LeadTimeDays"] != null ? Convert.ToInt32(reader["LeadTimeDays"].ToString().Trim()) : 28; // forcing all parts to have a default leadtime of 28 days
-            part.Price = reader["Price"] != null ? Convert.ToDouble(reader["Price"].ToString().Trim()) : 0.0;
-            part.Weight = reader["Weight"] != null ? Convert.ToDouble(reader["Weight"].ToString().Trim()) : 0.0;
-            part.Discount = reader["Discount"] != null ? Convert.ToDouble(reader["Discount"].ToString().Trim()) : 0.0;
+            part.LeadTimeDays = reader["LeadTimeDays"] != DBNull.Value ? Convert.ToInt32(reader["LeadTimeDays"].ToString().Trim()) : 28; // forcing all parts to have a default leadtime of 28 days
+            part.Price = reader["Price"] != DBNull.Value ? Convert.ToDouble(reader["Price"].ToString().Trim()) : 0.0;
+            part.Weight = reader["Weight"] != DBNull.Value ? Convert.ToDouble(reader["Weight"].ToString().Trim()) : 0.0;
+            part.Discount = reader["Discount"] != DBNull.Value ? Convert.ToDouble(reader["Discount"].ToString().Trim()) : 0.0;
             part.MaxQty = reader["MaxQty"] != null && reader["MaxQty"].ToString().Trim() != string.Empty ? Convert.ToDouble(reader["MaxQty"].ToString().Trim()) : 0;
-            part.Qty = reader["Qty"] != null ? Convert.ToDouble(reader["Qty"].ToString().Trim()) : 0;
+            part.Qty = reader["Qty"] != DBNull.Value ? Convert.ToDouble(reader["Qty"].ToString().Trim()) : 0;
             part.Material = reader["Material"] != null ? reader["Material"].ToString().Trim() : string.Empty;
             part.Category = reader["Category"] != null ? reader["Category"].ToString().Trim() : string.Empty;
             part.Manufacturer = reader["Manufacturer"] != null ? reader["Manufacturer"].ToString().Trim() : string.Empty;
