@@ -481,10 +481,26 @@ namespace PurchaseManager.Utilities
 
                 foreach (KeyValuePair<string, List<PartsTableExt>> kvpair in dict)
                 {
+                    // A parent whose parts cost more than a full page makes several groups that
+                    // each fit one page, as in CreateLegacyPRDetails.
+                    List<PartsTableExt> chunk = new List<PartsTableExt>();
+                    int chunkCost = 0;
+                    foreach (var p in kvpair.Value)
+                    {
+                        int cost = (p.Thumbnail != string.Empty && p.Thumbnail != "---") ? 4 : 1;
+                        if (chunk.Count > 0 && chunkCost + cost > _SlotsPerPage * 4)
+                        {
+                            intermediateTotallist.Add(new DesignTabInformation { ProductType = "Parts", Parts = chunk, Tag = kvpair.Key.ToString() });
+                            chunk = new List<PartsTableExt>();
+                            chunkCost = 0;
+                        }
+                        chunk.Add(p);
+                        chunkCost += cost;
+                    }
                     DesignTabInformation newitemlist = new DesignTabInformation
                     {
                         ProductType = "Parts",
-                        Parts = kvpair.Value,
+                        Parts = chunk,
                         Tag = kvpair.Key.ToString()
                     };
                     intermediateTotallist.Add(newitemlist);
