@@ -471,16 +471,20 @@ namespace PurchaseManager.Utilities
 
                 _LogoPath = _MainWindow.SupportPath + "Images" + "\\" + "QuavivanBWLogo320x76.png";
 
-                // Loads the parts list once if it is empty. The loop retries, with a delay, for as
-                // long as the load returns null and has no limit, so it blocks until the database
-                // answers.
-                if (_MainWindow.PartsDictionary.Count == 0)
+                // Loads the parts list once if it is missing or empty. A load that returns null is
+                // retried once after a delay; if it still fails, the PDF is not made.
+                if (_MainWindow.PartsDictionary == null || _MainWindow.PartsDictionary.Count == 0)
                 {
                     _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
-                    while (_MainWindow.PartsDictionary == null)
+                    if (_MainWindow.PartsDictionary == null)
                     {
                         Utilities.ThreadDelay();
                         _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                    }
+                    if (_MainWindow.PartsDictionary == null)
+                    {
+                        MessageBox.Show("Unable to create the PDF at this time", "Unable to create PDF", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        return;
                     }
                 }
 
