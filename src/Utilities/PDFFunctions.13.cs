@@ -13,8 +13,8 @@ namespace PurchaseManager.Utilities
         /// <summary>
         /// Draws page one of a legacy freight request or quote onto a new page of the document. An
         /// empty FQNumber means a request; any other value means a quote. freighttotal is shown
-        /// only for quotes, where zero prints as "Call". The page is added to the document before
-        /// drawing starts, so it stays in the document even when drawing fails partway.
+        /// only for quotes, where zero prints as "Call". A drawing failure is written to the
+        /// console and passed on to the caller.
         /// </summary>
         private static PdfPage CreateLegacyFR_Pg1(PdfDocument document, PurchaseManager.DataStructures.FreightQuoteRecordExt FreightReq, double freighttotal)
         {
@@ -592,9 +592,7 @@ namespace PurchaseManager.Utilities
 
                 return page;
             }
-            catch (Exception ex) { Console.WriteLine(ex.Message); }
-
-            return page;
+            catch (Exception ex) { Console.WriteLine(ex.Message); throw; }
         }
     }
 }

@@ -364,7 +364,14 @@ namespace PurchaseManager.Utilities
                 PdfSharp.Pdf.PdfDocument pDoc = new PdfSharp.Pdf.PdfDocument();
                 pDoc.Info.Title = "Freight Request";
 
-                PdfPage pFirstPage = CreateLegacyFR_Pg1(pDoc, freightReq, freighttotal);
+                // A first page that fails to draw stops the PDF instead of saving it half drawn.
+                PdfPage pFirstPage;
+                try { pFirstPage = CreateLegacyFR_Pg1(pDoc, freightReq, freighttotal); }
+                catch (Exception)
+                {
+                    MessageBox.Show(String.Format("Unable to create the PDF at this time"), "Unable to create PDF", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
                 // Detail pages are added only when a quote number exists; a plain request has just
                 // the first page.
                 if (freightReq.FQNumber != string.Empty) CreateLegacyFRDetails(pDoc, freightReq);
