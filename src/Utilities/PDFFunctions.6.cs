@@ -36,8 +36,8 @@ namespace PurchaseManager.Utilities
             // Add a blank page
             PdfPage page = document.AddPage();
 
-            // Every exception from here to the footer is caught below and only written to the
-            // console. The caller always receives the page, however far the drawing got.
+            // Every exception from here to the footer is caught below, written to the console and
+            // passed on to the caller.
             try
             {
                 // Create graphics
@@ -1173,9 +1173,8 @@ namespace PurchaseManager.Utilities
             }
             catch (Exception ex)
             {
-                // Only the message is written. The caller gets no sign that drawing stopped early.
                 Console.WriteLine(ex.Message);
-
+                throw;
             }
 
             return page;

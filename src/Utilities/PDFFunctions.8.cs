@@ -376,7 +376,13 @@ namespace PurchaseManager.Utilities
 
                 PdfPage purchaseRequestPage = null;
 
-                purchaseRequestPage = CreateLegacyDC_Pg1(document, proposal, true);
+                // A first page that fails to draw stops the PDF instead of saving it half drawn.
+                try { purchaseRequestPage = CreateLegacyDC_Pg1(document, proposal, true); }
+                catch (Exception)
+                {
+                    System.Windows.MessageBox.Show("Unable to create the PDF at this time", "Unable to create PDF", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                    return;
+                }
 
                 // Detail pages are added only when the proposal has a KCD filename or at least one
                 // detail row. Otherwise the document holds only the first page.
