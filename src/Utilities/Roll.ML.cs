@@ -307,8 +307,8 @@ namespace PurchaseManager.Utilities
                                         {
                                             ID = dataReader["ID"].ToString().Trim(),
                                             ContactID = Convert.ToInt32(dataReader["Contact_ID"].ToString().Trim()),
-                                            Sales = dataReader["Sales"] != null ? (Convert.ToInt32(dataReader["Sales"].ToString().Trim()) == 1 ? true : false) : false,
-                                            Admin = dataReader["Admin"] != null ? (Convert.ToInt32(dataReader["Admin"].ToString().Trim()) == 1 ? true : false) : false
+                                            Sales = dataReader["Sales"] != DBNull.Value ? (Convert.ToInt32(dataReader["Sales"].ToString().Trim()) == 1 ? true : false) : false,
+                                            Admin = dataReader["Admin"] != DBNull.Value ? (Convert.ToInt32(dataReader["Admin"].ToString().Trim()) == 1 ? true : false) : false
                                         };
                                         // The key comes from int.ToString(), so it has no leading
                                         // zeros or spaces. A stored "007" becomes the key "7".
