@@ -18,7 +18,7 @@ using static PurchaseManager.Utilities.StringUtilities;
 namespace PurchaseManager.UI
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Interaction logic for PurchaseManagerWindow.xaml
     /// </summary>
     public partial class PurchaseManagerWindow : Window
     {

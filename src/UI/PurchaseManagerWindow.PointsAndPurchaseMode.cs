@@ -14,7 +14,7 @@ using System.Collections.Generic;
 namespace PurchaseManager.UI
 {
     /// <summary>
-    /// Interaction logic for PurchaseManager.xaml
+    /// Interaction logic for PurchaseManagerWindow.xaml
     /// </summary>
     public partial class PurchaseManagerWindow : System.Windows.Window
     {
