@@ -50,31 +50,31 @@ namespace PurchaseManager.UI
             // Aggregates components keyed by "part|prefix text", or by the part alone for
             // hardware. A repeated key raises Count instead of adding another BOM line. The
             // dictionary keeps insertion order for the emitting loop below.
-            Dictionary<String, Component2DCount> dujdbdujdnbhdjj = new Dictionary<String, Component2DCount>();
+            Dictionary<String, Component2DCount> bomComponentCounts = new Dictionary<String, Component2DCount>();
 
             // Product type is matched case-insensitively here. Any other type returns null.
             if (dt.ProductType.ToUpper() == "STRUCTURE")
             {
-                AXSalesOrderData axso_phhj = new AXSalesOrderData(_MainWindow, this);
+                AXSalesOrderData salesOrderData = new AXSalesOrderData(_MainWindow, this);
                 XElement structureitem_Top = new XElement("StructureItem",
                     new XElement("PartNumber", string.Format("PR-{0}", dt.SystemType)),
-                    new XElement("ExternalItemDescription", axso_phhj.ExternalItemDescription),
-                    new XElement("ReceiptDateRequested", axso_phhj.ReceiptDateRequested),
-                    new XElement("ShippingDateRequested", axso_phhj.ShippingDateRequested),
+                    new XElement("ExternalItemDescription", salesOrderData.ExternalItemDescription),
+                    new XElement("ReceiptDateRequested", salesOrderData.ReceiptDateRequested),
+                    new XElement("ShippingDateRequested", salesOrderData.ShippingDateRequested),
                     new XElement("CostPrice", "0"),
-                    new XElement("DlvMode", axso_phhj.DlvMode),
+                    new XElement("DlvMode", salesOrderData.DlvMode),
                     new XElement("LineAmount", ""),
                     new XElement("LineDisc", ""),
                     new XElement("LinePercent", ""),
 
-                    new XElement("DeliveryName", axso_phhj.DeliveryName),
-                    new XElement("DeliveryAddress", axso_phhj.DeliveryAddress),
-                    new XElement("DeliveryStreet", axso_phhj.DeliveryStreet),
-                    new XElement("DeliveryZipCode", axso_phhj.DeliveryZipCode),
-                    new XElement("DeliveryCity", axso_phhj.DeliveryCity),
+                    new XElement("DeliveryName", salesOrderData.DeliveryName),
+                    new XElement("DeliveryAddress", salesOrderData.DeliveryAddress),
+                    new XElement("DeliveryStreet", salesOrderData.DeliveryStreet),
+                    new XElement("DeliveryZipCode", salesOrderData.DeliveryZipCode),
+                    new XElement("DeliveryCity", salesOrderData.DeliveryCity),
                     new XElement("DeliveryCounty", ""),
-                    new XElement("DeliveryState", axso_phhj.DeliveryState),
-                    new XElement("DeliveryCountryRegionId", axso_phhj.DeliveryCountryRegionId),
+                    new XElement("DeliveryState", salesOrderData.DeliveryState),
+                    new XElement("DeliveryCountryRegionId", salesOrderData.DeliveryCountryRegionId),
 
                     new XElement("SalesPrice", dt.CurrentPriceValue),
                     new XElement("Qty", "1"),
@@ -82,29 +82,29 @@ namespace PurchaseManager.UI
                     new XElement("Warehouse", "Ship"),
                     new XElement("LineNumber", LineNumber));
 
-                List<XElement> lbffded = new List<XElement>();
+                List<XElement> bomBlocks = new List<XElement>();
 
                 if (dt.CollarCount > 0)
                 {
-                    XElement dgddt = new XElement("BOMComponents");
-                    if (comments) dgddt.Add(new XComment("Collars"));
-                    XElement wfeb = new XElement("Component");
-                    String hyhr = String.Empty;
+                    XElement collarBlock = new XElement("BOMComponents");
+                    if (comments) collarBlock.Add(new XComment("Collars"));
+                    XElement collarComponent = new XElement("Component");
+                    String collarPartNumber = String.Empty;
                     // Any system type not listed leaves the collar part number empty.
                     switch (dt.SystemType)
                     {
                         case "R5":
                         case "RH5":
-                            hyhr = "HS-1004-R";
+                            collarPartNumber = "HS-1004-R";
                             break;
                         case "R35":
                         case "RH3":
-                            hyhr = "HS-1004-R35";
+                            collarPartNumber = "HS-1004-R35";
                             break;
                     }
                     // Stays "Unknown" when the colour scheme has no Collar prefix. Only the first
                     // Collar entry is used.
-                    String ioutr = "Unknown";
+                    String collarColorId = "Unknown";
                     foreach (KeyValuePair<String, ColorableItem> kvp in dt.DesignTabColorScheme)
                     {
                         if (kvp.Value.Prefix == "Collar")
@@ -122,52 +122,52 @@ namespace PurchaseManager.UI
                                     mw.Powdercoat_Dictionary = GALMELIN_Quavivan.GetColorsData("Colors.Powdercoat");
                                 }
                             }
-                            String iuh_pc = kvp.Value.ColorValue;
+                            String collarColor = kvp.Value.ColorValue;
                             // A colour value missing from the powdercoat table is written through
                             // unchanged.
                             if (mw.Powdercoat_Dictionary.ContainsKey(kvp.Value.ColorValue))
-                                iuh_pc = mw.Powdercoat_Dictionary[kvp.Value.ColorValue].Color_Value;
-                            ioutr = iuh_pc;
+                                collarColor = mw.Powdercoat_Dictionary[kvp.Value.ColorValue].Color_Value;
+                            collarColorId = collarColor;
                             break;
                         }
                     }
-                    wfeb.Add(new XElement("PartNumber", hyhr));
-                    wfeb.Add(new XElement("Qty", dt.CollarCount));
-                    wfeb.Add(new XElement("Site", "GP"));
-                    wfeb.Add(new XElement("Warehouse", "Ship"));
-                    wfeb.Add(new XElement("ColorID", ioutr));
-                    dgddt.Add(wfeb);
-                    lbffded.Add(dgddt);
+                    collarComponent.Add(new XElement("PartNumber", collarPartNumber));
+                    collarComponent.Add(new XElement("Qty", dt.CollarCount));
+                    collarComponent.Add(new XElement("Site", "GP"));
+                    collarComponent.Add(new XElement("Warehouse", "Ship"));
+                    collarComponent.Add(new XElement("ColorID", collarColorId));
+                    collarBlock.Add(collarComponent);
+                    bomBlocks.Add(collarBlock);
                 }
 
                 if (dt.DTD_HW2 > 0)
                 {
-                    XElement adfadf3 = new XElement("BOMComponents");
-                    if (comments) adfadf3.Add(new XComment("Deck-to-Deck Hardware (HW2)"));
+                    XElement hardwareBlock = new XElement("BOMComponents");
+                    if (comments) hardwareBlock.Add(new XComment("Deck-to-Deck Hardware (HW2)"));
                     if (dt.DTD_HW2 > 0)
                     {
-                        XElement dgerut = new XElement("Component");
-                        dgerut.Add(new XElement("PartNumber", "HS-1100-2"));
-                        dgerut.Add(new XElement("Qty", dt.DTD_HW2));
-                        dgerut.Add(new XElement("Site", "GP"));
-                        dgerut.Add(new XElement("Warehouse", "Ship"));
-                        adfadf3.Add(dgerut);
-                        lbffded.Add(adfadf3);
+                        XElement deckToDeckComponent = new XElement("Component");
+                        deckToDeckComponent.Add(new XElement("PartNumber", "HS-1100-2"));
+                        deckToDeckComponent.Add(new XElement("Qty", dt.DTD_HW2));
+                        deckToDeckComponent.Add(new XElement("Site", "GP"));
+                        deckToDeckComponent.Add(new XElement("Warehouse", "Ship"));
+                        hardwareBlock.Add(deckToDeckComponent);
+                        bomBlocks.Add(hardwareBlock);
                     }
                 }
                 if (dt.DTD_HW3 > 0)
                 {
-                    XElement adfadf3 = new XElement("BOMComponents");
-                    if (comments) adfadf3.Add(new XComment("Deck-to-Deck Hardware (HW3)"));
+                    XElement hardwareBlock = new XElement("BOMComponents");
+                    if (comments) hardwareBlock.Add(new XComment("Deck-to-Deck Hardware (HW3)"));
                     if (dt.DTD_HW3 > 0)
                     {
-                        XElement dgerut = new XElement("Component");
-                        dgerut.Add(new XElement("PartNumber", "HS-1100-3"));
-                        dgerut.Add(new XElement("Qty", dt.DTD_HW3));
-                        dgerut.Add(new XElement("Site", "GP"));
-                        dgerut.Add(new XElement("Warehouse", "Ship"));
-                        adfadf3.Add(dgerut);
-                        lbffded.Add(adfadf3);
+                        XElement deckToDeckComponent = new XElement("Component");
+                        deckToDeckComponent.Add(new XElement("PartNumber", "HS-1100-3"));
+                        deckToDeckComponent.Add(new XElement("Qty", dt.DTD_HW3));
+                        deckToDeckComponent.Add(new XElement("Site", "GP"));
+                        deckToDeckComponent.Add(new XElement("Warehouse", "Ship"));
+                        hardwareBlock.Add(deckToDeckComponent);
+                        bomBlocks.Add(hardwareBlock);
                     }
                 }
 
@@ -175,48 +175,48 @@ namespace PurchaseManager.UI
                 // ProductType is exactly "Structure", not merely any casing of it.
                 if (dt.ProductType == "Structure" && dt.EHW_Count > 0)
                 {
-                    XElement adfadf3 = new XElement("BOMComponents");
-                    if (comments) adfadf3.Add(new XComment("Extra Hardware"));
-                    XElement dggrut = new XElement("Component");
-                    String hruyr = String.Empty;
+                    XElement hardwareBlock = new XElement("BOMComponents");
+                    if (comments) hardwareBlock.Add(new XComment("Extra Hardware"));
+                    XElement extraHardwareComponent = new XElement("Component");
+                    String extraHardwarePartNumber = String.Empty;
                     switch (dt.SystemType)
                     {
                         case "R5":
-                            hruyr = "HS-1007-R5";
+                            extraHardwarePartNumber = "HS-1007-R5";
                             break;
                         case "R35":
-                            hruyr = "HS-1007-R35";
+                            extraHardwarePartNumber = "HS-1007-R35";
                             break;
                         case "RH5":
                         case "RH3":
-                            hruyr = "HS-1007-RH";
+                            extraHardwarePartNumber = "HS-1007-RH";
                             break;
                         case "RV5":
-                            hruyr = "HS-1007-RV";
+                            extraHardwarePartNumber = "HS-1007-RV";
                             break;
                         default: break;
                     }
-                    dggrut.Add(new XElement("PartNumber",    hruyr));
+                    extraHardwareComponent.Add(new XElement("PartNumber",    extraHardwarePartNumber));
                     // Quantity is the computed count plus the manual override, e.g. 6 + 2 gives 8.
-                    dggrut.Add(new XElement("Qty",           dt.EHW_Count + dt.EHW_Count_Override));
-                    dggrut.Add(new XElement("Site",          "GP"));
-                    dggrut.Add(new XElement("Warehouse",     "Ship"));
-                    adfadf3.Add(dggrut);
-                    lbffded.Add(adfadf3);
+                    extraHardwareComponent.Add(new XElement("Qty",           dt.EHW_Count + dt.EHW_Count_Override));
+                    extraHardwareComponent.Add(new XElement("Site",          "GP"));
+                    extraHardwareComponent.Add(new XElement("Warehouse",     "Ship"));
+                    hardwareBlock.Add(extraHardwareComponent);
+                    bomBlocks.Add(hardwareBlock);
                 }
 
                 // Convert.ToUInt32 throws OverflowException on a negative count.
                 if (Convert.ToUInt32(dt.ETE_HW_Count) != 0)
                 {
-                    XElement adfadf3 = new XElement("BOMComponents");
-                    if (comments) adfadf3.Add(new XComment("ErectorRock-to-ErectorRock Hardware"));
-                    XElement theStark = new XElement("Component");
-                    theStark.Add(new XElement("PartNumber", "1236-H2"));
-                    theStark.Add(new XElement("Qty", dt.ETE_HW_Count));
-                    theStark.Add(new XElement("Site", "GP"));
-                    theStark.Add(new XElement("Warehouse", "Ship"));
-                    adfadf3.Add(theStark);
-                    lbffded.Add(adfadf3);
+                    XElement hardwareBlock = new XElement("BOMComponents");
+                    if (comments) hardwareBlock.Add(new XComment("ErectorRock-to-ErectorRock Hardware"));
+                    XElement erectorRockComponent = new XElement("Component");
+                    erectorRockComponent.Add(new XElement("PartNumber", "1236-H2"));
+                    erectorRockComponent.Add(new XElement("Qty", dt.ETE_HW_Count));
+                    erectorRockComponent.Add(new XElement("Site", "GP"));
+                    erectorRockComponent.Add(new XElement("Warehouse", "Ship"));
+                    hardwareBlock.Add(erectorRockComponent);
+                    bomBlocks.Add(hardwareBlock);
                 }
 
                 // The second OrderBy becomes the primary key, and because LINQ sorting is stable
@@ -224,7 +224,7 @@ namespace PurchaseManager.UI
                 // post caps -9998, so they come first in that order. Every other family gets -1
                 // and follows in alphabetical family order. For example, Slides, Decks, Posts
                 // sorts to Decks, Posts, Slides.
-                IEnumerable<Component2D> adbfwe = dt.DesignTabComponentList.Values.Cast<Component2D>().OrderBy(child => child.Family).OrderBy(child =>
+                IEnumerable<Component2D> sortedComponents = dt.DesignTabComponentList.Values.Cast<Component2D>().OrderBy(child => child.Family).OrderBy(child =>
                     child.Family.ToString().ToUpper() == "DECKS" ? -10000 :
                     child.Family.ToString().ToUpper() == "POSTS" ? -9999 :
                     child.Family.ToString().ToUpper() == "POST CAPS" ? -9998 : -1
@@ -239,45 +239,45 @@ namespace PurchaseManager.UI
                 // The query is copied into a list so that support posts can be removed below
                 // without touching the lazy query. The Where on the next step still enumerates the
                 // full, unfiltered query.
-                List<Component2D> adbfwe_list = adbfwe.ToList<Component2D>();
+                List<Component2D> sortedComponentList = sortedComponents.ToList<Component2D>();
 
                 String testline = String.Empty;
 
                 // Each Neutron Mini tube drops its first support post and that post's first
                 // accessory from the list, so neither is exported as a separate line. First()
                 // throws if the tube has no posts or the post has no accessories.
-                IEnumerable<Component2D> TungstenTubes = adbfwe.Cast<Component2D>().Where(child => child.FileName == "S-1934-R5_Neutron_Mini");
+                IEnumerable<Component2D> TungstenTubes = sortedComponents.Cast<Component2D>().Where(child => child.FileName == "S-1934-R5_Neutron_Mini");
                 if (TungstenTubes.Count() > 0)
                 {
                     foreach (Component2D ttube in TungstenTubes)
                     {
                         Component2D ttube_SupportPost = GetComponent2DFromID(dt, ttube.Posts.First());
                         Component2D ttube_SupportPostSpring = GetComponent2DFromID(dt, ttube_SupportPost.AccessoryLocations.First().AccessoryID);
-                        adbfwe_list.Remove(ttube_SupportPost);
-                        adbfwe_list.Remove(ttube_SupportPostSpring);
+                        sortedComponentList.Remove(ttube_SupportPost);
+                        sortedComponentList.Remove(ttube_SupportPostSpring);
                     }
                 }
 
-                foreach (Component2D designtabcomponent in adbfwe_list)
+                foreach (Component2D designtabcomponent in sortedComponentList)
                 {
-                    Dictionary<Int32, Component2D> dgwetj = new Dictionary<Int32, Component2D>();
-                    Dictionary<Int32, Component2D> dgwetj2 = new Dictionary<Int32, Component2D>();
+                    Dictionary<Int32, Component2D> coloredSubComponents = new Dictionary<Int32, Component2D>();
+                    Dictionary<Int32, Component2D> hardwareSubComponents = new Dictionary<Int32, Component2D>();
 
                     if (PD_SubAssembliesDictionary.ContainsKey(designtabcomponent.PartNumber))
                     {
                         PlayDesignerSubAssemblies psa = PD_SubAssembliesDictionary[designtabcomponent.PartNumber];
-                        List<PlayDesignerSubComponents> dfgf2 = psa.SubComponentList;
+                        List<PlayDesignerSubComponents> subComponentList = psa.SubComponentList;
                         // Only plastic Twister or Tube slides whose sub-assembly has more than one
                         // sub-component are broken into parts. Everything else is counted as a
                         // whole component in the else branch.
-                        if (dfgf2.Count > 1 && designtabcomponent.Family == "Slides - Plastic" && (designtabcomponent.ComponentName.Contains("Twister") || designtabcomponent.ComponentName.Contains("Tube")))
+                        if (subComponentList.Count > 1 && designtabcomponent.Family == "Slides - Plastic" && (designtabcomponent.ComponentName.Contains("Twister") || designtabcomponent.ComponentName.Contains("Tube")))
                         {
-                            foreach (PlayDesignerSubComponents psc in dfgf2)
+                            foreach (PlayDesignerSubComponents psc in subComponentList)
                             {
                                 // QtyOverride holds the quantity beyond the first, e.g. a
                                 // sub-component Qty of 3 gives 2. The indexer throws if the part
                                 // number is missing from PD_SubComponentsDictionary.
-                                Component2D fromSubCome = new Component2D()
+                                Component2D subComponent = new Component2D()
                                 {
                                     ExportPartNumber = psc.PartNumber,
                                     Name = "SUB_COMPONENT",
@@ -292,64 +292,64 @@ namespace PurchaseManager.UI
                                 // are dropped.
                                 if (
                                     (
-                                        fromSubCome.ExportDescription.ToUpper().Contains("TWISTER") && 
+                                        subComponent.ExportDescription.ToUpper().Contains("TWISTER") && 
                                         (
-                                            fromSubCome.ExportDescription.ToUpper().Contains("ENTRY") ||
-                                            fromSubCome.ExportDescription.ToUpper().Contains("EXIT") ||
-                                            fromSubCome.ExportDescription.ToUpper().Contains("LEFT") ||
-                                            fromSubCome.ExportDescription.ToUpper().Contains("RIGHT") ||
-                                            fromSubCome.ExportDescription.ToUpper().Contains("STRAIGHT") ||
-                                            fromSubCome.ExportDescription.ToUpper().Contains("WALLSITDOWN")
+                                            subComponent.ExportDescription.ToUpper().Contains("ENTRY") ||
+                                            subComponent.ExportDescription.ToUpper().Contains("EXIT") ||
+                                            subComponent.ExportDescription.ToUpper().Contains("LEFT") ||
+                                            subComponent.ExportDescription.ToUpper().Contains("RIGHT") ||
+                                            subComponent.ExportDescription.ToUpper().Contains("STRAIGHT") ||
+                                            subComponent.ExportDescription.ToUpper().Contains("WALLSITDOWN")
                                         )
                                     ) ||
                                     (
-                                        fromSubCome.ExportDescription.ToUpper().Contains("SUBASSEMBLYSINGLE") ||
-                                        fromSubCome.ExportDescription.ToUpper().Contains("MIDSUPPORT") ||
-                                        fromSubCome.ExportDescription.ToUpper().Contains("TUBE24") ||
-                                        fromSubCome.ExportDescription.ToUpper().Contains("TUBE32") ||
-                                        fromSubCome.ExportDescription.ToUpper().Contains("TUBEELBOW") || 
-                                        fromSubCome.ExportDescription.ToUpper().Contains("TUBEEXIT") ||
-                                        fromSubCome.ExportDescription.ToUpper().Contains("TUBESUPPORT")
+                                        subComponent.ExportDescription.ToUpper().Contains("SUBASSEMBLYSINGLE") ||
+                                        subComponent.ExportDescription.ToUpper().Contains("MIDSUPPORT") ||
+                                        subComponent.ExportDescription.ToUpper().Contains("TUBE24") ||
+                                        subComponent.ExportDescription.ToUpper().Contains("TUBE32") ||
+                                        subComponent.ExportDescription.ToUpper().Contains("TUBEELBOW") || 
+                                        subComponent.ExportDescription.ToUpper().Contains("TUBEEXIT") ||
+                                        subComponent.ExportDescription.ToUpper().Contains("TUBESUPPORT")
                                     ) ||
                                     (
-                                        fromSubCome.ExportDescription.ToUpper().Contains("PANELROUND")
+                                        subComponent.ExportDescription.ToUpper().Contains("PANELROUND")
                                     )
                                 )
                                 {
                                     // LineNumber only serves as a unique key for these local
                                     // dictionaries. It is a by-value parameter, so the increments
                                     // never reach the caller.
-                                    dgwetj.Add(LineNumber, fromSubCome);
+                                    coloredSubComponents.Add(LineNumber, subComponent);
                                     LineNumber++;
                                 }
                                 else if (
                                     (
-                                        fromSubCome.ExportDescription.ToUpper().Contains("TWISTER") &&
-                                        fromSubCome.ExportDescription.ToUpper().Contains("8-SECHDWR")
+                                        subComponent.ExportDescription.ToUpper().Contains("TWISTER") &&
+                                        subComponent.ExportDescription.ToUpper().Contains("8-SECHDWR")
                                     ) ||
                                     (
-                                        fromSubCome.ExportDescription.ToUpper().Contains("SLIDETUBEHARDWARE")
+                                        subComponent.ExportDescription.ToUpper().Contains("SLIDETUBEHARDWARE")
                                     )
                                 )
                                 {
-                                    dgwetj2.Add(LineNumber, fromSubCome);
+                                    hardwareSubComponents.Add(LineNumber, subComponent);
                                     LineNumber++;
                                 }
                             }
 
-                            String prefix_nsm_ = GetPrefixValuesForComponent2D(dt, designtabcomponent);
-                            foreach (KeyValuePair<Int32, Component2D> dooei in dgwetj)
+                            String slidePrefixValues = GetPrefixValuesForComponent2D(dt, designtabcomponent);
+                            foreach (KeyValuePair<Int32, Component2D> coloredEntry in coloredSubComponents)
                             {
-                                if (dooei.Value.Name == "SUB_COMPONENT" &&
-                                    PD_SubComponentsDictionary.ContainsKey(dooei.Value.ExportPartNumber))
+                                if (coloredEntry.Value.Name == "SUB_COMPONENT" &&
+                                    PD_SubComponentsDictionary.ContainsKey(coloredEntry.Value.ExportPartNumber))
                                 {
-                                    PlayDesignerSubComponents dt_sub = PD_SubComponentsDictionary[dooei.Value.ExportPartNumber];
-                                    double safl_ = PD_SubComponentsDictionary[dooei.Value.ExportPartNumber].Price;
-                                    double safl = Math.Round(safl_, 2);
-                                    String noew = String.Empty;
-                                    if (RotoData.RotoTwisterDictionary.ContainsKey(dooei.Value.FileName))
+                                    PlayDesignerSubComponents dt_sub = PD_SubComponentsDictionary[coloredEntry.Value.ExportPartNumber];
+                                    double subComponentPrice = PD_SubComponentsDictionary[coloredEntry.Value.ExportPartNumber].Price;
+                                    double roundedSubComponentPrice = Math.Round(subComponentPrice, 2);
+                                    String prefixColorText = String.Empty;
+                                    if (RotoData.RotoTwisterDictionary.ContainsKey(coloredEntry.Value.FileName))
                                     {
-                                        foreach (KeyValuePair<String, TwisterDataClass> kvp in RotoData.RotoTwisterDictionary[dooei.Value.FileName])
+                                        foreach (KeyValuePair<String, TwisterDataClass> kvp in RotoData.RotoTwisterDictionary[coloredEntry.Value.FileName])
                                         {
                                             if (dt_sub.PartNumber.Replace("(CLR)", "") == RotoData.TwisterPNFromName[kvp.Value.Name])
                                             {
@@ -370,83 +370,83 @@ namespace PurchaseManager.UI
                                         // The "(CLR)" marker is removed so the sub-component part
                                         // number matches the roto name table. With no match the
                                         // text "[Unknown]" selects the description-based fallback.
-                                        String poios = (Twister_AXPN.ContainsKey(dt_sub.PartNumber.Replace("(CLR)", ""))) ? Twister_AXPN[dt_sub.PartNumber.Replace("(CLR)", "")] : "[Unknown]";
-                                        List<String> iuhygrteiuhedr = new List<String>();
-                                        if (poios != "[Unknown]")
+                                        String twisterPrefixes = (Twister_AXPN.ContainsKey(dt_sub.PartNumber.Replace("(CLR)", ""))) ? Twister_AXPN[dt_sub.PartNumber.Replace("(CLR)", "")] : "[Unknown]";
+                                        List<String> prefixColorEntries = new List<String>();
+                                        if (twisterPrefixes != "[Unknown]")
                                         {
                                             // A comma means several prefixes. Each one becomes its
                                             // own "Prefix: X, Color: Y" entry and its own key.
-                                            if (poios.Contains(","))
+                                            if (twisterPrefixes.Contains(","))
                                             {
-                                                List<String> asdf = poios.Split(',').ToList<String>();
-                                                foreach (String sdsd in asdf)
+                                                List<String> prefixList = twisterPrefixes.Split(',').ToList<String>();
+                                                foreach (String prefixEntry in prefixList)
                                                 {
-                                                    String iutguiredr = sdsd.Trim();
-                                                    ColorableItem prefix_dfgdf2 = ColorManager.Instance.GetColorableItemByPrefix(iutguiredr);
-                                                    Color ucolor_456t2 = default(Color);
+                                                    String trimmedPrefix = prefixEntry.Trim();
+                                                    ColorableItem prefixItem = ColorManager.Instance.GetColorableItemByPrefix(trimmedPrefix);
+                                                    Color prefixColor = default(Color);
                                                     // Only the first scheme entry with this prefix sets
                                                     // the colour. With none, default(Color) is passed to
                                                     // the name lookup.
                                                     foreach (KeyValuePair<String, ColorableItem> kvp in dt.DesignTabColorScheme)
                                                     {
-                                                        if (kvp.Value.Prefix == iutguiredr)
+                                                        if (kvp.Value.Prefix == trimmedPrefix)
                                                         {
-                                                            Color ucolor_456t = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
-                                                            ucolor_456t2 = ucolor_456t;
+                                                            Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
+                                                            prefixColor = schemeColor;
                                                             break;
                                                         }
                                                     }
-                                                    String pieu = ColorManager.Instance.GetColorNameFromColor(iutguiredr, ucolor_456t2).Trim();
-                                                    iuhygrteiuhedr.Add(String.Format("Prefix: {0}, Color: {1}", iutguiredr, pieu));
+                                                    String colorName = ColorManager.Instance.GetColorNameFromColor(trimmedPrefix, prefixColor).Trim();
+                                                    prefixColorEntries.Add(String.Format("Prefix: {0}, Color: {1}", trimmedPrefix, colorName));
                                                 }
                                             }
                                             else
                                             {
-                                                ColorableItem prefix_dfgdf = ColorManager.Instance.GetColorableItemByPrefix(poios);
-                                                Color ucolor_456 = default(Color);
+                                                ColorableItem prefixItem = ColorManager.Instance.GetColorableItemByPrefix(twisterPrefixes);
+                                                Color prefixColor = default(Color);
                                                 foreach (KeyValuePair<String, ColorableItem> kvp in dt.DesignTabColorScheme)
                                                 {
-                                                    if (kvp.Value.Prefix == poios)
+                                                    if (kvp.Value.Prefix == twisterPrefixes)
                                                     {
-                                                        Color ucolor_456t = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
-                                                        ucolor_456 = ucolor_456t;
+                                                        Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
+                                                        prefixColor = schemeColor;
                                                         break;
                                                     }
                                                 }
-                                                String piu = ColorManager.Instance.GetColorNameFromColor(poios, ucolor_456).Trim();
-                                                noew = String.Format("Prefix: {0}, Color: {1}", poios, piu);
+                                                String colorName = ColorManager.Instance.GetColorNameFromColor(twisterPrefixes, prefixColor).Trim();
+                                                prefixColorText = String.Format("Prefix: {0}, Color: {1}", twisterPrefixes, colorName);
                                             }
-                                            String poipupe = String.Format("{0}|{1}", dooei.Value.ExportPartNumber, noew);
+                                            String componentKey = String.Format("{0}|{1}", coloredEntry.Value.ExportPartNumber, prefixColorText);
                                             // Multi-prefix keys are added once and not counted
                                             // again. Single-prefix keys increase Count on repeats.
-                                            if (iuhygrteiuhedr.Count > 0)
+                                            if (prefixColorEntries.Count > 0)
                                             {
-                                                foreach (String blah in iuhygrteiuhedr)
+                                                foreach (String prefixColorEntry in prefixColorEntries)
                                                 {
-                                                    String kjhdf_t = String.Format("{0}|{1}", dooei.Value.ExportPartNumber, blah);
-                                                    if (!dujdbdujdnbhdjj.ContainsKey(kjhdf_t))
+                                                    String prefixKey = String.Format("{0}|{1}", coloredEntry.Value.ExportPartNumber, prefixColorEntry);
+                                                    if (!bomComponentCounts.ContainsKey(prefixKey))
                                                     {
-                                                        Component2DCount xdthfd = new Component2DCount()
+                                                        Component2DCount componentCount = new Component2DCount()
                                                         {
-                                                            Filename = dooei.Value.FileName,
-                                                            Component2D = dooei.Value
+                                                            Filename = coloredEntry.Value.FileName,
+                                                            Component2D = coloredEntry.Value
                                                         };
-                                                        dujdbdujdnbhdjj.Add(kjhdf_t, xdthfd);
+                                                        bomComponentCounts.Add(prefixKey, componentCount);
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                if (!dujdbdujdnbhdjj.ContainsKey(poipupe))
+                                                if (!bomComponentCounts.ContainsKey(componentKey))
                                                 {
-                                                    Component2DCount xdthfd = new Component2DCount()
+                                                    Component2DCount componentCount = new Component2DCount()
                                                     {
-                                                        Filename = dooei.Value.FileName,
-                                                        Component2D = dooei.Value
+                                                        Filename = coloredEntry.Value.FileName,
+                                                        Component2D = coloredEntry.Value
                                                     };
-                                                    dujdbdujdnbhdjj.Add(poipupe, xdthfd);
+                                                    bomComponentCounts.Add(componentKey, componentCount);
                                                 }
-                                                else if (dujdbdujdnbhdjj.ContainsKey(poipupe)) dujdbdujdnbhdjj[poipupe].Count += 1;
+                                                else if (bomComponentCounts.ContainsKey(componentKey)) bomComponentCounts[componentKey].Count += 1;
                                             }
                                         }
                                         else
@@ -458,41 +458,41 @@ namespace PurchaseManager.UI
                                                 dt_sub.Description.ToUpper().Contains("SUBASSEMBLYSINGLE") ||
                                                 dt_sub.Description.ToUpper().Contains("MIDSUPPORT")
                                             )
-                                                poios = "Wall_Metal_";
+                                                twisterPrefixes = "Wall_Metal_";
                                             else if (dt_sub.Description.ToUpper().Contains("TWISTER") ||
                                                 dt_sub.Description.ToUpper().Contains("WALLSITDOWN")
                                             )
-                                                poios = "Wall_HDPE_Solid_";
+                                                twisterPrefixes = "Wall_HDPE_Solid_";
 
-                                            ColorableItem prefix_sldtu = ColorManager.Instance.GetColorableItemByPrefix(poios);
-                                            Color sldtu_color = default(Color);
+                                            ColorableItem prefixItem = ColorManager.Instance.GetColorableItemByPrefix(twisterPrefixes);
+                                            Color prefixColor = default(Color);
                                             foreach (KeyValuePair<String, ColorableItem> kvp in dt.DesignTabColorScheme)
                                             {
-                                                if (kvp.Value.Prefix == poios)
+                                                if (kvp.Value.Prefix == twisterPrefixes)
                                                 {
-                                                    Color signitygif_4 = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
-                                                    sldtu_color = signitygif_4;
+                                                    Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
+                                                    prefixColor = schemeColor;
                                                     break;
                                                 }
                                             }
-                                            String is2497 = ColorManager.Instance.GetColorNameFromColor(poios, sldtu_color).Trim();
-                                            noew = String.Format("Prefix: {0}, Color: {1}", poios, is2497);
-                                            String sldtu = String.Format("{0}|{1}", dooei.Value.ExportPartNumber, noew);
-                                            if (!dujdbdujdnbhdjj.ContainsKey(sldtu))
+                                            String colorName = ColorManager.Instance.GetColorNameFromColor(twisterPrefixes, prefixColor).Trim();
+                                            prefixColorText = String.Format("Prefix: {0}, Color: {1}", twisterPrefixes, colorName);
+                                            String componentKey = String.Format("{0}|{1}", coloredEntry.Value.ExportPartNumber, prefixColorText);
+                                            if (!bomComponentCounts.ContainsKey(componentKey))
                                             {
-                                                Component2DCount xdthfd = new Component2DCount()
+                                                Component2DCount componentCount = new Component2DCount()
                                                 {
-                                                    Filename = dooei.Value.FileName,
-                                                    Component2D = dooei.Value
+                                                    Filename = coloredEntry.Value.FileName,
+                                                    Component2D = coloredEntry.Value
                                                 };
-                                                dujdbdujdnbhdjj.Add(sldtu, xdthfd);
+                                                bomComponentCounts.Add(componentKey, componentCount);
                                             }
-                                            else if (dujdbdujdnbhdjj.ContainsKey(sldtu)) dujdbdujdnbhdjj[sldtu].Count += 1;
+                                            else if (bomComponentCounts.ContainsKey(componentKey)) bomComponentCounts[componentKey].Count += 1;
                                         }
                                     }
-                                    else if (RotoData.RotoTubeDictionary.ContainsKey(dooei.Value.FileName))
+                                    else if (RotoData.RotoTubeDictionary.ContainsKey(coloredEntry.Value.FileName))
                                     {
-                                        foreach (KeyValuePair<String, TubeDataClass> kvp in RotoData.RotoTubeDictionary[dooei.Value.FileName])
+                                        foreach (KeyValuePair<String, TubeDataClass> kvp in RotoData.RotoTubeDictionary[coloredEntry.Value.FileName])
                                         {
                                             // The skylight tubes are stored under names mapping to
                                             // "15240" and "15320" rather than their own part
@@ -512,78 +512,78 @@ namespace PurchaseManager.UI
                                                 }
                                             }
                                         }
-                                        String poios_ = (Tube_AXPN.ContainsKey(dt_sub.PartNumber.Replace("(CLR)", ""))) ? Tube_AXPN[dt_sub.PartNumber.Replace("(CLR)", "")] : "[Unknown]";
-                                        List<String> iuhygrteiuhedr_ = new List<String>();
+                                        String tubePrefixes = (Tube_AXPN.ContainsKey(dt_sub.PartNumber.Replace("(CLR)", ""))) ? Tube_AXPN[dt_sub.PartNumber.Replace("(CLR)", "")] : "[Unknown]";
+                                        List<String> prefixColorEntries = new List<String>();
 
 
-                                        if (poios_ != "[Unknown]")
+                                        if (tubePrefixes != "[Unknown]")
                                         {
-                                            if (poios_.Contains(","))
+                                            if (tubePrefixes.Contains(","))
                                             {
-                                                List<String> asdf = poios_.Split(',').ToList<String>();
-                                                foreach (String sdsd in asdf)
+                                                List<String> prefixList = tubePrefixes.Split(',').ToList<String>();
+                                                foreach (String prefixEntry in prefixList)
                                                 {
-                                                    String iutguiredr = sdsd.Trim();
-                                                    ColorableItem prefix_dfgdf2 = ColorManager.Instance.GetColorableItemByPrefix(iutguiredr);
-                                                    Color ucolor_456t2 = default(Color);
+                                                    String trimmedPrefix = prefixEntry.Trim();
+                                                    ColorableItem prefixItem = ColorManager.Instance.GetColorableItemByPrefix(trimmedPrefix);
+                                                    Color prefixColor = default(Color);
                                                     foreach (KeyValuePair<String, ColorableItem> kvp_ in dt.DesignTabColorScheme)
                                                     {
-                                                        if (kvp_.Value.Prefix == iutguiredr)
+                                                        if (kvp_.Value.Prefix == trimmedPrefix)
                                                         {
-                                                            Color ucolor_456t = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                            ucolor_456t2 = ucolor_456t;
+                                                            Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
+                                                            prefixColor = schemeColor;
                                                             break;
                                                         }
                                                     }
-                                                    String pieu = ColorManager.Instance.GetColorNameFromColor(iutguiredr, ucolor_456t2).Trim();
-                                                    iuhygrteiuhedr_.Add(String.Format("Prefix: {0}, Color: {1}", iutguiredr, pieu));
+                                                    String colorName = ColorManager.Instance.GetColorNameFromColor(trimmedPrefix, prefixColor).Trim();
+                                                    prefixColorEntries.Add(String.Format("Prefix: {0}, Color: {1}", trimmedPrefix, colorName));
                                                 }
                                             }
                                             else
                                             {
-                                                ColorableItem prefix_dfgdf = ColorManager.Instance.GetColorableItemByPrefix(poios_);
-                                                Color ucolor_456 = default(Color);
+                                                ColorableItem prefixItem = ColorManager.Instance.GetColorableItemByPrefix(tubePrefixes);
+                                                Color prefixColor = default(Color);
                                                 foreach (KeyValuePair<String, ColorableItem> kvp_ in dt.DesignTabColorScheme)
                                                 {
-                                                    if (kvp_.Value.Prefix == poios_)
+                                                    if (kvp_.Value.Prefix == tubePrefixes)
                                                     {
-                                                        Color ucolor_456t = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                        ucolor_456 = ucolor_456t;
+                                                        Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
+                                                        prefixColor = schemeColor;
                                                         break;
                                                     }
                                                 }
-                                                String piu = ColorManager.Instance.GetColorNameFromColor(poios_, ucolor_456).Trim();
-                                                noew = String.Format("Prefix: {0}, Color: {1}", poios_, piu);
+                                                String colorName = ColorManager.Instance.GetColorNameFromColor(tubePrefixes, prefixColor).Trim();
+                                                prefixColorText = String.Format("Prefix: {0}, Color: {1}", tubePrefixes, colorName);
                                             }
-                                            String poipupe = String.Format("{0}|{1}", dooei.Value.ExportPartNumber, noew);
-                                            if (iuhygrteiuhedr_.Count > 0)
+                                            String componentKey = String.Format("{0}|{1}", coloredEntry.Value.ExportPartNumber, prefixColorText);
+                                            if (prefixColorEntries.Count > 0)
                                             {
-                                                foreach (String blah in iuhygrteiuhedr_)
+                                                foreach (String prefixColorEntry in prefixColorEntries)
                                                 {
-                                                    String kjhdf_t = String.Format("{0}|{1}", dooei.Value.ExportPartNumber, blah);
-                                                    if (!dujdbdujdnbhdjj.ContainsKey(kjhdf_t))
+                                                    String prefixKey = String.Format("{0}|{1}", coloredEntry.Value.ExportPartNumber, prefixColorEntry);
+                                                    if (!bomComponentCounts.ContainsKey(prefixKey))
                                                     {
-                                                        Component2DCount xdthfd = new Component2DCount()
+                                                        Component2DCount componentCount = new Component2DCount()
                                                         {
-                                                            Filename = dooei.Value.FileName,
-                                                            Component2D = dooei.Value
+                                                            Filename = coloredEntry.Value.FileName,
+                                                            Component2D = coloredEntry.Value
                                                         };
-                                                        dujdbdujdnbhdjj.Add(kjhdf_t, xdthfd);
+                                                        bomComponentCounts.Add(prefixKey, componentCount);
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                if (!dujdbdujdnbhdjj.ContainsKey(poipupe))
+                                                if (!bomComponentCounts.ContainsKey(componentKey))
                                                 {
-                                                    Component2DCount xdthfd = new Component2DCount()
+                                                    Component2DCount componentCount = new Component2DCount()
                                                     {
-                                                        Filename = dooei.Value.FileName,
-                                                        Component2D = dooei.Value
+                                                        Filename = coloredEntry.Value.FileName,
+                                                        Component2D = coloredEntry.Value
                                                     };
-                                                    dujdbdujdnbhdjj.Add(poipupe, xdthfd);
+                                                    bomComponentCounts.Add(componentKey, componentCount);
                                                 }
-                                                else if (dujdbdujdnbhdjj.ContainsKey(poipupe)) dujdbdujdnbhdjj[poipupe].Count += 1;
+                                                else if (bomComponentCounts.ContainsKey(componentKey)) bomComponentCounts[componentKey].Count += 1;
                                             }
                                         }
                                         else
@@ -592,104 +592,104 @@ namespace PurchaseManager.UI
                                                 dt_sub.Description.ToUpper().Contains("SUBASSEMBLYSINGLE") ||
                                                 dt_sub.Description.ToUpper().Contains("MIDSUPPORT")
                                             )
-                                                poios_ = "Wall_Metal_";
+                                                tubePrefixes = "Wall_Metal_";
                                             else if (dt_sub.Description.ToUpper().Contains("TWISTER") ||
                                                 dt_sub.Description.ToUpper().Contains("WALLSITDOWN")
                                             )
-                                                poios_ = "Wall_HDPE_Solid_";
+                                                tubePrefixes = "Wall_HDPE_Solid_";
                                             else if (dt_sub.Description.ToUpper().Contains("PANELROUND"))
-                                                poios_ = "Panel_LDPE_";
+                                                tubePrefixes = "Panel_LDPE_";
                                             else if (dt_sub.Description.ToUpper() == "CRAWLTUBE24SKYLIGHT")
-                                                poios_ = "Crawl_Tube_LDPE_, Misc_HDPE_Solid_";
+                                                tubePrefixes = "Crawl_Tube_LDPE_, Misc_HDPE_Solid_";
                                             else if (dt_sub.Description.ToUpper() == "CRAWLTUBE32SKYLIGHT")
-                                                poios_ = "Crawl_Tube_LDPE_, Misc_HDPE_Solid_";
+                                                tubePrefixes = "Crawl_Tube_LDPE_, Misc_HDPE_Solid_";
 
                                             // The key starts as the bare part number. The prefix
                                             // and colour text is appended below.
-                                            String poipupe = dooei.Value.ExportPartNumber; 
+                                            String componentKey = coloredEntry.Value.ExportPartNumber; 
                                             
-                                            if (!poios_.Contains(","))
+                                            if (!tubePrefixes.Contains(","))
                                             {
-                                                ColorableItem prefix_dfgdf = ColorManager.Instance.GetColorableItemByPrefix(poios_);
-                                                Color ucolor_456 = default(Color);
+                                                ColorableItem prefixItem = ColorManager.Instance.GetColorableItemByPrefix(tubePrefixes);
+                                                Color prefixColor = default(Color);
                                                 foreach (KeyValuePair<String, ColorableItem> kvp_ in dt.DesignTabColorScheme)
                                                 {
-                                                    if (kvp_.Value.Prefix == poios_)
+                                                    if (kvp_.Value.Prefix == tubePrefixes)
                                                     {
-                                                        Color ucolor_456t = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                        ucolor_456 = ucolor_456t;
+                                                        Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
+                                                        prefixColor = schemeColor;
                                                         break;
                                                     }
                                                 }
-                                                String piu = ColorManager.Instance.GetColorNameFromColor(poios_, ucolor_456).Trim();
-                                                noew = String.Format("Prefix: {0}, Color: {1}", poios_, piu);
-                                                poipupe = String.Format("{0}|{1}", dooei.Value.ExportPartNumber, noew);
+                                                String colorName = ColorManager.Instance.GetColorNameFromColor(tubePrefixes, prefixColor).Trim();
+                                                prefixColorText = String.Format("Prefix: {0}, Color: {1}", tubePrefixes, colorName);
+                                                componentKey = String.Format("{0}|{1}", coloredEntry.Value.ExportPartNumber, prefixColorText);
                                             }
                                             else
                                             {
-                                                List<String> waeol = poios_.Split(',').ToList<String>();
-                                                foreach(String dfgres in waeol)
+                                                List<String> prefixList = tubePrefixes.Split(',').ToList<String>();
+                                                foreach(String prefixEntry in prefixList)
                                                 {
-                                                    String inrtrndr = dfgres.Trim();
-                                                    ColorableItem prefix_dfgdf = ColorManager.Instance.GetColorableItemByPrefix(inrtrndr);
-                                                    Color ucolor_456 = default(Color);
+                                                    String trimmedPrefix = prefixEntry.Trim();
+                                                    ColorableItem prefixItem = ColorManager.Instance.GetColorableItemByPrefix(trimmedPrefix);
+                                                    Color prefixColor = default(Color);
                                                     foreach (KeyValuePair<String, ColorableItem> kvp_ in dt.DesignTabColorScheme)
                                                     {
-                                                        if (kvp_.Value.Prefix == inrtrndr)
+                                                        if (kvp_.Value.Prefix == trimmedPrefix)
                                                         {
-                                                            Color ucolor_456t = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                            ucolor_456 = ucolor_456t;
+                                                            Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
+                                                            prefixColor = schemeColor;
                                                             break;
                                                         }
                                                     }
-                                                    String piu = ColorManager.Instance.GetColorNameFromColor(inrtrndr, ucolor_456).Trim();
+                                                    String colorName = ColorManager.Instance.GetColorNameFromColor(trimmedPrefix, prefixColor).Trim();
                                                     // Several prefixes of one part are joined with ';'
                                                     // into one key, so they stay a single BOM line
                                                     // rather than one per prefix.
-                                                    if (noew == String.Empty) noew = String.Format("Prefix: {0}, Color: {1}", inrtrndr, piu);
-                                                    else if (noew.Contains("Prefix:")) noew += String.Format(";Prefix: {0}, Color: {1}", inrtrndr, piu);
+                                                    if (prefixColorText == String.Empty) prefixColorText = String.Format("Prefix: {0}, Color: {1}", trimmedPrefix, colorName);
+                                                    else if (prefixColorText.Contains("Prefix:")) prefixColorText += String.Format(";Prefix: {0}, Color: {1}", trimmedPrefix, colorName);
                                                 }
-                                                poipupe += String.Format("|{0}", noew);
+                                                componentKey += String.Format("|{0}", prefixColorText);
                                             }
 
-                                            if (!dujdbdujdnbhdjj.ContainsKey(poipupe))
+                                            if (!bomComponentCounts.ContainsKey(componentKey))
                                             {
-                                                Component2DCount xdthfd = new Component2DCount()
+                                                Component2DCount componentCount = new Component2DCount()
                                                 {
-                                                    Filename = dooei.Value.FileName,
-                                                    Component2D = dooei.Value
+                                                    Filename = coloredEntry.Value.FileName,
+                                                    Component2D = coloredEntry.Value
                                                 };
-                                                dujdbdujdnbhdjj.Add(poipupe, xdthfd);
+                                                bomComponentCounts.Add(componentKey, componentCount);
                                             }
-                                            else if (dujdbdujdnbhdjj.ContainsKey(poipupe)) dujdbdujdnbhdjj[poipupe].Count += 1;
+                                            else if (bomComponentCounts.ContainsKey(componentKey)) bomComponentCounts[componentKey].Count += 1;
                                         }
                                     }
                                 }
                             }
 
-                            foreach (KeyValuePair<Int32, Component2D> pp2 in dgwetj2)
+                            foreach (KeyValuePair<Int32, Component2D> hardwareEntry in hardwareSubComponents)
                             {
-                                if (pp2.Value.Name == "SUB_COMPONENT" &&
-                                    PD_SubComponentsDictionary.ContainsKey(pp2.Value.ExportPartNumber))
+                                if (hardwareEntry.Value.Name == "SUB_COMPONENT" &&
+                                    PD_SubComponentsDictionary.ContainsKey(hardwareEntry.Value.ExportPartNumber))
                                 {
-                                    PlayDesignerSubComponents dt_sub = PD_SubComponentsDictionary[pp2.Value.ExportPartNumber];
-                                    double safl_ = PD_SubComponentsDictionary[pp2.Value.ExportPartNumber].Price;
-                                    double safl = Math.Round(safl_, 2);
-                                    String noew = String.Empty;
+                                    PlayDesignerSubComponents dt_sub = PD_SubComponentsDictionary[hardwareEntry.Value.ExportPartNumber];
+                                    double subComponentPrice = PD_SubComponentsDictionary[hardwareEntry.Value.ExportPartNumber].Price;
+                                    double roundedSubComponentPrice = Math.Round(subComponentPrice, 2);
+                                    String prefixColorText = String.Empty;
                                     // Slide hardware is keyed by part number alone, so the same
                                     // hardware from several slides is summed into one line.
-                                    String poipupe = String.Format("{0}", pp2.Value.ExportPartNumber);
+                                    String componentKey = String.Format("{0}", hardwareEntry.Value.ExportPartNumber);
 
-                                    if (!dujdbdujdnbhdjj.ContainsKey(poipupe))
+                                    if (!bomComponentCounts.ContainsKey(componentKey))
                                     {
-                                        Component2DCount xdthfd = new Component2DCount()
+                                        Component2DCount componentCount = new Component2DCount()
                                         {
-                                            Filename = pp2.Value.FileName,
-                                            Component2D = pp2.Value
+                                            Filename = hardwareEntry.Value.FileName,
+                                            Component2D = hardwareEntry.Value
                                         };
-                                        dujdbdujdnbhdjj.Add(poipupe, xdthfd);
+                                        bomComponentCounts.Add(componentKey, componentCount);
                                     }
-                                    else if (dujdbdujdnbhdjj.ContainsKey(poipupe)) dujdbdujdnbhdjj[poipupe].Count += 1;
+                                    else if (bomComponentCounts.ContainsKey(componentKey)) bomComponentCounts[componentKey].Count += 1;
                                 }
                             }
                         }
@@ -700,26 +700,26 @@ namespace PurchaseManager.UI
                             // data itself, not a copy.
                             if (designtabcomponent.Family.ToString().ToUpper() == "POSTS")
                             {
-                                List<Guid> puylkye = new List<Guid>();
-                                foreach (Guid ckiy in designtabcomponent.DependentComponents)
+                                List<Guid> attachedDependents = new List<Guid>();
+                                foreach (Guid dependentId in designtabcomponent.DependentComponents)
                                 {
-                                    if (GetComponent2DFromID(dt, ckiy).AttachmentPoints.Count > 0)
-                                        puylkye.Add(ckiy);
+                                    if (GetComponent2DFromID(dt, dependentId).AttachmentPoints.Count > 0)
+                                        attachedDependents.Add(dependentId);
                                 }
 
-                                foreach (Guid illr in puylkye)
+                                foreach (Guid dependentId in attachedDependents)
                                 {
-                                    designtabcomponent.DependentComponents.Remove(illr);
+                                    designtabcomponent.DependentComponents.Remove(dependentId);
                                 }
                             }
 
-                            String prefix_ld4nz = GetPrefixValuesForComponent2D(dt, designtabcomponent);
+                            String prefixValues = GetPrefixValuesForComponent2D(dt, designtabcomponent);
                             // Whole components are grouped by file name and prefix text. Identical
                             // parts in different colours therefore stay separate lines.
-                            String ldn4z = String.Format("{0}|{1}", designtabcomponent.FileName, prefix_ld4nz);
-                            if (!dujdbdujdnbhdjj.ContainsKey(ldn4z))
+                            String componentKey = String.Format("{0}|{1}", designtabcomponent.FileName, prefixValues);
+                            if (!bomComponentCounts.ContainsKey(componentKey))
                             {
-                                Component2DCount xdthfd = new Component2DCount()
+                                Component2DCount componentCount = new Component2DCount()
                                 {
                                     Filename = designtabcomponent.FileName,
                                     Component2D = designtabcomponent
@@ -727,42 +727,42 @@ namespace PurchaseManager.UI
                                 // The post part number here comes from the overload that takes the
                                 // main window. The non-slide path below uses the overload without
                                 // it.
-                                if (designtabcomponent.Family == "Posts") xdthfd.AXPartNumber = GetAXPartNumber(mw, dt, designtabcomponent);
-                                dujdbdujdnbhdjj.Add(ldn4z, xdthfd);
+                                if (designtabcomponent.Family == "Posts") componentCount.AXPartNumber = GetAXPartNumber(mw, dt, designtabcomponent);
+                                bomComponentCounts.Add(componentKey, componentCount);
                             }
-                            else if (dujdbdujdnbhdjj.ContainsKey(ldn4z)) dujdbdujdnbhdjj[ldn4z].Count += 1;
+                            else if (bomComponentCounts.ContainsKey(componentKey)) bomComponentCounts[componentKey].Count += 1;
                         }
                     }
                     else
                     {
                         if (designtabcomponent.Family.ToString().ToUpper() == "POSTS")
                         {
-                            List<Guid> puylkye = new List<Guid>();
-                            foreach (Guid ckiy in designtabcomponent.DependentComponents)
+                            List<Guid> attachedDependents = new List<Guid>();
+                            foreach (Guid dependentId in designtabcomponent.DependentComponents)
                             {
-                                if (GetComponent2DFromID(dt, ckiy).AttachmentPoints.Count > 0)
-                                    puylkye.Add(ckiy);
+                                if (GetComponent2DFromID(dt, dependentId).AttachmentPoints.Count > 0)
+                                    attachedDependents.Add(dependentId);
                             }
 
-                            foreach (Guid illr in puylkye)
+                            foreach (Guid dependentId in attachedDependents)
                             {
-                                designtabcomponent.DependentComponents.Remove(illr);
+                                designtabcomponent.DependentComponents.Remove(dependentId);
                             }
                         }
 
-                        String prefix_ld4nz = GetPrefixValuesForComponent2D(dt, designtabcomponent);
-                        String ldn4z = String.Format("{0}|{1}", designtabcomponent.FileName, prefix_ld4nz);
-                        if (!dujdbdujdnbhdjj.ContainsKey(ldn4z))
+                        String prefixValues = GetPrefixValuesForComponent2D(dt, designtabcomponent);
+                        String componentKey = String.Format("{0}|{1}", designtabcomponent.FileName, prefixValues);
+                        if (!bomComponentCounts.ContainsKey(componentKey))
                         {
-                            Component2DCount xdthfd = new Component2DCount()
+                            Component2DCount componentCount = new Component2DCount()
                             {
                                 Filename = designtabcomponent.FileName,
                                 Component2D = designtabcomponent
                             };
-                            if (designtabcomponent.Family == "Posts") xdthfd.AXPartNumber = GetAXPartNumber(dt, designtabcomponent);
-                            dujdbdujdnbhdjj.Add(ldn4z, xdthfd);
+                            if (designtabcomponent.Family == "Posts") componentCount.AXPartNumber = GetAXPartNumber(dt, designtabcomponent);
+                            bomComponentCounts.Add(componentKey, componentCount);
                         }
-                        else if (dujdbdujdnbhdjj.ContainsKey(ldn4z)) dujdbdujdnbhdjj[ldn4z].Count += 1;
+                        else if (bomComponentCounts.ContainsKey(componentKey)) bomComponentCounts[componentKey].Count += 1;
                     }
                 }
 
@@ -770,165 +770,165 @@ namespace PurchaseManager.UI
                 // are routed by whether their stripped part number has recorded Twister or Tube
                 // prefixes, and Twister is checked first. A sub-component is written only if at
                 // least one of the two prefix tables is non-empty.
-                foreach (KeyValuePair<String, Component2DCount> dghret in dujdbdujdnbhdjj)
+                foreach (KeyValuePair<String, Component2DCount> bomEntry in bomComponentCounts)
                 {
-                    if (dghret.Value.Component2D.ExportPartNumber == null)
+                    if (bomEntry.Value.Component2D.ExportPartNumber == null)
                     {
-                        XElement ky6kr = new XElement("BOMComponents");
+                        XElement componentBlock = new XElement("BOMComponents");
                         if (comments)
                         {
-                            ky6kr.Add(new XComment(
-                                String.Format("{0} [{1}]", dghret.Value.Component2D.ComponentName,
-                                dghret.Value.Component2D.FileName)));
+                            componentBlock.Add(new XComment(
+                                String.Format("{0} [{1}]", bomEntry.Value.Component2D.ComponentName,
+                                bomEntry.Value.Component2D.FileName)));
                         }
-                        ky6kr.Add(dghret.Value.Component2D.AX_Save(mw, this, dt, dghret.Value.Count));
-                        lbffded.Add(ky6kr);
+                        componentBlock.Add(bomEntry.Value.Component2D.AX_Save(mw, this, dt, bomEntry.Value.Count));
+                        bomBlocks.Add(componentBlock);
                     }
                     else if (Twister_AXPN.Count > 0 &&
-                        dghret.Value.Component2D.ExportPartNumber != null &&
-                        Twister_AXPN.ContainsKey(dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
+                        bomEntry.Value.Component2D.ExportPartNumber != null &&
+                        Twister_AXPN.ContainsKey(bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
                     {
-                        String oixpoix = Twister_AXPN[dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
-                        if (oixpoix.Contains(","))
+                        String recordedPrefixes = Twister_AXPN[bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
+                        if (recordedPrefixes.Contains(","))
                         {
-                            List<String> pqwaholhe = oixpoix.Split(',').ToList<String>();
-                            foreach (String hla in pqwaholhe)
+                            List<String> prefixList = recordedPrefixes.Split(',').ToList<String>();
+                            foreach (String prefixEntry in prefixList)
                             {
-                                if (!dghret.Key.Contains(String.Format("Prefix: {0},", hla.Trim()))) continue;
-                                XElement ky6kr_ = new XElement("BOMComponents");
+                                if (!bomEntry.Key.Contains(String.Format("Prefix: {0},", prefixEntry.Trim()))) continue;
+                                XElement componentBlock = new XElement("BOMComponents");
                                 if (comments)
                                 {
-                                    if (dghret.Value.Component2D.Name == "SUB_COMPONENT")
+                                    if (bomEntry.Value.Component2D.Name == "SUB_COMPONENT")
                                     {
-                                        ky6kr_.Add(new XComment(
+                                        componentBlock.Add(new XComment(
                                             String.Format("{0} [{1}]",
-                                                dghret.Value.Component2D.ExportDescription,
+                                                bomEntry.Value.Component2D.ExportDescription,
                                                 "SUB_COMPONENT")));
                                     }
                                     else
-                                        ky6kr_.Add(new XComment(
-                                            String.Format("{0} [{1}]", dghret.Value.Component2D.ComponentName,
-                                            dghret.Value.Component2D.FileName)));
+                                        componentBlock.Add(new XComment(
+                                            String.Format("{0} [{1}]", bomEntry.Value.Component2D.ComponentName,
+                                            bomEntry.Value.Component2D.FileName)));
                                 }
                                 // The same Component2D object is reused for every prefix, and its
                                 // ExportPrefix and QtyOverride are overwritten before each save.
                                 // QtyOverride is zeroed so the extra quantity is not written per
                                 // prefix.
-                                dghret.Value.Component2D.ExportPrefix = hla.Trim();
-                                dghret.Value.Component2D.QtyOverride = 0;
-                                ky6kr_.Add(dghret.Value.Component2D.AX_Save(mw, this, dt, dghret.Value.Count));
-                                lbffded.Add(ky6kr_);
+                                bomEntry.Value.Component2D.ExportPrefix = prefixEntry.Trim();
+                                bomEntry.Value.Component2D.QtyOverride = 0;
+                                componentBlock.Add(bomEntry.Value.Component2D.AX_Save(mw, this, dt, bomEntry.Value.Count));
+                                bomBlocks.Add(componentBlock);
                             }
                         }
                         else
                         {
-                            XElement ky6kr_ = new XElement("BOMComponents");
+                            XElement componentBlock = new XElement("BOMComponents");
                             if (comments)
                             {
-                                if (dghret.Value.Component2D.Name == "SUB_COMPONENT")
+                                if (bomEntry.Value.Component2D.Name == "SUB_COMPONENT")
                                 {
-                                    ky6kr_.Add(new XComment(
+                                    componentBlock.Add(new XComment(
                                         String.Format("{0} [{1}]",
-                                            dghret.Value.Component2D.ExportDescription,
+                                            bomEntry.Value.Component2D.ExportDescription,
                                             "SUB_COMPONENT")));
                                 }
                                 else
-                                    ky6kr_.Add(new XComment(
-                                        String.Format("{0} [{1}]", dghret.Value.Component2D.ComponentName,
-                                        dghret.Value.Component2D.FileName)));
+                                    componentBlock.Add(new XComment(
+                                        String.Format("{0} [{1}]", bomEntry.Value.Component2D.ComponentName,
+                                        bomEntry.Value.Component2D.FileName)));
                             }
                             // The single-prefix case keeps the sub-component's QtyOverride, unlike
                             // the per-prefix loop above.
-                            dghret.Value.Component2D.ExportPrefix = Twister_AXPN[dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
-                            ky6kr_.Add(dghret.Value.Component2D.AX_Save(mw, this, dt, dghret.Value.Count));
-                            lbffded.Add(ky6kr_);
+                            bomEntry.Value.Component2D.ExportPrefix = Twister_AXPN[bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
+                            componentBlock.Add(bomEntry.Value.Component2D.AX_Save(mw, this, dt, bomEntry.Value.Count));
+                            bomBlocks.Add(componentBlock);
                         }
                     }
                     else if (Twister_AXPN.Count > 0 &&
-                        dghret.Value.Component2D.ExportPartNumber != null &&
-                        !Twister_AXPN.ContainsKey(dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
+                        bomEntry.Value.Component2D.ExportPartNumber != null &&
+                        !Twister_AXPN.ContainsKey(bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
                     {
-                        XElement ky6kr_ = new XElement("BOMComponents");
+                        XElement componentBlock = new XElement("BOMComponents");
                         if (comments)
                         {
-                            ky6kr_.Add(new XComment(
-                                String.Format("{0} - {1}", dghret.Value.Component2D.ExportPartNumber, dghret.Value.Component2D.ExportDescription
+                            componentBlock.Add(new XComment(
+                                String.Format("{0} - {1}", bomEntry.Value.Component2D.ExportPartNumber, bomEntry.Value.Component2D.ExportDescription
                             )));
                         }
                         // The text after '|' in the key is the "Prefix: X, Color: Y" string built
                         // above. Keys without '|', which is hardware, export no prefix.
-                        dghret.Value.Component2D.ExportPrefix = dghret.Key.Contains('|') ? dghret.Key.Split('|').ToList<String>()[1].Trim() : String.Empty;
-                        ky6kr_.Add(dghret.Value.Component2D.AX_Save(mw, this, dt, dghret.Value.Count));
-                        lbffded.Add(ky6kr_);
+                        bomEntry.Value.Component2D.ExportPrefix = bomEntry.Key.Contains('|') ? bomEntry.Key.Split('|').ToList<String>()[1].Trim() : String.Empty;
+                        componentBlock.Add(bomEntry.Value.Component2D.AX_Save(mw, this, dt, bomEntry.Value.Count));
+                        bomBlocks.Add(componentBlock);
                     }
                     else if (Tube_AXPN.Count > 0 &&
-                        dghret.Value.Component2D.ExportPartNumber != null &&
-                        Tube_AXPN.ContainsKey(dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
+                        bomEntry.Value.Component2D.ExportPartNumber != null &&
+                        Tube_AXPN.ContainsKey(bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
                     {
-                        String oixpoix = Tube_AXPN[dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
-                        if (oixpoix.Contains(","))
+                        String recordedPrefixes = Tube_AXPN[bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
+                        if (recordedPrefixes.Contains(","))
                         {
-                            List<String> pqwaholhe = oixpoix.Split(',').ToList<String>();
-                            foreach (String hla in pqwaholhe)
+                            List<String> prefixList = recordedPrefixes.Split(',').ToList<String>();
+                            foreach (String prefixEntry in prefixList)
                             {
-                                if (!dghret.Key.Contains(String.Format("Prefix: {0},", hla.Trim()))) continue;
-                                XElement ky6kr_ = new XElement("BOMComponents");
+                                if (!bomEntry.Key.Contains(String.Format("Prefix: {0},", prefixEntry.Trim()))) continue;
+                                XElement componentBlock = new XElement("BOMComponents");
                                 if (comments)
                                 {
-                                    if (dghret.Value.Component2D.Name == "SUB_COMPONENT")
+                                    if (bomEntry.Value.Component2D.Name == "SUB_COMPONENT")
                                     {
-                                        ky6kr_.Add(new XComment(
+                                        componentBlock.Add(new XComment(
                                             String.Format("{0} [{1}]",
-                                                dghret.Value.Component2D.ExportDescription,
+                                                bomEntry.Value.Component2D.ExportDescription,
                                                 "SUB_COMPONENT")));
                                     }
                                     else
-                                        ky6kr_.Add(new XComment(
-                                            String.Format("{0} [{1}]", dghret.Value.Component2D.ComponentName,
-                                            dghret.Value.Component2D.FileName)));
+                                        componentBlock.Add(new XComment(
+                                            String.Format("{0} [{1}]", bomEntry.Value.Component2D.ComponentName,
+                                            bomEntry.Value.Component2D.FileName)));
                                 }
-                                dghret.Value.Component2D.ExportPrefix = hla.Trim();
-                                dghret.Value.Component2D.QtyOverride = 0;
-                                ky6kr_.Add(dghret.Value.Component2D.AX_Save(mw, this, dt, dghret.Value.Count));
-                                lbffded.Add(ky6kr_);
+                                bomEntry.Value.Component2D.ExportPrefix = prefixEntry.Trim();
+                                bomEntry.Value.Component2D.QtyOverride = 0;
+                                componentBlock.Add(bomEntry.Value.Component2D.AX_Save(mw, this, dt, bomEntry.Value.Count));
+                                bomBlocks.Add(componentBlock);
                             }
                         }
                         else
                         {
-                            XElement ky6kr_ = new XElement("BOMComponents");
+                            XElement componentBlock = new XElement("BOMComponents");
                             if (comments)
                             {
-                                if (dghret.Value.Component2D.Name == "SUB_COMPONENT")
+                                if (bomEntry.Value.Component2D.Name == "SUB_COMPONENT")
                                 {
-                                    ky6kr_.Add(new XComment(
+                                    componentBlock.Add(new XComment(
                                         String.Format("{0} [{1}]",
-                                            dghret.Value.Component2D.ExportDescription,
+                                            bomEntry.Value.Component2D.ExportDescription,
                                             "SUB_COMPONENT")));
                                 }
                                 else
-                                    ky6kr_.Add(new XComment(
-                                        String.Format("{0} [{1}]", dghret.Value.Component2D.ComponentName,
-                                        dghret.Value.Component2D.FileName)));
+                                    componentBlock.Add(new XComment(
+                                        String.Format("{0} [{1}]", bomEntry.Value.Component2D.ComponentName,
+                                        bomEntry.Value.Component2D.FileName)));
                             }
-                            dghret.Value.Component2D.ExportPrefix = Tube_AXPN[dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
-                            ky6kr_.Add(dghret.Value.Component2D.AX_Save(mw, this, dt, dghret.Value.Count));
-                            lbffded.Add(ky6kr_);
+                            bomEntry.Value.Component2D.ExportPrefix = Tube_AXPN[bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")];
+                            componentBlock.Add(bomEntry.Value.Component2D.AX_Save(mw, this, dt, bomEntry.Value.Count));
+                            bomBlocks.Add(componentBlock);
                         }
                     }
                     else if (Tube_AXPN.Count > 0 &&
-                        dghret.Value.Component2D.ExportPartNumber != null &&
-                        !Tube_AXPN.ContainsKey(dghret.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
+                        bomEntry.Value.Component2D.ExportPartNumber != null &&
+                        !Tube_AXPN.ContainsKey(bomEntry.Value.Component2D.ExportPartNumber.Replace("(CLR)", "")))
                     {
-                        XElement ky6kr_ = new XElement("BOMComponents");
+                        XElement componentBlock = new XElement("BOMComponents");
                         if (comments)
                         {
-                            ky6kr_.Add(new XComment(
-                                String.Format("{0} - {1}", dghret.Value.Component2D.ExportPartNumber, dghret.Value.Component2D.ExportDescription
+                            componentBlock.Add(new XComment(
+                                String.Format("{0} - {1}", bomEntry.Value.Component2D.ExportPartNumber, bomEntry.Value.Component2D.ExportDescription
                             )));
                         }
-                        dghret.Value.Component2D.ExportPrefix = dghret.Key.Contains('|') ? dghret.Key.Split('|').ToList<String>()[1].Trim() : String.Empty;
-                        ky6kr_.Add(dghret.Value.Component2D.AX_Save(mw, this, dt, dghret.Value.Count));
-                        lbffded.Add(ky6kr_);
+                        bomEntry.Value.Component2D.ExportPrefix = bomEntry.Key.Contains('|') ? bomEntry.Key.Split('|').ToList<String>()[1].Trim() : String.Empty;
+                        componentBlock.Add(bomEntry.Value.Component2D.AX_Save(mw, this, dt, bomEntry.Value.Count));
+                        bomBlocks.Add(componentBlock);
                     }
                 }
                 // With comments enabled, each block's leading comment is moved onto the structure
@@ -936,22 +936,22 @@ namespace PurchaseManager.UI
                 // this mode.
                 if (comments)
                 {
-                    foreach (XElement qert in lbffded)
+                    foreach (XElement bomBlock in bomBlocks)
                     {
-                        if (qert.FirstNode is XComment)
+                        if (bomBlock.FirstNode is XComment)
                         {
-                            String moo2 = (qert.FirstNode as XComment).Value;
-                            qert.FirstNode.Remove();
-                            structureitem_Top.Add(new XComment(moo2));
-                            structureitem_Top.Add(qert);
+                            String blockComment = (bomBlock.FirstNode as XComment).Value;
+                            bomBlock.FirstNode.Remove();
+                            structureitem_Top.Add(new XComment(blockComment));
+                            structureitem_Top.Add(bomBlock);
                         }
                     }
                 }
                 else
                 {
-                    foreach (XElement qert in lbffded)
+                    foreach (XElement bomBlock in bomBlocks)
                     {
-                        structureitem_Top.Add(qert);
+                        structureitem_Top.Add(bomBlock);
                     }
                 }
                 if (comments) structureitem_Top.Add(new XComment("Notes"));
