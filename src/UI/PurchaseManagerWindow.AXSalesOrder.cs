@@ -184,8 +184,7 @@ namespace PurchaseManager.UI
 
         private string GetAccountNumFromAbbrev(string repabbrev)
         {
-            string result = string.Empty;
-            return result;
+            return string.Empty;
         }
 
         public void GenerateAXSalesOrderOutput(MainWindow mw, bool comments)

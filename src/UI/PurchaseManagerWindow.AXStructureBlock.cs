@@ -391,8 +391,7 @@ namespace PurchaseManager.UI
                                                     {
                                                         if (kvp.Value.Prefix == trimmedPrefix)
                                                         {
-                                                            Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
-                                                            prefixColor = schemeColor;
+                                                            prefixColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
                                                             break;
                                                         }
                                                     }
@@ -408,8 +407,7 @@ namespace PurchaseManager.UI
                                                 {
                                                     if (kvp.Value.Prefix == twisterPrefixes)
                                                     {
-                                                        Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
-                                                        prefixColor = schemeColor;
+                                                        prefixColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
                                                         break;
                                                     }
                                                 }
@@ -470,8 +468,7 @@ namespace PurchaseManager.UI
                                             {
                                                 if (kvp.Value.Prefix == twisterPrefixes)
                                                 {
-                                                    Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
-                                                    prefixColor = schemeColor;
+                                                    prefixColor = ColorManager.Instance.GetColorFromColorName(kvp.Value.Prefix, kvp.Value.ColorValue);
                                                     break;
                                                 }
                                             }
@@ -530,8 +527,7 @@ namespace PurchaseManager.UI
                                                     {
                                                         if (kvp_.Value.Prefix == trimmedPrefix)
                                                         {
-                                                            Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                            prefixColor = schemeColor;
+                                                            prefixColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
                                                             break;
                                                         }
                                                     }
@@ -547,8 +543,7 @@ namespace PurchaseManager.UI
                                                 {
                                                     if (kvp_.Value.Prefix == tubePrefixes)
                                                     {
-                                                        Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                        prefixColor = schemeColor;
+                                                        prefixColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
                                                         break;
                                                     }
                                                 }
@@ -616,8 +611,7 @@ namespace PurchaseManager.UI
                                                 {
                                                     if (kvp_.Value.Prefix == tubePrefixes)
                                                     {
-                                                        Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                        prefixColor = schemeColor;
+                                                        prefixColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
                                                         break;
                                                     }
                                                 }
@@ -637,8 +631,7 @@ namespace PurchaseManager.UI
                                                     {
                                                         if (kvp_.Value.Prefix == trimmedPrefix)
                                                         {
-                                                            Color schemeColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
-                                                            prefixColor = schemeColor;
+                                                            prefixColor = ColorManager.Instance.GetColorFromColorName(kvp_.Value.Prefix, kvp_.Value.ColorValue);
                                                             break;
                                                         }
                                                     }

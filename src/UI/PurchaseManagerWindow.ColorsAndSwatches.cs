@@ -258,8 +258,7 @@ namespace PurchaseManager.UI
         public List<String> GetMeshListForComponent(Component3D component3D)
         {
             IEnumerable<string> meshList = component3D.Geometry.Select(mesh => { return mesh.Value.ToString(); });
-            List<string> ret = meshList.ToList();
-            return ret;
+            return meshList.ToList();
         }
 
         private string GetUniqueHeader(string header)

@@ -574,8 +574,7 @@ namespace PurchaseManager.UI
 
                 if (color.Contains("_"))
                 {
-                    string color2 = color.Replace("_", " ");
-                    color = color2;
+                    color = color.Replace("_", " ");
                 }
 
                 r.TabColorScheme.UpdateScheme(prefix, color);
