@@ -286,11 +286,11 @@ namespace PurchaseManager.UI
                 // The structure surcharge uses the global percentage rather than a per-part
                 // markup. If the setting does not parse, the percentage is 0 and the surcharge is
                 // 0.00.
-                double.TryParse(_MainWindow.SurchargeInformation["SurchargePercentage"].Value, out double surchargeHack);
+                double.TryParse(_MainWindow.SurchargeInformation["SurchargePercentage"].Value, out double surchargePercentage);
                 double uShownTotalValue = Math.Round((uCurrentPriceValue), 2);
                 // Rounded to cents per row so the surcharge total matches the shown figures. For
                 // example, 2000.00 at 5 gives 100.00.
-                double roundedItemSurcharge = Math.Round((uCurrentPriceValue * (surchargeHack / 100)), 2);
+                double roundedItemSurcharge = Math.Round((uCurrentPriceValue * (surchargePercentage / 100)), 2);
                 roundedSurcharge.Add(roundedItemSurcharge);
 
                 // Unit MSRP

@@ -224,8 +224,8 @@ namespace PurchaseManager.UI
                                                     // separately.
                                                     if (quoteitems.ContainsKey(part.PartNumber))
                                                     {
-                                                        ComponentData pltem = quoteitems[part.PartNumber];
-                                                        man = pltem.Manufacturer;
+                                                        ComponentData quoteItem = quoteitems[part.PartNumber];
+                                                        man = quoteItem.Manufacturer;
                                                         badpart = true;
                                                     }
 

@@ -479,9 +479,9 @@ namespace PurchaseManager.UI {
                            }
                            if (!canSave) {
                               string msg = $"There is already a Saved Project with the Project Number {purchasesExt1.ProjectNumber} [{purchaseWithProjectNumber}].\nWould you like to delete the existing Save and Replace it with the current project?";
-                              MessageBoxResult resul = MessageBox.Show(msg, "Replace Save", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                              MessageBoxResult result = MessageBox.Show(msg, "Replace Save", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-                              if (resul == MessageBoxResult.Yes) {
+                              if (result == MessageBoxResult.Yes) {
                                  string projectNumber = purchasesExt1.ProjectNumber;
                                  // When the user accepts, every saved table row for the old draft
                                  // is deleted, and the list is then fetched again to confirm that
