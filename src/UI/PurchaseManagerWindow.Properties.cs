@@ -41,9 +41,7 @@ namespace PurchaseManager.UI
                 // device-independent units, so the ratio is the display scale; for example, 2400 /
                 // 1920 gives 1.25. Only the width is used, so a different vertical scale is not
                 // reflected.
-                var ScreenScalingFactor = (float)LogicalScreenWidth / (float)ScreenWidth;
-
-                return ScreenScalingFactor; // 1.25 = 125%
+                return (float)LogicalScreenWidth / (float)ScreenWidth; // 1.25 = 125%
             }
             catch (Exception ex)
             {
@@ -65,9 +63,7 @@ namespace PurchaseManager.UI
             {
                 Graphics g = Graphics.FromHwnd(IntPtr.Zero);
                 IntPtr desktop = g.GetHdc();
-                int LogicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.HORZRES);
-
-                return LogicalScreenHeight;
+                return GetDeviceCaps(desktop, (int)DeviceCap.HORZRES);
             }
             catch (Exception ex)
             {
@@ -87,9 +83,7 @@ namespace PurchaseManager.UI
             {
                 Graphics g = Graphics.FromHwnd(IntPtr.Zero);
                 IntPtr desktop = g.GetHdc();
-                int LogicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.VERTRES);
-
-                return LogicalScreenHeight;
+                return GetDeviceCaps(desktop, (int)DeviceCap.VERTRES);
             }
             catch (Exception ex)
             {
