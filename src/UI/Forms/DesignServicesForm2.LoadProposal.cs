@@ -14,7 +14,7 @@ using System.Windows;
 namespace PurchaseManager.UI.Forms
 {
     /// <summary>
-    /// Interaction logic for DesignServicesForm.xaml
+    /// Interaction logic for DesignServicesForm2.xaml
     /// </summary>
     public partial class DesignServicesForm2 : Window
     {
