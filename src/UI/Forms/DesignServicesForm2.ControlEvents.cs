@@ -429,12 +429,12 @@ public partial class DesignServicesForm2 : Window
         // Structure fields are reset only when NoKCDStack is visible.
         if (NoKCDStack.Visibility == Visibility.Visible && ManualEntryStructureTabControl.Items.Count >= 1)
         {
-            foreach (var thing in ManualEntryStructureTabControl.Items)
+            foreach (var entry in ManualEntryStructureTabControl.Items)
             {
                 // A tab with no Tag is taken to be the first tab, whose controls are the named S1
                 // fields in XAML. Tabs made in code carry a StructureStackData in Tag holding
                 // their controls.
-                if (thing is TabItem && (thing as TabItem).Tag == null)
+                if (entry is TabItem && (entry as TabItem).Tag == null)
                 {
                     if (S1SystemTypeCb.Parent is Border) (S1SystemTypeCb.Parent as Border).BorderBrush = System.Windows.Media.Brushes.Transparent;
                     if (S1PostMaterialCb.Parent is Border) (S1PostMaterialCb.Parent as Border).BorderBrush = System.Windows.Media.Brushes.Transparent;
@@ -453,13 +453,13 @@ public partial class DesignServicesForm2 : Window
                 }
                 else
                 {
-                    TabItem tab = (thing as TabItem);
+                    TabItem tab = (entry as TabItem);
                     StructureStackData itemData;
                     // Items that are neither a tagged TabItem nor a TabItem with a null Tag are
                     // skipped.
                     if (tab != null && tab.Tag != null && tab.Tag is StructureStackData )
                     {
-                        tab = (thing as TabItem);
+                        tab = (entry as TabItem);
 
                         itemData = (tab.Tag as StructureStackData);
 

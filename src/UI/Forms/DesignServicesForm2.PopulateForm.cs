@@ -161,8 +161,8 @@ namespace PurchaseManager.UI.Forms
 
                 // The request-level age range is stored as an enum-style value and has to be
                 // converted to the friendly text the combo box lists before matching.
-                string staar = PurchaseManager.Utilities.StringUtilities.ConvertDSEnumAgeRangeToFriendly(dsd.AgeRange);
-                ProjectAgeRangeCb.SelectedIndex = PurchaseManager.Utilities.Utilities.GetComboBoxIndexForValue(staar, ProjectAgeRangeCb);
+                string friendlyAgeRange = PurchaseManager.Utilities.StringUtilities.ConvertDSEnumAgeRangeToFriendly(dsd.AgeRange);
+                ProjectAgeRangeCb.SelectedIndex = PurchaseManager.Utilities.Utilities.GetComboBoxIndexForValue(friendlyAgeRange, ProjectAgeRangeCb);
 
                 ProjectTypeCb.SelectedIndex = PurchaseManager.Utilities.Utilities.GetComboBoxIndexForValue(dsd.ProjectType, ProjectTypeCb);
 
@@ -192,12 +192,12 @@ namespace PurchaseManager.UI.Forms
 
                 // The elevations switch is derived rather than stored: it is on when any of the
                 // five elevation flags is set.
-                bool xhasElevations = dsd.FrontElevation ||
+                bool hasElevations = dsd.FrontElevation ||
                     dsd.BackElevation ||
                     dsd.LeftElevation ||
                     dsd.RightElevation ||
                     dsd.QuadElevation;
-                ElevationsSwitch.IsChecked = xhasElevations;
+                ElevationsSwitch.IsChecked = hasElevations;
                 // With elevations off the checkbox group is dimmed to half opacity and every box
                 // is forced off, keeping the boxes consistent with the switch.
                 if (ElevationsSwitch.IsChecked.GetValueOrDefault())
@@ -258,8 +258,8 @@ namespace PurchaseManager.UI.Forms
                             // The "6-23" range is in months and all others are in years, so the
                             // unit suffix is added to match the list text, e.g. "6-23 Months" or
                             // "5-12 Years".
-                            string staardrs = ar != "6-23" ? " Years" : " Months";
-                            S1AgeRangeCb.SelectedIndex = Utilities.Utilities.GetComboBoxIndexForValue($"{ar}{staardrs}", S1AgeRangeCb);
+                            string ageRangeUnit = ar != "6-23" ? " Years" : " Months";
+                            S1AgeRangeCb.SelectedIndex = Utilities.Utilities.GetComboBoxIndexForValue($"{ar}{ageRangeUnit}", S1AgeRangeCb);
 
                             S1StructureBudgetTb.Text = dtd.Value.Budget;
                             S1SurfacingTypeCb.SelectedIndex = Utilities.Utilities.GetComboBoxIndexForValue(dtd.Value.SurfacingType, S1SurfacingTypeCb);
