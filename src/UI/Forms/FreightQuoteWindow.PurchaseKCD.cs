@@ -103,13 +103,13 @@ namespace PurchaseManager.UI.Forms {
 
 
             //Round UseZone values
-            var utw = attributeList["UseZoneWidth"];
-            var zutl = attributeList["UseZoneLength"];
+            var useZoneWidthText = attributeList["UseZoneWidth"];
+            var useZoneLengthText = attributeList["UseZoneLength"];
 
-            var useZoneLength = Math.Ceiling(Convert.ToDouble(utw));
-            var useZoneWidth = Math.Ceiling(Convert.ToDouble(zutl));
+            var roundedWidth = Math.Ceiling(Convert.ToDouble(useZoneWidthText));
+            var roundedLength = Math.Ceiling(Convert.ToDouble(useZoneLengthText));
 
-            dti.UseZone = $"{useZoneLength}' x {useZoneWidth}'";
+            dti.UseZone = $"{roundedWidth}' x {roundedLength}'";
 
             //Determine if designlock exists
             //Attributes: Age, Day, SessionID, UserID
