@@ -555,25 +555,25 @@ namespace PurchaseManager.UI.Forms
             {
                 if (child is StackPanel && (child as StackPanel).Children.Count > 0)
                 {
-                    var stilib = child as StackPanel;
+                    var rowPanel = child as StackPanel;
                     // This assumes the first control in each row is a text box; a row starting
                     // with another control type would throw here.
-                    var pnTb = (stilib.Children[0] as TextBox).Text.Trim();
+                    var partNumber = (rowPanel.Children[0] as TextBox).Text.Trim();
 
                     PartsTableExt pt = null;
                     
-                    if (_MainWindow.PartsDictionary.ContainsKey(pnTb))
+                    if (_MainWindow.PartsDictionary.ContainsKey(partNumber))
                     {
-                        pt = _MainWindow.PartsDictionary[pnTb];
+                        pt = _MainWindow.PartsDictionary[partNumber];
 
                         // The entry is the shared dictionary object, so writing Qty here changes
                         // the quantity seen by every other user of PartsDictionary.
-                        if (stilib.Children.Count > 4 && (stilib.Children[3] is TextBox))
+                        if (rowPanel.Children.Count > 4 && (rowPanel.Children[3] is TextBox))
                         {
-                            string qtTbh = (stilib.Children[3] as TextBox).Text.Trim();
-                            double qtTbd;
-                            Double.TryParse(qtTbh, out qtTbd);
-                            pt.Qty = qtTbd;
+                            string qtyText = (rowPanel.Children[3] as TextBox).Text.Trim();
+                            double qty;
+                            Double.TryParse(qtyText, out qty);
+                            pt.Qty = qty;
                         }
                     }
 
