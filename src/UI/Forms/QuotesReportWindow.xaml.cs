@@ -141,13 +141,13 @@ namespace PurchaseManager.UI.Forms
                 var cb = sender as ComboBox;
                 // SelectedIndex can be -1 when the selection is cleared, and indexing Items with
                 // it would throw, so this relies on a real selection.
-                var test = cb.Items[cb.SelectedIndex] as ComboBoxItem;
-                if (test.Tag is List<object>)
+                var selectedItem = cb.Items[cb.SelectedIndex] as ComboBoxItem;
+                if (selectedItem.Tag is List<object>)
                 {
-                    var tagStuff = test.Tag as List<object>;
-                    TextBox tag = tagStuff[0] as TextBox;
-                    string text = test.Content.ToString();
-                    string parentName = tagStuff[1] as string;
+                    var tagList = selectedItem.Tag as List<object>;
+                    TextBox tag = tagList[0] as TextBox;
+                    string text = selectedItem.Content.ToString();
+                    string parentName = tagList[1] as string;
 
                     // Keeps only the first letter, upper-cased, for example "pending" becomes "P".
                     // Empty content would make Substring throw.
