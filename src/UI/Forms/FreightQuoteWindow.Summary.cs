@@ -371,15 +371,15 @@ namespace PurchaseManager.UI.Forms
                 // Handle DesignTab Structures -------------------------------------------------------
                 try
                 {
-                    var test = _DesignTabDictionary.Values.Select((lineitem) => { return lineitem; });
+                    var designTabs = _DesignTabDictionary.Values.Select((lineitem) => { return lineitem; });
 
-                    dts = [.. test];
+                    dts = [.. designTabs];
                 }
                 catch
                 {
-                    var test = _DesignTabDictionary.Values.Select((lineitem) => { return lineitem; });
+                    var designTabs = _DesignTabDictionary.Values.Select((lineitem) => { return lineitem; });
                     
-                    dts = [.. test];
+                    dts = [.. designTabs];
                 }
 
                 // Old rows are cleared before structures and then parts are added, so structure

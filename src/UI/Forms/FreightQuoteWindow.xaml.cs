@@ -536,9 +536,9 @@ namespace PurchaseManager.UI.Forms
                 if (fqdata.FQNumber != string.Empty) caption = "Freight Quote";
                 string message = string.Format("Restore the {0} {1}?", caption, fqdata.FRNumber);
 
-                MessageBoxResult deleteResult = MessageBox.Show(message, string.Format("Restore {0}", caption), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+                MessageBoxResult restoreResult = MessageBox.Show(message, string.Format("Restore {0}", caption), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
 
-                if (deleteResult == System.Windows.MessageBoxResult.Yes)
+                if (restoreResult == System.Windows.MessageBoxResult.Yes)
                 {
                     bool x = GALMELIN_Operations.UpdateTableField("FreightQuotes","FQStatus", "Active", "FRNumber", fqdata.FRNumber);
                     if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN") _SelectedCompany = "All";
@@ -556,9 +556,9 @@ namespace PurchaseManager.UI.Forms
                 if (fqdata.FQNumber != string.Empty) caption = "Freight Quote";
                 string message = string.Format("Cancel the {0} {1}?", caption, fqdata.FRNumber);
 
-                MessageBoxResult deleteResult = MessageBox.Show(message, string.Format("Cancel {0}", caption), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+                MessageBoxResult cancelResult = MessageBox.Show(message, string.Format("Cancel {0}", caption), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
 
-                if (deleteResult == System.Windows.MessageBoxResult.Yes)
+                if (cancelResult == System.Windows.MessageBoxResult.Yes)
                 {
                     bool x = GALMELIN_Operations.UpdateTableField("FreightQuotes", "FQStatus", "Cancelled", "FRNumber", fqdata.FRNumber);
                     if (_MainWindow.UserInformation.UserClass.ToUpper() == "QUAVIVAN") _SelectedCompany = "All";
