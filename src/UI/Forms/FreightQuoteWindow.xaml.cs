@@ -521,9 +521,7 @@ namespace PurchaseManager.UI.Forms
         }
         private TextBox CreateTB(string text, bool header, double width, Thickness margin, Brush fgc)
         {
-            TextBox tb = new TextBox() { Text = text, Width = width, MinHeight = 22, FontWeight = (header ? FontWeights.Bold : FontWeights.Normal), Margin = new Thickness(0, 0, 0, 0), Padding = new Thickness(3, 0, 0, 0), Foreground = fgc, Background = Brushes.Transparent, HorizontalContentAlignment = HorizontalAlignment.Left, VerticalContentAlignment = VerticalAlignment.Center, BorderThickness = new Thickness(0), IsTabStop = false, IsHitTestVisible = (header ? false : true), TextWrapping = TextWrapping.Wrap, IsReadOnly=true };
-
-            return tb;
+            return new TextBox() { Text = text, Width = width, MinHeight = 22, FontWeight = (header ? FontWeights.Bold : FontWeights.Normal), Margin = new Thickness(0, 0, 0, 0), Padding = new Thickness(3, 0, 0, 0), Foreground = fgc, Background = Brushes.Transparent, HorizontalContentAlignment = HorizontalAlignment.Left, VerticalContentAlignment = VerticalAlignment.Center, BorderThickness = new Thickness(0), IsTabStop = false, IsHitTestVisible = (header ? false : true), TextWrapping = TextWrapping.Wrap, IsReadOnly=true };
         }
 
 
