@@ -564,9 +564,7 @@ namespace PurchaseManager.UI.Forms
          var itmList = sortedList.ToList();
          // Structure lines come first, then component lines. Union drops items that compare equal
          // under PromoLineItem's equality.
-         var combinedList =  strctList.Union(itmList).ToList(); 
-
-         return combinedList;
+         return strctList.Union(itmList).ToList();
          
       }
    }
