@@ -486,7 +486,7 @@ namespace PurchaseManager.UI
                 if (!editPropWindow.Cancel)
                 {
                     lineitem = editPropWindow.DSD;
-                    editBtn.Tag = lineitem as DesignServicesData;
+                    editBtn.Tag = lineitem;
                     if (_ReportLineitems.ContainsKey((editPropWindow.DSD.ProposalNum)))
                     {
                         _ReportLineitems[editPropWindow.DSD.ProposalNum] = editPropWindow.DSD;

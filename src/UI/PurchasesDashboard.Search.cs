@@ -293,7 +293,7 @@ namespace PurchaseManager.UI
 				}
 				else
 				{
-					DateTime dateStr = (DateTime)cal.SelectedDate.Value;
+					DateTime dateStr = cal.SelectedDate.Value;
 					FromDateTb.Text = string.Format("{0}/{1}/{2}", dateStr.Month, dateStr.Day, dateStr.Year);
 					cal.Visibility = Visibility.Collapsed;
 				}
@@ -313,7 +313,7 @@ namespace PurchaseManager.UI
 				}
 				else
 				{
-					DateTime dateStr = (DateTime)cal.SelectedDate.Value;
+					DateTime dateStr = cal.SelectedDate.Value;
 					ToDateTb.Text = string.Format("{0}/{1}/{2}", dateStr.Month, dateStr.Day, dateStr.Year);
 					cal.Visibility = Visibility.Collapsed;
 				}

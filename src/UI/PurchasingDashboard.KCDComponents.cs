@@ -521,7 +521,7 @@ namespace PurchaseManager.UI
                 Component3D component = new Component3D(id) { Content = mv3d.Content};
                 FileInfo fileInfo = new FileInfo(fileName);
                 component.FileName = fileInfo.Name;
-                component.Transform = (Transform3D)new MatrixTransform3D(transformationMatrix);
+                component.Transform = new MatrixTransform3D(transformationMatrix);
 
                 // Only MeshGeometry3D resources are kept, keyed by their resource key.
                 foreach (DictionaryEntry item in vp.Resources)

@@ -368,7 +368,7 @@ namespace PurchaseManager.UI
                 if ((sender as Button).Tag != null && (sender as Button).Tag is StackPanel) {
                     StackPanel subPanel = (sender as Button).Tag as StackPanel;
                     if (subPanel.Parent is StackPanel) {
-                        StackPanel mainPanel = (StackPanel)subPanel.Parent as StackPanel;
+                        StackPanel mainPanel = (StackPanel)subPanel.Parent;
                         // The last child is removed only when the main panel holds exactly two
                         // children; in every case the sub-panel's own children are cleared.
                         if (mainPanel.Children.Count == 2) {
