@@ -80,10 +80,10 @@ namespace PurchaseManager.UI
                         if (cb.Parent is StackPanel && (cb.Parent as StackPanel).Children[11] is StackPanel)
                         {
                             StackPanel spnl = cb.Parent as StackPanel;
-                            StackPanel procCpntr = (spnl.Children[11] as StackPanel);
-                            procCpntr.Opacity = 1.0;
-                            procCpntr.IsEnabled = true;
-                            procCpntr.IsHitTestVisible = true;
+                            StackPanel proposalTimerPanel = (spnl.Children[11] as StackPanel);
+                            proposalTimerPanel.Opacity = 1.0;
+                            proposalTimerPanel.IsEnabled = true;
+                            proposalTimerPanel.IsHitTestVisible = true;
                         }
                     }
                     else
@@ -91,10 +91,10 @@ namespace PurchaseManager.UI
                         if (cb.Parent is StackPanel && (cb.Parent as StackPanel).Children[11] is StackPanel)
                         {
                             StackPanel spnl = cb.Parent as StackPanel;
-                            StackPanel procCpntr = (spnl.Children[11] as StackPanel);
-                            procCpntr.Opacity = 0.5;
-                            procCpntr.IsEnabled = false;
-                            procCpntr.IsHitTestVisible = false;
+                            StackPanel proposalTimerPanel = (spnl.Children[11] as StackPanel);
+                            proposalTimerPanel.Opacity = 0.5;
+                            proposalTimerPanel.IsEnabled = false;
+                            proposalTimerPanel.IsHitTestVisible = false;
                         }
                     }
                     if(status == "Completed")
@@ -216,10 +216,10 @@ namespace PurchaseManager.UI
                         if (cb.Parent is StackPanel && (cb.Parent as StackPanel).Children[13] is StackPanel)
                         {
                             StackPanel spnl = cb.Parent as StackPanel;
-                            StackPanel dgnCpntr = (spnl.Children[13] as StackPanel);
-                            dgnCpntr.Opacity = 1.0;
-                            dgnCpntr.IsEnabled = true;
-                            dgnCpntr.IsHitTestVisible = true;
+                            StackPanel graphicsTimerPanel = (spnl.Children[13] as StackPanel);
+                            graphicsTimerPanel.Opacity = 1.0;
+                            graphicsTimerPanel.IsEnabled = true;
+                            graphicsTimerPanel.IsHitTestVisible = true;
                         }
                     }
                     else
@@ -227,10 +227,10 @@ namespace PurchaseManager.UI
                         if (cb.Parent is StackPanel && (cb.Parent as StackPanel).Children[13] is StackPanel)
                         {
                             StackPanel spnl = cb.Parent as StackPanel;
-                            StackPanel dgnCpntr = (spnl.Children[13] as StackPanel);
-                            dgnCpntr.Opacity = 0.5;
-                            dgnCpntr.IsEnabled = false;
-                            dgnCpntr.IsHitTestVisible = false;
+                            StackPanel graphicsTimerPanel = (spnl.Children[13] as StackPanel);
+                            graphicsTimerPanel.Opacity = 0.5;
+                            graphicsTimerPanel.IsEnabled = false;
+                            graphicsTimerPanel.IsHitTestVisible = false;
                         }
                     }
                     if(status == "Completed")

@@ -838,13 +838,13 @@ namespace PurchaseManager.UI
                         panel.Children.Add(kcdbtn);
 
                         //Attachments
-                        bool attachmentcount = (data.AttachedFilesCount > 0);
+                        bool hasAttachments = (data.AttachedFilesCount > 0);
                         Button attbtn = new Button
                         {
-                            Content = attachmentcount ? string.Format("{0}", data.AttachedFilesCount) : "",
+                            Content = hasAttachments ? string.Format("{0}", data.AttachedFilesCount) : "",
                             FontSize = 9,
                             FontWeight = FontWeights.Normal,
-                            Background = attachmentcount ? Brushes.LightBlue : Brushes.Transparent,
+                            Background = hasAttachments ? Brushes.LightBlue : Brushes.Transparent,
                             BorderThickness = new Thickness(0),
                             Margin = new Thickness(5, 0, 0, 0),
                             HorizontalContentAlignment = HorizontalAlignment.Center,
@@ -852,9 +852,9 @@ namespace PurchaseManager.UI
                             VerticalAlignment = VerticalAlignment.Center,
                             Width = 20,
                             Height = 22,
-                            ToolTip = attachmentcount ? string.Format("Download Attachments", new object[] { }) : null,
-                            IsEnabled = attachmentcount,
-                            Opacity = attachmentcount ? 1 : 0.5,
+                            ToolTip = hasAttachments ? string.Format("Download Attachments", new object[] { }) : null,
+                            IsEnabled = hasAttachments,
+                            Opacity = hasAttachments ? 1 : 0.5,
                             Tag = data
                         };
                         // The attachment handler is attached only when there are attachments. The
