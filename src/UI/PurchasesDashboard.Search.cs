@@ -293,8 +293,8 @@ namespace PurchaseManager.UI
 				}
 				else
 				{
-					DateTime dateStr = cal.SelectedDate.Value;
-					FromDateTb.Text = string.Format("{0}/{1}/{2}", dateStr.Month, dateStr.Day, dateStr.Year);
+					DateTime date = cal.SelectedDate.Value;
+					FromDateTb.Text = string.Format("{0}/{1}/{2}", date.Month, date.Day, date.Year);
 					cal.Visibility = Visibility.Collapsed;
 				}
 			}
@@ -313,8 +313,8 @@ namespace PurchaseManager.UI
 				}
 				else
 				{
-					DateTime dateStr = cal.SelectedDate.Value;
-					ToDateTb.Text = string.Format("{0}/{1}/{2}", dateStr.Month, dateStr.Day, dateStr.Year);
+					DateTime date = cal.SelectedDate.Value;
+					ToDateTb.Text = string.Format("{0}/{1}/{2}", date.Month, date.Day, date.Year);
 					cal.Visibility = Visibility.Collapsed;
 				}
 			}
@@ -652,12 +652,12 @@ namespace PurchaseManager.UI
 			"{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}\n",
 			"#", "User Name", "Hardware ID", "Email", "Contact ID", "CPU ID", "CPU Name", "CPU Cores", "HDD Serial", "HDD Name", "PD Version", "PM Version", "Last Used PD");
 
-			string top = string.Empty;
+			string companyName = string.Empty;
 			// The user report is always filtered by the current distributor company, whatever the
 			// user class.
-			top = _PurchaseManagerWindow.Distributor.Company_Name;
+			companyName = _PurchaseManagerWindow.Distributor.Company_Name;
 
-			List<PlayDesignerUserExt> users = PurchaseManager.Utilities.GALMELIN_Quavivan.GetPlayDesignerUserExtDictionary("PlayDesignerUsers", top, "Company_Name");
+			List<PlayDesignerUserExt> users = PurchaseManager.Utilities.GALMELIN_Quavivan.GetPlayDesignerUserExtDictionary("PlayDesignerUsers", companyName, "Company_Name");
 			int count = 0;
 			foreach (PlayDesignerUserExt user in users)
 			{
@@ -709,7 +709,7 @@ namespace PurchaseManager.UI
 
 		private void UpdateReportLinesFromDatabase()
 		{
-			string top = string.Empty;
+			string companyName = string.Empty;
 			bool Filter = true;
 
 			// Users outside the QUAVIVAN class are always limited to their own distributor and
@@ -717,7 +717,7 @@ namespace PurchaseManager.UI
 			// is past its first item.
 			if (this._MainWindow.UserInformation.UserClass.ToUpper() != "QUAVIVAN")
 			{
-				top = _PurchaseManagerWindow.Distributor.Company_Name;
+				companyName = _PurchaseManagerWindow.Distributor.Company_Name;
 				CompanyStack.Visibility = Visibility.Hidden;
 				CompanyBtn.Visibility = Visibility.Collapsed;
 			}
@@ -728,18 +728,18 @@ namespace PurchaseManager.UI
 				/// if there other than the default value in the distributor dropdown, get productquote results filtered by that company only.
 				if (CompanyNameCb.SelectedIndex != 0)
 				{
-					top = (CompanyNameCb.Items[CompanyNameCb.SelectedIndex] as ComboBoxItem).Content.ToString();
+					companyName = (CompanyNameCb.Items[CompanyNameCb.SelectedIndex] as ComboBoxItem).Content.ToString();
 				}
 			}
 
 			// Only the source table, company, test-purchase flag and filter flag are passed; the
 			// other filters are empty and the dates default, so this loads every row for the
 			// company.
-			_ReportLinetems = GALMELIN_Operations.GetPurchaseByCompanyName(_SourceTable, "Date", top, showTestPurchases, "", "", "", "", "", "", "", "", new DateTime(), new DateTime(), "", false, Filter);
+			_ReportLinetems = GALMELIN_Operations.GetPurchaseByCompanyName(_SourceTable, "Date", companyName, showTestPurchases, "", "", "", "", "", "", "", "", new DateTime(), new DateTime(), "", false, Filter);
 			while (_ReportLinetems == null)
 			{
 				Utilities.Utilities.ThreadDelay();
-				_ReportLinetems = GALMELIN_Operations.GetPurchaseByCompanyName(_SourceTable, "Date", top, showTestPurchases, "", "", "", "", "", "", "", "", new DateTime(), new DateTime(), "", false, Filter);
+				_ReportLinetems = GALMELIN_Operations.GetPurchaseByCompanyName(_SourceTable, "Date", companyName, showTestPurchases, "", "", "", "", "", "", "", "", new DateTime(), new DateTime(), "", false, Filter);
 			}
 		}
 		#endregion

@@ -22,7 +22,7 @@ namespace PurchaseManager.UI {
             if (sender is Button) {
                 // True only when the first table choice is selected. A cancel confirmed under any
                 // other selection changes nothing.
-                var style = TableCb.SelectedIndex == 0;
+                var purchasesTableSelected = TableCb.SelectedIndex == 0;
 
                 var button = sender as Button;
                 if(button.Tag is PurchasesExt) {
@@ -80,7 +80,7 @@ namespace PurchaseManager.UI {
                         var msg = string.Format("Are you sure you want to cancel the purchase {0} ({1})?", purchase.ProjectName, purchase.PurchaseID);
                         var result = MessageBox.Show(msg, "Cancel Purchase", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if(result == MessageBoxResult.Yes) {
-                            if(style) {
+                            if(purchasesTableSelected) {
                                 var tableErrors = new List<string>();
                                 var purchaseID = purchase.PurchaseID;
 
@@ -193,11 +193,11 @@ namespace PurchaseManager.UI {
                                         cu = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
                                     }
 
-                                    var firstName = string.Format("{0} {1}", cu.Contact_First_Name, cu.Contact_Last_Name);
+                                    var fullName = string.Format("{0} {1}", cu.Contact_First_Name, cu.Contact_Last_Name);
                                     var email = cu.Contact_Email;
 
                                     var ed = new EmailData {
-                                        ToList = new List<(string, string)> { (firstName, email) },
+                                        ToList = new List<(string, string)> { (fullName, email) },
                                         Subject = "Quavivan Purchase Cancelled"
                                     };
 
@@ -436,7 +436,7 @@ namespace PurchaseManager.UI {
         /// </summary>
         private void LineItemStack_MouseDown(object sender, MouseButtonEventArgs e) {
             if(sender is StackPanel) {
-                var style = TableCb.SelectedIndex == 1;
+                var savedTableSelected = TableCb.SelectedIndex == 1;
                 var stack = sender as StackPanel;
                 if(stack.Tag is PurchasesExt) {
                     var stackPurchase = stack.Tag as PurchasesExt;
