@@ -45,8 +45,8 @@ namespace PurchaseManager.UI
         private TextBox CreateTextBoxInStackPanel(string text, bool wrap, FontWeight fontweight, Brush fontColor, Brush backgroundColor, string tagText, Thickness marginOverride, double width, Button button, StackPanel destinationStack, Visibility visibility)
         {
             Double opacity = 1.0;
-            Brush OB = backgroundColor;
-            Brush OF = Brushes.Black;
+            Brush background = backgroundColor;
+            Brush foreground = Brushes.Black;
 
             TextBox tb = new TextBox()
             {
@@ -59,8 +59,8 @@ namespace PurchaseManager.UI
                 BorderThickness = new Thickness(0),
                 HorizontalContentAlignment = wrap ? HorizontalAlignment.Center : button.HorizontalContentAlignment,
                 VerticalContentAlignment = VerticalAlignment.Center,
-                Foreground = OF,
-                Background = OB,
+                Foreground = foreground,
+                Background = background,
                 Visibility = visibility,
                 IsHitTestVisible = false,
                 Opacity = opacity,
