@@ -540,8 +540,7 @@ namespace PurchaseManager.UI
         {
             var width = Math.Round(this.Width, 0);
             var height = Math.Round(this.Height, 0);
-            string res = string.Format("{0} x {1}", width, height);
-            WindowSizeTb.Text = res;
+            WindowSizeTb.Text = string.Format("{0} x {1}", width, height);
 
             // A fixed 245 units are taken out for the chrome above and below the scroller. A
             // window shorter than 245 units gives a negative Height, which WPF rejects.

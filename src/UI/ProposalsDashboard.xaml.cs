@@ -511,9 +511,8 @@ namespace PurchaseManager.UI
                         // The Tag holds the row panel and its data, in that order, for whatever
                         // code reads the checkbox later.
                         chkbx.Tag = new List<object>() { panel, data };
-                        CheckBox chk = chkbx;
-                        panel.Children.Add(chk);
-                        _ChkBoxList.Add(chk);
+                        panel.Children.Add(chkbx);
+                        _ChkBoxList.Add(chkbx);
 
                         string dateString = string.Empty;
                         if (data.Date != string.Empty)

@@ -27,7 +27,7 @@ namespace PurchaseManager.UI
     /// </summary>
     private TextBox CreateTB(string text, bool header, double width, Thickness margin, Brush fgc)
     {
-      TextBox TB = new TextBox()
+      return new TextBox()
       {
         Text = text,
         Width = width,
@@ -45,7 +45,6 @@ namespace PurchaseManager.UI
         TextWrapping = TextWrapping.Wrap,
         IsReadOnly = true
       };
-      return TB;
     }
 
     /// <summary>

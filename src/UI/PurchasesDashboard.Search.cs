@@ -519,9 +519,7 @@ namespace PurchaseManager.UI
 			{
 				Button btn = sender as Button;
 
-				string strSortBy = btn.Tag.ToString();
-
-				_SortBy = strSortBy.ToString();
+				_SortBy = btn.Tag.ToString();
 
 				ProjectSearch();
 			}

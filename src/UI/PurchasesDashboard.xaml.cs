@@ -155,8 +155,7 @@ namespace PurchaseManager.UI
 				// list.
 				if (_Saved)
 				{
-					var sprl = _ReportLinetems.Where(sp => sp.PDUserName == _MainWindow.UserInformation.User_Name);
-					rlis = sprl.ToList();
+					rlis = _ReportLinetems.Where(sp => sp.PDUserName == _MainWindow.UserInformation.User_Name).ToList();
 				}
 				else rlis = _ReportLinetems;
 				var companyNames = rlis.OrderBy(rl => rl.CompanyName).Select(rl => rl.CompanyName);

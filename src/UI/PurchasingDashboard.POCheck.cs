@@ -361,12 +361,10 @@ namespace PurchaseManager.UI {
 		private void WindowSizeChanged() {
 			var W = Math.Round(this.Width, MidpointRounding.ToEven);
 			var H = Math.Round(this.Height, MidpointRounding.ToEven);
-			string txt = string.Format("{0} x {1}", W, H);
-			this.WindowSizeTb.Text = txt;
+			this.WindowSizeTb.Text = string.Format("{0} x {1}", W, H);
 			// The scroller is sized to the window height minus 245. For example, a height of 800
 			// gives 555.
-			var num = H - 245;
-			PurchasingScroller.Height = num;
+			PurchasingScroller.Height = H - 245;
 		}
 		private void Window_SizeChanged(object sender, SizeChangedEventArgs e) {
 			WindowSizeChanged();
