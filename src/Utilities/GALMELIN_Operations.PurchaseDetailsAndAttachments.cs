@@ -702,7 +702,7 @@ namespace PurchaseManager.Utilities
                                     while (reader.Read())
                                     {
                                         string ID = reader["ID"].ToString().Trim();
-                                        string PurchaseID2 = reader["PurchaseID"].ToString().Trim();
+                                        string rowPurchaseID = reader["PurchaseID"].ToString().Trim();
                                         string Filename = reader["Filename"].ToString().Trim();
                                         string FileSize = reader["FileSize"].ToString().Trim();
                                         string DirectoryName = reader["DirectoryName"].ToString().Trim();
@@ -711,7 +711,7 @@ namespace PurchaseManager.Utilities
                                         FileAttachmentInfoExt x = new FileAttachmentInfoExt()
                                         {
                                             ID = ID,
-                                            PurchaseID = PurchaseID2,
+                                            PurchaseID = rowPurchaseID,
                                             Filename = Filename,
                                             FileSize = FileSize,
                                             DirectoryName = DirectoryName,

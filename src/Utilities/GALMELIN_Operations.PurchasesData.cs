@@ -73,8 +73,8 @@ namespace PurchaseManager.Utilities
 					// example, a server time of March 5, 2024 gives "3/5/2024", with no leading
 					// zeros.
 					DateTime now = GetSQLServerTime();
-					string str1 = $"{now.Month}/{now.Day}/{now.Year}";
-					ppw.PurchaseDateTb.Text = !saved ? mw.PurchaseData.Date : str1;
+					string serverDate = $"{now.Month}/{now.Day}/{now.Year}";
+					ppw.PurchaseDateTb.Text = !saved ? mw.PurchaseData.Date : serverDate;
 
 					// ToUpper throws on a null ProjectName, and the catch below then makes the
 					// whole load return false.
@@ -181,69 +181,69 @@ namespace PurchaseManager.Utilities
 						ppw.CustomerEmailTb.Text = CustomerData.Email;
 						// Delivery, install and installer reads retry with no limit while they
 						// return null, so each one must exist for the order.
-						PurchasesDeliveryExt data = GetDeliveryDataByPurchaseID(purchasesdeliverydb, PurchaseID);
-						while (data == null)
+						PurchasesDeliveryExt deliveryData = GetDeliveryDataByPurchaseID(purchasesdeliverydb, PurchaseID);
+						while (deliveryData == null)
 						{
 							Utilities.ThreadDelay();
-							data = GetDeliveryDataByPurchaseID(purchasesdeliverydb, PurchaseID);
+							deliveryData = GetDeliveryDataByPurchaseID(purchasesdeliverydb, PurchaseID);
 						}
-						mw.PurchaseData.DeliveryData = data;
-						ppw.DeliveryLocationNameTb.Text = data.DeliveryName.Trim();
-						ppw.DeliveryAddressLine1Tb.Text = data.DeliveryAddress1.Trim();
-						ppw.DeliveryAddressLine2Tb.Text = data.DeliveryAddress2.Trim();
-						ppw.DeliveryCityTb.Text = data.DeliveryCity.Trim();
-						ppw.DeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data.DeliveryState.Trim()) ? Utilities.StateAbbrevToInt[data.DeliveryState.Trim()] : -1;
-						ppw.DeliveryZipTb.Text = data.DeliveryZip.Trim();
-						ppw.DeliveryCountryTb.Text = data.DeliveryCountry.Trim();
-						ppw.DeliveryContactNameTb.Text = data.DeliveryContactName.Trim();
-						ppw.DeliveryPhoneTb.Text = data.DeliveryContactPhone.Trim();
-						ppw.DeliveryInstructionsTb.Text = data.DeliveryNotes.Trim();
+						mw.PurchaseData.DeliveryData = deliveryData;
+						ppw.DeliveryLocationNameTb.Text = deliveryData.DeliveryName.Trim();
+						ppw.DeliveryAddressLine1Tb.Text = deliveryData.DeliveryAddress1.Trim();
+						ppw.DeliveryAddressLine2Tb.Text = deliveryData.DeliveryAddress2.Trim();
+						ppw.DeliveryCityTb.Text = deliveryData.DeliveryCity.Trim();
+						ppw.DeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(deliveryData.DeliveryState.Trim()) ? Utilities.StateAbbrevToInt[deliveryData.DeliveryState.Trim()] : -1;
+						ppw.DeliveryZipTb.Text = deliveryData.DeliveryZip.Trim();
+						ppw.DeliveryCountryTb.Text = deliveryData.DeliveryCountry.Trim();
+						ppw.DeliveryContactNameTb.Text = deliveryData.DeliveryContactName.Trim();
+						ppw.DeliveryPhoneTb.Text = deliveryData.DeliveryContactPhone.Trim();
+						ppw.DeliveryInstructionsTb.Text = deliveryData.DeliveryNotes.Trim();
 						// The MK delivery fields are a second delivery address kept in the same
 						// delivery record.
-						ppw.MKDeliveryLocationNameTb.Text = data.MKDeliveryName.Trim();
-						ppw.MKDeliveryAddressLine1Tb.Text = data.MKDeliveryAddress1.Trim();
-						ppw.MKDeliveryAddressLine2Tb.Text = data.MKDeliveryAddress2.Trim();
-						ppw.MKDeliveryCityTb.Text = data.MKDeliveryCity.Trim();
-						ppw.MKDeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data.MKDeliveryState.Trim()) ? Utilities.StateAbbrevToInt[data.MKDeliveryState.Trim()] : -1;
-						ppw.MKDeliveryZipTb.Text = data.MKDeliveryZip.Trim();
-						ppw.MKDeliveryCountryTb.Text = data.MKDeliveryCountry.Trim();
-						ppw.MKDeliveryContactNameTb.Text = data.MKDeliveryContactName.Trim();
-						ppw.MKDeliveryPhoneTb.Text = data.MKDeliveryContactPhone.Trim();
-						var data2 = GetInstallDataByPurchaseID(purchasesinstalldb, PurchaseID);
-						while (data2 == null)
+						ppw.MKDeliveryLocationNameTb.Text = deliveryData.MKDeliveryName.Trim();
+						ppw.MKDeliveryAddressLine1Tb.Text = deliveryData.MKDeliveryAddress1.Trim();
+						ppw.MKDeliveryAddressLine2Tb.Text = deliveryData.MKDeliveryAddress2.Trim();
+						ppw.MKDeliveryCityTb.Text = deliveryData.MKDeliveryCity.Trim();
+						ppw.MKDeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(deliveryData.MKDeliveryState.Trim()) ? Utilities.StateAbbrevToInt[deliveryData.MKDeliveryState.Trim()] : -1;
+						ppw.MKDeliveryZipTb.Text = deliveryData.MKDeliveryZip.Trim();
+						ppw.MKDeliveryCountryTb.Text = deliveryData.MKDeliveryCountry.Trim();
+						ppw.MKDeliveryContactNameTb.Text = deliveryData.MKDeliveryContactName.Trim();
+						ppw.MKDeliveryPhoneTb.Text = deliveryData.MKDeliveryContactPhone.Trim();
+						var installData = GetInstallDataByPurchaseID(purchasesinstalldb, PurchaseID);
+						while (installData == null)
 						{
 							Utilities.ThreadDelay();
-							data2 = GetInstallDataByPurchaseID(purchasesinstalldb, PurchaseID);
+							installData = GetInstallDataByPurchaseID(purchasesinstalldb, PurchaseID);
 						}
-						mw.PurchaseData.InstallData = data2;
-						ppw.InstallLocationNameTb.Text = data2.InstallName.Trim();
-						ppw.InstallAddressLine1Tb.Text = data2.InstallAddress1.Trim();
-						ppw.InstallAddressLine2Tb.Text = data2.InstallAddress2.Trim();
-						ppw.InstallCityTb.Text = data2.InstallCity.Trim();
-						ppw.InstallStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data2.InstallState.Trim()) ? Utilities.StateAbbrevToInt[data2.InstallState.Trim()] : -1;
-						ppw.InstallZipTb.Text = data2.InstallZip.Trim();
-						ppw.InstallCountryTb.Text = data2.InstallCountry.Trim();
-						ppw.InstallContactNameTb.Text = data2.InstallContactName.Trim();
-						ppw.InstallPhoneTb.Text = data2.InstallContactPhone.Trim();
-						PurchaseInstaller data3 = GetInstallerByPurchaseID(purchasesinstallerdb, PurchaseID);
-						while (data3 == null)
+						mw.PurchaseData.InstallData = installData;
+						ppw.InstallLocationNameTb.Text = installData.InstallName.Trim();
+						ppw.InstallAddressLine1Tb.Text = installData.InstallAddress1.Trim();
+						ppw.InstallAddressLine2Tb.Text = installData.InstallAddress2.Trim();
+						ppw.InstallCityTb.Text = installData.InstallCity.Trim();
+						ppw.InstallStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(installData.InstallState.Trim()) ? Utilities.StateAbbrevToInt[installData.InstallState.Trim()] : -1;
+						ppw.InstallZipTb.Text = installData.InstallZip.Trim();
+						ppw.InstallCountryTb.Text = installData.InstallCountry.Trim();
+						ppw.InstallContactNameTb.Text = installData.InstallContactName.Trim();
+						ppw.InstallPhoneTb.Text = installData.InstallContactPhone.Trim();
+						PurchaseInstaller installerData = GetInstallerByPurchaseID(purchasesinstallerdb, PurchaseID);
+						while (installerData == null)
 						{
 							Utilities.ThreadDelay();
-							data3 = GetInstallerByPurchaseID(purchasesinstallerdb, PurchaseID);
+							installerData = GetInstallerByPurchaseID(purchasesinstallerdb, PurchaseID);
 						}
-						mw.PurchaseData.InstallerData = data3;
-						ppw.InstallerCompanyNameTb.Text = data3.InstallerCompanyName.Trim();
-						ppw.InstallerAddressLine1Tb.Text = data3.InstallerAddress1.Trim();
-						ppw.InstallerAddressLine2Tb.Text = data3.InstallerAddress2.Trim();
-						ppw.InstallerCityTb.Text = data3.InstallerCity.Trim();
-						ppw.InstallerStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data3.InstallerState.Trim()) ? Utilities.StateAbbrevToInt[data3.InstallerState.Trim()] : -1;
-						ppw.InstallerZipTb.Text = data3.InstallerZip.Trim();
-						ppw.InstallerCountryTb.Text = data3.InstallerCountry.Trim();
-						ppw.InstallerContactNameTb.Text = data3.InstallerContactName.Trim();
-						ppw.InstallerPhoneTb.Text = data3.InstallerContactPhone.Trim();
-						ppw.InstallerCellTb.Text = data3.InstallerContactPhone.Trim();
-						ppw.InstallerFaxTb.Text = data3.InstallerContactPhone.Trim();
-						ppw.InstallerEmailTb.Text = data3.InstallerContactEmail.Trim();
+						mw.PurchaseData.InstallerData = installerData;
+						ppw.InstallerCompanyNameTb.Text = installerData.InstallerCompanyName.Trim();
+						ppw.InstallerAddressLine1Tb.Text = installerData.InstallerAddress1.Trim();
+						ppw.InstallerAddressLine2Tb.Text = installerData.InstallerAddress2.Trim();
+						ppw.InstallerCityTb.Text = installerData.InstallerCity.Trim();
+						ppw.InstallerStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(installerData.InstallerState.Trim()) ? Utilities.StateAbbrevToInt[installerData.InstallerState.Trim()] : -1;
+						ppw.InstallerZipTb.Text = installerData.InstallerZip.Trim();
+						ppw.InstallerCountryTb.Text = installerData.InstallerCountry.Trim();
+						ppw.InstallerContactNameTb.Text = installerData.InstallerContactName.Trim();
+						ppw.InstallerPhoneTb.Text = installerData.InstallerContactPhone.Trim();
+						ppw.InstallerCellTb.Text = installerData.InstallerContactPhone.Trim();
+						ppw.InstallerFaxTb.Text = installerData.InstallerContactPhone.Trim();
+						ppw.InstallerEmailTb.Text = installerData.InstallerContactEmail.Trim();
 						// A final freight of exactly 0 counts as not set, and the estimate is
 						// shown instead.
 						if (mw.PurchaseData.FreightFinal != 0)
@@ -267,49 +267,49 @@ namespace PurchaseManager.Utilities
 						ppw.CustomerPhoneTb.Text = CustomerData.Phone;
 						ppw.CustomerFaxTb.Text = CustomerData.Fax;
 						ppw.CustomerEmailTb.Text = CustomerData.Email;
-						PurchasesDeliveryExt data = PurchaseData.DeliveryData;
-						ppw.DeliveryLocationNameTb.Text = data.DeliveryName.Trim();
-						ppw.DeliveryAddressLine1Tb.Text = data.DeliveryAddress1.Trim();
-						ppw.DeliveryAddressLine2Tb.Text = data.DeliveryAddress2.Trim();
-						ppw.DeliveryCityTb.Text = data.DeliveryCity.Trim();
-						ppw.DeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data.DeliveryState.Trim()) ? Utilities.StateAbbrevToInt[data.DeliveryState.Trim()] : -1;
-						ppw.DeliveryZipTb.Text = data.DeliveryZip.Trim();
-						ppw.DeliveryCountryTb.Text = data.DeliveryCountry.Trim();
-						ppw.DeliveryContactNameTb.Text = data.DeliveryContactName.Trim();
-						ppw.DeliveryPhoneTb.Text = data.DeliveryContactPhone.Trim();
-						ppw.DeliveryInstructionsTb.Text = data.DeliveryNotes.Trim();
-						ppw.MKDeliveryLocationNameTb.Text = data.MKDeliveryName.Trim();
-						ppw.MKDeliveryAddressLine1Tb.Text = data.MKDeliveryAddress1.Trim();
-						ppw.MKDeliveryAddressLine2Tb.Text = data.MKDeliveryAddress2.Trim();
-						ppw.MKDeliveryCityTb.Text = data.MKDeliveryCity.Trim();
-						ppw.MKDeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data.MKDeliveryState.Trim()) ? Utilities.StateAbbrevToInt[data.MKDeliveryState.Trim()] : -1;
-						ppw.MKDeliveryZipTb.Text = data.MKDeliveryZip.Trim();
-						ppw.MKDeliveryCountryTb.Text = data.MKDeliveryCountry.Trim();
-						ppw.MKDeliveryContactNameTb.Text = data.MKDeliveryContactName.Trim();
-						ppw.MKDeliveryPhoneTb.Text = data.MKDeliveryContactPhone.Trim();
-						SQLTables.PurchasesInstall data2 = PurchaseData.InstallData;
-						ppw.InstallLocationNameTb.Text = data2.InstallName.Trim();
-						ppw.InstallAddressLine1Tb.Text = data2.InstallAddress1.Trim();
-						ppw.InstallAddressLine2Tb.Text = data2.InstallAddress2.Trim();
-						ppw.InstallCityTb.Text = data2.InstallCity.Trim();
-						ppw.InstallStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data2.InstallState.Trim()) ? Utilities.StateAbbrevToInt[data2.InstallState.Trim()] : -1;
-						ppw.InstallZipTb.Text = data2.InstallZip.Trim();
-						ppw.InstallCountryTb.Text = data2.InstallCountry.Trim();
-						ppw.InstallContactNameTb.Text = data2.InstallContactName.Trim();
-						ppw.InstallPhoneTb.Text = data2.InstallContactPhone.Trim();
-						PurchaseInstaller data3 = PurchaseData.InstallerData;
-						ppw.InstallerCompanyNameTb.Text = data3.InstallerCompanyName.Trim();
-						ppw.InstallerAddressLine1Tb.Text = data3.InstallerAddress1.Trim();
-						ppw.InstallerAddressLine2Tb.Text = data3.InstallerAddress2.Trim();
-						ppw.InstallerCityTb.Text = data3.InstallerCity.Trim();
-						ppw.InstallerStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(data3.InstallerState.Trim()) ? Utilities.StateAbbrevToInt[data3.InstallerState.Trim()] : -1;
-						ppw.InstallerZipTb.Text = data3.InstallerZip.Trim();
-						ppw.InstallerCountryTb.Text = data3.InstallerCountry.Trim();
-						ppw.InstallerContactNameTb.Text = data3.InstallerContactName.Trim();
-						ppw.InstallerPhoneTb.Text = data3.InstallerContactPhone.Trim();
-						ppw.InstallerCellTb.Text = data3.InstallerContactPhone.Trim();
-						ppw.InstallerFaxTb.Text = data3.InstallerContactPhone.Trim();
-						ppw.InstallerEmailTb.Text = data3.InstallerContactEmail.Trim();
+						PurchasesDeliveryExt deliveryData = PurchaseData.DeliveryData;
+						ppw.DeliveryLocationNameTb.Text = deliveryData.DeliveryName.Trim();
+						ppw.DeliveryAddressLine1Tb.Text = deliveryData.DeliveryAddress1.Trim();
+						ppw.DeliveryAddressLine2Tb.Text = deliveryData.DeliveryAddress2.Trim();
+						ppw.DeliveryCityTb.Text = deliveryData.DeliveryCity.Trim();
+						ppw.DeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(deliveryData.DeliveryState.Trim()) ? Utilities.StateAbbrevToInt[deliveryData.DeliveryState.Trim()] : -1;
+						ppw.DeliveryZipTb.Text = deliveryData.DeliveryZip.Trim();
+						ppw.DeliveryCountryTb.Text = deliveryData.DeliveryCountry.Trim();
+						ppw.DeliveryContactNameTb.Text = deliveryData.DeliveryContactName.Trim();
+						ppw.DeliveryPhoneTb.Text = deliveryData.DeliveryContactPhone.Trim();
+						ppw.DeliveryInstructionsTb.Text = deliveryData.DeliveryNotes.Trim();
+						ppw.MKDeliveryLocationNameTb.Text = deliveryData.MKDeliveryName.Trim();
+						ppw.MKDeliveryAddressLine1Tb.Text = deliveryData.MKDeliveryAddress1.Trim();
+						ppw.MKDeliveryAddressLine2Tb.Text = deliveryData.MKDeliveryAddress2.Trim();
+						ppw.MKDeliveryCityTb.Text = deliveryData.MKDeliveryCity.Trim();
+						ppw.MKDeliveryStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(deliveryData.MKDeliveryState.Trim()) ? Utilities.StateAbbrevToInt[deliveryData.MKDeliveryState.Trim()] : -1;
+						ppw.MKDeliveryZipTb.Text = deliveryData.MKDeliveryZip.Trim();
+						ppw.MKDeliveryCountryTb.Text = deliveryData.MKDeliveryCountry.Trim();
+						ppw.MKDeliveryContactNameTb.Text = deliveryData.MKDeliveryContactName.Trim();
+						ppw.MKDeliveryPhoneTb.Text = deliveryData.MKDeliveryContactPhone.Trim();
+						SQLTables.PurchasesInstall installData = PurchaseData.InstallData;
+						ppw.InstallLocationNameTb.Text = installData.InstallName.Trim();
+						ppw.InstallAddressLine1Tb.Text = installData.InstallAddress1.Trim();
+						ppw.InstallAddressLine2Tb.Text = installData.InstallAddress2.Trim();
+						ppw.InstallCityTb.Text = installData.InstallCity.Trim();
+						ppw.InstallStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(installData.InstallState.Trim()) ? Utilities.StateAbbrevToInt[installData.InstallState.Trim()] : -1;
+						ppw.InstallZipTb.Text = installData.InstallZip.Trim();
+						ppw.InstallCountryTb.Text = installData.InstallCountry.Trim();
+						ppw.InstallContactNameTb.Text = installData.InstallContactName.Trim();
+						ppw.InstallPhoneTb.Text = installData.InstallContactPhone.Trim();
+						PurchaseInstaller installerData = PurchaseData.InstallerData;
+						ppw.InstallerCompanyNameTb.Text = installerData.InstallerCompanyName.Trim();
+						ppw.InstallerAddressLine1Tb.Text = installerData.InstallerAddress1.Trim();
+						ppw.InstallerAddressLine2Tb.Text = installerData.InstallerAddress2.Trim();
+						ppw.InstallerCityTb.Text = installerData.InstallerCity.Trim();
+						ppw.InstallerStateCb.SelectedIndex = Utilities.StateAbbrevToInt.ContainsKey(installerData.InstallerState.Trim()) ? Utilities.StateAbbrevToInt[installerData.InstallerState.Trim()] : -1;
+						ppw.InstallerZipTb.Text = installerData.InstallerZip.Trim();
+						ppw.InstallerCountryTb.Text = installerData.InstallerCountry.Trim();
+						ppw.InstallerContactNameTb.Text = installerData.InstallerContactName.Trim();
+						ppw.InstallerPhoneTb.Text = installerData.InstallerContactPhone.Trim();
+						ppw.InstallerCellTb.Text = installerData.InstallerContactPhone.Trim();
+						ppw.InstallerFaxTb.Text = installerData.InstallerContactPhone.Trim();
+						ppw.InstallerEmailTb.Text = installerData.InstallerContactEmail.Trim();
 					}
 					return true;
 				}

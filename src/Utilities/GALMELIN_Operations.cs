@@ -192,13 +192,13 @@ namespace PurchaseManager.Utilities
                                         // TryParse leaves 0 when the text is empty or not a number
                                         // in the current culture. A NULL or malformed amount
                                         // becomes 0 here instead of throwing.
-                                        string amount1 = dataReader["FQAmount"].ToString().Trim();String amount2 = dataReader["FinalFreight"].ToString().Trim();
-                                        double price;
-                                        double.TryParse(amount1, out price);
-                                        double price2;
-                                        double.TryParse(amount2, out price2);
-                                        data.FQAmount = price;
-                                        data.FinalFreight = price2;
+                                        string fqAmountText = dataReader["FQAmount"].ToString().Trim();String finalFreightText = dataReader["FinalFreight"].ToString().Trim();
+                                        double fqAmount;
+                                        double.TryParse(fqAmountText, out fqAmount);
+                                        double finalFreight;
+                                        double.TryParse(finalFreightText, out finalFreight);
+                                        data.FQAmount = fqAmount;
+                                        data.FinalFreight = finalFreight;
 
                                         // Details, shipping data and design tabs are fetched once
                                         // per row, keyed by FRNumber. The first lookup that
@@ -256,13 +256,13 @@ namespace PurchaseManager.Utilities
                                     // Both ends are inclusive and compare the record's DateTime.
                                     // With FromDate 1 March 00:00 and ToDate 31 March 00:00, a
                                     // quote at 31 March 09:00 is left out.
-                                    var list3 = FreightQuotes.Values.Where(data => (data.DateTime >= FromDate && data.DateTime <= ToDate)).ToList();
+                                    var quotesInRange = FreightQuotes.Values.Where(data => (data.DateTime >= FromDate && data.DateTime <= ToDate)).ToList();
 
                                     // The filtered quotes are put back into a new dictionary in
                                     // the same order and keyed by FRNumber again, so callers get
                                     // the same shape as without a date filter.
                                     Dictionary<string, FreightQuoteRecordExt> sortedValues = new Dictionary<string, FreightQuoteRecordExt>();
-                                    foreach (var item in list3)
+                                    foreach (var item in quotesInRange)
                                     {
                                         if (!sortedValues.ContainsKey(item.FRNumber))
                                             sortedValues.Add(item.FRNumber, item);
@@ -396,14 +396,14 @@ namespace PurchaseManager.Utilities
 
                                         // A missing or non-numeric amount becomes 0 instead of
                                         // failing the read.
-                                        string amount1 = dataReader["FQAmount"].ToString().Trim();
-                                        string amount2 = dataReader["FinalFreight"].ToString().Trim();
-                                        double price;
-                                        double.TryParse(amount1, out price);
-                                        double price2;
-                                        double.TryParse(amount2, out price2);
-                                        data.FQAmount = price;
-                                        data.FinalFreight = price2;
+                                        string fqAmountText = dataReader["FQAmount"].ToString().Trim();
+                                        string finalFreightText = dataReader["FinalFreight"].ToString().Trim();
+                                        double fqAmount;
+                                        double.TryParse(fqAmountText, out fqAmount);
+                                        double finalFreight;
+                                        double.TryParse(finalFreightText, out finalFreight);
+                                        data.FQAmount = fqAmount;
+                                        data.FinalFreight = finalFreight;
 
                                         // Child data is loaded per quote. If any of the three
                                         // lookups returns null, the whole result is dropped and
@@ -505,14 +505,14 @@ namespace PurchaseManager.Utilities
                                             FQStatus = dataReader["FQStatus"].ToString().Trim(),
                                         };
 
-                                        string amount1 = dataReader["FQAmount"].ToString().Trim();
-                                        string amount2 = dataReader["FinalFreight"].ToString().Trim();
-                                        double price;
-                                        double.TryParse(amount1, out price);
-                                        double price2;
-                                        double.TryParse(amount2, out price2);
-                                        data.FQAmount = price;
-                                        data.FinalFreight = price2;
+                                        string fqAmountText = dataReader["FQAmount"].ToString().Trim();
+                                        string finalFreightText = dataReader["FinalFreight"].ToString().Trim();
+                                        double fqAmount;
+                                        double.TryParse(fqAmountText, out fqAmount);
+                                        double finalFreight;
+                                        double.TryParse(finalFreightText, out finalFreight);
+                                        data.FQAmount = fqAmount;
+                                        data.FinalFreight = finalFreight;
 
                                         if (getAllData == true)
                                         {
@@ -612,14 +612,14 @@ namespace PurchaseManager.Utilities
                                             FQStatus = dataReader["FQStatus"].ToString().Trim(),
                                         };
 
-                                        string amount1 = dataReader["FQAmount"].ToString().Trim();
-                                        string amount2 = dataReader["FinalFreight"].ToString().Trim();
-                                        double price;
-                                        double.TryParse(amount1, out price);
-                                        double price2;
-                                        double.TryParse(amount2, out price2);
-                                        FreightQuote.FQAmount = price;
-                                        FreightQuote.FinalFreight = price2;
+                                        string fqAmountText = dataReader["FQAmount"].ToString().Trim();
+                                        string finalFreightText = dataReader["FinalFreight"].ToString().Trim();
+                                        double fqAmount;
+                                        double.TryParse(fqAmountText, out fqAmount);
+                                        double finalFreight;
+                                        double.TryParse(finalFreightText, out finalFreight);
+                                        FreightQuote.FQAmount = fqAmount;
+                                        FreightQuote.FinalFreight = finalFreight;
 
                                         // Child lists are loaded for each matching row, including
                                         // rows that are later replaced. One null child lookup
