@@ -630,11 +630,11 @@ namespace PurchaseManager.Utilities
                                         data.PointsAvailable = avai;
 
                                         string pSav = rdr["PointSavings"].ToString().Trim();
-                                        double devi = 0.0;
+                                        double pointSavings = 0.0;
                                         // A blank or malformed PointSavings becomes 0.0 through
                                         // TryParse instead of throwing.
-                                        double.TryParse(pSav, out devi);
-                                        data.PointSavings = devi;
+                                        double.TryParse(pSav, out pointSavings);
+                                        data.PointSavings = pointSavings;
 
                                         data.PointItemString = rdr["PointItemsList"].ToString().Trim();
 
@@ -762,9 +762,9 @@ namespace PurchaseManager.Utilities
                                         tmp.PointsAvailable = avai;
 
                                         string pSav = rdr["PointSavings"].ToString().Trim();
-                                        double devi = 0.0;
-                                        double.TryParse(pSav, out devi);
-                                        tmp.PointSavings = devi;
+                                        double pointSavings = 0.0;
+                                        double.TryParse(pSav, out pointSavings);
+                                        tmp.PointSavings = pointSavings;
 
                                         tmp.PointItemString = rdr["PointItemsList"].ToString().Trim();
 

@@ -146,27 +146,27 @@ namespace PurchaseManager.Utilities
 
 			try
 			{
-				string vals = prr.ID.ToString();
+				string recordID = prr.ID.ToString();
 
 				#region Update main RR record
 
-				UpdateTableField(tableName, "Status", prr.Status.Trim(), "ID", vals);
-				UpdateTableField(tableName, "PRNumber", prr.PRNumber.Trim(), "ID", vals);
-				UpdateTableField(tableName, "PQNumber", prr.PQNumber.Trim(), "ID", vals);
-				UpdateTableField(tableName, "ProjectName", prr.ProjectName.ToUpper().Trim(), "ID", vals);
-				UpdateTableField(tableName, "SalesResponsibleFirstName", prr.SalesResponsibleFirstName.Trim(), "ID", vals);
-				UpdateTableField(tableName, "SalesResponsibleLastName", prr.SalesResponsibleLastName.Trim(), "ID", vals);
-				UpdateTableField(tableName, "Date", prr.Date.Trim(), "ID", vals);
-				UpdateTableField(tableName, "CompanyName", prr.CompanyName.Trim(), "ID", vals);
-				UpdateTableField(tableName, "CompanyAbbrev", prr.CompanyAbbrev.Trim(), "ID", vals);
-				UpdateTableField(tableName, "CompanyAccountNum", prr.CompanyAccountNum.Trim(), "ID", vals);
-				UpdateTableField(tableName, "ContactID", prr.ContactID.Trim(), "ID", vals);
-				UpdateTableField(tableName, "StateTerritory", prr.StateTerritory.Trim(), "ID", vals);
-				UpdateTableField(tableName, "ExistingPG", prr.ExistingPG ? "1" : "0", "ID", vals);
-				UpdateTableField(tableName, "YearOrdered", prr.YearOrdered.Trim(), "ID", vals);
-				UpdateTableField(tableName, "SystemType", prr.SystemType.Trim(), "ID", vals);
-				UpdateTableField(tableName, "ReqReason", prr.ReqReason.Trim(), "ID", vals);
-				UpdateTableField(tableName, "Notes", prr.Notes, "ID", vals);
+				UpdateTableField(tableName, "Status", prr.Status.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "PRNumber", prr.PRNumber.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "PQNumber", prr.PQNumber.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "ProjectName", prr.ProjectName.ToUpper().Trim(), "ID", recordID);
+				UpdateTableField(tableName, "SalesResponsibleFirstName", prr.SalesResponsibleFirstName.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "SalesResponsibleLastName", prr.SalesResponsibleLastName.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "Date", prr.Date.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "CompanyName", prr.CompanyName.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "CompanyAbbrev", prr.CompanyAbbrev.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "CompanyAccountNum", prr.CompanyAccountNum.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "ContactID", prr.ContactID.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "StateTerritory", prr.StateTerritory.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "ExistingPG", prr.ExistingPG ? "1" : "0", "ID", recordID);
+				UpdateTableField(tableName, "YearOrdered", prr.YearOrdered.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "SystemType", prr.SystemType.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "ReqReason", prr.ReqReason.Trim(), "ID", recordID);
+				UpdateTableField(tableName, "Notes", prr.Notes, "ID", recordID);
 
         #endregion
 
@@ -437,30 +437,30 @@ namespace PurchaseManager.Utilities
 				}
 
 				// use the ID of the record that will be updated
-				var vals = pc.ID;
+				var recordID = pc.ID;
 
-				if (pcOrig.PromoCode != pc.PromoCode) UpdateTableField(tablename, "PromoCode", pc.PromoCode.Trim(), "ID", vals);
-				if (pcOrig.DateCreated != pc.DateCreated) UpdateTableField(tablename, "DateCreated", pc.DateCreated.Trim(), "ID", vals);
+				if (pcOrig.PromoCode != pc.PromoCode) UpdateTableField(tablename, "PromoCode", pc.PromoCode.Trim(), "ID", recordID);
+				if (pcOrig.DateCreated != pc.DateCreated) UpdateTableField(tablename, "DateCreated", pc.DateCreated.Trim(), "ID", recordID);
 				var dateModified = GetSQLServerTime().ToString();
-				UpdateTableField(tablename, "DateModified", dateModified.Trim(), "ID", vals);
-				if (pcOrig.DateQuoted != pc.DateQuoted) UpdateTableField(tablename, "DateQuoted", pc.DateQuoted.Trim(), "ID", vals);
-				if (pcOrig.DateUsed != pc.DateUsed) UpdateTableField(tablename, "DateUsed", pc.DateUsed.Trim(), "ID", vals);
-				if (pcOrig.DateExpired != pc.DateExpired) UpdateTableField(tablename, "DateExpired", pc.DateExpired.Trim(), "ID", vals);
-				if (pcOrig.PurchaseID != pc.PurchaseID) UpdateTableField(tablename, "PurchaseID", pc.PurchaseID.Trim(), "ID", vals);
-				if (pcOrig.CreatedBy != pc.CreatedBy) UpdateTableField(tablename, "CreatedBy", pc.CreatedBy.Trim(), "ID", vals);
-				if (pcOrig.UsedBy != pc.UsedBy) UpdateTableField(tablename, "UsedBy", pc.UsedBy.Trim(), "ID", vals);
-				if (pcOrig.CompanyAbbrev != pc.CompanyAbbrev) UpdateTableField(tablename, "CompanyAbbrev", pc.CompanyAbbrev.Trim(), "ID", vals);
+				UpdateTableField(tablename, "DateModified", dateModified.Trim(), "ID", recordID);
+				if (pcOrig.DateQuoted != pc.DateQuoted) UpdateTableField(tablename, "DateQuoted", pc.DateQuoted.Trim(), "ID", recordID);
+				if (pcOrig.DateUsed != pc.DateUsed) UpdateTableField(tablename, "DateUsed", pc.DateUsed.Trim(), "ID", recordID);
+				if (pcOrig.DateExpired != pc.DateExpired) UpdateTableField(tablename, "DateExpired", pc.DateExpired.Trim(), "ID", recordID);
+				if (pcOrig.PurchaseID != pc.PurchaseID) UpdateTableField(tablename, "PurchaseID", pc.PurchaseID.Trim(), "ID", recordID);
+				if (pcOrig.CreatedBy != pc.CreatedBy) UpdateTableField(tablename, "CreatedBy", pc.CreatedBy.Trim(), "ID", recordID);
+				if (pcOrig.UsedBy != pc.UsedBy) UpdateTableField(tablename, "UsedBy", pc.UsedBy.Trim(), "ID", recordID);
+				if (pcOrig.CompanyAbbrev != pc.CompanyAbbrev) UpdateTableField(tablename, "CompanyAbbrev", pc.CompanyAbbrev.Trim(), "ID", recordID);
 				// ProjectName is compared without regard to case, so a change in case alone is not
 				// saved.
-				if (pcOrig.ProjectName.ToUpper() != pc.ProjectName.ToUpper()) UpdateTableField(tablename, "ProjectName", pc.ProjectName.Trim(), "ID", vals);
-				if (pcOrig.ProjectNum != pc.ProjectNum) UpdateTableField(tablename, "ProjectNum", pc.ProjectNum.Trim(), "ID", vals);
-				if (pcOrig.StructureNum != pc.StructureNum) UpdateTableField(tablename, "StructureNum", pc.StructureNum.Trim(), "ID", vals);
-				if (pcOrig.Qty != pc.Qty) UpdateTableField(tablename, "Qty", pc.Qty.Trim(), "ID", vals);
-				if (pcOrig.ProductType != pc.ProductType) UpdateTableField(tablename, "ProductType", pc.ProductType.Trim(), "ID", vals);
-				if (pcOrig.PromoDiscount != pc.PromoDiscount) UpdateTableField(tablename, "PromoDiscount", pc.PromoDiscount.Trim(), "ID", vals);
-				if (pcOrig.FromDate != pc.FromDate) UpdateTableField(tablename, "FromDate", pc.FromDate.Trim(), "ID", vals);
-				if (pcOrig.ToDate != pc.ToDate) UpdateTableField(tablename, "ToDate", pc.ToDate.Trim(), "ID", vals);
-				if (pcOrig.Notes != pc.Notes) UpdateTableField(tablename, "Notes", pc.Notes, "ID", vals);
+				if (pcOrig.ProjectName.ToUpper() != pc.ProjectName.ToUpper()) UpdateTableField(tablename, "ProjectName", pc.ProjectName.Trim(), "ID", recordID);
+				if (pcOrig.ProjectNum != pc.ProjectNum) UpdateTableField(tablename, "ProjectNum", pc.ProjectNum.Trim(), "ID", recordID);
+				if (pcOrig.StructureNum != pc.StructureNum) UpdateTableField(tablename, "StructureNum", pc.StructureNum.Trim(), "ID", recordID);
+				if (pcOrig.Qty != pc.Qty) UpdateTableField(tablename, "Qty", pc.Qty.Trim(), "ID", recordID);
+				if (pcOrig.ProductType != pc.ProductType) UpdateTableField(tablename, "ProductType", pc.ProductType.Trim(), "ID", recordID);
+				if (pcOrig.PromoDiscount != pc.PromoDiscount) UpdateTableField(tablename, "PromoDiscount", pc.PromoDiscount.Trim(), "ID", recordID);
+				if (pcOrig.FromDate != pc.FromDate) UpdateTableField(tablename, "FromDate", pc.FromDate.Trim(), "ID", recordID);
+				if (pcOrig.ToDate != pc.ToDate) UpdateTableField(tablename, "ToDate", pc.ToDate.Trim(), "ID", recordID);
+				if (pcOrig.Notes != pc.Notes) UpdateTableField(tablename, "Notes", pc.Notes, "ID", recordID);
 				if (pcOrig.SalesPerson != pc.SalesPerson)
 				{
 					// An empty salesperson is stored as "---" instead of an empty value, and the
@@ -468,10 +468,10 @@ namespace PurchaseManager.Utilities
 					if (pc.SalesPerson == string.Empty)
 						pc.SalesPerson = "---";
 
-					UpdateTableField(tablename, "SalesPerson", pc.SalesPerson, "ID", vals);
+					UpdateTableField(tablename, "SalesPerson", pc.SalesPerson, "ID", recordID);
 				}
 
-				if (pcOrig.Active != pc.Active) UpdateTableField(tablename, "Active", pc.Active ? "1" : "0", "ID", vals);
+				if (pcOrig.Active != pc.Active) UpdateTableField(tablename, "Active", pc.Active ? "1" : "0", "ID", recordID);
 
 				// Line items are kept in a table named after the promo table with ".LineItems"
 				// appended. They are deleted by the new PromoCode value. If the code itself
