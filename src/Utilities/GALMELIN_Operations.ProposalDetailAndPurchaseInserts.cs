@@ -57,10 +57,10 @@ namespace PurchaseManager.Utilities
                             QuoteIdentifier(tableName));
 
                         // These system types always use steel posts
-                        var listOForcedToSteel = new List<string> { "RV5", "RH5", "RH3" };
+                        var listOfForcedToSteel = new List<string> { "RV5", "RH5", "RH3" };
                         // This changes the caller's structure object itself, not just the value
                         // written, so the caller sees "Steel" afterwards.
-                        if (listOForcedToSteel.Contains(dtd.Value.SystemType))
+                        if (listOfForcedToSteel.Contains(dtd.Value.SystemType))
                         {
                             dtd.Value.PostMaterial = "Steel";
                         }

@@ -357,9 +357,9 @@ namespace PurchaseManager.Utilities
                                         string purchaseIDStr = reader["PurchaseID"].ToString().Trim();
                                         if (!uniqueKeys.ExistingPurchaseIDs.Contains(purchaseIDStr))
                                             uniqueKeys.ExistingPurchaseIDs.Add(purchaseIDStr);
-                                        string projcetNumStr = reader["ProjectNumber"].ToString().Trim();
-                                        if (!uniqueKeys.ExistingProjectNumbers.Contains(projcetNumStr))
-                                            uniqueKeys.ExistingProjectNumbers.Add(projcetNumStr);
+                                        string projectNumStr = reader["ProjectNumber"].ToString().Trim();
+                                        if (!uniqueKeys.ExistingProjectNumbers.Contains(projectNumStr))
+                                            uniqueKeys.ExistingProjectNumbers.Add(projectNumStr);
                                         string projectPONumStr = reader["ProjectPONum"].ToString().Trim();
                                         if (!uniqueKeys.ExistingProjectPONums.Contains(projectPONumStr))
                                             uniqueKeys.ExistingProjectPONums.Add(projectPONumStr);
