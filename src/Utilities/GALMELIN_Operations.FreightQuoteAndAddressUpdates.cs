@@ -386,8 +386,7 @@ namespace PurchaseManager.Utilities
                 string announcementtableName = "PurchasesAnnouncements";
                 // Single quotes in the title are swapped for backticks before saving. Date and
                 // Content are written as received, with no replacement.
-                string tempTitleString = StringUtilities.SafeReplace(announcementData.Title, "'", "`", true);
-                UpdateTableField(announcementtableName, "Title", tempTitleString, "AnnouncementID", announcementData.AnnouncementID);
+                UpdateTableField(announcementtableName, "Title", StringUtilities.SafeReplace(announcementData.Title, "'", "`", true), "AnnouncementID", announcementData.AnnouncementID);
                 UpdateTableField(announcementtableName, "Date", announcementData.Date, "AnnouncementID", announcementData.AnnouncementID);
                 UpdateTableField(announcementtableName, "Content", announcementData.Content, "AnnouncementID", announcementData.AnnouncementID);
             }
