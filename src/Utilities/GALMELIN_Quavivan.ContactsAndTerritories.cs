@@ -21,7 +21,7 @@ namespace PurchaseManager.Utilities
         {
             // Placeholder returned when the query finds no row. Its first name and email are empty
             // strings rather than null, so callers can read them without a null check.
-            DistributorContactExt lbcomp_item = new DistributorContactExt()
+            DistributorContactExt contact = new DistributorContactExt()
             {
                 Contact_First_Name = "",
                 Contact_Email = ""
@@ -57,7 +57,7 @@ namespace PurchaseManager.Utilities
                                     // share the ID the last row read wins.
                                     while (reader.Read())
                                     {
-                                        DistributorContactExt newcomp_item = new DistributorContactExt()
+                                        DistributorContactExt newContact = new DistributorContactExt()
                                         {
                                             ID = reader["ID"].ToString().Trim(),
                                             Contact_First_Name = reader["Contact_First_Name"] != null ? reader["Contact_First_Name"].ToString().Trim() : string.Empty,
@@ -88,7 +88,7 @@ namespace PurchaseManager.Utilities
 
                                         // Replaces the placeholder only when a row was actually
                                         // read.
-                                        lbcomp_item = newcomp_item;
+                                        contact = newContact;
                                     }
                                 }
                             }
@@ -109,7 +109,7 @@ namespace PurchaseManager.Utilities
             if (sqlConnection.State == ConnectionState.Closed) Console.WriteLine(string.Format("GetDistributorContactByID > Connection Closed"));
             else if (sqlConnection.State == ConnectionState.Open) Console.WriteLine(string.Format("GetDistributorContactByID > Connection Open"));
 
-            return lbcomp_item;
+            return contact;
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace PurchaseManager.Utilities
         /// </summary>
         public static List<DistributorContactExt> GetDistributorContactsList(string tableName)
         {
-            List<DistributorContactExt> alcomp_item = new List<DistributorContactExt>();
+            List<DistributorContactExt> contacts = new List<DistributorContactExt>();
 
             try
             {
@@ -139,7 +139,7 @@ namespace PurchaseManager.Utilities
                                 {
                                     while (reader.Read())
                                     {
-                                        DistributorContactExt newcomp_item = new DistributorContactExt()
+                                        DistributorContactExt newContact = new DistributorContactExt()
                                         {
                                             ID = reader["ID"].ToString().Trim(),
                                             Contact_First_Name = reader["Contact_First_Name"] != null ? reader["Contact_First_Name"].ToString().Trim() : string.Empty,
@@ -168,7 +168,7 @@ namespace PurchaseManager.Utilities
                                             Active = reader["Active"] != null ? reader["Active"].ToString().Trim() : string.Empty
                                         };
 
-                                        alcomp_item.Add(newcomp_item);
+                                        contacts.Add(newContact);
                                     }
                                 }
                             }
@@ -188,7 +188,7 @@ namespace PurchaseManager.Utilities
             }
 
 
-            return alcomp_item;
+            return contacts;
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace PurchaseManager.Utilities
         /// </summary>
         public static List<DistributorContactExt> GetDistributorContactsListByCompany(string tableName, string companyName)
         {
-            List<DistributorContactExt> alcomp_item = new List<DistributorContactExt>();
+            List<DistributorContactExt> contacts = new List<DistributorContactExt>();
 
             try
             {
@@ -224,7 +224,7 @@ namespace PurchaseManager.Utilities
                                 {
                                     while (reader.Read())
                                     {
-                                        DistributorContactExt newcomp_item = new DistributorContactExt()
+                                        DistributorContactExt newContact = new DistributorContactExt()
                                         {
                                             ID = reader["ID"].ToString().Trim(),
                                             Contact_First_Name = reader["Contact_First_Name"] != null ? reader["Contact_First_Name"].ToString().Trim() : string.Empty,
@@ -234,7 +234,7 @@ namespace PurchaseManager.Utilities
                                             Active = reader["Active"] != null ? reader["Active"].ToString().Trim() : string.Empty
                                         };
 
-                                        alcomp_item.Add(newcomp_item);
+                                        contacts.Add(newContact);
                                     }
                                 }
                             }
@@ -253,7 +253,7 @@ namespace PurchaseManager.Utilities
             }
 
 
-            return alcomp_item;
+            return contacts;
         }
         #endregion
 
@@ -266,7 +266,7 @@ namespace PurchaseManager.Utilities
         /// </summary>
         public static DistributorCompanyExt GetDistributorCompanyFromAbbrev(string tableName, string abbrev)
         {
-            DistributorCompanyExt elcomp_item = null;
+            DistributorCompanyExt company = null;
 
             try
             {
@@ -431,14 +431,14 @@ namespace PurchaseManager.Utilities
             }
             catch (Exception ex)
             {
-                // The error is only logged. elcomp_item is still null, so the caller receives
+                // The error is only logged. company is still null, so the caller receives
                 // null.
                 Console.WriteLine(string.Format("GetDistributorCompanyFromAbbrev Error:\n\n{0}", ex.Message));
             }
 
           
 
-            return elcomp_item;
+            return company;
         }
 
         #endregion
@@ -536,9 +536,9 @@ namespace PurchaseManager.Utilities
             // Same lazy load of the state lookup as in GetDistributorTerritory.
             if (_US_States.Count == 0) _US_States = GetDistributorTerritoryStates("DistributorTerritoryStates");
 
-            Dictionary<string, TerritoryType> lbTerritory = new Dictionary<string, TerritoryType>();
+            Dictionary<string, TerritoryType> territories = new Dictionary<string, TerritoryType>();
 
-            if (AccountNum == "---") return lbTerritory;
+            if (AccountNum == "---") return territories;
 
             try
             {
@@ -567,7 +567,7 @@ namespace PurchaseManager.Utilities
                                         // The first row for each state wins, and keys unknown to
                                         // the state table are dropped. This keeps Add from
                                         // throwing on duplicate keys.
-                                        if (stateName != string.Empty && !lbTerritory.ContainsKey(stateName))
+                                        if (stateName != string.Empty && !territories.ContainsKey(stateName))
                                         {
                                             // TerritoryName holds the resolved state name, not the
                                             // raw key.
@@ -581,7 +581,7 @@ namespace PurchaseManager.Utilities
                                                 TerritoryName = stateName
                                             };
 
-                                            lbTerritory.Add(stateName, newstate_item);
+                                            territories.Add(stateName, newstate_item);
                                         }
 
                                     }
@@ -599,7 +599,7 @@ namespace PurchaseManager.Utilities
                 Console.WriteLine(string.Format("GetDistributorTerritoryList Error:\n\n{0}", ex.Message));
             }
 
-            return lbTerritory;
+            return territories;
         }
 
         /// <summary>
@@ -608,7 +608,7 @@ namespace PurchaseManager.Utilities
         /// </summary>
         public static Dictionary<string, StateType> GetDistributorTerritoryStates(string tableName)
         {
-            Dictionary<string, StateType> lbstate_item = new Dictionary<string, StateType>();
+            Dictionary<string, StateType> states = new Dictionary<string, StateType>();
 
             try
             {
@@ -637,8 +637,8 @@ namespace PurchaseManager.Utilities
 
                                         // If IDs repeat, the first row wins, so Add never throws
                                         // on a duplicate key.
-                                        if (!lbstate_item.ContainsKey(newstate_item.ID))
-                                            lbstate_item.Add(newstate_item.ID, newstate_item);
+                                        if (!states.ContainsKey(newstate_item.ID))
+                                            states.Add(newstate_item.ID, newstate_item);
 
                                     }
                                 }
@@ -655,7 +655,7 @@ namespace PurchaseManager.Utilities
                 Console.WriteLine(string.Format("GetDistributorTerritoryStates Error:\n\n{0}", ex.Message));
             }
 
-            return lbstate_item;
+            return states;
         }
 
         /// <summary>
@@ -664,7 +664,7 @@ namespace PurchaseManager.Utilities
         /// </summary>
         public static Dictionary<string, StateType> GetDistributorTerritoryStatesDict(string tableName)
         {
-            Dictionary<string, StateType> lbstate_item = new Dictionary<string, StateType>();
+            Dictionary<string, StateType> states = new Dictionary<string, StateType>();
 
             try
             {
@@ -692,8 +692,8 @@ namespace PurchaseManager.Utilities
                                         };
 
                                         // If names repeat, the first row wins.
-                                        if (!lbstate_item.ContainsKey(newstate_item.State))
-                                            lbstate_item.Add(newstate_item.State, newstate_item);
+                                        if (!states.ContainsKey(newstate_item.State))
+                                            states.Add(newstate_item.State, newstate_item);
 
                                     }
                                 }
@@ -715,7 +715,7 @@ namespace PurchaseManager.Utilities
                 Console.WriteLine(string.Format("GetDistributorTerritoryStatesDict Error:\n\n{0}", ex.Message));
             }
 
-            return lbstate_item;
+            return states;
         }
 
         #endregion
