@@ -56,7 +56,7 @@ namespace PurchaseManager.Utilities
 									{
 										while (rdr.Read())
 										{
-											PDQuotesType tmpList = new PDQuotesType() {
+											PDQuotesType quote = new PDQuotesType() {
 												ID = Convert.ToInt32(rdr["ID"].ToString().Trim()),												
 												QuoteNumber = rdr["QuoteNumber"].ToString().Trim(),
 												QuoteType = rdr["QuoteType"].ToString().Trim(),
@@ -139,11 +139,11 @@ namespace PurchaseManager.Utilities
 													if (PDU.Instance.DebugBeep) Console.Beep();
 												}
 											}
-											tmpList.QuoteDate = OrderDateString;									
+											quote.QuoteDate = OrderDateString;									
 
 											// If a quote number comes back more than once, the
 											// first row read is kept.
-											if (!tmpDict.ContainsKey(tmpList.QuoteNumber)) tmpDict.Add(tmpList.QuoteNumber, tmpList);
+											if (!tmpDict.ContainsKey(quote.QuoteNumber)) tmpDict.Add(quote.QuoteNumber, quote);
 										}
                                     }
 								}
@@ -623,7 +623,7 @@ namespace PurchaseManager.Utilities
 								{
 									while (rdr.Read())
 									{
-										OrderDetail tmpList = new OrderDetail()										
+										OrderDetail detail = new OrderDetail()										
 										{
 											ID = rdr["ID"].ToString().Trim(),
 											OrderID = rdr["QuoteNumber"].ToString().Trim(),
@@ -641,14 +641,14 @@ namespace PurchaseManager.Utilities
 										};
 										
 										// set these...
-										if (tmpList.Filename == string.Empty && tmpList.ProductNum != string.Empty) tmpList.Filename = tmpList.ProductNum;
+										if (detail.Filename == string.Empty && detail.ProductNum != string.Empty) detail.Filename = detail.ProductNum;
 
 										// Every row is kept in read order, so the same part can
 										// appear more than once in a quote.
-										if (!retList.ContainsKey(tmpList.OrderID)) retList.Add(tmpList.OrderID, new List<OrderDetail>() { tmpList });
-										else if(retList.ContainsKey(tmpList.OrderID)) // transfer list, so allow multiple identical ProductNums
+										if (!retList.ContainsKey(detail.OrderID)) retList.Add(detail.OrderID, new List<OrderDetail>() { detail });
+										else if(retList.ContainsKey(detail.OrderID)) // transfer list, so allow multiple identical ProductNums
 										{										
-											retList[tmpList.OrderID].Add(tmpList);
+											retList[detail.OrderID].Add(detail);
 										}
 									}
 
@@ -750,7 +750,7 @@ namespace PurchaseManager.Utilities
 								{
 									while (rdr.Read())
 									{										
-										OrderDetail tmpList = new OrderDetail()
+										OrderDetail detail = new OrderDetail()
 										{											
 											ID = rdr["ID"].ToString().Trim(),
 											OrderID = rdr["QuoteNumber"].ToString().Trim(),
@@ -766,7 +766,7 @@ namespace PurchaseManager.Utilities
 										};
 										
 										// set these...
-										if (tmpList.Filename == string.Empty && tmpList.ProductNum != string.Empty) tmpList.Filename = tmpList.ProductNum;										
+										if (detail.Filename == string.Empty && detail.ProductNum != string.Empty) detail.Filename = detail.ProductNum;										
 
 										string tmpDescription = rdr["Description"].ToString().Trim();
 
@@ -775,13 +775,13 @@ namespace PurchaseManager.Utilities
 										if (tmpDescription.Contains("[Optional]"))
 										{
 											tmpDescription = tmpDescription.Replace("[Optional]", "").Trim();
-											tmpList.FactorPrice = false;
+											detail.FactorPrice = false;
 										}
 
 
-										tmpList.Description = tmpDescription;
+										detail.Description = tmpDescription;
 
-										retList.Add(tmpList);
+										retList.Add(detail);
 									}
 								}
 							}
