@@ -214,7 +214,7 @@ namespace PurchaseManager.Utilities
                                         if (skipKC && comp_name == "Belrerio Craft, Inc.") continue;
 
                                         string id = reader["ID"].ToString().Trim();
-                                        string accntIGT = reader["AccountNum"].ToString().Trim();
+                                        string accountNum = reader["AccountNum"].ToString().Trim();
                                         string comp_nameabbrev = reader["Company_Name_Abbrev"].ToString().Trim();
                                         string comp_address = reader["Company_Address"].ToString().Trim();
                                         string comp_address2 = reader["Company_Address_Line2"].ToString().Trim();
@@ -257,7 +257,7 @@ namespace PurchaseManager.Utilities
                                         DistributorCompanyExt distributorCompany = new DistributorCompanyExt
                                         {
                                             ID = id,
-                                            AccountNum = accntIGT,
+                                            AccountNum = accountNum,
                                             Company_Name = comp_name,
                                             Company_Name_Abbrev = comp_nameabbrev,
                                             Company_Address = comp_address,
@@ -333,12 +333,12 @@ namespace PurchaseManager.Utilities
                 sqlConnection = new SqlConnection(_SQL_Connection_String);
                 if (OpenSQLConnection(sqlConnection))
                     using (sqlConnection)
-                        using (SqlCommand dist_cmd = new SqlCommand(querystring, sqlConnection))
-                            using (SqlDataReader reader = dist_cmd.ExecuteReader())
+                        using (SqlCommand spec_cmd = new SqlCommand(querystring, sqlConnection))
+                            using (SqlDataReader reader = spec_cmd.ExecuteReader())
                                 if (reader != null)
                                     while (reader.Read())
                                     {
-                                        SpecLookupData distributorCompany = new SpecLookupData
+                                        SpecLookupData specLink = new SpecLookupData
                                         {
                                             ID = Convert.ToInt32(reader["ID"].ToString().Trim()),
                                             SpecAssemblyNum = reader["SpecAssemblyNum"].ToString().Trim(),
@@ -354,13 +354,13 @@ namespace PurchaseManager.Utilities
                                             // The first row for a key creates its list and later
                                             // rows append. For example, IDs 3 and 7 with part "A1"
                                             // give "A1" mapped to [3, 7].
-                                            if (!specLinks.ContainsKey(distributorCompany.PartNumber)) { specLinks.Add(distributorCompany.PartNumber, new List<SpecLookupData> { distributorCompany }); }
-                                            else specLinks[distributorCompany.PartNumber].Add(distributorCompany);
+                                            if (!specLinks.ContainsKey(specLink.PartNumber)) { specLinks.Add(specLink.PartNumber, new List<SpecLookupData> { specLink }); }
+                                            else specLinks[specLink.PartNumber].Add(specLink);
                                         }
                                         else if (keyfield.ToUpper() == "SPECASSEMBLYNUM")
                                         {
-                                            if (!specLinks.ContainsKey(distributorCompany.SpecAssemblyNum)) { specLinks.Add(distributorCompany.SpecAssemblyNum, new List<SpecLookupData> { distributorCompany }); }
-                                            else specLinks[distributorCompany.SpecAssemblyNum].Add(distributorCompany);
+                                            if (!specLinks.ContainsKey(specLink.SpecAssemblyNum)) { specLinks.Add(specLink.SpecAssemblyNum, new List<SpecLookupData> { specLink }); }
+                                            else specLinks[specLink.SpecAssemblyNum].Add(specLink);
                                         }
                                     }
             }
@@ -389,23 +389,23 @@ namespace PurchaseManager.Utilities
                 sqlConnection = new SqlConnection(_SQL_Connection_String);
                 if (OpenSQLConnection(sqlConnection))
                     using (sqlConnection)
-                        using (SqlCommand dist_cmd = new SqlCommand(querystring, sqlConnection))
+                        using (SqlCommand spec_cmd = new SqlCommand(querystring, sqlConnection))
                         {
                             // A null part number is sent as an empty string, so it matches only
                             // rows with an empty PartNumber.
-                            dist_cmd.Parameters.AddWithValue("@PartNumber", partnum ?? string.Empty);
-                            using (SqlDataReader reader = dist_cmd.ExecuteReader())
+                            spec_cmd.Parameters.AddWithValue("@PartNumber", partnum ?? string.Empty);
+                            using (SqlDataReader reader = spec_cmd.ExecuteReader())
                                 if (reader != null)
                                     while (reader.Read())
                                     {
-                                        SpecLookupData distributorCompany = new SpecLookupData
+                                        SpecLookupData specLink = new SpecLookupData
                                         {
                                             ID = Convert.ToInt32(reader["ID"].ToString().Trim()),
                                             SpecAssemblyNum = reader["SpecAssemblyNum"].ToString().Trim(),
                                             PartNumber = reader["PartNumber"].ToString().Trim(),
                                             Active = reader["Active"].ToString().Trim() == "1" ? true : false
                                         };
-                                        specLinks.Add(distributorCompany);
+                                        specLinks.Add(specLink);
                                     }
                         }
             }
@@ -431,23 +431,23 @@ namespace PurchaseManager.Utilities
                 sqlConnection = new SqlConnection(_SQL_Connection_String);
                 if (OpenSQLConnection(sqlConnection))
                     using (sqlConnection)
-                        using (SqlCommand dist_cmd = new SqlCommand(querystring, sqlConnection))
+                        using (SqlCommand spec_cmd = new SqlCommand(querystring, sqlConnection))
                         {
                             // A null assembly number is sent as an empty string and only matches
                             // rows where that column is empty.
-                            dist_cmd.Parameters.AddWithValue("@SpecAssemblyNum", specAssemblyNum ?? string.Empty);
-                            using (SqlDataReader reader = dist_cmd.ExecuteReader())
+                            spec_cmd.Parameters.AddWithValue("@SpecAssemblyNum", specAssemblyNum ?? string.Empty);
+                            using (SqlDataReader reader = spec_cmd.ExecuteReader())
                                 if (reader != null)
                                     while (reader.Read())
                                     {
-                                        SpecLookupData distributorCompany = new SpecLookupData
+                                        SpecLookupData specLink = new SpecLookupData
                                         {
                                             ID = Convert.ToInt32(reader["ID"].ToString().Trim()),
                                             SpecAssemblyNum = reader["SpecAssemblyNum"].ToString().Trim(),
                                             PartNumber = reader["PartNumber"].ToString().Trim(),
                                             Active = reader["Active"].ToString().Trim() == "1" ? true : false
                                         };
-                                        specLinks.Add(distributorCompany);
+                                        specLinks.Add(specLink);
                                     }
                         }
             }
@@ -621,9 +621,9 @@ namespace PurchaseManager.Utilities
                         // Unlike the other loaders, the table name is fixed here and carries no
                         // database or schema prefix.
                         string querystring = string.Format("SELECT * FROM StatusType ");
-                        using (SqlCommand gen_spec_cmd = new SqlCommand(querystring, sqlConnection))
+                        using (SqlCommand status_cmd = new SqlCommand(querystring, sqlConnection))
                         {
-                            using (SqlDataReader reader = gen_spec_cmd.ExecuteReader())
+                            using (SqlDataReader reader = status_cmd.ExecuteReader())
                             {
                                 if (reader != null)
                                 {
