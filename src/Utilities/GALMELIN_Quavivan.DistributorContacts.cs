@@ -364,8 +364,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string sqlString = SQLstr;
-                        using (SqlCommand cmd = new SqlCommand(sqlString, sqlConnection))
+                        using (SqlCommand cmd = new SqlCommand(SQLstr, sqlConnection))
                         {
                             using (SqlDataReader dataReader = cmd.ExecuteReader())
                             {
@@ -442,8 +441,7 @@ namespace PurchaseManager.Utilities
                     {
                         using (sqlConnection)
                         {
-                            string sqlString = SQLstr;
-                            using (SqlCommand cmd = new SqlCommand(sqlString, sqlConnection))
+                            using (SqlCommand cmd = new SqlCommand(SQLstr, sqlConnection))
                             {
                                 using (SqlDataReader dataReader = cmd.ExecuteReader())
                                 {
@@ -526,8 +524,7 @@ namespace PurchaseManager.Utilities
                 {
                     using (sqlConnection)
                     {
-                        string sqlString = SQLstr;
-                        using (SqlCommand cmd = new SqlCommand(sqlString, sqlConnection))
+                        using (SqlCommand cmd = new SqlCommand(SQLstr, sqlConnection))
                         {
                             // A null name is sent as an empty string, which matches only rows
                             // whose Company_Name is empty.
