@@ -324,26 +324,26 @@ namespace PurchaseManager.Utilities
                 string ID = freightData.ID.ToString();
 
                 // Same single retry as the pricing update. If the row is still not found,
-                // calculator stays null and the method returns false.
-                FreightData calculator = GetFreightData(tableName, ID);
-                if (calculator == null)
+                // storedFreightData stays null and the method returns false.
+                FreightData storedFreightData = GetFreightData(tableName, ID);
+                if (storedFreightData == null)
                 {
                     Utilities.ThreadDelay();
-                    calculator = GetFreightData(tableName, ID);
+                    storedFreightData = GetFreightData(tableName, ID);
                 }
 
-                if (calculator != null)
+                if (storedFreightData != null)
                 {
                     // The edited GroupName is stored in the column named Type.
-                    if (calculator.GroupName != freightData.GroupName)
+                    if (storedFreightData.GroupName != freightData.GroupName)
                         UpdateTableField(tableName, "Type", freightData.GroupName, "ID", ID);
                     // These bools are written with bool.ToString(), giving "True" or "False",
                     // unlike the "1" or "0" used for EngFlag and KCDDWG.
-                    if (calculator.UserDeletable != freightData.UserDeletable)
+                    if (storedFreightData.UserDeletable != freightData.UserDeletable)
                         UpdateTableField(tableName, "UserDeletable", freightData.UserDeletable.ToString(), "ID", ID);
-                    if (calculator.UserModifiable != freightData.UserModifiable)
+                    if (storedFreightData.UserModifiable != freightData.UserModifiable)
                         UpdateTableField(tableName, "UserModifiable", freightData.UserModifiable.ToString(), "ID", ID);
-                    if (calculator.Active != freightData.Active)
+                    if (storedFreightData.Active != freightData.Active)
                         UpdateTableField(tableName, "Active", freightData.Active.ToString(), "ID", ID);
                     return true;
                 }
