@@ -55,20 +55,20 @@ public partial class GALMELIN_Quavivan
 
                         using var sql_Command = new SqlCommand(commandText, sqlConnection);
                         {
-                            using var sql_ReturnValue = sql_Command.ExecuteReader();
+                            using var sql_Reader = sql_Command.ExecuteReader();
 
-                            if (sql_ReturnValue != null)
+                            if (sql_Reader != null)
                             {
-                                while (sql_ReturnValue.Read())
+                                while (sql_Reader.Read())
                                 {
                                     ColorsType currentColor = new ColorsType();
                                     // A NULL ID becomes an empty string, Convert.ToInt32 throws,
                                     // and the whole method returns null.
-                                    currentColor.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                    currentColor.Marketing_Color = sql_ReturnValue["Marketing_Color"].ToString()!.Trim();
-                                    currentColor.Color1 = sql_ReturnValue["Color1"].ToString()!.Trim();
-                                    currentColor.Color2 = sql_ReturnValue["Color2"].ToString()!.Trim();
-                                    currentColor.Color_Value = sql_ReturnValue["Color_Value"].ToString()!.Trim();
+                                    currentColor.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                    currentColor.Marketing_Color = sql_Reader["Marketing_Color"].ToString()!.Trim();
+                                    currentColor.Color1 = sql_Reader["Color1"].ToString()!.Trim();
+                                    currentColor.Color2 = sql_Reader["Color2"].ToString()!.Trim();
+                                    currentColor.Color_Value = sql_Reader["Color_Value"].ToString()!.Trim();
 
                                     //For lookups in the UI, the dictionary key needs to combine Color1 and Color2 with a pipe "|" character
                                     string key = string.Empty;
@@ -164,20 +164,20 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightByStateData fstd = new FreightByStateData();
-                                fstd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                fstd.StateAbbrev = sql_ReturnValue["StateAbbrev"].ToString()!.Trim();
+                                fstd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                fstd.StateAbbrev = sql_Reader["StateAbbrev"].ToString()!.Trim();
                                 // Active, UserDeletable and UserModifiable must hold integer text.
                                 // A NULL or non-numeric value throws and the method returns null.
-                                fstd.Active = Convert.ToInt32(sql_ReturnValue["Active"].ToString()!.Trim());
-                                fstd.UserDeletable = Convert.ToInt32(sql_ReturnValue["UserDeletable"].ToString()!.Trim());
-                                fstd.UserModifiable = Convert.ToInt32(sql_ReturnValue["UserModifiable"].ToString()!.Trim());
+                                fstd.Active = Convert.ToInt32(sql_Reader["Active"].ToString()!.Trim());
+                                fstd.UserDeletable = Convert.ToInt32(sql_Reader["UserDeletable"].ToString()!.Trim());
+                                fstd.UserModifiable = Convert.ToInt32(sql_Reader["UserModifiable"].ToString()!.Trim());
 
                                 // The first row for each state wins. Later rows with the same
                                 // abbreviation are silently dropped.
@@ -221,18 +221,18 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightGroupData fsrd = new FreightGroupData();
-                                fsrd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                fsrd.FreightGroup = sql_ReturnValue["FreightGroup"].ToString()!.Trim();
-                                fsrd.Min = Convert.ToDouble(sql_ReturnValue["Min"].ToString()!.Trim());
-                                fsrd.Max = Convert.ToDouble(sql_ReturnValue["Max"].ToString()!.Trim());
-                                fsrd.FreightQuote = sql_ReturnValue["FreightQuote"].ToString()!.Trim();
+                                fsrd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                fsrd.FreightGroup = sql_Reader["FreightGroup"].ToString()!.Trim();
+                                fsrd.Min = Convert.ToDouble(sql_Reader["Min"].ToString()!.Trim());
+                                fsrd.Max = Convert.ToDouble(sql_Reader["Max"].ToString()!.Trim());
+                                fsrd.FreightQuote = sql_Reader["FreightQuote"].ToString()!.Trim();
 
                                 // The first row creates the list for its group and later rows
                                 // append to it. For example, three rows for group "A" give one
@@ -285,21 +285,21 @@ public partial class GALMELIN_Quavivan
                     {
                         sql_Command.Parameters.AddWithValue("@ID", ID);
 
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 // GroupName comes from the "Type" column, not a column named
                                 // GroupName.
                                 retVal = new FreightData()
                                 {
-                                    ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim()),
-                                    GroupName = sql_ReturnValue["Type"].ToString()!.Trim(),
-                                    Active = Convert.ToInt32(sql_ReturnValue["Active"].ToString()!.Trim()),
-                                    UserDeletable = Convert.ToInt32(sql_ReturnValue["UserDeletable"].ToString()!.Trim()),
-                                    UserModifiable = Convert.ToInt32(sql_ReturnValue["UserModifiable"].ToString()!.Trim()),
+                                    ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim()),
+                                    GroupName = sql_Reader["Type"].ToString()!.Trim(),
+                                    Active = Convert.ToInt32(sql_Reader["Active"].ToString()!.Trim()),
+                                    UserDeletable = Convert.ToInt32(sql_Reader["UserDeletable"].ToString()!.Trim()),
+                                    UserModifiable = Convert.ToInt32(sql_Reader["UserModifiable"].ToString()!.Trim()),
                                 };
                             }
 
@@ -338,18 +338,18 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightData fd = new FreightData();
-                                fd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                fd.GroupName = sql_ReturnValue["Type"].ToString()!.Trim();
-                                fd.Active = Convert.ToInt32(sql_ReturnValue["Active"].ToString()!.Trim());
-                                fd.UserDeletable = Convert.ToInt32(sql_ReturnValue["UserDeletable"].ToString()!.Trim());
-                                fd.UserModifiable = Convert.ToInt32(sql_ReturnValue["UserModifiable"].ToString()!.Trim());
+                                fd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                fd.GroupName = sql_Reader["Type"].ToString()!.Trim();
+                                fd.Active = Convert.ToInt32(sql_Reader["Active"].ToString()!.Trim());
+                                fd.UserDeletable = Convert.ToInt32(sql_Reader["UserDeletable"].ToString()!.Trim());
+                                fd.UserModifiable = Convert.ToInt32(sql_Reader["UserModifiable"].ToString()!.Trim());
 
                                 // A blank Type still becomes a key, so all blank-type rows share
                                 // one entry, which holds the first such row.
@@ -393,18 +393,18 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightGroupData fgd = new FreightGroupData();
-                                fgd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                fgd.FreightGroup = sql_ReturnValue["FreightGroup"].ToString()!.Trim();
-                                fgd.Min = Convert.ToDouble(sql_ReturnValue["Min"].ToString()!.Trim());
-                                fgd.Max = Convert.ToDouble(sql_ReturnValue["Max"].ToString()!.Trim());
-                                fgd.FreightQuote = sql_ReturnValue["FreightQuote"].ToString()!.Trim();
+                                fgd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                fgd.FreightGroup = sql_Reader["FreightGroup"].ToString()!.Trim();
+                                fgd.Min = Convert.ToDouble(sql_Reader["Min"].ToString()!.Trim());
+                                fgd.Max = Convert.ToDouble(sql_Reader["Max"].ToString()!.Trim());
+                                fgd.FreightQuote = sql_Reader["FreightQuote"].ToString()!.Trim();
 
                                 // A missing group gets a one-item list. An existing group has the
                                 // row appended, so no row is lost.
@@ -452,18 +452,18 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightRepData frd = new FreightRepData();
-                                frd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                frd.FreightGroup = sql_ReturnValue["FreightGroup"].ToString()!.Trim();
-                                frd.Abbrev = sql_ReturnValue["Abbrev"].ToString()!.Trim();
-                                frd.AccountNum = sql_ReturnValue["AccountNum"].ToString()!.Trim();
-                                frd.Territories = sql_ReturnValue["Territories"].ToString()!.Trim();
+                                frd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                frd.FreightGroup = sql_Reader["FreightGroup"].ToString()!.Trim();
+                                frd.Abbrev = sql_Reader["Abbrev"].ToString()!.Trim();
+                                frd.AccountNum = sql_Reader["AccountNum"].ToString()!.Trim();
+                                frd.Territories = sql_Reader["Territories"].ToString()!.Trim();
 
                                 if (!retVal.ContainsKey(frd.FreightGroup))
                                 {
@@ -516,18 +516,18 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightData fd = new FreightData();
-                                fd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                fd.GroupName = sql_ReturnValue["Type"].ToString()!.Trim();
-                                fd.Active = Convert.ToInt32(sql_ReturnValue["Active"].ToString()!.Trim());
-                                fd.UserDeletable = Convert.ToInt32(sql_ReturnValue["UserDeletable"].ToString()!.Trim());
-                                fd.UserModifiable = Convert.ToInt32(sql_ReturnValue["UserModifiable"].ToString()!.Trim());
+                                fd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                fd.GroupName = sql_Reader["Type"].ToString()!.Trim();
+                                fd.Active = Convert.ToInt32(sql_Reader["Active"].ToString()!.Trim());
+                                fd.UserDeletable = Convert.ToInt32(sql_Reader["UserDeletable"].ToString()!.Trim());
+                                fd.UserModifiable = Convert.ToInt32(sql_Reader["UserModifiable"].ToString()!.Trim());
 
                                 retVal.Add(fd);
                             }
@@ -566,18 +566,18 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightGroupData fgd = new FreightGroupData();
-                                fgd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                fgd.FreightGroup = sql_ReturnValue["FreightGroup"].ToString()!.Trim();
-                                fgd.Min = Convert.ToDouble(sql_ReturnValue["Min"].ToString()!.Trim());
-                                fgd.Max = Convert.ToDouble(sql_ReturnValue["Max"].ToString()!.Trim());
-                                fgd.FreightQuote = sql_ReturnValue["FreightQuote"].ToString()!.Trim();
+                                fgd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                fgd.FreightGroup = sql_Reader["FreightGroup"].ToString()!.Trim();
+                                fgd.Min = Convert.ToDouble(sql_Reader["Min"].ToString()!.Trim());
+                                fgd.Max = Convert.ToDouble(sql_Reader["Max"].ToString()!.Trim());
+                                fgd.FreightQuote = sql_Reader["FreightQuote"].ToString()!.Trim();
 
                                 retVal.Add(fgd);
                             }
@@ -616,18 +616,18 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 FreightRepData frd = new FreightRepData();
-                                frd.ID = Convert.ToInt32(sql_ReturnValue["ID"].ToString()!.Trim());
-                                frd.FreightGroup = sql_ReturnValue["FreightGroup"].ToString()!.Trim();
-                                frd.Abbrev = sql_ReturnValue["Abbrev"].ToString()!.Trim();
-                                frd.AccountNum = sql_ReturnValue["AccountNum"].ToString()!.Trim();
-                                frd.Territories = sql_ReturnValue["Territories"].ToString()!.Trim();
+                                frd.ID = Convert.ToInt32(sql_Reader["ID"].ToString()!.Trim());
+                                frd.FreightGroup = sql_Reader["FreightGroup"].ToString()!.Trim();
+                                frd.Abbrev = sql_Reader["Abbrev"].ToString()!.Trim();
+                                frd.AccountNum = sql_Reader["AccountNum"].ToString()!.Trim();
+                                frd.Territories = sql_Reader["Territories"].ToString()!.Trim();
 
                                 retVal.Add(frd);
                             }
@@ -674,27 +674,27 @@ public partial class GALMELIN_Quavivan
                         // even when the distributor has no abbreviation.
                         sql_Command.Parameters.AddWithValue("@Company_Abbrev", distributor.Company_Name_Abbrev ?? string.Empty);
 
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 PurchaseInstaller pi = new PurchaseInstaller()
                                 {
-                                    ID = sql_ReturnValue["ID"].ToString()!.Trim(),
-                                    InstallerCompanyName = sql_ReturnValue["InstallerCompanyName"].ToString()!.Trim(),
-                                    InstallerAddress1 = sql_ReturnValue["Address_Line1"].ToString()!.Trim(),
-                                    InstallerAddress2 = sql_ReturnValue["Address_Line2"].ToString()!.Trim(),
-                                    InstallerCity = sql_ReturnValue["City"].ToString()!.Trim(),
-                                    InstallerState = sql_ReturnValue["State"].ToString()!.Trim(),
-                                    InstallerZip = sql_ReturnValue["Zip"].ToString()!.Trim(),
-                                    InstallerCountry = sql_ReturnValue["Country"].ToString()!.Trim(),
-                                    InstallerContactName = sql_ReturnValue["ContactName"].ToString()!.Trim(),
-                                    InstallerContactPhone = sql_ReturnValue["ContactPhone"].ToString()!.Trim(),
-                                    InstallerContactCell = sql_ReturnValue["ContactCell"].ToString()!.Trim(),
-                                    InstallerContactFax = sql_ReturnValue["ContactFax"].ToString()!.Trim(),
-                                    InstallerContactEmail = sql_ReturnValue["ContactEmail"].ToString()!.Trim(),
+                                    ID = sql_Reader["ID"].ToString()!.Trim(),
+                                    InstallerCompanyName = sql_Reader["InstallerCompanyName"].ToString()!.Trim(),
+                                    InstallerAddress1 = sql_Reader["Address_Line1"].ToString()!.Trim(),
+                                    InstallerAddress2 = sql_Reader["Address_Line2"].ToString()!.Trim(),
+                                    InstallerCity = sql_Reader["City"].ToString()!.Trim(),
+                                    InstallerState = sql_Reader["State"].ToString()!.Trim(),
+                                    InstallerZip = sql_Reader["Zip"].ToString()!.Trim(),
+                                    InstallerCountry = sql_Reader["Country"].ToString()!.Trim(),
+                                    InstallerContactName = sql_Reader["ContactName"].ToString()!.Trim(),
+                                    InstallerContactPhone = sql_Reader["ContactPhone"].ToString()!.Trim(),
+                                    InstallerContactCell = sql_Reader["ContactCell"].ToString()!.Trim(),
+                                    InstallerContactFax = sql_Reader["ContactFax"].ToString()!.Trim(),
+                                    InstallerContactEmail = sql_Reader["ContactEmail"].ToString()!.Trim(),
                                 };
 
                                 // Installers are keyed by company name, so two active rows with
@@ -748,27 +748,27 @@ public partial class GALMELIN_Quavivan
                         // The coalesce makes sure a value is always supplied for the parameter.
                         sql_Command.Parameters.AddWithValue("@Company_Abbrev", distributor.Company_Name_Abbrev ?? string.Empty);
 
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 PurchaseCustomer pi = new PurchaseCustomer()
                                 {
-                                    ID = sql_ReturnValue["ID"].ToString()!.Trim(),
-                                    CustomerCompanyName = sql_ReturnValue["CustomerCompanyName"].ToString()!.Trim(),
-                                    CustomerAddress1 = sql_ReturnValue["Address_Line1"].ToString()!.Trim(),
-                                    CustomerAddress2 = sql_ReturnValue["Address_Line2"].ToString()!.Trim(),
-                                    CustomerCity = sql_ReturnValue["City"].ToString()!.Trim(),
-                                    CustomerState = sql_ReturnValue["State"].ToString()!.Trim(),
-                                    CustomerZip = sql_ReturnValue["Zip"].ToString()!.Trim(),
-                                    CustomerCountry = sql_ReturnValue["Country"].ToString()!.Trim(),
-                                    CustomerContactName = sql_ReturnValue["ContactName"].ToString()!.Trim(),
-                                    CustomerContactPhone = sql_ReturnValue["ContactPhone"].ToString()!.Trim(),
-                                    CustomerContactCell = sql_ReturnValue["ContactCell"].ToString()!.Trim(),
-                                    CustomerContactFax = sql_ReturnValue["ContactFax"].ToString()!.Trim(),
-                                    CustomerContactEmail = sql_ReturnValue["ContactEmail"].ToString()!.Trim(),
+                                    ID = sql_Reader["ID"].ToString()!.Trim(),
+                                    CustomerCompanyName = sql_Reader["CustomerCompanyName"].ToString()!.Trim(),
+                                    CustomerAddress1 = sql_Reader["Address_Line1"].ToString()!.Trim(),
+                                    CustomerAddress2 = sql_Reader["Address_Line2"].ToString()!.Trim(),
+                                    CustomerCity = sql_Reader["City"].ToString()!.Trim(),
+                                    CustomerState = sql_Reader["State"].ToString()!.Trim(),
+                                    CustomerZip = sql_Reader["Zip"].ToString()!.Trim(),
+                                    CustomerCountry = sql_Reader["Country"].ToString()!.Trim(),
+                                    CustomerContactName = sql_Reader["ContactName"].ToString()!.Trim(),
+                                    CustomerContactPhone = sql_Reader["ContactPhone"].ToString()!.Trim(),
+                                    CustomerContactCell = sql_Reader["ContactCell"].ToString()!.Trim(),
+                                    CustomerContactFax = sql_Reader["ContactFax"].ToString()!.Trim(),
+                                    CustomerContactEmail = sql_Reader["ContactEmail"].ToString()!.Trim(),
                                 };
 
                                 // The first customer with a given company name wins. Later rows
@@ -820,11 +820,11 @@ public partial class GALMELIN_Quavivan
 
                     using var sql_Command = new SqlCommand(commandText, sqlConnection);
                     {
-                        using var sql_ReturnValue = sql_Command.ExecuteReader();
+                        using var sql_Reader = sql_Command.ExecuteReader();
 
-                        if (sql_ReturnValue != null)
+                        if (sql_Reader != null)
                         {
-                            while (sql_ReturnValue.Read())
+                            while (sql_Reader.Read())
                             {
                                 // The per-row try lets one bad row be logged and skipped while the
                                 // remaining rows still load.
@@ -836,31 +836,31 @@ public partial class GALMELIN_Quavivan
                                     // untrimmed.
                                     Distributor dd = new Distributor()
                                     {
-                                        Key = sql_ReturnValue["ID"].ToString()!.Trim(),
-                                        CompanyName = sql_ReturnValue["Company_Name"] != null ? sql_ReturnValue["Company_Name"].ToString()!.Trim() : string.Empty,
-                                        RepAbbrev = sql_ReturnValue["Company_Name_Abbrev"] != null ? sql_ReturnValue["Company_Name_Abbrev"].ToString()!.Trim() : string.Empty,
-                                        Address1 = sql_ReturnValue["Company_Address"] != null ? sql_ReturnValue["Company_Address"].ToString()!.Trim() : string.Empty,
-                                        Address2 = sql_ReturnValue["Company_Address_Line2"] != null ? sql_ReturnValue["Company_Address_Line2"].ToString()!.Trim() : string.Empty,
-                                        City = sql_ReturnValue["Company_City"] != null ? sql_ReturnValue["Company_City"].ToString()!.Trim() : string.Empty,
-                                        State = sql_ReturnValue["Company_State"] != null ? sql_ReturnValue["Company_State"].ToString()!.Trim() : string.Empty,
-                                        PostalCode = sql_ReturnValue["Company_Zip"] != null ? sql_ReturnValue["Company_Zip"].ToString()!.Trim() : string.Empty,
-                                        PhoneNumber = sql_ReturnValue["Company_Phone"] != null ? sql_ReturnValue["Company_Phone"].ToString()!.Trim() : string.Empty,
-                                        TollFreeNumber = sql_ReturnValue["Company_TollFree"] != null ? sql_ReturnValue["Company_TollFree"].ToString()!.Trim() : string.Empty,
-                                        FaxNumber = sql_ReturnValue["Company_Fax"] != null ? sql_ReturnValue["Company_Fax"].ToString()!.Trim() : string.Empty,
-                                        Email = sql_ReturnValue["Company_Email"] != null ? sql_ReturnValue["Company_Email"].ToString()!.Trim() : string.Empty,
-                                        PriceAdjustment = sql_ReturnValue["PriceAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_ReturnValue["PriceAdjustment"].ToString()!.Trim()) : 1.0,
-                                        DiscountAdjustment = sql_ReturnValue["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_ReturnValue["DiscountAdjustment"].ToString()!.Trim()) : 1.0,
-                                        SFDiscountAdjustment = sql_ReturnValue["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_ReturnValue["SFDiscountAdjustment"].ToString()!.Trim()) : 1.0,
+                                        Key = sql_Reader["ID"].ToString()!.Trim(),
+                                        CompanyName = sql_Reader["Company_Name"] != null ? sql_Reader["Company_Name"].ToString()!.Trim() : string.Empty,
+                                        RepAbbrev = sql_Reader["Company_Name_Abbrev"] != null ? sql_Reader["Company_Name_Abbrev"].ToString()!.Trim() : string.Empty,
+                                        Address1 = sql_Reader["Company_Address"] != null ? sql_Reader["Company_Address"].ToString()!.Trim() : string.Empty,
+                                        Address2 = sql_Reader["Company_Address_Line2"] != null ? sql_Reader["Company_Address_Line2"].ToString()!.Trim() : string.Empty,
+                                        City = sql_Reader["Company_City"] != null ? sql_Reader["Company_City"].ToString()!.Trim() : string.Empty,
+                                        State = sql_Reader["Company_State"] != null ? sql_Reader["Company_State"].ToString()!.Trim() : string.Empty,
+                                        PostalCode = sql_Reader["Company_Zip"] != null ? sql_Reader["Company_Zip"].ToString()!.Trim() : string.Empty,
+                                        PhoneNumber = sql_Reader["Company_Phone"] != null ? sql_Reader["Company_Phone"].ToString()!.Trim() : string.Empty,
+                                        TollFreeNumber = sql_Reader["Company_TollFree"] != null ? sql_Reader["Company_TollFree"].ToString()!.Trim() : string.Empty,
+                                        FaxNumber = sql_Reader["Company_Fax"] != null ? sql_Reader["Company_Fax"].ToString()!.Trim() : string.Empty,
+                                        Email = sql_Reader["Company_Email"] != null ? sql_Reader["Company_Email"].ToString()!.Trim() : string.Empty,
+                                        PriceAdjustment = sql_Reader["PriceAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_Reader["PriceAdjustment"].ToString()!.Trim()) : 1.0,
+                                        DiscountAdjustment = sql_Reader["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_Reader["DiscountAdjustment"].ToString()!.Trim()) : 1.0,
+                                        SFDiscountAdjustment = sql_Reader["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(sql_Reader["SFDiscountAdjustment"].ToString()!.Trim()) : 1.0,
 
-                                        PrimaryContact = sql_ReturnValue["Company_Main_Contact"] != null ? sql_ReturnValue["Company_Main_Contact"].ToString()!.Trim() : string.Empty,
+                                        PrimaryContact = sql_Reader["Company_Main_Contact"] != null ? sql_Reader["Company_Main_Contact"].ToString()!.Trim() : string.Empty,
 
-                                        Territoriy = sql_ReturnValue["Company_Territories"] != null ? sql_ReturnValue["Company_Territories"].ToString()!.Trim() : string.Empty,
-                                        TerritoriyExclusive = sql_ReturnValue["Company_Territories_Exclusive"] != null ? sql_ReturnValue["Company_Territories_Exclusive"].ToString()!.Trim().ToUpper() == "TRUE" ? true : false : false,
-                                        TerritoriyNotes = sql_ReturnValue["Company_Territories_Notes"] != null ? sql_ReturnValue["Company_Territories_Notes"].ToString()!.Trim() : string.Empty,
+                                        Territoriy = sql_Reader["Company_Territories"] != null ? sql_Reader["Company_Territories"].ToString()!.Trim() : string.Empty,
+                                        TerritoriyExclusive = sql_Reader["Company_Territories_Exclusive"] != null ? sql_Reader["Company_Territories_Exclusive"].ToString()!.Trim().ToUpper() == "TRUE" ? true : false : false,
+                                        TerritoriyNotes = sql_Reader["Company_Territories_Notes"] != null ? sql_Reader["Company_Territories_Notes"].ToString()!.Trim() : string.Empty,
 
-                                        Notes = sql_ReturnValue["Company_Notes"] != null ? sql_ReturnValue["Company_Notes"].ToString()! : string.Empty,
+                                        Notes = sql_Reader["Company_Notes"] != null ? sql_Reader["Company_Notes"].ToString()! : string.Empty,
 
-                                        Inactive = sql_ReturnValue["Active"] != null ? sql_ReturnValue["Active"].ToString()! == "0" ? true : false : true,
+                                        Inactive = sql_Reader["Active"] != null ? sql_Reader["Active"].ToString()! == "0" ? true : false : true,
                                     };
 
                                     // Dictionary.Add throws on a repeated key. The inner catch
