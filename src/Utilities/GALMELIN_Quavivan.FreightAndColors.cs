@@ -754,7 +754,7 @@ public partial class GALMELIN_Quavivan
                         {
                             while (sql_Reader.Read())
                             {
-                                PurchaseCustomer pi = new PurchaseCustomer()
+                                PurchaseCustomer customer = new PurchaseCustomer()
                                 {
                                     ID = sql_Reader["ID"].ToString()!.Trim(),
                                     CustomerCompanyName = sql_Reader["CustomerCompanyName"].ToString()!.Trim(),
@@ -773,8 +773,8 @@ public partial class GALMELIN_Quavivan
 
                                 // The first customer with a given company name wins. Later rows
                                 // with that name are dropped.
-                                if (!retVal.ContainsKey(pi.CustomerCompanyName))
-                                    retVal.Add(pi.CustomerCompanyName, pi);
+                                if (!retVal.ContainsKey(customer.CustomerCompanyName))
+                                    retVal.Add(customer.CustomerCompanyName, customer);
                             }
 
                         }
