@@ -37,15 +37,15 @@ namespace PurchaseManager.Utilities
                 {
                     conn.Open();
 
-                    string newQueryPartlist = String.Empty;
+                    string sqlInsert = String.Empty;
 
                     // The table name is placed into the SQL text with string.Format, while every
                     // value goes in as a parameter. tableName must therefore be a real table name
                     // that exists under dbo.
-                    newQueryPartlist = string.Format("INSERT INTO [dbo].[{0}] ([User_ID], [User_Name], [PurchaseManager], [ManagePurchaseRequests], [ProcessPurchaseRequests], [ManagePlayDesignerPricing], [ManageFreight], [QuoteFreight], [ManageSubAssemblies], [ManageSubComponents], [ManageQuoteItems], [ManagePurchaseParts], [ManageSpecLinks], [ManageGeneralSpecs], [ManageSpecifications], [PlayViewer], [PlayViewerQuoteRequests], [PlayViewerUsers], [ManageDistributorData], [LeadTimes], [DesignServices], [ManagePermissions], [EditTables], [Announcements], [PDMAccess], [ManagePlayDesignerVersionData], [ManagePlayDesignerUsers], [ManagePromoCodes], [ManageQuoteReminders], [ManagePartsQuotes], [ManagePurchasing], [CanModifyDeliveryAddress], [CanModifyInstallAddress]) " +
+                    sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([User_ID], [User_Name], [PurchaseManager], [ManagePurchaseRequests], [ProcessPurchaseRequests], [ManagePlayDesignerPricing], [ManageFreight], [QuoteFreight], [ManageSubAssemblies], [ManageSubComponents], [ManageQuoteItems], [ManagePurchaseParts], [ManageSpecLinks], [ManageGeneralSpecs], [ManageSpecifications], [PlayViewer], [PlayViewerQuoteRequests], [PlayViewerUsers], [ManageDistributorData], [LeadTimes], [DesignServices], [ManagePermissions], [EditTables], [Announcements], [PDMAccess], [ManagePlayDesignerVersionData], [ManagePlayDesignerUsers], [ManagePromoCodes], [ManageQuoteReminders], [ManagePartsQuotes], [ManagePurchasing], [CanModifyDeliveryAddress], [CanModifyInstallAddress]) " +
                     "VALUES (@User_ID, @User_Name, @PurchaseManager, @ManagePurchaseRequests, @ProcessPurchaseRequests, @ManagePlayDesignerPricing, @ManageFreight, @QuoteFreight, @ManageSubAssemblies, @ManageSubComponents, @ManageQuoteItems, @ManagePurchaseParts, @ManageSpecLinks, @ManageGeneralSpecs, @ManageSpecifications, @PlayViewer, @PlayViewerQuoteRequests, @PlayViewerUsers, @ManageDistributorData, @LeadTimes, @DesignServices, @ManagePermissions, @EditTables, @Announcements, @PDMAccess, @ManagePlayDesignerVersionData, @ManagePlayDesignerUsers, @ManagePromoCodes, @ManageQuoteReminders, @ManagePartsQuotes, @ManagePurchasing, @CanModifyDeliveryAddress, @CanModifyInstallAddress)", tableName);
 
-                    using (SqlCommand comm = new SqlCommand(newQueryPartlist, conn))
+                    using (SqlCommand comm = new SqlCommand(sqlInsert, conn))
                     {
                         // Each flag is bound to the parameter of the same name. The column list,
                         // the VALUES list and these calls must stay in the same set when a
@@ -111,11 +111,11 @@ namespace PurchaseManager.Utilities
                 {
                     conn.Open();
 
-                    string newQueryPartlist = String.Empty;
+                    string sqlInsert = String.Empty;
 
-                    newQueryPartlist = string.Format("INSERT INTO [dbo].[{0}] ([Type], [Active], [UserDeletable], [UserModifiable]) VALUES (@Type, @Active, @UserDeletable, @UserModifiable)", tableName);
+                    sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([Type], [Active], [UserDeletable], [UserModifiable]) VALUES (@Type, @Active, @UserDeletable, @UserModifiable)", tableName);
 
-                    using (SqlCommand comm = new SqlCommand(newQueryPartlist, conn))
+                    using (SqlCommand comm = new SqlCommand(sqlInsert, conn))
                     {
                         // The group name goes into the Type column.
                         comm.Parameters.AddWithValue("@Type", freightData.GroupName.ToString());
@@ -150,11 +150,11 @@ namespace PurchaseManager.Utilities
                 {
                     conn.Open();
 
-                    string newQueryPartlist = String.Empty;
+                    string sqlInsert = String.Empty;
 
-                    newQueryPartlist = string.Format("INSERT INTO [dbo].[{0}] ([FreightGroup], [Min], [Max], [FreightQuote]) VALUES (@FreightGroup, @Min, @Max, @FreightQuote)", tableName);
+                    sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([FreightGroup], [Min], [Max], [FreightQuote]) VALUES (@FreightGroup, @Min, @Max, @FreightQuote)", tableName);
 
-                    using (SqlCommand comm = new SqlCommand(newQueryPartlist, conn))
+                    using (SqlCommand comm = new SqlCommand(sqlInsert, conn))
                     {
                         comm.Parameters.AddWithValue("@FreightGroup", freightGroupData.FreightGroup.ToString());
                         // Min and Max are passed through as given, with no check that Min does not
@@ -189,11 +189,11 @@ namespace PurchaseManager.Utilities
                 {
                     conn.Open();
 
-                    string newQueryPartlist = String.Empty;
+                    string sqlInsert = String.Empty;
 
-                    newQueryPartlist = string.Format("INSERT INTO [dbo].[{0}] ([FreightGroup], [Abbrev], [AccountNum], [Territories]) VALUES (@FreightGroup, @Abbrev, @AccountNum, @Territories)", tableName);
+                    sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([FreightGroup], [Abbrev], [AccountNum], [Territories]) VALUES (@FreightGroup, @Abbrev, @AccountNum, @Territories)", tableName);
 
-                    using (SqlCommand comm = new SqlCommand(newQueryPartlist, conn))
+                    using (SqlCommand comm = new SqlCommand(sqlInsert, conn))
                     {
                         comm.Parameters.AddWithValue("@FreightGroup", freightRepData.FreightGroup.ToString());
                         comm.Parameters.AddWithValue("@Abbrev", freightRepData.Abbrev.ToString());
@@ -252,11 +252,11 @@ namespace PurchaseManager.Utilities
                 {
                     conn.Open();
 
-                    string newQueryPartlist = String.Empty;
+                    string sqlInsert = String.Empty;
 
-                    newQueryPartlist = string.Format("INSERT INTO [dbo].[{0}] ([CompanyName], [CompanyAbbrev], [CompanyAccountNum], [StateTerritory], [ProjectName], [PurchaseID], [OrderID], [FQNumber], [Date], [Carrier], [OrderAmount], [FQAmount], [Notes]) VALUES (@CompanyName, @CompanyAbbrev, @CompanyAccountNum, @StateTerritory, @ProjectName, @PurchaseID, @OrderID, @FQNumber, @Date, @Carrier, @OrderAmount, @FQAmount, @Notes)", tableName);
+                    sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([CompanyName], [CompanyAbbrev], [CompanyAccountNum], [StateTerritory], [ProjectName], [PurchaseID], [OrderID], [FQNumber], [Date], [Carrier], [OrderAmount], [FQAmount], [Notes]) VALUES (@CompanyName, @CompanyAbbrev, @CompanyAccountNum, @StateTerritory, @ProjectName, @PurchaseID, @OrderID, @FQNumber, @Date, @Carrier, @OrderAmount, @FQAmount, @Notes)", tableName);
 
-                    using (SqlCommand comm = new SqlCommand(newQueryPartlist, conn))
+                    using (SqlCommand comm = new SqlCommand(sqlInsert, conn))
                     {
                         // Each field is converted with ToString before binding, so a null field
                         // throws here. The catch then reports it, and the method returns false
@@ -367,12 +367,12 @@ namespace PurchaseManager.Utilities
                     conn.Open();
 
                     // Insert item.
-                    string newQueryPartlist = string.Empty;
+                    string sqlInsert = string.Empty;
 
-                    newQueryPartlist = string.Format("INSERT INTO [dbo].[{0}] ([Part_Number], [Name], [ItemCategory], [Price], [LegacyPrice], [Weight], [Discount], [DiscountType], [Manufacturer], [LeadTime], [FreightOverride], [MinLeadTime], [EngFlag], [Surcharge], [TimeStamp], [ChildCap], [FallHeight], [FallHeightAdj], [ElevHeight], [StartDate], [EndDate]) " +
+                    sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([Part_Number], [Name], [ItemCategory], [Price], [LegacyPrice], [Weight], [Discount], [DiscountType], [Manufacturer], [LeadTime], [FreightOverride], [MinLeadTime], [EngFlag], [Surcharge], [TimeStamp], [ChildCap], [FallHeight], [FallHeightAdj], [ElevHeight], [StartDate], [EndDate]) " +
                         "VALUES (@Part_Number, @Name, @ItemCategory, @Price, @LegacyPrice, @Weight, @Discount, @DiscountType, @Manufacturer, @LeadTime, @FreightOverride, @MinLeadTime, @EngFlag, @Surcharge, @TimeStamp, @ChildCap, @FallHeight, @FallHeightAdj, @ElevHeight, @StartDate, @EndDate)", tableName);
 
-                    using (SqlCommand comm = new SqlCommand(newQueryPartlist, conn))
+                    using (SqlCommand comm = new SqlCommand(sqlInsert, conn))
                     {
                         comm.Parameters.AddWithValue("@Part_Number", NewItem.Part_Number);
                         comm.Parameters.AddWithValue("@Name", NewItem.Name);
@@ -429,11 +429,11 @@ namespace PurchaseManager.Utilities
                     conn.Open();
 
                     // Insert item.
-                    string newQueryContact = string.Empty;
+                    string sqlInsert = string.Empty;
 
-                    newQueryContact = string.Format("INSERT INTO [dbo].[{0}] ([PartNumber], [PD_PartNumber], [AX_PartNumber], [Description], [SystemType], [PrefixList], [Category], [Price], [LegacyPrice], [Active]) VALUES (@PartNumber, @PD_PartNumber, @AX_PartNumber, @Description, @SystemType, @PrefixList, @Category, @Price, @LegacyPrice, @Active)", tableName);
+                    sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([PartNumber], [PD_PartNumber], [AX_PartNumber], [Description], [SystemType], [PrefixList], [Category], [Price], [LegacyPrice], [Active]) VALUES (@PartNumber, @PD_PartNumber, @AX_PartNumber, @Description, @SystemType, @PrefixList, @Category, @Price, @LegacyPrice, @Active)", tableName);
 
-                    using (SqlCommand comm = new SqlCommand(newQueryContact, conn))
+                    using (SqlCommand comm = new SqlCommand(sqlInsert, conn))
                     {
                         comm.Parameters.AddWithValue("@PartNumber", subcomp.PartNumber);
                         comm.Parameters.AddWithValue("@PD_PartNumber", subcomp.PD_PartNumber);
@@ -479,9 +479,9 @@ namespace PurchaseManager.Utilities
                     conn.Open();
 
                     // Insert item.
-                    string newQueryContact = string.Format("INSERT INTO [dbo].[{0}] ([SubAssemblyPN], [AX_SubAssemblyPN], [SubComponentPN], [PD_SubComponentPN], [AX_SubComponentPN], [SubComponentQty], [Active]) VALUES (@SubAssemblyPN, @AX_SubAssemblyPN, @SubComponentPN, @PD_SubComponentPN, @AX_SubComponentPN, @SubComponentQty, @Active)", tableName);
+                    string sqlInsert = string.Format("INSERT INTO [dbo].[{0}] ([SubAssemblyPN], [AX_SubAssemblyPN], [SubComponentPN], [PD_SubComponentPN], [AX_SubComponentPN], [SubComponentQty], [Active]) VALUES (@SubAssemblyPN, @AX_SubAssemblyPN, @SubComponentPN, @PD_SubComponentPN, @AX_SubComponentPN, @SubComponentQty, @Active)", tableName);
 
-                    SqlCommand comm = new SqlCommand(newQueryContact, conn);
+                    SqlCommand comm = new SqlCommand(sqlInsert, conn);
                     // The same SubAssemblyPN fills both the SubAssemblyPN and AX_SubAssemblyPN
                     // columns. A null value is stored as an empty string.
                     comm.Parameters.AddWithValue("@SubAssemblyPN", (object)SubAssemblyPN ?? string.Empty);
