@@ -216,9 +216,8 @@ namespace PurchaseManager.Utilities
                 }
             }
             catch (Exception pdfex) { Console.WriteLine(pdfex.Message);  }
-            // Reached after an exception, or when the design-only branch falls through; Pages is
-            // already an int, so the conversion leaves it unchanged.
-            return Convert.ToInt32(Pages);
+            // Reached after an exception, or when the design-only branch falls through.
+            return Pages;
         }
     }
 }

@@ -568,7 +568,7 @@ namespace PurchaseManager.Utilities
                 Console.WriteLine(e.Message);
             }
 
-            int numPagesNeeded = Convert.ToInt32(pages);
+            int numPagesNeeded = pages;
 
             return numPagesNeeded;
         }

@@ -51,7 +51,7 @@ namespace PurchaseManager.Utilities
 
           //draw image object
           //----------------------------------------------------------------------------
-          XImage xi = XImageFromBitmapSource((BitmapSource)bmpsrc);
+          XImage xi = XImageFromBitmapSource(bmpsrc);
           // A white box backs the thumbnail so the image sits on a solid area. It is slightly
           // larger than the image to leave a margin.
           XRect imgrect = new XRect(DX + 10, DY, ImageXOffset + 4, ImageWidth + 11);

@@ -396,7 +396,7 @@ namespace PurchaseManager.Utilities
             {
                 Console.WriteLine(ex.Message);
             }
-            return Convert.ToInt32(pages);
+            return pages;
         }
 
         /// <summary>
