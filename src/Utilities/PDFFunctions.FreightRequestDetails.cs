@@ -261,8 +261,7 @@ namespace PurchaseManager.Utilities
                     {
                         // The total is the group count plus 1 because numbering starts at 2. For
                         // example, 3 groups print as pages 2, 3 and 4 "of 4".
-                        var gfx = CreateLegacyAdditionalFRPage(document, freightReq.ProjectName, page, FRpagesGrp.Count + 1, r.Value, 100);
-                        pages.Add(gfx);
+                        pages.Add(CreateLegacyAdditionalFRPage(document, freightReq.ProjectName, page, FRpagesGrp.Count + 1, r.Value, 100));
                         page += 1;
                     }
 

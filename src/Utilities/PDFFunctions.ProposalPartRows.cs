@@ -568,9 +568,7 @@ namespace PurchaseManager.Utilities
                 Console.WriteLine(e.Message);
             }
 
-            int numPagesNeeded = pages;
-
-            return numPagesNeeded;
+            return pages;
         }
 
 
