@@ -21,8 +21,8 @@ namespace PurchaseManager.Utilities
                 int PartsCount = FreightReq.PurchasesPartsList.Count();
                 int counter = 0;
                 // A full page holds _SlotsPerPage * 4 slots, e.g. 5 per page gives 20.
-                int FopSlots = _SlotsPerPage * 4;
-                int CurrentCount = FopSlots;
+                int FullPageSlots = _SlotsPerPage * 4;
+                int CurrentCount = FullPageSlots;
                 int CumulativeSlotsConsumed = 0;
                 // The branches cover the four combinations of zero and non-zero design slots and
                 // parts; the design-only and mixed branches return directly.
@@ -42,21 +42,21 @@ namespace PurchaseManager.Utilities
                             int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
                             if (CurrentCount == 0)
                             {
-                                CurrentCount = FopSlots;
+                                CurrentCount = FullPageSlots;
                                 ++Pages;
                             }
                             else
                             {
-                                bool CondFlag1 = CurrentCount > 0;
-                                bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
-                                bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
+                                bool SpaceLeft = CurrentCount > 0;
+                                bool IsLastPart = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                bool NextPartFits = CurrentCount - nextPartSlotCount > 0;
                                 // A new page is counted when the next part would leave no space
                                 // (zero remaining counts as not fitting), or after the last part.
                                 // As a result, the page holding the last part is always added one
                                 // more time, on top of the starting page.
-                                if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                if ((SpaceLeft && !IsLastPart && !NextPartFits) || IsLastPart)
                                 {
-                                    CurrentCount = FopSlots;
+                                    CurrentCount = FullPageSlots;
                                     ++Pages;
                                 }
                             }                            
@@ -71,14 +71,14 @@ namespace PurchaseManager.Utilities
                     Pages = 1;
                     // Design entries that fit one page still report 2 pages; the extra page is
                     // added on top of the design pages.
-                    if (DesignTabCount <= FopSlots) return 2;
+                    if (DesignTabCount <= FullPageSlots) return 2;
                     else
                     {
-                        if (DesignTabCount > FopSlots)
+                        if (DesignTabCount > FullPageSlots)
                         {                            
                             // Pages rounds up: 25 design slots on a 20-slot page gives 2, so 3 is
                             // returned.
-                            Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots));
+                            Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FullPageSlots));
                             return Pages+1;
                         }
                     }                    
@@ -88,13 +88,13 @@ namespace PurchaseManager.Utilities
                     /*  DesignTabCount      -- number of underprints
                         counter             -- number of parts in the requisition
                     */
-                    Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots));
+                    Pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(DesignTabCount) / FullPageSlots));
                     //If the number of underprints are fewer than the maximum number of slots in a page, we can include parts in the same page
-                    if (DesignTabCount <= FopSlots)
+                    if (DesignTabCount <= FullPageSlots)
                     {
                         // Parts start in the space left on the page after the design slots, e.g.
                         // 20 - 12 = 8.
-                        CurrentCount = FopSlots - DesignTabCount;
+                        CurrentCount = FullPageSlots - DesignTabCount;
                         //We start calculating the parts of the requisition from the beginning as these will fill in the space available on the front
                         foreach (var part in FreightReq.PurchasesPartsList)
                         {
@@ -105,17 +105,17 @@ namespace PurchaseManager.Utilities
                                 int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1 ? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
                                 if (CurrentCount == 0)
                                 {
-                                    CurrentCount = FopSlots;
+                                    CurrentCount = FullPageSlots;
                                     ++Pages;
                                 }
                                 else
                                 {
-                                    bool CondFlag1 = CurrentCount > 0;
-                                    bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
-                                    bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
-                                    if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                    bool SpaceLeft = CurrentCount > 0;
+                                    bool IsLastPart = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                    bool NextPartFits = CurrentCount - nextPartSlotCount > 0;
+                                    if ((SpaceLeft && !IsLastPart && !NextPartFits) || IsLastPart)
                                     {
-                                        CurrentCount = FopSlots;
+                                        CurrentCount = FullPageSlots;
                                         ++Pages;
                                     }
                                 }
@@ -124,23 +124,23 @@ namespace PurchaseManager.Utilities
                             {
                                 // A part that overflows opens a new page, and its own cost is
                                 // taken from the fresh page.
-                                CurrentCount = FopSlots;
+                                CurrentCount = FullPageSlots;
                                 ++Pages;
                                 CurrentCount -= partSlotCount;
                                 int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1 ? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
                                 if (CurrentCount == 0)
                                 {
-                                    CurrentCount = FopSlots;
+                                    CurrentCount = FullPageSlots;
                                     ++Pages;
                                 }
                                 else
                                 {
-                                    bool CondFlag1 = CurrentCount > 0;
-                                    bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
-                                    bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
-                                    if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                    bool SpaceLeft = CurrentCount > 0;
+                                    bool IsLastPart = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                    bool NextPartFits = CurrentCount - nextPartSlotCount > 0;
+                                    if ((SpaceLeft && !IsLastPart && !NextPartFits) || IsLastPart)
                                     {
-                                        CurrentCount = FopSlots;
+                                        CurrentCount = FullPageSlots;
                                         ++Pages;
                                     }
                                 }
@@ -151,38 +151,38 @@ namespace PurchaseManager.Utilities
                     }
                     else
                     {
-                        if (DesignTabCount > FopSlots)
+                        if (DesignTabCount > FullPageSlots)
                         {
                             //Parts start in the space left on the last underprint page
                             Pages = 1;
-                            double WIPPages = Math.Ceiling(Convert.ToDouble(DesignTabCount) / FopSlots);
+                            double WIPPages = Math.Ceiling(Convert.ToDouble(DesignTabCount) / FullPageSlots);
                             // Design slots left over on the last design page, e.g. 45 % 20 = 5.
-                            double UnderPrintRemainder = Convert.ToDouble(DesignTabCount) % FopSlots;
+                            double UnderPrintRemainder = Convert.ToDouble(DesignTabCount) % FullPageSlots;
                             // The space left on the last design page, or a full page when the
                             // design slots divide evenly.
-                            CurrentCount = FopSlots - Convert.ToInt32(UnderPrintRemainder);
+                            CurrentCount = FullPageSlots - Convert.ToInt32(UnderPrintRemainder);
                             foreach (var part in FreightReq.PurchasesPartsList)
                             {
                                 int partSlotCount = GetSlotCostForSCPart(part);
                                 // A part that overflows closes the page and starts on a fresh one.
-                                if (CurrentCount - partSlotCount < 0) { CurrentCount = FopSlots; ++Pages; }
+                                if (CurrentCount - partSlotCount < 0) { CurrentCount = FullPageSlots; ++Pages; }
                                 if (CurrentCount - partSlotCount >= 0)
                                 {
                                     CurrentCount -= partSlotCount;
                                     int nextPartSlotCount = counter < FreightReq.PurchasesPartsList.Count() - 1 ? GetSlotCostForSCPart(FreightReq.PurchasesPartsList[counter + 1]) : 0;
                                     if (CurrentCount == 0)
                                     {
-                                        CurrentCount = FopSlots;
+                                        CurrentCount = FullPageSlots;
                                         ++Pages;
                                     }
                                     else
                                     {
-                                        bool CondFlag1 = CurrentCount > 0;
-                                        bool CondFlag2 = counter == FreightReq.PurchasesPartsList.Count() - 1;
-                                        bool CondFlag3 = CurrentCount - nextPartSlotCount > 0;
-                                        if ((CondFlag1 && !CondFlag2 && !CondFlag3) || CondFlag2)
+                                        bool SpaceLeft = CurrentCount > 0;
+                                        bool IsLastPart = counter == FreightReq.PurchasesPartsList.Count() - 1;
+                                        bool NextPartFits = CurrentCount - nextPartSlotCount > 0;
+                                        if ((SpaceLeft && !IsLastPart && !NextPartFits) || IsLastPart)
                                         {
-                                            CurrentCount = FopSlots;
+                                            CurrentCount = FullPageSlots;
                                             ++Pages;
                                         }
                                     }
@@ -191,17 +191,17 @@ namespace PurchaseManager.Utilities
                             }
 
                             // This is always true in this branch, and DesignTabCount is always
-                            // above FopSlots here. So the full design pages are added to the
+                            // above FullPageSlots here. So the full design pages are added to the
                             // part-based page count above; the final return is reached only if
                             // these checks are bypassed.
                             if (DesignTabCount > 0)
                             {
-                                if (DesignTabCount <= FopSlots) return Pages;
+                                if (DesignTabCount <= FullPageSlots) return Pages;
                                 else
                                 {
-                                    if (DesignTabCount > FopSlots)
+                                    if (DesignTabCount > FullPageSlots)
                                     {
-                                        Pages = DesignTabCount / FopSlots + Pages;
+                                        Pages = DesignTabCount / FullPageSlots + Pages;
                                         return Pages;
                                     }
                                 }

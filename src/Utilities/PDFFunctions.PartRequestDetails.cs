@@ -219,9 +219,9 @@ namespace PurchaseManager.Utilities
         private static int GetTotalSlotCostForPart(List<DesignTabInformation> di)
         {
             int TotalCost = 0;
-            foreach (var papart in di)
+            foreach (var partGroup in di)
             {
-                foreach (var part in papart.Parts)
+                foreach (var part in partGroup.Parts)
                 {
                     if (part.Thumbnail != string.Empty && part.Thumbnail != "---") TotalCost += 4; else TotalCost += 1;
                 }
@@ -268,12 +268,12 @@ namespace PurchaseManager.Utilities
                 double Height = image.PixelHeight * 72 / image.HorizontalResolution;
                 gfx.DrawImage(image, 10, 10, Width, Height);
 
-                double ActionUserBuffer = 0;
+                double titleXShift = 0;
                 // Quote titles are shifted 20 points right.
-                if (_DS_TitleName.Contains("Quote")) { ActionUserBuffer = 20; }
+                if (_DS_TitleName.Contains("Quote")) { titleXShift = 20; }
 
                 // HEADER
-                XRect rect = new XRect(DX + ActionUserBuffer + 42, 10, 241, _TitleFont18.Size + 3);
+                XRect rect = new XRect(DX + titleXShift + 42, 10, 241, _TitleFont18.Size + 3);
                 gfx.DrawRectangle(_FieldBackColor, rect);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString(_DS_TitleName, _TitleFont18, XBrushes.Black, rect, XStringFormats.TopLeft);

@@ -971,54 +971,54 @@ namespace PurchaseManager.Utilities
                 double ssYOffset = iLocLabelOff + 25;
                 double aboveBudgetYSpecSheet = ssYOffset + 40;
                 double graphicsFieldLengthBodyByDefault = 135;
-                double bameny = aboveBudgetYSpecSheet + graphicsFieldLengthBodyByDefault;
+                double itemRowsY = aboveBudgetYSpecSheet + graphicsFieldLengthBodyByDefault;
 
                 // Row 1 II
-                XRect anboveBudgetLabel4 = new XRect(10, bameny, 115, _BodyFont10.Size + 3);
+                XRect anboveBudgetLabel4 = new XRect(10, itemRowsY, 115, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(textBackColor, anboveBudgetLabel4);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("Freestanding Items", _BodyFontBold10, XBrushes.Black, anboveBudgetLabel4, XStringFormats.TopLeft);
                 //
-                XRect anboveBudgetField4 = new XRect(130, bameny, 470, 15);
+                XRect anboveBudgetField4 = new XRect(130, itemRowsY, 470, 15);
                 gfx.DrawRectangle(textBackColorLG, anboveBudgetField4);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString(proposal.FreestandingItems, _BodyFont10, XBrushes.Black, anboveBudgetField4, XStringFormats.TopLeft);
 
                 // Row 2 II
-                XRect anboveBudgetLabel5 = new XRect(10, bameny + 20, 115, _BodyFont10.Size + 3);
+                XRect anboveBudgetLabel5 = new XRect(10, itemRowsY + 20, 115, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(textBackColor, anboveBudgetLabel5);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("Swings Items", _BodyFontBold10, XBrushes.Black, anboveBudgetLabel5, XStringFormats.TopLeft);
                 //
-                XRect anboveBudgetField5 = new XRect(130, bameny + 20, 470, 15);
+                XRect anboveBudgetField5 = new XRect(130, itemRowsY + 20, 470, 15);
                 gfx.DrawRectangle(textBackColorLG, anboveBudgetField5);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString(proposal.SwingItems, _BodyFont10, XBrushes.Black, anboveBudgetField5, XStringFormats.TopLeft);
 
                 // Row 3 II
-                XRect anboveBudgetLabel6 = new XRect(10, bameny + 40, 115, _BodyFont10.Size + 3);
+                XRect anboveBudgetLabel6 = new XRect(10, itemRowsY + 40, 115, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(textBackColor, anboveBudgetLabel6);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("Site Amenities", _BodyFontBold10, XBrushes.Black, anboveBudgetLabel6, XStringFormats.TopLeft);
                 //
-                XRect anboveBudgetField6 = new XRect(130, bameny + 40, 470, 15);
+                XRect anboveBudgetField6 = new XRect(130, itemRowsY + 40, 470, 15);
                 gfx.DrawRectangle(textBackColorLG, anboveBudgetField6);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString(proposal.OtherItems, _BodyFont10, XBrushes.Black, anboveBudgetField6, XStringFormats.TopLeft);
 
                 // page break line
-                gfx.DrawLine(_BreakLineColor, 10, bameny + 60, 600, bameny + 60);
+                gfx.DrawLine(_BreakLineColor, 10, itemRowsY + 60, 600, itemRowsY + 60);
 
 
                 // Graphics or Customer Notes Section
-                double pyttyleo = bameny + 65;
+                double graphicsSectionY = itemRowsY + 65;
 
-                double pattyleol = 110;
-                double graphicsTtyleo = pyttyleo + pattyleol;
+                double graphicsSectionHeight = 110;
+                double customerNotesY = graphicsSectionY + graphicsSectionHeight;
 
-                double cgamenx = 175;
+                double customerNotesHeight = 175;
 
-                double cgpatyleol = 470;
+                double customerNotesWidth = 470;
 
                 // The check ignores case, so "yes" and "Yes" both count. A null Graphics value
                 // throws here and ends drawing through the catch.
@@ -1026,72 +1026,72 @@ namespace PurchaseManager.Utilities
                 {
 
                     // Row 13 II
-                    XRect acustomNodeLabel = new XRect(10, pyttyleo, 115, _BodyFont10.Size + 3);
+                    XRect acustomNodeLabel = new XRect(10, graphicsSectionY, 115, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColor, acustomNodeLabel);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Graphics Type", _BodyFontBold10, XBrushes.Black, acustomNodeLabel, XStringFormats.TopLeft);
                     //
-                    XRect acustomNodeField = new XRect(130, pyttyleo, 200, _BodyFont10.Size + 3);
+                    XRect acustomNodeField = new XRect(130, graphicsSectionY, 200, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColorLG, acustomNodeField);
                     tf.Alignment = XParagraphAlignment.Left;
                     string gtype = proposal.GraphicsType;
                     tf.DrawString(gtype, _BodyFont10, XBrushes.Black, acustomNodeField, XStringFormats.TopLeft);
 
                     // Graphics Format
-                    XRect acustomNodeLabel2 = new XRect(335, pyttyleo, 115, _BodyFont10.Size + 3);
+                    XRect acustomNodeLabel2 = new XRect(335, graphicsSectionY, 115, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColor, acustomNodeLabel2);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Graphics Format", _BodyFontBold10, XBrushes.Black, acustomNodeLabel2, XStringFormats.TopLeft);
                     //
-                    XRect acustomNodeField2 = new XRect(420, pyttyleo, 180, _BodyFont10.Size + 3);
+                    XRect acustomNodeField2 = new XRect(420, graphicsSectionY, 180, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColorLG, acustomNodeField2);
                     tf.Alignment = XParagraphAlignment.Left;
                     string gformat = proposal.GraphicsFormat;
                     tf.DrawString(gformat, _BodyFont10, XBrushes.Black, acustomNodeField2, XStringFormats.TopLeft);
 
                     // Borders / Curbing
-                    XRect acustomNodeLabel3 = new XRect(10, pyttyleo + _BodyFont10.Size + 8, 115, _BodyFont10.Size + 3);
+                    XRect acustomNodeLabel3 = new XRect(10, graphicsSectionY + _BodyFont10.Size + 8, 115, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColor, acustomNodeLabel3);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Borders / Curbing", _BodyFontBold10, XBrushes.Black, acustomNodeLabel3, XStringFormats.TopLeft);
                     //
-                    XRect acustomNodeField3 = new XRect(130, pyttyleo + _BodyFont10.Size + 8, 200, _BodyFont10.Size + 3);
+                    XRect acustomNodeField3 = new XRect(130, graphicsSectionY + _BodyFont10.Size + 8, 200, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColorLG, acustomNodeField3);
                     tf.Alignment = XParagraphAlignment.Left;
                     string ttType3 = proposal.PerimeterEquipment;
                     tf.DrawString(ttType3, _BodyFont10, XBrushes.Black, acustomNodeField3, XStringFormats.TopLeft);
 
                     // Row 13 II
-                    XRect acustomNodeLabel4 = new XRect(335, pyttyleo + _BodyFont10.Size + 8, 115, _BodyFont10.Size + 3);
+                    XRect acustomNodeLabel4 = new XRect(335, graphicsSectionY + _BodyFont10.Size + 8, 115, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColor, acustomNodeLabel4);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("FlyThrough", _BodyFontBold10, XBrushes.Black, acustomNodeLabel4, XStringFormats.TopLeft);
                     //
-                    XRect acustomNodeField4 = new XRect(420, pyttyleo + _BodyFont10.Size + 8, 40, _BodyFont10.Size + 3);
+                    XRect acustomNodeField4 = new XRect(420, graphicsSectionY + _BodyFont10.Size + 8, 40, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColorLG, acustomNodeField4);
                     tf.Alignment = XParagraphAlignment.Left;
                     string ttType4 = proposal.FlyThrough;
                     tf.DrawString(ttType4, _BodyFont10, XBrushes.Black, acustomNodeField4, XStringFormats.TopLeft);
 
                     // Row 13 II
-                    XRect acustomNodeLabel5 = new XRect(485, pyttyleo + _BodyFont10.Size + 8, 95, _BodyFont10.Size + 3);
+                    XRect acustomNodeLabel5 = new XRect(485, graphicsSectionY + _BodyFont10.Size + 8, 95, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColor, acustomNodeLabel5);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("DigiDeck", _BodyFontBold10, XBrushes.Black, acustomNodeLabel5, XStringFormats.TopLeft);
                     //
-                    XRect acustomNodeField5 = new XRect(560, pyttyleo + _BodyFont10.Size + 8, 40, _BodyFont10.Size + 3);
+                    XRect acustomNodeField5 = new XRect(560, graphicsSectionY + _BodyFont10.Size + 8, 40, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColorLG, acustomNodeField5);
                     tf.Alignment = XParagraphAlignment.Left;
                     string ttType5 = proposal.DigiDeck;
                     tf.DrawString(ttType5, _BodyFont10, XBrushes.Black, acustomNodeField5, XStringFormats.TopLeft);
 
                     // Row 13 II
-                    XRect acustomNodeLabel6 = new XRect(10, pyttyleo + (_BodyFont10.Size * 2) + 18, 115, _BodyFont10.Size + 3);
+                    XRect acustomNodeLabel6 = new XRect(10, graphicsSectionY + (_BodyFont10.Size * 2) + 18, 115, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(textBackColor, acustomNodeLabel6);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Graphics Notes", _BodyFontBold10, XBrushes.Black, acustomNodeLabel6, XStringFormats.TopLeft);
                     //
-                    XRect customNodeField6 = new XRect(130, pyttyleo + (_BodyFont10.Size * 2) + 18, 470, 60);
+                    XRect customNodeField6 = new XRect(130, graphicsSectionY + (_BodyFont10.Size * 2) + 18, 470, 60);
                     gfx.DrawRectangle(textBackColorLG, customNodeField6);
                     tf.Alignment = XParagraphAlignment.Left;
                     string ttType6 = proposal.GraphicsNotes;
@@ -1100,31 +1100,31 @@ namespace PurchaseManager.Utilities
                     double bgAdj = 60;
                     // A white box of equal height is drawn directly below the graphics notes,
                     // starting at 568. It holds an empty string.
-                    XRect customNodeField7 = new XRect(130, pyttyleo + (_BodyFont10.Size * 2) + 18 + bgAdj, 470, 60);
+                    XRect customNodeField7 = new XRect(130, graphicsSectionY + (_BodyFont10.Size * 2) + 18 + bgAdj, 470, 60);
                     gfx.DrawRectangle(XBrushes.White, customNodeField7);
                     tf.Alignment = XParagraphAlignment.Left;
                     string ttType7 = string.Empty;
                     tf.DrawString(ttType7, _BodyFont10, XBrushes.Black, customNodeField7, XStringFormats.TopLeft);
 
                     // page break line
-                    gfx.DrawLine(_BreakLineColor, 10, pyttyleo + 105, 600, pyttyleo + 105);
+                    gfx.DrawLine(_BreakLineColor, 10, graphicsSectionY + 105, 600, graphicsSectionY + 105);
                 }
                 else
                 {
                     // Without graphics, Customer Notes moves up to 470. Its box grows by 110 pt,
                     // to 285, filling the space the graphics block would use.
-                    graphicsTtyleo = pyttyleo;
-                    cgamenx += 110;
+                    customerNotesY = graphicsSectionY;
+                    customerNotesHeight += 110;
                 }
 
 
                 // Customer Notes
-                XRect customNodeLabel2 = new XRect(10, graphicsTtyleo, 115, _BodyFont10.Size + 3);
+                XRect customNodeLabel2 = new XRect(10, customerNotesY, 115, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(textBackColor, customNodeLabel2);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("Customer Notes", _BodyFontBold10, XBrushes.Black, customNodeLabel2, XStringFormats.TopLeft);
                 //
-                XRect customNodeField2 = new XRect(130, graphicsTtyleo, cgpatyleol, cgamenx);
+                XRect customNodeField2 = new XRect(130, customerNotesY, customerNotesWidth, customerNotesHeight);
                 gfx.DrawRectangle(textBackColorLG, customNodeField2);
                 tf.Alignment = XParagraphAlignment.Left;
                 // Project notes, when present, come first, separated from customer notes by a
@@ -1147,7 +1147,7 @@ namespace PurchaseManager.Utilities
                 tf.DrawString(projNoteFieldValue, _BodyFont10, XBrushes.Black, customNodeField2, XStringFormats.TopLeft);
 
                 // Future field pg 3
-                XRect customNodeField3 = new XRect(130, graphicsTtyleo + cgamenx, cgpatyleol, cgamenx);
+                XRect customNodeField3 = new XRect(130, customerNotesY + customerNotesHeight, customerNotesWidth, customerNotesHeight);
                 gfx.DrawRectangle(XBrushes.White, customNodeField3);
                 tf.Alignment = XParagraphAlignment.Left;
                 string ttType3x = string.Empty;

@@ -121,10 +121,10 @@ namespace PurchaseManager.Utilities
                             // The distributor price is the retail total with the percentage
                             // discount applied. For example, Price 100, Discount 25, Qty 2 and
                             // PriceAdjustment 1.1 give 100 * 0.75 * 2 * 1.1 = 165.
-                            double algooferprice = (part.Price * ((100 - part.Discount) * .01) * part.Qty) * _Distributor.PriceAdjustment;
-                            string algooferpricestring = algooferprice == 0 ? "---" : StringUtilities.ConvertToCurrencyText(algooferprice);
-                            XBrush algooferpricebrush = XBrushes.Black;
-                            tf.DrawString(algooferpricestring, _BodyFont10, algooferpricebrush, rect6, XStringFormats.TopLeft);
+                            double distPrice = (part.Price * ((100 - part.Discount) * .01) * part.Qty) * _Distributor.PriceAdjustment;
+                            string distPriceString = distPrice == 0 ? "---" : StringUtilities.ConvertToCurrencyText(distPrice);
+                            XBrush distPriceBrush = XBrushes.Black;
+                            tf.DrawString(distPriceString, _BodyFont10, distPriceBrush, rect6, XStringFormats.TopLeft);
                         }
                     }
                 }
@@ -203,10 +203,10 @@ namespace PurchaseManager.Utilities
                             tf.Alignment = XParagraphAlignment.Right;
                             // This uses the same distributor price formula as the thumbnail row,
                             // so both row kinds price a part the same way.
-                            double algooferprice = (part.Price * ((100 - part.Discount) * .01) * part.Qty) * _Distributor.PriceAdjustment;
-                            string algooferpricestring = algooferprice == 0 ? "---" : StringUtilities.ConvertToCurrencyText(algooferprice);
-                            XBrush algooferpricebrush = XBrushes.Black;
-                            tf.DrawString(algooferpricestring, _BodyFont10, algooferpricebrush, rect6, XStringFormats.TopLeft);
+                            double distPrice = (part.Price * ((100 - part.Discount) * .01) * part.Qty) * _Distributor.PriceAdjustment;
+                            string distPriceString = distPrice == 0 ? "---" : StringUtilities.ConvertToCurrencyText(distPrice);
+                            XBrush distPriceBrush = XBrushes.Black;
+                            tf.DrawString(distPriceString, _BodyFont10, distPriceBrush, rect6, XStringFormats.TopLeft);
                         }
                     }
                 }
@@ -259,8 +259,8 @@ namespace PurchaseManager.Utilities
                         XRect rect6 = new XRect(rect6dx, DY, 60, (_BodyFont10.Size + 3));
                         gfx.DrawRectangle(ContentBackColor, rect6);
                         tf.Alignment = XParagraphAlignment.Right;
-                        XBrush algooferpricebrush = XBrushes.Black;
-                        tf.DrawString("Dist. Price", _BodyFontBold10, algooferpricebrush, rect6, XStringFormats.TopLeft);
+                        XBrush distPriceBrush = XBrushes.Black;
+                        tf.DrawString("Dist. Price", _BodyFontBold10, distPriceBrush, rect6, XStringFormats.TopLeft);
                     }
                 }
             }
