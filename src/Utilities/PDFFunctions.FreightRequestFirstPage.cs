@@ -46,12 +46,12 @@ namespace PurchaseManager.Utilities
                 // tests the same emptiness, so the title and those elements always agree.
                 _FR_TitleName = FreightReq.FQNumber == string.Empty ? "Freight Request" : "Freight Quote";
 
-                double grey_offset = 0;
+                double quote_title_offset = 0;
                 // Quotes move the title box 20 points right, so it starts at x = 482 instead of
                 // 462.
-                if (_FR_TitleName == "Freight Quote") grey_offset = 20;
+                if (_FR_TitleName == "Freight Quote") quote_title_offset = 20;
 
-                XRect request_title_rect = new XRect(left_offset + 32 + grey_offset, 10, 241, _TitleFont18.Size + 3);
+                XRect request_title_rect = new XRect(left_offset + 32 + quote_title_offset, 10, 241, _TitleFont18.Size + 3);
                 graphics.DrawRectangle(_FieldBackColor, request_title_rect);
                 tf.Alignment = XParagraphAlignment.Center;
                 tf.DrawString(_FR_TitleName, _TitleFont18, XBrushes.Black, request_title_rect, XStringFormats.TopLeft);
@@ -207,52 +207,50 @@ namespace PurchaseManager.Utilities
                 double shipping_firstY_offset = shipping_top_offset - 60;
                 double shipping_firsttitle_adjust = 155;
 
-                // The label text here is "Ship To", even though the variable names say email,
-                // location and country. Go by the strings being drawn.
-                XRect fq_email_label_rect = new XRect(10, shipping_firstY_offset + shipping_firsttitle_adjust, 115, _BodyFont10.Size + 3);
-                graphics.DrawRectangle(XBrushes.Transparent, fq_email_label_rect);
+                XRect fq_shipTo_label_rect = new XRect(10, shipping_firstY_offset + shipping_firsttitle_adjust, 115, _BodyFont10.Size + 3);
+                graphics.DrawRectangle(XBrushes.Transparent, fq_shipTo_label_rect);
                 tf.Alignment = XParagraphAlignment.Center;
                 tf.DrawString(
                     "Ship To",
-                    _BodyFontBold10, XBrushes.Black, fq_email_label_rect, XStringFormats.TopLeft);
+                    _BodyFontBold10, XBrushes.Black, fq_shipTo_label_rect, XStringFormats.TopLeft);
 
-                XRect fq_email_name_rect = new XRect(130, shipping_firstY_offset + shipping_firsttitle_adjust, 50, _BodyFont10.Size + 3);
-                graphics.DrawRectangle(XBrushes.Transparent, fq_email_name_rect);
-                tf.Alignment = XParagraphAlignment.Center;
-                tf.DrawString(
-                    "Location",
-                    _BodyFontBold10, XBrushes.Black, fq_email_name_rect, XStringFormats.TopLeft);
-
-                XRect fq_email_text_rect = new XRect(180, shipping_firstY_offset + shipping_firsttitle_adjust, 420, _BodyFont10.Size + 3);
-                graphics.DrawRectangle(_ContentBackColor, fq_email_text_rect);
-                tf.Alignment = XParagraphAlignment.Center;
-                tf.DrawString(FreightReq.ShippingData.ShipName, _BodyFont10, XBrushes.Black, fq_email_text_rect, XStringFormats.TopLeft);
-
-                XRect fq_location_name_rect = new XRect(130, shipping_firstY_offset + shipping_firsttitle_adjust + 20, 50, _BodyFont10.Size + 3);
+                XRect fq_location_name_rect = new XRect(130, shipping_firstY_offset + shipping_firsttitle_adjust, 50, _BodyFont10.Size + 3);
                 graphics.DrawRectangle(XBrushes.Transparent, fq_location_name_rect);
                 tf.Alignment = XParagraphAlignment.Center;
                 tf.DrawString(
-                    "Address",
+                    "Location",
                     _BodyFontBold10, XBrushes.Black, fq_location_name_rect, XStringFormats.TopLeft);
 
-                XRect fq_location_text_rect = new XRect(180, shipping_firstY_offset + shipping_firsttitle_adjust + 20, 420, _BodyFont10.Size + 3);
+                XRect fq_location_text_rect = new XRect(180, shipping_firstY_offset + shipping_firsttitle_adjust, 420, _BodyFont10.Size + 3);
                 graphics.DrawRectangle(_ContentBackColor, fq_location_text_rect);
                 tf.Alignment = XParagraphAlignment.Center;
-                tf.DrawString(FreightReq.ShippingData.ShipAddress1, _BodyFont10, XBrushes.Black, fq_location_text_rect, XStringFormats.TopLeft);
+                tf.DrawString(FreightReq.ShippingData.ShipName, _BodyFont10, XBrushes.Black, fq_location_text_rect, XStringFormats.TopLeft);
+
+                XRect fq_address_name_rect = new XRect(130, shipping_firstY_offset + shipping_firsttitle_adjust + 20, 50, _BodyFont10.Size + 3);
+                graphics.DrawRectangle(XBrushes.Transparent, fq_address_name_rect);
+                tf.Alignment = XParagraphAlignment.Center;
+                tf.DrawString(
+                    "Address",
+                    _BodyFontBold10, XBrushes.Black, fq_address_name_rect, XStringFormats.TopLeft);
+
+                XRect fq_address_text_rect = new XRect(180, shipping_firstY_offset + shipping_firsttitle_adjust + 20, 420, _BodyFont10.Size + 3);
+                graphics.DrawRectangle(_ContentBackColor, fq_address_text_rect);
+                tf.Alignment = XParagraphAlignment.Center;
+                tf.DrawString(FreightReq.ShippingData.ShipAddress1, _BodyFont10, XBrushes.Black, fq_address_text_rect, XStringFormats.TopLeft);
 
                 // The City, State, Zip and Country pairs share one row. Their x positions and
                 // widths are fixed, so longer values are not given more room.
-                XRect fq_country_name_rect = new XRect(130, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 25, _BodyFont10.Size + 3);
-                graphics.DrawRectangle(XBrushes.Transparent, fq_country_name_rect);
+                XRect fq_city_name_rect = new XRect(130, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 25, _BodyFont10.Size + 3);
+                graphics.DrawRectangle(XBrushes.Transparent, fq_city_name_rect);
                 tf.Alignment = XParagraphAlignment.Center;
                 tf.DrawString(
                     "City",
-                    _BodyFontBold10, XBrushes.Black, fq_country_name_rect, XStringFormats.TopLeft);
+                    _BodyFontBold10, XBrushes.Black, fq_city_name_rect, XStringFormats.TopLeft);
 
-                XRect fq_country_text_rect = new XRect(160, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 90, _BodyFont10.Size + 3);
-                graphics.DrawRectangle(_ContentBackColor, fq_country_text_rect);
+                XRect fq_city_text_rect = new XRect(160, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 90, _BodyFont10.Size + 3);
+                graphics.DrawRectangle(_ContentBackColor, fq_city_text_rect);
                 tf.Alignment = XParagraphAlignment.Center;
-                tf.DrawString(FreightReq.ShippingData.ShipCity, _BodyFont10, XBrushes.Black, fq_country_text_rect, XStringFormats.TopLeft);
+                tf.DrawString(FreightReq.ShippingData.ShipCity, _BodyFont10, XBrushes.Black, fq_city_text_rect, XStringFormats.TopLeft);
 
                 XRect fq_state_name_rect = new XRect(255, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 30, _BodyFont10.Size + 3);
                 graphics.DrawRectangle(XBrushes.Transparent, fq_state_name_rect);
@@ -278,17 +276,17 @@ namespace PurchaseManager.Utilities
                 tf.Alignment = XParagraphAlignment.Center;
                 tf.DrawString(FreightReq.ShippingData.ShipPostalCode, _BodyFont10, XBrushes.Black, fq_zip_text_rect, XStringFormats.TopLeft);
 
-                XRect fq_state_name_rect2 = new XRect(465, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 45, _BodyFont10.Size + 3);
-                graphics.DrawRectangle(XBrushes.Transparent, fq_state_name_rect2);
+                XRect fq_country_name_rect = new XRect(465, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 45, _BodyFont10.Size + 3);
+                graphics.DrawRectangle(XBrushes.Transparent, fq_country_name_rect);
                 tf.Alignment = XParagraphAlignment.Center;
                 tf.DrawString(
                     "Country",
-                    _BodyFontBold10, XBrushes.Black, fq_state_name_rect2, XStringFormats.TopLeft);
+                    _BodyFontBold10, XBrushes.Black, fq_country_name_rect, XStringFormats.TopLeft);
 
-                XRect fq_state_text_rect2 = new XRect(515, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 85, _BodyFont10.Size + 3);
-                graphics.DrawRectangle(_ContentBackColor, fq_state_text_rect2);
+                XRect fq_country_text_rect = new XRect(515, shipping_firstY_offset + shipping_firsttitle_adjust + 40, 85, _BodyFont10.Size + 3);
+                graphics.DrawRectangle(_ContentBackColor, fq_country_text_rect);
                 tf.Alignment = XParagraphAlignment.Center;
-                tf.DrawString(FreightReq.ShippingData.ShipCountry, _BodyFont10, XBrushes.Black, fq_state_text_rect2, XStringFormats.TopLeft);
+                tf.DrawString(FreightReq.ShippingData.ShipCountry, _BodyFont10, XBrushes.Black, fq_country_text_rect, XStringFormats.TopLeft);
 
                 double drawLineOffset2 = shipping_firstY_offset + shipping_firsttitle_adjust + 40 + 20;
                 graphics.DrawLine(_BreakLineColor, 10, drawLineOffset2, 600, drawLineOffset2);
@@ -451,7 +449,7 @@ namespace PurchaseManager.Utilities
                         B = 235
                     };
 
-                    XColor darkgrey = new XColor()
+                    XColor fontColor = new XColor()
                     {
                         A = 255,
                         R = 0,
@@ -472,7 +470,7 @@ namespace PurchaseManager.Utilities
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString(
                         "DesignTabs",
-                        _BodyFontBold10, new XSolidBrush(darkgrey), DesignTab_Name_Title_rect, XStringFormats.TopLeft);
+                        _BodyFontBold10, new XSolidBrush(fontColor), DesignTab_Name_Title_rect, XStringFormats.TopLeft);
 
                     XFont titleboldcomment = new XFont("Arial", 12, XFontStyleEx.Bold);
                     XRect Part_Name_Title_rect = new XRect(nextnextwidth + totaltitlewidth, (0 + comment_title_y), 165, _BodyFont10.Size + 3);
@@ -480,7 +478,7 @@ namespace PurchaseManager.Utilities
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString(
                         "Parts / Charges",
-                        _BodyFontBold10, new XSolidBrush(darkgrey), Part_Name_Title_rect, XStringFormats.TopLeft);
+                        _BodyFontBold10, new XSolidBrush(fontColor), Part_Name_Title_rect, XStringFormats.TopLeft);
 
                     if (FreightReq.FQNumber != string.Empty)
                     {
@@ -490,7 +488,7 @@ namespace PurchaseManager.Utilities
                         tf.Alignment = XParagraphAlignment.Center;
                         tf.DrawString(
                             "Freight",
-                            _BodyFontBold10, new XSolidBrush(darkgrey), freight_Name_Title_rect, XStringFormats.TopLeft);
+                            _BodyFontBold10, new XSolidBrush(fontColor), freight_Name_Title_rect, XStringFormats.TopLeft);
                     }
 
                     XRect DT_Title_Rect = new XRect(startwidth + totaltitlewidth, (15 + comment_title_y), 80, _BodyFont10.Size + 3);
@@ -498,28 +496,28 @@ namespace PurchaseManager.Utilities
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString(
                         "Retail",
-                        _BodyFont10, new XSolidBrush(darkgrey), DT_Title_Rect, XStringFormats.TopLeft);
+                        _BodyFont10, new XSolidBrush(fontColor), DT_Title_Rect, XStringFormats.TopLeft);
 
                     XRect Part_Title_Rect = new XRect(nextnextwidth + totaltitlewidth, (15 + comment_title_y), 80, _BodyFont10.Size + 3);
                     graphics.DrawRectangle(XBrushes.Transparent, Part_Title_Rect);
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString(
                         "Retail",
-                        _BodyFont10, new XSolidBrush(darkgrey), Part_Title_Rect, XStringFormats.TopLeft);
+                        _BodyFont10, new XSolidBrush(fontColor), Part_Title_Rect, XStringFormats.TopLeft);
 
                     XRect DT_Value_Rect = new XRect(startwidth + totaltitlewidth, (30 + comment_title_y), 80, _BodyFont10.Size + 3);
                     graphics.DrawRectangle(_ContentBackColor, DT_Value_Rect);
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString(
                         totaldtcalc,
-                        _BodyFont10, new XSolidBrush(darkgrey), DT_Value_Rect, XStringFormats.TopLeft);
+                        _BodyFont10, new XSolidBrush(fontColor), DT_Value_Rect, XStringFormats.TopLeft);
 
                     XRect Part_Value_Rect = new XRect(nextnextwidth + totaltitlewidth, (30 + comment_title_y), 80, _BodyFont10.Size + 3);
                     graphics.DrawRectangle(_ContentBackColor, Part_Value_Rect);
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString(
                         totalpartcalc,
-                        _BodyFont10, new XSolidBrush(darkgrey), Part_Value_Rect, XStringFormats.TopLeft);
+                        _BodyFont10, new XSolidBrush(fontColor), Part_Value_Rect, XStringFormats.TopLeft);
 
 
 
@@ -535,7 +533,7 @@ namespace PurchaseManager.Utilities
                             freightstring = StringHelper.Numbers.ConvertToCurrencyText(freighttotal);
                         tf.DrawString(
                             freightstring,
-                            _BodyFontBold10, new XSolidBrush(darkgrey), freight_Value_Rect, XStringFormats.TopLeft);
+                            _BodyFontBold10, new XSolidBrush(fontColor), freight_Value_Rect, XStringFormats.TopLeft);
                     }
 
                     XRect DT_Total_Title_Rect = new XRect(startwidth + totaltitlewidth, (50 + comment_title_y), 80, _BodyFont10.Size + 3);

@@ -252,11 +252,11 @@ namespace PurchaseManager.Utilities
         /// </summary>
         private static PdfPage CreateLegacyAdditionalPRPage(PdfDocument document, string projectName, double CurrentPage, double TotalPages, List<DesignTabInformation> data, int Y)
         {
-            PdfPage foundPage1 = document.AddPage();
+            PdfPage page = document.AddPage();
 
             try
             {
-                XGraphics gfx = XGraphics.FromPdfPage(foundPage1);
+                XGraphics gfx = XGraphics.FromPdfPage(page);
                 XTextFormatter tf = new XTextFormatter(gfx);
                 double DX = 435;
 
@@ -288,7 +288,7 @@ namespace PurchaseManager.Utilities
 
                 bool FoundFirstPart = false;
                 int SubPosition = 20;
-                int numPagesPerPage = 0;
+                int lineItemCount = 0;
 
                 foreach (var dt in data)
                 {
@@ -296,7 +296,7 @@ namespace PurchaseManager.Utilities
                     {
                         CreateLegacyPROutputLineItem(dt, gfx, tf, 0, Y, _FieldBackColor, _ContentBackColor);
                         Y += 92;
-                        numPagesPerPage += 1;
+                        lineItemCount += 1;
                         
                     }
                     else if(dt.ProductType == "Parts")
@@ -320,11 +320,11 @@ namespace PurchaseManager.Utilities
                             if (part.Thumbnail == string.Empty || part.Thumbnail == "---") Y += 23;
                             else Y += 92;
                         }
-                        numPagesPerPage += 1;
+                        lineItemCount += 1;
                     }
                 }
 
-                XRect FootMarkRect = foundPage1.MediaBox.ToXRect();
+                XRect FootMarkRect = page.MediaBox.ToXRect();
                 // Shrinks the page box by 10 points top and bottom so the footer, aligned to the
                 // far edge, sits 10 points above the bottom.
                 FootMarkRect.Inflate(0, -10);
@@ -340,7 +340,7 @@ namespace PurchaseManager.Utilities
             {
                 Console.WriteLine(exc.Message);
             }
-            return foundPage1;
+            return page;
         }
 
         /// <summary>

@@ -82,22 +82,22 @@ namespace PurchaseManager.Utilities
                 string PR_Date = partReq.Date != string.Empty ? partReq.Date : serverTime.ToShortDateString();
                 tf.DrawString(PR_Date, _BodyFont10, PdfSharp.Drawing.XBrushes.Black, top_head_date_body, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-                // Despite the name, this is a Y coordinate. It is the base for the right-hand
+                // This Y coordinate is the base for the right-hand
                 // column rows, which land at y 105 (quote number), 125 (reason) and 145 (system
                 // type).
-                double column_2_X = 85.0;
+                double column_2_Y = 85.0;
                 // The quote number row is drawn only for quotes. The reason and system type rows
                 // keep fixed positions, so a request leaves the y 105 slot empty.
                 if (partReq.PQNumber != string.Empty)
                 {
                     double column_2_PQNumber_headOffset = 0;
                     double column_2_PQNumber_firstOffset = 20;
-                    PdfSharp.Drawing.XRect top_head_pq_nums_title = new PdfSharp.Drawing.XRect(305.0, column_2_X + column_2_PQNumber_headOffset + column_2_PQNumber_firstOffset, 115, _BodyFont10.Size + 3);
+                    PdfSharp.Drawing.XRect top_head_pq_nums_title = new PdfSharp.Drawing.XRect(305.0, column_2_Y + column_2_PQNumber_headOffset + column_2_PQNumber_firstOffset, 115, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(transBrush, top_head_pq_nums_title);
                     tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                     tf.DrawString("Part Quote. #", _BodyFontBold10, PdfSharp.Drawing.XBrushes.Black, top_head_pq_nums_title, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-                    PdfSharp.Drawing.XRect top_head_pq_nums_body = new PdfSharp.Drawing.XRect(420.0, column_2_X + column_2_PQNumber_headOffset + column_2_PQNumber_firstOffset, 180, _BodyFont10.Size + 3);
+                    PdfSharp.Drawing.XRect top_head_pq_nums_body = new PdfSharp.Drawing.XRect(420.0, column_2_Y + column_2_PQNumber_headOffset + column_2_PQNumber_firstOffset, 180, _BodyFont10.Size + 3);
                     gfx.DrawRectangle(backBrush, top_head_pq_nums_body);
                     tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                     tf.DrawString(partReq.PQNumber, _BodyFont10, PdfSharp.Drawing.XBrushes.Black, top_head_pq_nums_body, PdfSharp.Drawing.XStringFormats.TopLeft);
@@ -105,12 +105,12 @@ namespace PurchaseManager.Utilities
 
                 double column_2_ReqReasonOffset = 20;
                 double column_2_ReqReasonFirstOffset = 20;
-                PdfSharp.Drawing.XRect top_head_req_reason_title = new PdfSharp.Drawing.XRect(305.0, column_2_X + column_2_ReqReasonOffset + column_2_ReqReasonFirstOffset, 115, _BodyFont10.Size + 3);
+                PdfSharp.Drawing.XRect top_head_req_reason_title = new PdfSharp.Drawing.XRect(305.0, column_2_Y + column_2_ReqReasonOffset + column_2_ReqReasonFirstOffset, 115, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(transBrush, top_head_req_reason_title);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 tf.DrawString("Reason For Parts", _BodyFontBold10, PdfSharp.Drawing.XBrushes.Black, top_head_req_reason_title, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-                PdfSharp.Drawing.XRect top_head_req_reason_body = new PdfSharp.Drawing.XRect(420.0, column_2_X + column_2_ReqReasonOffset + column_2_ReqReasonFirstOffset, 180, _BodyFont10.Size + 3);
+                PdfSharp.Drawing.XRect top_head_req_reason_body = new PdfSharp.Drawing.XRect(420.0, column_2_Y + column_2_ReqReasonOffset + column_2_ReqReasonFirstOffset, 180, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(backBrush, top_head_req_reason_body);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 string reason = partReq.ReqReason;
@@ -118,12 +118,12 @@ namespace PurchaseManager.Utilities
 
                 double column_2_SysTypeOffset = 40;
                 double column_2_SysTypeFirstOffset = 20;
-                PdfSharp.Drawing.XRect top_head_sys_type_title = new PdfSharp.Drawing.XRect(305.0, column_2_X + column_2_SysTypeOffset + column_2_SysTypeFirstOffset, 115, _BodyFont10.Size + 3);
+                PdfSharp.Drawing.XRect top_head_sys_type_title = new PdfSharp.Drawing.XRect(305.0, column_2_Y + column_2_SysTypeOffset + column_2_SysTypeFirstOffset, 115, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(transBrush, top_head_sys_type_title);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 tf.DrawString("System Type", _BodyFontBold10, PdfSharp.Drawing.XBrushes.Black, top_head_sys_type_title, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-                PdfSharp.Drawing.XRect top_head_sys_type_body = new PdfSharp.Drawing.XRect(420.0, column_2_X + column_2_SysTypeOffset + column_2_SysTypeFirstOffset, 180, _BodyFont10.Size + 3);
+                PdfSharp.Drawing.XRect top_head_sys_type_body = new PdfSharp.Drawing.XRect(420.0, column_2_Y + column_2_SysTypeOffset + column_2_SysTypeFirstOffset, 180, _BodyFont10.Size + 3);
                 gfx.DrawRectangle(backBrush, top_head_sys_type_body);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 tf.DrawString(partReq.SystemType, _BodyFont10, PdfSharp.Drawing.XBrushes.Black, top_head_sys_type_body, PdfSharp.Drawing.XStringFormats.TopLeft);

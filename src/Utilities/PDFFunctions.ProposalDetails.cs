@@ -327,7 +327,7 @@ namespace PurchaseManager.Utilities
                 //************************************************************************************  
                 //  Create Body
                 //************************************************************************************  
-                bool partHeaderNotInserted = false;
+                bool partHeaderInserted = false;
                 int deltaParts = 20;
                 int lineItemCount = 0;
 
@@ -345,11 +345,11 @@ namespace PurchaseManager.Utilities
                     {
                         // Ordinal string order puts empty thumbnails first within this slot.
                         var partQuery = dt.Parts.OrderBy(part => part.Thumbnail);
-                        if (!partHeaderNotInserted && partQuery.Count() > 0)
+                        if (!partHeaderInserted && partQuery.Count() > 0)
                         {
                             CreateDCOutputPartHeader(gfx, tf, 0, Y, _FieldBackColor, _ContentBackColor);
                             Y = Y + deltaParts;
-                            partHeaderNotInserted = true;
+                            partHeaderInserted = true;
                         }
 
                         foreach (PartsTableExt part in partQuery)

@@ -125,15 +125,15 @@ namespace PurchaseManager.Utilities
                     double idExtraLineBreakDelta = 0;
                     double idStandardLineBreakDelta = 20;
 
-                    XRect manufacturerText = new XRect(265, initYpos + idExtraLineBreakDelta * 2 + idStandardLineBreakDelta, 105, _BodyFont10.Size + 3);
-                    graphics.DrawRectangle(tBackColor, manufacturerText);
+                    XRect purchaseIdText = new XRect(265, initYpos + idExtraLineBreakDelta * 2 + idStandardLineBreakDelta, 105, _BodyFont10.Size + 3);
+                    graphics.DrawRectangle(tBackColor, purchaseIdText);
                     tf.Alignment = XParagraphAlignment.Center;
-                    tf.DrawString("Purchase ID", _BodyFontBold10, XBrushes.Black, manufacturerText, XStringFormats.TopLeft);
+                    tf.DrawString("Purchase ID", _BodyFontBold10, XBrushes.Black, purchaseIdText, XStringFormats.TopLeft);
 
-                    XRect manufacturer = new XRect(375, initYpos + idExtraLineBreakDelta * 2 + idStandardLineBreakDelta, 225, _BodyFont10.Size + 3);
-                    graphics.DrawRectangle(fieldBackColor, manufacturer);
+                    XRect purchaseId = new XRect(375, initYpos + idExtraLineBreakDelta * 2 + idStandardLineBreakDelta, 225, _BodyFont10.Size + 3);
+                    graphics.DrawRectangle(fieldBackColor, purchaseId);
                     tf.Alignment = XParagraphAlignment.Center;
-                    tf.DrawString(purchase.PurchaseID, _BodyFont10, XBrushes.Black, manufacturer, XStringFormats.TopLeft);
+                    tf.DrawString(purchase.PurchaseID, _BodyFont10, XBrushes.Black, purchaseId, XStringFormats.TopLeft);
                 }
 
 
