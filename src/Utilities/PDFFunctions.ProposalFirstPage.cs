@@ -146,7 +146,7 @@ namespace PurchaseManager.Utilities
                     // Each column draws its label at colX and its value at colX plus its field
                     // offset. For example, column A values sit at 305 + 60 = 365, and column C
                     // texting values sit at 490 + 40 = 530.
-                    colA = 305; // xOffsetRightSectionColA
+                    colA = xOffsetRightSectionColA;
                     colAxcel = 60; // Field offset
 
                     colB = 397;
