@@ -1742,8 +1742,7 @@ if (filesize.Contains(" KB"))
         public static double AngleChk(double angle)
         {
             // https://stackoverflow.com/questions/14496710/do-the-c-sharp-and-vb-net-modulus-operators-give-the-same-results
-            double n = angle % 360 + (angle < 0 ? 360 : 0);
-            return n;
+            return angle % 360 + (angle < 0 ? 360 : 0);
         }
 
         public static FrameworkElement FindTaggedParent(FrameworkElement child, string tagName)

@@ -18,8 +18,7 @@ namespace PurchaseManager.Utilities
 			// Returns null when the visual is not connected to a window source, so call this only
 			// after the window has been shown and has a handle.
 			var source = PresentationSource.FromVisual(visual) as HwndSource;
-			System.Windows.Forms.IWin32Window win = new OldWindow(source.Handle);
-			return win;
+			return new OldWindow(source.Handle);
 		}
 
    /// <summary>
