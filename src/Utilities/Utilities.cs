@@ -2812,7 +2812,7 @@ if (filesize.Contains(" KB"))
 
             string resStr_10 = result.ToString("X");
 
-            return resStr_10.ToString();
+            return resStr_10;
         }
 
         #endregion World
