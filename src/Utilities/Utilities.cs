@@ -134,28 +134,28 @@ namespace PurchaseManager.Utilities
         {
             // Convert a text index into an abbreviated state
             string selectedvalue = string.Empty;
-            int k = 0;
-            foreach (var v in cb.Items)
+            int itemIndex = 0;
+            foreach (var item in cb.Items)
             {
-                var vx = v as ComboBoxItem;
-                if (vx != null)
+                var comboBoxItem = item as ComboBoxItem;
+                if (comboBoxItem != null)
                 {
-                    if (k == index)
+                    if (itemIndex == index)
                     {
-                        selectedvalue = vx.Content.ToString().Trim();
+                        selectedvalue = comboBoxItem.Content.ToString().Trim();
                         break;
                     }
                 }
-                var vxx = v as TextBox;
-                if (vxx != null)
+                var textBox = item as TextBox;
+                if (textBox != null)
                 {
-                    if (k == index)
+                    if (itemIndex == index)
                     {
-                        selectedvalue = vxx.Text.Trim();
+                        selectedvalue = textBox.Text.Trim();
                         break;
                     }
                 }
-                k++;
+                itemIndex++;
             }
             return selectedvalue;
         }
@@ -2808,11 +2808,11 @@ if (filesize.Contains(" KB"))
         {
             var result = Convert.ToInt32(GetRandomNumber(100000, 999999));
 
-            string resStr_1000 = result.ToString();
+            string decimalText = result.ToString();
 
-            string resStr_10 = result.ToString("X");
+            string hexText = result.ToString("X");
 
-            return resStr_10;
+            return hexText;
         }
 
         #endregion World
