@@ -202,21 +202,21 @@ namespace PurchaseManager.Utilities
           string xPromoCode = string.Empty;
           string Discount = string.Empty;
 
-          var wait = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
+          var promoText = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
           // A null result is treated as "not ready yet". The lookup is retried with a delay until
           // a string comes back, so this call blocks the render.
-          while (wait == null) //Agood sanity check
+          while (promoText == null) //Agood sanity check
           {
             Utilities.ThreadDelay();
-            wait = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
+            promoText = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
           }
 
           // The promo string is expected as "code|percent". For example, "CODE|15%" gives
           // PromoCode "CODE" and Discount 15. An empty string or one without '|' leaves
           // dt.PromoCode and dt.Discount unchanged.
-          if (wait != string.Empty && wait.Contains("|"))
+          if (promoText != string.Empty && promoText.Contains("|"))
           {
-            var sTemp = wait.Split('|').ToList();
+            var sTemp = promoText.Split('|').ToList();
             xPromoCode = sTemp[0].Trim();
             Discount = sTemp[1].Trim();
 
@@ -250,23 +250,23 @@ namespace PurchaseManager.Utilities
           }
           #endregion
 
-          var PromoCode = Discount1 / 100.00;
+          var discountFactor = Discount1 / 100.00;
 
           // A promo code found on the detail row replaces the computed average with the promo
           // percentage.
           if (dt.PromoCode != string.Empty)
           {
-            PromoCode = (dt.Discount / 100.00);
+            discountFactor = (dt.Discount / 100.00);
           }
 
           // The current price is scaled by the distributor's price adjustment before the discount
           // is applied.
           var p = dt.CurrentPriceValue * _Distributor.PriceAdjustment;
           var tA = p;
-          // With p = 1000 and PromoCode = 0.25, tB = 750. A factor of exactly 1 (100%) keeps tB
+          // With p = 1000 and discountFactor = 0.25, tB = 750. A factor of exactly 1 (100%) keeps tB
           // equal to the undiscounted price, and the text becomes "---".
-          var tB = PromoCode != 1 ? (p) - (p * (PromoCode)) : tA;
-          var tC = PromoCode != 1 ? StringUtilities.ConvertToCurrencyText(tB) : "---";
+          var tB = discountFactor != 1 ? (p) - (p * (discountFactor)) : tA;
+          var tC = discountFactor != 1 ? StringUtilities.ConvertToCurrencyText(tB) : "---";
           tXR = tA;
           tXR2 = tB;
 
@@ -292,8 +292,8 @@ namespace PurchaseManager.Utilities
             }
             else
             {
-              var T3_L2_1 = string.Format("{0}%", PromoCode * 100);
-              dt.Discount = PromoCode * 100;
+              var T3_L2_1 = string.Format("{0}%", discountFactor * 100);
+              dt.Discount = discountFactor * 100;
               tf.DrawString(T3_L2_1, _BodyFont10, XBrushes.Black, T3_L2, XStringFormats.TopLeft);
             }
           }
@@ -310,16 +310,16 @@ namespace PurchaseManager.Utilities
             string xPromoCode = string.Empty;
             string Discount = string.Empty;
 
-            var wait = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
-            while (wait == null) //Agood sanity check
+            var promoText = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
+            while (promoText == null) //Agood sanity check
             {
               Utilities.ThreadDelay();
-              wait = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
+              promoText = GALMELIN_Operations.GetPromoCodeFromDetailByPurchaseID("PurchasesDetail", dt.StructureNumber, dt.PurchaseID);
             }
 
-            if (wait != string.Empty && wait.Contains("|"))
+            if (promoText != string.Empty && promoText.Contains("|"))
             {
-              var sTemp = wait.Split('|').ToList();
+              var sTemp = promoText.Split('|').ToList();
               xPromoCode = sTemp[0].Trim();
               Discount = sTemp[1].Trim();
 
