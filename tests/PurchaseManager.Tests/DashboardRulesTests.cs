@@ -19,7 +19,7 @@ namespace PurchaseManager.Tests
             return path;
         }
 
-        // Issue 10: the PO check of the purchasing dashboard, joined as AutoCheckLineItemStack joins
+        // The PO check of the purchasing dashboard, joined as AutoCheckLineItemStack joins
         // it: the header file gives each purchase its PO (a PO row may name several purchases,
         // "|" between them), the line file gives that PO's lines, and these are written out as the
         // check shows them. A purchase that no PO names has no entry, which the check reports as
@@ -45,7 +45,7 @@ namespace PurchaseManager.Tests
                        + "XYZ1234567 \t(2) N/A [W2]\nConfirmed Delivery Date: 4/15/2026\n\n", output);
         }
 
-        // Issue 10: a line row that does not split into ten fields (a value holding a comma) is
+        // A line row that does not split into ten fields (a value holding a comma) is
         // skipped without stopping the read, and canceled lines are left out, so a PO whose lines
         // are all canceled has no lines to show.
         [Fact]

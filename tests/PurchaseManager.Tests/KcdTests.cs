@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PurchaseManager.Tests
 {
-    // Issue 9: the purchase editor loads design tabs from KCD files through its KCD readers. The
+    // The purchase editor loads design tabs from KCD files through its KCD readers. The
     // writer (SaveKCD) reads the whole form, so the files here are written in the layout its code
     // gives, plain (the saved files are not encrypted).
     public class KcdTests

@@ -33,7 +33,7 @@ namespace PurchaseManager.Tests
             return path;
         }
 
-        // Issue 12: the first page of the design-services request PDF, made as CreateLegacyDCPDF makes it
+        // The first page of the design-services request PDF, made as CreateLegacyDCPDF makes it
         // before its save dialog, for a proposal with one manual structure as
         // CreateDesignServiceOutputPDF fills it. (The structure pages need DesignTabInformation, whose
         // WPF image cannot be made here.)
@@ -87,7 +87,7 @@ namespace PurchaseManager.Tests
             Assert.Empty(second.KCDFiles);
         }
 
-        // Issue 12: the time total of a proposal in the timer window is the sum of its entries, written
+        // The time total of a proposal in the timer window is the sum of its entries, written
         // out in hours, minutes and seconds.
         [Fact]
         public void ProposalTimeTotalIsTheSumOfItsEntriesWrittenOut()
@@ -112,7 +112,7 @@ namespace PurchaseManager.Tests
             Assert.Equal(expected, WindowCode.Run(Timer, "GetFormattedProjectTime", seconds));
         }
 
-        // Issue 12: the price quote's page count, with the window's 23 lines on the first page and 34
+        // The price quote's page count, with the window's 23 lines on the first page and 34
         // on each later one.
         [Theory]
         [InlineData(23, 1)]
@@ -128,7 +128,7 @@ namespace PurchaseManager.Tests
             Assert.Equal(pages, WindowCode.Run(Quotes, "GetTotalPagesForPQ", order, 23, 34));
         }
 
-        // Issue 13: the distributor of a quote is found by its company name in any letter case, or
+        // The distributor of a quote is found by its company name in any letter case, or
         // guessed from part of its abbreviation; no match gives an empty distributor, not null.
         [Fact]
         public void DistributorIsFoundByCompanyNameOrGuessedFromItsAbbreviation()
@@ -149,7 +149,7 @@ namespace PurchaseManager.Tests
             Assert.Equal(string.Empty, none.CompanyName);
         }
 
-        // Issue 13: a promo code is imported from a KCD that the purchase window saved encrypted; the
+        // A promo code is imported from a KCD that the purchase window saved encrypted; the
         // promo window's reader gives back the document that was written (the salt here is the test's
         // own).
         [Fact]
@@ -166,7 +166,7 @@ namespace PurchaseManager.Tests
             Assert.Equal("Riverside Park", read.Root.Element("ProjectProperties").Attribute("ProjectName").Value);
         }
 
-        // Issue 14: the colour report names each mesh of a component by the first colourable item (in
+        // The colour report names each mesh of a component by the first colourable item (in
         // the colour file's order) whose prefix begins the mesh name; a mesh of none gives null.
         [Fact]
         public void ColorReportFindsTheColourablePrefixOfAMesh()
@@ -191,7 +191,7 @@ namespace PurchaseManager.Tests
             }
         }
 
-        // Issue 14: the message that EmailComposer.Send hands to SMTP: sender, recipients, copies,
+        // The message that EmailComposer.Send hands to SMTP: sender, recipients, copies,
         // subject, body and attachments; rows left without an address are dropped.
         [Fact]
         public void MailMessageCarriesRecipientsCopiesBodyAndAttachments()
@@ -225,7 +225,7 @@ namespace PurchaseManager.Tests
             }
         }
 
-        // Issue 14: when the SMTP server cannot be reached, Send gets the failure's own message to show
+        // When the SMTP server cannot be reached, Send gets the failure's own message to show
         // rather than an exception.
         [Fact]
         public void MailThatCannotBeSentGivesTheErrorText()
