@@ -20,7 +20,7 @@ using System.Xml.Linq;
 namespace PurchaseManager.UI
 {
     /// <summary>
-    /// Interaction logic for PreviewWindow.xaml
+    /// Interaction logic for LocalSearchWindow.xaml
     /// </summary>
     public partial class LocalSearchWindow : Window
     {
