@@ -545,24 +545,22 @@ namespace PurchaseManager.UI.Information
             string v1180 = "Version 1.1.8.0 [08/22/2022]:" + SingleBreak + "[Manage Purchase Requests] [Update Parts] Fixed an issue where the GUID of the top-level part was being recorded for the subparts and preventing the program from getting the color for subparts. The Subpart color dictionary is now updated with the correct subpart guid and is able to load and save subpart colors correctly." + DoubleBreak + "[Manage Purchase Requests] [Update Parts] Adjusted the length of the color dropdowns to 200 pixels. Users can use the scrollwheel to select a color beyond the visible range." + DoubleBreak;
             WhatsNewLog.Add(v1180);
 
-            // Local names stop following the version digits here. Each local is used only for its
-            // Add on the next line, so the name has no effect on the log.
-            string v19 = "Version 1.1.7.9 [08/15/2022]:" + SingleBreak + "[Part Quote - Internal] When updating Existing Part Requests, the program will now ask the Quavivan user if they wish to replace the file attachments. The default answer is No. Answering no means that no changes will be made to the file attachments. They will remain as they were when the customer submitted the Part Request. If the user answers Yes, the program will replace all of the file attachments with any new file attachments. Only files that are found on the local system will be uploaded. If there are existing file attachments, they should be saved locally and reinserted fresh in order for them to ulpload properly." + DoubleBreak + "[Purchases Dashboard] Updated the Export button to give users multiple export options. Added the PlayDesigner Users Report to allow reps to see the Computers assigned to Users that are registered for their company." + DoubleBreak + "[Quavivan Operations] The Main Menu has been modified so that the new Purchasing buttons are active or inactive depending on parts data entry permissions and dev permissions for the Purchasing Dashboard. The rights for the Purchasing Dashboard will change in the final release version." + DoubleBreak + "[Purchasing Dashboard] It is now possible to see the colors of the line items in the purchasing dashboard by clicking the color palette button." + DoubleBreak + "[Purchase Manager] Purchae Submittals now create Purchasing Dashboard entries complete with color information." + DoubleBreak + "[Purchase Manager] Corrected an issue where Purchases with entered Freight Quotes were remind the purchaser that the freight amount needed to be approved. The issue was solved by changing the estimated freight to match the freight final as referenced from the Freight Quote. With the Freight Estimate matching the Freight Final, the warning does not persist. Changes were made in PM and the Purchase SQL Create function." + DoubleBreak;
-            WhatsNewLog.Add(v19);
+            string v1179 = "Version 1.1.7.9 [08/15/2022]:" + SingleBreak + "[Part Quote - Internal] When updating Existing Part Requests, the program will now ask the Quavivan user if they wish to replace the file attachments. The default answer is No. Answering no means that no changes will be made to the file attachments. They will remain as they were when the customer submitted the Part Request. If the user answers Yes, the program will replace all of the file attachments with any new file attachments. Only files that are found on the local system will be uploaded. If there are existing file attachments, they should be saved locally and reinserted fresh in order for them to ulpload properly." + DoubleBreak + "[Purchases Dashboard] Updated the Export button to give users multiple export options. Added the PlayDesigner Users Report to allow reps to see the Computers assigned to Users that are registered for their company." + DoubleBreak + "[Quavivan Operations] The Main Menu has been modified so that the new Purchasing buttons are active or inactive depending on parts data entry permissions and dev permissions for the Purchasing Dashboard. The rights for the Purchasing Dashboard will change in the final release version." + DoubleBreak + "[Purchasing Dashboard] It is now possible to see the colors of the line items in the purchasing dashboard by clicking the color palette button." + DoubleBreak + "[Purchase Manager] Purchae Submittals now create Purchasing Dashboard entries complete with color information." + DoubleBreak + "[Purchase Manager] Corrected an issue where Purchases with entered Freight Quotes were remind the purchaser that the freight amount needed to be approved. The issue was solved by changing the estimated freight to match the freight final as referenced from the Freight Quote. With the Freight Estimate matching the Freight Final, the warning does not persist. Changes were made in PM and the Purchase SQL Create function." + DoubleBreak;
+            WhatsNewLog.Add(v1179);
 
-            string v18 = "Version 1.1.7.8 [08/09/2022]:" + SingleBreak + "Modified the data structure to match changes made recently to PlayDesigner. The PlayDesigner Pricing Interface now includes the ChildCap, Fallheight, FallHeightAdj and ElevHeight fields. The SQL functions have been modified to load, save and update the new data fields." + DoubleBreak + "[Manage Purchase Requests] Purchase Manager will now load the Purchasing Contract field by default making it available in the Purchase Review as well as the Manage Purchase Requests Dashboard. Hovering over a Purchase in the Manage Purchase Requests Dashboard will show the Purchasing Contract (P/C) in the Gray sidebar to the right of PROMOCODES." + DoubleBreak + "Streamlined the email composer code base to prepare for future updates." + DoubleBreak + "Created keep-alive functions for Delivery Address and Install Address SQL Get functions with the Email Composer code which calls for address data." + DoubleBreak + "[Purchase Manager] Updated the Add Quoted Parts system to improve how the application checks part numbers to ensure that UltimateRB parts can only be purchased if no DesignTabs are present and if no other non-UltimateRB parts are present in the order." + DoubleBreak + "Started work on a new Purchasing Dashboard system which will make it easier for the Purchasing department to track the third party purchases to fullfil orders." + DoubleBreak + "Added two new developer tools to the toolbox;" + SingleBreak + "Scrub Purchase FTP (Deletes un-linked Purchase FTP directories and files) " + SingleBreak + "Get Component3D XAML Prefixes From Family (Created a list of prefixes keyed to filenames)" + DoubleBreak;
-            WhatsNewLog.Add(v18);
+            string v1178 = "Version 1.1.7.8 [08/09/2022]:" + SingleBreak + "Modified the data structure to match changes made recently to PlayDesigner. The PlayDesigner Pricing Interface now includes the ChildCap, Fallheight, FallHeightAdj and ElevHeight fields. The SQL functions have been modified to load, save and update the new data fields." + DoubleBreak + "[Manage Purchase Requests] Purchase Manager will now load the Purchasing Contract field by default making it available in the Purchase Review as well as the Manage Purchase Requests Dashboard. Hovering over a Purchase in the Manage Purchase Requests Dashboard will show the Purchasing Contract (P/C) in the Gray sidebar to the right of PROMOCODES." + DoubleBreak + "Streamlined the email composer code base to prepare for future updates." + DoubleBreak + "Created keep-alive functions for Delivery Address and Install Address SQL Get functions with the Email Composer code which calls for address data." + DoubleBreak + "[Purchase Manager] Updated the Add Quoted Parts system to improve how the application checks part numbers to ensure that UltimateRB parts can only be purchased if no DesignTabs are present and if no other non-UltimateRB parts are present in the order." + DoubleBreak + "Started work on a new Purchasing Dashboard system which will make it easier for the Purchasing department to track the third party purchases to fullfil orders." + DoubleBreak + "Added two new developer tools to the toolbox;" + SingleBreak + "Scrub Purchase FTP (Deletes un-linked Purchase FTP directories and files) " + SingleBreak + "Get Component3D XAML Prefixes From Family (Created a list of prefixes keyed to filenames)" + DoubleBreak;
+            WhatsNewLog.Add(v1178);
 
-            string v17 = "Version 1.1.7.7 [07/08/2022]:" + SingleBreak + "[Freight Quotes] Optimized the creation of Freight Quotes and resolved an issue which was causing a lot of stress on the database." + DoubleBreak + "[Freight Quotes] Added a new Freight Quote Info button for all users which displays information about the Freight Request which can be copied by the user." + DoubleBreak + "From this update forward, the notification data will only be read when the program starts instead of every time a notification is generated. Though this will mean a program restart is needed to read notification data, this will great improve database performance but eliminating a lot of table lookups." + DoubleBreak + "Consolidated the Distributor Company and Distributor Contacts loader to one function." + DoubleBreak + "[Purchase Manager] Fixed an issue where the FQ number was not accepted because of a parts mismatch even though the parts order did contain the correct parts." + DoubleBreak + "[Purchase Manager] Added information regarding the missing parts when the FQ number is rejected for parts mismatch." + DoubleBreak + "[Purchase Manager] Fixed an issue where clearing the applied FQ number did not reset the calculated freight properly." + DoubleBreak;
-            WhatsNewLog.Add(v17);
+            string v1177 = "Version 1.1.7.7 [07/08/2022]:" + SingleBreak + "[Freight Quotes] Optimized the creation of Freight Quotes and resolved an issue which was causing a lot of stress on the database." + DoubleBreak + "[Freight Quotes] Added a new Freight Quote Info button for all users which displays information about the Freight Request which can be copied by the user." + DoubleBreak + "From this update forward, the notification data will only be read when the program starts instead of every time a notification is generated. Though this will mean a program restart is needed to read notification data, this will great improve database performance but eliminating a lot of table lookups." + DoubleBreak + "Consolidated the Distributor Company and Distributor Contacts loader to one function." + DoubleBreak + "[Purchase Manager] Fixed an issue where the FQ number was not accepted because of a parts mismatch even though the parts order did contain the correct parts." + DoubleBreak + "[Purchase Manager] Added information regarding the missing parts when the FQ number is rejected for parts mismatch." + DoubleBreak + "[Purchase Manager] Fixed an issue where clearing the applied FQ number did not reset the calculated freight properly." + DoubleBreak;
+            WhatsNewLog.Add(v1177);
 
-            string v16 = "Version 1.1.7.6 [07/05/2022]:" + SingleBreak + "[Freight Quotes] Updated the distributor filter to properly filter quotes by a specific distributor." + DoubleBreak + "Updated the ReplacementLog XML Reader to read the swing substitution data to match PlayDesigner." + DoubleBreak;
-            WhatsNewLog.Add(v16);
+            string v1176 = "Version 1.1.7.6 [07/05/2022]:" + SingleBreak + "[Freight Quotes] Updated the distributor filter to properly filter quotes by a specific distributor." + DoubleBreak + "Updated the ReplacementLog XML Reader to read the swing substitution data to match PlayDesigner." + DoubleBreak;
+            WhatsNewLog.Add(v1176);
 
-            string v15 = "Version 1.1.7.5 [07/01/2022]:" + SingleBreak + "[Proposals Dashboard] Updated the ChangeLog to include a time field. Increased the size of the interface to display the new time column." + DoubleBreak + "[Proposals Dashboard] Updated the Proposals/Poster Lookup function to widen the ID field and to allow right-click to transfer the proposal number to the field above for easy lookup of specific projects. The left click works as before." + DoubleBreak + "[Proposals Dashboard] [Export] Updated the export report to show the time/date stamps for proposals and posters." + DoubleBreak + "[Proposals Dashboard] [Edit] Updated the Edit Save Function so that if the Proposal Request or Poster Request status is changed, it will post a Modified Time/Date stamp to the database for either proposals or posters." + DoubleBreak + "[Manage Purchase Requests] Updated the ChangeLog to include a time field in the database. Extended the interface width to include the new column. Minor UI changes to display textboxes on the desired background color where the textboxes are transparent agains the background." + DoubleBreak;
-            WhatsNewLog.Add(v15);
+            string v1175 = "Version 1.1.7.5 [07/01/2022]:" + SingleBreak + "[Proposals Dashboard] Updated the ChangeLog to include a time field. Increased the size of the interface to display the new time column." + DoubleBreak + "[Proposals Dashboard] Updated the Proposals/Poster Lookup function to widen the ID field and to allow right-click to transfer the proposal number to the field above for easy lookup of specific projects. The left click works as before." + DoubleBreak + "[Proposals Dashboard] [Export] Updated the export report to show the time/date stamps for proposals and posters." + DoubleBreak + "[Proposals Dashboard] [Edit] Updated the Edit Save Function so that if the Proposal Request or Poster Request status is changed, it will post a Modified Time/Date stamp to the database for either proposals or posters." + DoubleBreak + "[Manage Purchase Requests] Updated the ChangeLog to include a time field in the database. Extended the interface width to include the new column. Minor UI changes to display textboxes on the desired background color where the textboxes are transparent agains the background." + DoubleBreak;
+            WhatsNewLog.Add(v1175);
 
-            string v14 = "Version 1.1.7.4 [06/30/2022]:" + SingleBreak + "[Database] Updated the Proposals tables to include fields for modified date and time for proposals and posters." + DoubleBreak +
+            string v1174 = "Version 1.1.7.4 [06/30/2022]:" + SingleBreak + "[Database] Updated the Proposals tables to include fields for modified date and time for proposals and posters." + DoubleBreak +
                 "[Design Services] Protected various interface textboxes from user manipulation by making them read-only and not hitbox visible." + DoubleBreak +
                 "[Manage Proposal Requests] [ChangeLog] Protected various interface textboxes from user manipulation by making them read-only and not hitbox visible." + DoubleBreak +
                 "[Proposals Dashboard] [Lookup Window] Added a view Changelog button for Quavivan internal users." + DoubleBreak +
@@ -570,58 +568,58 @@ namespace PurchaseManager.UI.Information
                 "[Proposals Dashboard] [Edit Window] Added a view Changelog button for Quavivan internal users." + DoubleBreak +
                 "[Proposals Dashboard] [Export] Added the column KCD Total to display the price of the KCD initially uploaded by the distributor for proposal or poster requests." + DoubleBreak +
                 "[Manage Purchase Requests] [Exports] Added a discount column for the Purchase Data Report for reports with Components to make life easier for Accounting." + DoubleBreak;
-            WhatsNewLog.Add(v14);
+            WhatsNewLog.Add(v1174);
 
-            string v13 = "Version 1.1.7.3 [06/20/2022]:" + SingleBreak + "[Manage Purchase Requests] Minor Update for the Purchase Reports to remove a carriage return from reports without components and to fix the column orientation of one of the fields." + DoubleBreak;
-            WhatsNewLog.Add(v13);
+            string v1173 = "Version 1.1.7.3 [06/20/2022]:" + SingleBreak + "[Manage Purchase Requests] Minor Update for the Purchase Reports to remove a carriage return from reports without components and to fix the column orientation of one of the fields." + DoubleBreak;
+            WhatsNewLog.Add(v1173);
 
-            string v12 = "Version 1.1.7.2 [06/17/2022]:" + SingleBreak + "[Feedback/Bug Report] The Feedback/Bug Report function has been created as a standalone application. The buttons and commands now refer to the external application PCFeedbnack.exe instead of internal functions within all Quavivan Applications." + DoubleBreak +
+            string v1172 = "Version 1.1.7.2 [06/17/2022]:" + SingleBreak + "[Feedback/Bug Report] The Feedback/Bug Report function has been created as a standalone application. The buttons and commands now refer to the external application PCFeedbnack.exe instead of internal functions within all Quavivan Applications." + DoubleBreak +
                 "[Feedback/Bug Report] The ListView will now show whether or not feedback was replied to as indicated by [R]." + DoubleBreak +
                 "[Feedback/Bug Report] Has been updated to allow the developer to assign each feedback report to a status. The Status selections are limited to the following:" + SingleBreak + "Suggested, In Development, Completed, Rejected." + DoubleBreak +
                 "[Design Services] Updated the Design Services Dashboard to include proposal status, an improved edit function, added final KCD and time capture functions." + DoubleBreak +
                 "[Design Services] Updated the Design Services data structures and database tables to capture/store additional fields." + DoubleBreak +
                 "[Manage Purchase Requests] Fixed a number of issues with the Update Components function." + DoubleBreak +
                 "[Manage Purchase Requests] Updated the Purchase Reports to include manufacturer to reports which list components and consolidated the columns to make it easier to total columns." + DoubleBreak;
-            WhatsNewLog.Add(v12);
+            WhatsNewLog.Add(v1172);
 
-            string exp = "Version 1.1.7.1 [05/23/2022]:" + SingleBreak + "[PlayViewer] Updated the PlayViewer to only load component attachments once. The previous version did not check if the attachment had already been loaded"
+            string v1171 = "Version 1.1.7.1 [05/23/2022]:" + SingleBreak + "[PlayViewer] Updated the PlayViewer to only load component attachments once. The previous version did not check if the attachment had already been loaded"
                 + " and loaded another attachment over the existing one and colored it using the global colors." + DoubleBreak + "[Parts Requests] Fixed an issue where if the ReqReason was set to Other, the program was not properly setting the selectedIndex of the drop-down "
                 + "and not showing the custom reason for the request." + DoubleBreak + "[Parts Requests] Fixed an issue where if the contact for a Parts Request had more than one company and more than one contact ID (such as the case with PCD), "
                 + "the program was confused and could not show the contact. The program will now check to see if the user has multiple contact numbers and convert the contact ID to match the user. [Manage Purchase Requests] "
                 + "Fixed an issue where the attached files could not be deleted properly. The program will now clear and write the entries to the database when the user clicks on the save and exit button." + DoubleBreak;
-            WhatsNewLog.Add(exp);
+            WhatsNewLog.Add(v1171);
 
-            string fai = "Version 1.1.7.0 [04/27/2022]:" + SingleBreak + "[Parts Quote] Updated the Check Parts button for internal users to update the pricing on expired part quotes." + DoubleBreak + "[Parts] [Export Btn] Updated the exporter to also export a manufacturer column for each part." + DoubleBreak + "[Email Notifications] Modified two email addresses for some of the notifications."
+            string v1170 = "Version 1.1.7.0 [04/27/2022]:" + SingleBreak + "[Parts Quote] Updated the Check Parts button for internal users to update the pricing on expired part quotes." + DoubleBreak + "[Parts] [Export Btn] Updated the exporter to also export a manufacturer column for each part." + DoubleBreak + "[Email Notifications] Modified two email addresses for some of the notifications."
                 + " Modified the subject of the Trello/Design email notification to reflect the Design Service." + DoubleBreak + "[Design Services] Updated the Proposals and Audit/Relock definitions at the top of the form. When the user selects the Audit/Relock, the General Notes are hidden." + DoubleBreak;
-            WhatsNewLog.Add(fai);
+            WhatsNewLog.Add(v1170);
 
-            string fam = "Version 1.1.6.9 [04/12/2022]:" + SingleBreak + "[Purchase Manager] Fixed an issue where if the user loaded a saved Purchase with DesignTabs and submitted it for purchase, the saved KCD would be uploaded instead of the newly generated KCD with the correct PurchaseID. The program now renamed the uploaded KCD file if an identical filename exists for a saved Purchase with the same Project Number. This fixes an issue where the Quavivan order processing team could not review the purchase which had a KCD file Purchase ID that did not match the Purchase ID of the purchase." + DoubleBreak + "[Purchases Dashboard] Purchase Manager now correctly only displays the user's own saved Purchases when refreshing the Save Purchases list in the Purchases Dashboard." + DoubleBreak + "[Design Services] A new Design Service has been added, [Audit/Re-Lock]. This new service is for users who wish to submit a KCD for a quick Audit and Re-Lock. No PlayDesigner Output documents or Quote will be generated for this service. The user will simply receive the Audited and Re-locked KCD file." + DoubleBreak + "[Design Services] A new information bar has been created at the top of the Design Services interface to show the user what to expect when the requested Design Service is returned by the Design Department." + DoubleBreak + "[Design Services - PDF Output] The PDF output has been modified so that the correct title is displayed when printing a [Audit/Re-Lock]." + DoubleBreak + "[Proposals Dashboard] The Design Service drop-down has been modified to include the new [Audit/Re-Lock] option." + DoubleBreak;
-            WhatsNewLog.Add(fam);
+            string v1169 = "Version 1.1.6.9 [04/12/2022]:" + SingleBreak + "[Purchase Manager] Fixed an issue where if the user loaded a saved Purchase with DesignTabs and submitted it for purchase, the saved KCD would be uploaded instead of the newly generated KCD with the correct PurchaseID. The program now renamed the uploaded KCD file if an identical filename exists for a saved Purchase with the same Project Number. This fixes an issue where the Quavivan order processing team could not review the purchase which had a KCD file Purchase ID that did not match the Purchase ID of the purchase." + DoubleBreak + "[Purchases Dashboard] Purchase Manager now correctly only displays the user's own saved Purchases when refreshing the Save Purchases list in the Purchases Dashboard." + DoubleBreak + "[Design Services] A new Design Service has been added, [Audit/Re-Lock]. This new service is for users who wish to submit a KCD for a quick Audit and Re-Lock. No PlayDesigner Output documents or Quote will be generated for this service. The user will simply receive the Audited and Re-locked KCD file." + DoubleBreak + "[Design Services] A new information bar has been created at the top of the Design Services interface to show the user what to expect when the requested Design Service is returned by the Design Department." + DoubleBreak + "[Design Services - PDF Output] The PDF output has been modified so that the correct title is displayed when printing a [Audit/Re-Lock]." + DoubleBreak + "[Proposals Dashboard] The Design Service drop-down has been modified to include the new [Audit/Re-Lock] option." + DoubleBreak;
+            WhatsNewLog.Add(v1169);
 
-            string fgc = "Version 1.1.6.8 [04/07/2022]:" + SingleBreak + "[Parts Requests/Quotes] Fixed a bug where the validation marks were not being cleared when a PQ was loaded or when the user used the Clear button. " + DoubleBreak + "[Parts Requests/Quotes] Fixed a validation issue which was not saving some changes made by the user to a parts request." + DoubleBreak + "[Parts Requests/Quotes] It is now possible to lookup projects with an apostrophe in the name without crashing the program." + DoubleBreak + "[Parts Requests/Quotes] The SQL database has been updated to include an ExistingPG field to record true or false, whether or not the request is for an existing Playground purchase." + DoubleBreak + "[Main Menu - Internal Users Only] Minor updat to the main menu so that button highlight colors are more apparent when users however over some of the buttons." + DoubleBreak;
-            WhatsNewLog.Add(fgc);
+            string v1168 = "Version 1.1.6.8 [04/07/2022]:" + SingleBreak + "[Parts Requests/Quotes] Fixed a bug where the validation marks were not being cleared when a PQ was loaded or when the user used the Clear button. " + DoubleBreak + "[Parts Requests/Quotes] Fixed a validation issue which was not saving some changes made by the user to a parts request." + DoubleBreak + "[Parts Requests/Quotes] It is now possible to lookup projects with an apostrophe in the name without crashing the program." + DoubleBreak + "[Parts Requests/Quotes] The SQL database has been updated to include an ExistingPG field to record true or false, whether or not the request is for an existing Playground purchase." + DoubleBreak + "[Main Menu - Internal Users Only] Minor updat to the main menu so that button highlight colors are more apparent when users however over some of the buttons." + DoubleBreak;
+            WhatsNewLog.Add(v1168);
 
-            string fav = "Version 1.1.6.7 [03/31/2022]:" + SingleBreak + "[Freight Requests/Quotes] Fixed a bug where the pricing of structures with collars was magnified because the program was pricing all collars at 99999 due to a KCD systemtype read error. " + DoubleBreak + "[Freight Requests/Quotes] Fixed a background color issue for the BOM feature in the Design Tab. The background will now appear as a light gray rather than black. " + DoubleBreak + "[Manage Purchase Requests - Export] The Purchases Graph has been updated to show the purchase amounts as well as the purchases count graphically." + DoubleBreak + "[Purchase Review] PurchaseManager will now lookup surcharges for inactive parts when loading the data for the Purchase Review. If the part has not been deleted and is inactive, the surcharge percent will be recovered and applied to the purchase Summary." + DoubleBreak;
-            WhatsNewLog.Add(fav);
+            string v1167 = "Version 1.1.6.7 [03/31/2022]:" + SingleBreak + "[Freight Requests/Quotes] Fixed a bug where the pricing of structures with collars was magnified because the program was pricing all collars at 99999 due to a KCD systemtype read error. " + DoubleBreak + "[Freight Requests/Quotes] Fixed a background color issue for the BOM feature in the Design Tab. The background will now appear as a light gray rather than black. " + DoubleBreak + "[Manage Purchase Requests - Export] The Purchases Graph has been updated to show the purchase amounts as well as the purchases count graphically." + DoubleBreak + "[Purchase Review] PurchaseManager will now lookup surcharges for inactive parts when loading the data for the Purchase Review. If the part has not been deleted and is inactive, the surcharge percent will be recovered and applied to the purchase Summary." + DoubleBreak;
+            WhatsNewLog.Add(v1167);
 
-            string faw = "Version 1.1.6.6 [03/30/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the Button content of the Backorder form so that the Submit Button says Submit Backorder instead of Submit Purchase." + DoubleBreak + "[Purchase Manager] Fixed a problem with the Integrated PlayViewer. Color Overrides were not saving properly after the user added additional color overrides to components that already had overrides. The new system now " +
+            string v1166 = "Version 1.1.6.6 [03/30/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the Button content of the Backorder form so that the Submit Button says Submit Backorder instead of Submit Purchase." + DoubleBreak + "[Purchase Manager] Fixed a problem with the Integrated PlayViewer. Color Overrides were not saving properly after the user added additional color overrides to components that already had overrides. The new system now " +
                 "[Quavivan Operations] [Main Menu] The Purchase Parts button has been " + DoubleBreak + "[Purchase Manager] The Color Report has been greatly improved, adding a search/filter function to make it easier to find the colors of specific components/items in the designtab." + DoubleBreak + "[Purchase Manager] Updating the colors using the PlayViewer will now update the color information passed to the ColorReportBtn, updating the color report." + DoubleBreak + "[Purchase Manager] When reading a KCD file, Purchase Manager will now evaluate the R35 collar counts and display R35 collars in the BOM even if the design tab System Type is R5." + DoubleBreak + "[Purchase Manager] When saving the KCD file or uploading the KCD file, Purchase Manager will count the R35 collars and write the number in the KCD if it is not already present." + DoubleBreak;
-            WhatsNewLog.Add(faw);
+            WhatsNewLog.Add(v1166);
 
-            string fqr = "Version 1.1.6.5 [03/18/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the Export Menu so that the Maps Export will now show the Product Type in column G." + DoubleBreak + "[Quavivan Operations] [Main Menu] The Purchase Parts button has been renamed to Parts so that there would be no confusion with the new Purchasing Data Entry button." + DoubleBreak + "[Purchasing Data Entry] The Purchase Data Entry interface allows Purchasing to enter top-level part numbers and link them to vendor part numbers which will be displayed in the Purchase Accepted Notification." + DoubleBreak;
-            WhatsNewLog.Add(fqr);
+            string v1165 = "Version 1.1.6.5 [03/18/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the Export Menu so that the Maps Export will now show the Product Type in column G." + DoubleBreak + "[Quavivan Operations] [Main Menu] The Purchase Parts button has been renamed to Parts so that there would be no confusion with the new Purchasing Data Entry button." + DoubleBreak + "[Purchasing Data Entry] The Purchase Data Entry interface allows Purchasing to enter top-level part numbers and link them to vendor part numbers which will be displayed in the Purchase Accepted Notification." + DoubleBreak;
+            WhatsNewLog.Add(v1165);
 
-            string geo = "Version 1.1.6.4 [03/11/2022]:" + SingleBreak + "[Manage Purchase Requests] The Function used to create the Purchase Summary will now properly calculate the Surcharge for Reviewed Purchases, factoring all of the line item information to determine the surcharge on the fly. In some cases where 3rd party items existed in a reviewed purchase, a fixed surcharge amount was factored based on the global surcharge instead of the itemized surcharge." + DoubleBreak + "[Manage Purchase Requests] Added the Callback button to the left of the Save/Cancel buttons. The icon looks like a classic telephone receiver. This button will open a window with the Contact information of the person who submitted the purchase." + DoubleBreak + "Updated the Splashscreen and Main Menu image with the an image from the 2022 Buyer's Guide." + DoubleBreak + "[Purchase Manager] The SQL Purchase CREATE function will now record the SurchargeAmount of a purchase at the time of submittal." + DoubleBreak + "[Purchase Manager] The SQL PurchaseDetail CREATE function will now record the SurchargeAmount of a purchase detail at the time of submittal." + DoubleBreak;
-            WhatsNewLog.Add(geo);
+            string v1164 = "Version 1.1.6.4 [03/11/2022]:" + SingleBreak + "[Manage Purchase Requests] The Function used to create the Purchase Summary will now properly calculate the Surcharge for Reviewed Purchases, factoring all of the line item information to determine the surcharge on the fly. In some cases where 3rd party items existed in a reviewed purchase, a fixed surcharge amount was factored based on the global surcharge instead of the itemized surcharge." + DoubleBreak + "[Manage Purchase Requests] Added the Callback button to the left of the Save/Cancel buttons. The icon looks like a classic telephone receiver. This button will open a window with the Contact information of the person who submitted the purchase." + DoubleBreak + "Updated the Splashscreen and Main Menu image with the an image from the 2022 Buyer's Guide." + DoubleBreak + "[Purchase Manager] The SQL Purchase CREATE function will now record the SurchargeAmount of a purchase at the time of submittal." + DoubleBreak + "[Purchase Manager] The SQL PurchaseDetail CREATE function will now record the SurchargeAmount of a purchase detail at the time of submittal." + DoubleBreak;
+            WhatsNewLog.Add(v1164);
 
-            string gfx = "Version 1.1.6.3 [03/09/2022]:" + SingleBreak + "[Manage Purchase Requests] The program will now check for complete KCD files when Reviewing a Purchase. If the KCD file is not complete or is damaged in any way. It will not be possible to review the Purchase." + DoubleBreak + "[Purchase Manager] It will no longer be possible to add parts from UltimateTB into Purchase Manager. In order to purchase UltimateRB products, users must submit a Part Request using the Parts Request/Quote System. When a Part Quote and PQ# is received, users can then click the Add Quoted Item button in the parts tab to add Part Quotes which contain UltimateRB products and a freight estimate. It will not be possible to create a Purchase with a mixture of Quavivan Products and UltimateRB products." + DoubleBreak;
-            WhatsNewLog.Add(gfx);
+            string v1163 = "Version 1.1.6.3 [03/09/2022]:" + SingleBreak + "[Manage Purchase Requests] The program will now check for complete KCD files when Reviewing a Purchase. If the KCD file is not complete or is damaged in any way. It will not be possible to review the Purchase." + DoubleBreak + "[Purchase Manager] It will no longer be possible to add parts from UltimateTB into Purchase Manager. In order to purchase UltimateRB products, users must submit a Part Request using the Parts Request/Quote System. When a Part Quote and PQ# is received, users can then click the Add Quoted Item button in the parts tab to add Part Quotes which contain UltimateRB products and a freight estimate. It will not be possible to create a Purchase with a mixture of Quavivan Products and UltimateRB products." + DoubleBreak;
+            WhatsNewLog.Add(v1163);
 
-            string ham = "Version 1.1.6.2 [03/01/2022]:" + SingleBreak + "[Manage Purchase Requests] The Review Purchase function has been updated to resolve a preview purchase crash bug for orders that contained non-database part numbers such as the Maintenance Kit." + DoubleBreak + "[Purchase Parts] Added the ability to lookup how many times a part has been used in purchases. The new magnifying glass button will produce a list of purchase IDs and Project names where the part was used." + DoubleBreak + "[Purchase Parts] Removed the Materials column from the search list to add space. The Materials still list when the user howevers over the parts or clicks on a part." + DoubleBreak + "[Quote Items - Dev only] Added the ability to lookup how many times a quote item has been used in quotes. This feature is reserved for developers only. More work is needed to refine this lookup to include Preliminary quotes and purchases." + DoubleBreak +
+            string v1162 = "Version 1.1.6.2 [03/01/2022]:" + SingleBreak + "[Manage Purchase Requests] The Review Purchase function has been updated to resolve a preview purchase crash bug for orders that contained non-database part numbers such as the Maintenance Kit." + DoubleBreak + "[Purchase Parts] Added the ability to lookup how many times a part has been used in purchases. The new magnifying glass button will produce a list of purchase IDs and Project names where the part was used." + DoubleBreak + "[Purchase Parts] Removed the Materials column from the search list to add space. The Materials still list when the user howevers over the parts or clicks on a part." + DoubleBreak + "[Quote Items - Dev only] Added the ability to lookup how many times a quote item has been used in quotes. This feature is reserved for developers only. More work is needed to refine this lookup to include Preliminary quotes and purchases." + DoubleBreak +
                 "[Internal] DesignMgr credentials are no longer hard-coded into the program and are now read from the database. This will allow for better flexibility for team assignments. The new feature also allows multiple people to be assigned Design Manager Permissions." + DoubleBreak;
-            WhatsNewLog.Add(ham);
+            WhatsNewLog.Add(v1162);
 
-            string han = "Version 1.1.6.1 [02/22/2022]:" + SingleBreak + "[Purchase Manager] Major update to the method used to calculate the surcharges on a purchase. All Purchase Summary line items will now have a calculated surcharge. The total surcharge line item is calculated by adding the individual line item surcharges." + DoubleBreak +
+            string v1161 = "Version 1.1.6.1 [02/22/2022]:" + SingleBreak + "[Purchase Manager] Major update to the method used to calculate the surcharges on a purchase. All Purchase Summary line items will now have a calculated surcharge. The total surcharge line item is calculated by adding the individual line item surcharges." + DoubleBreak +
                 "[Manage Purchase Requests] Updated the Internal and Customer Notes fields to taller scrollable textboxes which accept and display carriage returns." + DoubleBreak +
                 "[Manage PlayDesigner Pricing] Updated the Internal and Customer Notes fields to taller scrollable textboxes which accept and display carriage returns." + DoubleBreak +
                 "[Manage PlayDesigner Pricing] Updated the interface to allow users to filter by manufacturer using a drop-down instead of a basic textbox. " + DoubleBreak +
@@ -636,42 +634,42 @@ namespace PurchaseManager.UI.Information
                 "[Freight Requests/Quotes] The expired status has now been implimented for all Freight Requests older than 30 days. It is possible for Logistics to update the Freight Request to restore it back to Active status. Reps will no longer be able to enter a FQ# of an expired FQ into the Purchase Manager." + DoubleBreak +
                 "[Part Requests/Quotes] The expired status has now been implimented for all Part Requests older than 30 days. It is possible for Logistics to update the Freight Request to restore it back to Active status. Reps will no longer be able to enter a PQ# of an expired PQ into the Purchase Manager." + DoubleBreak;
 
-            WhatsNewLog.Add(han);
+            WhatsNewLog.Add(v1161);
 
-            string hao = "Version 1.1.6.0 [02/14/2022]:" + SingleBreak + "[Purchase Manager] Fixed an issue where items flagged as custom engineering items did not get written to the database in the purchase detail table. " + DoubleBreak;
+            string v1160 = "Version 1.1.6.0 [02/14/2022]:" + SingleBreak + "[Purchase Manager] Fixed an issue where items flagged as custom engineering items did not get written to the database in the purchase detail table. " + DoubleBreak;
 
-            WhatsNewLog.Add(hao);
+            WhatsNewLog.Add(v1160);
 
-            string hap = "Version 1.1.5.9 [02/07/2022]:" + SingleBreak + "[Manage Purchase Requests] Added the new Maps Upload feature to the Export Menu. Only Shipped and Shipped with Backorder purchases will appear in the Maps Upload export." + DoubleBreak;
+            string v1159 = "Version 1.1.5.9 [02/07/2022]:" + SingleBreak + "[Manage Purchase Requests] Added the new Maps Upload feature to the Export Menu. Only Shipped and Shipped with Backorder purchases will appear in the Maps Upload export." + DoubleBreak;
 
-            WhatsNewLog.Add(hap);
+            WhatsNewLog.Add(v1159);
 
-            string haq = "Version 1.1.5.8 [02/01/2022]:" + SingleBreak + "[Parts Request/Quote] Fixed a major issue with the File attachment system. Restored damage to the database to recover file attachments." + DoubleBreak + "[Freight Requests/Quotes] Fixed a bug that was preventing the Freight Requests to Load from the database due to a flag issue with the Component2D data." + DoubleBreak;
+            string v1158 = "Version 1.1.5.8 [02/01/2022]:" + SingleBreak + "[Parts Request/Quote] Fixed a major issue with the File attachment system. Restored damage to the database to recover file attachments." + DoubleBreak + "[Freight Requests/Quotes] Fixed a bug that was preventing the Freight Requests to Load from the database due to a flag issue with the Component2D data." + DoubleBreak;
 
-            WhatsNewLog.Add(haq);
+            WhatsNewLog.Add(v1158);
 
-            string har = "Version 1.1.5.7 [01/27/2022]:" + SingleBreak + "[Email Composer] Some syntax issues within the email composer have been fixed and some recipients have been rerouted to BCC instead of CC." + DoubleBreak + "[Purchase Manager][Manage Purchase Requests] A bug has been fixed from the last update which was causing crashes when Quavivan users attempted to Review Purchases and when users attempted to Add Design Tabs in the Purchase Manager." + DoubleBreak;
+            string v1157 = "Version 1.1.5.7 [01/27/2022]:" + SingleBreak + "[Email Composer] Some syntax issues within the email composer have been fixed and some recipients have been rerouted to BCC instead of CC." + DoubleBreak + "[Purchase Manager][Manage Purchase Requests] A bug has been fixed from the last update which was causing crashes when Quavivan users attempted to Review Purchases and when users attempted to Add Design Tabs in the Purchase Manager." + DoubleBreak;
 
-            WhatsNewLog.Add(har);
+            WhatsNewLog.Add(v1157);
 
-            string has = "Version 1.1.5.6 [01/26/2022]:" + SingleBreak + "[Manage Purchase Requests - Export] Fixed an issue with the Component Search Report which was preventing the search from rolling through the sub-components properly." +
+            string v1156 = "Version 1.1.5.6 [01/26/2022]:" + SingleBreak + "[Manage Purchase Requests - Export] Fixed an issue with the Component Search Report which was preventing the search from rolling through the sub-components properly." +
                 " The search has now been updated to search both top level and sub-level part numbers." + DoubleBreak + "[Purchase Review] A fix has been added to read the discount for surcharges to zero instead of empty." +
                 " The parts tab will now ignore the surcharge lineitem as it should only be listed in the purchase summary, not the parts tab." + DoubleBreak + "[Freight Quote/Request] Added an export feature to allow search results to be exported in a text-delimited format for import into a spreadsheet." +
                 DoubleBreak + "[Parts Quote/Request] Added an export feature to allow search results to be exported in a text-delimited format for import into a spreadsheet." + DoubleBreak + "[Purchase Manager] Added Component Flag recognition to the BOM function and Component2D functions." + DoubleBreak;
 
 
-            WhatsNewLog.Add(has);
+            WhatsNewLog.Add(v1156);
 
-            string hat = "Version 1.1.5.5 [01/18/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the Update Parts function so that when the parts are adjusted, the Purchase Totals are also adjusted and a new Surcharge is calculated." + DoubleBreak + "[Design Services] Fixed a validation bug that was having an issue verifying the location of attached files. This has now been resolved and it will be possible to attach files once more to Proposal and Poster requests." + DoubleBreak;
+            string v1155 = "Version 1.1.5.5 [01/18/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the Update Parts function so that when the parts are adjusted, the Purchase Totals are also adjusted and a new Surcharge is calculated." + DoubleBreak + "[Design Services] Fixed a validation bug that was having an issue verifying the location of attached files. This has now been resolved and it will be possible to attach files once more to Proposal and Poster requests." + DoubleBreak;
 
             // From here on the entries are written to the backing field directly instead of
             // through WhatsNewLog. The log stays in one ordered list only as long as WhatsNewLog
             // reaches this same field.
-            _WhatsNewLog.Add(hat);
+            _WhatsNewLog.Add(v1155);
 
             // Items in this entry use SingleBreak between a heading and its list lines, and
             // DoubleBreak between items. This keeps each list visually grouped under its heading.
-            string hau = "Version 1.1.5.4 [01/14/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the File Attachments button to fix the crash delete button crash bug and the file upload issues." + DoubleBreak + 
+            string v1154 = "Version 1.1.5.4 [01/14/2022]:" + SingleBreak + "[Manage Purchase Requests] Updated the File Attachments button to fix the crash delete button crash bug and the file upload issues." + DoubleBreak + 
                 "[Purchase Review] The save button issue in the Attachments tab has been resolved. Special thanks to Jordan Ellis for pointing out the issue." + DoubleBreak + 
                 "[Manage Purchases Interface] Added the In-Process filter to the status filters." + SingleBreak +
                 "In-Process is a filter which displays the following status types:" + SingleBreak +
@@ -681,43 +679,43 @@ namespace PurchaseManager.UI.Information
                 "[Manage Purchases Interface - Export] Added the Component Search Report. This report allows users to find all purchases which contain a particular component." +
                 " The report is identical to the Purchases Data Report. The user can choose whether to export the components list or not." + DoubleBreak +
                 "[Promo Codes Interface] Added a Rep column in the list view to show the disctributor abbreviation." + DoubleBreak;
-            _WhatsNewLog.Add(hau);
+            _WhatsNewLog.Add(v1154);
 
-            string hav = "Version 1.1.5.3 [01/12/2022]:" + SingleBreak + "[Attachments] Fixed an issue where the full path of an attachment was not being reported to the program and thus the attachments were failing to upload."
+            string v1153 = "Version 1.1.5.3 [01/12/2022]:" + SingleBreak + "[Attachments] Fixed an issue where the full path of an attachment was not being reported to the program and thus the attachments were failing to upload."
                 + " This has now been fixed in Purchases, Proposal and Poster Requests, Parts Requests and Quote Requests." + DoubleBreak;
-            _WhatsNewLog.Add(hav);
+            _WhatsNewLog.Add(v1153);
             
-            string haw = "Version 1.1.5.2 [01/12/2022]:" + SingleBreak + "[Freight Calculation] Fixed an issue where Purchase Manager could not properly run the freight calculation of a purchase with a total less than $7000 and contained only parts. The error reported that the object reference was not set to an instance of an object" + DoubleBreak;
-            _WhatsNewLog.Add(haw);
+            string v1152 = "Version 1.1.5.2 [01/12/2022]:" + SingleBreak + "[Freight Calculation] Fixed an issue where Purchase Manager could not properly run the freight calculation of a purchase with a total less than $7000 and contained only parts. The error reported that the object reference was not set to an instance of an object" + DoubleBreak;
+            _WhatsNewLog.Add(v1152);
 
-            string hax = "Version 1.1.5.1 [01/10/2022]:" + SingleBreak + "[Notification Settings] Updated the notifications settings data structure and functions to capture and update two Customer Journey names/email addresses. This data is used to send notifications on shipped purchases." + DoubleBreak + "Updated the Purchase Review to account for the Freight when the Project Number starts with PQ and has a freight estimate entered. The Calculate Freight Function will not run if the Project Number starts with PQ." + DoubleBreak;
-            _WhatsNewLog.Add(hax);
+            string v1151 = "Version 1.1.5.1 [01/10/2022]:" + SingleBreak + "[Notification Settings] Updated the notifications settings data structure and functions to capture and update two Customer Journey names/email addresses. This data is used to send notifications on shipped purchases." + DoubleBreak + "Updated the Purchase Review to account for the Freight when the Project Number starts with PQ and has a freight estimate entered. The Calculate Freight Function will not run if the Project Number starts with PQ." + DoubleBreak;
+            _WhatsNewLog.Add(v1151);
 
-            string hay = "Version 1.1.5.0 [12/01/2021]:" + SingleBreak + "Updated the minimum lead time for parts to match the Leadtime Set in the Quavivan Operations Interface. If an individual part's leadtime is less than the minimum parts leadtime, the leadtime will increase to the minimum parts leadtime." + DoubleBreak;
-            _WhatsNewLog.Add(hay);
+            string v1150 = "Version 1.1.5.0 [12/01/2021]:" + SingleBreak + "Updated the minimum lead time for parts to match the Leadtime Set in the Quavivan Operations Interface. If an individual part's leadtime is less than the minimum parts leadtime, the leadtime will increase to the minimum parts leadtime." + DoubleBreak;
+            _WhatsNewLog.Add(v1150);
 
-            string haz = "Version 1.1.4.9 [12/01/2021]:" + SingleBreak + "[Feedback / Bug Reporting] An update to the feedback and bug reporting system allows replies, shows more information per feedback and allows admins to update or modify submittals." + DoubleBreak + "[Manage Purchase Requests] Since surcharge amounts are not stored in the purchases table, it is not possible to determine if a purchase contains parts or just a surcharge so the contents listed in the Manage Purchases interface will show a P if the purchase contains either parts or a surcharge." + DoubleBreak +
+            string v1149 = "Version 1.1.4.9 [12/01/2021]:" + SingleBreak + "[Feedback / Bug Reporting] An update to the feedback and bug reporting system allows replies, shows more information per feedback and allows admins to update or modify submittals." + DoubleBreak + "[Manage Purchase Requests] Since surcharge amounts are not stored in the purchases table, it is not possible to determine if a purchase contains parts or just a surcharge so the contents listed in the Manage Purchases interface will show a P if the purchase contains either parts or a surcharge." + DoubleBreak +
                 "[Manage Purchase Requests] Updated the Save function and the Notification functions so that when orders with 3rd party components or parts are accepted, a BCC notification is sent to purchasing." + DoubleBreak;
-            _WhatsNewLog.Add(haz);
+            _WhatsNewLog.Add(v1149);
 
-            string hba = "Version 1.1.4.8 [11/24/2021]:" + SingleBreak + "[Manage Purchase Requests] [Customer Journey] Updated the Save function to email IT when the status of an order is changed to Shipped for orders with DesignTabs that cost $7,000 or more. The number of times a ship date is modified is also recorded." + DoubleBreak +
+            string v1148 = "Version 1.1.4.8 [11/24/2021]:" + SingleBreak + "[Manage Purchase Requests] [Customer Journey] Updated the Save function to email IT when the status of an order is changed to Shipped for orders with DesignTabs that cost $7,000 or more. The number of times a ship date is modified is also recorded." + DoubleBreak +
                 "[Manage Purchase Requests] When the user clicks on the Ship with Backorder button, the program will set the status of the original purchase to ship.. but after the user submits the backorder, it changes the status of the original purchase to Shipped with Backorder. This will prevent an issue which can occur if the user does not submit the backorder. Without this change, users had no way of switching the status unless they cancelled the purchase." + DoubleBreak +
                 "[Manage Purchase Requests] A new button has been added to the left of the save button which will allow users to re-generate notifications based on the status. The status can be temporarily changed, the notification can be generated and then the user can just cancel the changes to restore the original status." + DoubleBreak +
                 "[Customer Journey] An Email is generated and sent to two email addresses as designated by IT with specific information about a purchase." + DoubleBreak +
                 "[Customer Journey] When the ship date is modified, the ShipDateCount of a purchase is also modified." + DoubleBreak;
 
-            _WhatsNewLog.Add(hba);
+            _WhatsNewLog.Add(v1148);
 
-            string hbb = "Version 1.1.4.7 [11/16/2021]:" + SingleBreak + "[Purchase Manager] The highest leadtime function has been updated." + DoubleBreak + "[Manage Purchase Requests] [Review Purchase] When reviewing a purchase, the custom items dialog is now hidden by default." + DoubleBreak;
-            _WhatsNewLog.Add(hbb);
+            string v1147 = "Version 1.1.4.7 [11/16/2021]:" + SingleBreak + "[Purchase Manager] The highest leadtime function has been updated." + DoubleBreak + "[Manage Purchase Requests] [Review Purchase] When reviewing a purchase, the custom items dialog is now hidden by default." + DoubleBreak;
+            _WhatsNewLog.Add(v1147);
 
-            string hbc = "Version 1.1.4.6 [11/04/2021] NC:" + SingleBreak + "[Purchase Dashboard] Updated the way backorder lineitems look to make them stand out more to the distributors." + DoubleBreak + "[Manage Purchase Requests] [Shipped with Backorder] Updated the interface to show both the Original Purchase Customer Note and the Backorder Note in the same frame. Users no longer have to switch between the notes. Adjusted the instructions to reflect the change." + DoubleBreak + "Added the Feedbacak / Bug Reporting System." + DoubleBreak;
-            _WhatsNewLog.Add(hbc);
+            string v1146 = "Version 1.1.4.6 [11/04/2021] NC:" + SingleBreak + "[Purchase Dashboard] Updated the way backorder lineitems look to make them stand out more to the distributors." + DoubleBreak + "[Manage Purchase Requests] [Shipped with Backorder] Updated the interface to show both the Original Purchase Customer Note and the Backorder Note in the same frame. Users no longer have to switch between the notes. Adjusted the instructions to reflect the change." + DoubleBreak + "Added the Feedbacak / Bug Reporting System." + DoubleBreak;
+            _WhatsNewLog.Add(v1146);
 
-            string hbd = "Version 1.1.4.5 [10/27/2021]:" + SingleBreak + "Bug Fixes and general optimization." + DoubleBreak;
-            _WhatsNewLog.Add(hbd);
+            string v1145 = "Version 1.1.4.5 [10/27/2021]:" + SingleBreak + "Bug Fixes and general optimization." + DoubleBreak;
+            _WhatsNewLog.Add(v1145);
 
-            string hbe = "Version 1.1.4.4 [10/21/2021]:" + SingleBreak + "[Fix] Fixed an issue for rep users with Full Purchase Manager rights where if they closed Design Services, it also closed Purchase Mananger. Now closing Design Services will not close Purchase Manager." + DoubleBreak +
+            string v1144 = "Version 1.1.4.4 [10/21/2021]:" + SingleBreak + "[Fix] Fixed an issue for rep users with Full Purchase Manager rights where if they closed Design Services, it also closed Purchase Mananger. Now closing Design Services will not close Purchase Manager." + DoubleBreak +
                 "[Manage Purchase Requests] The Backorder system is now online. " + DoubleBreak +
                 "[Manage Purchase Requests] [Components Button] The Components button will now display awaiting parts or backorder items at the bottom of the list." + DoubleBreak +
                 "[On Dock Awaiting Parts] It is no longer possible to change the status of a purchase to On Dock Awaiting Parts in the Manage interface. Users must now click on the On Dock Awaiting parts button and check off which items are being waiting on and then submit the status change. Users can also delete awaiting parts and revert the status to On Dock." + DoubleBreak +
@@ -725,36 +723,36 @@ namespace PurchaseManager.UI.Information
                 "[Delete Backorder] Backorder can only be created if you Ship with Backorder. This generates a new backorder which appears as a purchase in the Dashboard and Manage Purchases Interface. Deleting a Backorder resets the status of the Original Purchase to Released and erases the ship date." + DoubleBreak +
                 "[Manage Purchase Requests] [Export Menu] The Purchases graph now shows the total retail amount in addition to a transaction count in the tooltip." + DoubleBreak +
                 "[Database] Updated Freight Rep Data to breakdown territory per state for each rep in the Freight Group Data." + DoubleBreak;
-            _WhatsNewLog.Add(hbe);
+            _WhatsNewLog.Add(v1144);
 
-            string hbf = "Version 1.1.4.3 [10/08/2021]:" + SingleBreak +
+            string v1143 = "Version 1.1.4.3 [10/08/2021]:" + SingleBreak +
                 "[Manage Purchase Requests] Updated the Manage Surcharges button to Manage Globals. Admins can now update the Surcharge and Pricing Increase data." + DoubleBreak +
                 "[Database] Added the GetPriceIncrease function to pull price increase data for use with Quoting in PlayDesigner." + DoubleBreak;
-            _WhatsNewLog.Add(hbf);
+            _WhatsNewLog.Add(v1143);
 
-            string hbg = "Version 1.1.4.2 [10/07/2021]:" + SingleBreak +
+            string v1142 = "Version 1.1.4.2 [10/07/2021]:" + SingleBreak +
                 "[Specification Links] Enabled the Lines per Page drop-down" + DoubleBreak +
                 "[Specification Links] The Lines per Page drop-down now allows the user to select 23, 50, 100, 500, 1000 or all records. If the user selects all, the application will warn the user that loading that many records may take a long time and asks the user if they wish to proceed." + DoubleBreak +
                 "[Specification Links] changed the way the application displayed the links in the bottom left. It will now display the total links not just the number of linked PlayDesigner part numbers." + DoubleBreak +
                 "[Specification Links] Updated the way line items are numbered in the list." + DoubleBreak;
-            _WhatsNewLog.Add(hbg);
+            _WhatsNewLog.Add(v1142);
 
-            string hbh = "Version 1.1.4.1 [10/07/2021]:" + SingleBreak +
+            string v1141 = "Version 1.1.4.1 [10/07/2021]:" + SingleBreak +
                 "[Specification Links] Added instructions and updated export functions." + DoubleBreak +
                 "[Specification Links] Interface update and optimization w/ search Enter keydown event." + DoubleBreak +
                 "[Purchase Manager] Some optimizations, reductions in database lookup through the use of global data reservoirs and added search Enter keydown events for a number of searches through the applicaton." + DoubleBreak;
-            _WhatsNewLog.Add(hbh);
+            _WhatsNewLog.Add(v1141);
 
 
-            string hbi = "Version 1.1.4.0 [10/06/2021]:" + SingleBreak +
+            string v1140 = "Version 1.1.4.0 [10/06/2021]:" + SingleBreak +
                 "[Specification Links] Re-write completed to handle multiple specLinks per part number. Search and indexing systems simplified." + DoubleBreak +
                 "[Freight Request] Reduced database connections to load freight requests dashboard by globalizing pricing, surcharge and promobox lookup." + DoubleBreak +
                 "Removed need for SQLAccess DLL module in Purchase Manager by internalizing all database functions." + DoubleBreak +
                 "Updated additional connections to retry and added to the general connection string." + DoubleBreak;
-            _WhatsNewLog.Add(hbi);
+            _WhatsNewLog.Add(v1140);
 
 
-            string hbj = "Version 1.1.3.9 [10/05/2021]:" + SingleBreak +
+            string v1139 = "Version 1.1.3.9 [10/05/2021]:" + SingleBreak +
                 "[Purchase Mananger] Updated database code responsible for downloading contact and distributor information to retry failed connections to database." + DoubleBreak +
                 "[Freight Request] Fixed an issue where the Freight Request Dashboard was showing information from all reps instead of the selected Rep. Quavivan users can now search filter the freight requests by any rep." + DoubleBreak +
                 "[Freight Request] Reduced the vertical height of the interface to make it easier for users with lower resolution or lower DPI screens to see all of the controls." + DoubleBreak +
@@ -763,27 +761,27 @@ namespace PurchaseManager.UI.Information
                 "[Freight Request] Adjusted the PDF output to properly point to the correct function for pages after page 1." + DoubleBreak +
                 "[Freight Request] Adjusted the PDF output to not show the pricing information for Freight Requests." + DoubleBreak +
                 "[Freight Request] Added tooltips to all dashboard buttons and change the cancel button from X to C." + DoubleBreak;
-            _WhatsNewLog.Add(hbj);
+            _WhatsNewLog.Add(v1139);
 
-            string hbk = "Version 1.1.3.8 [9/30/2021]:" + SingleBreak +
+            string v1138 = "Version 1.1.3.8 [9/30/2021]:" + SingleBreak +
                 "[Purchase Manager] Fixed an issue where structure components were not saving to the database. As a result of this error, email notifications lacked component data and the components button yielded no results in the Manage Purchases interface." + DoubleBreak;
-            _WhatsNewLog.Add(hbk);
+            _WhatsNewLog.Add(v1138);
 
 
-            string hbl = "Version 1.1.3.7 [9/30/2021]:" + SingleBreak +
+            string v1137 = "Version 1.1.3.7 [9/30/2021]:" + SingleBreak +
                 "[Purchase Parts] Added pagination to the interface as well as a category filter. Export reports now honor the category selection. If the category is set to All then the export will export all parts however if the category is set to parts (for example), then only parts will be exported." + DoubleBreak +
                 "[Database] Two database tables related to installer information for cancelled and saved purchases have been re-created to fix a field naming issue." + DoubleBreak +
                 "[Purchase Manager] Fixed an issue where berms were being priced at 99,999 inflating the structure pricing and lock pricing." + DoubleBreak;
-            _WhatsNewLog.Add(hbl);
+            _WhatsNewLog.Add(v1137);
 
-            string hbm = "Version 1.1.3.6 [9/30/2021]:" + SingleBreak +
+            string v1136 = "Version 1.1.3.6 [9/30/2021]:" + SingleBreak +
                 "[Purchase Parts] Fixed an issue where the leadtime database read function was returning null because numeric leadtimes were not recognized as valid lead times." + DoubleBreak +
                 "[Purchase Parts] Fixed an alignment issue with the sub-item labels and hid the subitem price fields." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] Changed the name of the button for the Submittal Confirmation from Submittal PDF to Original Submittal. This more accurately describes the function of the button since the button displays the historic PDF created at the time the rep submitted the purchase. The Submittal Confirmation created using the Review Purchase Interface reflects either an original or revised KCD. The user now has the ability to review either the original KCD [0] or a revision [>0] when they review a purchase which has DesignTabs. " + DoubleBreak;
-            _WhatsNewLog.Add(hbm);
+            _WhatsNewLog.Add(v1136);
 
 
-            string hbn = "Version 1.1.3.5 [9/29/2021]:" + SingleBreak +
+            string v1135 = "Version 1.1.3.5 [9/29/2021]:" + SingleBreak +
                 "Updated the SQL GET functions to retry if the initial connection to the database server fails. Vital SQL GET functions will connect to the server on a loop until a good connection is achieved." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] Fixed an error which caused the [Release Purchases] and [Update Shipping Status] functions to filter the wrong set of records. (Thanks for reporting this Robin!)" + DoubleBreak +
                 "[Manage Purchase Requests] Updated the way content is displayed. Purchases with surcharges only are no longer marked as having parts in the list." + DoubleBreak +
@@ -791,78 +789,78 @@ namespace PurchaseManager.UI.Information
                 "[Database Functions] Updated the update functions to use new parameter based update code to prevent data injection." + DoubleBreak +
                 "[Proposals Dashboard Lookup Function] Updated the Graph to overlay Proposal Requests [Red] and Poster Requests [Blue]." + DoubleBreak +
                 "[Notifications - Internal] Updated the notifications interface and database code." + DoubleBreak;
-            _WhatsNewLog.Add(hbn);
+            _WhatsNewLog.Add(v1135);
 
 
-            string hbo = "Version 1.1.3.4 [9/20/2021]:" + SingleBreak +
+            string v1134 = "Version 1.1.3.4 [9/20/2021]:" + SingleBreak +
                 "[Fix] Fixed a data issue which was preventing the purchase manager from properly reading from the database." + DoubleBreak +
                 "[Purchase Mananger - Installers] It is now possible to delete Installer from the Edit Installers interface in Purchase Manager." + DoubleBreak +
                 "[Internal] Changing the distributor selection now clears the installer fields and populates the installers drop-down for the selected Distributor." + DoubleBreak;
-            _WhatsNewLog.Add(hbo);
+            _WhatsNewLog.Add(v1134);
 
 
-            string hbp = "Version 1.1.3.3 [9/14/2021]:" + SingleBreak +
+            string v1133 = "Version 1.1.3.3 [9/14/2021]:" + SingleBreak +
                 "[Internal Fix] The Review Purchase was not properly loading the extended information about a purchase. Install, Installer, and Delivery information was not loading due to some bad logic pertaining to the unfinished backorder functions. The logic has now been corrected to ensure proper data load." + DoubleBreak;
-            _WhatsNewLog.Add(hbp);
+            _WhatsNewLog.Add(v1133);
 
 
-            string hbq = "Version 1.1.3.2 [9/13/2021]:" + SingleBreak +
+            string v1132 = "Version 1.1.3.2 [9/13/2021]:" + SingleBreak +
                 "[Purchase Manager] Updated the leadtime function to reduce the leadtime to the Quavivan Part leadtime days when do designtabs are present in a purchase." + DoubleBreak +
                 "[Purchases Dashboard] Updated the gray sidebar to display Customer Notes instead of the General/Project Notes is the Customer Note is filled out. If the Customer Note is blank, the Project Notes will display instead. The Customer Notes highlight in yellow if the string is not empty and the font size increases. The Purchase info button now displays both the General/Project Notes and the Customer Notes and glows yellow only if the Customer Notes are not blank." + DoubleBreak +
                 "Changed the timeout duration for SQL connections." + DoubleBreak;
-            _WhatsNewLog.Add(hbq);
+            _WhatsNewLog.Add(v1132);
 
-            string hbr = "Version 1.1.3.1 [9/01/2021]:" + SingleBreak +
+            string v1131 = "Version 1.1.3.1 [9/01/2021]:" + SingleBreak +
                 "[Purchase Manager] Added the new Freight Request and Freight Request automation buttons to the top right of the Purchase Manager GUI. The Freight Request button opens the Freight Request interface and lets users either load/view Freight Requests or Quotes or can be used to create a new Freight Request." + DoubleBreak +
                 "The Freight Request Automation button is the gray button to the right of the Freight Request button, creates a freight request based on what is populated in the Purchase. Any Project and Shipping Information, parts or DesignTabs loaded in the purchase will transfer to the Freight Request." + DoubleBreak +
                 "[Quavivan Manager] Updated the Parts Request system to store a unique key for every part so that if the same part is added multiple times, the system will not double-up on the subitems for each iteration of the part." + DoubleBreak +
                 "[Quavivan Operations] The Freight Request / Quote button is now enabled" + DoubleBreak;
-            _WhatsNewLog.Add(hbr);
+            _WhatsNewLog.Add(v1131);
 
-            string hbs = "Version 1.1.3.0 [8/02/2021]:" + SingleBreak +
+            string v1130 = "Version 1.1.3.0 [8/02/2021]:" + SingleBreak +
                 "[Quavivan Operations] Added the ability to produce Freestanding, Swings and Site Furnishings Points reports. In Ops, click on Reports and click on one of the reports to place the contents into the clipboard." + DoubleBreak;
-            _WhatsNewLog.Add(hbs);
+            _WhatsNewLog.Add(v1130);
 
 
-            string hbt = "Version 1.1.2.9 [7/28/2021]:" + SingleBreak +
+            string v1129 = "Version 1.1.2.9 [7/28/2021]:" + SingleBreak +
                 "[Purchase Manager] It is no longer possible to auto-calc freight if the shipping destination state is Hawaii. All shipments to Hawaii have to be estimated by the logistics department." + DoubleBreak;
-            _WhatsNewLog.Add(hbt);
+            _WhatsNewLog.Add(v1129);
 
-            string hbu = "Version 1.1.2.8 [7/08/2021]:" + SingleBreak +
+            string v1128 = "Version 1.1.2.8 [7/08/2021]:" + SingleBreak +
                 "[Design Services] If the proposal fails validation or the form getter returns a null, a hard stop has been entered into the code to prevent any sort of upload and database write. If the error log contains errors, Design and the Software Developer are notified via an email notification that a particular proposal has submittal errors." + DoubleBreak;
-            _WhatsNewLog.Add(hbu);
+            _WhatsNewLog.Add(v1128);
 
-            string hbv = "Version 1.1.2.7 [7/02/2021]:" + SingleBreak +
+            string v1127 = "Version 1.1.2.7 [7/02/2021]:" + SingleBreak +
                 "[Purchase Manager] Fixed a severe flaw in the functionality of the Review Purchase feature in the Purchase Dashboard. The designtab and parts dictionaries are now backed up prior to opening a review and restored when the user closes the review window. Before this was fixed, any purchase in the purchase manager was being replaced by the temporary reviewed project if the user reviewed a purchase using the dashboard while the purchase manager was not empty." + DoubleBreak +
                 "[PlayDesigner Pricing] The AddEngTime field has been replaced with the MinLeadTime field and used to determine the minimum leadtime for a given item flagged as custom or needing engineering oversight. The minimum engineering leadtime is only used when the number is higher than the default Quavivan leadtime." + DoubleBreak;
-            _WhatsNewLog.Add(hbv);
+            _WhatsNewLog.Add(v1127);
 
-            string hbw = "Version 1.1.2.6 [7/01/2021]:" + SingleBreak +
+            string v1126 = "Version 1.1.2.6 [7/01/2021]:" + SingleBreak +
                 "[Purchase Manager] Updated the KCD file save code to remove illegal characters from filenames prior to upload and SQL updates. The issue was discovered when a user submitted a purchase with a backslash in the Project Number. The projectnumber was used to generate the filename and the use of an illegal character prevented the upload of the KCD file." + DoubleBreak;
-            _WhatsNewLog.Add(hbw);
+            _WhatsNewLog.Add(v1126);
 
-            string hbx = "Version 1.1.2.5 [6/18/2021]:" + SingleBreak +
+            string v1125 = "Version 1.1.2.5 [6/18/2021]:" + SingleBreak +
                 "[PlayDesigner Pricing] Updated the interface, data structures and SQL functions to accept a flag system for custom items that require the attention of Engineering post-sale. Prior to this update, the only way to track custom engineering items was to add additional engineering time. With this addition, an item can be flagged without any additional lead time." + DoubleBreak +
                 "[Manage Purchase Requests] Updated all export functions to show the Promotion selected on Purchase." + DoubleBreak +
                 "[Manage Purchase Requests] Updated the Third-Party and Custom buttons as well as the noification system to show component-level detail for custom and third-party items." + DoubleBreak;
-            _WhatsNewLog.Add(hbx);
+            _WhatsNewLog.Add(v1125);
 
-            string hby = "Version 1.1.2.4 [6/10/2021]:" + SingleBreak +
+            string v1124 = "Version 1.1.2.4 [6/10/2021]:" + SingleBreak +
                 "[Design Services] Added the Value Engineering switch and a note on the Design Services form to inform users that they can indicate that they would like a Quavivan Designer to make changes to their design in an effort to save cost etc. This is tracked in the database in the ValueEng field, loads and saves to the form, and appears in the Proposal PDF." + DoubleBreak +
                 "[Manage Quote Items] Added an export button to allow users to export the Quote Items in a delimited text format to the clipboard." + DoubleBreak;
-            _WhatsNewLog.Add(hby);
+            _WhatsNewLog.Add(v1124);
 
-            string hbz = "Version 1.1.2.3 [6/09/2021]:" + SingleBreak +
+            string v1123 = "Version 1.1.2.3 [6/09/2021]:" + SingleBreak +
                 "[Purchase Manager - Main] Modified the speech functions to ignore exceptions on systems and virtual machines that are not equipped with an audio device." + DoubleBreak +
                 "[Design Services] Updated the cancel notification function to also send an email to the design cancelled proposels Trello board." + DoubleBreak +
                 "[Design Services] Removed the Proposal Status from the Proposals Dashboard and Edit Proposal interface." + DoubleBreak +
                 "[Design Services] Added a note on the Design Services form to inform users that they should indicate in the General Notes if they would like a Quavivan Designer to make changes to their design in an effort to save cost etc." + DoubleBreak +
                 "[Proposals Dashboard] Modfiied the SQL function to only load test proposals and poster requests only if the user is a designated developer." + DoubleBreak;
-            _WhatsNewLog.Add(hbz);
+            _WhatsNewLog.Add(v1123);
 
             // This entry ends with SingleBreak followed by DoubleBreak, so the gap before the next
             // entry is one line wider than usual.
-            string hca = "Version 1.1.2.2 [6/08/2021]:" + SingleBreak +
+            string v1122 = "Version 1.1.2.2 [6/08/2021]:" + SingleBreak +
                 "[Design Services] Updated the email notification to show the Rep Email address in the Trello emails for Design and Graphics. Added a space between the sender information and the project information for clarity." + DoubleBreak +
                 "[Purchases Dashboard] Updated the purchases dashboard with the following:" + SingleBreak +
                 "   Review Purchase Button: [Looks like a gray button with a magnifying glass on it]" + SingleBreak +
@@ -873,21 +871,21 @@ namespace PurchaseManager.UI.Information
                 "   New gray sidebar Separation lines to improve clarity." + SingleBreak +
                 "   Updated the Export to show Promotion, and Shipping Company fields." + SingleBreak + DoubleBreak;
 
-            _WhatsNewLog.Add(hca);
+            _WhatsNewLog.Add(v1122);
 
             // The closing fragment is a separate concatenated item, so it shows as its own short
             // paragraph.
-            string hcb = "Version 1.1.2.1 [5/28/2021]:" + SingleBreak +
+            string v1121 = "Version 1.1.2.1 [5/28/2021]:" + SingleBreak +
                 "[Purchase Manager] Updated the components SQL functions to export the component information in Json." + DoubleBreak +
                 "[Purchase Manager] Rolled through all legacy purchases and updated the components information for all in Json format. The pricing was never captured originally so no prices will show for components entered prior to the 5/25 rollout." + DoubleBreak +
                 "information in Json." + DoubleBreak;
-            _WhatsNewLog.Add(hcb);
+            _WhatsNewLog.Add(v1121);
 
-            string hcc = "Version 1.1.2.0 [5/28/2021]:" + SingleBreak +
+            string v1120 = "Version 1.1.2.0 [5/28/2021]:" + SingleBreak +
             "[Purchase Manager] Added functions to capture component information for purchases for storage in the SQL database. Component information is displayed in the Manage Purchase Requests interface." + DoubleBreak;
-            _WhatsNewLog.Add(hcc);
+            _WhatsNewLog.Add(v1120);
 
-            string hcd = "Version 1.1.1.9 [5/25/2021]:" + SingleBreak +
+            string v1119 = "Version 1.1.1.9 [5/25/2021]:" + SingleBreak +
             "[Manage Purchase Requests] Updated the Review Purchase - Purchase Summary to show the recorded Surcharge Percentange and amount instead of calculating a new Surcharge based on the current Surcharge Percentage." + DoubleBreak +
             "[Part Request / Part Quotes] The Distributor Selection Drop-down is now fully active and will filter the parts requests/quotes by distributor. " + DoubleBreak +
             "[Part Request / Part Quotes] It is now possible to search by Project Name and PR# as well as by date. Internal Users can also filter by distributor." + DoubleBreak +
@@ -895,55 +893,55 @@ namespace PurchaseManager.UI.Information
             "[Purchase Manager] KCD files created in Purchase Manager will no longer be encrypted." + DoubleBreak +
             "[Part Request / Part Quotes] If Part Images are missing from the Purchase Manager folder, Purchase Manager will automatically download the Part Images and display a download dialog." + DoubleBreak +
             "[Part Request / Part Quotes] Updated the interface so that a Part Quote Date is automatically entered in the form to prevent users from accidentally forgetting to enter the value." + DoubleBreak;
-            _WhatsNewLog.Add(hcd);
+            _WhatsNewLog.Add(v1119);
 
 
-            string hce = "Version 1.1.1.8 [5/19/2021]:" + SingleBreak +
+            string v1118 = "Version 1.1.1.8 [5/19/2021]:" + SingleBreak +
                 "[Manage Purchase Requests] A Promotion field has been added to the gray sidebar indicating any promotion that applies to a purchase. " + DoubleBreak +
                 "[Submittal Confirmation PDF] A field has been added to the right of the PO# indicating any promotion applied to a purchase." + DoubleBreak +
                 "[Database - Internal] Two new fields have been added to the purchase table, PromoBoxChecked and PromoBoxSelection." + DoubleBreak +
                 "[Purchase Manager] Users can now indicate if they wish to apply a promotion to their purchase. A green PromoBox has been added to the Project Properties tab. Users can indicate that they wish to apply a promotion and can select from a list of available promotions. If a user switches on the promotion and does not select a promotion, the purchase validation will fail and the user will be asked to either turn off the promotion or pick a promotion from the list before submitting." + DoubleBreak;
-            _WhatsNewLog.Add(hce);
+            _WhatsNewLog.Add(v1118);
 
-            string hcf = "Version 1.1.1.7 [5/17/2021]:" + SingleBreak +
+            string v1117 = "Version 1.1.1.7 [5/17/2021]:" + SingleBreak +
                 "[Manage Purchase Requests] The GUI has been enhanced for a cleaner look and aligned button placement." + DoubleBreak +
                 "[Quotes Report] The Quotes report has been refreshed to display the component level data for all qupted line items. The date filter has also been modified to always show the current year in the From/To. It is now possible to sort descending or ascending and the default sort is by date instead of by id." + DoubleBreak +
                 "[Purchase Manager] The Submittal Confirmation PDF exporter has been modified to paginate purchase lineitem overflow into subsequent pages." + DoubleBreak;
-            _WhatsNewLog.Add(hcf);
+            _WhatsNewLog.Add(v1117);
 
 
-            string hcg = "Version 1.1.1.6 [5/07/2021]:" + SingleBreak +
+            string v1116 = "Version 1.1.1.6 [5/07/2021]:" + SingleBreak +
                 "[Purchase Manager] When a user accepts a Pending Freight amount, Purchase Manager recalculates the Est. Ship Date for the order based on the date the freight was accepted. The Final Freight is copied to the Freight field and this makes sure that the rep will not be constantly reminded to accept the freight. The order status is then changed from PFA (Pending Freight Approval) to Pending." + DoubleBreak;
-            _WhatsNewLog.Add(hcg);
+            _WhatsNewLog.Add(v1116);
 
-            string hch = "Version 1.1.1.5 [5/04/2021]:" + SingleBreak +
+            string v1115 = "Version 1.1.1.5 [5/04/2021]:" + SingleBreak +
                 "[Purchase Manager] Leadtimes are now calculated on a per distributor basis. Each distributor can have a custom value for the Quavivan Leadtime." + DoubleBreak +
                 "[Purchase Dashboard] If the Est. Ship Date is available and there is no Hold To Date and no Adj. Ship Date, display the Est. Ship Date." + DoubleBreak +
                 "[Purchase Dashboard] If the Est. Ship Date is available and there is a Hold To Date and no Adj. Ship Date, display the Hold To Date. If there is an Adj. Ship date but the Hold To Date is a later date, show the Hold To Date instead of the Adj. Ship Date." + DoubleBreak +
                 "[Purchase Dashboard] If the Est. Ship Date is available and there is a Hold To Date but it is less than the Adj. Ship Date and an Adj. Ship Date is available, display the Adj. Ship Date." + DoubleBreak +
                 "[Purchase Manager] The datastructure for Distributor Company has been modified to include the QuavivanLeadtime field." + DoubleBreak;
-            _WhatsNewLog.Add(hch);
+            _WhatsNewLog.Add(v1115);
 
-            string hci = "Version 1.1.1.4 [4/27/2021]:" + SingleBreak +
+            string v1114 = "Version 1.1.1.4 [4/27/2021]:" + SingleBreak +
                 "[Manage Purchase Requests - Internal] It is now possible to update the status to Pending Freight if you add a Final Freight prior to clicking the save button." + SingleBreak +
                 "Step 1) change the status to Pending Freight" + SingleBreak + "Step 2) Add a Final Freight" + SingleBreak +
                 "Step 3) Click Save." + SingleBreak +
                 "A Freight Update Notification will be sent to the customer so that they can approve the new Final Freight. Quavivan users MUST use the Proposals Dashboard in Purchase Manager to approve the freight on behalf of reps. " + DoubleBreak +
                 "[Design Services] A bug was fixed that was allowing users to save the Design Service as Design Services instead of Proposal Request or Poster Request." + DoubleBreak;
-            _WhatsNewLog.Add(hci);
+            _WhatsNewLog.Add(v1114);
 
-            string hcj = "Version 1.1.1.3 [4/23/2021]:" + SingleBreak +
+            string v1113 = "Version 1.1.1.3 [4/23/2021]:" + SingleBreak +
                 "[Email Composer] An email issue was corrected which was causing the email to fail to send a confirmation notification to the user and a warning to be displayed for some users that the recipient data for To, CC or BCC was incorrect. " + DoubleBreak +
                 "[Design Services - Internal] The default contact selection index lookup was not linking the contact ID of the PlayDesigner User with the ID of the Contact." + DoubleBreak +
                 "[Parts Quote Request] A help menu has been added with an option to run the Quavivan Teamviewer." + DoubleBreak;
-            _WhatsNewLog.Add(hcj);
+            _WhatsNewLog.Add(v1113);
 
-            string hck = "Version 1.1.1.2 [4/23/2021]:" + SingleBreak +
+            string v1112 = "Version 1.1.1.2 [4/23/2021]:" + SingleBreak +
                 "[Email Composer] Updated the email composer so that it is not possible to send an email which contains multiple recipients for TO, CC and BCC. The program will not send email if there are multiple email recipients in these fields because the program does not parse the users and therefore attempts to send the email to the combined email addresses which is invalid email formatting." + DoubleBreak +
                 "Quavivan Users will not be able to use the CC dropdown in Purchase Manager until the email system has been revised because internal purchases are hard-coded to automatically send a carbon copy of the purchase to Jordan Ellis and an additional CC recipient was causing serious problems for the email server." + DoubleBreak;
-            _WhatsNewLog.Add(hck);
+            _WhatsNewLog.Add(v1112);
 
-            string hcl = "Version 1.1.1.1 [4/15/2021]:" + SingleBreak +
+            string v1111 = "Version 1.1.1.1 [4/15/2021]:" + SingleBreak +
                 "[Manage Purchase Requests - Internal] Updated the Exporter to include the new Surcharge Field and Shipping Company Field." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] Fixed a GUI issue which was displaying the Shipping Adjustment interface instead of purchase data." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] Updated the Manage Surcharge interface to include a separate surcharge percent for Quotes." + DoubleBreak +
@@ -951,71 +949,71 @@ namespace PurchaseManager.UI.Information
                 "[Purchase Manager - Purchases Dashboard] Updated the interface to show the ship date for purchases with the status of shipped." + DoubleBreak +
                 "[Parts Request / Parts Quote] Added the Unknown option at the top of the Year purchased drop-down." + DoubleBreak +
                 "[Purchase Manager - Purchases Dashboard] Added the new Purchase Information button so that users can cut an paste data from the information window instead of writing information manually from a visual inspection of the gray side bar." + DoubleBreak;
-            _WhatsNewLog.Add(hcl);
+            _WhatsNewLog.Add(v1111);
 
-            string hcm = "Version 1.1.1.0 [4/07/2021]:" + SingleBreak +
+            string v1110 = "Version 1.1.1.0 [4/07/2021]:" + SingleBreak +
                 "[Manage Purchase Requests - Internal] Updated the interface to include the Shipping Date field." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] When a user saves any changes to a purchase, the changes are now logged into the database. The Purchase ID, Date, Username and specific information on what changed is recorded." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] When using the Update Shipping Status button, updating checked items to Shipped or On-Dock will now prompt the user to enter a date to use for the transaction. The default date is today's date, but the user can now change it to any date. Entering an invalid date will cause the system to prompt the user again to enter a valid date. " + DoubleBreak +
                 "[Manage Purchase Requests - Internal] Another attempt has been made to (finally) squish the pesky Adj. Ship Date bug. " + DoubleBreak +
                 "[Manage Purchase Requests - Internal] The Shipping Status button function has been modified. The button [Show Released Purchases] (default) will display all released purchases and let users On-dock checked items." + SingleBreak + "The button [Show On Dock Purchases] will will display all on-dock purchases and let users Ship checked items." + DoubleBreak;
-            _WhatsNewLog.Add(hcm);
+            _WhatsNewLog.Add(v1110);
 
-            string hcn = "Version 1.1.0.9 [4/01/2021]:" + SingleBreak +
+            string v1109 = "Version 1.1.0.9 [4/01/2021]:" + SingleBreak +
                 "Admin rights will be enforced and required until a solution is found that will allow standard users to have full access to wall PM/DS file related features." + DoubleBreak;
-            _WhatsNewLog.Add(hcn);
+            _WhatsNewLog.Add(v1109);
 
-            string hco = "Version 1.1.0.8 [3/29/2021]:" + SingleBreak +
+            string v1108 = "Version 1.1.0.8 [3/29/2021]:" + SingleBreak +
                 "[Manage Promo Codes - Internal] I have modified the search so that it will now search for criteria even if it is not an exact match. Before this change, if you wanted to search for 'Maple Elementary' you had to write it out completely. Now you can search for 'Maple' and this will return all entries that contain that word." + DoubleBreak +
                 "[Purchase Manager] The file upload system has been redesigned so that the uploader now creates a copy of the file to upload into memory and uploads the file in memory instead of uploading the file from the source directory. This will allow users to upload files from server location not located on their local computer without error. This affects KCD file uplooads, file attachments etc." + DoubleBreak +
                 "[Design Services] The Fly-Through choice of the user will now appear in the Graphics Trello Card created when a Poster Request is submitted. " + DoubleBreak +
                 "[Design Services] The file upload system has been redesigned so that the uploader now creates a copy of the file to upload into memory and uploads the file in memory instead of uploading the file from the source directory. This will allow users to upload files from server location not located on their local computer without error." + DoubleBreak;
-            _WhatsNewLog.Add(hco);
+            _WhatsNewLog.Add(v1108);
 
-            string hcp = "Version 1.1.0.7 [3/19/2021]:" + SingleBreak +
+            string v1107 = "Version 1.1.0.7 [3/19/2021]:" + SingleBreak +
                 "[Purchase Manager] Fixed an issue where orders with Material Surcharges were incorrectly marked as having 3rd party items because the manufacturer for the SURCHARGE item was listed as 'Quavivan Systems' instead of just 'Quavivan'." + DoubleBreak;
-            _WhatsNewLog.Add(hcp);
+            _WhatsNewLog.Add(v1107);
 
-            string hcq = "Version 1.1.0.6 [3/18/2021]:" + SingleBreak +
+            string v1106 = "Version 1.1.0.6 [3/18/2021]:" + SingleBreak +
                 "[Purchase Manager] Fixed an issue where the Material Surcharge loaded as a part in the parts tab instead of just appearing in the Purchase Summary when the user loads a purchase from the Purchase Dashboard." + DoubleBreak +
                 "[Purchase Manager] Purchase Parts will now read and write the new manufacturer field for both parts and quote items. This information will be used to determine which parts in a purchase are third-party items or contain third-party components." + DoubleBreak +
                 "{Purchase Review] I have modified the Show 3rd Party Items button so that it will now display parts or quote items if the manufacturer is not Quavivan. Before this change, only Quote items with an asterix in their part number where marked as third-party items." + DoubleBreak +
                 "[Manage Purchase Parts] The Manufacturer field is now enabled and visible in the parts listing as well as the edit area in the bottom of the interface. The manufacturer is loaded and saved for use with Purchase Manager to determine if the item is a third-party item or not. If the Manufacturer is set to Quavivan, the item is not seen as a third-party item." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] I have modified the save purchase command to ignore Adj. Ship Date changes if the Adj. Ship Date is blank and the previous Adj. Ship Date recorded was also blank or contained 1/1/1900 in SQL." + DoubleBreak +
                 "[Email Notifications] I have modified the email notification system to place the custom items list and the 3rd party item list at the bottom of the accepted purchase notification." + DoubleBreak;
-            _WhatsNewLog.Add(hcq);
+            _WhatsNewLog.Add(v1106);
 
-            string hcr = "Version 1.1.0.5 [3/18/2021]:" + SingleBreak +
+            string v1105 = "Version 1.1.0.5 [3/18/2021]:" + SingleBreak +
                 "[Manage Purchase Requests] Changed the Review Purchase button so that a Material Surcharge is not shown for orders that were placed outside of the start/end of the Surcharge settings." + DoubleBreak +
                 "[Internal] In Purchase Manager, changing the Company Name/Contact will now also change the CC drop-down to show contacts from the selected company instead of contacts from Quavivan." + DoubleBreak +
                 "[Design Services] Added a note at the bottom of the window to remind reps of the following:" + SingleBreak +
                 "Please note: Design will provide one quote per proposal request. Separate phases and options must be submitted on another request." + DoubleBreak +
                 "[Part/Quote Request] Added an email notification to parts requests that are cancelled by Quavivan. Quavivan users can also manually generate a cancel parts request in the Administration tab." + DoubleBreak +
                 "[Email Composer] If the CC or BCC entries are cleared, the email composer will no longer send the CC/BCC email out. A much more robust update is incoming to allow additional features. Until then, please only enter one To Name/Email, no more than one CC/BCC Name and Email Address per notification." + DoubleBreak;
-            _WhatsNewLog.Add(hcr);
+            _WhatsNewLog.Add(v1105);
 
-            string hcs = "Version 1.1.0.4 [3/09/2021]:" + SingleBreak +
+            string v1104 = "Version 1.1.0.4 [3/09/2021]:" + SingleBreak +
                 "[Manage Purchase Requests] Added the new Shipped Purchases Filter. This function will open a window allowing the user to select a month and a year. Clicking submit will change the search and filters in the search to display all of the shipped purchases for the selected month and year." + DoubleBreak +
                 "[Manage Purchase Requests] The Search has been updated so that selecting the lines per page or changing the status does not initiate a search. The user must click the search button for the search to trigger. This greatly improves performance in many functions." + DoubleBreak +
                 "[Manage Purchase Requests] The Reset has been updated to reset the new date filter fields." + DoubleBreak;
-            _WhatsNewLog.Add(hcs);
+            _WhatsNewLog.Add(v1104);
 
-            string hct = "Version 1.1.0.3 [3/08/2021]:" + SingleBreak +
+            string v1103 = "Version 1.1.0.3 [3/08/2021]:" + SingleBreak +
                 "[Manage Purchase Requests] Made sure that the system does not generate an Adj. Ship Date Notification if the Adj. Ship Date is not set to 1/1/1900 which is the default SQL setting when the date is blank." + DoubleBreak +
                 "[Manage Purchase Requests] Added a blank Shipper to the Shipping Company Drop-down so that the field can appear clear in the event a mistake was made." + DoubleBreak +
                 "[Manage Purchase Requests] When the status is set to a non-Shipped status, the Ship Date will be deleted from the database." + DoubleBreak +
                 "[PlayDesigner Pricing] Added a manufacturer search field so that components can be searched by manufacturer." + DoubleBreak;
-            _WhatsNewLog.Add(hct);
+            _WhatsNewLog.Add(v1103);
 
-            string hcu = "Version 1.1.0.2 [3/01/2021]:" + SingleBreak +
+            string v1102 = "Version 1.1.0.2 [3/01/2021]:" + SingleBreak +
                 "[Design Service] Removed the Child Capacity and Fall Height switches until a more robust solution is programmed." + DoubleBreak;
-            _WhatsNewLog.Add(hcu);
+            _WhatsNewLog.Add(v1102);
 
-            string hcv = "Version 1.1.0.1 [2/25/2021]:" + SingleBreak +
+            string v1101 = "Version 1.1.0.1 [2/25/2021]:" + SingleBreak +
                 "An email server adjustment had to be made to fix outgoing email notification issues." + DoubleBreak;
-            _WhatsNewLog.Add(hcv);
+            _WhatsNewLog.Add(v1101);
 
-            string hcw = "Version 1.1.0.0 [2/23/2021]:" + SingleBreak +
+            string v1100 = "Version 1.1.0.0 [2/23/2021]:" + SingleBreak +
                 "Updated the button style in the UserPromptWindow to the new rounded-corner button style." + DoubleBreak +
                 "[Design Services] Updated the notification from email address so that emails never fail to have a proper from recipient." + DoubleBreak +
                 "[Purchases Dashboard] Dates now correctly showing in the view for users with non-US date/time and corrected in the gray sidebar." + DoubleBreak +
@@ -1024,51 +1022,51 @@ namespace PurchaseManager.UI.Information
                 "[Parts Requests] ContactID is now properly recorded for Part Req./Quoptes." + DoubleBreak +
                 "[Parts Requests] Added the Contact ComboBox drop-down and made it a mandatory field." + DoubleBreak;
 
-            _WhatsNewLog.Add(hcw);
+            _WhatsNewLog.Add(v1100);
 
-            string hcx = "Version 1.0.9.9 [2/22/2021]:" + SingleBreak +
+            string v1099 = "Version 1.0.9.9 [2/22/2021]:" + SingleBreak +
                 "[Manage Purchase Requests - Internal] Added a new field, Shipping Company to the blue section. The Shipping Company is selectable from a drop-down and if the desired company is not in the list, users can click the green edit button (looks like a pencil) and this will allow them to add new Shipping Companies or Manage existing ones. This drop-down information is shared with other areas of the program such as the Parts Request System. When the Shipping Company is filled out, it will appear on the Freight Notifications from now on." + DoubleBreak +
                 "[Manage Sub-Components] Clicking the green Add Subcomponent [+] button will now clear the ID so that new components can be added without modifying existing sub-components by mistake." + DoubleBreak +
                 "[Parts Request Interface] All users can now add existing parts to a Parts Request." + DoubleBreak +
                 "[Proposals Dashboard] From now on, all users can see the proposals of all other users within their company." + DoubleBreak;
-            _WhatsNewLog.Add(hcx);
+            _WhatsNewLog.Add(v1099);
 
-            string hcy = "Version 1.0.9.8 [2/18/2021]:" + SingleBreak +
+            string v1098 = "Version 1.0.9.8 [2/18/2021]:" + SingleBreak +
                 "[Manage Purchase Requests - Internal] Updated the Purchase listing to show the Shipped Date and to allow users to sort and navigate using either the Purchase Date, Est. Ship Date, Hold To Date, Adj. Ship Date or the Actual Ship Date." + DoubleBreak +
                 "[Purchases Dashboard] Corrected the display of Est. Ship Date to take into account the new date field type which was causing the system to display blank dates as 1/1/1900." + DoubleBreak;
-            _WhatsNewLog.Add(hcy);
+            _WhatsNewLog.Add(v1098);
 
-            string hcz = "Version 1.0.9.7 [2/15/2021]:" + SingleBreak +
+            string v1097 = "Version 1.0.9.7 [2/15/2021]:" + SingleBreak +
                 "[Design Services] Protection has been added to the Read-KCD function so that if a KCD read fails, Design Services will not crash and instead display a message indicating that the KCD failed to read and cancel the load." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] The email composer has been modified so that the email body scroller is larger and properly displays the vertical scroll bar so that users can easily scroll without having to use the mouse wheel." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] The General Notes in the blue section has been renamed to Customer Notes." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] Additional space has been alloted for the buttons in the blue section and the TimeStamp button has been moved to the upper right hand corner of the button section." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] A Manage Surcharge button has been added for Dev users to manage the Surcharges in PlayDesigner's Quote System and in soon, Purchase Manager." + DoubleBreak;
-            _WhatsNewLog.Add(hcz);
+            _WhatsNewLog.Add(v1097);
 
-            string hda = "Version 1.0.9.6 [2/12/2021]:" + SingleBreak +
+            string v1096 = "Version 1.0.9.6 [2/12/2021]:" + SingleBreak +
                 "[Parts Request/Quote - Internal] Modified the Parts Request to enter a date if no date is entered by the user. The Server DateTime is used." + DoubleBreak +
                 "[Purchase Manager] The Surface Mount Type and Depth is now stored in the Purchases database when the user submits a purchase with designtabs that are surface-mounted. This Surface Mounting Type/Depth information is loaded in the SQL Get functions and is written in the Purchase Details SQL Create function." + DoubleBreak +
                 "[Purchase Manager] The Submittal confirmation will now display the Surface Mount Type and Depth just below the Mounting Type field." + DoubleBreak;
-            _WhatsNewLog.Add(hda);
+            _WhatsNewLog.Add(v1096);
 
-            string hdb = "Version 1.0.9.5 [2/09/2021]:" + SingleBreak +
+            string v1095 = "Version 1.0.9.5 [2/09/2021]:" + SingleBreak +
                 "[Manage Purchase Requests - Internal] Fixed a PDF page generator issue which was not properly placing designtab elements and parts elements. This fix should take care of the issue for all Submittal Confirmations." + DoubleBreak +
                 "[Update Issue] An update issue for version 1.0.9.4 and all subsequent updates has been resolved. The problem was caused by an omitted dynamic link library. Users who skipped multiple PM updates found themselves unable to open PM. The inclusion of the DLL file in the update executable resolved the problem." + DoubleBreak +
                 "[Parts Request/Quote - Internal] The voice messages have been replaced with messageboxes for all users except the dev." + DoubleBreak;
-            _WhatsNewLog.Add(hdb);
+            _WhatsNewLog.Add(v1095);
 
-            string hdc = "Version 1.0.9.4 [2/09/2021]:" + SingleBreak +
+            string v1094 = "Version 1.0.9.4 [2/09/2021]:" + SingleBreak +
                 "[Parts Request/Quote - Internal] Converted the Freight Quote Carrier text field into a drop-down. Added an edit button so that users can edit/add/delete/Toggle additional carriers." + DoubleBreak +
                 "[Parts Request/Quote - Internal] Updated the database to record carrier data in a table so that users share a common list and can make changes to that list. It is not possible to delete entries that are used in records. To delete these, the records must first be changed to a new value." + DoubleBreak +
                 "[Parts Request/Quote - Internal] The changing the Quote Amount field will now automatically change the FQ Date." + DoubleBreak;
-            _WhatsNewLog.Add(hdc);
+            _WhatsNewLog.Add(v1094);
 
-            string hdd = "Version 1.0.9.3 [2/05/2021]:" + SingleBreak +
+            string v1093 = "Version 1.0.9.3 [2/05/2021]:" + SingleBreak +
                 "[Design Services Fix] The email headers for Proposal Revision notifications have been modified to fix a minor bug where the Rep Abbreviation and PR# were not populating in the correct positions." + DoubleBreak;
-            _WhatsNewLog.Add(hdd);
+            _WhatsNewLog.Add(v1093);
 
-            string hde = "Version 1.0.9.2 [2/04/2021]:" + SingleBreak +
+            string v1092 = "Version 1.0.9.2 [2/04/2021]:" + SingleBreak +
                 "[Purchase Manager] Added the ability for reps to review the Distributor Data (company and contact records) for their company. To view the Distributor Data, click on Settings > Distributor Data Viewer." + DoubleBreak +
                 "[Design Services] Added the ability for reps to review the Distributor Data (company and contact records) for their company. To view the Distributor Data, click on Help > Distributor Data Viewer." + DoubleBreak +
                 "[Design Services] Loading old proposals which had poster requests via the poster button will no longer load with poster information and the setting will be set to false." + DoubleBreak +
@@ -1076,30 +1074,30 @@ namespace PurchaseManager.UI.Information
                 "N = Notes were changed, A = Attachments were changes" + DoubleBreak +
                 "[Internal - Parts Request] Email Notification [To] and [CC] Name and email fields can now be edited. There is still a limit of one To and 1 CC recipient. A Company Contacts button has been added at the bottom of the email composer." + DoubleBreak +
                 "[Parts Request - Internal] Added a Distributor Data button in the Administration tab and also within the Email Composer/Notification window." + DoubleBreak;
-            _WhatsNewLog.Add(hde);
+            _WhatsNewLog.Add(v1092);
 
-            string hdf = "Version 1.0.9.1 [2/03/2021]:" + SingleBreak +
+            string v1091 = "Version 1.0.9.1 [2/03/2021]:" + SingleBreak +
                 "[Internal - Manage Purchase Requests] Added Est. Ship Date, Hold To Date, Adj. Ship Date to the gray Sidebar. Added the Adj. Ship Date to the blue section when a user clicks on a Purchase. Updated the database functions to allow users to save Adj. Ship Date to the database." + DoubleBreak +
                 "[Internal - Manage Purchase Requests] The Hold To Date and Adj Ship Date are now visible in the listing. It is possible for users to modify both the Hold To date and the Adj. Ship date. The notifications have been updated to show the Adj. Ship Date in the email body." + DoubleBreak +
                 "[Internal - Manage Purchase Requests] Users can click on a purchase and then click on the new TimeStamp button to see all time stamps for a purchase." + DoubleBreak +
                 "[Design Services] Changed the Subject Line of the Proposal/Poster Request Edit Notifications to indicate that the user has edited either the Attached Files, Distributor Note or both." + DoubleBreak +
                 "[Design Services] The Parts Request button is now fully active for all users." + DoubleBreak;
-            _WhatsNewLog.Add(hdf);
+            _WhatsNewLog.Add(v1091);
 
-            string hdg = "Version 1.0.9.0 [2/03/2021]:" + SingleBreak +
+            string v1090 = "Version 1.0.9.0 [2/03/2021]:" + SingleBreak +
                 "Adjusted Purchase Manager so that the LockPrice is always converted to the Current Price." + DoubleBreak +
                 "Updated the internal code of the PlayViewer to adjust pricing based not on the lock price but on the current price." + DoubleBreak +
                 "Fixed a bug in the Purchase Parts interface so that when a new part is created, users will be able to save parts with sub-parts properly." + DoubleBreak;
-            _WhatsNewLog.Add(hdg);
+            _WhatsNewLog.Add(v1090);
 
-            string hdh = "Version 1.0.8.9 [1/29/2021]:" + SingleBreak +
+            string v1089 = "Version 1.0.8.9 [1/29/2021]:" + SingleBreak +
                 "[Internal] In the Quavivan Operations Main Menu, the [Parts Quote Request] button will become active for users with permission to work on Parts Quotes and Requests." + DoubleBreak +
                 "[Parts Requests/Quotes] Added validation for the General Information tab; Existing Playground Question and Reason for Parts are now mandatory fields. If the parts are for an existing playground, Year Ordered and Project Name are also mandatory fields." + DoubleBreak +
                 "[Parts Requests/Quotes] If an order is submitted and the Date field is not filled out, the field will be auto-filled with the date the request/quote was submitted." + DoubleBreak +
                 "[Parts Requests/Quotes] It is now possible to print to PDF a Parts Request/Quote even if the Project Name is not filled out." + DoubleBreak;
-            _WhatsNewLog.Add(hdh);
+            _WhatsNewLog.Add(v1089);
 
-            string hdi = "Version 1.0.8.8 [1/28/2021]:" + SingleBreak +
+            string v1088 = "Version 1.0.8.8 [1/28/2021]:" + SingleBreak +
                 "Quavivan Users with permission to Process Purchase Requests now have permission to cancel Purchases in the Purchase Manager Purchases Dashboard." + DoubleBreak +
                 "Added the Parts Request button to the Design Services and to Purchase Manager for all users." + DoubleBreak +
                 "[Internal] Added the Administration Tab to the Parts Request/Quote System." + DoubleBreak +
@@ -1111,33 +1109,33 @@ namespace PurchaseManager.UI.Information
                 "[Parts Quotes] The Parts Quotes interface, PDF generator, pagination functions, SQL database structures, and validation function have been updated. PQ numbers mesh up with the Add Part Quote button in Purchase Manager. All items within a Parts Quote will load in the parts tab in Purchase Manager when the user enters a valid PQ# for their company." + DoubleBreak +
                 "[Purchase Parts] Modified the Purchase Parts interface to include a Prefix checker. Clicking on the gray checkmark to the right of the material textbox will now force the program to check if the entered prefix is valid. Invalid prefixes will turn red. This applies to the material in the part and the subpart materials also." + DoubleBreak +
                 "[Purchase Parts] Made a number of minor GUI changes to improve column width, fit and finish." + DoubleBreak;
-            _WhatsNewLog.Add(hdi);
+            _WhatsNewLog.Add(v1088);
 
-            string hdj = "Version 1.0.8.7 [12/09/2020]:" + SingleBreak +
+            string v1087 = "Version 1.0.8.7 [12/09/2020]:" + SingleBreak +
                 "[Purchase Manager] The CSA-Z614-14 has been replaced with CSA-Z614-20." + DoubleBreak +
                 "[Design Services] The CSA-Z614-14 has been replaced with CSA-Z614-20." + DoubleBreak +
                 "[Design Services] The subject line of the change notifications (cancel, notes and attachment file changes) has been modified to include the PR# and Project Name." + DoubleBreak +
                 "[Internal - Purchase Parts] It is now possible to view inactive purchase parts in the list view." + DoubleBreak;
-            _WhatsNewLog.Add(hdj);
+            _WhatsNewLog.Add(v1087);
 
-            string hdk = "Version 1.0.8.6 [12/07/2020]:" + SingleBreak +
+            string v1086 = "Version 1.0.8.6 [12/07/2020]:" + SingleBreak +
                 "[Parts Quote Request] The new Parts Quote Request interface has been completed and is now in final testing." + DoubleBreak +
                 "[Review Purchase] Minor changes to the interface to hide parts buttons that should not have been visible when reviewing a purchase." + DoubleBreak;
-            _WhatsNewLog.Add(hdk);
+            _WhatsNewLog.Add(v1086);
 
-            string hdl = "Version 1.0.8.5 [12/07/2020]:" + SingleBreak +
+            string v1085 = "Version 1.0.8.5 [12/07/2020]:" + SingleBreak +
                 "[Design Services] The email notifications system has been modified to fix a contact record link issue which prevented users from sending notifications to Quavivan in some instances such as when the user cancelled a proposal/poster request." + DoubleBreak;
-            _WhatsNewLog.Add(hdl);
+            _WhatsNewLog.Add(v1085);
 
-            string hdm = "Version 1.0.8.4 [12/03/2020]:" + SingleBreak +
+            string v1084 = "Version 1.0.8.4 [12/03/2020]:" + SingleBreak +
                 "[Proposals Dashboard - Internal] Right-clicking on a Proposals Dashboard item that is logged into the Proposals.Log will result in the addition of a new feature in the menu called View Log. Clicking View log will display the Submittal log for that line item." + DoubleBreak +
                 "[Quavivan Operations] Modified the PlayDesigner menu to consolidate some of the features including the new Proposal Lookup, and the Proposal Log Viewer." + DoubleBreak +
                 "[Design Services] Editing a Proposal or Poster Request, i.e. changing the Distributor Notes or Uploading additional File Attachments will now cause the software to send an email notification to the Quavivan Design Department informing them of the changes." + DoubleBreak +
                 "[Design Services] When reps make changes to a proposal or cancel it, the Design or Graphics departments are notified. When the Quavivan Design or Graphics departments make changes or cancel a proposal or poster request, the consultant is sent a notification." + DoubleBreak +
                 "[Design Services] Cancelling a Proposal or Poster Request will now prompt the software to send an email notification to the Quavivan Design Department." + DoubleBreak;
-            _WhatsNewLog.Add(hdm);
+            _WhatsNewLog.Add(v1084);
 
-            string hdn = "Version 1.0.8.3 [11/24/2020]:" + SingleBreak +
+            string v1083 = "Version 1.0.8.3 [11/24/2020]:" + SingleBreak +
                 "[Purchase Manager] Updated the Parts tab so that users can now right-click on the +/- buttons on a parts lineitem and manually enter a quantity. If an invalid quantity is entered, the value of 1 is returned. Instructions at the top of the tab inform users of this new feature." + DoubleBreak +
                 "[Purchase Manager] The quantity field on parts is no longer limited to 100 or less. The new maximum quantity is 9999." + DoubleBreak +
                 "[Purchase Manager] Parts can now have leadtimes of greater than 4 weeks. The Add Parts interface has been updated to read the new parts LeadTime field and now calculates the LeadTimeDays automatically." + DoubleBreak +
@@ -1145,9 +1143,9 @@ namespace PurchaseManager.UI.Information
                 "[Proposals Dashboard - Internal] Changing the Proposal Status or Poster Status will no longer force a refresh of the dashboard line items. Instead, the change will write to the database and the lineitem will be modified to show the new status. This optimization should improve DB performance for Quavivan users. For admins, deleting a line item no longer forces the dashboard to revert back to page 1. The Dashboard will remain in the current page." + DoubleBreak +
                 "[Design Services] The Submit system has been revised to include an error logging system. The entire submit process has been revised to help reduce the number of file upload errors due to file permission issues." + DoubleBreak;
 
-            _WhatsNewLog.Add(hdn);
+            _WhatsNewLog.Add(v1083);
 
-            string hdo = "Version 1.0.8.2 [11/19/2020]:" + SingleBreak +
+            string v1082 = "Version 1.0.8.2 [11/19/2020]:" + SingleBreak +
                 "All timestamps in all aspects of Purchase Manager are now read from the Quavivan Server. This massive change will help users who are in different time zones with different Date/Time settings on their Windows Operating System. It will no longer be necessary to change your Date/Time settings in Windows to run Purchase Manager." + DoubleBreak +
                 "[Design Services] The Options Notes field has been removed to eliminate confusing. All previous Options notes have been moved to the general notes section." + DoubleBreak +
                 "[Purchase Manager] The lead times and Estimated ship date system has been updated so that only released items are shown as long as the Sales Order number is entered and the status is Released." + DoubleBreak +
@@ -1155,47 +1153,47 @@ namespace PurchaseManager.UI.Information
                 "[Proposals Dashboard] The date filter has been modified to utilize US Time/Date standards regardless of the Windows Time/Date Settings." + DoubleBreak +
                 "[Manage Purchase Requests] The date filter has been modified to utilize US Time/Date standards regardless of the Windows Time/Date Settings." + DoubleBreak +
                 "[Design Services - Internal] It is now possible for Quavivan internal users to change the status of Proposal Requests and Poster Requests in the Proposals Dashboard without clicking on the edit button." + DoubleBreak;
-            _WhatsNewLog.Add(hdo);
+            _WhatsNewLog.Add(v1082);
 
             // The "X" in this version header is literal text. Nothing reads it as a version
             // number.
-            string hdp = "Version 1.0.8.1X [11/16/2020]:" + SingleBreak +
+            string v1081X = "Version 1.0.8.1X [11/16/2020]:" + SingleBreak +
                 "[Purchases Dashboard] Updated the status filter drop-down to included the status 'Shipped'." + DoubleBreak +
                 "[Purchases Dashboard] Added an Export button so that users can export the search results to the clipboard." + DoubleBreak +
                 "[Design Services] The Proposals Archive is now visible to the Design Manager." + DoubleBreak +
                 "[Design Services] Changed the Date field definition to allow for better date filtering." + DoubleBreak;
-            _WhatsNewLog.Add(hdp);
+            _WhatsNewLog.Add(v1081X);
 
-            string hdq = "Version 1.0.8.1 [11/12/2020]:" + SingleBreak +
+            string v1081 = "Version 1.0.8.1 [11/12/2020]:" + SingleBreak +
                 "[Design Services] Added a time field to record time for submitted proposals and poster requests. Modified the dashboard to display and sort by the new time field. The Date sort is now linked to the time as well as the date." + DoubleBreak +
                 "[Design Services] Added a Project Age Range drop-down in the Design Services Form. Modified the database to load and save the new field. Updated the output document to display the new Project Age Range in the top right hand section. Included the new Project Age Range in the email notifications and error report." + DoubleBreak;
-            _WhatsNewLog.Add(hdq);
+            _WhatsNewLog.Add(v1081);
 
-            string hdr = "Version 1.0.8.0 [11/06/2020]:" + SingleBreak +
+            string v1080 = "Version 1.0.8.0 [11/06/2020]:" + SingleBreak +
                 "[Design Services - Fix] Loading a Proposal will now fully populate the form including all KCD data. Designlock data is also preserved." + DoubleBreak +
                 "[Design Services] The GUI of the Proposal Dashboard has been updated so that the interface is now dedicated to the display of proposal and poster requests. In order to see the details of a line item, right-click on it and select the View Details option." + DoubleBreak +
                 "[Design Services] The Right-click option for each line item in the Dashboard allows users to capture data from the line item such as the company name, Proposal Number etc. or to view the details of a proposal or poster request." + DoubleBreak +
                 "[Design Services - Internal Only] An Export button has been added to export proposal form data. This feature is in the early stages and will evolve as we discuss the type of output that is required." + DoubleBreak;
-            _WhatsNewLog.Add(hdr);
+            _WhatsNewLog.Add(v1080);
 
-            string hds = "Version 1.0.7.9 [11/05/2020]:" + SingleBreak +
+            string v1079 = "Version 1.0.7.9 [11/05/2020]:" + SingleBreak +
                 "[Design Services] The second optimization pass for Design Services is now complete and I am happy to report that the performance of the Proposals Dashboard has been greatly increased. The Edit button (pencil) in the Proposals Dashboard will now open 4x quicker than before." + DoubleBreak;
-            _WhatsNewLog.Add(hds);
+            _WhatsNewLog.Add(v1079);
 
-            string hdt = "Version 1.0.7.8 [11/03/2020]:" + SingleBreak +
+            string v1078 = "Version 1.0.7.8 [11/03/2020]:" + SingleBreak +
                 "By default, Purchase Manager and Design Services will require Administrative rights on startup. Users of Windows 10 Home Edition all seemed to have issues uploading files whereas users of Windows 10 Professional did not have the same issues. It was observed that if the program was run as administrator, that files uploaded without issue." + DoubleBreak +
                 "[Design Services] The error report has been updated to capture more information to help determine the cause of errors." + DoubleBreak +
                 "[Parts Quote Request] A Distributor Info tab was added to capture distributor and distributor contact information." + DoubleBreak +
                 "[Parts Quote Reqeust] A Validation system has been added to the Parts Quote Request function." + DoubleBreak;
-            _WhatsNewLog.Add(hdt);
+            _WhatsNewLog.Add(v1078);
 
-            string hdu = "Version 1.0.7.7 [11/02/2020]:" + SingleBreak +
+            string v1077 = "Version 1.0.7.7 [11/02/2020]:" + SingleBreak +
                 "[Design Services] When users Add a KCD file, the program will now read the project properties as well as any output document, underlay or designlock information. If another KCD file is added, the user is asked if they wish to update the Project Properties and output ducment and underlay settings. Answering yes, will replace the underlay and output document (site plan) with the information in the new KCD file." + DoubleBreak +
                 "[Design Services] When uploading the KCD file to Quavivan, the Designlock will be updated to reflect the new Project Name. Without this dynamic update, the DesignLock would break because it is not a valid lock if the Project Name of the KCD does not match the Project name of the DesignTabs." + DoubleBreak +
                 "[Parts Quote Reqeust] The Parts Quote Request System has been updated and is ready for final testing. It can only be accessed by designated testers at this time." + DoubleBreak;
-            _WhatsNewLog.Add(hdu);
+            _WhatsNewLog.Add(v1077);
 
-            string hdv = "Version 1.0.7.6 [10/29/2020]:" + SingleBreak +
+            string v1076 = "Version 1.0.7.6 [10/29/2020]:" + SingleBreak +
                 "[Design Services - Proposals Dashboard] Minor GUI modification to move the Poster header to line up with the column." + DoubleBreak +
                 "[Design Services] The W and L in soe of the interface elements have been modified so that they are no longer tabstops." + DoubleBreak +
                 "[Design Services] A few tabstops have been added to the Manual Structures tabs so that the structure budget and notes field are now tab stops if more than one strcture is added." + DoubleBreak +
@@ -1203,20 +1201,20 @@ namespace PurchaseManager.UI.Information
                 "[Design Services] Note fields will now be capped in the PDF so that the text does not appear to overflow beyond the box. Users should be aware that long notes will appear to be cut off in the PDf but will still send fully to Design." + DoubleBreak +
                 "[Design Services] The PlayDesigner version used to create a KCD DesignTab is now written to the database." + DoubleBreak +
                 "[Design Services] The Error messages in the Submit function are no longer audio only. A messge box now alerts the user." + DoubleBreak;
-            _WhatsNewLog.Add(hdv);
+            _WhatsNewLog.Add(v1076);
 
-            string hdw = "Version 1.0.7.5 [10/27/2020]:" + SingleBreak +
+            string v1075 = "Version 1.0.7.5 [10/27/2020]:" + SingleBreak +
                 "[Purchase Manager] When users change colors in Purchase Manager by opening a DesignTab using the PlayViewer and they make color changes which alter the pricing, Purchase Manager will adjust the current price to reflect the new color changes. The BOM for the lineitem is automatically refactored and will now reflect the color changes with regards to color surcharges or upcharges. " + DoubleBreak +
                 "[Purchase Manager] The User Information tab now shows the program paths for each user. This information should help diagnose issues with submittals." + DoubleBreak +
                 "[Design Services] The Submit function has been restructured to first add a proposal record to the database and then upload the KCD and finally upload the attachment files. The final step is to send out email notifications and/or an error report as needed." + DoubleBreak +
                 "[Design Services] The User Information tab now shows the program paths for each user. This information should help diagnose issues with submittals." + DoubleBreak;
-            _WhatsNewLog.Add(hdw);
+            _WhatsNewLog.Add(v1075);
 
-            string hdx = "Version 1.0.7.4 [10/23/2020]:" + SingleBreak +
+            string v1074 = "Version 1.0.7.4 [10/23/2020]:" + SingleBreak +
                 "[Design Services] Added a function to copy any KCD the user is trying to add and decrypting the copy instead of the original so that it was not possible for the copy to be locked by any other process." + DoubleBreak;
-            _WhatsNewLog.Add(hdx);
+            _WhatsNewLog.Add(v1074);
 
-            string hdy = "Version 1.0.7.3 [10/22/2020]:" + SingleBreak +
+            string v1073 = "Version 1.0.7.3 [10/22/2020]:" + SingleBreak +
                 "[Proposals Dashboard] The database search speed has been increased from an average of 10 seconds per page to 3-4 seconds per page." + DoubleBreak +
                 "[Internal - Proposals Dashboard] Admins can now view Proposals.Archive records." + DoubleBreak +
                  "[Design Services] The Proposals Dashboard has been updated again to simplify the interface and to make it more obvious when user is asking for the inclusion of a poster." + DoubleBreak +
@@ -1239,29 +1237,29 @@ namespace PurchaseManager.UI.Information
                 "[Manage Purchase Requests] Clicking the Release Purchases button will once again filter by Order Review Completed (ORC). It is expected that when a Purchase that contains parts only is processed and assigned a SO#, that the user must then mark the status as ORC. In order for the status to be changed to ORC, the SO# must be entered prior to saving the ORC Status." + DoubleBreak +
                 "[Manage Purchase Requests] Unlocked the Status Drop-down for all users. Saving the Purchase will now apply rules so that if a status change is requested that does not meet requirements, the status will revert back." + DoubleBreak +
                 "[Manage Purchase Requests] The data sent to the status notifications has been changed so that the email body contain all of the updated data within the blue section of the Manage Purchase Request interface even if the information is not yet saved to the database." + DoubleBreak;
-            _WhatsNewLog.Add(hdy);
+            _WhatsNewLog.Add(v1073);
 
-            string hdz = "Version 1.0.7.2 [10/20/2020]:" + SingleBreak +
+            string v1072 = "Version 1.0.7.2 [10/20/2020]:" + SingleBreak +
                 "[Design Services] The Proposals Dashboard has been updated visually and functionally. The KCD/ATT column have been consolidated in the far right. The ATT button now is blue and contains the file count." + DoubleBreak +
                 "The PDF Writer has been updated to parse older Proposal/Poster submittals that did not contain Surfacing Type/Depth." + DoubleBreak +
                 "[Proposals Dashboard] Creating a Proposal/Poster Request PDF from the Dashboard will output the distributor contact info of the contact who submitted the proposal." + DoubleBreak +
                 "The Proposal Attachment File Writer has been updated to always set the initial attachments to VisibleTo All." + DoubleBreak;
-            _WhatsNewLog.Add(hdz);
+            _WhatsNewLog.Add(v1072);
 
-            string hea = "Version 1.0.7.1 [10/19/2020]:" + SingleBreak + "A date bug was fixed that was prevented users from submitting purchases." + DoubleBreak;
-            _WhatsNewLog.Add(hea);
+            string v1071 = "Version 1.0.7.1 [10/19/2020]:" + SingleBreak + "A date bug was fixed that was prevented users from submitting purchases." + DoubleBreak;
+            _WhatsNewLog.Add(v1071);
 
             // An item can stop mid-sentence in the text. It is still followed by DoubleBreak and
             // shown as it stands.
-            string heb = "Version 1.0.7.0 [10/19/2020]:" + SingleBreak +
+            string v1070 = "Version 1.0.7.0 [10/19/2020]:" + SingleBreak +
                 "[Design Services] A Force Update command has been added to the help menu. Force update will download and run the latest version of the Designer Services and Purchase Manager and install it. This allows users to easily " + DoubleBreak +
                 "[Design Services] Some users with DPI settings higher than 100% were reporting that the Submit button was being cut off on their screen. This was happening when people click the Add KCD commend, the program was setting the minimum height of the window to 971. At 125dpi, the effective resolution of their screen is 1440 x 810 because it is reducing the resolution to make fonts and images appear larger for the user. Since the program was stretching to a minimum height of 971 in stead of 810, it was cutting off the submit button. I have adjusted the program so that the minimum height is not modified when the user clicks on the green Add KCD button." + DoubleBreak +
                 "The Purchase Manager validation system has been updated to check the Hold To Date and to make sure that it is always set to greater than or equal to the calculated estimated ship date, even if a user loads an old purchase which has an invalid Hold To Date." + DoubleBreak;
-            _WhatsNewLog.Add(heb);
+            _WhatsNewLog.Add(v1070);
 
             // The lines beginning with " - " rely on the SingleBreak before each one to show as a
             // bulleted list under the heading item.
-            string hec = "Version 1.0.6.9 [10/19/2020]:" + SingleBreak +
+            string v1069 = "Version 1.0.6.9 [10/19/2020]:" + SingleBreak +
                 "[Design Services] The form has been modified as follows:" + SingleBreak +
                 " - Surfacing Type from the Project Properties" + SingleBreak +
                 " - Option and Phase fields have removed from the Manual Structure Tabs" + SingleBreak +
@@ -1275,9 +1273,9 @@ namespace PurchaseManager.UI.Information
                 " - The Proposal validation function has been modifed to be in-line with the new changes" + SingleBreak +
                 " - The Proposal/Poster Request Output document has been modified to show the new fields" + DoubleBreak +
                 "[Design Services] The Proposals Dashboard now shows the Surfacing Type/Depth for selected line items. " + DoubleBreak;
-            _WhatsNewLog.Add(hec);
+            _WhatsNewLog.Add(v1069);
 
-            string hed = "Version 1.0.6.8 [10/15/2020]:" + SingleBreak +
+            string v1068 = "Version 1.0.6.8 [10/15/2020]:" + SingleBreak +
                 "[Design Services] Adjusted the default Window size of Design Services to fit better on HD screens with a default dpi of 125. " + DoubleBreak +
                 "[Design Services] The Attachments Tab has been modified to have a small height which makes this tab fit better on computers with lower resolution displays or displays with higher dpi settings." + DoubleBreak +
                 "The Attachment count is saved to the database when the user saves any changes in the Edit Proposal interface. This keeps the count accurate and also affects the ATT button in the dashboard." + DoubleBreak +
@@ -1288,28 +1286,28 @@ namespace PurchaseManager.UI.Information
                 "[Design Services] The search function has been modified to track page numbers better. The search will default back to page one when a setting changes in the search parameters." + DoubleBreak +
                 "[Design Services - Fix] The Submit Proposal function has been updated to disable the image encoder for manual-entry structures." + DoubleBreak +
                 "[Utilities] two new utilities have been added to get the combobox current selected value and to get the combobox selected index for a given value." + DoubleBreak;
-            _WhatsNewLog.Add(hed);
+            _WhatsNewLog.Add(v1068);
 
-            string hee = "Version 1.0.6.7 [10/14/2020]:" + SingleBreak +
+            string v1067 = "Version 1.0.6.7 [10/14/2020]:" + SingleBreak +
                 "[Design Services] Project Number no longer has any bearing on the KCD file system. The default filename of the KCD is now based on the PRNumber." + DoubleBreak +
                 "[Design Services] The Project Number column has been removed from the Proposals Dashboard." + DoubleBreak +
                 "[Design Services] Users can no longer fill out the Project Number. The Project Number is only derived from the KCD files uploaded with the proposal. " + DoubleBreak +
                 "The Manage Parts interface has been modified to clear the Thumbnail and Full Size image filenames between line item selection." + DoubleBreak;
-            _WhatsNewLog.Add(hee);
+            _WhatsNewLog.Add(v1067);
 
-            string hef = "Version 1.0.6.6 [10/12/2020]:" + SingleBreak +
+            string v1066 = "Version 1.0.6.6 [10/12/2020]:" + SingleBreak +
                 "All updates for Purchase Manager/Design Services are now mandatory. If the user is asked if they would like to update and they choose No, the program will close." + DoubleBreak +
                 "An [Interface Help PDF] button has been added to the Design Services Interface help in the top right to allow users to download the print-friendly version of the Design Services Inteface Help PDF." + DoubleBreak +
                 "[Internal] Opening the Proposals Dashboard from Quavivan Operations will now auto-minimize the Main Menu." + DoubleBreak +
                 "When reading from the database, records with duplicate Proposal Numbers will be ignored. This will prevent errors for manually entered proposals or for testing. It is not possible in the new version of the program to submit a proposal number that already exists in the database." + DoubleBreak;
-            _WhatsNewLog.Add(hef);
+            _WhatsNewLog.Add(v1066);
 
-            string heg = "Version 1.0.6.5 [10/12/2020]:" + SingleBreak +
+            string v1065 = "Version 1.0.6.5 [10/12/2020]:" + SingleBreak +
                 "[Design Services] The Edit Proposal function has been updated to allow Quavivan users to add hyperlinks. Consultants can view any hyperlinks marked visible to all. Only Quavivan internal users can see or open links that are marked visible to Quavivan only. I must caution anyone from adding links to their local computer or any of the Quavivan servers. Be sure that all such links are visible to Quavivan only or reps will not be able to open them." + DoubleBreak +
                 "[Internal] Testers can now submit test Proposals without being forced to email them." + DoubleBreak;
-            _WhatsNewLog.Add(heg);
+            _WhatsNewLog.Add(v1065);
 
-            string heh = "Version 1.0.6.4 [10/08/2020]:" + SingleBreak +
+            string v1064 = "Version 1.0.6.4 [10/08/2020]:" + SingleBreak +
                 "[Internal] SO Number has been added to the Purchases data structure and to the Manage Purchase Requests interface. The Purchase Data Report has also been modified to include the SO#." + DoubleBreak +
                 "[Internal] When reviewing a Purchase, the Order Delivery will now change if the On Hold is filled out." + DoubleBreak +
                 "[Internal] A new Delivery Address note has been added to most notifications to warn the user that if the Delivery Address is not filled out properly, that there may be a shipping delay." + DoubleBreak +
@@ -1318,43 +1316,43 @@ namespace PurchaseManager.UI.Information
                 "[Design Services - Fix] The Internal and Distributor Notes now load and save properly." + DoubleBreak +
                 "[Design Services - Dev Only] The Delete function has been updated to delete both the database entries and associated files from the FTP. (KCD and Attachments)" + DoubleBreak +
                 "[Internal] Notifications will now include the Project Name in the subject line." + DoubleBreak;
-            _WhatsNewLog.Add(heh);
+            _WhatsNewLog.Add(v1064);
 
-            string hei = "Version 1.0.6.3 [10/06/2020]:" + SingleBreak +
+            string v1063 = "Version 1.0.6.3 [10/06/2020]:" + SingleBreak +
                 "[Internal] Quavivan internal users can view all Proposal / Poster Requests in the dashboard while distributors can only see items they submitted." + DoubleBreak +
                 "[Internal] Design Services proposal/poster dashboard line items can now be edited by Quavivan internal users. Users can change the proposal status, poster status, upload or modify attachments, and add internal or distributor notes." + DoubleBreak +
                 "[Internal] Authorized users can now change the VisibleTo field on attached files. File can be set to visible to all or visible to Quavivan only. When Quavivan Staff loads a proposal, all attachments are visible and files marked as viewable by Quavivan are shown in blue in the File Attachments Tab." + DoubleBreak +
                 "[Internal] Proposal Distributor notes can be viewed by reps when they click on the pencil button on line items in the Proposals Dashboard. When Quavivan internal users click on the pencil, the Edit Proposal Window will open." + DoubleBreak;
-            _WhatsNewLog.Add(hei);
+            _WhatsNewLog.Add(v1063);
 
-            string hej = "Version 1.0.6.2 [10/05/2020]:" + SingleBreak +
+            string v1062 = "Version 1.0.6.2 [10/05/2020]:" + SingleBreak +
                 "Design Services, a function of Purchase Manager is now live. It is possible to launch Designer Services from the PlayDesigner Launcher, PlayDesigner and Purchase Manager. It is possible to use Design Services even if the user does not have permission to run the full Purchase Manager." + DoubleBreak +
                 "Security has been updated to enable Purchase Manager > Design Services functionality." + DoubleBreak;
-            _WhatsNewLog.Add(hej);
+            _WhatsNewLog.Add(v1062);
 
-            string hek = "Version 1.0.6.1 [10/02/2020]:" + SingleBreak +
+            string v1061 = "Version 1.0.6.1 [10/02/2020]:" + SingleBreak +
                 "[Internal] Fixed an error with the Update Parts button which was not properly casting a class and crashing the interface." + DoubleBreak +
                 "{Internal - Manage Purchase Requests] Updated the interface to show the Hold-To Date in place of the Ship date in the event that the Hold-to date overrides the estimated ship date.. " + DoubleBreak;
-            _WhatsNewLog.Add(hek);
+            _WhatsNewLog.Add(v1061);
 
-            string hel = "Version 1.0.6.0 [10/02/2020]:" + SingleBreak +
+            string v1060 = "Version 1.0.6.0 [10/02/2020]:" + SingleBreak +
                 "Purchase Manager has been updated to automatically update the PD library when a DesignTab is added to a purchase. This function will only execute if the library path is local to the computer. Quavivan staff using the Internal or Dev server library will not be affected by this function. " + DoubleBreak +
                 "[Internal] Updated the Purchase Data Report in the Manage Purchases interface to include the Install City, State and Zip in the output." + DoubleBreak +
                 "[Internal] A logic error in the Update Parts function has been identified and fixed. When saving parts with subitems with colors, the function was not checking if the subpart had already been added in another section of the method before attempting to add it again." + DoubleBreak;
-            _WhatsNewLog.Add(hel);
+            _WhatsNewLog.Add(v1060);
 
-            string hem = "Version 1.0.5.9 [9/29/2020]:" + SingleBreak + "[Design Services] GUI Improvements and Documentation graphics update" + DoubleBreak +
+            string v1059 = "Version 1.0.5.9 [9/29/2020]:" + SingleBreak + "[Design Services] GUI Improvements and Documentation graphics update" + DoubleBreak +
                 "[Design Services] Attachment tab update to modify the save button and display functions." + DoubleBreak +
                 "[Manage Purchase Requests - Internal] A new button has been added called File Attachments. If the user has Process Purchase Permissions, they will be able to add or delete files to the purchase. If the user does not have Process permissions, they will only be able to download and view the attached files." + DoubleBreak +
                 "DesignTab information in the Purchase Manager has been updated for all purchases sp that if the mounting type is Surface Mount, the Mounting field will now show the Mounting Type, Surfacing Type and Surfacing Depth." + DoubleBreak;
-            _WhatsNewLog.Add(hem);
+            _WhatsNewLog.Add(v1059);
 
-            string hen = "Version 1.0.5.8 [9/24/2020]:" + SingleBreak +
+            string v1058 = "Version 1.0.5.8 [9/24/2020]:" + SingleBreak +
                 "[Design Services - Internal] Fixed the Trello Email contents to include the zip code for the Install Address and Delivery Address." + DoubleBreak +
                 "An update had to be made to the notication system because the database records were not including multiple recipients or CC or BCC when an email was sent do to an Email Composer Function issue. " + DoubleBreak;
-            _WhatsNewLog.Add(hen);
+            _WhatsNewLog.Add(v1058);
 
-            string heo = "Version 1.0.5.7 [9/22/2020]:" + SingleBreak +
+            string v1057 = "Version 1.0.5.7 [9/22/2020]:" + SingleBreak +
                 "[Design Services - Internal] Fixed the Trello Email contents to include the zip code for the Install Address and Delivery Address." + DoubleBreak +
                 "[Internal] When a purchase is accepted, a timestamp will be recorded in the database (AcceptTimestamp)." + DoubleBreak +
                 "[Internal] The Manage Purchase Requests interface will now display the number of Attached files on a purchase." + DoubleBreak +
@@ -1362,9 +1360,9 @@ namespace PurchaseManager.UI.Information
                 "[Internal] The Sales Schedule Data Report has been modified to include the Estimated Ship Date in the H Column." + DoubleBreak +
                 "The Design Services Help is now available. Design Services > Help > Documentation." + DoubleBreak +
                 "Quavivan TeamViewer has been incorporated in all help menus for Quavivan Operations, Purchase Manager, and Design Services." + DoubleBreak;
-            _WhatsNewLog.Add(heo);
+            _WhatsNewLog.Add(v1057);
 
-            string hep = "Version 1.0.5.6 [9/22/2020]:" + SingleBreak +
+            string v1056 = "Version 1.0.5.6 [9/22/2020]:" + SingleBreak +
                 "It is now possible to Download the KCD file associated with a Proposal or Poster Request in the Design Services > Proposal Dashboard by clicking the KCD button on the desired line item. if the KCD button is grayed-out, it means that the item does not have an associated KCD file." + DoubleBreak +
                 "[Internal] Added two new buttons to the Manage Purchase Requests interface; Cancel Purchase and Reject Purchase." + DoubleBreak +
                 "[Design Services] Added the ability to save Attachments in the Attachments Tab by clicking the Disk button next to each Attachment line item." + DoubleBreak +
@@ -1372,9 +1370,9 @@ namespace PurchaseManager.UI.Information
                 "Re-Designed the Auto-Update function. The previous updater would start and then be eclipsed by the Purchase Manager interface. This new function will display the update notification in a static window and will stay in the foreground until the user closes it or clicks yes or no. Closing the update window is the same as clicking no. The update will be appear in a few minutes to remind the user of the update." + DoubleBreak +
                 "Updated the Part Request function to request more information from the user. The PDF function has been updated to recognize the Part Request Questions and Asnwers and to display them properly. The Manage Purchase Requests > Update Parts interface has been modified to display the questions and answers of the part request in the yellow information section. " + DoubleBreak +
                 "The PDF Functions have been consolidated into a single function stack that serves Purchase Manager and all of the Management interfaces. " + DoubleBreak;
-            _WhatsNewLog.Add(hep);
+            _WhatsNewLog.Add(v1056);
 
-            string heq = "Version 1.0.5.5 [9/16/2020]:" + SingleBreak +
+            string v1055 = "Version 1.0.5.5 [9/16/2020]:" + SingleBreak +
                 "[Internal] Closing the Development log will now terminate any speech function before closing." + DoubleBreak +
                 "[Internal] A small bug was fixed that prevented the status to show properly in the Manage Purchase Requests Interface." + DoubleBreak +
                 "[Internal] The Update Delivery Address and Update Installation Address interfaces had an issue where if the purchase did not have entries for either delivery or install, the program would not save any changes since it only updated and did not create new records. That is now resolved and if the records are missing, new records are created." + DoubleBreak +
@@ -1384,9 +1382,9 @@ namespace PurchaseManager.UI.Information
                 "Made the Delivery City and Zip into required fields in the Design Services form." + DoubleBreak +
                 "The validation function in Design Services form will now automatically select the correct tab to help users the locate the red highlighted items that failed the validation check." + DoubleBreak +
                 "[Internal] Trello emails will now be sent after users submit Proposal or Poster Requests. The Design Department will receive Proposal Requests and Proposal Requests with the Include Poster option and the Graphics Department will receive Poster Requests." + DoubleBreak;
-            _WhatsNewLog.Add(heq);
+            _WhatsNewLog.Add(v1055);
 
-            string her = "Version 1.0.5.4 [9/10/2020]:" + SingleBreak +
+            string v1054 = "Version 1.0.5.4 [9/10/2020]:" + SingleBreak +
                 "Fixed a date sort issue in the Manage Purchases Interface." + DoubleBreak +
                 "The Purchase Dashboard button in the Purchase Manager has been moved to the left of the Save button so that it is situated next to the Load button. In a future update, the Purchase Dashboard button will replace the Load button as they both have the same function." + DoubleBreak +
                 "The latest version of Purchase Manager now records the version of the program with every purchase record. This should help us to determine if the user submitted a purchase using the latest version of the program." + DoubleBreak +
@@ -1397,9 +1395,9 @@ namespace PurchaseManager.UI.Information
                 "A new server-side email notification system is now in development for user with all PlayDesigner-based applications including PlayDesigner, PlayViewer, and Quavivan Operations/Purchase Manager. I have determined that the best solution is one where a service application in installed on the GTP Database Server which listens for records in the database and then processes each record as an email notification." + DoubleBreak +
                 "[Internal] Updated the PromoCodes Datastructure to include an internal notes field. SQL functions updated to Get/Create/Update notes field data" + DoubleBreak +
                 "[Internal] Updated the PromoCodes Interface to include an notes field." + DoubleBreak;
-            _WhatsNewLog.Add(her);
+            _WhatsNewLog.Add(v1054);
 
-            string hes = "Version 1.0.5.3 [9/10/2020]:" + SingleBreak +
+            string v1053 = "Version 1.0.5.3 [9/10/2020]:" + SingleBreak +
                 "[Fix] Made a number of quality of life updates to the Purchase Parts interface and fixed a number of bugs." + DoubleBreak +
                 "[Internal - New Feature] I have added the ability to change the Install Address in the Manage Purchases interface." + DoubleBreak +
                 "[Internal - New Feature] Clicking on a purchase in the Manage Purchases interface will now shift the Manage window to the top of the screen so that the bottom of the window is more acceessible." + DoubleBreak +
@@ -1407,31 +1405,31 @@ namespace PurchaseManager.UI.Information
                 "If a Purchase does not have any delivery address or install address database entries, editing the delivery or install address will now create fresh entries in the database. Prior to this update, if an entry was missing the database entry, it would not save the updated address information." + DoubleBreak +
                 "The email notifications for Delivery Address and Install Address have been modified to fix status issues and to remove any mention that the order is ready to ship etc. " + DoubleBreak +
                 "The Design Services PDF function is now complete and final testing is underway." + DoubleBreak;
-            _WhatsNewLog.Add(hes);
+            _WhatsNewLog.Add(v1053);
 
-            string het = "Version 1.0.5.2 [9/03/2020]:" + SingleBreak +
+            string v1052 = "Version 1.0.5.2 [9/03/2020]:" + SingleBreak +
                 "[Fix] Made a number of quality of life updates to the Purchase Parts interface and fixed a number of bugs." + DoubleBreak +
                 "[Fix] The SalespersonResponsible fields, when not present in the KCD file where not being applied from the database. PurchaseManager will now always populate the SalesPerson first/last name from the database." + DoubleBreak +
                 "The Manage Purchases interface has been updated so that the SalesPersonResponsible fields are filled out from the database when generating the Purchase Preview." + DoubleBreak +
                 "The Submittal Confirmation has been updated to allow more room in the Delivery Notes." + DoubleBreak;
-            _WhatsNewLog.Add(het);
+            _WhatsNewLog.Add(v1052);
 
-            string heu = "Version 1.0.5.1 [9/01/2020]:" + SingleBreak +
+            string v1051 = "Version 1.0.5.1 [9/01/2020]:" + SingleBreak +
                 "The Sales Person field in the Purchase Dashboard will now show the Sales Person Responsible instead of the name of the user who submitted the Purchase. Until this update, the SalesPersonResponsible first and last name was not being written to the database and was only recorded in the purchase if the purchase included a KCD file." + DoubleBreak +
                 "A new field has been added to the Purchase Dashboard Gray Sidebar (right side) : [Submitted By] which records the name of the user who submitted the purchase." + DoubleBreak +
                 "While uploading file attachments for Purchases and Proposals, the application will try to catch upload errors and skip attached files that are not accessible due to server permissions and proceed without closing the Purchase Manager." + DoubleBreak +
                 "[Internal] Added SalesPerson and Project Type to the export feature in the Manage Purchases Interface." + DoubleBreak +
                 "[Fix] A bug has been fixed where if a Part was entered with a Thumnail of '---', the Purchase Manager used to think that the part had an image and would try to locate the image and if it did not find it, it would not add the part to the Submittal Confirmation. PM now ignores a value of '---' for Thumbnails or Full images on parts." + DoubleBreak;
-            _WhatsNewLog.Add(heu);
+            _WhatsNewLog.Add(v1051);
 
-            string hev = "Version 1.0.5.0 [9/01/2020]:" + SingleBreak +
+            string v1050 = "Version 1.0.5.0 [9/01/2020]:" + SingleBreak +
                              "It is now possible to Accept a Parts Update and place the purchase On Hold. This allows a distributor to contact their customer with the parts information and receive confirmation before placing the order. Order that are On Hold will not be processed until they are set to Pending by the distributor using the Purchase Dashboard. To change the status of a purchase from On Hold to Pending, distributor must open the Purchase Dashboard in Purchase Manager and click the P button on the purchase. The program will ask them to confirm the changes. If the user confirms by clicking Yes, the purchase will be modified to show the new Purchase Date and Estimated Ship Date, the order status will change to Pending and a new Submittal Confirmation will be created." + DoubleBreak +
                              "The Purchase Dashboard has been updated to show a [P] button on order with the status \"On Hold\"." + DoubleBreak +
                              "The Pending Parts interface has been updated to include an Accept / Hold button." + DoubleBreak +
                              "The Pending Freight interface has been updated to include the Fields: New Date, New Est. Ship Date. When a user accepts a Freight Quote, the date of the purchase will change to the date the freight is accepted and the estimated ship date will update to factor the difference in days from the original purchase data to the current date." + DoubleBreak;
-            _WhatsNewLog.Add(hev);
+            _WhatsNewLog.Add(v1050);
 
-            string hew = "Version 1.0.4.9 [8/28/2020]:" + SingleBreak +
+            string v1049 = "Version 1.0.4.9 [8/28/2020]:" + SingleBreak +
                 "A Check Pending Part Updates command has been added to the Purchase Manager's File menu. This allows users to accept/reject part updates which are a response to a Part Request which can be added to the Parts tab." + DoubleBreak +
                 "A Part Request / Part Quote System has been added to the Purchase Manager. The new Request Part button has been added to the Parts Tab." + DoubleBreak +
                 "The Load Purchase functions have been updated to recognize part requests." + DoubleBreak +
@@ -1442,9 +1440,9 @@ namespace PurchaseManager.UI.Information
                 "The Status Pending Parts has been added and factored into all interfaces." + DoubleBreak +
                 "The default search in the Load screen or Purchase Dashboard is now by date in decsending order. All other sorts now also honor the sort direction properly." + DoubleBreak +
                 "The Add Parts button functionality in Purchase Manager has been updated to include an improved parts and quote items search. Users can now type in the search box and click enter or click the (magnifying glass) search button. Clicking on a results from the list will automatically find and select that part." + DoubleBreak;
-            _WhatsNewLog.Add(hew);
+            _WhatsNewLog.Add(v1049);
 
-            string hex = "Version 1.0.4.8 [8/25/2020]:" + SingleBreak +
+            string v1048 = "Version 1.0.4.8 [8/25/2020]:" + SingleBreak +
                 "The Status Pending Parts has been added and factored into all interfaces." + DoubleBreak +
                 "The default search in the Load screen or Purchase Dashboard is now by date in decsending order. All other sorts now also honor the sort direction properly." + DoubleBreak +
                 "The Add Parts button functionality in Purchase Manager has been updated to include an improved parts and quote items search. Users can now type in the search box and click enter or click the (magnifying glass) search button. Clicking on a results from the list will automatically find and select that part." + DoubleBreak +
@@ -1459,52 +1457,52 @@ namespace PurchaseManager.UI.Information
                 "[Internal] Only users with Process Purchases permissions can:" + SingleBreak +
                 "(1) accept/reject purchases in the Review Purchase Interface. " + SingleBreak +
                 "(2) Save changes to purchases in the Manager Purchases interface" + DoubleBreak;
-            _WhatsNewLog.Add(hex);
+            _WhatsNewLog.Add(v1048);
 
-            string hey = "Version 1.0.4.7 [8/24/2020]:" + SingleBreak +
+            string v1047 = "Version 1.0.4.7 [8/24/2020]:" + SingleBreak +
                 "It is now possible to submit a Purchase with a zero dollar amount and a zero freight. All such purchases are always Pending Freight." + DoubleBreak +
                 "[Internal] Updated the Manage Purchases interface to sort by date in descending order by default. The most recent purchases will be displayed at the top." + DoubleBreak +
                 "[Internal] Export Menu Button added to Manage Purchases interface. Select an export report to proceed. All results will be copied to the clipbaord and can then be pasted into an Excel Spreadsheet." + DoubleBreak +
                 "Purchase Manager will now send a notification when the Hold To Date changes upon clicking Save in the Manage Purchases Interface." + DoubleBreak +
                 "All dates will now display in US Standard format. (For example, 8/21/2020)" + DoubleBreak +
                 "[Internal Fix] Fixed a bug withing the Review Purchase Window which was causing the Attachments Checker to fail because it was not able to find the original path of the files. The original path check had to be disabled for review and only enabled prior to submittal." + DoubleBreak;
-            _WhatsNewLog.Add(hey);
+            _WhatsNewLog.Add(v1047);
 
-            string hez = "Version 1.0.4.6 [8/21/2020]:" + SingleBreak +
+            string v1046 = "Version 1.0.4.6 [8/21/2020]:" + SingleBreak +
                 "[Internal] Design Services can now load and save Proposals with KCD content. KCD files are stored on the server during save and loaded into the work folder during load." + DoubleBreak +
                 "[Internal Fix] The work folder will no longer purge for Quavivan internal users. " + DoubleBreak +
                 "[Internal Fix] Shipping will receive a notification when an order is submitted without a freight estimate prompting them to calculate freight for purchases with the Pending Freight status. " + DoubleBreak +
                 "[Fix] A bug has been fixed where the cursor does not revert from an arrow to the busy cursor when a save operation is completed." + DoubleBreak +
                 "[Fix] HDDID and BIOSID will now deafult to string.Empty instead of '---'." + DoubleBreak +
                 "[Fix] The Purchase Manager will now save the ASTM/CSA standard correctly in the Project Properties. The default standard is ASTM unless otherwise set to CSA when the user imports the Project Properties from a KCD when adding a DesignTab." + DoubleBreak;
-            _WhatsNewLog.Add(hez);
+            _WhatsNewLog.Add(v1046);
 
-            string hfa = "Version 1.0.4.5 [8/18/2020]:" + SingleBreak +
+            string v1045 = "Version 1.0.4.5 [8/18/2020]:" + SingleBreak +
                 "The Purchase Manager Assembly version is now displayed in the top right hand corner of the menu bar." + DoubleBreak +
                 "Moving forward, Quavivan users will not be alerted to approve Pending Freight Estimates when they open the Purchase Mananger. To Approve Pending Freight, click on the Load or Purchase Dashboard button and click either the thumbs up or thumbs down next to each purchase." + DoubleBreak +
                 "[Internal] The Manage Purchaces interface has been modified to indicate if a Freight Quote has been sent out for purchases with the status Pending Freight. The status marker will change from [F] to [PFA] and the Sidebar will now also show the status as [PFA] Pending Freight Approval for Pending Freight purchases that have been processed." + DoubleBreak +
                 "Purchase Manager will now alert users in advance if their contact information is not complete preventing them from submitting orders. The user must contact Quavivan to have their accounts updated in order to be able to Submit Purchases." + DoubleBreak +
                 "The Submittal Confirmation will now display the Final Freight in place of the Freight Estimate is the Final Freight is not set to zero." + DoubleBreak +
                 "When Adding Purchase Parts to the Purchase Manager, the Parts list and Quote Items list are populated fresh from the database every time the user clicks Add Part. This eliminates the need to exit the Purchase Manager in order to update the parts and quote items in the event a new part was added after the user had turned on the Purchase Manager." + DoubleBreak;
-            _WhatsNewLog.Add(hfa);
+            _WhatsNewLog.Add(v1045);
 
-            string hfb = "Version 1.0.4.4 [8/14/2020]:" + SingleBreak +
+            string v1044 = "Version 1.0.4.4 [8/14/2020]:" + SingleBreak +
                 "In the Delivery Locations Interface, Location Name is now enforced as a Save Requirement." + DoubleBreak +
                 "It is now possible for reps to reject Freight Quotes for purchases in both the Load and Freight Estimate Approval interfaces." + DoubleBreak +
                 "Fixed a bug where the part discount was not being calculated properly in the Purchase Summary." + DoubleBreak;
-            _WhatsNewLog.Add(hfb);
+            _WhatsNewLog.Add(v1044);
 
-            string hfc = "Version 1.0.4.3 [8/13/2020]:" + SingleBreak +
+            string v1043 = "Version 1.0.4.3 [8/13/2020]:" + SingleBreak +
                 "Updated the State/Territory field to include Canadian provinces." + DoubleBreak +
                 "Consolidated the PM updates to include only the update for the Purchase Manager to eliminated DLL errors." + DoubleBreak +
                 "Modified the Purchase Sent notification to include the general notes." + DoubleBreak +
                 "Updated the Delivery Address and Delivery Locations interfaces to handle Canadian Provinces." + DoubleBreak;
-            _WhatsNewLog.Add(hfc);
+            _WhatsNewLog.Add(v1043);
 
-            string hfd = "Version 1.0.4.2 [8/13/2020]:" + SingleBreak + "Fixed an issue where an error message was generated after Submiting an order, incorrectly telling the user that the purchase failed." + DoubleBreak;
-            _WhatsNewLog.Add(hfd);
+            string v1042 = "Version 1.0.4.2 [8/13/2020]:" + SingleBreak + "Fixed an issue where an error message was generated after Submiting an order, incorrectly telling the user that the purchase failed." + DoubleBreak;
+            _WhatsNewLog.Add(v1042);
 
-            string hfe = "Version 1.0.4.1 [8/13/2020]:" + SingleBreak +
+            string v1041 = "Version 1.0.4.1 [8/13/2020]:" + SingleBreak +
                 "All KCD Files Encrypted by Default prior to uploading to the vault." + DoubleBreak +
                 "[Internal] The Manage PD Users Interface has been updated to enable/disable user access to the Purchase Manager." + DoubleBreak +
                 "Added a splash screen and a wait dialog to the application." + DoubleBreak +
@@ -1518,9 +1516,9 @@ namespace PurchaseManager.UI.Information
                 "Updated the Help Interface to include the Tutorial Video 1 and to update some of the help windows." + DoubleBreak +
                 "Adjusted the width of some of the fields in the Installation Address tab to match the width of the fields in the Delivery Address Tab." + DoubleBreak +
                 "Updated the Load Purchase Interface to show all Purchases submitted by a distributor Company rather than filtering the transactions by the user who submitted the purchase." + DoubleBreak;
-            _WhatsNewLog.Add(hfe);
+            _WhatsNewLog.Add(v1041);
 
-            string hff = "Version 1.0.4.0 [8/10/2020]:" + SingleBreak +
+            string v1040 = "Version 1.0.4.0 [8/10/2020]:" + SingleBreak +
                 "Added the ability for system admins to delete Cancelled items from the SQL database." + DoubleBreak +
                 "Improved the sorting in the Load Purchase Interface. When sorting by estimated ship date, if a hold to date is available, the hold to date replaces the estimated ship date for sorting purposes." + DoubleBreak +
                 "Fixed an issue where the Estimated Ship Date was not populating in the Purchase Manager Purchase Review." + DoubleBreak +
@@ -1528,10 +1526,10 @@ namespace PurchaseManager.UI.Information
                 "Discovered and have begun fixing a TabStop/ReadOnly issue with a number of forms." + DoubleBreak +
                 "Updated the logic of the Manage Purchases interface to handle the Design, Order Review buttons, On-Dock button and Ship Button more effeciently." + DoubleBreak +
                 "Removed some of the testing speech from some functions." + DoubleBreak;
-            _WhatsNewLog.Add(hff);
+            _WhatsNewLog.Add(v1040);
 
 
-            string hfg = "Version 1.0.3.9 [8/05/2020]:" + SingleBreak +
+            string v1039 = "Version 1.0.3.9 [8/05/2020]:" + SingleBreak +
                 "The Help documentation is now functional and work has begun to populate the help information." + DoubleBreak +
                 "Updated the Parts Interface to validate some of the fields that are converted into numbers before saving the Part in the database. (MaxQty, Price, Discount)" + DoubleBreak +
                 "Updated the Delivery Address Modification interface so that if the user closes without saving or clicks cancel, the software will not try to update the record or send an email notification." + DoubleBreak +
@@ -1542,9 +1540,9 @@ namespace PurchaseManager.UI.Information
                 "It is no longer possible to delete quote items that have been used in quotes since deleting such items will cause issues with the PDQuote historical data. Items that have not yet been used in Quotes can still be deleted." + DoubleBreak +
                 "When adding a new Quote Item, Active now defaults to Yes." + DoubleBreak +
                 "It is now possible to change the sort order in Quote Items from Ascending to Descending." + DoubleBreak;
-            _WhatsNewLog.Add(hfg);
+            _WhatsNewLog.Add(v1039);
 
-            string hfh = "Version 1.0.3.8 [7/31/2020]:" + SingleBreak +
+            string v1038 = "Version 1.0.3.8 [7/31/2020]:" + SingleBreak +
                 "Fixed a sort issue in the Purchase Manager Load Purchase Interface. Estimated Ship Date will now properly sort in ascending or decending order." + DoubleBreak +
                 "Removed Pricing from the Sub-Components Interface" + DoubleBreak +
                 "Updated Quote Items to increase the items cap from 100 to 1000. Removed the [Next] and [All] buttons." + DoubleBreak +
@@ -1552,9 +1550,9 @@ namespace PurchaseManager.UI.Information
                 "Updated the SQL code to move more code to use paramaters instead of injection." + DoubleBreak +
                 "Added the ability to view the 3D-XAML models of selected components in the Manage Sub-Assembly Interface. This will help with the data entry of sub-components as it will be much easier to count supports and evaluate the model." + DoubleBreak +
                 "The Manage Sub-Components interface was modified to add the PrefixList field. This is used by the Sales Order Bridge to assign prefixes to sub-assemblies with SubComponents." + DoubleBreak;
-            _WhatsNewLog.Add(hfh);
+            _WhatsNewLog.Add(v1038);
 
-            string hfi = "Version 1.0.3.7 [7/30/2020]:" + SingleBreak +
+            string v1037 = "Version 1.0.3.7 [7/30/2020]:" + SingleBreak +
                 "Purchase Manager has been updated to allow users to CC notifications to an additional individual. To add a CC to all outgoing notifications, the CC Email setting must be enabled in the Distributor Information Tab. An email address can be added by either selecting from the drop-down list or by entering an email address. This information is stored in the Purchase record when the purchase is saved or submitted." + DoubleBreak +
                 "Purchase Manager's Delivery Information tab has been updated to allow users to select a Delivery Location from existing delivery locations specific to a Distributor. It is also possible for individuals to add or modify existing delivery locations." + DoubleBreak +
                 "A number of changes have been made to all notifcation verbiage for outgoing email notifications." + DoubleBreak +
@@ -1565,10 +1563,10 @@ namespace PurchaseManager.UI.Information
                 "It is now possible in the Manage Purchases interface to update the delivery address of a purchase. The application will create an email notification after any change is made." + DoubleBreak +
                 "Added the ability to delete Saved Purchases for all users in the Load Purchase interface." + DoubleBreak +
                 "[Purchase Manager] Added the plus and minus (QTY) buttons for all users in the Parts Tab. Removed graphics from plus/minus buttons and re-designed them to use text content and style." + DoubleBreak;
-            _WhatsNewLog.Add(hfi);
+            _WhatsNewLog.Add(v1037);
 
 
-            string hfj = "Version 1.0.3.6 [7/27/2020]:" + SingleBreak +
+            string v1036 = "Version 1.0.3.6 [7/27/2020]:" + SingleBreak +
                 "Added Status Filter, Sort Ordering (Ascending/Descending), and sorting by columns to the Load Function in Purchase Manager." + DoubleBreak +
                 "Added a content column in the Load Function in Purchase Manager." + DoubleBreak +
                 "[Fix] When the user clicks the New button and resets the form, the FinalFreight is also reset and freight is calculated normally for the order. Adding a new DesignTab or Part to an order which was Freight Pending > Pending will also reset the final freight for the purchase." + DoubleBreak +
@@ -1576,15 +1574,15 @@ namespace PurchaseManager.UI.Information
                 "[Fix] Parts that do not have a listed manufacturer now default to Quavivan Parts for the purpose of determining if a purchase contains 3rd-Party items." + DoubleBreak +
                 "The On Dock notification will now show the delivery address and prompt the purchaser to contact Quavivan in the even that the delivery address is not correct." + DoubleBreak +
                 "The Project Number will be auto-generated when adding Parts to an order without DesignTabs. This will only occur if the Project Number is blank. To generate a new project number, erase the existing project number and click Settings > Generate Unique Project Number." + DoubleBreak;
-            _WhatsNewLog.Add(hfj);
+            _WhatsNewLog.Add(v1036);
 
-            string hfk = "Version 1.0.3.5 [7/24/2020]:" + SingleBreak +
+            string v1035 = "Version 1.0.3.5 [7/24/2020]:" + SingleBreak +
                 "The Notifications system is fully online." + DoubleBreak +
                 "Notification have been modifed per the GM specifications." + DoubleBreak +
                 "The Manage/Process Purchases function has been updated to include the ability to modify the Est. Ship date and the Hold To Date in addition to the PRO # and feature that allows anyone with Purchase Management credentials to update the status of any order to any available value. Since notifications are now tied tothe status update, if a notification needs to be made after a status update, the email composer will automatically open." + DoubleBreak;
-            _WhatsNewLog.Add(hfk);
+            _WhatsNewLog.Add(v1035);
 
-            string hfl = "Version 1.0.3.4 [7/24/2020]:" + SingleBreak +
+            string v1034 = "Version 1.0.3.4 [7/24/2020]:" + SingleBreak +
                 "Updated the logic to keep a dictionary of third-party items in a purchase for use with the Project Properties -> View (3rd-Party) Items list function." + DoubleBreak +
                 "Added a Third-Party item alert and a button which allows users to view the 3rd-party items in their purchase." + DoubleBreak +
                 "Updated the Manage PlayDesigner Pricing interface to add a discount search filter. This is especially useful for tracking down 3rd-party items as they usually have custom discount percentages." + DoubleBreak +
@@ -1592,17 +1590,17 @@ namespace PurchaseManager.UI.Information
                 "Notifications Settings and Notifications Interface updated to include Accounting and Shipping." + DoubleBreak +
                 "Updated functionality to send notifications in the event the status of a Purchase changes for Rejected, On Hold, Released, On Dock and Cancelled." + DoubleBreak +
                 "Updated the Email Composition function to accept additional subject contingencies." + DoubleBreak;
-            _WhatsNewLog.Add(hfl);
+            _WhatsNewLog.Add(v1034);
 
 
-            string hfm = "Version 1.0.3.3 [7/22/2020]:" + SingleBreak +
+            string v1033 = "Version 1.0.3.3 [7/22/2020]:" + SingleBreak +
                 "Updated the Load interface to show the Estimated Ship Date or the Hold To Date in case the user selected the Hold Shipment option." + DoubleBreak +
                 "Added the HoldToDate field the purchases tables. All Purchases will save and load this feild from now on." + DoubleBreak +
                 "Updated the Submittal Confirmaton to show the Hold To Date in place of the estimated ship date in the event that the user requests a hold on a purchase request." + DoubleBreak;
-            _WhatsNewLog.Add(hfm);
+            _WhatsNewLog.Add(v1033);
 
 
-            string hfn = "Version 1.0.3.2 [7/22/2020]:" + SingleBreak +
+            string v1032 = "Version 1.0.3.2 [7/22/2020]:" + SingleBreak +
                 "Audio messages have been added to help diagnose issues." + DoubleBreak +
                 "Modified the PlayDesigner Pricing interface to eliminate the description field and the notes field. Removing these fields increased performance significantly." + DoubleBreak +
                 "Removed the Installation Type ComboBox from the Installation Tab. Removed requirement and all reference to it. The Installation type is derived from the DesignTabs and line items in the purchase." + DoubleBreak +
@@ -1610,10 +1608,10 @@ namespace PurchaseManager.UI.Information
                 "Updated the Show 3rd-Party Items button in the Mange/Process Purchases interface to include third-party parts as well as DesignTab components." + DoubleBreak +
                 "It is now possible for non-developer users to submit purchases." + DoubleBreak +
                 "Updated the Submittal Confirmation to include Project Number and to change the label of the Total so that if there is no freight estimate, it will indicate that the Total does not include freight. (Standard and Legacy function)." + DoubleBreak;
-            _WhatsNewLog.Add(hfn);
+            _WhatsNewLog.Add(v1032);
 
 
-            string hfo = "Version 1.0.3.1 [7/20/2020]:" + SingleBreak +
+            string v1031 = "Version 1.0.3.1 [7/20/2020]:" + SingleBreak +
                 "Optimized the email composer function." + DoubleBreak +
                 "Created a SQL Script Execution function to help manage the Purchases tables in the SQL Database." + DoubleBreak +
                 "Fixed the Add new Quote Item function in the Manage Quote Items interface so that it no longer sets the lead time field to read-only." + DoubleBreak +
@@ -1623,11 +1621,11 @@ namespace PurchaseManager.UI.Information
                 "[PlayViewer] Fixed a bug in the LoadKCD function where the component attachment was not reading properly and in some cases was loading multiple attachments for components instead of the attachment saved in the KCD." + DoubleBreak +
                 "[PlayViewer] Updated the PlayViewer to show a Loading dialog while it loads KCD XML data and prevented users from spamming the Preview in PlayViewer button as they waited for the PlayViewer to open. " + DoubleBreak +
                 "Fixed a bug in BOM function which was failing to load the Surface-Mount plate information and pricing. Also fixed the enumeration of the SurfaceMountsDictionary in DT_Counts." + DoubleBreak;
-            _WhatsNewLog.Add(hfo);
+            _WhatsNewLog.Add(v1031);
 
             // Blank source lines inside the concatenation are only whitespace between operands and
             // do not change the string.
-            string hfp = "Version 1.0.3.0 [7/09/2020]:" + SingleBreak +
+            string v1030 = "Version 1.0.3.0 [7/09/2020]:" + SingleBreak +
 
               "A new sorting and search system has been added to Manage/Process Purchases. Users can now use quotation marks around a search field to perform an explicit search (meaning that it will search for that exact text). If quotes are not used, the search will look for any text that matches the criteria (Implicit search). (Explicit search: \"12345\", Implicit Search: 12345) " + DoubleBreak +
               "In Manage/Process Purchases, it is possible to set the sort order to either Descending or Ascending." + DoubleBreak +
@@ -1650,9 +1648,9 @@ namespace PurchaseManager.UI.Information
              "Modified the SQLTables library to include new fields for PurchasesDetail and PurchasesParts to track custom items and third-party items." + DoubleBreak +
              "---" + DoubleBreak;
             // The final "---" item is ordinary text shown as the last paragraph of this entry.
-            _WhatsNewLog.Add(hfp);
+            _WhatsNewLog.Add(v1030);
 
-            string hfq = "Version 1.0.2.9 [6/29/2020]:" + SingleBreak +
+            string v1029 = "Version 1.0.2.9 [6/29/2020]:" + SingleBreak +
                 "Fixed a minor error with the Quote Items interface so that the Active ComboBox is enabled properly when Adding a new Quote Item." + DoubleBreak +
                 "Removed the Customer Type ComboBox field from the Purchase Manager." + DoubleBreak +
                 "Modified the purchase validation functions to remove Customer Type and PO Number checking. It is now possible to submit a Purchase with a PO number that has been used in another Purchase." + DoubleBreak +
@@ -1660,9 +1658,9 @@ namespace PurchaseManager.UI.Information
                 "Updated the Load Purchases interface to load purchases when the Load button in each line item is pressed instead of loading when the line item is pressed. Now, when the line item is pressed, the Purchase ID is copied to the filter in the Search Parameters." + DoubleBreak +
                 "Finished round 1 of the distributor Purchase Manager testing." + DoubleBreak +
                 "Added the ability to Cancel Purchases in the Load Purchases interface. Cancelled Purchases are saved to the Cancelled tables and then deleted from the Purchases tables." + DoubleBreak;
-            _WhatsNewLog.Add(hfq);
+            _WhatsNewLog.Add(v1029);
 
-            string hfr = "Version 1.0.2.8 [6/23/2020]:" + SingleBreak +
+            string v1028 = "Version 1.0.2.8 [6/23/2020]:" + SingleBreak +
                 "The Distributor Data interface has been updated to rsolve a number of issues. Distributor discounts are now controlled by the Distributor Data Manager. These discounts are applied in all Quavivan Applications." + DoubleBreak +
                 "Quote Items has been updated to resolve a number of small issues." + DoubleBreak +
                 "The Purchase Parts interface has been modified to allow images to be assigned to any part. Authorized users can upload new part images and the Purchase Manager will automatically update the part images for all users." + DoubleBreak +
@@ -1673,20 +1671,20 @@ namespace PurchaseManager.UI.Information
                 "Promo Codes have been added to the Purchase Manager. Promo Codes are special discount codes that give users the ability to apply a very specific discount to a structure or a component or part in the Purchase Manager. When a Promo Code is created, a set of conditions are applied which contrains their use. When a promo code is used in a Purchase, its status changes to Used and it cannot be used again." + DoubleBreak +
                 "A number of dynamic link libraries which are used in both the Purchase Manager and in PlayDesigner have been updated." + DoubleBreak;
 
-            _WhatsNewLog.Add(hfr);
+            _WhatsNewLog.Add(v1028);
 
-            string hfs = "Version 1.0.2.7 [5/29/2020]:" + SingleBreak +
+            string v1027 = "Version 1.0.2.7 [5/29/2020]:" + SingleBreak +
                 "Quote Reminders have been added to the new Functions Menu for users with permissions. Quote Reminders allow us to add a quote reminder for a specific Quavivan Distributor to remind the Designers when a quote is created. General reminders can also be created that will appear when a quote is create. The objective is to create freiendly reminders that can be helpful and informative." + DoubleBreak;
-            _WhatsNewLog.Add(hfs);
+            _WhatsNewLog.Add(v1027);
 
             // This entry repeats the version number of the one above with an earlier date. Entries
             // are keyed by nothing, so both are shown, in Add order.
-            string hft = "Version 1.0.2.7 [5/14/2020]:" + SingleBreak +
+            string v1027Earlier = "Version 1.0.2.7 [5/14/2020]:" + SingleBreak +
                 "Promo Codes have been added to Purchase manager. It is now possible to create Promo Codes that will impact quotes and sales. Promo Codes are created at the Sales Managerment level and applied to quotes at the Design/Quoting level. When promo codes are fully implimented, they will appear in the Quote System." + DoubleBreak +
                 "Numerous change have been made to the UI of Purchase Manager affecting the Purchase Summary, bottom summary, and several supporting windows. " + DoubleBreak;
-            _WhatsNewLog.Add(hft);
+            _WhatsNewLog.Add(v1027Earlier);
 
-            string hfu = "Version 1.0.2.6 [5/14/2020]:" + SingleBreak +
+            string v1026 = "Version 1.0.2.6 [5/14/2020]:" + SingleBreak +
                 "The PDF output has been renamed from Order Acknowledgment to Submittal Confirmation. This makes name makes more sense since technically the Order Acknowledgment comes out of the Quavivan ERP system." + DoubleBreak +
                 "[Fix] A correction was made to the PDF creator so that the logo image is pulled properly from the images directory. PD images and fonts are auto-downloaded on startup if they are missing." + DoubleBreak +
                 "The designated Tester Users can now click on Help > Fill Form to automatically populate the form for easy testing and saving. This function was previously only available to the developer." + DoubleBreak +
@@ -1697,9 +1695,9 @@ namespace PurchaseManager.UI.Information
                 "The Update and Insert from spreadsheet buttons have been replaced with an update/Insert button that will determine if the entries pasted from a spreadsheet are updates or if they are new entries. The interface will show the user a list of changes and ask for confirmation before it executes." + DoubleBreak +
                 "Design Services has been updated so that it allows users to load and save proposals to the database and create a new KCD file based on the designtabs in the interface and save it locally on the hard drive. Submitting the proposal saves to the database and uploads the newly generated KCD to the server." + DoubleBreak +
                 "The Distributor Company and Distributor Contact forms have been updated to import data from the new user form and/or company data." + DoubleBreak;
-            _WhatsNewLog.Add(hfu);
+            _WhatsNewLog.Add(v1026);
 
-            string hfv = "Version 1.0.2.5 [4/24/2020]:" + SingleBreak +
+            string v1025 = "Version 1.0.2.5 [4/24/2020]:" + SingleBreak +
                 "The PurchaseParts Manager now has search filters by Part Number and Description." + DoubleBreak +
                 "It is now possible to save and load purchases. Purchase data is saved in the database Saved tables and the KCD file is saved on the user's local hard drive. To load from the saved data, click the load button and change the source from Purchases to Saved Purchases. Click on the item in the list to load." + DoubleBreak +
                 "The parts SQL functions have been modified so that now the functions correctly save the discount and cost of each part." + DoubleBreak +
@@ -1707,100 +1705,100 @@ namespace PurchaseManager.UI.Information
                 "The Purchase Manager will now automatically purge the local work folder of any KCD files that are not saved in the database. The purge will only occur if the application successfully connects withthe SQL database." + DoubleBreak +
                 "All SQL functions have been modified to allow the purchase functions to pick the purchase source tables so that the user can load and save data to either the submitted purchases tables or the saved tables." + DoubleBreak +
                 "The Purchase Manager UI has been modified to show text and symbols on the buttons for additional clasrity and ease of use." + DoubleBreak;
-            _WhatsNewLog.Add(hfv);
+            _WhatsNewLog.Add(v1025);
 
-            string hfw = "Version 1.0.2.4 [4/21/2020]:" + SingleBreak +
+            string v1024 = "Version 1.0.2.4 [4/21/2020]:" + SingleBreak +
             "The SQL functions for PlayDesigner Price Items, Quote Items, and Purchase Parts have been modified to factor lead time on a per item basis. Function for Get, Create and Update have been modified for each of the unique data structures. The changes have also been updated on all of the referenced dynamic link libraries." + DoubleBreak +
             "The LeadTimes interface has been updated and now allows authorized users to add new LeadTime settings." + DoubleBreak +
             "The QuoteItems interface has been modified to factor LeadTimes into every line item." + DoubleBreak +
             "The Purchase Manager has been updated to factor lead times on a per item basis and will now generate leadtimes by rolling through all purchase parts and designtab and their elements." + DoubleBreak;
-            _WhatsNewLog.Add(hfw);
+            _WhatsNewLog.Add(v1024);
 
-            string hfx = "Version 1.0.2.3 [4/16/2020]:" + SingleBreak +
+            string v1023 = "Version 1.0.2.3 [4/16/2020]:" + SingleBreak +
                  "The Purchase Parts function has been revised and the Parts data has been updated." + DoubleBreak +
                  "The General Specification button and function has been added to the Main Menu." + DoubleBreak +
                  "PlayDesigner Permissions have been modified to include permissions for General Specifications and Specifications." + DoubleBreak;
-            _WhatsNewLog.Add(hfx);
+            _WhatsNewLog.Add(v1023);
 
-            string hfy = "Version 1.0.2.2 [4/14/2020]:" + SingleBreak +
+            string v1022 = "Version 1.0.2.2 [4/14/2020]:" + SingleBreak +
                 "The Specification Links button has been added to the Main Menu." + DoubleBreak +
                 "PlayDesigner Permissions have been modified to include permissions for Specification Links so that authorized users may be able to modify the PlayDesigner.SpecLinks table via the Specification Link interface." + DoubleBreak +
                 "The Specification Link interface has been created to allow users to view or make changes to the PlayDesigner Specification Links." + DoubleBreak +
                 "SQL database functions have been added to allow users to Get, Create or Update SpecLinksData." + DoubleBreak +
                 "The Main Menu, User Information Window, and Permissions Interface have been modified to include the new Specifications Links functionality." + DoubleBreak;
-            _WhatsNewLog.Add(hfy);
+            _WhatsNewLog.Add(v1022);
 
-            string hfz = "Version 1.0.2.1 [4/06/2020]:" + SingleBreak +
+            string v1021 = "Version 1.0.2.1 [4/06/2020]:" + SingleBreak +
                 "The Main Menu has been modified to include additional features." + DoubleBreak +
                 "The Data strcuture has been modified affecting a number of dynamic link libraries and the SQL database." + DoubleBreak +
                 "The Main Menu, User Information Window, and Permissions Interface have been modified to include the new functionality." + DoubleBreak;
-            _WhatsNewLog.Add(hfz);
+            _WhatsNewLog.Add(v1021);
 
-            string hga = "Version 1.0.2.0 [3/26/2020]:" + SingleBreak +
+            string v1020 = "Version 1.0.2.0 [3/26/2020]:" + SingleBreak +
                 "It is now possible to restore trashed quotes. Check of the In-Active filter to show in-active (trashed) quotes. Click on the trash button of a trashed item to restore it. " + DoubleBreak +
                 "[Design Services] Proposal Requests and other Design Services requests are now stored in the database. It is possible to trash and restore proposals." + DoubleBreak +
                 "[Design Services] The file menu has been updated to include the new features. There are now three database repositories for design services data, Proposals, Saved Proposals and the Proposals Archive." + DoubleBreak +
                 "Distributor discounts have been modified to match the latest update to PlayDesigner. Each distributor company now has the potential for custom discounts for Structures, Freestanding and Site Furnishings." + DoubleBreak;
-            _WhatsNewLog.Add(hga);
+            _WhatsNewLog.Add(v1020);
 
-            string hgb = "Version 1.0.1.9 [3/17/2020]:" + SingleBreak +
+            string v1019 = "Version 1.0.1.9 [3/17/2020]:" + SingleBreak +
                 "The Quotes Report has been modified to show errors in the quotes data in red. Red data indicates that the quote totals do not syncronize with the quote details." + DoubleBreak +
                 "The Sub-Assemblies and Sub-Components feature is now fully functional for all authorized users." + DoubleBreak +
                 "Distributor Data has been modified to allow users to change the account number of a distributor in the Edit Distributor Company feature." + DoubleBreak +
                 "The Raw Data Dumps have been modified to allow users to export raw data with detail and component-level line items. In order to export component-level data, the user must check off the Component Level Data checkbox." + DoubleBreak;
-            _WhatsNewLog.Add(hgb);
+            _WhatsNewLog.Add(v1019);
 
-            string hgc = "Version 1.0.1.8 [3/13/2020]:" + SingleBreak +
+            string v1018 = "Version 1.0.1.8 [3/13/2020]:" + SingleBreak +
                 "Two new features have been added; Raw Data Dump and Save Raw Data. These buttons allow users to export quote data for use with excel. The Raw Data dump includes line item detail for all quotes that have saved details." + DoubleBreak +
                 "Quote Items have been migrated from XML to SQL. There is no visible change in the Quote Items interface." + DoubleBreak;
-            _WhatsNewLog.Add(hgc);
+            _WhatsNewLog.Add(v1018);
 
-            string hgd = "Version 1.0.1.7 [3/12/2020]:" + SingleBreak +
+            string v1017 = "Version 1.0.1.7 [3/12/2020]:" + SingleBreak +
                 "Pricing has been modified to account for changes in PlayDesigner with regards to discounts." + DoubleBreak;
-            _WhatsNewLog.Add(hgd);
+            _WhatsNewLog.Add(v1017);
 
-            string hge = "Version 1.0.1.6 [3/09/2020]:" + SingleBreak +
+            string v1016 = "Version 1.0.1.6 [3/09/2020]:" + SingleBreak +
                 "Lead Times have been added to the Quavivan Operations menu. Leads times are now integrated into the Purchase manager and will affect the calendars in the interface accordingly." + DoubleBreak +
                 "A number of new permission feilds have been added to the Permissions table." + DoubleBreak;
-            _WhatsNewLog.Add(hge);
+            _WhatsNewLog.Add(v1016);
 
-            string hgf = "Version 1.0.1.5 [3/09/2020]:" + SingleBreak +
+            string v1015 = "Version 1.0.1.5 [3/09/2020]:" + SingleBreak +
                "The PDF Order Acknowledgment has now been linked to the validation system and a number of fields have been updated. A Freight Quote section has been added to convey freight quote information." + DoubleBreak +
                "The PC Users Window will now display the promotions field to indicate if the PV user has requested Quavivan Promotional information or special offers when they registered PlayViewer." + DoubleBreak +
                "The Company Information interface has been updated to populate the Foreign/Domestic and Exlcusive Territory comboboxes." + DoubleBreak +
                "The User PermissionsWindow, Information window and GetUserPermissions function has been updated to include Design Services." + DoubleBreak;
-            _WhatsNewLog.Add(hgf);
+            _WhatsNewLog.Add(v1015);
 
             // The long line of horizontal bar characters is shown literally as a divider under the
             // header.
-            string hgg = "Version 1.0.1.4 [2/10/2020]:" + SingleBreak +
+            string v1014 = "Version 1.0.1.4 [2/10/2020]:" + SingleBreak +
                 "―――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――――" + SingleBreak +
                 "The Design Services function has been added to Quavivan Operations and the Purchase Manager. Users will be able to submit Proposal Requests, Poster Requests, Audits, Price Update Requests, Re-Locks etc. " + DoubleBreak +
                 "The permissions function has been modified to account for the new Design Services option." + DoubleBreak +
                 "The Quote Items Manager has been updated with additional fields to track the line item Manufacturer and Fixed Freight price override. In addition, an SOP has been added to the top of the interface and resitrctions for part number were added to ensure that Quote Items do not have the same part numbers are components already in PlayDesigner." + DoubleBreak;
-            _WhatsNewLog.Add(hgg);
+            _WhatsNewLog.Add(v1014);
 
             // The placeholder dates are display text only. Entries with unknown dates are kept in
             // sequence by their Add position.
-            string hgh = "Version 1.0.1.3 [-/--/2020]:" + SingleBreak +
+            string v1013 = "Version 1.0.1.3 [-/--/2020]:" + SingleBreak +
                  "Notifications have been added to menu item click events. Users will be prompted to 'Please Wait' indicating that the program is loading the selected function." + DoubleBreak +
                  "The user permission window and functionality has been modified to add PDM access, and Design Services. A main menu simulation has been added for easier visualization. Press the >>> button in the permissions window to see the main menu simulation." + DoubleBreak;
 
-            _WhatsNewLog.Add(hgh);
+            _WhatsNewLog.Add(v1013);
 
-            string hgi = "Version 1.0.1.2 [-/--/2020]:" + SingleBreak +
+            string v1012 = "Version 1.0.1.2 [-/--/2020]:" + SingleBreak +
                         "The ComponentDataDictionary and ComponentData classes have been updated to match PlayDesigner. These are major classes and form the backbone of the PlayDesigner library index and data systems." + DoubleBreak;
-            _WhatsNewLog.Add(hgi);
+            _WhatsNewLog.Add(v1012);
 
 
-            string hgj = "Version 1.0.1.1 [-/--/2020]:" + SingleBreak +
+            string v1011 = "Version 1.0.1.1 [-/--/2020]:" + SingleBreak +
                          "The main menu has been updated with large buttons and drop-down menus. " + DoubleBreak +
                          "A permission system has been created and implemented so that each user can be assigned specific functions in the main menu. " + DoubleBreak +
                          "The PlayDesigner PDM, SFTP and SQL database are now accessible by the Purchase Manager / Quavivan Operations." + DoubleBreak;
-            _WhatsNewLog.Add(hgj);
+            _WhatsNewLog.Add(v1011);
 
             // The oldest entry is added last and so is shown at the bottom of the list.
-            string hgk = "Version 1.0.1.0 [-/--/2020]:" + SingleBreak +
+            string v1010 = "Version 1.0.1.0 [-/--/2020]:" + SingleBreak +
                             "This is the alpha version of the Quavivan Operations Software." + DoubleBreak +
                             "A wait textbox has been added to many locations in the code to indicate to the user that the program is processing when a long wait is expected.  " + DoubleBreak +
                             "It is no longer possible to override the color of a post which has a dependent roof component. You can however select the roof and perform a post override color. This will override the post meshes in the roof as well as the posts supporting that roof. Roofs with swaged posts will always match the posts they are swaged to and the castings or brackets on plastic roofs will always match their supporting posts." + DoubleBreak +
@@ -1808,7 +1806,7 @@ namespace PurchaseManager.UI.Information
                             "Orbital Shade roof fabric is now slightly transparent in the DesignTab Viewer." + DoubleBreak +
                             "[Dev] The Manage PlayDesigner users window will default sort by Company Name" + DoubleBreak +
                             "After a user submits a purchase to Quavivan successfully, the Purchase Manager now automatically creates the Order Acknowledgment PDF and displays it." + DoubleBreak;
-            _WhatsNewLog.Add(hgk);
+            _WhatsNewLog.Add(v1010);
 
         }
     }
