@@ -69,8 +69,8 @@ namespace PurchaseManager
                 // counts below describe the screen, not this window.
                 System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
                 IntPtr desktop = graphics.GetHdc();
-                int deviceScreenWidth = GetDeviceCaps(desktop, 8);      // HORZRES
-                int deviceScreenHeight = GetDeviceCaps(desktop, 10);    // VERTRES
+                int deviceScreenWidth = GetDeviceCaps(desktop, (int)DS.DeviceCap.HORZRES);
+                int deviceScreenHeight = GetDeviceCaps(desktop, (int)DS.DeviceCap.VERTRES);
                 // SystemParameters reports the primary screen in device-independent units, already
                 // divided by the scaling. The physical counts above do not include it, and that
                 // difference is what the ratio measures.
@@ -101,7 +101,7 @@ namespace PurchaseManager
             {
                 System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
                 IntPtr desktop = graphics.GetHdc();
-                return GetDeviceCaps(desktop, 8);   // HORZRES
+                return GetDeviceCaps(desktop, (int)DS.DeviceCap.HORZRES);
             }
             catch (Exception ex)
             {
@@ -121,7 +121,7 @@ namespace PurchaseManager
             {
                 System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
                 IntPtr desktop = graphics.GetHdc();
-                return GetDeviceCaps(desktop, 10);  // VERTRES
+                return GetDeviceCaps(desktop, (int)DS.DeviceCap.VERTRES);
             }
             catch (Exception ex)
             {
