@@ -665,9 +665,7 @@ namespace PurchaseManager
             }
 
             // Read the file path in
-            List<string> images = ReadImageFileNames(filepath);
-
-            return images;
+            return ReadImageFileNames(filepath);
         }
 
         /// <summary>
