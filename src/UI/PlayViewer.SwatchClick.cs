@@ -34,7 +34,7 @@ namespace PurchaseManager.UI
       // one target key, it triggers the viewport refresh at the end.
       bool flag = false;
       string selectLid = string.Empty;
-      Expander selectMaterial = (Expander) null;
+      Expander selectMaterial = null;
       // Collects the scheme keys that receive the clicked colour. Each key is added at most once,
       // because every add is guarded by Contains.
       List<string> stringList1 = new List<string>();
@@ -66,7 +66,7 @@ namespace PurchaseManager.UI
             {
               List<object> tag = rectangle.Tag as List<object>;
               input = tag[0].ToString();
-              obj1 = tag[1] is ColorableItem ? tag[1] as ColorableItem : (ColorableItem) null;
+              obj1 = tag[1] is ColorableItem ? tag[1] as ColorableItem : null;
               // Material comes from the ColorableItem when one is tagged, or otherwise from a
               // plain string. If it is neither, it stays empty and the material lookup below finds
               // nothing.
@@ -95,10 +95,10 @@ namespace PurchaseManager.UI
             this.ClearStrokes(wrapPanel1);
             // The header preview rectangle mirrors the chosen swatch's fill and name.
             rect.Fill = rectangle.Fill;
-            rect.ToolTip = (object) input;
+            rect.ToolTip = input;
             // A fully transparent or opaque white fill gets a black outline, and every other fill
             // gets a white one, so the outline stays visible.
-            rectangle.Stroke = rectangle.Fill.ToString() == "#00FFFFFF" || rectangle.Fill.ToString() == "#FFFFFFFF" ? (Brush) Brushes.Black : (Brush) Brushes.White;
+            rectangle.Stroke = rectangle.Fill.ToString() == "#00FFFFFF" || rectangle.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
             List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(str3);
             Dictionary<string, MaterialColor> dictionary = new Dictionary<string, MaterialColor>();
             // With pair settings, the list of allowed core colours depends on the chosen face
@@ -203,21 +203,21 @@ namespace PurchaseManager.UI
                         int num = 1;
                         Rectangle rectangle2 = new Rectangle()
                         {
-                          Name = string.Format("Rect_{0}", (object) num.ToString()),
+                          Name = string.Format("Rect_{0}", num.ToString()),
                           Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting2.CorePrefix, keyValuePair.Value.Name),
                           Width = 20.0,
                           Height = 20.0,
                           Margin = new Thickness(0.0, 0.0, 3.0, 3.0),
-                          Stroke = (Brush) Brushes.Transparent,
+                          Stroke = Brushes.Transparent,
                           StrokeThickness = 2.0,
-                          ToolTip = (object) keyValuePair.Value.Name,
-                          Tag = (object) new List<object>()
+                          ToolTip = keyValuePair.Value.Name,
+                          Tag = new List<object>()
                           {
-                            (object) keyValuePair.Value.Name,
-                            (object) colorPairSetting2.CoreMaterial,
-                            (object) colorPairSetting2.CorePrefix,
-                            (object) expander,
-                            (object) rectangle1
+                            keyValuePair.Value.Name,
+                            colorPairSetting2.CoreMaterial,
+                            colorPairSetting2.CorePrefix,
+                            expander,
+                            rectangle1
                           }
                         };
                         if (!source1.Contains(colorPairSetting2.CorePrefix))
@@ -233,9 +233,9 @@ namespace PurchaseManager.UI
                             source2[colorPairSetting2.CorePrefix].ColorValue = keyValuePair.Value.Name;
                           this.DesignTabColorSchemeList[0][colorPairSetting2.CorePrefix].ColorValue = keyValuePair.Value.Name;
                           rectangle1.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting2.CorePrefix, keyValuePair.Value.Name);
-                          rectangle1.ToolTip = (object) keyValuePair.Value.Name;
+                          rectangle1.ToolTip = keyValuePair.Value.Name;
                           flag1 = true;
-                          rectangle2.Stroke = rectangle2.Fill.ToString() == "#00FFFFFF" || rectangle2.Fill.ToString() == "#FFFFFFFF" ? (Brush) Brushes.Black : (Brush) Brushes.White;
+                          rectangle2.Stroke = rectangle2.Fill.ToString() == "#00FFFFFF" || rectangle2.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
                         }
                         // New swatches reuse this handler, so clicking a rebuilt core swatch goes
                         // through the same Tag layout.
@@ -247,7 +247,7 @@ namespace PurchaseManager.UI
                         {
                           if (!flag1)
                             rectangle1.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting2.CorePrefix, keyValuePair.Value.Name);
-                          content.Children.Add((UIElement) rectangle2);
+                          content.Children.Add(rectangle2);
                         }
                         ++num;
                       }
@@ -365,22 +365,22 @@ namespace PurchaseManager.UI
                 ContextMenu contextMenu = new ContextMenu();
                 MenuItem menuItem1 = new MenuItem()
                 {
-                  Header = (object) "Override Color",
+                  Header = "Override Color",
                   HorizontalAlignment = HorizontalAlignment.Left,
                   FontWeight = FontWeights.Normal,
-                  Tag = (object) (sender as Rectangle)
+                  Tag = sender as Rectangle
                 };
                 menuItem1.Click += new RoutedEventHandler(this.SetColorOverride_Click);
-                contextMenu.Items.Add((object) menuItem1);
+                contextMenu.Items.Add(menuItem1);
                 MenuItem menuItem2 = new MenuItem()
                 {
-                  Header = (object) "Clear Override",
+                  Header = "Clear Override",
                   HorizontalAlignment = HorizontalAlignment.Left,
                   FontWeight = FontWeights.Normal,
-                  Tag = (object) (sender as Rectangle)
+                  Tag = sender as Rectangle
                 };
                 menuItem2.Click += new RoutedEventHandler(this.ClearOverride_Click);
-                contextMenu.Items.Add((object) menuItem2);
+                contextMenu.Items.Add(menuItem2);
                 ((Rectangle) sender).ContextMenu = contextMenu;
               }
             }
@@ -408,7 +408,7 @@ namespace PurchaseManager.UI
             {
               List<object> tag = ellipse.Tag as List<object>;
               input = tag[0].ToString();
-              obj1 = tag[1] is ColorableItem ? tag[1] as ColorableItem : (ColorableItem) null;
+              obj1 = tag[1] is ColorableItem ? tag[1] as ColorableItem : null;
               str1 = obj1 == null ? (!(tag[1] is string) ? str1 : tag[1] as string) : obj1.Material;
               str2 = tag[2].ToString();
               selectMaterial = tag[3] as Expander;
@@ -427,8 +427,8 @@ namespace PurchaseManager.UI
             }
             this.ClearStrokes(wrapPanel1);
             rect.Fill = ellipse.Fill;
-            rect.ToolTip = (object) input;
-            ellipse.Stroke = ellipse.Fill.ToString() == "#00FFFFFF" || ellipse.Fill.ToString() == "#FFFFFFFF" ? (Brush) Brushes.Black : (Brush) Brushes.White;
+            rect.ToolTip = input;
+            ellipse.Stroke = ellipse.Fill.ToString() == "#00FFFFFF" || ellipse.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
             List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(str3);
             Dictionary<string, MaterialColor> dictionary = new Dictionary<string, MaterialColor>();
             if (colorPairSettingsFromColorName != null && colorPairSettingsFromColorName.Count >= 1)
@@ -485,21 +485,21 @@ namespace PurchaseManager.UI
                       int num = 1;
                       Ellipse ellipse1 = new Ellipse()
                       {
-                        Name = string.Format("Ellipse_{0}", (object) num.ToString()),
+                        Name = string.Format("Ellipse_{0}", num.ToString()),
                         Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting.CorePrefix, keyValuePair.Value.Name),
                         Width = 20.0,
                         Height = 20.0,
                         Margin = new Thickness(0.0, 0.0, 3.0, 3.0),
-                        Stroke = (Brush) Brushes.Transparent,
+                        Stroke = Brushes.Transparent,
                         StrokeThickness = 2.0,
-                        ToolTip = (object) keyValuePair.Value.Name,
-                        Tag = (object) new List<object>()
+                        ToolTip = keyValuePair.Value.Name,
+                        Tag = new List<object>()
                         {
-                          (object) keyValuePair.Value.Name,
-                          (object) colorPairSetting.CoreMaterial,
-                          (object) colorPairSetting.CorePrefix,
-                          (object) expander,
-                          (object) rectangle
+                          keyValuePair.Value.Name,
+                          colorPairSetting.CoreMaterial,
+                          colorPairSetting.CorePrefix,
+                          expander,
+                          rectangle
                         }
                       };
                       if (!source1.Contains(colorPairSetting.CorePrefix))
@@ -512,15 +512,15 @@ namespace PurchaseManager.UI
                           source2[colorPairSetting.CorePrefix].ColorValue = keyValuePair.Value.Name;
                         this.DesignTabColorSchemeList[0][colorPairSetting.CorePrefix].ColorValue = keyValuePair.Value.Name;
                         rectangle.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting.CorePrefix, keyValuePair.Value.Name);
-                        rectangle.ToolTip = (object) keyValuePair.Value.Name;
+                        rectangle.ToolTip = keyValuePair.Value.Name;
                         flag2 = true;
-                        ellipse1.Stroke = ellipse1.Fill.ToString() == "#00FFFFFF" || ellipse1.Fill.ToString() == "#FFFFFFFF" ? (Brush) Brushes.Black : (Brush) Brushes.White;
+                        ellipse1.Stroke = ellipse1.Fill.ToString() == "#00FFFFFF" || ellipse1.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
                       }
                       ellipse1.MouseDown += new MouseButtonEventHandler(this.Color_MouseDown);
                       if (!ellipse1.Fill.ToString().Contains("#00"))
                       {
                         rectangle.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting.CorePrefix, keyValuePair.Value.Name);
-                        content.Children.Add((UIElement) ellipse1);
+                        content.Children.Add(ellipse1);
                       }
                       ++num;
                     }
@@ -609,22 +609,22 @@ namespace PurchaseManager.UI
               ContextMenu contextMenu = new ContextMenu();
               MenuItem menuItem1 = new MenuItem()
               {
-                Header = (object) "Override Color",
+                Header = "Override Color",
                 HorizontalAlignment = HorizontalAlignment.Left,
                 FontWeight = FontWeights.Normal,
-                Tag = (object) ellipse
+                Tag = ellipse
               };
               menuItem1.Click += new RoutedEventHandler(this.SetColorOverride_Click);
-              contextMenu.Items.Add((object) menuItem1);
+              contextMenu.Items.Add(menuItem1);
               MenuItem menuItem2 = new MenuItem()
               {
-                Header = (object) "Clear Override",
+                Header = "Clear Override",
                 HorizontalAlignment = HorizontalAlignment.Left,
                 FontWeight = FontWeights.Normal,
-                Tag = (object) ellipse
+                Tag = ellipse
               };
               menuItem2.Click += new RoutedEventHandler(this.ClearOverride_Click);
-              contextMenu.Items.Add((object) menuItem2);
+              contextMenu.Items.Add(menuItem2);
               ellipse.ContextMenu = contextMenu;
             }
           }
@@ -640,7 +640,7 @@ namespace PurchaseManager.UI
       }
       catch (Exception ex)
       {
-        Console.WriteLine(string.Format("{0}\n{1}", (object) nameof (Color_MouseDown), (object) ex.Message));
+        Console.WriteLine(string.Format("{0}\n{1}", nameof (Color_MouseDown), ex.Message));
       }
     }
   }
