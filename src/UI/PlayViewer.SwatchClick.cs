@@ -32,12 +32,12 @@ namespace PurchaseManager.UI
     {
       // Set only when the clicked region's prefix contains "PC_Mound_". Together with more than
       // one target key, it triggers the viewport refresh at the end.
-      bool flag = false;
+      bool moundClicked = false;
       string selectLid = string.Empty;
       Expander selectMaterial = null;
       // Collects the scheme keys that receive the clicked colour. Each key is added at most once,
       // because every add is guarded by Contains.
-      List<string> stringList1 = new List<string>();
+      List<string> targetKeys = new List<string>();
       try
       {
         if (sender is Rectangle)
@@ -49,14 +49,14 @@ namespace PurchaseManager.UI
             // the core swatch panel is not rebuilt.
             bool isJerseyCuffBandSpecial = false;
             ColorableItem colorableItem1 = new ColorableItem();
-            List<string> source1 = new List<string>();
-            Dictionary<string, ColorableItem> source2 = new Dictionary<string, ColorableItem>();
+            List<string> corePrefixes = new List<string>();
+            Dictionary<string, ColorableItem> coreItems = new Dictionary<string, ColorableItem>();
             Rectangle rectangle = (Rectangle) sender;
-            string input = string.Empty;
-            ColorableItem obj1 = new ColorableItem();
-            string str1 = string.Empty;
-            string str2 = string.Empty;
-            string str3 = string.Empty;
+            string chosenColor = string.Empty;
+            ColorableItem taggedItem = new ColorableItem();
+            string material = string.Empty;
+            string prefix = string.Empty;
+            string regionColorName = string.Empty;
             WrapPanel wrapPanel1 = new WrapPanel();
             Rectangle rect = new Rectangle();
             // The swatch Tag is a five-item list: colour name, ColorableItem or material name,
@@ -65,42 +65,42 @@ namespace PurchaseManager.UI
             if (rectangle.Tag != null && rectangle.Tag is List<object>)
             {
               List<object> tag = rectangle.Tag as List<object>;
-              input = tag[0].ToString();
-              obj1 = tag[1] is ColorableItem ? tag[1] as ColorableItem : null;
+              chosenColor = tag[0].ToString();
+              taggedItem = tag[1] is ColorableItem ? tag[1] as ColorableItem : null;
               // Material comes from the ColorableItem when one is tagged, or otherwise from a
               // plain string. If it is neither, it stays empty and the material lookup below finds
               // nothing.
-              str1 = obj1 == null ? (!(tag[1] is string) ? str1 : tag[1] as string) : obj1.Material;
-              str2 = tag[2].ToString();
+              material = taggedItem == null ? (!(tag[1] is string) ? material : tag[1] as string) : taggedItem.Material;
+              prefix = tag[2].ToString();
               selectMaterial = tag[3] as Expander;
               wrapPanel1 = selectMaterial.Content as WrapPanel;
               // The Expander Tag holds the colour name used to look up face/core pair settings for
               // this region.
-              str3 = selectMaterial.Tag.ToString();
+              regionColorName = selectMaterial.Tag.ToString();
               rect = tag[4] as Rectangle;
             }
-            List<string> stringList2 = new List<string>();
+            List<string> moundKeys = new List<string>();
             // Current mound colours are gathered only when the clicked prefix is in the active
             // scheme. They are used later to tell whether any mound already holds "No Turf".
-            if (this.DesignTabColorSchemeList[0].ContainsKey(str2))
-              stringList2 = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(this.DesignTabColorSchemeList[0].Keys.ToList<string>(), "PC_Mound_");
-            List<string> other = new List<string>();
-            foreach (string key in stringList2)
+            if (this.DesignTabColorSchemeList[0].ContainsKey(prefix))
+              moundKeys = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(this.DesignTabColorSchemeList[0].Keys.ToList<string>(), "PC_Mound_");
+            List<string> moundColors = new List<string>();
+            foreach (string key in moundKeys)
             {
               if (this.DesignTabColorSchemeList[0].ContainsKey(key))
-                other.Add(this.DesignTabColorSchemeList[0][key].ColorValue);
+                moundColors.Add(this.DesignTabColorSchemeList[0][key].ColorValue);
             }
             // Earlier selection outlines are cleared before the clicked swatch is outlined, so
             // only one swatch in the panel shows as selected.
             this.ClearStrokes(wrapPanel1);
             // The header preview rectangle mirrors the chosen swatch's fill and name.
             rect.Fill = rectangle.Fill;
-            rect.ToolTip = input;
+            rect.ToolTip = chosenColor;
             // A fully transparent or opaque white fill gets a black outline, and every other fill
             // gets a white one, so the outline stays visible.
             rectangle.Stroke = rectangle.Fill.ToString() == "#00FFFFFF" || rectangle.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
-            List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(str3);
-            Dictionary<string, MaterialColor> dictionary = new Dictionary<string, MaterialColor>();
+            List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(regionColorName);
+            Dictionary<string, MaterialColor> palette = new Dictionary<string, MaterialColor>();
             // With pair settings, the list of allowed core colours depends on the chosen face
             // colour. Without them, the region's own material palette is used unchanged.
             if (colorPairSettingsFromColorName != null && colorPairSettingsFromColorName.Count >= 1)
@@ -109,7 +109,7 @@ namespace PurchaseManager.UI
               {
                 // Only one setting needs to match to switch the whole handler into core-click
                 // mode.
-                if (str2 == colorPairSetting.CorePrefix)
+                if (prefix == colorPairSetting.CorePrefix)
                   isJerseyCuffBandSpecial = true;
               }
               foreach (ColorPairSetting colorPairSetting1 in colorPairSettingsFromColorName)
@@ -118,13 +118,13 @@ namespace PurchaseManager.UI
                 {
                   if (!isJerseyCuffBandSpecial)
                   {
-                    List<KeyValuePair<string, System.Windows.Media.Color>> coreColors = ColorManager.Instance.GetCoreColors(input, colorPairSetting1.CoreName, colorPairSetting1.CoreMaterial);
+                    List<KeyValuePair<string, System.Windows.Media.Color>> coreColors = ColorManager.Instance.GetCoreColors(chosenColor, colorPairSetting1.CoreName, colorPairSetting1.CoreMaterial);
                     foreach (KeyValuePair<string, System.Windows.Media.Color> keyValuePair in coreColors)
                     {
                       // Several settings and pairs can return the same core colour, so duplicates
                       // are skipped to keep each key once.
-                      if (!dictionary.ContainsKey(keyValuePair.Key))
-                        dictionary.Add(keyValuePair.Key, ColorManager.Instance.MaterialColorDictionary[colorPairSetting1.CoreMaterial][keyValuePair.Key]);
+                      if (!palette.ContainsKey(keyValuePair.Key))
+                        palette.Add(keyValuePair.Key, ColorManager.Instance.MaterialColorDictionary[colorPairSetting1.CoreMaterial][keyValuePair.Key]);
                     }
                   }
                   else
@@ -147,17 +147,17 @@ namespace PurchaseManager.UI
                     // pair exists for the face colour currently in the scheme. This dictionary Add
                     // has no duplicate guard, so two matching pairs would throw.
                     string colorValue = this.DesignTabColorSchemeList[0][colorPairSetting1.FacePrefix].ColorValue;
-                    if (faceCore.Core == input && faceCore.Face == colorValue)
-                      dictionary.Add(str2, ColorManager.Instance.MaterialColorDictionary[colorPairSetting1.CoreMaterial][input]);
+                    if (faceCore.Core == chosenColor && faceCore.Face == colorValue)
+                      palette.Add(prefix, ColorManager.Instance.MaterialColorDictionary[colorPairSetting1.CoreMaterial][chosenColor]);
                   }
                 }
               }
             }
-            else if (ColorManager.Instance.MaterialColorDictionary.ContainsKey(str1))
-              dictionary = ColorManager.Instance.MaterialColorDictionary[str1];
+            else if (ColorManager.Instance.MaterialColorDictionary.ContainsKey(material))
+              palette = ColorManager.Instance.MaterialColorDictionary[material];
             // An empty palette means nothing is applied. The only later effect can then come from
             // keys collected earlier, which are none on this path.
-            if (dictionary.Count > 0)
+            if (palette.Count > 0)
             {
               if (colorPairSettingsFromColorName != null && colorPairSettingsFromColorName.Count >= 1)
               {
@@ -165,17 +165,17 @@ namespace PurchaseManager.UI
                 {
                   // In the normal mode, the face region of each pair takes the colour. In
                   // core-click mode, the clicked core region takes it.
-                  if (!isJerseyCuffBandSpecial && !stringList1.Contains(colorPairSetting2.FacePrefix))
+                  if (!isJerseyCuffBandSpecial && !targetKeys.Contains(colorPairSetting2.FacePrefix))
                   {
-                    stringList1.Add(colorPairSetting2.FacePrefix);
+                    targetKeys.Add(colorPairSetting2.FacePrefix);
                     colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(colorPairSetting2.FacePrefix);
                   }
-                  else if (isJerseyCuffBandSpecial && !stringList1.Contains(str2))
+                  else if (isJerseyCuffBandSpecial && !targetKeys.Contains(prefix))
                   {
-                    stringList1.Add(str2);
-                    colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(str2);
+                    targetKeys.Add(prefix);
+                    colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(prefix);
                   }
-                  colorableItem1.ColorValue = input;
+                  colorableItem1.ColorValue = chosenColor;
                   if (!isJerseyCuffBandSpecial)
                   {
                     Expander expander = new Expander();
@@ -197,8 +197,8 @@ namespace PurchaseManager.UI
                     if (expander != new Expander() && !(content == new WrapPanel()))
                     {
                       content.Children.Clear();
-                      bool flag1 = false;
-                      foreach (KeyValuePair<string, MaterialColor> keyValuePair in dictionary)
+                      bool coreColorSelected = false;
+                      foreach (KeyValuePair<string, MaterialColor> keyValuePair in palette)
                       {
                         int num = 1;
                         Rectangle rectangle2 = new Rectangle()
@@ -220,21 +220,21 @@ namespace PurchaseManager.UI
                             rectangle1
                           }
                         };
-                        if (!source1.Contains(colorPairSetting2.CorePrefix))
-                          source1.Add(colorPairSetting2.CorePrefix);
-                        if (!source2.ContainsKey(colorPairSetting2.CorePrefix))
-                          source2.Add(colorPairSetting2.CorePrefix, ColorManager.Instance.GetColorableItemByPrefix(colorPairSetting2.CorePrefix));
+                        if (!corePrefixes.Contains(colorPairSetting2.CorePrefix))
+                          corePrefixes.Add(colorPairSetting2.CorePrefix);
+                        if (!coreItems.ContainsKey(colorPairSetting2.CorePrefix))
+                          coreItems.Add(colorPairSetting2.CorePrefix, ColorManager.Instance.GetColorableItemByPrefix(colorPairSetting2.CorePrefix));
                         // The first allowed core colour becomes the core region's current colour
-                        // and gets the selection outline. flag1 makes sure only one colour is
-                        // selected per rebuild.
-                        if (this.DesignTabColorSchemeList[0].ContainsKey(colorPairSetting2.CorePrefix) && !flag1)
+                        // and gets the selection outline. coreColorSelected makes sure only one
+                        // colour is selected per rebuild.
+                        if (this.DesignTabColorSchemeList[0].ContainsKey(colorPairSetting2.CorePrefix) && !coreColorSelected)
                         {
-                          if (source2.ContainsKey(colorPairSetting2.CorePrefix))
-                            source2[colorPairSetting2.CorePrefix].ColorValue = keyValuePair.Value.Name;
+                          if (coreItems.ContainsKey(colorPairSetting2.CorePrefix))
+                            coreItems[colorPairSetting2.CorePrefix].ColorValue = keyValuePair.Value.Name;
                           this.DesignTabColorSchemeList[0][colorPairSetting2.CorePrefix].ColorValue = keyValuePair.Value.Name;
                           rectangle1.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting2.CorePrefix, keyValuePair.Value.Name);
                           rectangle1.ToolTip = keyValuePair.Value.Name;
-                          flag1 = true;
+                          coreColorSelected = true;
                           rectangle2.Stroke = rectangle2.Fill.ToString() == "#00FFFFFF" || rectangle2.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
                         }
                         // New swatches reuse this handler, so clicking a rebuilt core swatch goes
@@ -245,7 +245,7 @@ namespace PurchaseManager.UI
                         // the last visible colour only when no colour was selected.
                         if (!rectangle2.Fill.ToString().Contains("#00"))
                         {
-                          if (!flag1)
+                          if (!coreColorSelected)
                             rectangle1.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting2.CorePrefix, keyValuePair.Value.Name);
                           content.Children.Add(rectangle2);
                         }
@@ -258,26 +258,26 @@ namespace PurchaseManager.UI
               else
               {
                 // Without pair settings, only the clicked region itself is recoloured.
-                if (!stringList1.Contains(str2))
-                  stringList1.Add(str2);
-                colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(str2);
-                colorableItem1.ColorValue = input;
+                if (!targetKeys.Contains(prefix))
+                  targetKeys.Add(prefix);
+                colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(prefix);
+                colorableItem1.ColorValue = chosenColor;
               }
             }
-            if (stringList1.Count != 0 && !(colorableItem1 == new ColorableItem()))
+            if (targetKeys.Count != 0 && !(colorableItem1 == new ColorableItem()))
             {
-              if (str2.Contains("PC_Mound_"))
-                flag = true;
+              if (prefix.Contains("PC_Mound_"))
+                moundClicked = true;
               // If "No Turf" is chosen, or any mound already has it, every mound key in the
               // colourable dictionary is recoloured together, so mounds switch in and out of "No
               // Turf" as one group.
-              if (input == "No Turf" || other.Contains("No Turf"))
+              if (chosenColor == "No Turf" || moundColors.Contains("No Turf"))
               {
-                stringList1 = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(ColorManager.Instance.ColorableItemDictionary.Keys.ToList<string>(), "PC_Mound_");
-                if (input == "No Turf")
+                targetKeys = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(ColorManager.Instance.ColorableItemDictionary.Keys.ToList<string>(), "PC_Mound_");
+                if (chosenColor == "No Turf")
                   selectLid = "No Turf";
               }
-              foreach (string key in stringList1)
+              foreach (string key in targetKeys)
               {
                 // Keys missing from the active scheme are skipped. A prefix with no ColorableItem
                 // ends the whole handler early, which also skips the core updates and the viewport
@@ -290,7 +290,7 @@ namespace PurchaseManager.UI
                     if (colorableItem2 != null)
                     {
                       colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(key);
-                      colorableItem1.ColorValue = input;
+                      colorableItem1.ColorValue = chosenColor;
                       // The scheme entry is replaced with the shared ColorableItem, and its 3D
                       // components are then repainted when present.
                       this.DesignTabColorSchemeList[0][key] = colorableItem1;
@@ -306,7 +306,7 @@ namespace PurchaseManager.UI
                     if (colorableItem3 != null)
                     {
                       colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(key);
-                      colorableItem1.ColorValue = input;
+                      colorableItem1.ColorValue = chosenColor;
                       this.DesignTabColorSchemeList[0][key] = colorableItem1;
                       if (this._Component3DDictionary.ContainsKey(key))
                         this.ColorComponent3Ds(this._Component3DDictionary[key]);
@@ -320,13 +320,13 @@ namespace PurchaseManager.UI
             // Core regions picked in the panel rebuild are written back to the scheme under their
             // own prefix, and their 3D components are repainted. This runs only when the first
             // collected core item has a colour.
-            if (source1.Count != 0 && source2.Count > 0 && source2.First<KeyValuePair<string, ColorableItem>>().Value.ColorValue != null)
+            if (corePrefixes.Count != 0 && coreItems.Count > 0 && coreItems.First<KeyValuePair<string, ColorableItem>>().Value.ColorValue != null)
             {
-              foreach (string key in source1)
+              foreach (string key in corePrefixes)
               {
-                if (this.DesignTabColorSchemeList[0].ContainsKey(key) && source2.ContainsKey(this.DesignTabColorSchemeList[0][key].Prefix))
+                if (this.DesignTabColorSchemeList[0].ContainsKey(key) && coreItems.ContainsKey(this.DesignTabColorSchemeList[0][key].Prefix))
                 {
-                  this.DesignTabColorSchemeList[0][key] = source2[this.DesignTabColorSchemeList[0][key].Prefix];
+                  this.DesignTabColorSchemeList[0][key] = coreItems[this.DesignTabColorSchemeList[0][key].Prefix];
                   if (this._Component3DDictionary.ContainsKey(key))
                     this.ColorComponent3Ds(this._Component3DDictionary[key]);
                 }
@@ -335,32 +335,32 @@ namespace PurchaseManager.UI
           }
           else if (e.LeftButton == MouseButtonState.Released && e.RightButton == MouseButtonState.Pressed)
           {
-            string input = string.Empty;
-            string str1 = string.Empty;
-            string str2 = string.Empty;
+            string prefix = string.Empty;
+            string regionColorName = string.Empty;
+            string colorName = string.Empty;
             WrapPanel wrapPanel1 = new WrapPanel();
             Rectangle rectangle1 = new Rectangle();
             List<ColorPairSetting> colorPairSettingList = new List<ColorPairSetting>();
             // The override menu is suppressed when the region is the core prefix of its first pair
             // setting, and always for "Collar".
-            bool flag1 = true;
+            bool showOverrideMenu = true;
             if (sender is Rectangle)
             {
               if (((Rectangle) sender).Tag != null && ((Rectangle) sender).Tag is List<object>)
               {
                 List<object> tag = ((Rectangle) sender).Tag as List<object>;
-                str2 = tag[0].ToString();
-                input = tag[2].ToString();
+                colorName = tag[0].ToString();
+                prefix = tag[2].ToString();
                 selectMaterial = tag[3] as Expander;
                 wrapPanel1 = selectMaterial.Content as WrapPanel;
-                str1 = selectMaterial.Tag.ToString();
-                List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(str1);
-                if (colorPairSettingsFromColorName != null && colorPairSettingsFromColorName.Count >= 1 && colorPairSettingsFromColorName[0].CorePrefix == input)
-                  flag1 = false;
+                regionColorName = selectMaterial.Tag.ToString();
+                List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(regionColorName);
+                if (colorPairSettingsFromColorName != null && colorPairSettingsFromColorName.Count >= 1 && colorPairSettingsFromColorName[0].CorePrefix == prefix)
+                  showOverrideMenu = false;
               }
               // The context menu is built on this right-button press. The override handlers get
               // the swatch through the menu item's Tag.
-              if (input != "Collar" & flag1)
+              if (prefix != "Collar" & showOverrideMenu)
               {
                 ContextMenu contextMenu = new ContextMenu();
                 MenuItem menuItem1 = new MenuItem()
@@ -392,65 +392,65 @@ namespace PurchaseManager.UI
           // core-click mode, and rebuilt core swatches are Ellipses.
           if (e.LeftButton == MouseButtonState.Pressed && e.RightButton == MouseButtonState.Released)
           {
-            bool flag1 = false;
+            bool hasPairSettings = false;
             ColorableItem colorableItem1 = new ColorableItem();
-            List<string> source1 = new List<string>();
-            Dictionary<string, ColorableItem> source2 = new Dictionary<string, ColorableItem>();
+            List<string> corePrefixes = new List<string>();
+            Dictionary<string, ColorableItem> coreItems = new Dictionary<string, ColorableItem>();
             Ellipse ellipse = (Ellipse) sender;
-            string input = string.Empty;
-            ColorableItem obj1 = new ColorableItem();
-            string str1 = string.Empty;
-            string str2 = string.Empty;
-            string str3 = string.Empty;
+            string chosenColor = string.Empty;
+            ColorableItem taggedItem = new ColorableItem();
+            string material = string.Empty;
+            string prefix = string.Empty;
+            string regionColorName = string.Empty;
             WrapPanel wrapPanel1 = new WrapPanel();
             Rectangle rect = new Rectangle();
             if (ellipse.Tag != null && ellipse.Tag is List<object>)
             {
               List<object> tag = ellipse.Tag as List<object>;
-              input = tag[0].ToString();
-              obj1 = tag[1] is ColorableItem ? tag[1] as ColorableItem : null;
-              str1 = obj1 == null ? (!(tag[1] is string) ? str1 : tag[1] as string) : obj1.Material;
-              str2 = tag[2].ToString();
+              chosenColor = tag[0].ToString();
+              taggedItem = tag[1] is ColorableItem ? tag[1] as ColorableItem : null;
+              material = taggedItem == null ? (!(tag[1] is string) ? material : tag[1] as string) : taggedItem.Material;
+              prefix = tag[2].ToString();
               selectMaterial = tag[3] as Expander;
               wrapPanel1 = selectMaterial.Content as WrapPanel;
-              str3 = selectMaterial.Tag.ToString();
+              regionColorName = selectMaterial.Tag.ToString();
               rect = tag[4] as Rectangle;
             }
-            List<string> stringList2 = new List<string>();
-            if (this.DesignTabColorSchemeList[0].ContainsKey(str2))
-              stringList2 = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(this.DesignTabColorSchemeList[0].Keys.ToList<string>(), "PC_Mound_");
-            List<string> other = new List<string>();
-            foreach (string key in stringList2)
+            List<string> moundKeys = new List<string>();
+            if (this.DesignTabColorSchemeList[0].ContainsKey(prefix))
+              moundKeys = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(this.DesignTabColorSchemeList[0].Keys.ToList<string>(), "PC_Mound_");
+            List<string> moundColors = new List<string>();
+            foreach (string key in moundKeys)
             {
               if (this.DesignTabColorSchemeList[0].ContainsKey(key))
-                other.Add(this.DesignTabColorSchemeList[0][key].ColorValue);
+                moundColors.Add(this.DesignTabColorSchemeList[0][key].ColorValue);
             }
             this.ClearStrokes(wrapPanel1);
             rect.Fill = ellipse.Fill;
-            rect.ToolTip = input;
+            rect.ToolTip = chosenColor;
             ellipse.Stroke = ellipse.Fill.ToString() == "#00FFFFFF" || ellipse.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
-            List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(str3);
-            Dictionary<string, MaterialColor> dictionary = new Dictionary<string, MaterialColor>();
+            List<ColorPairSetting> colorPairSettingsFromColorName = ColorManager.Instance.GetColorPairSettingsFromColorName(regionColorName);
+            Dictionary<string, MaterialColor> palette = new Dictionary<string, MaterialColor>();
             if (colorPairSettingsFromColorName != null && colorPairSettingsFromColorName.Count >= 1)
             {
               // This flag is set but not read afterwards in this branch.
-              flag1 = true;
+              hasPairSettings = true;
               foreach (ColorPairSetting colorPairSetting in colorPairSettingsFromColorName)
               {
                 foreach (PairColors faceCore in colorPairSetting.FaceCoreList)
                 {
-                  List<KeyValuePair<string, System.Windows.Media.Color>> coreColors = ColorManager.Instance.GetCoreColors(input, colorPairSetting.CoreName, colorPairSetting.CoreMaterial);
+                  List<KeyValuePair<string, System.Windows.Media.Color>> coreColors = ColorManager.Instance.GetCoreColors(chosenColor, colorPairSetting.CoreName, colorPairSetting.CoreMaterial);
                   foreach (KeyValuePair<string, System.Windows.Media.Color> keyValuePair in coreColors)
                   {
-                    if (!dictionary.ContainsKey(keyValuePair.Key))
-                      dictionary.Add(keyValuePair.Key, ColorManager.Instance.MaterialColorDictionary[colorPairSetting.CoreMaterial][keyValuePair.Key]);
+                    if (!palette.ContainsKey(keyValuePair.Key))
+                      palette.Add(keyValuePair.Key, ColorManager.Instance.MaterialColorDictionary[colorPairSetting.CoreMaterial][keyValuePair.Key]);
                   }
                 }
               }
             }
-            else if (ColorManager.Instance.MaterialColorDictionary.ContainsKey(str1))
-              dictionary = ColorManager.Instance.MaterialColorDictionary[str1];
-            if (dictionary.Count > 0)
+            else if (ColorManager.Instance.MaterialColorDictionary.ContainsKey(material))
+              palette = ColorManager.Instance.MaterialColorDictionary[material];
+            if (palette.Count > 0)
             {
               if (colorPairSettingsFromColorName != null && colorPairSettingsFromColorName.Count >= 1)
               {
@@ -458,10 +458,10 @@ namespace PurchaseManager.UI
                 {
                   // Each pair's face region receives the clicked colour. Its core panel is then
                   // rebuilt as it is for rectangles.
-                  if (!stringList1.Contains(colorPairSetting.FacePrefix))
-                    stringList1.Add(colorPairSetting.FacePrefix);
+                  if (!targetKeys.Contains(colorPairSetting.FacePrefix))
+                    targetKeys.Add(colorPairSetting.FacePrefix);
                   colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(colorPairSetting.FacePrefix);
-                  colorableItem1.ColorValue = input;
+                  colorableItem1.ColorValue = chosenColor;
                   Expander expander = new Expander();
                   WrapPanel content = new WrapPanel();
                   Rectangle rectangle = new Rectangle();
@@ -479,8 +479,8 @@ namespace PurchaseManager.UI
                   if (expander != new Expander() && !(content == new WrapPanel()))
                   {
                     content.Children.Clear();
-                    bool flag2 = false;
-                    foreach (KeyValuePair<string, MaterialColor> keyValuePair in dictionary)
+                    bool coreColorSelected = false;
+                    foreach (KeyValuePair<string, MaterialColor> keyValuePair in palette)
                     {
                       int num = 1;
                       Ellipse ellipse1 = new Ellipse()
@@ -502,18 +502,18 @@ namespace PurchaseManager.UI
                           rectangle
                         }
                       };
-                      if (!source1.Contains(colorPairSetting.CorePrefix))
-                        source1.Add(colorPairSetting.CorePrefix);
-                      if (!source2.ContainsKey(colorPairSetting.CorePrefix))
-                        source2.Add(colorPairSetting.CorePrefix, ColorManager.Instance.GetColorableItemByPrefix(colorPairSetting.CorePrefix));
-                      if (this.DesignTabColorSchemeList[0].ContainsKey(colorPairSetting.CorePrefix) && !flag2)
+                      if (!corePrefixes.Contains(colorPairSetting.CorePrefix))
+                        corePrefixes.Add(colorPairSetting.CorePrefix);
+                      if (!coreItems.ContainsKey(colorPairSetting.CorePrefix))
+                        coreItems.Add(colorPairSetting.CorePrefix, ColorManager.Instance.GetColorableItemByPrefix(colorPairSetting.CorePrefix));
+                      if (this.DesignTabColorSchemeList[0].ContainsKey(colorPairSetting.CorePrefix) && !coreColorSelected)
                       {
-                        if (source2.ContainsKey(colorPairSetting.CorePrefix))
-                          source2[colorPairSetting.CorePrefix].ColorValue = keyValuePair.Value.Name;
+                        if (coreItems.ContainsKey(colorPairSetting.CorePrefix))
+                          coreItems[colorPairSetting.CorePrefix].ColorValue = keyValuePair.Value.Name;
                         this.DesignTabColorSchemeList[0][colorPairSetting.CorePrefix].ColorValue = keyValuePair.Value.Name;
                         rectangle.Fill = ColorManager.Instance.GetBrushFromColorName(colorPairSetting.CorePrefix, keyValuePair.Value.Name);
                         rectangle.ToolTip = keyValuePair.Value.Name;
-                        flag2 = true;
+                        coreColorSelected = true;
                         ellipse1.Stroke = ellipse1.Fill.ToString() == "#00FFFFFF" || ellipse1.Fill.ToString() == "#FFFFFFFF" ? Brushes.Black : Brushes.White;
                       }
                       ellipse1.MouseDown += new MouseButtonEventHandler(this.Color_MouseDown);
@@ -529,23 +529,23 @@ namespace PurchaseManager.UI
               }
               else
               {
-                if (!stringList1.Contains(str2))
-                  stringList1.Add(str2);
-                colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(str2);
-                colorableItem1.ColorValue = input;
+                if (!targetKeys.Contains(prefix))
+                  targetKeys.Add(prefix);
+                colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(prefix);
+                colorableItem1.ColorValue = chosenColor;
               }
             }
-            if (stringList1.Count != 0 && !(colorableItem1 == new ColorableItem()))
+            if (targetKeys.Count != 0 && !(colorableItem1 == new ColorableItem()))
             {
-              if (str2.Contains("PC_Mound_"))
-                flag = true;
-              if (input == "No Turf" || other.Contains("No Turf"))
+              if (prefix.Contains("PC_Mound_"))
+                moundClicked = true;
+              if (chosenColor == "No Turf" || moundColors.Contains("No Turf"))
               {
-                stringList1 = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(ColorManager.Instance.ColorableItemDictionary.Keys.ToList<string>(), "PC_Mound_");
-                if (input == "No Turf")
+                targetKeys = PurchaseManager.Utilities.Utilities.FindStringsContainingFragment(ColorManager.Instance.ColorableItemDictionary.Keys.ToList<string>(), "PC_Mound_");
+                if (chosenColor == "No Turf")
                   selectLid = "No Turf";
               }
-              foreach (string key in stringList1)
+              foreach (string key in targetKeys)
               {
                 if (this.DesignTabColorSchemeList[0].ContainsKey(key))
                 {
@@ -555,7 +555,7 @@ namespace PurchaseManager.UI
                     if (colorableItem2 != null)
                     {
                       colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(key);
-                      colorableItem1.ColorValue = input;
+                      colorableItem1.ColorValue = chosenColor;
                       this.DesignTabColorSchemeList[0][key] = colorableItem1;
                       if (this._Component3DDictionary.ContainsKey(key))
                         this.ColorComponent3Ds(this._Component3DDictionary[key]);
@@ -569,7 +569,7 @@ namespace PurchaseManager.UI
                     if (colorableItem3 != null)
                     {
                       colorableItem1 = ColorManager.Instance.GetColorableItemByPrefix(key);
-                      colorableItem1.ColorValue = input;
+                      colorableItem1.ColorValue = chosenColor;
                       this.DesignTabColorSchemeList[0][key] = colorableItem1;
                       if (this._Component3DDictionary.ContainsKey(key))
                         this.ColorComponent3Ds(this._Component3DDictionary[key]);
@@ -580,13 +580,13 @@ namespace PurchaseManager.UI
                 }
               }
             }
-            if (source1.Count != 0 && source2.Count > 0 && source2.First<KeyValuePair<string, ColorableItem>>().Value.ColorValue != null)
+            if (corePrefixes.Count != 0 && coreItems.Count > 0 && coreItems.First<KeyValuePair<string, ColorableItem>>().Value.ColorValue != null)
             {
-              foreach (string key in source1)
+              foreach (string key in corePrefixes)
               {
-                if (this.DesignTabColorSchemeList[0].ContainsKey(key) && source2.ContainsKey(this.DesignTabColorSchemeList[0][key].Prefix))
+                if (this.DesignTabColorSchemeList[0].ContainsKey(key) && coreItems.ContainsKey(this.DesignTabColorSchemeList[0][key].Prefix))
                 {
-                  this.DesignTabColorSchemeList[0][key] = source2[this.DesignTabColorSchemeList[0][key].Prefix];
+                  this.DesignTabColorSchemeList[0][key] = coreItems[this.DesignTabColorSchemeList[0][key].Prefix];
                   if (this._Component3DDictionary.ContainsKey(key))
                     this.ColorComponent3Ds(this._Component3DDictionary[key]);
                 }
@@ -598,13 +598,13 @@ namespace PurchaseManager.UI
             // For Ellipses, only the Collar check applies. The core-prefix suppression used for
             // rectangles is not applied here.
             Ellipse ellipse = (Ellipse) sender;
-            string input = string.Empty;
+            string prefix = string.Empty;
             if (ellipse.Tag != null && ellipse.Tag is List<object>)
             {
               List<object> tag = ellipse.Tag as List<object>;
-              input = tag[2].ToString();
+              prefix = tag[2].ToString();
             }
-            if (input != "Collar")
+            if (prefix != "Collar")
             {
               ContextMenu contextMenu = new ContextMenu();
               MenuItem menuItem1 = new MenuItem()
@@ -631,7 +631,7 @@ namespace PurchaseManager.UI
         }
         // The 2D components are refreshed only after a mound click that affected more than one
         // key, such as a "No Turf" spread. Other clicks return here.
-        if (!(flag && stringList1.Count > 1))
+        if (!(moundClicked && targetKeys.Count > 1))
           return;
         // The current 3D selection is cleared before the components are rolled through, so nothing
         // stays selected from before the recolour.
