@@ -20,8 +20,8 @@ namespace PurchaseManager.UI.Information
 
             // Each entry is a single string. It starts with the header "Version x [dates]:" and a
             // SingleBreak, separates items with DoubleBreak, and ends with a DoubleBreak so that
-            // entries shown one after another keep a blank gap. SingleBreak and DoubleBreak come
-            // from the static import of PDU.
+            // entries shown one after another keep a blank gap. SingleBreak and DoubleBreak are
+            // declared in WhatsNew.LineBreaks.cs.
             string v1271 = ("Version 1.2.7.1 [06/20/2025-7/2/2025]:" + SingleBreak + "[Purchase Manager] Updated the code that calculates discounts for PCD." 
                             + DoubleBreak + "[Purchase Manager] Updated the database code that gets Pricing and eliminated redundant pricing entries."
                             + DoubleBreak + "Build a tools to fix pricing issues in submitted purchases. At this time, the tool is only available to the developer. A future will make this feature available to Order Processing."
