@@ -79,7 +79,7 @@ namespace PurchaseManager
                 // Both operands are cast to float so the division keeps its fraction. Integer
                 // division would turn 1.25 into 1 and 1.5 into 1. If the logical width were 0,
                 // float division would give infinity or NaN here rather than throw.
-                return (float)deviceScreenWidth / (float)logicalScreenWidth;
+                return deviceScreenWidth / (float)logicalScreenWidth;
             }
             catch (Exception ex)
             {

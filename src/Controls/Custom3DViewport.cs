@@ -559,7 +559,7 @@ namespace PurchaseManager.Controls
         public void AddLight(Light light)
         {
             ModelVisual3D modelVisual3D = new ModelVisual3D();
-            modelVisual3D.Content = (Model3D)light;
+            modelVisual3D.Content = light;
 
             // Order matters: UpdateLights expects the directional light at index 1 of this list.
             _lightList.Add(modelVisual3D);

@@ -461,7 +461,7 @@ namespace PurchaseManager.UI
                 // segment, so it also matches letters elsewhere in the name.
                 if (post2D.FileName.Contains("F"))
                 {
-                    List<string> filenamePieces = post2D.FileName.Split('-').ToList() as List<string>;
+                    List<string> filenamePieces = post2D.FileName.Split('-').ToList();
                     // Index 5 needs a name with at least six '-' pieces; a shorter name containing
                     // "F" throws here, and a non-numeric piece throws in Convert.ToInt32.
                     fullFeetHeight = Convert.ToInt32(filenamePieces[5]); // FileName like R-7-OQ-F-1-000-000-033_000-013_000-000_000_040
@@ -566,7 +566,7 @@ namespace PurchaseManager.UI
                 int fullFeetHeight = 0;
                 if (post2D.FileName.Contains("F"))
                 {
-                    List<string> filenamePieces = post2D.FileName.Split('-').ToList() as List<string>;
+                    List<string> filenamePieces = post2D.FileName.Split('-').ToList();
                     // Throws when the name has fewer than six '-' pieces or piece 5 is not
                     // numeric.
                     fullFeetHeight = Convert.ToInt32(filenamePieces[5]); // FileName like R-7-OQ-F-1-000-000-033_000-013_000-000_000_040

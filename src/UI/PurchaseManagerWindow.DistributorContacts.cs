@@ -594,7 +594,7 @@ namespace PurchaseManager.UI
 
          foreach (var item in stackPanels)
          {
-            CCEmailStack.Children.Remove(item as UIElement);
+            CCEmailStack.Children.Remove(item);
          }
 
          if (cbPanel != null && cbPanel.Children.Count > 0 && cbPanel.Children[0] is StackPanel)

@@ -41,7 +41,7 @@ namespace PurchaseManager.UI
                 // device-independent units, so the ratio is the display scale; for example, 2400 /
                 // 1920 gives 1.25. Only the width is used, so a different vertical scale is not
                 // reflected.
-                return (float)LogicalScreenWidth / (float)ScreenWidth; // 1.25 = 125%
+                return LogicalScreenWidth / (float)ScreenWidth; // 1.25 = 125%
             }
             catch (Exception ex)
             {

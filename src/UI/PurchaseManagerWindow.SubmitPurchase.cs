@@ -51,7 +51,7 @@ namespace PurchaseManager.UI
 
             try
             {
-                StatusTb.Foreground = (Brush)Brushes.Black;
+                StatusTb.Foreground = Brushes.Black;
                 StatusTb.Text = "Ok";
                 // The server clock, not the local clock, seeds the purchase ID and the "Used-"
                 // date stamped on quotes. This keeps the IDs in line with the database time.
@@ -745,7 +745,7 @@ namespace PurchaseManager.UI
 
                                 // RESET FORM
                                 ResetForm();
-                                StatusTb.Foreground = (Brush)Brushes.Black;
+                                StatusTb.Foreground = Brushes.Black;
 
                                 return Purchases;
                             }
@@ -776,14 +776,14 @@ namespace PurchaseManager.UI
                             }
                             else if (!colorsConfirmed & MultishipChecked)
                             {
-                                ConfirmColorsCb.Foreground = (Brush)Brushes.Red;
+                                ConfirmColorsCb.Foreground = Brushes.Red;
                                 string lbl2 = "Please check the box to confirm colors before pressing the submit button.";
                                 DelayTimer_Write(StatusTb, lbl2, Brushes.White, Brushes.Red, 2000);
                                 Speech.Say("Please check the box to confirm colors.");
                             }
                             else if (colorsConfirmed && !MultishipChecked)
                             {
-                                ConfirmMultiShipBorder.BorderBrush = (Brush)Brushes.Red;
+                                ConfirmMultiShipBorder.BorderBrush = Brushes.Red;
                                 string lbl2 = "Please check the box to confirm multi-ship before pressing the submit button.";
                                 PurchaseTabControl.SelectedIndex = GetIndexForTabItemByName("Project Information");
                                 ConfirmMultiShipChkbox.Focus();
@@ -802,14 +802,14 @@ namespace PurchaseManager.UI
                         }
                         else if (!colorsConfirmed & MultishipChecked)
                         {
-                            ConfirmColorsCb.Foreground = (Brush)Brushes.Red;
+                            ConfirmColorsCb.Foreground = Brushes.Red;
                             string lbl = "Please check the box to confirm colors before pressing the submit button.";
                             DelayTimer_Write(StatusTb, lbl, Brushes.White, Brushes.Red, 2000);
                             Speech.Say("Please check the box to confirm colors.");
                         }
                         else if (colorsConfirmed && !MultishipChecked)
                         {
-                            ConfirmMultiShipBorder.BorderBrush = (Brush)Brushes.Red;
+                            ConfirmMultiShipBorder.BorderBrush = Brushes.Red;
                             string lbl = "Please check the box to confirm multi-ship before pressing the submit button.";
                             PurchaseTabControl.SelectedIndex = GetIndexForTabItemByName("Project Information");
                             ConfirmMultiShipChkbox.Focus();
@@ -817,7 +817,7 @@ namespace PurchaseManager.UI
                             Speech.Say("Please check the box to confirm multi-ship before pressing the submit button.");
                         }
 
-                        StatusTb.Foreground = (Brush)Brushes.Black;
+                        StatusTb.Foreground = Brushes.Black;
                         return null;
                     }
                 }

@@ -82,7 +82,7 @@ namespace PurchaseManager.UI
                 // Qty is converted as it stands. A value that cannot be converted throws here,
                 // outside the try block.
                 int qty = Convert.ToInt32(surfaceMount.Value.Qty);
-                double componentDiscount = this.GetDiscountForPart(surfaceMount.Key, string.Empty, (PlayDesignerData.DesignTabCounts)dtCounts);
+                double componentDiscount = this.GetDiscountForPart(surfaceMount.Key, string.Empty, dtCounts);
                 PurchaseManager.DataStructures.BOMPart component = new PurchaseManager.DataStructures.BOMPart()
                 {
                     Item = surfaceMount.Key,

@@ -65,7 +65,7 @@ namespace PurchaseManager.UI
 			// Everything from here on runs through the dispatcher at Normal priority, because it
 			// sets control text, row background and tab selection on this window and the purchase
 			// manager window.
-			this.Dispatcher.Invoke((Action)delegate ()
+			this.Dispatcher.Invoke(delegate ()
 			{
 				Purchase_SelectionTb.Text = string.Format("Loading > {0} ({1})", purchase.ProjectName.Trim(), purchase.PurchaseID.Trim());
 				targetRow.Background = Brushes.SkyBlue;

@@ -212,7 +212,7 @@ namespace PurchaseManager.Utilities
                             }
                             else if (item.ProductType.ToUpper() == "PARTS")
                             {
-                                double SizeCheck = (double)1;//  Part card takes one spot
+                                double SizeCheck = 1;//  Part card takes one spot
                                 if (quadrentsLeftPerColumn - SizeCheck >= 0)//  Check to see if we can add this part card
                                 {
                                     lineItemList.Add(item);

@@ -493,11 +493,11 @@ namespace PurchaseManager.Utilities
 
                 if (totalpartswithimage > 0 || totalpartswithimagebuteqzero > 0)
                 {
-                    double NOI_Parts_per_slot = ((double)totalpartswithimagebuteqzero / (double)_PartsWithoutImagesPerSlot);
+                    double NOI_Parts_per_slot = (totalpartswithimagebuteqzero / (double)_PartsWithoutImagesPerSlot);
                     // When the image-less parts fill their slots exactly, integer division is
                     // used. For example, 10 slots at 5 per page gives 10 / 5 + 1 = 3, and 12 slots
                     // gives 2 + 1 = 3.
-                    if ((double)totalpartswithimagebuteqzero % (double)_PartsWithoutImagesPerSlot == 0)
+                    if (totalpartswithimagebuteqzero % (double)_PartsWithoutImagesPerSlot == 0)
                     {
                         totalPRTCount += Convert.ToInt32(NOI_Parts_per_slot);
                         Pages = (totalPRTCount / slotsPerPage) + 1;

@@ -295,7 +295,7 @@ namespace PurchaseManager.Utilities
                     return 0;
                 }
                 else
-                    return (int)letterChars[0] - 65 + 1;
+                    return letterChars[0] - 65 + 1;
             }
             return order;
         }

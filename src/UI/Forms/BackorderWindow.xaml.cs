@@ -235,7 +235,7 @@ namespace PurchaseManager.UI.Forms
                 ShippingCoCb.Items.Clear();
                 foreach (ListType lt in lt_cartypes)
                 {
-                    ShippingCoCb.Items.Add(new ComboBoxItem() { Content = (object)lt.Type.Trim() });
+                    ShippingCoCb.Items.Add(new ComboBoxItem() { Content = lt.Type.Trim() });
                 }
             }
         }
@@ -509,7 +509,7 @@ namespace PurchaseManager.UI.Forms
                         CreateLineItem(bcd, pde, linecounter % 2 != 0 ? gridspritebackground : gridsecondary, sp);
                         linecounter += 1;
                     }
-                    exp.Content = (object)sp;
+                    exp.Content = sp;
                     BOI_Stack.Children.Add(exp);
                 }
                 else
@@ -669,7 +669,7 @@ namespace PurchaseManager.UI.Forms
             {
                 Button imgbtn = new Button()
                 {
-                    Content = (object)"\xEB9F",
+                    Content = "\xEB9F",
                     FontFamily = new FontFamily("Segoe MDL2 Assets"),
                     FontWeight = FontWeights.Normal,
                     Foreground = GraphicsHelper.Converter.GetBrushFromHexString("#FF555555"),
@@ -681,7 +681,7 @@ namespace PurchaseManager.UI.Forms
                     VerticalAlignment = VerticalAlignment.Center,
                     Width = 20,
                     Height = 22,
-                    ToolTip = (object)"View Thumbnail Image",
+                    ToolTip = "View Thumbnail Image",
                     Tag = detail
                 };
                 imgbtn.Click += ImgBtn_Click;

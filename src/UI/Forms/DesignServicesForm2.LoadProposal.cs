@@ -65,7 +65,7 @@ namespace PurchaseManager.UI.Forms
                             rvS += rv.Revision.ToString();
                             // Compares by reference with the last item, so no separator follows
                             // the final revision.
-                            if ((object)rv != (object)proposal.RevisionsList.Last()) rvS += ", ";
+                            if (rv != proposal.RevisionsList.Last()) rvS += ", ";
                             if (rv.Revision > latestRev) latestRev = rv.Revision;
                         }
                     }

@@ -749,7 +749,7 @@ namespace PurchaseManager.UI.Forms
             {
                 Header = $"Structure {i}",
                 Content = structureStackPanel,
-                Tag = newStructureData as StructureStackData
+                Tag = newStructureData
             };
 
             // The tab is added before the system type handlers are wired. That order is harmless,

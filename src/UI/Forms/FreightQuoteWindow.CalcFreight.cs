@@ -49,7 +49,7 @@ namespace PurchaseManager.UI.Forms
                         // away. The loop below therefore polls on the UI thread until the
                         // surcharge lookup returns non-null, and the window cannot repaint during
                         // that time.
-                        this.Dispatcher.Invoke((Action)(() =>
+                        this.Dispatcher.Invoke(() =>
                         {
                             while (_MainWindow.SurchargeInformation == null)
                             {
@@ -58,7 +58,7 @@ namespace PurchaseManager.UI.Forms
                                     GALMELIN_Quavivan.GetSurchargeInformation(PDU.Instance.PlayDesignerApplicationTableName);
                             }
                             WaitBorder.Visibility = Visibility.Collapsed;
-                        }), DispatcherPriority.ContextIdle);
+                        }, DispatcherPriority.ContextIdle);
                     }
 
                     // Every key must be present in the surcharge data. A missing key throws, and
@@ -95,7 +95,7 @@ namespace PurchaseManager.UI.Forms
                         WaitBorder.Visibility = Visibility.Visible;
                         // Escalator not obtained, it is running async, wait
                         Thread.Sleep(15);
-                        this.Dispatcher.Invoke((Action)(() =>
+                        this.Dispatcher.Invoke(() =>
                         {
                             while (_MainWindow.SurchargeInformation == null)
                             {
@@ -104,7 +104,7 @@ namespace PurchaseManager.UI.Forms
                                     GALMELIN_Quavivan.GetSurchargeInformation(PDU.Instance.PlayDesignerApplicationTableName);
                             }
                             WaitBorder.Visibility = Visibility.Collapsed;
-                        }), DispatcherPriority.ContextIdle);
+                        }, DispatcherPriority.ContextIdle);
                     }
 
                     string surchargeStartDate = _MainWindow.SurchargeInformation["SurchargeStartDate"].Value;

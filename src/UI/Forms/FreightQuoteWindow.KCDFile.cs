@@ -368,8 +368,8 @@ namespace PurchaseManager.UI.Forms {
                                 if (DT.ProductType.ToUpper() != "STRUCTURE") DT.SystemType = "None";
                                 DT.MountingType = xAttributesDicKP["MountingType"];
 
-                                var width = xAttributesDicKP["UseZoneWidth"] as string;
-                                var length = xAttributesDicKP["UseZoneLength"] as string;
+                                var width = xAttributesDicKP["UseZoneWidth"];
+                                var length = xAttributesDicKP["UseZoneLength"];
 
                                 var newWidth = Math.Ceiling(Convert.ToDouble(width));
                                 var newLength = Math.Ceiling(Convert.ToDouble(length));

@@ -758,7 +758,7 @@ namespace PurchaseManager.UI.Forms
                 }
                 else
                 {
-                    DateTime dtTime = (DateTime)SelectedCalendar.SelectedDate.Value;
+                    DateTime dtTime = SelectedCalendar.SelectedDate.Value;
                     FromDateTb.Text = string.Format("{0}/{1}/{2}", dtTime.Month, dtTime.Day, dtTime.Year);
                     SelectedCalendar.Visibility = Visibility.Collapsed;
                 }
@@ -785,7 +785,7 @@ namespace PurchaseManager.UI.Forms
                 }
                 else
                 {
-                    DateTime dtTime = (DateTime)SelectedCalendar.SelectedDate.Value;
+                    DateTime dtTime = SelectedCalendar.SelectedDate.Value;
                     this.ToDateTb.Text = string.Format("{0}/{1}/{2}", dtTime.Month, dtTime.Day, dtTime.Year);
                     SelectedCalendar.Visibility = Visibility.Collapsed;
                 }
@@ -990,7 +990,7 @@ namespace PurchaseManager.UI.Forms
                     }
                     else
                     {
-                        DateTime dtTime = (DateTime)SelectedCalendar.SelectedDate.Value;
+                        DateTime dtTime = SelectedCalendar.SelectedDate.Value;
                         FQDateTb.Text = string.Format("{0}/{1}/{2}", dtTime.Month, dtTime.Day, dtTime.Year);
                         SelectedCalendar.Visibility = Visibility.Collapsed;
                     }

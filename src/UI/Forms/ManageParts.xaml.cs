@@ -694,7 +694,7 @@ namespace PurchaseManager.UI.Forms
                     int height;
                     double lineheightadj = 26;
                     if (n < minlines)
-                        height = (int)((double)n * lineheightadj + 50);
+                        height = (int)(n * lineheightadj + 50);
                     else
                         height = largesize;
 
@@ -1289,7 +1289,7 @@ namespace PurchaseManager.UI.Forms
                                     int height;
                                     double lineheightadj = 26;
                                     if (n < minlines)
-                                        height = (int)((double)n * lineheightadj + 50);
+                                        height = (int)(n * lineheightadj + 50);
                                     else
                                         height = largesize;
 

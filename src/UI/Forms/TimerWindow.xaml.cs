@@ -68,13 +68,13 @@ namespace PurchaseManager.UI.Forms
 
             System.Diagnostics.Stopwatch timer = new System.Diagnostics.Stopwatch();
             timer.Start();
-            _Notes = GALMELIN_Operations.GetProposalNotesByPurchaseID((string)ProposalDataSource["Proposals"]["Notes"], _DesignService.ProposalNum);
+            _Notes = GALMELIN_Operations.GetProposalNotesByPurchaseID(ProposalDataSource["Proposals"]["Notes"], _DesignService.ProposalNum);
             // The loop retries until the call returns a non-null list. It runs on the UI thread,
             // so the window does not open until the notes have been read.
             while (_Notes == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                _Notes = GALMELIN_Operations.GetProposalNotesByPurchaseID((string)ProposalDataSource["Proposals"]["Notes"], _DesignService.ProposalNum);
+                _Notes = GALMELIN_Operations.GetProposalNotesByPurchaseID(ProposalDataSource["Proposals"]["Notes"], _DesignService.ProposalNum);
             }
             timer.Stop();
             double durationOne = Math.Round(timer.Elapsed.TotalSeconds, 2);
@@ -293,7 +293,7 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = IDTb1.IsReadOnly,
                 IsTabStop = IDTb1.IsTabStop
             };
-            HStack.Children.Add(tempTextbox as UIElement);
+            HStack.Children.Add(tempTextbox);
 
             // Create the UserName textbox.
             TextBox UserNameTextbox = new TextBox
@@ -313,7 +313,7 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = UserNameTb1.IsReadOnly,
                 IsTabStop = UserNameTb1.IsTabStop
             };
-            HStack.Children.Add(UserNameTextbox as UIElement);
+            HStack.Children.Add(UserNameTextbox);
 
             // Create the StartMonth textbox.
             TextBox StartMonthTextbox = new TextBox
@@ -334,7 +334,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = "MONTH"
             };
             StartMonthTextbox.TextChanged += DateTb_TextChanged;
-            HStack.Children.Add(StartMonthTextbox as UIElement);
+            HStack.Children.Add(StartMonthTextbox);
 
             // Create the StartDay textbox.
             TextBox TempTb = new TextBox
@@ -355,7 +355,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = "DAY"
             };
             TempTb.TextChanged += DateTb_TextChanged;
-            HStack.Children.Add(TempTb as UIElement);
+            HStack.Children.Add(TempTb);
 
             // Create the StartYear textbox.
             TextBox StartYearTextbox = new TextBox
@@ -376,7 +376,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = "YEAR"
             };
             StartYearTextbox.TextChanged += DateTb_TextChanged;
-            HStack.Children.Add(StartYearTextbox as UIElement);
+            HStack.Children.Add(StartYearTextbox);
             HStack.Children.Add(CreateVerticalLineBreaker(linebreakGray, 2, 0, 0, 0, 26, new Thickness(6, 0, 0, 0)));
 
             // Create the start time AM/PM button.
@@ -419,7 +419,7 @@ namespace PurchaseManager.UI.Forms
                 }
             };
             StartHours.TextChanged += TimeTb_TextChanged;
-            HStack.Children.Add(StartHours as UIElement);
+            HStack.Children.Add(StartHours);
 
             // Create the StartTime Minutes textbox.
             TextBox StartMinutes = new TextBox
@@ -444,7 +444,7 @@ namespace PurchaseManager.UI.Forms
                 }
             };
             StartMinutes.TextChanged += TimeTb_TextChanged;
-            HStack.Children.Add(StartMinutes as UIElement);
+            HStack.Children.Add(StartMinutes);
 
             // Create the StartTime Seconds textbox.
             TextBox StartSeconds = new TextBox
@@ -469,8 +469,8 @@ namespace PurchaseManager.UI.Forms
                 }
             };
             StartSeconds.TextChanged += TimeTb_TextChanged;
-            HStack.Children.Add(StartSeconds as UIElement);
-            HStack.Children.Add(StartAMPM as UIElement);
+            HStack.Children.Add(StartSeconds);
+            HStack.Children.Add(StartAMPM);
             HStack.Children.Add(CreateVerticalLineBreaker(linebreakGray, 2, 0, 0, 0, 26, new Thickness(6, 0, 0, 0)));
 
             // Create the EndMonth textbox.
@@ -492,7 +492,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = "MONTH"
             };
             EndMonthTextbox.TextChanged += DateTb_TextChanged;
-            HStack.Children.Add(EndMonthTextbox as UIElement);
+            HStack.Children.Add(EndMonthTextbox);
 
             // Create the EndDay textbox.
             TextBox EndDay = new TextBox
@@ -513,7 +513,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = "DAY"
             };
             EndDay.TextChanged += DateTb_TextChanged;
-            HStack.Children.Add(EndDay as UIElement);
+            HStack.Children.Add(EndDay);
 
             // Create the EndYear textbox.
             TextBox EndYearTextbox = new TextBox
@@ -534,7 +534,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = "YEAR"
             };
             EndYearTextbox.TextChanged += DateTb_TextChanged;
-            HStack.Children.Add(EndYearTextbox as UIElement);
+            HStack.Children.Add(EndYearTextbox);
             HStack.Children.Add(CreateVerticalLineBreaker(linebreakGray, 2, 0, 0, 0, 26, new Thickness(6, 0, 0, 0)));
 
             // Create the End AMPM button.
@@ -629,7 +629,7 @@ namespace PurchaseManager.UI.Forms
                 EndDay,
                 EndYearTextbox
             };
-            HStack.Children.Add(EndHours as UIElement);
+            HStack.Children.Add(EndHours);
             EndMinutes.Tag = new List<Object>
             {
                 "MINUTES",
@@ -648,7 +648,7 @@ namespace PurchaseManager.UI.Forms
                 EndDay,
                 EndYearTextbox
             };
-            HStack.Children.Add(EndMinutes as UIElement);
+            HStack.Children.Add(EndMinutes);
             EndSeconds.Tag = new List<Object>
             {
                 "SECONDS",
@@ -667,8 +667,8 @@ namespace PurchaseManager.UI.Forms
                 EndDay,
                 EndYearTextbox
             };
-            HStack.Children.Add(EndSeconds as UIElement);
-            HStack.Children.Add(EndAMPM as UIElement);
+            HStack.Children.Add(EndSeconds);
+            HStack.Children.Add(EndAMPM);
             HStack.Children.Add(CreateVerticalLineBreaker(linebreakGray, 2, 0, 0, 0, 26, new Thickness(6, 0, 0, 0)));
 
             // Create the TimeSeconds text box.
@@ -688,7 +688,7 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = TimeSecondsTb1.IsReadOnly,
                 IsTabStop = TimeSecondsTb1.IsTabStop
             };
-            HStack.Children.Add(TimeSeconds as UIElement);
+            HStack.Children.Add(TimeSeconds);
 
             // Create the Formatted Date Time textbox.
             TextBox FormattedDateTime = new TextBox
@@ -707,7 +707,7 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = FormattedDateTimeTb1.IsReadOnly,
                 IsTabStop = FormattedDateTimeTb1.IsTabStop
             };
-            HStack.Children.Add(FormattedDateTime as UIElement);
+            HStack.Children.Add(FormattedDateTime);
 
             // Create the calendar menu button.
             Button DateTimeContextMenuBtn = new Button
@@ -869,7 +869,7 @@ namespace PurchaseManager.UI.Forms
             ctxtMn.Items.Add(tempMnItm9);
 
             DateTimeContextMenuBtn.ContextMenu = ctxtMn;
-            HStack.Children.Add(DateTimeContextMenuBtn as UIElement);
+            HStack.Children.Add(DateTimeContextMenuBtn);
 
             // Create the save button.
             Button SaveTimeBtn = new Button
@@ -886,7 +886,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = HStack
             };
             SaveTimeBtn.Click += SaveBtn_Click;
-            HStack.Children.Add(SaveTimeBtn as UIElement);
+            HStack.Children.Add(SaveTimeBtn);
 
             // Create the delete button.
             Button DeleteBtn = new Button
@@ -903,7 +903,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = HStack
             };
             DeleteBtn.Click += DeleteBtn_Click;
-            HStack.Children.Add(DeleteBtn as UIElement);
+            HStack.Children.Add(DeleteBtn);
 
             return HStack;
         }
@@ -2152,7 +2152,7 @@ namespace PurchaseManager.UI.Forms
 
                 // The internal notes are written to the notes table named in ProposalDataSource,
                 // after all rows have been saved, and then the window closes.
-                GALMELIN_Operations.UpdateTableField((string)ProposalDataSource["Proposals"]["Notes"], "InternalNotes", InternalNotesTb.Text, "ProposalNum", _DesignService.ProposalNum);
+                GALMELIN_Operations.UpdateTableField(ProposalDataSource["Proposals"]["Notes"], "InternalNotes", InternalNotesTb.Text, "ProposalNum", _DesignService.ProposalNum);
 
                 this.Close();
             }

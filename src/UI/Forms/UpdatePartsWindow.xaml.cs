@@ -1046,12 +1046,12 @@ namespace PurchaseManager.UI.Forms
                     POSQuoteItems = GALMELIN_Quavivan.GetQuoteItemsFromDatabase(_MainWindow, PDU.Instance.QuoteItemsTableName, "All", false, getRetailPrices);
                 }
 
-                _MainWindow.PartsDictionary = (Dictionary<string, PartsTableExt>)GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
 
                 if (_MainWindow.PartsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _MainWindow.PartsDictionary = (Dictionary<string, PartsTableExt>)GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+                    _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
                 }
 
                 // Each table is retried once; if either is still unavailable nothing is added.

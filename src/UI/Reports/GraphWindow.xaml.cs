@@ -136,7 +136,7 @@ namespace PurchaseManager.UI.Reports
             _scaleTransform.ScaleY *= 1.1;
             // Clamped to 0.5 to 1.0 after multiplying, so zooming in past 100% has no effect and
             // the label never exceeds 100%.
-            _scaleTransform.ScaleX = Math.Max((double)0.5, Math.Min((double)1, _scaleTransform.ScaleX));
+            _scaleTransform.ScaleX = Math.Max((double)0.5, Math.Min(1, _scaleTransform.ScaleX));
             // ScaleY is copied from the clamped ScaleX so the aspect ratio stays fixed.
             _scaleTransform.ScaleY = _scaleTransform.ScaleX;
 
@@ -155,7 +155,7 @@ namespace PurchaseManager.UI.Reports
             // shown as 99%.
             _scaleTransform.ScaleX *= 0.9;
             _scaleTransform.ScaleY *= 0.9;
-            _scaleTransform.ScaleX = Math.Max((double)0.5, Math.Min((double)1, _scaleTransform.ScaleX));
+            _scaleTransform.ScaleX = Math.Max((double)0.5, Math.Min(1, _scaleTransform.ScaleX));
             _scaleTransform.ScaleY = _scaleTransform.ScaleX;
 
             _scaleTransform.CenterX = GraphScrollViewer.HorizontalOffset + (GraphScrollViewer.ViewportWidth / 2);

@@ -91,7 +91,7 @@ namespace PurchaseManager.UI.Reports
 
             // The WPF clipboard must be called on an STA thread, which is normally the UI thread
             // that owns mw.
-            Clipboard.SetData(DataFormats.Text, (Object)output);
+            Clipboard.SetData(DataFormats.Text, output);
             Speech.Say("Freestanding Items added to clipboard", 2);
         }
 
@@ -154,7 +154,7 @@ namespace PurchaseManager.UI.Reports
                     output += ($"{item.Partnumber}\t{item.Name}\t{item.Family}\t{formattedPrice}\t{formattedPoints}\n");
             }
 
-            Clipboard.SetData(DataFormats.Text, (Object)output);
+            Clipboard.SetData(DataFormats.Text, output);
             Speech.Say("Swings added to clipboard", 2);
         }
 
@@ -217,7 +217,7 @@ namespace PurchaseManager.UI.Reports
                     output += ($"{item.Partnumber}\t{item.Name}\t{item.Family}\t{formattedPrice}\t{formattedPoints}\n");
             }
 
-            Clipboard.SetData(DataFormats.Text, (Object)output);
+            Clipboard.SetData(DataFormats.Text, output);
             Speech.Say("Site Furnishings added to clipboard", 2);
         }
     }
