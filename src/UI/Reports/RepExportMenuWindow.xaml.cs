@@ -31,10 +31,10 @@ namespace PurchaseManager.UI.Reports
         {
             if (sender is Button)
             {
-                Button tag = (Button)sender;
+                Button button = (Button)sender;
                 // The button's Tag, not its caption, becomes ReportName, so each Tag in the XAML
                 // must match the name the caller expects.
-                string bName = ReportName = tag.Tag.ToString();
+                string bName = ReportName = button.Tag.ToString();
 
                 Close();
             }
