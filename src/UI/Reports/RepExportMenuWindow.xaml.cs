@@ -34,7 +34,7 @@ namespace PurchaseManager.UI.Reports
                 Button button = (Button)sender;
                 // The button's Tag, not its caption, becomes ReportName, so each Tag in the XAML
                 // must match the name the caller expects.
-                string bName = ReportName = button.Tag.ToString();
+                ReportName = button.Tag.ToString();
 
                 Close();
             }
