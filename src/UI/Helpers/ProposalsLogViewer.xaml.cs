@@ -124,7 +124,7 @@ namespace PurchaseManager.UI.Helpers
             // Every field starts empty so that, when no proposal matches, the header test below
             // fails and no header is shown.
             string projectName = string.Empty;
-            string nextLvl = string.Empty;
+            string userName = string.Empty;
             string compName = string.Empty;
             string compAbbrev = string.Empty;
             string attFileCount = string.Empty;
@@ -135,7 +135,7 @@ namespace PurchaseManager.UI.Helpers
             if (ProposalData.ProposalNum != string.Empty)
             {
                 prefix = ProposalData.DesignService;
-                nextLvl = ProposalData.UserName;
+                userName = ProposalData.UserName;
                 projectName = ProposalData.ProjectName;
                 compName = ProposalData.CompanyName;
                 compAbbrev = ProposalData.CompanyAbbrev;
@@ -150,7 +150,7 @@ namespace PurchaseManager.UI.Helpers
             string proposalLogHeader =
                 (compAbbrev != string.Empty) && (projectName != string.Empty) ?
                     string.Format("Username: {0}\nCompany Name: [{1}] {2}\n{3}: {4}\nProject Name: {5}\nAttached Files: {6}\nKCD Files: {7}\nOriginal KCD Filename: {8}\n\n",
-                        nextLvl, compAbbrev.ToUpper(), compName.ToUpper(), prefix, ProposalNum, projectName.ToUpper(), attFileCount, kcdFileCount, originalKCDFilename) : string.Empty;
+                        userName, compAbbrev.ToUpper(), compName.ToUpper(), prefix, ProposalNum, projectName.ToUpper(), attFileCount, kcdFileCount, originalKCDFilename) : string.Empty;
 
             // Display the data structures returned from the searches of the Proposals.Log and Proposals tables
             if (ProposalLogData.ProposalNum != string.Empty)
