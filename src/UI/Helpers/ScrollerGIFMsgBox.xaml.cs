@@ -91,8 +91,8 @@ namespace PurchaseManager.UI.Helpers
                 string special = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 string temp = special + $@"\Temp\";
                 string dir = temp + $@"PlayDesigner\";
-                string score = dir + fInfo.Name;
-                GIFImage.Source = GIFImage.Source == null ? File.Exists(score) ? new Uri(score) : null : GIFImage.Source;
+                string tempImagePath = dir + fInfo.Name;
+                GIFImage.Source = GIFImage.Source == null ? File.Exists(tempImagePath) ? new Uri(tempImagePath) : null : GIFImage.Source;
                 RenderOptions.SetBitmapScalingMode(GIFImage, BitmapScalingMode.HighQuality);
             }
 
