@@ -54,8 +54,7 @@ namespace PurchaseManager.UI.Helpers
             if (QuestionTb.Text == string.Empty) QuestionTb.Visibility = Visibility.Collapsed;
             if (imageFilename != string.Empty && !File.Exists(imageFilename))
             {
-                object myChild = GIFBorder.Child;
-                MediaElement myMediaElement = myChild as MediaElement;
+                MediaElement myMediaElement = GIFBorder.Child as MediaElement;
                 Label tempLbl = new Label();
                 tempLbl.Content = "Loading...";
                 tempLbl.FontWeight = FontWeights.Normal;
