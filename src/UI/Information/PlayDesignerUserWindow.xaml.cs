@@ -38,40 +38,39 @@ namespace PurchaseManager.UI.Information
 
         private void PopulatePermissions(PlayDesignerUser pdu, PlayDesignerPermissionsExt permissions)
         {
-            PlayDesignerPermissionsExt permissions2 = permissions;
             // Every field is shown as its ToString text, and the colouring below depends on that
             // text.
-            PurchaseManagerBtn.Text = permissions2.PurchaseManager.ToString();
-            ManagePurchaseRequestsBtn.Text = permissions2.ManagePurchaseRequests.ToString();
-            ProcessPurchaseRequestsBtn.Text = permissions2.ProcessPurchaseRequests.ToString();
-            ManagePlayDesignerPricingBtn.Text = permissions2.ManagePlayDesignerPricing.ToString();
-            ManageFreightBtn.Text = permissions2.ManageFreight.ToString();
-            FreightQuoteBtn.Text = permissions2.QuoteFreight.ToString();
-            ManageSubAssembliesBtn.Text = permissions2.ManageSubAssemblies.ToString();
-            ManageSubComponentsBtn.Text = permissions2.ManageSubComponents.ToString();
-            ManageQuoteItemsBtn.Text = permissions2.ManageQuoteItems.ToString();
-            ManagePurchasePartsBtn.Text = permissions2.ManagePurchaseParts.ToString();
+            PurchaseManagerBtn.Text = permissions.PurchaseManager.ToString();
+            ManagePurchaseRequestsBtn.Text = permissions.ManagePurchaseRequests.ToString();
+            ProcessPurchaseRequestsBtn.Text = permissions.ProcessPurchaseRequests.ToString();
+            ManagePlayDesignerPricingBtn.Text = permissions.ManagePlayDesignerPricing.ToString();
+            ManageFreightBtn.Text = permissions.ManageFreight.ToString();
+            FreightQuoteBtn.Text = permissions.QuoteFreight.ToString();
+            ManageSubAssembliesBtn.Text = permissions.ManageSubAssemblies.ToString();
+            ManageSubComponentsBtn.Text = permissions.ManageSubComponents.ToString();
+            ManageQuoteItemsBtn.Text = permissions.ManageQuoteItems.ToString();
+            ManagePurchasePartsBtn.Text = permissions.ManagePurchaseParts.ToString();
             // Always shown as "0", whatever the permissions record holds, so this box is always
             // coloured salmon.
             ManagePartRequestsBtn.Text = "0";
-            ManageSpecLinksBtn.Text = permissions2.ManageSpecLinks.ToString();
-            ManageGenSpecsBtn.Text = permissions2.ManageGeneralSpecs.ToString();
-            ManageSpecificationsBtn.Text = permissions2.ManageSpecifications.ToString();
-            ManageDistributorDataBtn.Text = permissions2.ManageDistributorData.ToString();
-            LeadTimesBtn.Text = permissions2.LeadTimes.ToString();
-            DesignServicesBtn.Text = permissions2.DesignServices.ToString();
-            PlayViewerBtn.Text = permissions2.PlayViewer.ToString();
-            PlayViewerUsersBtn.Text = permissions2.PlayViewerUsers.ToString();
-            PlayViewerQuoteRequestsBtn.Text = permissions2.PlayViewerQuoteRequests.ToString();
-            ManagePurchasingBtn.Text = permissions2.ManagePurchasing.ToString();
-            ManagePromoCodesBtn.Text = permissions2.ManagePromoCodes.ToString();
-            ManageQuoteRemindersBtn.Text = permissions2.ManageQuoteReminders.ToString();
-            ManagePermissionsBtn.Text = permissions2.ManagePermissions.ToString();
-            EditTablesBtn.Text = permissions2.EditTables.ToString();
-            AnnouncementsBtn.Text = permissions2.Announcements.ToString();
-            PDMAccessBtn.Text = permissions2.PDMAccess.ToString();
-            ManagePlayDesignerVersionDataBtn.Text = permissions2.ManagePlayDesignerVersionData.ToString();
-            ManagePlayDesignerUsersBtn.Text = permissions2.ManagePlayDesignerUsers.ToString();
+            ManageSpecLinksBtn.Text = permissions.ManageSpecLinks.ToString();
+            ManageGenSpecsBtn.Text = permissions.ManageGeneralSpecs.ToString();
+            ManageSpecificationsBtn.Text = permissions.ManageSpecifications.ToString();
+            ManageDistributorDataBtn.Text = permissions.ManageDistributorData.ToString();
+            LeadTimesBtn.Text = permissions.LeadTimes.ToString();
+            DesignServicesBtn.Text = permissions.DesignServices.ToString();
+            PlayViewerBtn.Text = permissions.PlayViewer.ToString();
+            PlayViewerUsersBtn.Text = permissions.PlayViewerUsers.ToString();
+            PlayViewerQuoteRequestsBtn.Text = permissions.PlayViewerQuoteRequests.ToString();
+            ManagePurchasingBtn.Text = permissions.ManagePurchasing.ToString();
+            ManagePromoCodesBtn.Text = permissions.ManagePromoCodes.ToString();
+            ManageQuoteRemindersBtn.Text = permissions.ManageQuoteReminders.ToString();
+            ManagePermissionsBtn.Text = permissions.ManagePermissions.ToString();
+            EditTablesBtn.Text = permissions.EditTables.ToString();
+            AnnouncementsBtn.Text = permissions.Announcements.ToString();
+            PDMAccessBtn.Text = permissions.PDMAccess.ToString();
+            ManagePlayDesignerVersionDataBtn.Text = permissions.ManagePlayDesignerVersionData.ToString();
+            ManagePlayDesignerUsersBtn.Text = permissions.ManagePlayDesignerUsers.ToString();
             // Must list every permission box; any box left out keeps its default background.
             List<TextBox> controls = new List<TextBox>()
         { PurchaseManagerBtn,
