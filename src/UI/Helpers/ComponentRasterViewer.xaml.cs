@@ -158,20 +158,18 @@ namespace PurchaseManager.UI.Helpers
                     double displayMagn = toDevice.M11 * 100;
 
                     // Set the deltas for the scaling
-                    double logicalHeight = D_WIDTH - 300;
-                    // Despite their names, logicalHeight is derived from the screen width and
-                    // logicalWidth from the height; on a 1920 by 1080 screen they give a 1620 by
-                    // 865 window.
-                    double logicalWidth = D_HEIGHT - 185;
+                    double logicalWidth = D_WIDTH - 300;
+                    // On a 1920 by 1080 screen these give a 1620 by 865 window.
+                    double logicalHeight = D_HEIGHT - 185;
 
                     // Assign to the various WPF objects
-                    this.Width = logicalHeight;
+                    this.Width = logicalWidth;
                     // Setting the size while maximized raises SizeChanged, which resizes the
                     // border again from these values.
-                    this.Height = logicalWidth;
+                    this.Height = logicalHeight;
 
-                    RasterBorder.Width = logicalHeight - 16;
-                    RasterBorder.Height = logicalWidth - 38;
+                    RasterBorder.Width = logicalWidth - 16;
+                    RasterBorder.Height = logicalHeight - 38;
 
                     // Report the new size
                     Title = string.Format("{0} x {1}", Math.Round(Width), Math.Round(Height));
