@@ -161,9 +161,9 @@ namespace PurchaseManager.UI
                         };
                         // Holds the upper-cased extension, not the file name; a file with no
                         // extension gives an empty string and is allowed.
-                        string filename = finfo.Extension.ToUpper();
+                        string extension = finfo.Extension.ToUpper();
 
-                        if (!wrongFiletypes.Contains(filename))
+                        if (!wrongFiletypes.Contains(extension))
                         {
                             // The whole file is read into memory now, so the attachment keeps its
                             // content even if the file later changes or is deleted.
