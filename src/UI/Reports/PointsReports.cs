@@ -45,14 +45,14 @@ namespace PurchaseManager.UI.Reports
             if (!showAll)
             {
                 // Remove the families you want to disclude from the Points Show
-                foreach (var family in ComponentDataDictionary.Instance.GetComponentsForFamily(Freestanding))
+                foreach (var component in ComponentDataDictionary.Instance.GetComponentsForFamily(Freestanding))
                 {
                     // With showAll off, a component is kept only if its file name and family are
                     // not disqualified, its Obsolete text is not "TRUE" in any letter case, and
                     // its looked-up price is not exactly 99999.00.
-                    if (!DisqualifiedItemsFromPoints.Contains(family.FileName) && !DisqualifiedFamiliesFromPoints.Contains(family.Family) && family.Obsolete.ToUpper() != "TRUE" && Utilities.Utilities.GetPriceForPart(mw, family.Partnumber) != 99999.00)
+                    if (!DisqualifiedItemsFromPoints.Contains(component.FileName) && !DisqualifiedFamiliesFromPoints.Contains(component.Family) && component.Obsolete.ToUpper() != "TRUE" && Utilities.Utilities.GetPriceForPart(mw, component.Partnumber) != 99999.00)
                     {
-                        freestandingList.Add(family);
+                        freestandingList.Add(component);
                     }
                 }
             }
@@ -120,11 +120,11 @@ namespace PurchaseManager.UI.Reports
             if (!showAll)
             {
                 // Remove the families you want to disclude from the Points Show
-                foreach (var family in ComponentDataDictionary.Instance.GetComponentsForFamily(Swings))
+                foreach (var component in ComponentDataDictionary.Instance.GetComponentsForFamily(Swings))
                 {
-                    if (!DisqualifiedItemsFromPoints.Contains(family.FileName) && !DisqualifiedFamiliesFromPoints.Contains(family.Family) && family.Obsolete.ToUpper() != "TRUE" && Utilities.Utilities.GetPriceForPart(mw, family.Partnumber) != 99999.00)
+                    if (!DisqualifiedItemsFromPoints.Contains(component.FileName) && !DisqualifiedFamiliesFromPoints.Contains(component.Family) && component.Obsolete.ToUpper() != "TRUE" && Utilities.Utilities.GetPriceForPart(mw, component.Partnumber) != 99999.00)
                     {
-                        swingsList.Add(family);
+                        swingsList.Add(component);
                     }
                 }
             }
@@ -183,11 +183,11 @@ namespace PurchaseManager.UI.Reports
             if (!showAll)
             {
                 // Remove the families you want to disclude from the Points Show
-                foreach (var family in ComponentDataDictionary.Instance.GetComponentsForFamily(SiteFurnishings))
+                foreach (var component in ComponentDataDictionary.Instance.GetComponentsForFamily(SiteFurnishings))
                 {
-                    if (!DisqualifiedItemsFromPoints.Contains(family.FileName) && !DisqualifiedFamiliesFromPoints.Contains(family.Family) && family.Obsolete.ToUpper() != "TRUE" && Utilities.Utilities.GetPriceForPart(mw, family.Partnumber) != 99999.00)
+                    if (!DisqualifiedItemsFromPoints.Contains(component.FileName) && !DisqualifiedFamiliesFromPoints.Contains(component.Family) && component.Obsolete.ToUpper() != "TRUE" && Utilities.Utilities.GetPriceForPart(mw, component.Partnumber) != 99999.00)
                     {
-                        SiteFurnishingsList.Add(family);
+                        SiteFurnishingsList.Add(component);
                     }
                 }
             }
