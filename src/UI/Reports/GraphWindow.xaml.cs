@@ -63,21 +63,17 @@ namespace PurchaseManager.UI.Reports
             stopwatch.Start();
             // Both charts receive the same transform group, scale transform and click handler, but
             // each gets its own label list so font sizes can be updated per chart.
-            var canvas = CreateGraphGrid(
+            GraphViewbox.Child = CreateGraphGrid(
                 _purchaseCounts, _purchaseAmounts,
                 line2, red, _transformGroup,
                 _scaleTransform, _monthLabels,
                 dataPointClickHandler, logTiming: false);
 
-            GraphViewbox.Child = canvas;
-
-            var canvas3 = CreateGraphGrid(
+            GraphViewbox2.Child = CreateGraphGrid(
                 _purchaseCounts, _purchaseAmounts,
                 line2, red, _transformGroup,
                 _scaleTransform, _monthLabels2,
                 dataPointClickHandler, logTiming: false);
-
-            GraphViewbox2.Child = canvas3;
             stopwatch.Stop();
             // Rounded before any conversion to minutes, so 90 seconds prints as 1.5 minutes.
             double time = Math.Round(stopwatch.Elapsed.TotalSeconds, 2);
@@ -88,8 +84,7 @@ namespace PurchaseManager.UI.Reports
                 timeInQuestion = "minutes";
             }
 
-            string timeStr = $"{time} {timeInQuestion}\n";
-            Console.WriteLine(timeStr);
+            Console.WriteLine($"{time} {timeInQuestion}\n");
 
             ZoomInBtn.Click += ZoomInBtn_Click;
             ZoomOutBtn.Click += ZoomOutBtn_Click;
