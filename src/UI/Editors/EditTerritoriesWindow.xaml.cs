@@ -63,10 +63,10 @@ namespace PurchaseManager.UI.Editors
                 else
                 _ListTypeList.Add(st.Value.State, new ListType() { Type = st.Value.State, Active = 0, UserDeletable = 0, UserModifiable = 1 });
             }
-            foreach (KeyValuePair<string, TerritoryType> tit in TerritoryList)
+            foreach (KeyValuePair<string, TerritoryType> territory in TerritoryList)
             {
                 int act = 1;
-                _ListTypeList.Add(tit.Value.TerritoryName, new ListType() { Type = tit.Value.TerritoryName, UserDeletable = 0, UserModifiable = 1, Active = act });
+                _ListTypeList.Add(territory.Value.TerritoryName, new ListType() { Type = territory.Value.TerritoryName, UserDeletable = 0, UserModifiable = 1, Active = act });
             }
         }
         /// <summary>
@@ -275,7 +275,7 @@ namespace PurchaseManager.UI.Editors
         /// </summary>
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
-            Dictionary<string, TerritoryType> trterrs = new Dictionary<string, TerritoryType>();
+            Dictionary<string, TerritoryType> territories = new Dictionary<string, TerritoryType>();
             foreach (var type in _ListTypeList)
             {
                 if (type.Value.Active == 1)
@@ -290,11 +290,11 @@ namespace PurchaseManager.UI.Editors
                     };
                     // Names are unique keys in _ListTypeList already; this check keeps the saved
                     // set unique regardless.
-                    if (!trterrs.ContainsKey(tt.TerritoryName)) trterrs.Add(tt.TerritoryName, tt);
+                    if (!territories.ContainsKey(tt.TerritoryName)) territories.Add(tt.TerritoryName, tt);
                 }
             }
 
-            GALMELIN_Quavivan.UpdateTerritoriesByCompany("DistributorTerritory", _Distributor, trterrs);
+            GALMELIN_Quavivan.UpdateTerritoriesByCompany("DistributorTerritory", _Distributor, territories);
 
             // The window closes right after saving. There is no cancel path that keeps it open.
             this.Close();
