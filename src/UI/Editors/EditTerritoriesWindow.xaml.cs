@@ -65,8 +65,7 @@ namespace PurchaseManager.UI.Editors
             }
             foreach (KeyValuePair<string, TerritoryType> territory in TerritoryList)
             {
-                int act = 1;
-                _ListTypeList.Add(territory.Value.TerritoryName, new ListType() { Type = territory.Value.TerritoryName, UserDeletable = 0, UserModifiable = 1, Active = act });
+                _ListTypeList.Add(territory.Value.TerritoryName, new ListType() { Type = territory.Value.TerritoryName, UserDeletable = 0, UserModifiable = 1, Active = 1 });
             }
         }
         /// <summary>
