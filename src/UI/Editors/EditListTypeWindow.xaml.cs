@@ -354,21 +354,21 @@ namespace PurchaseManager.UI.Editors
 				// deleted together, so one blocked entry does not stop the others.
 				foreach (ListType item in _SelectedItems)
 				{
-					bool cbd = true;
+					bool canBeDeleted = true;
 
 					switch (_Schema)
 					{
 						case "Quavivan":
-							cbd = CanBeDeleted(item.Type);
+							canBeDeleted = CanBeDeleted(item.Type);
 							break;
 						case "Operations":
-							cbd = ListTypeCanBeDeleted(item.Type);
+							canBeDeleted = ListTypeCanBeDeleted(item.Type);
 							break;
 					}
 
 					// An entry needs both the UserDeletable flag and no recorded usage; the usage
 					// message below is shown only when usage is what blocked it.
-					if (item.UserDeletable == 1 && cbd)
+					if (item.UserDeletable == 1 && canBeDeleted)
 					{
 						deletedItems.Add(item);
 						listTypes += item.Type + " ";
@@ -376,7 +376,7 @@ namespace PurchaseManager.UI.Editors
 					else
 						undeletedItems.Add(item);
 
-					if (!cbd)
+					if (!canBeDeleted)
 						MessageBox.Show($"Cannot delete the Type {item.Type} because it is used in a recorded Purchase.", "Cannot Delete Used Type", MessageBoxButton.OK, MessageBoxImage.Error);
 				}
 
