@@ -34,7 +34,7 @@ namespace PurchaseManager.UI.Editors
 		private List<string> _UsedCustomerTypes = new List<string>();
 		private List<string> _UsedContractTypes = new List<string>();
 		private List<string> _UsedInstallTypes = new List<string>();
-		private List<string> _PartRequestLinetems = new List<string>();
+		private List<string> _UsedCarriers = new List<string>();
 		/// <summary>
 		/// Chooses which data-access class every save, delete and refresh goes through; the
 		/// two-argument constructor switches it to "Operations".
@@ -131,15 +131,15 @@ namespace PurchaseManager.UI.Editors
 			_Schema = "Operations";
 
 			// PartRequest items are need to determine which Carriers are used and cannot be deleted
-			_PartRequestLinetems = GALMELIN_Operations.GetCarriersFromPQs("PartRequestShipData");
+			_UsedCarriers = GALMELIN_Operations.GetCarriersFromPQs("PartRequestShipData");
 			// Same blocking retry as the purchase query in the other constructor.
-			while (_PartRequestLinetems == null)
+			while (_UsedCarriers == null)
 			{
 				Utilities.Utilities.ThreadDelay();
-				_PartRequestLinetems = GALMELIN_Operations.GetCarriersFromPQs("PartRequestShipData");
+				_UsedCarriers = GALMELIN_Operations.GetCarriersFromPQs("PartRequestShipData");
 			}
 
-			if (_PartRequestLinetems == null)
+			if (_UsedCarriers == null)
 			{
 				ErrorMessage = "Database operation timeout. Unable to connect to the Quavivan database server.";
 				return;
@@ -336,7 +336,7 @@ namespace PurchaseManager.UI.Editors
 		{
 			// Carriers are matched by exact string against the shipment data loaded in the
 			// constructor.
-			if (_PartRequestLinetems.Contains(Type))
+			if (_UsedCarriers.Contains(Type))
 				return false;
 
 			return true;
