@@ -420,19 +420,19 @@ namespace PurchaseManager.UI.Editors
                     UserModifiable = 1
                 };
 
-                bool match = true;
+                bool canBeAdded = true;
                 foreach (ListType listType in _ListTypeList)
                 {
                     // Names are compared without regard to case, so "Sales" and "SALES" count as
                     // the same entry. Only the list loaded in this window is checked.
                     if (listType.Type.ToUpper() == type.Type.ToUpper())
                     {
-                        match = false;
+                        canBeAdded = false;
                         break;
                     }
                 }
 
-                if (match)
+                if (canBeAdded)
                 {
                     GALMELIN_Quavivan.CreateListTypeRow(type, _TableName);
 
