@@ -160,14 +160,14 @@ namespace PurchaseManager.UI.Reports
                 {
                     // The cast throws if the selection is cleared, since SelectedDate is then
                     // null.
-                    DateTime siD = (DateTime)cal.SelectedDate;
-                    FromDateTb.Text = siD.ToShortDateString();
+                    DateTime selectedDate = (DateTime)cal.SelectedDate;
+                    FromDateTb.Text = selectedDate.ToShortDateString();
                     cal.Visibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    DateTime siD = (DateTime)cal.SelectedDate;
-                    FromDateTb.Text = string.Format("{0}/{1}/{2}", siD.Month, siD.Day, siD.Year);
+                    DateTime selectedDate = (DateTime)cal.SelectedDate;
+                    FromDateTb.Text = string.Format("{0}/{1}/{2}", selectedDate.Month, selectedDate.Day, selectedDate.Year);
                     cal.Visibility = Visibility.Collapsed;
                 }
             }
@@ -182,14 +182,14 @@ namespace PurchaseManager.UI.Reports
 
                 if (ci.ToString().ToUpper() == "EN-US")
                 {
-                    DateTime siD = (DateTime)cal.SelectedDate;
-                    ToDateTb.Text = siD.ToShortDateString();
+                    DateTime selectedDate = (DateTime)cal.SelectedDate;
+                    ToDateTb.Text = selectedDate.ToShortDateString();
                     cal.Visibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    DateTime siD = (DateTime)cal.SelectedDate;
-                    ToDateTb.Text = string.Format("{0}/{1}/{2}", siD.Month, siD.Day, siD.Year);
+                    DateTime selectedDate = (DateTime)cal.SelectedDate;
+                    ToDateTb.Text = string.Format("{0}/{1}/{2}", selectedDate.Month, selectedDate.Day, selectedDate.Year);
                     cal.Visibility = Visibility.Collapsed;
                 }
             }
