@@ -259,9 +259,7 @@ namespace PurchaseManager.UI
                     {
                         GroundPlane groundPlane = this.Children[i] as GroundPlane;
 
-                        var solidBrush = new SolidColorBrush(color);
-
-                        (groundPlane.Content as GeometryModel3D).Material = new DiffuseMaterial(solidBrush);
+                        (groundPlane.Content as GeometryModel3D).Material = new DiffuseMaterial(new SolidColorBrush(color));
                     }
                     catch (Exception) { }
                 }
