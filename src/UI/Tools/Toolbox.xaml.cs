@@ -68,11 +68,11 @@ namespace PurchaseManager.UI.Tools
         /// </summary>
         private string DeleteEveryPurchaseNotInPurchases(bool deletePurchases)
         {
-            List<string> prefixes = GALMELIN_Operations.GetPurchaseIDList("Purchases");
+            List<string> purchaseIDs = GALMELIN_Operations.GetPurchaseIDList("Purchases");
             // A null list means the database lookup failed. Returning early matters here, because
             // treating null as empty would mark every folder as unlinked and offer all of them for
             // deletion.
-            if (prefixes == null)
+            if (purchaseIDs == null)
             {
                 ErrorMessage = "GetPurchaseIDList Error. Unable to connect to the Brightfield database server.";
                 return string.Empty;
@@ -114,7 +114,7 @@ namespace PurchaseManager.UI.Tools
                         // a purchase ID are kept. Only folders whose names are not in the
                         // Purchases ID list count as unlinked.
                         if (file.Name == "." || file.Name == ".." || file.Name == string.Empty
-                                || prefixes.Contains(file.Name) || file.Name == "Encrypted")
+                                || purchaseIDs.Contains(file.Name) || file.Name == "Encrypted")
                             continue;
                         lineOut += $"{file.Name}{vbr}";
                     }
@@ -126,7 +126,7 @@ namespace PurchaseManager.UI.Tools
                             // folders could be deleted that were never shown in the confirmation
                             // list.
                             if (file.Name == "." || file.Name == ".." || file.Name == string.Empty
-                                || prefixes.Contains(file.Name) || file.Name == "Encrypted")
+                                || purchaseIDs.Contains(file.Name) || file.Name == "Encrypted")
                                 continue;
                             // Each folder is checked again just before deletion, so one that has
                             // disappeared since the listing is skipped quietly instead of failing.
