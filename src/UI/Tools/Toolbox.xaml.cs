@@ -301,11 +301,11 @@ namespace PurchaseManager.UI.Tools
                                 c3d.Geometry.Add((MeshGeometry3D)resource.Value, (string)resource.Key);
                             }
                         }
-                        List<List<string>> tmpLists = GetMeshPrefixesForComponent3D(c3d);
+                        List<List<string>> meshAndPrefixLists = GetMeshPrefixesForComponent3D(c3d);
                         // Index 0 holds the mesh names and index 1 holds the prefixes found for
                         // them, in the order built in GetMeshPrefixesForComponent3D.
-                        c3d.MeshList = tmpLists[0];
-                        c3d.PrefixList = tmpLists[1];
+                        c3d.MeshList = meshAndPrefixLists[0];
+                        c3d.PrefixList = meshAndPrefixLists[1];
 
                         // Add throws when a file name appears twice within the selected family.
                         Visual3DDictionary.Add(c3d.FileName, c3d);
@@ -333,13 +333,13 @@ namespace PurchaseManager.UI.Tools
                     
                 }
             }
-            List<List<string>> prefixAndMeshLists = new List<List<string>>();
-            prefixAndMeshLists.Add(meshes);
-            prefixAndMeshLists.Add(prefixes);
+            List<List<string>> meshAndPrefixLists = new List<List<string>>();
+            meshAndPrefixLists.Add(meshes);
+            meshAndPrefixLists.Add(prefixes);
             // Only the first prefix list stored for a file name is kept.
             if (!PrefixDictionary.ContainsKey(comp3d.FileName))
                 PrefixDictionary.Add(comp3d.FileName, prefixes);
-            return prefixAndMeshLists;
+            return meshAndPrefixLists;
         }
         public static List<string> GetMeshListForComponent(Component3D component3D)
         {
