@@ -346,8 +346,7 @@ namespace PurchaseManager.UI.Tools
             IEnumerable<string> comp3dMeshes =
             from mesh in component3D.Geometry
             select mesh.Value.ToString();
-            List<string> comp3dMeshList = comp3dMeshes.ToList();
-            return comp3dMeshList;
+            return comp3dMeshes.ToList();
         }
         #region GetColorPrefixForLists
 
