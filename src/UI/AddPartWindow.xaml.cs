@@ -994,11 +994,11 @@ namespace PurchaseManager.UI
 				else
 				{
 					// there is a chance that this is a quoteitem, which can already have a time
-					foreach (var sel in _MainWindow.QuoteItemsDictionary.Values)
+					foreach (var quoteItems in _MainWindow.QuoteItemsDictionary.Values)
 					{
 						int LeadTime = 0;
 						ComponentData cdata = null;
-						foreach (var comp in sel)
+						foreach (var comp in quoteItems)
 						{
 							// Only the first match in each category list counts, and the
 							// categories are searched in dictionary order.
