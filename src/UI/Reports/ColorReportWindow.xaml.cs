@@ -953,7 +953,7 @@ namespace PurchaseManager.UI.Reports
                         // Children[3] is the prefix text and Children[5] is the color name text,
                         // as built in PopulateColorListStack.
                         string prefix = ((cp as StackPanel).Children[3] as TextBox).Text;
-                        string meshname = ((cp as StackPanel).Children[5] as TextBox).Text;
+                        string schemeColorName = ((cp as StackPanel).Children[5] as TextBox).Text;
                         // Fill.ToString on a SolidColorBrush gives "#AARRGGBB", which is parsed
                         // back to a color when the page is drawn.
                         string rectColorHex = ((cp as StackPanel).Children[6] as Rectangle).Fill.ToString();
@@ -963,20 +963,20 @@ namespace PurchaseManager.UI.Reports
                         var colorMedia = Converter.GetColorFromHexString(ovrColorHex);
                         // The override square's color is mapped back to a name under the prefix. A
                         // transparent square may find no name.
-                        var colorName = ColorManager.Instance.GetColorNameFromColor(prefix, colorMedia);
+                        var overrideColorName = ColorManager.Instance.GetColorNameFromColor(prefix, colorMedia);
                         itemline = string.Format("{0}|{1}|{2}|{3}|{4}",
-                            prefix, meshname, colorName, rectColorHex, ovrColorHex);
+                            prefix, schemeColorName, overrideColorName, rectColorHex, ovrColorHex);
                     }
                     else if ((cp as StackPanel).Children.Count > 8)
                     {
                         string prefix = ((cp as StackPanel).Children[3] as TextBox).Text;
-                        string meshname = ((cp as StackPanel).Children[5] as TextBox).Text;
+                        string schemeColorName = ((cp as StackPanel).Children[5] as TextBox).Text;
                         string rectColorHex = ((cp as StackPanel).Children[8] as Rectangle).Fill.ToString();
                         string ovrColorHex = ((cp as StackPanel).Children[9] as Rectangle).Fill != null ? ((cp as StackPanel).Children[9] as Rectangle).Fill.ToString() : "#00FFFFFF";
                         var colorMedia = Converter.GetColorFromHexString(ovrColorHex);
-                        var colorName = ColorManager.Instance.GetColorNameFromColor(prefix, colorMedia);
+                        var overrideColorName = ColorManager.Instance.GetColorNameFromColor(prefix, colorMedia);
                         itemline = string.Format("{0}|{1}|{2}|{3}|{4}",
-                            prefix, meshname, colorName, rectColorHex, ovrColorHex);
+                            prefix, schemeColorName, overrideColorName, rectColorHex, ovrColorHex);
                     }
 
                     // pageline runs 1..lines. When it passes the limit, the item starts a new page
@@ -1109,11 +1109,11 @@ namespace PurchaseManager.UI.Reports
                         // inside any text would shift the fields.
                         var lineItems = line.ToString().Split('|').ToList();
                         string prefix = lineItems[0].Trim();
-                        string meshname = lineItems[1].Trim() != string.Empty ? lineItems[1].Trim() : "---";
-                        string colorname = lineItems[2].Trim() != string.Empty ? lineItems[2].Trim() : "---";
+                        string schemeColorName = lineItems[1].Trim() != string.Empty ? lineItems[1].Trim() : "---";
+                        string overrideColorName = lineItems[2].Trim() != string.Empty ? lineItems[2].Trim() : "---";
                         // A "---" field skips the hex parse and uses a transparent square.
-                        var colorMedia = meshname != "---" ? Converter.GetColorFromHexString(lineItems[3].Trim()) : Colors.Transparent;
-                        var ovrcolorMedia = colorname != "---" ? Converter.GetColorFromHexString(lineItems[4].Trim()) : Colors.Transparent;
+                        var colorMedia = schemeColorName != "---" ? Converter.GetColorFromHexString(lineItems[3].Trim()) : Colors.Transparent;
+                        var ovrcolorMedia = overrideColorName != "---" ? Converter.GetColorFromHexString(lineItems[4].Trim()) : Colors.Transparent;
 
                         XColor blueline = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor black1 = new XColor { A = 255, R = 0, G = 0, B = 0 };
@@ -1129,7 +1129,7 @@ namespace PurchaseManager.UI.Reports
                         XRect rect2f22 = new XRect(250, itemYpos, 120, 23);
                         pdfpagegfx.DrawRectangle(new XSolidBrush(blueline2), rect2f22);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
-                        formatter.DrawString(meshname, labelfont, new XSolidBrush(black2), rect2f22, XStringFormats.TopLeft);
+                        formatter.DrawString(schemeColorName, labelfont, new XSolidBrush(black2), rect2f22, XStringFormats.TopLeft);
 
                         XColor bluelineb2 = new XColor { A = colorMedia.A, R = colorMedia.R, G = colorMedia.G, B = colorMedia.B };
                         XRect rect2f23 = new XRect(375, itemYpos - 5, 23, 18);
@@ -1141,7 +1141,7 @@ namespace PurchaseManager.UI.Reports
                         XRect rect2f24 = new XRect(416, itemYpos, 120, 18);
                         pdfpagegfx.DrawRectangle(new XSolidBrush(blueline3), rect2f24);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
-                        formatter.DrawString(colorname, labelfont, new XSolidBrush(black3), rect2f24, XStringFormats.TopLeft);
+                        formatter.DrawString(overrideColorName, labelfont, new XSolidBrush(black3), rect2f24, XStringFormats.TopLeft);
 
                         XColor blueline4 = new XColor { A = ovrcolorMedia.A, R = ovrcolorMedia.R, G = ovrcolorMedia.G, B = ovrcolorMedia.B };
                         XColor gray4 = new XColor { A = 255, R = 235, G = 235, B = 235 };
