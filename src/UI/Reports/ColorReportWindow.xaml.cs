@@ -1072,28 +1072,28 @@ namespace PurchaseManager.UI.Reports
                 XImage img = XImage.FromFile(image1);
                 pdfpagegfx.DrawImage(img, 40, 10, 160, 38);
 
-                XColor bluecolor = new XColor { A = 255, R = 255, G = 255, B = 255 };
+                XColor headingCellColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                 XColor black = new XColor { A = 255, R = 0, G = 0, B = 0 };
                 XFont labelfont = new XFont("Arial", 18, XFontStyleEx.Bold);
                 XRect rect2a = new XRect(475, 10, 120, 26);
-                pdfpagegfx.DrawRectangle(new XSolidBrush(bluecolor), rect2a);
+                pdfpagegfx.DrawRectangle(new XSolidBrush(headingCellColor), rect2a);
                 formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 formatter.DrawString("Color Report", labelfont, new XSolidBrush(black), rect2a, XStringFormats.TopLeft);
 
                 XColor white = new XColor { A = 255, R = 255, G = 255, B = 255 };
                 XFont lbl = new XFont("Arial", 14, XFontStyleEx.Bold);
                 XRect rpg2 = new XRect(40, 65, 200, 26);
-                pdfpagegfx.DrawRectangle(new XSolidBrush(bluecolor), rpg2);
+                pdfpagegfx.DrawRectangle(new XSolidBrush(headingCellColor), rpg2);
                 formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 formatter.DrawString("Component / Prefix", lbl, new XSolidBrush(black), rpg2, XStringFormats.TopLeft);
 
                 XRect rpg3 = new XRect(250, 65, 120, 26);
-                pdfpagegfx.DrawRectangle(new XSolidBrush(bluecolor), rpg3);
+                pdfpagegfx.DrawRectangle(new XSolidBrush(headingCellColor), rpg3);
                 formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 formatter.DrawString("Color", lbl, new XSolidBrush(black), rpg3, XStringFormats.TopLeft);
 
                 XRect rpg4 = new XRect(415, 65, 120, 26);
-                pdfpagegfx.DrawRectangle(new XSolidBrush(bluecolor), rpg4);
+                pdfpagegfx.DrawRectangle(new XSolidBrush(headingCellColor), rpg4);
                 formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 formatter.DrawString("Override Color", lbl, new XSolidBrush(black), rpg4, XStringFormats.TopLeft);
 
@@ -1115,38 +1115,38 @@ namespace PurchaseManager.UI.Reports
                         var colorMedia = schemeColorName != "---" ? Converter.GetColorFromHexString(lineItems[3].Trim()) : Colors.Transparent;
                         var ovrcolorMedia = overrideColorName != "---" ? Converter.GetColorFromHexString(lineItems[4].Trim()) : Colors.Transparent;
 
-                        XColor blueline = new XColor { A = 255, R = 255, G = 255, B = 255 };
+                        XColor prefixCellColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor black1 = new XColor { A = 255, R = 0, G = 0, B = 0 };
                         labelfont = new XFont("Arial", 10, XFontStyleEx.Regular);
                         XRect rect2f21 = new XRect(40, itemYpos, 200, 23);
-                        pdfpagegfx.DrawRectangle(new XSolidBrush(blueline), rect2f21);
+                        pdfpagegfx.DrawRectangle(new XSolidBrush(prefixCellColor), rect2f21);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                         formatter.DrawString(prefix, labelfont, new XSolidBrush(black1), rect2f21, XStringFormats.TopLeft);
 
-                        XColor blueline2 = new XColor { A = 255, R = 255, G = 255, B = 255 };
+                        XColor colorNameCellColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor black2 = new XColor { A = 255, R = 0, G = 0, B = 0 };
                         labelfont = new XFont("Arial", 10, XFontStyleEx.Regular);
                         XRect rect2f22 = new XRect(250, itemYpos, 120, 23);
-                        pdfpagegfx.DrawRectangle(new XSolidBrush(blueline2), rect2f22);
+                        pdfpagegfx.DrawRectangle(new XSolidBrush(colorNameCellColor), rect2f22);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                         formatter.DrawString(schemeColorName, labelfont, new XSolidBrush(black2), rect2f22, XStringFormats.TopLeft);
 
-                        XColor bluelineb2 = new XColor { A = colorMedia.A, R = colorMedia.R, G = colorMedia.G, B = colorMedia.B };
+                        XColor schemeSwatchColor = new XColor { A = colorMedia.A, R = colorMedia.R, G = colorMedia.G, B = colorMedia.B };
                         XRect rect2f23 = new XRect(375, itemYpos - 5, 23, 18);
-                        pdfpagegfx.DrawRectangle(new XSolidBrush(bluelineb2), rect2f23);
+                        pdfpagegfx.DrawRectangle(new XSolidBrush(schemeSwatchColor), rect2f23);
 
-                        XColor blueline3 = new XColor { A = 255, R = 255, G = 255, B = 255 };
+                        XColor overrideNameCellColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         XColor black3 = new XColor { A = 255, R = 0, G = 0, B = 0 };
                         labelfont = new XFont("Arial", 10, XFontStyleEx.Regular);
                         XRect rect2f24 = new XRect(416, itemYpos, 120, 18);
-                        pdfpagegfx.DrawRectangle(new XSolidBrush(blueline3), rect2f24);
+                        pdfpagegfx.DrawRectangle(new XSolidBrush(overrideNameCellColor), rect2f24);
                         formatter.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                         formatter.DrawString(overrideColorName, labelfont, new XSolidBrush(black3), rect2f24, XStringFormats.TopLeft);
 
-                        XColor blueline4 = new XColor { A = ovrcolorMedia.A, R = ovrcolorMedia.R, G = ovrcolorMedia.G, B = ovrcolorMedia.B };
+                        XColor overrideSwatchColor = new XColor { A = ovrcolorMedia.A, R = ovrcolorMedia.R, G = ovrcolorMedia.G, B = ovrcolorMedia.B };
                         XColor gray4 = new XColor { A = 255, R = 235, G = 235, B = 235 };
                         XRect rect2f25 = new XRect(542, itemYpos - 5, 23, 18);
-                        pdfpagegfx.DrawRectangle(new XSolidBrush(blueline4), rect2f25);
+                        pdfpagegfx.DrawRectangle(new XSolidBrush(overrideSwatchColor), rect2f25);
                         pdfpagegfx.DrawLine(_BreakLightLineColor, 40, itemYpos + 18, 600, itemYpos + 18);
                         itemYpos += 27;
 
