@@ -443,10 +443,10 @@ namespace PurchaseManager.UI
                 // always sorts after all other rows. OrderBy is stable, so the other rows keep the
                 // order in which they were added to FlatParts.
                 IOrderedEnumerable<BOMPart> SortedBOMParts = FlatParts.Values.Cast<BOMPart>().OrderBy(bp => bp.Item == "A2-1313-SUB" ? -1 : -9999);
-                foreach(BOMPart page in SortedBOMParts)
+                foreach(BOMPart bomPart in SortedBOMParts)
                 {
                     currentfontWeight = FontWeights.Normal;
-                    foreach (Component2D c in page.component2Ds)
+                    foreach (Component2D c in bomPart.component2Ds)
                     {
                         // A row turns bold when any of its components carries a non-empty flag.
                         if (c.Flag != string.Empty)
@@ -468,7 +468,7 @@ namespace PurchaseManager.UI
                     // components, [1] the structure number, [2] this row panel. Keep this order.
                     BOMRowStack.Tag = new List<object>()
                     {
-                        page.component2Ds,
+                        bomPart.component2Ds,
                         data.StructureNumber,
                         BOMRowStack
                     };
@@ -478,7 +478,7 @@ namespace PurchaseManager.UI
 
                     TextBox PartNum = new TextBox()
                     {
-                        Text = page.Item,
+                        Text = bomPart.Item,
                         BorderThickness = new Thickness(1),
                         Background = new SolidColorBrush(Colors.Transparent),
                         IsHitTestVisible = false,
@@ -495,14 +495,14 @@ namespace PurchaseManager.UI
                     };
                     // "YES" is matched case-insensitively. Any obsolete row reveals the obsolete
                     // notice, which the constructor hides.
-                    if (page.Obsolete != null && page.Obsolete.ToUpper() == "YES")
+                    if (bomPart.Obsolete != null && bomPart.Obsolete.ToUpper() == "YES")
                     {
                         ObsoleteMsg.Visibility = Visibility.Visible;
                         PartNum.Foreground = Brushes.Red;
                     }
                     TextBox Desc = new TextBox()
                     {
-                        Text = page.Description,
+                        Text = bomPart.Description,
                         Margin = new Thickness(-1, 0, 0, 0),
                         BorderThickness = new Thickness(1),
                         Background = new SolidColorBrush(Colors.Transparent),
@@ -518,7 +518,7 @@ namespace PurchaseManager.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         HorizontalContentAlignment = HorizontalAlignment.Left
                     };
-                    if (page.Obsolete != null && page.Obsolete.ToUpper() == "YES")
+                    if (bomPart.Obsolete != null && bomPart.Obsolete.ToUpper() == "YES")
                         Desc.Foreground = Brushes.Red;
 
                     int QtyOverride = 0;
@@ -528,18 +528,18 @@ namespace PurchaseManager.UI
                     // row clears the first component's override on the data itself.
                     if (first == true)
                     {
-                        if (page.component2Ds.Count == 1)
+                        if (bomPart.component2Ds.Count == 1)
                         {
-                            QtyOverride += page.component2Ds[0].QtyOverride;
+                            QtyOverride += bomPart.component2Ds[0].QtyOverride;
                         }
-                        else if (page.component2Ds.Count > 1 && page.component2Ds[0].QtyOverride > 0)
-                            page.component2Ds[0].QtyOverride = 0;
+                        else if (bomPart.component2Ds.Count > 1 && bomPart.component2Ds[0].QtyOverride > 0)
+                            bomPart.component2Ds[0].QtyOverride = 0;
                     }
                     // The shown quantity is Count plus override. For example, Count 3 with
                     // override 2 shows 5, and the adjusted price is Price × 5.
                     TextBox Qty = new TextBox()
                     {
-                        Text = (page.Count + QtyOverride).ToString(),
+                        Text = (bomPart.Count + QtyOverride).ToString(),
                         Margin = new Thickness(-1, 0, 0, 0),
                         BorderThickness = new Thickness(1, 1, 0, 1),
                         Background = new SolidColorBrush(Colors.Transparent),
@@ -555,11 +555,11 @@ namespace PurchaseManager.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         HorizontalContentAlignment = HorizontalAlignment.Center
                     };
-                    if (page.Obsolete != null && page.Obsolete.ToUpper() == "YES")
+                    if (bomPart.Obsolete != null && bomPart.Obsolete.ToUpper() == "YES")
                         Qty.Foreground = Brushes.Red;
                     TextBox Price = new TextBox()
                     {
-                        Text = StringUtilities.FormatCurrency(page.Price, false),
+                        Text = StringUtilities.FormatCurrency(bomPart.Price, false),
                         Margin = new Thickness(-1, 0, 0, 0),
                         BorderThickness = new Thickness(1),
                         Background = new SolidColorBrush(Colors.Transparent),
@@ -575,13 +575,13 @@ namespace PurchaseManager.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         HorizontalContentAlignment = HorizontalAlignment.Right
                     };
-                    if (page.Obsolete != null && page.Obsolete.ToUpper() == "YES")
+                    if (bomPart.Obsolete != null && bomPart.Obsolete.ToUpper() == "YES")
                         Price.Foreground = Brushes.Red;
                     if (!ShowPricing)
                         Price.Visibility = Visibility.Collapsed;
                     TextBox AdjPrice = new TextBox()
                     {
-                        Text = StringUtilities.FormatCurrency(page.Price * (page.Count + QtyOverride), false),
+                        Text = StringUtilities.FormatCurrency(bomPart.Price * (bomPart.Count + QtyOverride), false),
                         Margin = new Thickness(-1, 0, 0, 0),
                         BorderThickness = new Thickness(1),
                         Background = new SolidColorBrush(Colors.Transparent),
@@ -597,13 +597,13 @@ namespace PurchaseManager.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         HorizontalContentAlignment = HorizontalAlignment.Right
                     };
-                    if (page.Obsolete != null && page.Obsolete.ToUpper() == "YES")
+                    if (bomPart.Obsolete != null && bomPart.Obsolete.ToUpper() == "YES")
                         AdjPrice.Foreground = Brushes.Red;
                     if (!ShowPricing)
                         AdjPrice.Visibility = Visibility.Collapsed;
                     TextBox Disc = new TextBox()
                     {
-                        Text = page.Discount.ToString() + "%",
+                        Text = bomPart.Discount.ToString() + "%",
                         Margin = new Thickness(-1, 0, 0, 0),
                         BorderThickness = new Thickness(1),
                         Background = new SolidColorBrush(Colors.Transparent),
@@ -619,13 +619,13 @@ namespace PurchaseManager.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         HorizontalContentAlignment = HorizontalAlignment.Center
                     };
-                    if (page.Obsolete != null && page.Obsolete.ToUpper() == "YES")
+                    if (bomPart.Obsolete != null && bomPart.Obsolete.ToUpper() == "YES")
                         Disc.Foreground = Brushes.Red;
                     if (!ShowPricing)
                         Disc.Visibility = Visibility.Collapsed;
                     TextBox Points = new TextBox()
                     {
-                        Text = page.Points.ToString(),
+                        Text = bomPart.Points.ToString(),
                         Margin = new Thickness(-1, 0, 0, 0),
                         BorderThickness = new Thickness(1),
                         Background = new SolidColorBrush(Colors.Transparent),
@@ -655,11 +655,11 @@ namespace PurchaseManager.UI
                     // A null part lead time falls back to the default. A zero or negative part
                     // lead time leaves the cell blank. Values of 1 read "1 week" and larger values
                     // "n weeks".
-                    if (page.LeadTime == null)
+                    if (bomPart.LeadTime == null)
                         LeadTime = string.Format("{0} week{1}", plLt, plLt > 1 ? "s" : string.Empty);
-                    else if (Convert.ToInt32(page.LeadTime) > 0)
+                    else if (Convert.ToInt32(bomPart.LeadTime) > 0)
                     {
-                        int partLt = Convert.ToInt32(page.LeadTime);
+                        int partLt = Convert.ToInt32(bomPart.LeadTime);
                         LeadTime = string.Format("{0} week{1}", partLt, partLt > 1 ? "s" : string.Empty);
                     }
                     TextBox LeadTimeTb = new TextBox()
@@ -680,9 +680,9 @@ namespace PurchaseManager.UI
                     };
                     int numLinks = 0;
                     // The link count is 0 when the item has no entry in BOMColumnLinksDictionary.
-                    if (data.BOMColumnLinksDictionary.ContainsKey(page.Item))
+                    if (data.BOMColumnLinksDictionary.ContainsKey(bomPart.Item))
                     {
-                        numLinks = data.BOMColumnLinksDictionary[page.Item].Count;
+                        numLinks = data.BOMColumnLinksDictionary[bomPart.Item].Count;
                     }
 
                     TextBox SpecLinksTb = new TextBox()
@@ -703,14 +703,14 @@ namespace PurchaseManager.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         HorizontalContentAlignment = HorizontalAlignment.Center
                     };
-                    if (page.Obsolete != null && page.Obsolete.ToUpper() == "YES")
+                    if (bomPart.Obsolete != null && bomPart.Obsolete.ToUpper() == "YES")
                         SpecLinksTb.Foreground = Brushes.Red;
 
                     #region Quavivan Minus/Plus Buttons
                     // The minus/plus handlers read this tag by position: [0] the part, [1] the Qty
                     // box, [2] the AdjPrice box.
                     List<object> MinusPlusTag = new List<object>();
-                    MinusPlusTag.Add(page);
+                    MinusPlusTag.Add(bomPart);
                     MinusPlusTag.Add(Qty);
                     MinusPlusTag.Add(AdjPrice);
                     #endregion
