@@ -825,17 +825,17 @@ namespace PurchaseManager.UI
                 {
                     RepeatButton rb = sender as RepeatButton;
                     BOMPart bompart = new BOMPart();
-                    TextBox t1 = new TextBox();
-                    TextBox t2 = new TextBox();
+                    TextBox qtyTb = new TextBox();
+                    TextBox adjPriceTb = new TextBox();
                     if (rb.Tag is List<object>)
                     {
                         List<object> objs = rb.Tag as List<object>;
                         if (objs[0] is BOMPart)
                             bompart = objs[0] as BOMPart;
                         if (objs[1] is TextBox)
-                            t1 = objs[1] as TextBox;
+                            qtyTb = objs[1] as TextBox;
                         if (objs[2] is TextBox)
-                            t2 = objs[2] as TextBox;
+                            adjPriceTb = objs[2] as TextBox;
                     }
                     foreach (BOMData data in _BOMdataList)
                     {
@@ -852,8 +852,8 @@ namespace PurchaseManager.UI
                                     {
                                         c2d.QtyOverride -= 1;
                                         double newqty = bompart.Count + c2d.QtyOverride;
-                                        t1.Text = newqty.ToString();
-                                        t2.Text = StringUtilities.ConvertToCurrencyText(newqty * bompart.Price);
+                                        qtyTb.Text = newqty.ToString();
+                                        adjPriceTb.Text = StringUtilities.ConvertToCurrencyText(newqty * bompart.Price);
                                     }
                                 }
                             }
@@ -892,17 +892,17 @@ namespace PurchaseManager.UI
                 {
                     RepeatButton rb = sender as RepeatButton;
                     BOMPart bompart = new BOMPart();
-                    TextBox t1 = new TextBox();
-                    TextBox t2 = new TextBox();
+                    TextBox qtyTb = new TextBox();
+                    TextBox adjPriceTb = new TextBox();
                     if (rb.Tag is List<object>)
                     {
                         List<object> objs = rb.Tag as List<object>;
                         if (objs[0] is BOMPart)
                             bompart = objs[0] as BOMPart;
                         if (objs[1] is TextBox)
-                            t1 = objs[1] as TextBox;
+                            qtyTb = objs[1] as TextBox;
                         if (objs[2] is TextBox)
-                            t2 = objs[2] as TextBox;
+                            adjPriceTb = objs[2] as TextBox;
                     }
                     foreach (BOMData data in _BOMdataList)
                     {
@@ -914,8 +914,8 @@ namespace PurchaseManager.UI
                                 Component2D c2d = matchingParts.First();
                                 c2d.QtyOverride += 1;
                                 double newqty = bompart.Count + c2d.QtyOverride;
-                                t1.Text = newqty.ToString();
-                                t2.Text = StringUtilities.ConvertToCurrencyText(newqty * bompart.Price);
+                                qtyTb.Text = newqty.ToString();
+                                adjPriceTb.Text = StringUtilities.ConvertToCurrencyText(newqty * bompart.Price);
                             }
                         }
                     }
