@@ -862,16 +862,14 @@ namespace PurchaseManager.UI
 
                     // After a change, non-structure tabs are re-priced through GetTabPrice.
                     // Structure tabs keep their stored TotalPrice, so overrides do not move them.
-                    double tabPrice = GetTabPrice(TabControl_BOM.SelectedIndex);
-                    TabPrice.Text = StringUtilities.ConvertToCurrencyText(tabPrice);
+                    TabPrice.Text = StringUtilities.ConvertToCurrencyText(GetTabPrice(TabControl_BOM.SelectedIndex));
                     double totalPrice = 0;
                     int i = 0;
                     foreach (BOMData data in _BOMdataList)
                     {
                         if (data.ProductType != "Structure")
                         {
-                            double dataTabPrice = GetTabPrice(i);
-                            totalPrice += dataTabPrice;
+                            totalPrice += GetTabPrice(i);
                         }
                         else
                         { totalPrice += data.TotalPrice; }
@@ -919,16 +917,14 @@ namespace PurchaseManager.UI
                             }
                         }
                     }
-                    double tabPrice = GetTabPrice(TabControl_BOM.SelectedIndex);
-                    TabPrice.Text = StringUtilities.ConvertToCurrencyText(tabPrice);
+                    TabPrice.Text = StringUtilities.ConvertToCurrencyText(GetTabPrice(TabControl_BOM.SelectedIndex));
                     double totalPrice = 0;
                     int i = 0;
                     foreach (BOMData data in _BOMdataList)
                     {
                         if (data.ProductType != "Structure")
                         {
-                            double dataTabPrice = GetTabPrice(i);
-                            totalPrice += dataTabPrice;
+                            totalPrice += GetTabPrice(i);
                         }
                         else
                         { totalPrice += data.TotalPrice; }
@@ -1290,16 +1286,14 @@ namespace PurchaseManager.UI
                     (sPanel.Children[2] as TextBox).Text = "1";
                     (sPanel.Children[5] as TextBox).Text = (sPanel.Children[4] as TextBox).Text;
 
-                    double tabPrice = GetTabPrice(TabControl_BOM.SelectedIndex);
-                    TabPrice.Text = StringUtilities.ConvertToCurrencyText(tabPrice);
+                    TabPrice.Text = StringUtilities.ConvertToCurrencyText(GetTabPrice(TabControl_BOM.SelectedIndex));
                     double totalPrice = 0;
                     int i = 0;
                     foreach (BOMData data in _BOMdataList)
                     {
                         if (data.ProductType != "Structure")
                         {
-                            double dataTabPrice = GetTabPrice(i);
-                            totalPrice += dataTabPrice;
+                            totalPrice += GetTabPrice(i);
                         }
                         else
                         { totalPrice += data.TotalPrice; }
