@@ -726,11 +726,11 @@ namespace PurchaseManager.Controls
             }
             // Lines are collected first and removed afterwards, because removing children while
             // enumerating them throws. Selection boxes have no tag and are left alone.
-            bool count = wireLinesList.Count > 0;
+            bool anyDeleted = wireLinesList.Count > 0;
             foreach (WireLines w in wireLinesList)
                 Children.Remove(w);
 
-            return count;
+            return anyDeleted;
         }
 
         /// <summary>
