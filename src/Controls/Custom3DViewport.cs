@@ -909,8 +909,7 @@ namespace PurchaseManager.Controls
             mymesh1.TriangleIndices.Add(3);
             xy1.Geometry = mymesh1;
 
-            SolidColorBrush brush = new SolidColorBrush(color);
-            xy1.Material = new DiffuseMaterial(brush);
+            xy1.Material = new DiffuseMaterial(new SolidColorBrush(color));
 
             gp.Content = xy1;
 
