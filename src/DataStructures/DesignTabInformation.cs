@@ -442,18 +442,18 @@ namespace PurchaseManager.DataStructures
                     // part way leaves it half filled and _ComponentsString unchanged.
                     ComponentsDictionary.Clear();
 
-                    List<string> csv1 = value.Split('|').ToList();
-                    foreach (string item in csv1)
+                    List<string> entries = value.Split('|').ToList();
+                    foreach (string item in entries)
                     {
-                        List<string> temp = item.Split('#').ToList();
-                        List<string> temp2 = temp[1].Split('^').ToList();
+                        List<string> fileAndValues = item.Split('#').ToList();
+                        List<string> qtyAndRetail = fileAndValues[1].Split('^').ToList();
 
-                        var fn = temp[0].Trim();
+                        var fn = fileAndValues[0].Trim();
                         BasicCompData bcd = new BasicCompData()
                         {
                             Filename = fn,
-                            Qty = Convert.ToDouble(temp2[0].Trim()),
-                            Retail = Convert.ToDouble(temp2[1].Trim())
+                            Qty = Convert.ToDouble(qtyAndRetail[0].Trim()),
+                            Retail = Convert.ToDouble(qtyAndRetail[1].Trim())
                         };
                         // A repeated filename keeps the first entry; later quantities are not
                         // added to it.
@@ -468,8 +468,8 @@ namespace PurchaseManager.DataStructures
                     // An empty string deserializes to null, which is treated as an empty list.
                     ComponentsDictionary.Clear();
                     // [{"Filename":"H29328","Qty":1.0,"Retail":45.0},{"Filename":"E34900","Qty":18.0,"Retail":396.0},{"Filename":"C34503","Qty":1.0,"Retail":6020.0},{"Filename":"F34622R","Qty":1.0,"Retail":6995.0},{"Filename":"C39131","Qty":1.0,"Retail":1374.0},{"Filename":"F36025","Qty":1.0,"Retail":7700.0},{"Filename":"A30641","Qty":1.0,"Retail":0.01},{"Filename":"B30808","Qty":1.0,"Retail":400.02},{"Filename":"E35001","Qty":7.0,"Retail":1190.0},{"Filename":"F34000","Qty":1.0,"Retail":35520.0},{"Filename":"H25044","Qty":2.0,"Retail":39.6},{"Filename":"H25045","Qty":1.0,"Retail":22.2},{"Filename":"H25079","Qty":1.0,"Retail":53.4},{"Filename":"H27013","Qty":1.0,"Retail":15.0},{"Filename":"H27024","Qty":2.0,"Retail":23.0}]
-                    var x = JsonConvert.DeserializeObject<List<BasicCompData>>(value) ?? new List<BasicCompData>();
-                    foreach (BasicCompData bcd in x)
+                    var items = JsonConvert.DeserializeObject<List<BasicCompData>>(value) ?? new List<BasicCompData>();
+                    foreach (BasicCompData bcd in items)
                     {
                         // As in the old style, only the first entry per filename is kept.
                         if (!this.ComponentsDictionary.ContainsKey(bcd.Filename))

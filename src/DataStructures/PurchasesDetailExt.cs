@@ -226,14 +226,14 @@ namespace PurchaseManager.DataStructures
                     {
                         foreach (string item in value.Split('|'))
                         {
-                            List<string> temp = item.Split('#').ToList();
-                            List<string> temp2 = temp[1].Split('^').ToList();
+                            List<string> fileAndValues = item.Split('#').ToList();
+                            List<string> qtyAndRetail = fileAndValues[1].Split('^').ToList();
 
                             BasicCompData bcd = new BasicCompData()
                             {
-                                Filename = temp[0].Trim(),
-                                Qty = Convert.ToDouble(temp2[0].Trim()),
-                                Retail = Convert.ToDouble(temp2[1].Trim())
+                                Filename = fileAndValues[0].Trim(),
+                                Qty = Convert.ToDouble(qtyAndRetail[0].Trim()),
+                                Retail = Convert.ToDouble(qtyAndRetail[1].Trim())
                             };
                             if (!ComponentsDictionary.ContainsKey(bcd.Filename))
                                 ComponentsDictionary.Add(bcd.Filename, bcd);
