@@ -448,10 +448,9 @@ namespace PurchaseManager.DataStructures
                         List<string> fileAndValues = item.Split('#').ToList();
                         List<string> qtyAndRetail = fileAndValues[1].Split('^').ToList();
 
-                        var fn = fileAndValues[0].Trim();
                         BasicCompData bcd = new BasicCompData()
                         {
-                            Filename = fn,
+                            Filename = fileAndValues[0].Trim(),
                             Qty = Convert.ToDouble(qtyAndRetail[0].Trim()),
                             Retail = Convert.ToDouble(qtyAndRetail[1].Trim())
                         };
