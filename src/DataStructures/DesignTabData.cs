@@ -175,7 +175,7 @@ namespace PurchaseManager.DataStructures
         /// </summary>
         public DesignTabData Clone()
         {
-            DesignTabData toReturn = new DesignTabData()
+            return new DesignTabData()
             {
                 ProposalNum = this._ProposalNum,
                 PDVersion = this._PDVersion,
@@ -194,8 +194,6 @@ namespace PurchaseManager.DataStructures
                 SurfacingDepth = this._SurfacingDepth,
                 Notes = this._Notes
             };
-
-            return toReturn;
         }
         #endregion
     }

@@ -657,8 +657,7 @@ namespace PurchaseManager.DataStructures
             {
                 if (PointsDictionary.Count > 0)
                 {
-                    var PointItemString = Newtonsoft.Json.JsonConvert.SerializeObject(PointsDictionary.Values.ToList<PointsData>());
-                    return PointItemString;
+                    return Newtonsoft.Json.JsonConvert.SerializeObject(PointsDictionary.Values.ToList<PointsData>());
                 }
                 else
                     return string.Empty;

@@ -75,7 +75,7 @@ namespace PurchaseManager.DataStructures {
         /// The child element names must match those Load looks up, or the values are not read back.
         /// </summary>
         public XElement Save() {
-            XElement element = new XElement("AlternateView",
+            return new XElement("AlternateView",
                 new XElement("Name", Name),
                 new XElement("Render", Render),
                 new XElement("Resolution", Resolution),
@@ -84,8 +84,6 @@ namespace PurchaseManager.DataStructures {
                 new XElement("CameraAngle", CameraAngle),
                 new XElement("RotationAngle", RotationAngle)
                 );
-
-            return element;
         }
         /// <summary>
         /// A missing child leaves that property unchanged. Any exception is swallowed, so
