@@ -273,21 +273,21 @@ namespace PurchaseManager.DataStructures
                 IEnumerable<XElement> r5Fillers = from elem in this.ComponentDataXML.Root.Element("Fillers").Element("R5Fillers").Elements("Filler") select elem;
                 foreach (XElement fil in r5Fillers)
                 {
-                    string fileName2 = fil.Attribute("FileName").Value;
+                    string fillerFileName = fil.Attribute("FileName").Value;
                     FillerInformation fi = new FillerInformation();
                     fi.Height = Convert.ToInt32(fil.Attribute("Height").Value);
                     fi.LongLength = Convert.ToBoolean(fil.Attribute("Long").Value);
-                    QuavivanComponents.Instance.R5Fillers.Add(fileName2, fi);
+                    QuavivanComponents.Instance.R5Fillers.Add(fillerFileName, fi);
                 }
 
                 IEnumerable<XElement> r35Fillers = from elem in this.ComponentDataXML.Root.Element("Fillers").Element("R35Fillers").Elements("Filler") select elem;
                 foreach (XElement fil in r35Fillers)
                 {
-                    string fileName2 = fil.Attribute("FileName").Value;
+                    string fillerFileName = fil.Attribute("FileName").Value;
                     FillerInformation fi = new FillerInformation();
                     fi.Height = Convert.ToInt32(fil.Attribute("Height").Value);
                     fi.LongLength = Convert.ToBoolean(fil.Attribute("Long").Value);
-                    QuavivanComponents.Instance.R35Fillers.Add(fileName2, fi);
+                    QuavivanComponents.Instance.R35Fillers.Add(fillerFileName, fi);
                 }
                 /////////////all filler crap
                 
