@@ -7,12 +7,12 @@ namespace PurchaseManager {
         protected override void OnStartup(StartupEventArgs e) {
             PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
             if (e.Args.Length != 0) {
-                var process_dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                var local_app_data_dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
                 var app_name = "PurchaseManager";
                 var delim = @"\";
                 var path = $"{delim}{app_name}{delim}{app_name}.startup";
-                var fullName = $"{process_dir}{path}";
-                var startupDir = $"{process_dir}{delim}{app_name}{delim}";
+                var fullName = $"{local_app_data_dir}{path}";
+                var startupDir = $"{local_app_data_dir}{delim}{app_name}{delim}";
 
                 if (!Directory.Exists(startupDir)) {
                     Directory.CreateDirectory(startupDir);
