@@ -189,17 +189,17 @@ namespace PurchaseManager.UI.Forms
         /// </summary>
         private void SubmitBtn_Click(object sender, RoutedEventArgs e)
         {
-            string aY = YearSelectionCb.SelectionBoxItem.ToString();
-            int aY2;
-            int.TryParse(aY, out aY2);
+            string selectedYearText = YearSelectionCb.SelectionBoxItem.ToString();
+            int selectedYear;
+            int.TryParse(selectedYearText, out selectedYear);
             if (DateRangeCb.IsChecked == true && MonthSelectionCb.SelectedIndex > 0 && YearSelectionCb.SelectedIndex!=-1)
             {
                 _MPR.DateSearchCb.IsChecked = true;
                 _MPR.DateSelectionCb.SelectedIndex = 4;
                 // Builds a whole-month range as text. For example, March 2024 gives "3/1/2024" to
                 // "3/31/2024".
-                _MPR.FromDateTb.Text = string.Format("{0}/1/{1}", MonthSelectionCb.SelectedIndex, aY);
-                _MPR.ToDateTb.Text = string.Format("{0}/{1}/{2}", MonthSelectionCb.SelectedIndex, DateTime.DaysInMonth(aY2, MonthSelectionCb.SelectedIndex), aY);
+                _MPR.FromDateTb.Text = string.Format("{0}/1/{1}", MonthSelectionCb.SelectedIndex, selectedYearText);
+                _MPR.ToDateTb.Text = string.Format("{0}/{1}/{2}", MonthSelectionCb.SelectedIndex, DateTime.DaysInMonth(selectedYear, MonthSelectionCb.SelectedIndex), selectedYearText);
                 _MPR.SortOrderCb.IsChecked = true;
                 _MPR.LinesCb.SelectedIndex = 6;
                 // When the status is not already 15, the search runs before the status is set to
