@@ -337,7 +337,7 @@ namespace PurchaseManager.UI.Forms
             HStack.Children.Add(StartMonthTextbox);
 
             // Create the StartDay textbox.
-            TextBox TempTb = new TextBox
+            TextBox StartDayTextbox = new TextBox
             {
                 Text = timeline.StartDay,
                 Width = StartDayTb1.Width,
@@ -354,8 +354,8 @@ namespace PurchaseManager.UI.Forms
                 IsTabStop = StartDayTb1.IsTabStop,
                 Tag = "DAY"
             };
-            TempTb.TextChanged += DateTb_TextChanged;
-            HStack.Children.Add(TempTb);
+            StartDayTextbox.TextChanged += DateTb_TextChanged;
+            HStack.Children.Add(StartDayTextbox);
 
             // Create the StartYear textbox.
             TextBox StartYearTextbox = new TextBox
@@ -623,7 +623,7 @@ namespace PurchaseManager.UI.Forms
                 EndMinutes,
                 EndSeconds,
                 StartMonthTextbox,
-                TempTb,
+                StartDayTextbox,
                 StartYearTextbox,
                 EndMonthTextbox,
                 EndDay,
@@ -642,7 +642,7 @@ namespace PurchaseManager.UI.Forms
                 EndMinutes,
                 EndSeconds,
                 StartMonthTextbox,
-                TempTb,
+                StartDayTextbox,
                 StartYearTextbox,
                 EndMonthTextbox,
                 EndDay,
@@ -661,7 +661,7 @@ namespace PurchaseManager.UI.Forms
                 EndMinutes,
                 EndSeconds,
                 StartMonthTextbox,
-                TempTb,
+                StartDayTextbox,
                 StartYearTextbox,
                 EndMonthTextbox,
                 EndDay,
@@ -731,7 +731,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = new List<Object>
                 {
                     StartMonthTextbox,
-                    TempTb,
+                    StartDayTextbox,
                     StartYearTextbox,
                     EndMonthTextbox,
                     EndDay,
@@ -764,7 +764,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = new List<Object>
                 {
                     StartMonthTextbox,
-                    TempTb,
+                    StartDayTextbox,
                     StartYearTextbox,
                     EndMonthTextbox,
                     EndDay,
@@ -789,7 +789,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = new List<Object>
                 {
                     StartMonthTextbox,
-                    TempTb,
+                    StartDayTextbox,
                     StartYearTextbox
                 }
             };
@@ -814,7 +814,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = new List<Object>
                 {
                     StartMonthTextbox,
-                    TempTb,
+                    StartDayTextbox,
                     StartYearTextbox,
                     StartHours,
                     StartMinutes,
@@ -915,17 +915,17 @@ namespace PurchaseManager.UI.Forms
                 List<Object> ctrls = (sender as MenuItem).Tag as List<Object>;
 
                 TextBox StartMonthTextbox = ctrls[0] as TextBox;
-                TextBox TempTb = ctrls[1] as TextBox;
+                TextBox StartDayTextbox = ctrls[1] as TextBox;
                 TextBox StartYearTextbox = ctrls[2] as TextBox;
 
                 StartMonthTextbox.TextChanged -= DateTb_TextChanged;
-                TempTb.TextChanged -= DateTb_TextChanged;
+                StartDayTextbox.TextChanged -= DateTb_TextChanged;
                 StartYearTextbox.TextChanged -= DateTb_TextChanged;
                 StartMonthTextbox.Text = string.Empty;
-                TempTb.Text = string.Empty;
+                StartDayTextbox.Text = string.Empty;
                 StartYearTextbox.Text = string.Empty;
                 StartMonthTextbox.TextChanged += DateTb_TextChanged;
-                TempTb.TextChanged += DateTb_TextChanged;
+                StartDayTextbox.TextChanged += DateTb_TextChanged;
                 StartYearTextbox.TextChanged += DateTb_TextChanged;
 
                 // Clearing with the handlers detached avoids validating each box on its way to
@@ -968,7 +968,7 @@ namespace PurchaseManager.UI.Forms
                 List<Object> ctrls = (sender as MenuItem).Tag as List<Object>;
 
                 TextBox StartMonthTextbox = ctrls[0] as TextBox;
-                TextBox TempTb = ctrls[1] as TextBox;
+                TextBox StartDayTextbox = ctrls[1] as TextBox;
                 TextBox StartYearTextbox = ctrls[2] as TextBox;
                 TextBox StartHours = ctrls[3] as TextBox;
                 TextBox StartMinutes = ctrls[4] as TextBox;
@@ -976,10 +976,10 @@ namespace PurchaseManager.UI.Forms
                 Button StartAMPM = ctrls[6] as Button;
 
                 StartMonthTextbox.TextChanged -= DateTb_TextChanged;
-                TempTb.TextChanged -= DateTb_TextChanged;
+                StartDayTextbox.TextChanged -= DateTb_TextChanged;
                 StartYearTextbox.TextChanged -= DateTb_TextChanged;
                 StartMonthTextbox.Text = string.Empty;
-                TempTb.Text = string.Empty;
+                StartDayTextbox.Text = string.Empty;
                 StartYearTextbox.Text = string.Empty;
 
                 StartHours.TextChanged -= TimeTb_TextChanged;
@@ -992,7 +992,7 @@ namespace PurchaseManager.UI.Forms
                 StartAMPM.Content = "PM";
 
                 StartMonthTextbox.TextChanged += DateTb_TextChanged;
-                TempTb.TextChanged += DateTb_TextChanged;
+                StartDayTextbox.TextChanged += DateTb_TextChanged;
                 StartYearTextbox.TextChanged += DateTb_TextChanged;
                 StartHours.TextChanged += TimeTb_TextChanged;
                 StartMinutes.TextChanged += TimeTb_TextChanged;
@@ -1123,7 +1123,7 @@ namespace PurchaseManager.UI.Forms
                 List<Object> ctrls = (sender as MenuItem).Tag as List<Object>;
 
                 TextBox StartMonthTextbox = ctrls[0] as TextBox;
-                TextBox TempTb = ctrls[1] as TextBox;
+                TextBox StartDayTextbox = ctrls[1] as TextBox;
                 TextBox StartYearTextbox = ctrls[2] as TextBox;
                 TextBox EndMonthTextbox = ctrls[3] as TextBox;
                 TextBox EndDay = ctrls[4] as TextBox;
@@ -1149,7 +1149,7 @@ namespace PurchaseManager.UI.Forms
                 // box at a time. Start values are copied as they stand, and one recalculation
                 // follows.
                 EndMonthTextbox.Text = StartMonthTextbox.Text;
-                EndDay.Text = TempTb.Text;
+                EndDay.Text = StartDayTextbox.Text;
                 EndYearTextbox.Text = StartYearTextbox.Text;
                 EndHoursTb.Text = StartHoursTb.Text;
                 EndMinutesTb.Text = StartMinutesTb.Text;
@@ -1208,7 +1208,7 @@ namespace PurchaseManager.UI.Forms
                 List<Object> ctrls = (sender as MenuItem).Tag as List<Object>;
 
                 TextBox StartMonthTextbox = ctrls[0] as TextBox;
-                TextBox TempTb = ctrls[1] as TextBox;
+                TextBox StartDayTextbox = ctrls[1] as TextBox;
                 TextBox StartYearTextbox = ctrls[2] as TextBox;
                 TextBox EndMonthTextbox = ctrls[3] as TextBox;
                 TextBox EndDay = ctrls[4] as TextBox;
@@ -1219,7 +1219,7 @@ namespace PurchaseManager.UI.Forms
                 EndYearTextbox.TextChanged -= DateTb_TextChanged;
 
                 EndMonthTextbox.Text = StartMonthTextbox.Text;
-                EndDay.Text = TempTb.Text;
+                EndDay.Text = StartDayTextbox.Text;
                 EndYearTextbox.Text = StartYearTextbox.Text;
 
                 EndMonthTextbox.TextChanged += DateTb_TextChanged;
@@ -1246,7 +1246,7 @@ namespace PurchaseManager.UI.Forms
             if (sender is System.Windows.Controls.Calendar && (sender as System.Windows.Controls.Calendar).Tag != null)
             {
                 TextBox StartMonthTextbox = new TextBox(),
-                        TempTb = new TextBox(),
+                        StartDayTextbox = new TextBox(),
                         StartYearTextbox = new TextBox(),
                         StartHoursTb = new TextBox(),
                         StartMinutesTb = new TextBox(),
@@ -1265,7 +1265,7 @@ namespace PurchaseManager.UI.Forms
                 if (sender_stack.Children.Count == 25)
                 {
                     StartMonthTextbox = (sender_stack.Children[2] as TextBox);
-                    TempTb = (sender_stack.Children[3] as TextBox);
+                    StartDayTextbox = (sender_stack.Children[3] as TextBox);
                     StartYearTextbox = (sender_stack.Children[4] as TextBox);
                     StartHoursTb = (sender_stack.Children[6] as TextBox);
                     StartMinutesTb = (sender_stack.Children[7] as TextBox);
@@ -1292,7 +1292,7 @@ namespace PurchaseManager.UI.Forms
                         bool TextboxesHaveText = false;
                         List<TextBox> tb_list = new List<TextBox>();
                         tb_list.Add(StartMonthTextbox);
-                        tb_list.Add(TempTb);
+                        tb_list.Add(StartDayTextbox);
                         tb_list.Add(StartYearTextbox);
                         tb_list.Add(EndMonthTextbox);
                         tb_list.Add(EndDay);
@@ -1321,14 +1321,14 @@ namespace PurchaseManager.UI.Forms
                             // each trigger validation and a recalculation. One recalculation runs
                             // after all the fields are set.
                             StartMonthTextbox.TextChanged -= DateTb_TextChanged;
-                            TempTb.TextChanged -= DateTb_TextChanged;
+                            StartDayTextbox.TextChanged -= DateTb_TextChanged;
                             StartYearTextbox.TextChanged -= DateTb_TextChanged;
                             StartHoursTb.TextChanged -= TimeTb_TextChanged;
                             StartMinutesTb.TextChanged -= TimeTb_TextChanged;
                             StartAMPMBtn.Click -= AMPMBtn_Click;
 
                             StartMonthTextbox.Text = retVal.Month.ToString();
-                            TempTb.Text = retVal.Day.ToString();
+                            StartDayTextbox.Text = retVal.Day.ToString();
                             StartYearTextbox.Text = retVal.Year.ToString();
 
                             // The start time comes from the SQL server clock, not the local
@@ -1354,7 +1354,7 @@ namespace PurchaseManager.UI.Forms
                             StartSecondsTb.Text = _ServerDateTime.Second.ToString();
 
                             StartMonthTextbox.TextChanged += DateTb_TextChanged;
-                            TempTb.TextChanged += DateTb_TextChanged;
+                            StartDayTextbox.TextChanged += DateTb_TextChanged;
                             StartYearTextbox.TextChanged += DateTb_TextChanged;
                             StartHoursTb.TextChanged += TimeTb_TextChanged;
                             StartMinutesTb.TextChanged += TimeTb_TextChanged;
