@@ -201,7 +201,7 @@ namespace PurchaseManager.UI.Forms
         private string GetMemberNameFromUserName(string Username)
         {
             string Name = Username;
-            Dictionary<string, string> retVal = new Dictionary<string, string>()
+            Dictionary<string, string> memberNames = new Dictionary<string, string>()
             {
                 {"AlexD2", "Alex Morgan"},
                 {"Alex.Asus", "Alex Morgan"},
@@ -217,8 +217,8 @@ namespace PurchaseManager.UI.Forms
                 {"Ian.Jensen", "Ian Jensen"},
                 {"Jack.KellerGFX", "Jack Keller"}
             };
-            if (retVal.ContainsKey(Username))
-                Name = retVal[Username];
+            if (memberNames.ContainsKey(Username))
+                Name = memberNames[Username];
 
             return Name;
         }
@@ -1287,7 +1287,7 @@ namespace PurchaseManager.UI.Forms
                         // SelectedDate is nullable. Clearing the selection further down raises
                         // this event again only while the handler is detached, so a null cast here
                         // would throw into the catch.
-                        DateTime retVal = (DateTime)tempCal.SelectedDate;
+                        DateTime selectedDate = (DateTime)tempCal.SelectedDate;
 
                         bool TextboxesHaveText = false;
                         List<TextBox> tb_list = new List<TextBox>();
@@ -1327,9 +1327,9 @@ namespace PurchaseManager.UI.Forms
                             StartMinutesTb.TextChanged -= TimeTb_TextChanged;
                             StartAMPMBtn.Click -= AMPMBtn_Click;
 
-                            StartMonthTextbox.Text = retVal.Month.ToString();
-                            StartDayTextbox.Text = retVal.Day.ToString();
-                            StartYearTextbox.Text = retVal.Year.ToString();
+                            StartMonthTextbox.Text = selectedDate.Month.ToString();
+                            StartDayTextbox.Text = selectedDate.Day.ToString();
+                            StartYearTextbox.Text = selectedDate.Year.ToString();
 
                             // The start time comes from the SQL server clock, not the local
                             // machine, and the result is kept as the reference "today" for the
