@@ -256,8 +256,7 @@ namespace PurchaseManager.UI.Forms
             TimeLineItemStack.Children.Clear();
             foreach (ProposalsTimeData timeline in _TimeData.Values)
             {
-                StackPanel tempData = CreateTimeLine(timeline);
-                TimeLineItemStack.Children.Add(tempData);
+                TimeLineItemStack.Children.Add(CreateTimeLine(timeline));
             }
         }
         /// <summary>
@@ -1662,7 +1661,7 @@ namespace PurchaseManager.UI.Forms
         /// </summary>
         private Line CreateVerticalLineBreaker( System.Windows.Media.Brush strokeColor,  double strokeThickness,  double x1,  double y1,  double x2,  double y2,  Thickness margin)
         {
-            Line temp = new Line()
+            return new Line()
             {
                 Margin = margin,
                 StrokeThickness = strokeThickness,
@@ -1673,14 +1672,12 @@ namespace PurchaseManager.UI.Forms
                 X2 = x2,
                 Y2 = y2
             };
-            return temp;
         }
         private void AddTimeLineBtn_Click(object sender, RoutedEventArgs e)
         {
             // A new ProposalsTimeData is used for a row not yet in the database. Its ID box must
             // show "---" so that saving creates a record rather than updating one.
-            StackPanel tempStckPanel = CreateTimeLine(new ProposalsTimeData());
-            TimeLineItemStack.Children.Add(tempStckPanel);
+            TimeLineItemStack.Children.Add(CreateTimeLine(new ProposalsTimeData()));
         }
         /// <summary>
         /// Reads one row by fixed child index and parses each date and time box with int.TryParse.
@@ -1985,8 +1982,7 @@ namespace PurchaseManager.UI.Forms
                                 TimeLineItemStack.Children.Remove(HStack);
                                 // The rebuilt panel goes to the end of the list, not to the old
                                 // row's position.
-                                StackPanel tempTempStackPanel = CreateTimeLine(_TimeData.Last().Value);
-                                TimeLineItemStack.Children.Add(tempTempStackPanel);
+                                TimeLineItemStack.Children.Add(CreateTimeLine(_TimeData.Last().Value));
                             }
                         }
                         else
