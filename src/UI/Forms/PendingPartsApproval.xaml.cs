@@ -561,7 +561,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = item
             };
 
-            Dictionary<string, int> stkpanels = new Dictionary<string, int>();
+            Dictionary<string, int> colorNames = new Dictionary<string, int>();
 
             // The colour list comes from the material found by prefix. Both the prefix lookup
             // result and the dictionary key must exist, or this throws.
@@ -583,9 +583,9 @@ namespace PurchaseManager.UI.Forms
                     // Duplicate colour names are skipped and i advances only on insert. Each
                     // stored index therefore matches the ComboBox position. For example, names A,
                     // B, A, C map to 0, 1, 2.
-                    if(!stkpanels.ContainsKey(matcolor.FullName))
+                    if(!colorNames.ContainsKey(matcolor.FullName))
                     {
-                        stkpanels.Add(matcolor.FullName, i);
+                        colorNames.Add(matcolor.FullName, i);
                         Color.Items.Add(cboi);
 
                         i++;
@@ -594,9 +594,9 @@ namespace PurchaseManager.UI.Forms
             } //END if
 
             //if item color is not empty set the selected index.
-            if (item.Color != string.Empty && stkpanels.ContainsKey(item.Color))
+            if (item.Color != string.Empty && colorNames.ContainsKey(item.Color))
             {
-                Color.SelectedIndex = stkpanels[item.Color];
+                Color.SelectedIndex = colorNames[item.Color];
             } //END if
 
             //create the textbox that will show if the item has no color.
@@ -617,7 +617,7 @@ namespace PurchaseManager.UI.Forms
 
             };
 
-            TextBox RetailColor = new TextBox()
+            TextBox RetailPrice = new TextBox()
             {
                 Text = StringUtilities.ConvertToCurrencyText(AdjDistPrice),
                 BorderThickness = Parts_RetailPriceTb1.BorderThickness,
@@ -735,7 +735,7 @@ namespace PurchaseManager.UI.Forms
             // quantity and are highlighted yellow in the columns they do show.
             if(item.PartNumber != "---")
             {
-                linestack.Children.Add(RetailColor);
+                linestack.Children.Add(RetailPrice);
                 linestack.Children.Add(Discount);
                 linestack.Children.Add(DistAdvPrice);
                 linestack.Children.Add(OverrideDistAdvPrice);
@@ -754,7 +754,7 @@ namespace PurchaseManager.UI.Forms
                     PartNumber,
                     Color,
                     NoneColor,
-                    RetailColor,
+                    RetailPrice,
                     Discount,
                     DistAdvPrice,
                     OverrideDistAdvPrice,
@@ -834,7 +834,7 @@ namespace PurchaseManager.UI.Forms
                 Tag = item
             };
 
-            Dictionary<string, int> stkpanels = new Dictionary<string, int>();
+            Dictionary<string, int> colorNames = new Dictionary<string, int>();
 
             // Unlike the main rows, a sub-item shows a dropdown whenever Material is not empty,
             // including "---". It also stays clickable, while main-row dropdowns are disabled.
@@ -853,9 +853,9 @@ namespace PurchaseManager.UI.Forms
                         Content = matcolor.FullName
                     };
 
-                    if (!stkpanels.ContainsKey(matcolor.FullName))
+                    if (!colorNames.ContainsKey(matcolor.FullName))
                     {
-                        stkpanels.Add(matcolor.FullName, i);
+                        colorNames.Add(matcolor.FullName, i);
                         Color.Items.Add(cboi);
 
                         i++;
@@ -863,9 +863,9 @@ namespace PurchaseManager.UI.Forms
                 } //END foreach
 
                 //if item color is not empty set the selected index.
-                if (item.Color != string.Empty && stkpanels.ContainsKey(item.Color))
+                if (item.Color != string.Empty && colorNames.ContainsKey(item.Color))
                 {
-                    Color.SelectedIndex = stkpanels[item.Color];
+                    Color.SelectedIndex = colorNames[item.Color];
                 } //END if
 
                 linestack.Children.Add(Color);
