@@ -929,9 +929,9 @@ namespace PurchaseManager.UI.Forms
         {
             if (sender is StackPanel)
             {
-                StackPanel Btn = sender as StackPanel;
+                StackPanel lineitem = sender as StackPanel;
 
-                Btn.Background = Brushes.Transparent;
+                lineitem.Background = Brushes.Transparent;
             } //END if
         } //END LineItemStack_MouseLeave
 
@@ -939,9 +939,9 @@ namespace PurchaseManager.UI.Forms
         {
             if (sender is StackPanel)
             {
-                StackPanel Btn = sender as StackPanel;
+                StackPanel lineitem = sender as StackPanel;
 
-                Btn.Background = Brushes.LightBlue;
+                lineitem.Background = Brushes.LightBlue;
             } //END if
         } //END LineItemStack_MouseEnter
 
@@ -952,8 +952,8 @@ namespace PurchaseManager.UI.Forms
             {
                 DateTime newdate = GALMELIN_Operations.GetSQLServerTime();
 
-                StackPanel Btn = sender as StackPanel;
-                PurchasesExt purchase = Btn.Tag as PurchasesExt;
+                StackPanel lineitem = sender as StackPanel;
+                PurchasesExt purchase = lineitem.Tag as PurchasesExt;
                 double MSRPTotal = 0.0d;
                 double DistTotal = 0.0d;
 
