@@ -655,8 +655,8 @@ namespace PurchaseManager.UI.Forms
 
             double discount = 1;
 
-            // Despite the name, request rows are highlighted yellow.
-            System.Windows.Media.Brush grayBrush = Brushes.Yellow;
+            // Request rows are highlighted yellow.
+            System.Windows.Media.Brush requestRowBrush = Brushes.Yellow;
 
 
             string quantity = item.Qty.ToString();
@@ -697,7 +697,7 @@ namespace PurchaseManager.UI.Forms
                 Width = this.Parts_PartNumTb1.Width,
                 Height = this.Parts_PartNumTb1.Height,
                 Margin = this.Parts_PartNumTb1.Margin,
-                Background = item.PartNumber == "---" ? grayBrush : this.Parts_PartNumTb1.Background,
+                Background = item.PartNumber == "---" ? requestRowBrush : this.Parts_PartNumTb1.Background,
                 Padding = new Thickness(3, 0, 0, 0),
                 VerticalContentAlignment = this.Parts_PartNumTb1.VerticalContentAlignment,
                 IsHitTestVisible = this.Parts_PartNumTb1.IsHitTestVisible,
@@ -712,7 +712,7 @@ namespace PurchaseManager.UI.Forms
                 Width = this.Parts_DescTb1.Width,
                 Height = this.Parts_DescTb1.Height,
                 Margin = this.Parts_DescTb1.Margin,
-                Background = item.PartNumber == "---" ? grayBrush : this.Parts_DescTb1.Background,
+                Background = item.PartNumber == "---" ? requestRowBrush : this.Parts_DescTb1.Background,
                 Padding = new Thickness(3, 0, 0, 0),
                 VerticalContentAlignment = this.Parts_DescTb1.VerticalContentAlignment,
                 IsHitTestVisible = this.Parts_DescTb1.IsHitTestVisible,
@@ -780,7 +780,7 @@ namespace PurchaseManager.UI.Forms
                 Width = this.Parts_ColorTb1.Width,
                 Height = this.Parts_ColorTb1.Height,
                 Margin = this.Parts_ColorTb1.Margin,
-                Background = item.PartNumber == "---" ? grayBrush : this.Parts_ColorTb1.Background,
+                Background = item.PartNumber == "---" ? requestRowBrush : this.Parts_ColorTb1.Background,
                 Padding = new Thickness(3, 0, 0, 0),
                 VerticalContentAlignment = this.Parts_ColorTb1.VerticalContentAlignment,
                 IsHitTestVisible = this.Parts_ColorTb1.IsHitTestVisible,
@@ -797,7 +797,7 @@ namespace PurchaseManager.UI.Forms
                 Width = this.Parts_RetailPriceTb1.Width,
                 Height = this.Parts_RetailPriceTb1.Height,
                 Margin = this.Parts_RetailPriceTb1.Margin,
-                Background = item.PartNumber == "---" ? grayBrush : this.Parts_RetailPriceTb1.Background,
+                Background = item.PartNumber == "---" ? requestRowBrush : this.Parts_RetailPriceTb1.Background,
                 Padding = new Thickness(3, 0, 0, 0),
                 VerticalContentAlignment = this.Parts_RetailPriceTb1.VerticalContentAlignment,
                 HorizontalContentAlignment = this.Parts_RetailPriceTb1.HorizontalContentAlignment,
@@ -892,7 +892,7 @@ namespace PurchaseManager.UI.Forms
                 Width = this.Parts_QtyTb1.Width - 13,
                 Height = this.Parts_QtyTb1.Height,
                 Margin = this.Parts_QtyTb1.Margin,
-                Background = item.PartNumber == "---" ? grayBrush : this.Parts_QtyTb1.Background,
+                Background = item.PartNumber == "---" ? requestRowBrush : this.Parts_QtyTb1.Background,
                 VerticalContentAlignment = this.Parts_QtyTb1.VerticalContentAlignment,
                 HorizontalContentAlignment = this.Parts_QtyTb1.HorizontalContentAlignment,
                 IsHitTestVisible = this.Parts_QtyTb1.IsHitTestVisible,
