@@ -1669,18 +1669,18 @@ namespace PurchaseManager.UI.Forms
                                 results.Add(GALMELIN_Operations.CreatePurchasesPartsDetailRow(_Purchase.PurchaseID, _UpdatedPurchasesParts, "PurchasesPartsDetail"));
                             }
 
-                            int valid = 0;
+                            int failureCount = 0;
                             string messageBox = string.Empty;
 
-                            // An empty result string means success, so valid counts the failures.
-                            // Zero failures allows the window to finish.
+                            // An empty result string means success, so failureCount counts the
+                            // failures. Zero failures allows the window to finish.
                             foreach (string r in results)
                                 if (r != string.Empty)
-                                    valid++;
+                                    failureCount++;
                                 else
                                     messageBox += string.Format("{0}\n\n", r);
 
-                            if (valid == 0)
+                            if (failureCount == 0)
                             {
                                 // The in-memory purchase takes the saved list, which has no
                                 // request rows.
