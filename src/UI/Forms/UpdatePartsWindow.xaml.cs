@@ -201,8 +201,7 @@ namespace PurchaseManager.UI.Forms
                 {
                     if (ppNew.ItemID == Guid.Empty)
                     {
-                        Guid result = Guid.NewGuid();
-                        ppNew.ItemID = result;
+                        ppNew.ItemID = Guid.NewGuid();
                     }
 
                     _UpdatedPartsTable.Add(ppNew.ItemID.ToString(), ppNew);
