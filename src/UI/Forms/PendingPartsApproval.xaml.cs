@@ -404,9 +404,7 @@ namespace PurchaseManager.UI.Forms
                 // _UpdatedPartsTable, so their ItemID stays whatever the item already had.
                 if (lineitem.PartNumber != "---")
                 {
-                    Guid ID = Guid.NewGuid();
-
-                    lineitem.ItemID = ID;
+                    lineitem.ItemID = Guid.NewGuid();
                     // A fresh Guid is created per row on every fill. Opening the same purchase
                     // again adds new entries to _UpdatedPartsTable rather than replacing old ones,
                     // because the table is never cleared here.
@@ -456,9 +454,7 @@ namespace PurchaseManager.UI.Forms
 
                 if (lineitem.PartNumber != "---")
                 {
-                    Guid ID = Guid.NewGuid();
-
-                    lineitem.ItemID = ID;
+                    lineitem.ItemID = Guid.NewGuid();
                     _UpdatedPartsTable.Add(lineitem.ItemID.ToString(), lineitem);
 
 
