@@ -1008,8 +1008,7 @@ namespace PurchaseManager.UI.Forms
                 // quote reads PurchaseTotal, so this order must stay.
                 purchase.PurchaseTotal = total;
 
-                double DPtotal = purchase.DesignTabsDPTotal + DistTotal;
-                purchase.PurchaseDPTotal = DPtotal;
+                purchase.PurchaseDPTotal = purchase.DesignTabsDPTotal + DistTotal;
 
                 //Freight Calculations
                 purchase.DeliveryData = GALMELIN_Operations.GetDeliveryDataByPurchaseID("PurchasesDelivery", purchase.PurchaseID);
@@ -1425,11 +1424,9 @@ namespace PurchaseManager.UI.Forms
                     purchase.PartsTotal = MSRPTotal;
                     purchase.PartsDPTotal = DistTotal;
 
-                    double total = purchase.DesignTabsTotal + purchase.PartsTotal;
-                    purchase.PurchaseTotal = total;
+                    purchase.PurchaseTotal = purchase.DesignTabsTotal + purchase.PartsTotal;
 
-                    double DPtotal = purchase.DesignTabsDPTotal + purchase.PartsDPTotal;
-                    purchase.PurchaseDPTotal = DPtotal;
+                    purchase.PurchaseDPTotal = purchase.DesignTabsDPTotal + purchase.PartsDPTotal;
 
                     // The two booleans are true and false here, and true and true in Accept and
                     // Hold. The second flag is the only argument that differs between the two.
@@ -1545,11 +1542,9 @@ namespace PurchaseManager.UI.Forms
                     purchase.PartsTotal = MSRPTotal;
                     purchase.PartsDPTotal = DistTotal;
 
-                    double total = purchase.DesignTabsTotal + purchase.PartsTotal;
-                    purchase.PurchaseTotal = total;
+                    purchase.PurchaseTotal = purchase.DesignTabsTotal + purchase.PartsTotal;
 
-                    double DPtotal = purchase.DesignTabsDPTotal + purchase.PartsDPTotal;
-                    purchase.PurchaseDPTotal = DPtotal;
+                    purchase.PurchaseDPTotal = purchase.DesignTabsDPTotal + purchase.PartsDPTotal;
 
 
                     // The result is not checked here. The view is cleared and refreshed whether or
