@@ -121,7 +121,7 @@ namespace PurchaseManager.UI.Forms
             // Any nonzero EditTables value counts as having the right. The same test in
             // Window_Closing restores the main window, so the two checks must stay identical or
             // the main window can be left minimised.
-            if (_MainWindow.UserPermissions.EditTables != 0)
+            if (_MainWindow.UserPermissions.EditTables != (int)PermissionLevel.None)
                 _MainWindow.WindowState = WindowState.Minimized;
         }
 
@@ -232,7 +232,7 @@ namespace PurchaseManager.UI.Forms
             // Window_ContentRendered. It also runs when the window is closed before it ever
             // rendered, in which case the main window is set to Normal without having been
             // minimised.
-            if (_MainWindow.UserPermissions.EditTables != 0)
+            if (_MainWindow.UserPermissions.EditTables != (int)PermissionLevel.None)
                 _MainWindow.WindowState = WindowState.Normal;
         }
 
