@@ -99,7 +99,7 @@ namespace PurchaseManager.UI.Forms
             // ColorManager.
             PlayDesignerData.COLOR.ColorManager.Instance.ReadListFromXML(_MainWindow.ColorDataPath, false);
             
-            if(_MainWindow.UserPermissions.ProcessPurchaseRequests == 1)
+            if(_MainWindow.UserPermissions.ProcessPurchaseRequests == (int)PermissionLevel.Enabled)
             {
 
                 // An unknown company leaves _Distributor null; nothing is loaded and only an error
@@ -1120,7 +1120,7 @@ namespace PurchaseManager.UI.Forms
                 {
                     bool ManagerAccess = false;
 
-                    if (_MainWindow.UserPermissions.ManagePurchaseParts == 1)
+                    if (_MainWindow.UserPermissions.ManagePurchaseParts == (int)PermissionLevel.Enabled)
                         ManagerAccess = true;
 
                     ManageParts mp = new ManageParts(_MainWindow, ManagerAccess, true);
