@@ -44,7 +44,7 @@ namespace PurchaseManager.UI.Forms
             // Users without the processing permission cannot add files and cannot reach Save or
             // Cancel. The delete button is withheld from them in CreateFilenameLineItem, so they
             // can only download.
-            if (_MainWindow.UserPermissions.ProcessPurchaseRequests != 1)
+            if (_MainWindow.UserPermissions.ProcessPurchaseRequests != (int)PermissionLevel.Enabled)
             {
                 AddFileBtn.Visibility = Visibility.Collapsed;
                 ButtonGrid.Visibility = Visibility.Collapsed;
@@ -154,7 +154,7 @@ namespace PurchaseManager.UI.Forms
 
             // The download button is added for every user, but only users with the processing
             // permission get a delete button.
-            if (_MainWindow.UserPermissions.ProcessPurchaseRequests == 1)
+            if (_MainWindow.UserPermissions.ProcessPurchaseRequests == (int)PermissionLevel.Enabled)
             {
                 Button deleteBtn = new Button()
                 {
