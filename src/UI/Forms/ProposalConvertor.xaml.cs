@@ -244,7 +244,7 @@ namespace PurchaseManager.UI.Forms
                 #endregion
 
                 var IsValidKCD = true;
-                bool uuid = false;
+                bool appendDesignTabs = false;
                 if (IsValidKCD)
                 {
                     // The first KCD read becomes _xKCD. Every later read appends its DesignTabs
@@ -252,11 +252,11 @@ namespace PurchaseManager.UI.Forms
                     if (_xKCD == null)
                     {
                         _xKCD = xdoc;
-                        uuid = true;
+                        appendDesignTabs = true;
                     }
                     else
                     {
-                        uuid = true;
+                        appendDesignTabs = true;
                     }
                 }
 
@@ -267,7 +267,7 @@ namespace PurchaseManager.UI.Forms
                                                               select elem;
                     List<XElement> designtablist = designtabelements.ToList();
 
-                    if (uuid)
+                    if (appendDesignTabs)
                     {
                         // Adding an element that already has a parent makes a copy in LINQ to XML.
                         // _xKCD receives copies, and designtablist keeps pointing at the elements
@@ -275,7 +275,7 @@ namespace PurchaseManager.UI.Forms
                         foreach (XElement designtab in designtablist)
                             _xKCD.Root.Add(designtab);
 
-                        uuid = false;
+                        appendDesignTabs = false;
                     }
 
                     int i = 0;
