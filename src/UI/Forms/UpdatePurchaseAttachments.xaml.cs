@@ -294,10 +294,10 @@ namespace PurchaseManager.UI.Forms
                 // order: attachment, row panel, row key.
                 if (deleteBtn.Tag != null && deleteBtn.Tag is List<object> && (deleteBtn.Tag as List<object>).Count == 3)
                 {
-                    List<object> buttonContent = deleteBtn.Tag as List<object>;
-                    FileAttachmentInfoExt attachment = buttonContent[0] as FileAttachmentInfoExt;
-                    StackPanel filenameStack = buttonContent[1] as StackPanel;
-                    string randomID = buttonContent[2] as string;
+                    List<object> tagItems = deleteBtn.Tag as List<object>;
+                    FileAttachmentInfoExt attachment = tagItems[0] as FileAttachmentInfoExt;
+                    StackPanel filenameStack = tagItems[1] as StackPanel;
+                    string randomID = tagItems[2] as string;
 
                     // A blank row, where both the attachment and its filename box are empty, is
                     // dropped without asking for confirmation.
