@@ -205,8 +205,8 @@ namespace PurchaseManager.UI.Forms
                             // The key is built the same way as in PopulateAddressBookDictionary,
                             // first name, one space, last name, both trimmed, so a lookup for "Ann
                             // Lee" finds the reloaded record.
-                            string yy = $"{FirstNameTb.Text.Trim()} {LastNameTb.Text.Trim()}";
-                            if (_AddressBookDictionary.ContainsKey(yy)) IDTb.Text = _AddressBookDictionary[yy].ID.ToString();
+                            string contactKey = $"{FirstNameTb.Text.Trim()} {LastNameTb.Text.Trim()}";
+                            if (_AddressBookDictionary.ContainsKey(contactKey)) IDTb.Text = _AddressBookDictionary[contactKey].ID.ToString();
                         }
                         else MessageBox.Show("The contact could not be saved to the database.", "Save Contact");
                     }
@@ -230,8 +230,8 @@ namespace PurchaseManager.UI.Forms
                                     Console.Beep(1400, 40);
                                 }
                                 RefreshAddressBook();
-                                string yy = $"{FirstNameTb.Text.Trim()} {LastNameTb.Text.Trim()}";
-                                if (_AddressBookDictionary.ContainsKey(yy)) IDTb.Text = _AddressBookDictionary[yy].ID.ToString();
+                                string contactKey = $"{FirstNameTb.Text.Trim()} {LastNameTb.Text.Trim()}";
+                                if (_AddressBookDictionary.ContainsKey(contactKey)) IDTb.Text = _AddressBookDictionary[contactKey].ID.ToString();
                             }
                             else MessageBox.Show("The contact could not be saved to the database.", "Save Contact");
                         }
