@@ -394,13 +394,13 @@ namespace PurchaseManager.UI.Forms
 
         private void SaveAndExitBtn_Click(object sender, RoutedEventArgs e)
         {
-            double tmpDouble;
+            double structuresDiscount;
 
             // Unparseable or empty discount text is saved as 0, because TryParse leaves 0 in the
             // out value on failure.
-            double.TryParse(StructuresDiscTb.Text.Trim(), out tmpDouble);
-            double tmpDouble2;
-            double.TryParse(SiteFurnishingsDiscTb.Text.Trim(), out tmpDouble2);
+            double.TryParse(StructuresDiscTb.Text.Trim(), out structuresDiscount);
+            double siteFurnishingsDiscount;
+            double.TryParse(SiteFurnishingsDiscTb.Text.Trim(), out siteFurnishingsDiscount);
             int discQuavivanLeadTime;
             int.TryParse(PCLeadtimeTb.Text.Trim(), out discQuavivanLeadTime);
             // A lead time of 0 cannot be stored. Empty or unparseable text also parses to 0, so
@@ -439,8 +439,8 @@ namespace PurchaseManager.UI.Forms
                 Company_FreightTo_Zip = FreightZipTb.Text.Trim(),
                 Company_FreightTo_Country = FreightCountryTb.Text.Trim(),
                 Company_Notes = CompanyNotesTb.Text.Trim(),
-                DiscountAdjustment = tmpDouble,
-                SFDiscountAdjustment = tmpDouble2,
+                DiscountAdjustment = structuresDiscount,
+                SFDiscountAdjustment = siteFurnishingsDiscount,
                 QuavivanLeadtime = discQuavivanLeadTime,
                 Active = ActiveBtn.Content.ToString() == "Active" ? "1" : "0",
             };
@@ -555,15 +555,15 @@ namespace PurchaseManager.UI.Forms
                     if (_DistributorContacts.ContainsKey(CompanyNameTb.Text))
                     {
                         List<DistributorContactExt> contacts = _DistributorContacts[CompanyNameTb.Text];
-                        string tmpName = String.Empty;
+                        string contactNames = String.Empty;
                         foreach (DistributorContactExt dc in contacts)
                         {
-                            tmpName += String.Format("{0} {1}", dc.Contact_First_Name, dc.Contact_Last_Name);
+                            contactNames += String.Format("{0} {1}", dc.Contact_First_Name, dc.Contact_Last_Name);
                             if (dc != contacts.Last())
-                                tmpName += String.Format(", ");
+                                contactNames += String.Format(", ");
                         }
                         Console.WriteLine("Deleteing the following contacts:");
-                        Console.WriteLine(tmpName);
+                        Console.WriteLine(contactNames);
                         
                         // Contacts are deleted first, then the company. The window closes only if
                         // the company delete succeeds.
