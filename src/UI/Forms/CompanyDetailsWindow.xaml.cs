@@ -68,8 +68,7 @@ namespace PurchaseManager.UI.Forms
             // Only the abbreviation of the passed company is used. The record is reloaded from the
             // table by that abbreviation, so an unsaved in-memory company is replaced, and the
             // lookup result may be null.
-            DistributorCompanyExt tmpCompany = GALMELIN_Quavivan.GetDistributorCompanyFromAbbrev("DistributorCompanies", company.Company_Name_Abbrev);
-            this._Company = tmpCompany;
+            this._Company = GALMELIN_Quavivan.GetDistributorCompanyFromAbbrev("DistributorCompanies", company.Company_Name_Abbrev);
             this._AXCustomersDictionary = AXCustomersDictionary;
 
             NotesStack.Visibility = Visibility.Hidden;
@@ -247,8 +246,7 @@ namespace PurchaseManager.UI.Forms
             SiteFurnishingsDiscTb.Text = _Company.SFDiscountAdjustment.ToString();
             // -1 is the stored value for an empty lead time. SaveAndExitBtn_Click writes -1 back
             // for empty, zero or unparseable input.
-            string lds = _Company.QuavivanLeadtime == -1 ? String.Empty : _Company.QuavivanLeadtime.ToString();    // If PC Leadtime is -1 , display as empty space
-            PCLeadtimeTb.Text = lds;
+            PCLeadtimeTb.Text = _Company.QuavivanLeadtime == -1 ? String.Empty : _Company.QuavivanLeadtime.ToString();    // If PC Leadtime is -1 , display as empty space
             AddressTb.Text = _Company.Company_Address;
             CityTb.Text = _Company.Company_City;
             StateTb.Text = _Company.Company_State;
