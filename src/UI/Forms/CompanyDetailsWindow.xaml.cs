@@ -61,7 +61,7 @@ namespace PurchaseManager.UI.Forms
             UserContact = contact;
             // Admin rights come from either the main-window permission flag being 1 or the
             // contact's Admin flag.
-            if (_MainWindow.UserPermissions.ManageDistributorData == 1
+            if (_MainWindow.UserPermissions.ManageDistributorData == (int)PermissionLevel.Enabled
                 || (UserContact != null && UserContact.Admin))
                 _AdminRights = true;
 

@@ -47,7 +47,7 @@ namespace PurchaseManager.UI.Forms
             _Contact    = contact;
             _Company    = company;
             _UserContact = user;
-            if (_MainWindow.UserPermissions.ManageDistributorData == 1) _AdminRights = true;
+            if (_MainWindow.UserPermissions.ManageDistributorData == (int)PermissionLevel.Enabled) _AdminRights = true;
 
             _debugBeep  = PDU.Instance.DebugBeep;
 

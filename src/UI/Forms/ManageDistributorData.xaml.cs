@@ -199,7 +199,7 @@ namespace PurchaseManager.UI.Forms
             InitializeAsync();
 
             // if max users (default) then set to allow admin rights
-            if (PDU.Instance.Permissions.ManageDistributorData == 1) _AdminRights = true;
+            if (PDU.Instance.Permissions.ManageDistributorData == (int)PermissionLevel.Enabled) _AdminRights = true;
 
             // Outside development, or in development with a non-local user library, the ERP
             // customer file is loaded; a local development library skips it.
