@@ -116,8 +116,8 @@ namespace PurchaseManager.UI.Forms
             TextBox numTb = new TextBox() { Text = count.ToString(), BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 0, 0), IsReadOnly = true, FontWeight = FontWeights.Normal, FontFamily = new FontFamily("Courier New"), FontSize = 12, Background = backColor, Foreground = fontColor, VerticalContentAlignment = verticalAlign, Width = this._ContactManagementWindow.NumberColumn.Width };
             sp.Children.Add(numTb);
 
-            TextBox companyIf = new TextBox() { Text = contact.ID, BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 0, 0), IsReadOnly = true, FontWeight = FontWeights.Normal, FontFamily = new FontFamily("Courier New"), FontSize = 12, Background = backColor, Foreground = fontColor, VerticalContentAlignment = verticalAlign, Width = this._ContactManagementWindow.IDColumn.Width };
-            sp.Children.Add(companyIf);
+            TextBox idTb = new TextBox() { Text = contact.ID, BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 0, 0), IsReadOnly = true, FontWeight = FontWeights.Normal, FontFamily = new FontFamily("Courier New"), FontSize = 12, Background = backColor, Foreground = fontColor, VerticalContentAlignment = verticalAlign, Width = this._ContactManagementWindow.IDColumn.Width };
+            sp.Children.Add(idTb);
            
             
             TextBox firstNameTb = new TextBox() { BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 0, 0), IsReadOnly = true, FontWeight = FontWeights.Normal, FontFamily = new FontFamily("Courier New"), FontSize = 12, Background = backColor, Foreground = fontColor, Text = contact.Contact_First_Name, VerticalContentAlignment = verticalAlign, Width = this._ContactManagementWindow.FirstNameColumn.Width };
@@ -134,8 +134,8 @@ namespace PurchaseManager.UI.Forms
 
             // The company column has a fixed width because it has no matching column in the
             // management window.
-            TextBox commentTb = new TextBox(){  Text = contact.Company_Name, BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 0, 0), IsReadOnly = true, FontWeight = FontWeights.Normal, FontFamily = new FontFamily("Courier New"), FontSize = 12, Background = backColor, Foreground = fontColor, VerticalContentAlignment = verticalAlign, Width = 297};
-            sp.Children.Add(commentTb);
+            TextBox companyTb = new TextBox(){  Text = contact.Company_Name, BorderThickness = new Thickness(0), Margin = new Thickness(0, 0, 0, 0), IsReadOnly = true, FontWeight = FontWeights.Normal, FontFamily = new FontFamily("Courier New"), FontSize = 12, Background = backColor, Foreground = fontColor, VerticalContentAlignment = verticalAlign, Width = 297};
+            sp.Children.Add(companyTb);
 
             // The contact travels in Tag so the click handler can find it; the glyph comes from
             // the Segoe MDL2 Assets font.
