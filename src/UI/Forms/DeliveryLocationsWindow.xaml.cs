@@ -118,9 +118,9 @@ namespace PurchaseManager.UI.Forms
 
         private void AddDeliveryLocationBtn_Click(object sender, RoutedEventArgs e)
         {
-            string ErrMsg = string.Format("Are you sure you want to clear all fields to enter a new delivery location\n(All data will be lost)?");
+            string message = string.Format("Are you sure you want to clear all fields to enter a new delivery location\n(All data will be lost)?");
 
-            MessageBoxResult result = MessageBox.Show(ErrMsg, "New Delivery Location",
+            MessageBoxResult result = MessageBox.Show(message, "New Delivery Location",
                             MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             if (result == MessageBoxResult.Yes)
@@ -133,9 +133,9 @@ namespace PurchaseManager.UI.Forms
 
         private void DeleteDeliveryLocationBtn_Click(object sender, RoutedEventArgs e)
         {
-            string ErrMsg = string.Format("Are you sure you want to delete the Delivery Location: {0}?", DeliveryLocationNameTb.Text.Trim());
+            string message = string.Format("Are you sure you want to delete the Delivery Location: {0}?", DeliveryLocationNameTb.Text.Trim());
 
-            MessageBoxResult result = MessageBox.Show(ErrMsg, "Delete Delivery Location",
+            MessageBoxResult result = MessageBox.Show(message, "Delete Delivery Location",
                             MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             if (result == MessageBoxResult.Yes)
@@ -153,9 +153,9 @@ namespace PurchaseManager.UI.Forms
 
         private void CloseBtn_Click(object sender, RoutedEventArgs e)
         {
-            string ErrMsg = string.Format("Close Delivery Locations Window?\nNote: Any unsaved information will be lost.", DeliveryLocationNameTb.Text.Trim());
+            string message = string.Format("Close Delivery Locations Window?\nNote: Any unsaved information will be lost.", DeliveryLocationNameTb.Text.Trim());
 
-            MessageBoxResult result = MessageBox.Show(ErrMsg, "Close Delivery Locations",
+            MessageBoxResult result = MessageBox.Show(message, "Close Delivery Locations",
                             MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             if (result == MessageBoxResult.Yes)
@@ -166,7 +166,7 @@ namespace PurchaseManager.UI.Forms
 
         private void SaveBtn_Click(object sender, RoutedEventArgs e)
         {
-            bool success = true;
+            bool speechOn = true;
 
             if (DeliveryLocationNameTb.Text != string.Empty)
             {
@@ -214,7 +214,7 @@ namespace PurchaseManager.UI.Forms
                         // insert leaves the combo as it was.
                         if (bInsertLocation)
                         {
-                            if (success) Speech.Say("New Location Saved", 1);
+                            if (speechOn) Speech.Say("New Location Saved", 1);
                             PopulateDeliveryLocationsCb(_Distributor);
                         }
                     }
@@ -254,7 +254,7 @@ namespace PurchaseManager.UI.Forms
                         GALMELIN_Quavivan.UpdateTableField(table, "ContactName", DeliveryData.DeliveryContactName, "LocationName", where);
                         GALMELIN_Quavivan.UpdateTableField(table, "ContactPhone", DeliveryData.DeliveryContactPhone, "LocationName", where);
 
-                        if (success) Speech.Say("Location Updated", 1);
+                        if (speechOn) Speech.Say("Location Updated", 1);
                         // The list is reloaded so the combo's stored records match what was just
                         // written. Selecting the location again then shows the updated values.
                         PopulateDeliveryLocationsCb(_Distributor);
@@ -263,7 +263,7 @@ namespace PurchaseManager.UI.Forms
             }
             else
             {
-                if (success) Speech.Say("A Location Name is required in order to save a Delivery Location", 1);
+                if (speechOn) Speech.Say("A Location Name is required in order to save a Delivery Location", 1);
 
                 // The spoken message and the dialog both fire, so the warning is heard as well as
                 // seen.
