@@ -428,7 +428,7 @@ namespace PurchaseManager.UI.Forms
             StackPanel HeaderStack = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0.0), Background = GraphicsHelper.Converter.GetBrushFromHexString("#FF444444") };
 
             // Minimum
-            TextBox ColumnHeader6 = new TextBox()
+            TextBox MinHeader = new TextBox()
             {
                 Text = "Min",
                 Width = 80,
@@ -443,10 +443,10 @@ namespace PurchaseManager.UI.Forms
                 IsHitTestVisible = false
             };
 
-            HeaderStack.Children.Add(ColumnHeader6);
+            HeaderStack.Children.Add(MinHeader);
 
             // Maximum
-            TextBox ColumnHeader7 = new TextBox()
+            TextBox MaxHeader = new TextBox()
             {
                 Text = "Max",
                 Width = 80,
@@ -461,9 +461,9 @@ namespace PurchaseManager.UI.Forms
                 IsHitTestVisible = false
             };
 
-            HeaderStack.Children.Add(ColumnHeader7);
+            HeaderStack.Children.Add(MaxHeader);
 
-            TextBox ColumnHeader8 = new TextBox()
+            TextBox QuoteHeader = new TextBox()
             {
                 Text = "Freight Quote*",
                 Width = 110,
@@ -478,7 +478,7 @@ namespace PurchaseManager.UI.Forms
                 IsHitTestVisible = false
             };
 
-            HeaderStack.Children.Add(ColumnHeader8);
+            HeaderStack.Children.Add(QuoteHeader);
             FreightRowDataStack.Children.Add(HeaderStack);
         }
         private void UpdateFreightGroupStack(ComboBox cb, int index)
@@ -676,7 +676,7 @@ namespace PurchaseManager.UI.Forms
                 min = min.Substring(0, min.Length - 3);
             }
 
-            TextBox ColumnHeader6 = new TextBox()
+            TextBox MinTb = new TextBox()
             {
                 Text = min,
                 Width = 80,
@@ -691,7 +691,7 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = true
             };
 
-            HStack.Children.Add(ColumnHeader6);
+            HStack.Children.Add(MinTb);
 
             // Max
             string max = string.Format("${0}", row.Max);
@@ -701,7 +701,7 @@ namespace PurchaseManager.UI.Forms
                 max = max.Substring(0, max.Length - 3);
             }
 
-            TextBox ColumnHeader7 = new TextBox()
+            TextBox MaxTb = new TextBox()
             {
                 Text = max,
                 Width = 80,
@@ -716,7 +716,7 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = true
             };
 
-            HStack.Children.Add(ColumnHeader7);
+            HStack.Children.Add(MaxTb);
 
             string quote = row.FreightQuote;
             // A decimal point without "$" marks a multiplier, so it is shown as a percentage. Flat
@@ -725,7 +725,7 @@ namespace PurchaseManager.UI.Forms
             {
                 quote = StringUtilities.ConvertToPercentText(Convert.ToDouble(row.FreightQuote), 3);
             }
-            TextBox ColumnHeader8 = new TextBox()
+            TextBox QuoteTb = new TextBox()
             {
                 Text = quote,
                 Width = 110,
@@ -742,10 +742,10 @@ namespace PurchaseManager.UI.Forms
 
             // The quote colour shows the type: salmon for Manual (Call) and green for flat rates.
             // Percentages keep the default colour.
-            if (quote.ToUpper() == "MANUAL") ColumnHeader8.Foreground = Brushes.Salmon;
-            else if (quote.ToUpper().Contains("$")) ColumnHeader8.Foreground = Brushes.LightGreen;
+            if (quote.ToUpper() == "MANUAL") QuoteTb.Foreground = Brushes.Salmon;
+            else if (quote.ToUpper().Contains("$")) QuoteTb.Foreground = Brushes.LightGreen;
 
-            HStack.Children.Add(ColumnHeader8);
+            HStack.Children.Add(QuoteTb);
 
             return HStack;
         }
@@ -755,7 +755,7 @@ namespace PurchaseManager.UI.Forms
             StackPanel HStack = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 1), Background = index % 2 == 0 ? GraphicsHelper.Converter.GetBrushFromHexString("#FF909090") : GraphicsHelper.Converter.GetBrushFromHexString("#FF777777") };
 
             // Min
-            TextBox ColumnHeader6 = new TextBox()
+            TextBox MinTb = new TextBox()
             {
                 Text = row.Min.ToString(),
                 Width = 80,
@@ -771,10 +771,10 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = false
             };
 
-            HStack.Children.Add(ColumnHeader6);
+            HStack.Children.Add(MinTb);
 
             // Max
-            TextBox ColumnHeader7 = new TextBox()
+            TextBox MaxTb = new TextBox()
             {
                 Text = row.Max.ToString(),
                 Width = 79,
@@ -791,9 +791,9 @@ namespace PurchaseManager.UI.Forms
             };
 
 
-            HStack.Children.Add(ColumnHeader7);
+            HStack.Children.Add(MaxTb);
 
-            TextBox ColumnHeader8 = new TextBox()
+            TextBox QuoteTb = new TextBox()
             {
                 Text = row.FreightQuote,
                 Width = 119,
@@ -810,7 +810,7 @@ namespace PurchaseManager.UI.Forms
                 IsReadOnly = false
             };
 
-            HStack.Children.Add(ColumnHeader8);
+            HStack.Children.Add(QuoteTb);
 
             // The row ID is kept on the panel so SaveBtn_Click can rebuild the row with its
             // original ID.
