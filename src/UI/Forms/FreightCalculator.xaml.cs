@@ -162,23 +162,23 @@ namespace PurchaseManager.UI.Forms
                     {
                         FreightGroupData freightGroupDataRow;
 
-                        var factoryRow = fdi as StackPanel;
+                        var freightRow = fdi as StackPanel;
                         double min = 0.00;
                         // Text that does not parse leaves the bound at 0, because TryParse writes
                         // 0 on failure. A blank Min therefore saves as 0.
-                        double.TryParse((factoryRow.Children[0] as TextBox).Text, out min);
+                        double.TryParse((freightRow.Children[0] as TextBox).Text, out min);
                         double min2test = min;
                         double max = 0.00;
-                        double.TryParse((factoryRow.Children[1] as TextBox).Text, out max);
+                        double.TryParse((freightRow.Children[1] as TextBox).Text, out max);
                         double max2test = max;
 
                         freightGroupDataRow = new FreightGroupData
                         {
-                            ID = Convert.ToInt32(factoryRow.Tag.ToString()),
+                            ID = Convert.ToInt32(freightRow.Tag.ToString()),
                             FreightGroup = name,
                             Min = min,
                             Max = max,
-                            FreightQuote = (factoryRow.Children[2] as TextBox).Text
+                            FreightQuote = (freightRow.Children[2] as TextBox).Text
                         };
 
                         newdata.Add(freightGroupDataRow);
@@ -225,8 +225,8 @@ namespace PurchaseManager.UI.Forms
             // New groups are numbered from the digits in the last group name, plus one. For
             // example, "Group 7" gives "Group 8". If the last name has no digits, the number is 0
             // and nothing is added.
-            var fnum = this._FreightData.Keys.Select(g => g);
-            var lastgroup = fnum.Last();
+            var groupNames = this._FreightData.Keys.Select(g => g);
+            var lastgroup = groupNames.Last();
             var groupnums = System.Text.RegularExpressions.Regex.Match(lastgroup, @"\d+").Value;
             double newgroupnum = groupnums != string.Empty ? Convert.ToDouble(groupnums) + 1 : 0;
 
@@ -1220,11 +1220,11 @@ namespace PurchaseManager.UI.Forms
             Dictionary<string, FreightData> newdata = new Dictionary<string, FreightData>();
             // Any group name in memory that the database table lacks counts as a new group. Groups
             // with ID -1 are created together with all their rows and distributors in one pass.
-            foreach (var rowindex in this._FreightData)
+            foreach (var freightGroup in this._FreightData)
             {
-                if (!fmain.ContainsKey(rowindex.Key))
+                if (!fmain.ContainsKey(freightGroup.Key))
                 {
-                    newdata.Add(rowindex.Key, rowindex.Value);
+                    newdata.Add(freightGroup.Key, freightGroup.Value);
                 }
             }
 
@@ -1234,38 +1234,38 @@ namespace PurchaseManager.UI.Forms
 
             foreach (var grp in this._FreightData)
             {
-                foreach (var rowindex in grp.Value.Rows)
+                foreach (var row in grp.Value.Rows)
                 {
-                    if(fgdatadic.ContainsKey(rowindex.ID))
+                    if(fgdatadic.ContainsKey(row.ID))
                     {
                         // A row is queued for update when its group name, Min, Max or quote
                         // differs from the copy just read back from the database, keyed by row ID.
                         // Rows whose ID is not in that copy are not queued here.
-                        if((fgdatadic[rowindex.ID].FreightGroup != grp.Key) || (fgdatadic[rowindex.ID].Min != rowindex.Min) || (fgdatadic[rowindex.ID].Max != rowindex.Max)
-                            || (fgdatadic[rowindex.ID].FreightQuote != rowindex.FreightQuote) && !fgchangedata.ContainsKey(rowindex.ID))
+                        if((fgdatadic[row.ID].FreightGroup != grp.Key) || (fgdatadic[row.ID].Min != row.Min) || (fgdatadic[row.ID].Max != row.Max)
+                            || (fgdatadic[row.ID].FreightQuote != row.FreightQuote) && !fgchangedata.ContainsKey(row.ID))
                         {
-                            fgchangedata.Add(rowindex.ID, rowindex);
+                            fgchangedata.Add(row.ID, row);
                         }
                     }
                 }
 
                 // Rep Section.
-                foreach (var rowindex in grp.Value.Distributors)
+                foreach (var rep in grp.Value.Distributors)
                 {
-                    if (frepdatadic.ContainsKey(rowindex.Value.ID))
+                    if (frepdatadic.ContainsKey(rep.Value.ID))
                     {
                         // Distributors are compared field by field against the database copy. Only
                         // rows that already exist by ID, or that carry ID -1, reach the change
                         // list.
-                        if((frepdatadic[rowindex.Value.ID].FreightGroup != rowindex.Value.FreightGroup) || (frepdatadic[rowindex.Value.ID].Abbrev != rowindex.Value.Abbrev) || (frepdatadic[rowindex.Value.ID].AccountNum != rowindex.Value.AccountNum)
-                            || (frepdatadic[rowindex.Value.ID].Territories != rowindex.Value.Territories) && !frepchangedata.ContainsKey(rowindex.Value.ID))
+                        if((frepdatadic[rep.Value.ID].FreightGroup != rep.Value.FreightGroup) || (frepdatadic[rep.Value.ID].Abbrev != rep.Value.Abbrev) || (frepdatadic[rep.Value.ID].AccountNum != rep.Value.AccountNum)
+                            || (frepdatadic[rep.Value.ID].Territories != rep.Value.Territories) && !frepchangedata.ContainsKey(rep.Value.ID))
                         {
-                            frepchangedata.Add(rowindex.Value.ID, rowindex.Value);
+                            frepchangedata.Add(rep.Value.ID, rep.Value);
                         }
                     }
-                    else if(rowindex.Value.ID == -1 && !newdata.ContainsKey(grp.Key))
+                    else if(rep.Value.ID == -1 && !newdata.ContainsKey(grp.Key))
                     {
-                        frepchangedata.Add(-1 - frepchangedata.Count, rowindex.Value);
+                        frepchangedata.Add(-1 - frepchangedata.Count, rep.Value);
                     }
                 }
             }
