@@ -167,10 +167,8 @@ namespace PurchaseManager.UI.Forms
                         // Text that does not parse leaves the bound at 0, because TryParse writes
                         // 0 on failure. A blank Min therefore saves as 0.
                         double.TryParse((freightRow.Children[0] as TextBox).Text, out min);
-                        double min2test = min;
                         double max = 0.00;
                         double.TryParse((freightRow.Children[1] as TextBox).Text, out max);
-                        double max2test = max;
 
                         freightGroupDataRow = new FreightGroupData
                         {
