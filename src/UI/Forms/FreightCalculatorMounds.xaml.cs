@@ -103,10 +103,10 @@ namespace PurchaseManager.UI.Forms
             FreightGroupCb.Items.Clear();
             GroupCb.Items.Clear();
 
-            foreach(KeyValuePair<string, FreightData> var in _FreightDataMounds)
+            foreach(KeyValuePair<string, FreightData> kvp in _FreightDataMounds)
             {
-                FreightGroupCb.Items.Add(new ComboBoxItem() { Content = var.Key });
-                GroupCb.Items.Add(new ComboBoxItem() { Content = var.Key });
+                FreightGroupCb.Items.Add(new ComboBoxItem() { Content = kvp.Key });
+                GroupCb.Items.Add(new ComboBoxItem() { Content = kvp.Key });
             }
         }
         private void EditBtn_Click(object sender, RoutedEventArgs e)
@@ -207,10 +207,10 @@ namespace PurchaseManager.UI.Forms
             {
                 // The loop includes the group that was just edited, which only copies its own
                 // values back onto it.
-                foreach (string variation in _FreightDataMounds.Keys)
+                foreach (string groupKey in _FreightDataMounds.Keys)
                 {
                     int count2 = 0;
-                    foreach (FreightGroupData row in _FreightDataMounds[variation].Rows)
+                    foreach (FreightGroupData row in _FreightDataMounds[groupKey].Rows)
                     {
                         // The ranges are copied to each group by position. Rows past the end of
                         // the edited list keep their own ranges.
@@ -685,11 +685,11 @@ namespace PurchaseManager.UI.Forms
                         // delete happens only in SaveChangesToDatabase, by group name.
                         _FreightDataToDelete.Add(_FreightDataMounds[key]);
 
-                        foreach (FreightRepData var in _FreightDataMounds[key].Distributors.Values)
-                            _FreightRepDataToDelete.Add(var);
+                        foreach (FreightRepData rep in _FreightDataMounds[key].Distributors.Values)
+                            _FreightRepDataToDelete.Add(rep);
 
-                        foreach (FreightGroupData var in _FreightDataMounds[key].Rows)
-                            _FreightGroupDataToDelete.Add(var);
+                        foreach (FreightGroupData row in _FreightDataMounds[key].Rows)
+                            _FreightGroupDataToDelete.Add(row);
 
                         _FreightDataMounds.Remove(key);
                         PopulateComboBoxes();
@@ -1276,10 +1276,10 @@ namespace PurchaseManager.UI.Forms
             // saved copy. Repeated IDs keep the first row seen.
             Dictionary<int, FreightGroupData> FgdLive = new Dictionary<int, FreightGroupData>();
             Dictionary<int, FreightGroupData> FgdLiveMod = new Dictionary<int, FreightGroupData>();
-            foreach (FreightGroupData var in freightGroupData)
+            foreach (FreightGroupData fgd in freightGroupData)
             {
-                if(!FgdLive.ContainsKey(var.ID))
-                    FgdLive.Add(var.ID, var);
+                if(!FgdLive.ContainsKey(fgd.ID))
+                    FgdLive.Add(fgd.ID, fgd);
             }
 
             List<FreightRepData> freightRepData = GALMELIN_Quavivan.GetFreightRepData_List(_FreightRepDataTableName);
@@ -1290,10 +1290,10 @@ namespace PurchaseManager.UI.Forms
             }
             Dictionary<int, FreightRepData> FrdLive = new Dictionary<int, FreightRepData>();
             Dictionary<int, FreightRepData> FrdLiveMod = new Dictionary<int, FreightRepData>();
-            foreach (FreightRepData var in freightRepData)
+            foreach (FreightRepData frd in freightRepData)
             {
-                if(!FrdLive.ContainsKey(var.ID))
-                    FrdLive.Add(var.ID, var);
+                if(!FrdLive.ContainsKey(frd.ID))
+                    FrdLive.Add(frd.ID, frd);
             }
             //second get only the rows that are modified or added
             Dictionary<string, FreightData> FreightDataMod = new Dictionary<string, FreightData>();
@@ -1347,36 +1347,36 @@ namespace PurchaseManager.UI.Forms
             //Do the modifications
             if (FreightDataMod.Count != 0)
             {
-                foreach (FreightData var in FreightDataMod.Values)
+                foreach (FreightData fd in FreightDataMod.Values)
                 {
                     // An ID of -1 marks a group built in AddFreightGroupBtn_Click that has not
                     // been saved. Its rows and distributors are created with it, so they must not
                     // also be queued in FgdLiveMod or FrdLiveMod.
-                    if (var.ID == -1)
+                    if (fd.ID == -1)
                     {
-                        GALMELIN_Quavivan.CreateFreightData(var, _FreightDataTableName);
-                        foreach (FreightGroupData var2 in var.Rows)
+                        GALMELIN_Quavivan.CreateFreightData(fd, _FreightDataTableName);
+                        foreach (FreightGroupData row in fd.Rows)
                         {
-                            GALMELIN_Quavivan.CreateFreightGroupData(var2, _FreightGroupDataTableName);
+                            GALMELIN_Quavivan.CreateFreightGroupData(row, _FreightGroupDataTableName);
                         }
-                        foreach (FreightRepData var3 in var.Distributors.Values)
+                        foreach (FreightRepData rep in fd.Distributors.Values)
                         {
-                            GALMELIN_Quavivan.CreateFreightRepData(var3, _FreightRepDataTableName);
+                            GALMELIN_Quavivan.CreateFreightRepData(rep, _FreightRepDataTableName);
                         }
                     }
                     else
-                        GALMELIN_Quavivan.UpdateFreightData(var, _FreightDataTableName);
+                        GALMELIN_Quavivan.UpdateFreightData(fd, _FreightDataTableName);
                 }
             }
 
             if (FgdLiveMod.Count != 0)
             {
-                foreach (FreightGroupData var in FgdLiveMod.Values)
+                foreach (FreightGroupData fgd in FgdLiveMod.Values)
                 {
-                    if (var.ID == -1) 
-                        GALMELIN_Quavivan.CreateFreightGroupData(var, _FreightGroupDataTableName);
+                    if (fgd.ID == -1) 
+                        GALMELIN_Quavivan.CreateFreightGroupData(fgd, _FreightGroupDataTableName);
                     else
-                        GALMELIN_Quavivan.UpdateFreightGroupData(var, _FreightGroupDataTableName);
+                        GALMELIN_Quavivan.UpdateFreightGroupData(fgd, _FreightGroupDataTableName);
                 }
 
                 if (PDU.Instance.DebugBeep) Console.Beep(1400, 40);
@@ -1384,12 +1384,12 @@ namespace PurchaseManager.UI.Forms
 
             if (FrdLiveMod.Count != 0)
             {
-                foreach (FreightRepData var in FrdLiveMod.Values)
+                foreach (FreightRepData frd in FrdLiveMod.Values)
                 {
-                    if (var.ID == -1)
-                        GALMELIN_Quavivan.CreateFreightRepData(var, _FreightRepDataTableName);
+                    if (frd.ID == -1)
+                        GALMELIN_Quavivan.CreateFreightRepData(frd, _FreightRepDataTableName);
                     else
-                        GALMELIN_Quavivan.UpdateFreightRepData(var, _FreightRepDataTableName);
+                        GALMELIN_Quavivan.UpdateFreightRepData(frd, _FreightRepDataTableName);
                 }
 
                 if (PDU.Instance.DebugBeep) Console.Beep(1200, 40);
@@ -1413,11 +1413,11 @@ namespace PurchaseManager.UI.Forms
                 // Each deleted group is removed by name from all three tables. Only the flags from
                 // the last group in the list decide whether the list is cleared, so with several
                 // groups an earlier failure is not seen here.
-                foreach (FreightData var in _FreightDataToDelete)
+                foreach (FreightData fd in _FreightDataToDelete)
                 {
-                    GALMELIN_Quavivan.DeleteFreightDatabyGroupName(var.GroupName, _FreightDataTableName);
-                    deletedFgd = GALMELIN_Quavivan.DeleteFreightGroupDataByGroup(var.GroupName, _FreightGroupDataTableName);
-                    deletedFrd = GALMELIN_Quavivan.DeleteFreightRepDataByGroup(var.GroupName, _FreightRepDataTableName);
+                    GALMELIN_Quavivan.DeleteFreightDatabyGroupName(fd.GroupName, _FreightDataTableName);
+                    deletedFgd = GALMELIN_Quavivan.DeleteFreightGroupDataByGroup(fd.GroupName, _FreightGroupDataTableName);
+                    deletedFrd = GALMELIN_Quavivan.DeleteFreightRepDataByGroup(fd.GroupName, _FreightRepDataTableName);
                 }
 
                 // The single & evaluates both flags. Both deletes have already run in the loop, so
