@@ -270,7 +270,7 @@ namespace PurchaseManager.UI.Forms
                 // The Name is turned into a valid WPF element name. The Tag
                 // keeps the raw key, which is what FieldTb_TextChanged uses to find the dictionary
                 // entry.
-                TextBox mintb_tb = new TextBox()
+                TextBox leadtime_tb = new TextBox()
                 {
                     Name = ToElementName(kvp.Key) + "Tb",
                     Text = leadtimeint.ToString(),
@@ -294,8 +294,8 @@ namespace PurchaseManager.UI.Forms
                 };
                 // Attached after Text is set in the initializer, so building the field does not
                 // raise this handler.
-                mintb_tb.TextChanged += new TextChangedEventHandler(FieldTb_TextChanged);
-                sp_all.Children.Add(mintb_tb);
+                leadtime_tb.TextChanged += new TextChangedEventHandler(FieldTb_TextChanged);
+                sp_all.Children.Add(leadtime_tb);
 
                 StackPanel sp_plusminus = new StackPanel()
                 {
@@ -339,7 +339,7 @@ namespace PurchaseManager.UI.Forms
                 {
                     // Without the plus/minus column the field widens to 70, the same as a header:
                     // 56 for the box, plus 2 margin and 12 for the button column.
-                    mintb_tb.Width = 70;
+                    leadtime_tb.Width = 70;
                 }
 
                 DataStack1.Children.Add(sp_all);
@@ -359,7 +359,7 @@ namespace PurchaseManager.UI.Forms
                     Margin = new Thickness(0, 0, 5, 0)
                 };
 
-                TextBox min2_tb = new TextBox()
+                TextBox leadtime_tb = new TextBox()
                 {
                     Name = ToElementName(kvp.Key) + "Tb",
                     Text = kvp.Value.LeadTime,
@@ -381,8 +381,8 @@ namespace PurchaseManager.UI.Forms
                     IsTabStop = false,
                     Tag = kvp.Key
                 };
-                min2_tb.TextChanged += new TextChangedEventHandler(FieldTb_TextChanged);
-                sp_all.Children.Add(min2_tb);
+                leadtime_tb.TextChanged += new TextChangedEventHandler(FieldTb_TextChanged);
+                sp_all.Children.Add(leadtime_tb);
 
                 StackPanel sp_plusminus = new StackPanel()
                 {
@@ -406,7 +406,7 @@ namespace PurchaseManager.UI.Forms
                 add_btn.Click += new RoutedEventHandler(Button_Click);
                 sp_plusminus.Children.Add(add_btn);
 
-                Button subtract_btn2 = new Button()
+                Button subtract_btn = new Button()
                 {
                     Name = string.Format("{0}Btn_Minus", ToElementName(kvp.Key)),
                     Content = "\xE099",
@@ -417,15 +417,15 @@ namespace PurchaseManager.UI.Forms
                     Style = PlusBtnTemplate.Style,
                     Tag = string.Format("{0}Tb-", ToElementName(kvp.Key))
                 };
-                subtract_btn2.Click += new RoutedEventHandler(Button_Click);
-                sp_plusminus.Children.Add(subtract_btn2);
+                subtract_btn.Click += new RoutedEventHandler(Button_Click);
+                sp_plusminus.Children.Add(subtract_btn);
 
 
                 if (showbuttons)
                     sp_all.Children.Add(sp_plusminus);
                 else
                 {
-                    min2_tb.Width = 70;
+                    leadtime_tb.Width = 70;
                 }
 
 
