@@ -146,7 +146,7 @@ namespace PurchaseManager.UI.Forms
         /// </summary>
         private Button CreateHeaderButton(string name, string content, double width, double height, Thickness margin, string style)
         {
-            Button btn = new Button()
+            return new Button()
             {
                 Name = ToElementName(name),
                 Content = content,
@@ -168,8 +168,6 @@ namespace PurchaseManager.UI.Forms
                 IsTabStop = false,
                 Style = style == "Blue" ? BlueBtnTemplate.Style : GrayBtnTemplate.Style
             };
-
-            return btn;
         }
 
         /// <summary>
