@@ -131,7 +131,7 @@ namespace PurchaseManager.UI.Forms
 
         public void GetAXDataFromXML()
         {
-            List<string> tmpList = new List<string>();
+            List<string> duplicatePartNumbers = new List<string>();
             // SupportPath is joined to the file name with no separator, so it must already end
             // with a directory separator.
             string xmlFilename = _SupportPath + "AXData.xml";
@@ -306,7 +306,7 @@ namespace PurchaseManager.UI.Forms
                                 };
 
                                 if (!SubComponentCorrections.ContainsKey(item)) SubComponentCorrections.Add(item, scc2);
-                                else tmpList.Add(item);
+                                else duplicatePartNumbers.Add(item);
                             }
                         }
                     }
