@@ -235,8 +235,8 @@ namespace PurchaseManager.UI.Forms
                     CreateTextBoxInStackPanel(number.ToString(), "Number", Foreground, NumberBtn, sp);
                     number++;
                     CreateTextBoxInStackPanel(key, "Component", Foreground, ComponentBtn, sp);
-                    string tier = AXItemsDictionary.ContainsKey(key) ? AXItemsDictionary[key].ItemName : string.Empty;
-                    CreateTextBoxInStackPanel(tier, "Description", Foreground, DescriptionBtn, sp);
+                    string description = AXItemsDictionary.ContainsKey(key) ? AXItemsDictionary[key].ItemName : string.Empty;
+                    CreateTextBoxInStackPanel(description, "Description", Foreground, DescriptionBtn, sp);
                     // The sub-item count is the number of BOM lines listed under this component.
                     string count = SortedBOMs[key].Count().ToString();
                     CreateTextBoxInStackPanel(count, "SubItemsCount", Foreground, SubItemsCountBtn, sp);
@@ -314,8 +314,8 @@ namespace PurchaseManager.UI.Forms
             {
                 List<BOMDataType> list = _MainWindow.BOMDataDictionary[sp.Tag.ToString()];
                 // The first BOM line stands for the whole component.
-                BOMDataType selectedQuoteData = list.First();
-                UpdateLineItemDetailStack(selectedQuoteData, true);
+                BOMDataType selectedBOMData = list.First();
+                UpdateLineItemDetailStack(selectedBOMData, true);
                 // Rows left by the mouse turn WhiteSmoke, not White. CancelBtn_Click resets any
                 // non-white row back to White.
                 sp.Background = Brushes.WhiteSmoke;
@@ -328,8 +328,8 @@ namespace PurchaseManager.UI.Forms
             if (_MainWindow.BOMDataDictionary.ContainsKey(sp.Tag.ToString()))
             {
                 List<BOMDataType> list = _MainWindow.BOMDataDictionary[sp.Tag.ToString()];
-                BOMDataType selectedQuoteData = list.First();
-                UpdateLineItemDetailStack(selectedQuoteData, true);
+                BOMDataType selectedBOMData = list.First();
+                UpdateLineItemDetailStack(selectedBOMData, true);
                 sp.Background = Converter.GetBrushFromHexString("#FF9FE6FF");
             }
         }
