@@ -486,8 +486,8 @@ namespace PurchaseManager.UI.Forms
                 // This drops the 4-character extension and adds "_temp". For example,
                 // "CustSyncs.csv" becomes "\PlayDesigner\SUPPORT\CustSyncs_temp.csv" under local
                 // app data.
-                var destinationSubmitOrders = $"\\{rootFolder}\\SUPPORT\\{filename.Substring(0, filename.Length - 4) + "_" + "temp" + ".csv"}";
-                var destinationTempPath = localAppDataFolderPath + destinationSubmitOrders;
+                var tempFileSubPath = $"\\{rootFolder}\\SUPPORT\\{filename.Substring(0, filename.Length - 4) + "_" + "temp" + ".csv"}";
+                var destinationTempPath = localAppDataFolderPath + tempFileSubPath;
 
                 // A local development library returns an empty dictionary, not null, so the data
                 // counts as loaded but empty.
@@ -590,13 +590,13 @@ namespace PurchaseManager.UI.Forms
                 _PageSize = 10000;
                 // Matching is a case-insensitive substring test on the company name, with results
                 // sorted by name.
-                var result = _DistributorCompanies.Values.Where((DistributorCompanyExt contact) => contact.Company_Name.ToUpper().Contains(filter.ToUpper())).OrderBy((DistributorCompanyExt contact) => contact.Company_Name).Select((DistributorCompanyExt contact) => contact);
+                var result = _DistributorCompanies.Values.Where((DistributorCompanyExt company) => company.Company_Name.ToUpper().Contains(filter.ToUpper())).OrderBy((DistributorCompanyExt company) => company.Company_Name).Select((DistributorCompanyExt company) => company);
                 list = result.ToList();
             }
             else
             {
                 _PageSize = 200;
-                var result = _DistributorCompanies.Values.OrderBy((DistributorCompanyExt contact) => contact.Company_Name).Select((DistributorCompanyExt contact) => contact);
+                var result = _DistributorCompanies.Values.OrderBy((DistributorCompanyExt company) => company.Company_Name).Select((DistributorCompanyExt company) => company);
                 list = result.ToList();
             }
 
@@ -618,7 +618,7 @@ namespace PurchaseManager.UI.Forms
 
                 // The row panel ignores hit testing, so clicks reach the ListViewItem and raise
                 // its Selected event.
-                StackPanel assemblystack = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Left, IsHitTestVisible = false };
+                StackPanel companystack = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Left, IsHitTestVisible = false };
 
                 TextBox numtext = new TextBox()
                 {
@@ -634,7 +634,7 @@ namespace PurchaseManager.UI.Forms
                     VerticalContentAlignment = VerticalAlignment.Center,
                     Width = 30
                 };
-                assemblystack.Children.Add(numtext);
+                companystack.Children.Add(numtext);
 
                 count++;
                 TextBox textbox = new TextBox()
@@ -651,13 +651,13 @@ namespace PurchaseManager.UI.Forms
                     VerticalContentAlignment = VerticalAlignment.Center,
                     Width = 341
                 };
-                assemblystack.Children.Add(textbox);
+                companystack.Children.Add(textbox);
 
                 // The Tag holds the exact company name. It is used as the key into
                 // _DistributorCompanies and _DistributorContacts.
-                ListViewItem AssemblyListViewItem = new ListViewItem() { Content = assemblystack, Tag = company.Company_Name };
+                ListViewItem CompanyListViewItem = new ListViewItem() { Content = companystack, Tag = company.Company_Name };
 
-                CompanyListView.Items.Add(AssemblyListViewItem);
+                CompanyListView.Items.Add(CompanyListViewItem);
             }
         }
         #endregion METHOD - PopulateCompanyListView(string filter, int pageNumber)
