@@ -1542,13 +1542,13 @@ namespace PurchaseManager.UI.Forms
                 // ContactID is filled from the string ID so that it can be matched against the
                 // cached contacts. A non-numeric ID throws here.
                 contact.ContactID = Convert.ToInt32(contact.ID);
-                var limited = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
+                var contactExts = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
                 // Without an extension row there is nothing to clear, so unchecking does nothing.
-                if (limited.Count > 0)
+                if (contactExts.Count > 0)
                 {
                     // The database is updated only when the stored flag differs, which avoids a
                     // write when the flag is already false.
-                    if (limited.First().Value.Admin == true)
+                    if (contactExts.First().Value.Admin == true)
                     {
                         contact.Admin = false;
                         GALMELIN_Quavivan.UpdateTableField(tablename, "Admin", "0", "Contact_ID", contact.ID.ToString());
@@ -1586,11 +1586,11 @@ namespace PurchaseManager.UI.Forms
                 var tablename = $"DistributorContacts.Ext";
                 var contact = cb.Tag as DistributorContactExt;
                 contact.ContactID = Convert.ToInt32(contact.ID);
-                var limited = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
-                if (limited.Count > 0)
+                var contactExts = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
+                if (contactExts.Count > 0)
                 {
                     // The database is updated only when the stored value differs from the new one.
-                    if (limited.First().Value.Admin == false)
+                    if (contactExts.First().Value.Admin == false)
                     {
                         contact.Admin = true;
                         GALMELIN_Quavivan.UpdateTableField(tablename, "Admin", "1", "Contact_ID", contact.ID.ToString());
@@ -1633,11 +1633,11 @@ namespace PurchaseManager.UI.Forms
                 var tablename = $"DistributorContacts.Ext";
                 var contact = cb.Tag as DistributorContactExt;
                 contact.ContactID = Convert.ToInt32(contact.ID);
-                var limited = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
-                if (limited.Count > 0)
+                var contactExts = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
+                if (contactExts.Count > 0)
                 {
                     // The database is updated only when the stored Sales flag is true.
-                    if (limited.First().Value.Sales == true)
+                    if (contactExts.First().Value.Sales == true)
                     {
                         contact.Sales = false;
                         GALMELIN_Quavivan.UpdateTableField(tablename, "Sales", "0", "Contact_ID", contact.ID.ToString());
@@ -1673,10 +1673,10 @@ namespace PurchaseManager.UI.Forms
                 var tablename = $"DistributorContacts.Ext";
                 var contact = cb.Tag as DistributorContactExt;
                 contact.ContactID = Convert.ToInt32(contact.ID);
-                var limited = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
-                if (limited.Count > 0)
+                var contactExts = GALMELIN_Quavivan.GetContactExtByContactID(tablename, contact.ID);
+                if (contactExts.Count > 0)
                 {
-                    if (limited.First().Value.Sales == false)
+                    if (contactExts.First().Value.Sales == false)
                     {
                         contact.Sales = true;
                         GALMELIN_Quavivan.UpdateTableField(tablename, "Sales", "1", "Contact_ID", contact.ID.ToString());
