@@ -908,9 +908,9 @@ namespace PurchaseManager.UI.Forms
         {
             #region EditSurchargeTb
 
-            ContextMenu InchesCm = new ContextMenu();
+            ContextMenu surchargeCm = new ContextMenu();
 
-            MenuItem InchesBtnMi = new MenuItem
+            MenuItem surchargeMi = new MenuItem
             {
                 Header = _MainWindow.SurchargeInformation["SurchargePercentage"].Value,
                 HorizontalAlignment = HorizontalAlignment.Left,
@@ -918,11 +918,11 @@ namespace PurchaseManager.UI.Forms
                 Tag = "Surcharge"
             };
 
-            InchesBtnMi.Click += new RoutedEventHandler(AutoTextMenuItem_Click);
+            surchargeMi.Click += new RoutedEventHandler(AutoTextMenuItem_Click);
 
-            InchesCm.Items.Add(InchesBtnMi);
+            surchargeCm.Items.Add(surchargeMi);
 
-            EditSurchargeTb.ContextMenu = InchesCm;
+            EditSurchargeTb.ContextMenu = surchargeCm;
             #endregion EditSurchargeTb
 
         }
