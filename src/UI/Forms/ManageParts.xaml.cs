@@ -594,7 +594,7 @@ namespace PurchaseManager.UI.Forms
                     #region Add Part's Copy button.
                     if (_AdministratorRights)
                     {
-                        Button sbbtn = new Button
+                        Button copyBtn = new Button
                         {
                             Content = "\xE16F",
                             FontFamily = new FontFamily("Segoe MDL2 Assets"),
@@ -611,9 +611,9 @@ namespace PurchaseManager.UI.Forms
                             Tag = item
                         };
 
-                        sbbtn.Click += new RoutedEventHandler(this.CopyBtn_Click);
+                        copyBtn.Click += new RoutedEventHandler(this.CopyBtn_Click);
 
-                        panel.Children.Add(sbbtn);
+                        panel.Children.Add(copyBtn);
                     }
                     #endregion Add Part's Copy button
 
