@@ -2347,17 +2347,17 @@ namespace PurchaseManager.UI.Forms
                                             return;
                                         }
 
-                                        string d = (sp.Children[2] as TextBox).Text.Trim();
-                                        string des = d;
+                                        string description = (sp.Children[2] as TextBox).Text.Trim();
+                                        string name = description;
                                         string mat = (sp.Children[3] as TextBox).Text.Trim();
                                         int qty;
                                         // TryParse leaves qty at 0 for blank or non-numeric text,
-                                        // and m and disc below behave the same way. A bad sub-item
+                                        // and msrp and disc below behave the same way. A bad sub-item
                                         // entry is therefore saved as zero and never aborts the
                                         // save.
                                         int.TryParse((sp.Children[5] as TextBox).Text.Trim(), out qty);
-                                        double m;
-                                        double.TryParse((sp.Children[6] as TextBox).Text.Trim(), out m);
+                                        double msrp;
+                                        double.TryParse((sp.Children[6] as TextBox).Text.Trim(), out msrp);
                                         double disc;
                                         double.TryParse((sp.Children[7] as TextBox).Text.Trim(), out disc);
 
@@ -2373,11 +2373,11 @@ namespace PurchaseManager.UI.Forms
                                         PurchasesPartsDetailExt SubItem = new PurchasesPartsDetailExt
                                         {
                                             PartNumber = pn,
-                                            Name = des,
-                                            Description = d,
+                                            Name = name,
+                                            Description = description,
                                             Material = mat,
                                             Qty = qty,
-                                            MSRP = m,
+                                            MSRP = msrp,
                                             Discount = disc,
                                             Active = Act
                                         };
@@ -2622,13 +2622,13 @@ namespace PurchaseManager.UI.Forms
                                         return;
                                     }
 
-                                    string d = (sp.Children[2] as TextBox).Text.Trim();
-                                    string des = d;
+                                    string description = (sp.Children[2] as TextBox).Text.Trim();
+                                    string name = description;
                                     string mat = (sp.Children[3] as TextBox).Text.Trim();
                                     int qty;
                                     int.TryParse((sp.Children[5] as TextBox).Text.Trim(), out qty);
-                                    double m;
-                                    double.TryParse((sp.Children[6] as TextBox).Text.Trim(), out m);
+                                    double msrp;
+                                    double.TryParse((sp.Children[6] as TextBox).Text.Trim(), out msrp);
                                     double disc;
                                     double.TryParse((sp.Children[7] as TextBox).Text.Trim(), out disc);
 
@@ -2642,11 +2642,11 @@ namespace PurchaseManager.UI.Forms
                                     PurchasesPartsDetailExt SubItem = new PurchasesPartsDetailExt
                                     {
                                         PartNumber = pn,
-                                        Name = des,
-                                        Description = d,
+                                        Name = name,
+                                        Description = description,
                                         Material = mat,
                                         Qty = qty,
-                                        MSRP = m,
+                                        MSRP = msrp,
                                         Discount = disc,
                                         Active = Act
                                     };
@@ -2813,13 +2813,13 @@ namespace PurchaseManager.UI.Forms
                                     if (sp.Children.Count == 10)
                                     {
                                         string pn = (sp.Children[1] as TextBox).Text.Trim();
-                                        string d = (sp.Children[2] as TextBox).Text.Trim();
-                                        string des = d;
+                                        string description = (sp.Children[2] as TextBox).Text.Trim();
+                                        string name = description;
                                         string mat = (sp.Children[3] as TextBox).Text.Trim();
                                         int qty;
                                         int.TryParse((sp.Children[5] as TextBox).Text.Trim(), out qty);
-                                        double m;
-                                        double.TryParse((sp.Children[6] as TextBox).Text.Trim(), out m);
+                                        double msrp;
+                                        double.TryParse((sp.Children[6] as TextBox).Text.Trim(), out msrp);
                                         double disc;
                                         double.TryParse((sp.Children[7] as TextBox).Text.Trim(), out disc);
 
@@ -2833,11 +2833,11 @@ namespace PurchaseManager.UI.Forms
                                         PurchasesPartsDetailExt SubItem = new PurchasesPartsDetailExt
                                         {
                                             PartNumber = pn,
-                                            Name = des,
-                                            Description = d,
+                                            Name = name,
+                                            Description = description,
                                             Material = mat,
                                             Qty = qty,
-                                            MSRP = m,
+                                            MSRP = msrp,
                                             Discount = disc,
                                             Active = Act
                                         };
