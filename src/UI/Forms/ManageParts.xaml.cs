@@ -135,7 +135,7 @@ namespace PurchaseManager.UI.Forms
 
             // The main window is minimised only while this form is open, and only for users with
             // ManagePurchaseParts permission. Window_Closed restores it under the same condition.
-            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != 0)
+            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != (int)PermissionLevel.None)
                 _MainWindow.WindowState = WindowState.Minimized;
 
             PartNumberTb.KeyDown += new System.Windows.Input.KeyEventHandler(SearchTb_KeyDown);
@@ -191,7 +191,7 @@ namespace PurchaseManager.UI.Forms
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
-            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != 0)
+            if (_AffectMain && _MainWindow.UserPermissions.ManagePurchaseParts != (int)PermissionLevel.None)
                 _MainWindow.WindowState = WindowState.Normal;
         }
 
