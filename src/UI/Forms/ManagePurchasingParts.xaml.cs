@@ -87,7 +87,7 @@ namespace PurchaseManager.UI.Forms
             // The main window is minimized only when the caller asked for it and the user has the
             // ManagePurchaseParts permission. Window_Closed restores it under the same permission
             // check.
-            if (_AffectMain && this._MainWindow.UserPermissions.ManagePurchaseParts != 0) _MainWindow.WindowState = WindowState.Minimized;
+            if (_AffectMain && this._MainWindow.UserPermissions.ManagePurchaseParts != (int)PermissionLevel.None) _MainWindow.WindowState = WindowState.Minimized;
 
             PartNumberTb.KeyDown += SearchTb_KeyDown;
             DescripitionSearchTb.KeyDown += SearchTb_KeyDown;
@@ -135,7 +135,7 @@ namespace PurchaseManager.UI.Forms
         }
         private void Window_Closed(object sender, EventArgs e)
         {
-            if (_MainWindow.UserPermissions.ManagePurchaseParts != 0) _MainWindow.WindowState = WindowState.Normal;
+            if (_MainWindow.UserPermissions.ManagePurchaseParts != (int)PermissionLevel.None) _MainWindow.WindowState = WindowState.Normal;
         }
 
         private void CreateTextBoxInStackPanel(string text, string tagText, Brush foreground, Button button, StackPanel destinationStack)
