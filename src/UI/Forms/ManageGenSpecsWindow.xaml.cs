@@ -53,7 +53,7 @@ namespace PurchaseManager.UI.Forms
             DeleteGenSpecBtn.Opacity = 0.5;
             DeleteGenSpecBtn.IsEnabled = false;
             // Admin rights are granted only when the permission value is exactly 1.
-            if (mw.UserPermissions.ManageGeneralSpecs == 1) _AdminRights = true;
+            if (mw.UserPermissions.ManageGeneralSpecs == (int)PermissionLevel.Enabled) _AdminRights = true;
 
             InitializeSQLData(false, false);
         }
