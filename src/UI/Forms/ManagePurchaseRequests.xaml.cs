@@ -50,7 +50,7 @@ namespace PurchaseManager.UI.Forms
             Title = _Mode == "Process" ? "Process Purchase Requests" : "Manage Purchase Requests";
             // Parts and back-orders change the purchase; the parts window itself closes for anyone
             // but a full processor.
-            ProcessStack.Visibility = _Mode == "Process" && _MainWindow.UserPermissions.ProcessPurchaseRequests == 1 ? Visibility.Visible : Visibility.Collapsed;
+            ProcessStack.Visibility = _Mode == "Process" && _MainWindow.UserPermissions.ProcessPurchaseRequests == (int)PermissionLevel.Enabled ? Visibility.Visible : Visibility.Collapsed;
 
             // Index 0 is "Any"; the statuses follow in the order the table gives them.
             _Populating = true;
