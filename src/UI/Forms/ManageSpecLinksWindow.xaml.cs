@@ -68,7 +68,7 @@ namespace PurchaseManager.UI.Forms
             InitializeComponent();
             _MainWindow = mw;
 
-            if (_MainWindow.UserPermissions.ManageSpecLinks == 1) _AdministratorRights = true;
+            if (_MainWindow.UserPermissions.ManageSpecLinks == (int)PermissionLevel.Enabled) _AdministratorRights = true;
             else
             {
                 _AdministratorRights = false;
