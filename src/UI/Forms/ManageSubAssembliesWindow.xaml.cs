@@ -67,7 +67,7 @@ namespace PurchaseManager.UI.Forms
 			_LibraryPath = _SupportPath + @"LIBRARY\";
 			// Only a ManageSubAssemblies permission of exactly 1 grants editing. Any other value
 			// opens view-only.
-			if (mw.UserPermissions.ManageSubAssemblies == 1) _AdminRights = true;
+			if (mw.UserPermissions.ManageSubAssemblies == (int)PermissionLevel.Enabled) _AdminRights = true;
 			if (_AdminRights)
 			{
 				// The title names the sub-component and sub-assembly tables in use.
