@@ -25,7 +25,7 @@ namespace PurchaseManager.UI.Forms
             _MainWindow = mw;
             // Only a ManageSubComponents permission of exactly 1 grants editing. Any other value
             // opens view-only.
-            if (mw.UserPermissions.ManageSubComponents != 1)
+            if (mw.UserPermissions.ManageSubComponents != (int)PermissionLevel.Enabled)
             {
                 Title = "View SubComponents";
                 SubComponentsGrid.IsReadOnly = true;
