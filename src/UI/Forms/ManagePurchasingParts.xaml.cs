@@ -403,30 +403,30 @@ namespace PurchaseManager.UI.Forms
                         Tag = item
                     };
 
-                    Brush strikeThru = Brushes.Black;
+                    Brush foreground = Brushes.Black;
                     // Inactive parts are marked by drawing most columns in red. The part number
                     // stays black on purpose.
                     if (item.Active == "0")
-                        strikeThru = Brushes.Red;
+                        foreground = Brushes.Red;
 
                     // The row number counts from 1 within the current page, not across the whole
                     // list.
-                    CreateTextBoxInStackPanel((ppCount + 1).ToString(), "Number", strikeThru, NumberBtn, lineItem);
+                    CreateTextBoxInStackPanel((ppCount + 1).ToString(), "Number", foreground, NumberBtn, lineItem);
 
-                    CreateTextBoxInStackPanel(item.ID, "ID", strikeThru, IDBtn, lineItem);
+                    CreateTextBoxInStackPanel(item.ID, "ID", foreground, IDBtn, lineItem);
 
                     Brush btnForeground = Brushes.Black;
                     CreateTextBoxInStackPanel(item.PartNumber, "PartNumber", btnForeground, PartNumberBtn, lineItem);
 
-                    CreateTextBoxInStackPanel(item.Description, "Description", strikeThru, DescriptionBtn, lineItem);
+                    CreateTextBoxInStackPanel(item.Description, "Description", foreground, DescriptionBtn, lineItem);
 
-                    CreateTextBoxInStackPanel(item.Category, "Category", strikeThru, CategoryBtn, lineItem);
+                    CreateTextBoxInStackPanel(item.Category, "Category", foreground, CategoryBtn, lineItem);
 
-                    CreateTextBoxInStackPanel(item.Manufacturer, "Manufacturer", strikeThru, ManufacturerBtn, lineItem);
+                    CreateTextBoxInStackPanel(item.Manufacturer, "Manufacturer", foreground, ManufacturerBtn, lineItem);
 
-                    CreateTextBoxInStackPanel(item.SubItemsExt.Count().ToString(), "SubItems", strikeThru, SubItemsBtn, lineItem);
+                    CreateTextBoxInStackPanel(item.SubItemsExt.Count().ToString(), "SubItems", foreground, SubItemsBtn, lineItem);
 
-                    CreateTextBoxInStackPanel(item.Active, "Active", strikeThru, ActiveBtn, lineItem);
+                    CreateTextBoxInStackPanel(item.Active, "Active", foreground, ActiveBtn, lineItem);
 
                     if (_AdministratorRights)
                     {
