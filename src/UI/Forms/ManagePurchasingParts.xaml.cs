@@ -1340,13 +1340,13 @@ namespace PurchaseManager.UI.Forms
                         // The dictionary key is the part number taken from the text box, not the
                         // ID. An edit is saved only when that part number is already a key, so a
                         // changed part number here saves nothing.
-                        string ID = EditPartNumberTb.Text.Trim();
-                        if (_MainWindow.PurchasingPartsDictionary.ContainsKey(ID))
+                        string partNumber = EditPartNumberTb.Text.Trim();
+                        if (_MainWindow.PurchasingPartsDictionary.ContainsKey(partNumber))
                         {
                             PartsTableExt parts = new PartsTableExt()
                             {
                                 ID = EditIDTb.Text.Trim(),
-                                PartNumber = ID,
+                                PartNumber = partNumber,
                                 Name = EditDescriptionTb.Text.Trim(),
                                 Description = EditDescriptionTb.Text.Trim(),
                                 Weight = 0,
@@ -1411,7 +1411,7 @@ namespace PurchaseManager.UI.Forms
 
                             // The in-memory entry is replaced before the database write, and the
                             // refresh then reloads the whole dictionary from the database anyway.
-                            _MainWindow.PurchasingPartsDictionary[ID] = parts;
+                            _MainWindow.PurchasingPartsDictionary[partNumber] = parts;
                             GALMELIN_Operations.UpdatePurchasingPart("PurchasingParts", parts);
                             // The refresh runs before CancelBtn_Click, which resets the edit
                             // fields and clears the sub-item rows. Those rows were already read
