@@ -1378,8 +1378,8 @@ namespace PurchaseManager.UI.Forms
                                             MessageBox.Show("Invalid Sub-Item PartNumber detected. You cannot have a subitem with the same part number as the parent part. Save aborted.", "Sub-Item Part Number Error", MessageBoxButton.OK, MessageBoxImage.Error);
                                             return;
                                         }
-                                        string descImage = (sp.Children[2] as TextBox).Text.Trim();
-                                        string subName = descImage;
+                                        string subDescription = (sp.Children[2] as TextBox).Text.Trim();
+                                        string subName = subDescription;
 
                                         string subMatl = (sp.Children[3] as TextBox).Text.Trim();
                                         int subQty;
@@ -1398,7 +1398,7 @@ namespace PurchaseManager.UI.Forms
                                         {
                                             PartNumber = subPN,
                                             Name = subName,
-                                            Description = descImage,
+                                            Description = subDescription,
                                             Material = subMatl,
                                             Qty = subQty,
                                             Active = subActive
@@ -1456,8 +1456,8 @@ namespace PurchaseManager.UI.Forms
                                         MessageBox.Show("Invalid Sub-Item PartNumber detected. You cannot have a subitem with the same part number as the parent part. Save aborted.", "Sub-Item Part Number Error", MessageBoxButton.OK, MessageBoxImage.Error);
                                         return;
                                     }
-                                    string descImage = (sp.Children[2] as TextBox).Text.Trim();
-                                    string subName = descImage;
+                                    string subDescription = (sp.Children[2] as TextBox).Text.Trim();
+                                    string subName = subDescription;
 
                                     string subMatl = (sp.Children[3] as TextBox).Text.Trim();
                                     int subQty;
@@ -1473,7 +1473,7 @@ namespace PurchaseManager.UI.Forms
                                     {
                                         PartNumber = subPN,
                                         Name = subName,
-                                        Description = descImage,
+                                        Description = subDescription,
                                         Material = subMatl,
                                         Qty = subQty,
                                         Active = subActive
@@ -1518,8 +1518,8 @@ namespace PurchaseManager.UI.Forms
                                     if (sp.Children.Count == 10)
                                     {
                                         string subPN = (sp.Children[1] as TextBox).Text.Trim();
-                                        string descImage = (sp.Children[2] as TextBox).Text.Trim();
-                                        string subName = descImage;
+                                        string subDescription = (sp.Children[2] as TextBox).Text.Trim();
+                                        string subName = subDescription;
 
                                         string subMatl = (sp.Children[3] as TextBox).Text.Trim();
                                         int subQty;
@@ -1544,7 +1544,7 @@ namespace PurchaseManager.UI.Forms
                                         {
                                             PartNumber = subPN,
                                             Name = subName,
-                                            Description = descImage,
+                                            Description = subDescription,
                                             Material = subMatl,
                                             Qty = subQty,
                                             MSRP = subMSRP,
