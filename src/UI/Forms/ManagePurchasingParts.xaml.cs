@@ -1220,17 +1220,17 @@ namespace PurchaseManager.UI.Forms
         private void LastBtn_Click(object sender, RoutedEventArgs e)
         {
             {
-                var _rDbl = Convert.ToDouble(_RecordCount);
-                var _pDbl = Convert.ToDouble(_PageSize);
-                var _rPage = _rDbl / _pDbl;
-                var _cntDbl = Math.Ceiling(_rPage);
+                var totalRecordsDbl = Convert.ToDouble(_RecordCount);
+                var pageSizeDbl = Convert.ToDouble(_PageSize);
+                var totalPagesDbl = totalRecordsDbl / pageSizeDbl;
+                var lastPageNumberDbl = Math.Ceiling(totalPagesDbl);
 
-                if (_cntDbl < _rPage)
-                    _cntDbl++;
+                if (lastPageNumberDbl < totalPagesDbl)
+                    lastPageNumberDbl++;
 
-                if (_PageNumber != Convert.ToInt32(_cntDbl))
+                if (_PageNumber != Convert.ToInt32(lastPageNumberDbl))
                 {
-                    _PageNumber = Convert.ToInt32(_cntDbl);
+                    _PageNumber = Convert.ToInt32(lastPageNumberDbl);
                     PopulatePartsList(FilteredItems(), _ActiveSearch, _PageNumber);
                 }
             }
@@ -1308,20 +1308,20 @@ namespace PurchaseManager.UI.Forms
 
         private void LastEntry()
         {
-            double _rDbl = Convert.ToDouble(_RecordCount);
-            double _pDbl = Convert.ToDouble(_PageSize);
-            double _rPage = _rDbl / _pDbl;
+            double totalRecordsDbl = Convert.ToDouble(_RecordCount);
+            double pageSizeDbl = Convert.ToDouble(_PageSize);
+            double totalPagesDbl = totalRecordsDbl / pageSizeDbl;
             // Math.Ceiling already rounds up, so the check that follows never changes the count.
             // With zero records the count is 0, which sets page 0 and makes the Skip offset
             // negative, so the whole list is shown.
-            double _cntDbl = Math.Ceiling(_rPage);
+            double lastPageNumberDbl = Math.Ceiling(totalPagesDbl);
 
-            if (_cntDbl < _rPage)
-                _cntDbl++;
+            if (lastPageNumberDbl < totalPagesDbl)
+                lastPageNumberDbl++;
 
-            if (_PageNumber != Convert.ToInt32(_cntDbl))
+            if (_PageNumber != Convert.ToInt32(lastPageNumberDbl))
             {
-                _PageNumber = Convert.ToInt32(_cntDbl);
+                _PageNumber = Convert.ToInt32(lastPageNumberDbl);
                 PopulatePartsList(_MainWindow.PurchasingPartsDictionary.Values.ToList(), _ActiveSearch, _PageNumber);
             }
         }
