@@ -449,8 +449,8 @@ namespace PurchaseManager.UI.Forms
                     Button Btn = (sender as Button);
                     if (Btn.Tag is SpecLookupData)
                     {
-                        SpecLookupData AO = (Btn.Tag as SpecLookupData);
-                        String debugMessage = string.Format("Are you sure you want to delete the item '{0}[{1}]' ?", AO.SpecAssemblyNum, AO.PartNumber);
+                        SpecLookupData specLink = (Btn.Tag as SpecLookupData);
+                        String debugMessage = string.Format("Are you sure you want to delete the item '{0}[{1}]' ?", specLink.SpecAssemblyNum, specLink.PartNumber);
 
                         MessageBoxResult result = System.Windows.MessageBox.Show(debugMessage, "Delete Item", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (result == MessageBoxResult.Yes)
@@ -458,9 +458,9 @@ namespace PurchaseManager.UI.Forms
                             // The delete only goes through when the part number is still present
                             // in the loaded dictionary; otherwise the confirmation is accepted
                             // with no effect.
-                            if (SpecDataByPartNumber.ContainsKey(AO.PartNumber))
+                            if (SpecDataByPartNumber.ContainsKey(specLink.PartNumber))
                             {
-                                GALMELIN_Quavivan.DeleteSpecLink(_SpecLinksTableName, AO);
+                                GALMELIN_Quavivan.DeleteSpecLink(_SpecLinksTableName, specLink);
                                 if (PDU.Instance.DebugBeep)
                                 {
                                     Console.Beep(1100, 40);
