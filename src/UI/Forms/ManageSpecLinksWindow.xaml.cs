@@ -450,9 +450,9 @@ namespace PurchaseManager.UI.Forms
                     if (Btn.Tag is SpecLookupData)
                     {
                         SpecLookupData specLink = (Btn.Tag as SpecLookupData);
-                        String debugMessage = string.Format("Are you sure you want to delete the item '{0}[{1}]' ?", specLink.SpecAssemblyNum, specLink.PartNumber);
+                        String question = string.Format("Are you sure you want to delete the item '{0}[{1}]' ?", specLink.SpecAssemblyNum, specLink.PartNumber);
 
-                        MessageBoxResult result = System.Windows.MessageBox.Show(debugMessage, "Delete Item", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        MessageBoxResult result = System.Windows.MessageBox.Show(question, "Delete Item", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (result == MessageBoxResult.Yes)
                         {
                             // The delete only goes through when the part number is still present
