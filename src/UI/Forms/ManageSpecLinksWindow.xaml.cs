@@ -785,10 +785,10 @@ namespace PurchaseManager.UI.Forms
                     PartNumber = this.EditPartNumberTb.Text.Trim()
                 };
                 //
-                int result; int.TryParse(this.EditIDTb.Text.Trim(), out result);
-                saveItem.ID = result;
-                int result2; int.TryParse(this.EditSpecIDTb.Text.Trim(), out result2);
-                saveItem.SpecID = result2;
+                int id; int.TryParse(this.EditIDTb.Text.Trim(), out id);
+                saveItem.ID = id;
+                int specID; int.TryParse(this.EditSpecIDTb.Text.Trim(), out specID);
+                saveItem.SpecID = specID;
                 //
                 if (this.EditActiveCb.SelectedIndex == 0) saveItem.Active = true;
                 else saveItem.Active = false;
@@ -823,8 +823,8 @@ namespace PurchaseManager.UI.Forms
                     SpecAssemblyNum = this.EditSpecAssemblyNumTb.Text.Trim(),
                     PartNumber = this.EditPartNumberTb.Text
                 };
-                int result2; int.TryParse(this.EditSpecIDTb.Text.Trim(), out result2);
-                newItem.SpecID = result2;
+                int specID; int.TryParse(this.EditSpecIDTb.Text.Trim(), out specID);
+                newItem.SpecID = specID;
                 //
                 if (this.EditActiveCb.SelectedIndex == 0) newItem.Active = true;
                 else newItem.Active = false;
