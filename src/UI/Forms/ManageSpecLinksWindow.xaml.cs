@@ -857,8 +857,7 @@ namespace PurchaseManager.UI.Forms
             // with a separator.
             url += ".PDF";
             String destinationDir = PDU.Instance.KCD_WORK_Path;
-            String localDirPath = destinationDir + url;
-            String destinationPath = localDirPath;
+            String destinationPath = destinationDir + url;
             try
             {
                 if (!Directory.Exists(destinationDir))
