@@ -1021,12 +1021,12 @@ namespace PurchaseManager.UI.Forms
             // The last page is the true ceiling of records over page size: 47 records at 23 per
             // page gives 47 / 23 = 2.04, so page 3. With zero records this gives 0, so the page
             // number becomes 0 and the list is rebuilt with a negative Skip, which shows nothing.
-            double doubleA = Convert.ToDouble(_RecordCount);
-            double doubleB = Convert.ToDouble(_PageSize);
-            double division = doubleA / doubleB;
-            double last = Math.Ceiling(division);
+            double totalRecordsDbl = Convert.ToDouble(_RecordCount);
+            double pageSizeDbl = Convert.ToDouble(_PageSize);
+            double totalPagesDbl = totalRecordsDbl / pageSizeDbl;
+            double last = Math.Ceiling(totalPagesDbl);
             // Math.Ceiling never returns less than its input, so this increment never runs.
-            if (last < division) last++;
+            if (last < totalPagesDbl) last++;
             if (_PageNumber != Convert.ToInt32(last))
             {
                 _PageNumber = Convert.ToInt32(last);
