@@ -1681,17 +1681,17 @@ namespace PurchaseManager.UI.Forms
 
 		private void LastBtn_Click(object sender, RoutedEventArgs e)
 		{
-			double temp = Convert.ToDouble(_RecordCount);
-			double temp2 = Convert.ToDouble(_PageSize);
-			double val1 = temp / temp2;
-			double val2 = Math.Ceiling(val1);
+			double totalRecordsDbl = Convert.ToDouble(_RecordCount);
+			double pageSizeDbl = Convert.ToDouble(_PageSize);
+			double totalPagesDbl = totalRecordsDbl / pageSizeDbl;
+			double lastPageNumberDbl = Math.Ceiling(totalPagesDbl);
 			// Math.Ceiling never returns less than its input, so this increment does not run. With
-			// zero records val2 is 0 and the page becomes 0.
-			if (val2 < val1) val2 += 1;
+			// zero records lastPageNumberDbl is 0 and the page becomes 0.
+			if (lastPageNumberDbl < totalPagesDbl) lastPageNumberDbl += 1;
 
-			if (!(_PageNumber == Convert.ToInt32(val2)))
+			if (!(_PageNumber == Convert.ToInt32(lastPageNumberDbl)))
 			{
-				_PageNumber = Convert.ToInt32(val2);
+				_PageNumber = Convert.ToInt32(lastPageNumberDbl);
 				PopulateComponentsListView(FilterTb.Text, _PageNumber);
 			}
 		}
