@@ -697,7 +697,7 @@ namespace PurchaseManager.UI.Forms
 				Margin = new Thickness(0, 0, 0, 3)
 			};
 
-			TextBox partNumberTb = new TextBox()
+			TextBox axPartNumberTb = new TextBox()
 			{
 				Text = subcomponent.AX_PartNumber,
 				BorderThickness = new Thickness(0),
@@ -708,10 +708,10 @@ namespace PurchaseManager.UI.Forms
 				VerticalContentAlignment = verticalAlignment,
 				Width = PartNumHeaderTb.Width,
 			};
-			partNumberTb.TextChanged += new TextChangedEventHandler(AXPartNumberTb_TextChanged);
-			lineItemStackPanel.Children.Add(partNumberTb);
+			axPartNumberTb.TextChanged += new TextChangedEventHandler(AXPartNumberTb_TextChanged);
+			lineItemStackPanel.Children.Add(axPartNumberTb);
 
-			TextBox _partNumberTb = new TextBox()
+			TextBox partNumberTb = new TextBox()
 			{
 				Text = subcomponent.PartNumber,
 				BorderThickness = new Thickness(0),
@@ -725,8 +725,8 @@ namespace PurchaseManager.UI.Forms
 				IsTabStop = false,
 				Visibility = Visibility.Collapsed
 			};
-			_partNumberTb.TextChanged += new TextChangedEventHandler(PartNumberTb_TextChanged);
-			lineItemStackPanel.Children.Add(_partNumberTb);
+			partNumberTb.TextChanged += new TextChangedEventHandler(PartNumberTb_TextChanged);
+			lineItemStackPanel.Children.Add(partNumberTb);
 
 			TextBox descriptionTb = new TextBox()
 			{
@@ -857,7 +857,7 @@ namespace PurchaseManager.UI.Forms
 			// AXPartNumberTb_TextChanged reads this list by position as description, system type,
 			// category, qty, price, adjusted price. It only acts when the list has exactly 6
 			// entries.
-			partNumberTb.Tag = new List<UIElement>
+			axPartNumberTb.Tag = new List<UIElement>
 			{
 				descriptionTb,
 				systemTypeTb,
@@ -867,7 +867,7 @@ namespace PurchaseManager.UI.Forms
 				adjPriceTb
 			};
 
-			_partNumberTb.Tag = new List<UIElement>
+			partNumberTb.Tag = new List<UIElement>
 			{
 				descriptionTb,
 				systemTypeTb,
