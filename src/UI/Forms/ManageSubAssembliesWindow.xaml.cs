@@ -903,15 +903,15 @@ namespace PurchaseManager.UI.Forms
 						scomp => scomp.AX_PartNumber.Contains(lookupstring)
 						|| scomp.PartNumber.Contains(lookupstring)
 						);
-					string theString = string.Empty;
+					string resultsText = string.Empty;
 					int stringSize = 0;
 					foreach(PlayDesignerSubComponents psc in returnList)
 					{
 						string message = string.Format("{0} - {1}", psc.AX_PartNumber, psc.Description);
-						int thisstring = message.Length + 50;
-						if (stringSize < thisstring) stringSize = thisstring;
-						theString += message;
-						if(psc != returnList.Last()) theString += string.Format("\n", message);
+						int messageWidth = message.Length + 50;
+						if (stringSize < messageWidth) stringSize = messageWidth;
+						resultsText += message;
+						if(psc != returnList.Last()) resultsText += string.Format("\n", message);
 					}
 					// The dialog is 23 px per result, clamped to between 40 and 300. For example,
 					// 5 results give 115, 1 result gives 40, and 20 results give 300.
@@ -921,7 +921,7 @@ namespace PurchaseManager.UI.Forms
 						msgHeight = returnList.Count() * 23;
 						if (msgHeight < 40) msgHeight = 40;
 					}
-					ScrollerMsgBox sMsgBox = new ScrollerMsgBox("Search Results", theString, string.Empty, stringSize, msgHeight, MessageBoxButton.OK);
+					ScrollerMsgBox sMsgBox = new ScrollerMsgBox("Search Results", resultsText, string.Empty, stringSize, msgHeight, MessageBoxButton.OK);
 					sMsgBox.ShowDialog();
 				}
 				// After the search, only an exact AX part number match fills in the row. Anything
