@@ -469,18 +469,18 @@ namespace PurchaseManager.UI.Forms
 
         private void LastBtn_Click(object sender, RoutedEventArgs e)
         {
-            double x = Convert.ToDouble(_RecordCount);
-            double y = Convert.ToDouble(_PageSize);
-            double a = x / y;
+            double totalRecordsDbl = Convert.ToDouble(_RecordCount);
+            double pageSizeDbl = Convert.ToDouble(_PageSize);
+            double totalPagesDbl = totalRecordsDbl / pageSizeDbl;
 
-            double w = Math.Ceiling(a);
+            double lastPageNumberDbl = Math.Ceiling(totalPagesDbl);
 
-            if (w < a) w = w + 1;
+            if (lastPageNumberDbl < totalPagesDbl) lastPageNumberDbl = lastPageNumberDbl + 1;
 
             // With no records the computed last page is 0, and the list is rebuilt for page 0.
-            if (_PageNumber != Convert.ToInt32(w))
+            if (_PageNumber != Convert.ToInt32(lastPageNumberDbl))
             {
-                _PageNumber = Convert.ToInt32(w);
+                _PageNumber = Convert.ToInt32(lastPageNumberDbl);
                 PopulateListView(FilterTb.Text, _PageNumber);
             }
         }
