@@ -524,10 +524,10 @@ namespace PurchaseManager.UI.Forms
                             msg += $"\n";
                         i++;
                     }
-                    int MaxHeight = 300;
+                    int maxHeight = 300;
                     // The dialog grows 26 pixels per purchase plus 50, so 3 purchases give 128.
                     // From 5 purchases on it is capped at 300.
-                    int height = i < 5 ? i * 26 + 50 : MaxHeight;
+                    int height = i < 5 ? i * 26 + 50 : maxHeight;
 
                     Helpers.ScrollerMsgBox scroller = new Helpers.ScrollerMsgBox("Purchases w/ Part Number", $"Purchases w/ Part Number {item.PartNumber} [{purchases.Count}]\n\n{msg}", "Arial", Converter.GetBrushFromHexString("#FFEBEBEB"), 500, height);
                     scroller.ShowDialog();
@@ -875,8 +875,8 @@ namespace PurchaseManager.UI.Forms
                                         i++;
                                     }
 
-                                    int MaxHeight = 300;
-                                    int height = i < 5 ? i * 26 + 50 : MaxHeight;
+                                    int maxHeight = 300;
+                                    int height = i < 5 ? i * 26 + 50 : maxHeight;
 
                                     Helpers.ScrollerMsgBox scroller = new Helpers.ScrollerMsgBox("Purchases w/ Part Number", $"Purchases w/ Part Number {item.PartNumber} [{purchases.Count}]\n\n{msg}", "Arial", Converter.GetBrushFromHexString("#FFEBEBEB"), 500, height);
                                     scroller.ShowDialog();
