@@ -100,7 +100,6 @@ namespace PurchaseManager.Utilities
                     // and sub-part rows, so the columns line up.
                     DX += 10;
                     XRect PartNumRectangle = new XRect(DX, DY, PartNumWidth, _BodyFont10.Size + 3);
-                    PartNumRectangle = PartNumRectangle;
                     XBrush PartNumBackColor = ContentBackColor;
                     // All later cells of the row reuse PartNumBackColor, so the whole row takes
                     // the same background as the part number cell.
@@ -224,7 +223,6 @@ namespace PurchaseManager.Utilities
                     #region Part#
                     DX += 10;
                     XRect PartNumRectangle = new XRect(DX, DY, PartNumWidth, _BodyFont10.Size + 3);
-                    PartNumRectangle = PartNumRectangle;
                     if (ParRetailString == "---")
                     {
                         PartNumRectangle = new XRect(DX, DY, PartNumWidth, _BodyFont10.Size + 3);

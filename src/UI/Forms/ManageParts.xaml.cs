@@ -2863,7 +2863,7 @@ namespace PurchaseManager.UI.Forms
         {
             string cpy;
             // This header has 17 tab-separated columns. Part rows follow in the same order.
-            cpy = cpy = string.Format("ID\tPart Number\tTop-Lvl PN\tName\tDescription\tMaterial\tCategory\tManufacturer\tLeadtime\tMax. Qty\tMSRP\tDiscount\tSurcahrge\tSubItems\tThumbnail Image\tFull Image\tActive\n");
+            cpy = string.Format("ID\tPart Number\tTop-Lvl PN\tName\tDescription\tMaterial\tCategory\tManufacturer\tLeadtime\tMax. Qty\tMSRP\tDiscount\tSurcahrge\tSubItems\tThumbnail Image\tFull Image\tActive\n");
 
             #region show me the database!
             _MainWindow.PartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(_ShowInactive, PDU.Instance.PartsTableName);

@@ -1576,7 +1576,7 @@ namespace PurchaseManager.UI.Forms
         private void ExportBtn_Click(object sender, RoutedEventArgs e)
         {
             string clipText;
-            clipText = clipText = $"ID	Part Number	Name	Description	Material	Category	SubItems	Active\n";
+            clipText = $"ID	Part Number	Name	Description	Material	Category	SubItems	Active\n";
 
             // Re-read DB
             _MainWindow.PurchasingPartsDictionary = GALMELIN_Operations.GetPurchasingPartsFromDatabase("PurchasingParts", _ShowInactive);

@@ -938,7 +938,7 @@ namespace PurchaseManager.UI.Forms
             {
                 // Export is tab-separated text, not CSV, so it pastes into spreadsheet columns. It
                 // uses the loaded dictionary and ignores the current search and page.
-                String csvString; csvString = csvString = string.Format("Part_Number\tDescription\tSpec. Assembly #\tActive\n");
+                String csvString; csvString = string.Format("Part_Number\tDescription\tSpec. Assembly #\tActive\n");
                 foreach (KeyValuePair<string, List<SpecLookupData>> kvp in SpecDataByPartNumber)
                 {
                     foreach (SpecLookupData item in kvp.Value)
@@ -971,7 +971,7 @@ namespace PurchaseManager.UI.Forms
                 }
             }
             //
-            String csvString; csvString = csvString = string.Format("Result Count: {0}\n\n", parts.Count);
+            String csvString; csvString = string.Format("Result Count: {0}\n\n", parts.Count);
             //
             csvString += string.Format("Part_Number\tFilename\tName\n");
             foreach (ComponentData cd in parts)

@@ -29,7 +29,7 @@ namespace PurchaseManager.UI.Reports
                                            select comp;
 
             string clipboardStr;
-            clipboardStr = clipboardStr = string.Format("Part Number\tName\tFamily\tRetail Price\tDiscount\tDiscounted Price\tAttachments\n");
+            clipboardStr = string.Format("Part Number\tName\tFamily\tRetail Price\tDiscount\tDiscounted Price\tAttachments\n");
             // The header must keep the same column count as the rows below, so it switches with
             // includeFilename too.
             if (includeFilename)
