@@ -56,14 +56,15 @@ namespace PurchaseManager.UI.Forms
                 // This list is static and is replaced on every construction, so it always holds
                 // the text boxes of the window built most recently.
                 TextBoxList = new() { PositionTb, FirstNameTb, LastNameTb, PhoneTb, CellTb, EmailTb };
-                // Without admin rights the fields become read-only and both save buttons are
-                // hidden. Add, Delete and Clear remain visible.
+                // Without admin rights the fields become read-only and both save buttons and the
+                // delete button are hidden. Add and Clear remain visible.
                 if (!_AdminRights) // disable controls to prevent changes to database
                 {
                     foreach (TextBox tb in TextBoxList) tb.IsReadOnly = true;
 
                     SaveAndCloseBtn.Visibility = Visibility.Collapsed;
                     SaveBtn.Visibility = Visibility.Collapsed;
+                    DeleteContactBtn.Visibility = Visibility.Collapsed;
                 }
             }
         }
