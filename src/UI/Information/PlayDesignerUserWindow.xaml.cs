@@ -50,9 +50,7 @@ namespace PurchaseManager.UI.Information
             ManageSubComponentsBtn.Text = permissions.ManageSubComponents.ToString();
             ManageQuoteItemsBtn.Text = permissions.ManageQuoteItems.ToString();
             ManagePurchasePartsBtn.Text = permissions.ManagePurchaseParts.ToString();
-            // Always shown as "0", whatever the permissions record holds, so this box is always
-            // coloured salmon.
-            ManagePartRequestsBtn.Text = "0";
+            ManagePartRequestsBtn.Text = permissions.ManagePartsQuotes.ToString();
             ManageSpecLinksBtn.Text = permissions.ManageSpecLinks.ToString();
             ManageGenSpecsBtn.Text = permissions.ManageGeneralSpecs.ToString();
             ManageSpecificationsBtn.Text = permissions.ManageSpecifications.ToString();
