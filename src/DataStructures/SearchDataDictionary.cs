@@ -166,7 +166,7 @@ namespace PurchaseManager.DataStructures
             compDa.Size = component.Element("Size").Value;
             compDa.Weight = Convert.ToDouble(component.Element("Weight").Value);
             compDa.ChildCapacity = Convert.ToDouble(component.Element("ChildCapacity").Value);
-            compDa.SystemType = component.Element("SystemType").Value;
+            compDa.SystemType = (string)component.Element("SystemType");
             PostCapString = "error";
             try
             {

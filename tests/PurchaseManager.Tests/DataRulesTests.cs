@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Xml.Linq;
 using PlayDesignerData.COLOR;
 using PurchaseManager.DataStructures;
 using SQLTables;
@@ -129,6 +131,31 @@ namespace PurchaseManager.Tests
             Assert.Equal(new[] { "Benches" }, data.DisqualifiedFamiliesFromPoints);
             // The points reports list the components of the (upper-case) freestanding families.
             Assert.Equal(new[] { "F34622R" }, data.GetComponentsForFamily(data.FreestandingFamilyNames).Select(c => c.FileName));
+        }
+    }
+
+    // The library tree's component list. It reads the document the catalogue held when the list was
+    // made (given to it here); older files give a component's PostSize in place of its SystemType.
+    public class SearchDataRules
+    {
+        [Fact]
+        public void PostSizeStandsInForAMissingSystemType()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "pm-searchdata-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(file, @"<ComponentData>
+  <Fillers><R5Fillers /><R35Fillers /></Fillers>
+  <FamiliesToOmitFromLibraryTree /><ValidCategories /><ValidThemes />
+  <Components>
+    <Component Name=""Tube Slide"" FileName=""F34622R"" PartNumber=""10-3462""><Family>Slides</Family><Description>Slide</Description>
+      <AgeAppropriate /><Obsolete>False</Obsolete><Size>Large</Size><Weight>120</Weight><ChildCapacity>2</ChildCapacity>
+      <PostSize>R5</PostSize><ZoneStandard>6</ZoneStandard><MountingType>Post</MountingType></Component>
+  </Components>
+</ComponentData>");
+            var search = SearchDataDictionary.Instance;
+            typeof(SearchDataDictionary).GetField("ComponentDataXML", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(search, XDocument.Load(file));
+            search.PopulateDictionary(file);
+
+            Assert.Equal("R5", search["F34622R"].SystemType);
         }
     }
 
