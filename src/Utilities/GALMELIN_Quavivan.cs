@@ -360,7 +360,7 @@ namespace PurchaseManager.Utilities
                                 {
                                     while (reader.Read())
                                     {
-                                        foreach(var key in RequiredData)
+                                        foreach(var key in (requiredFields == "*" ? Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList() : RequiredData))
                                         {
                                             if(!targetValues.ContainsKey(key))
                                             {
