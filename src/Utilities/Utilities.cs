@@ -2775,7 +2775,7 @@ if (filesize.Contains(" KB"))
                 try
                 {
                     file = File.OpenRead(path);
-                    return false;
+                    return true;
                 }
                 catch (IOException localException)
                 {
@@ -2793,7 +2793,7 @@ if (filesize.Contains(" KB"))
             } while (keepTrying);
 
             file = null;
-            return true;
+            return false;
         }
 
         internal static void TerminateAcrobatProcess()

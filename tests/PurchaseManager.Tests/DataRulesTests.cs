@@ -159,6 +159,19 @@ namespace PurchaseManager.Tests
         }
     }
 
+    // The KCD pickers open the chosen file with TryOpenRead before copying it.
+    public class OpenReadRules
+    {
+        [Fact]
+        public void ReadableFileIsOpened()
+        {
+            string file = Path.GetTempFileName();
+
+            Assert.True(Utilities.Utilities.TryOpenRead(file, 0, out FileStream stream));
+            using (stream) Assert.True(stream.CanRead);
+        }
+    }
+
     // ColorManager is one instance for the whole program: the tests that read a colour file into it run
     // alone, with no other test class beside them.
     [CollectionDefinition("ColorManager", DisableParallelization = true)]

@@ -36,9 +36,9 @@ namespace PurchaseManager.UI.Forms
             // A cancelled dialog leaves FileName empty, and then nothing happens.
             if (ofd.FileName is {} && ofd.FileName != string.Empty)
             {
-                // TryOpenRead gets a 1000 value and reports through isLocked whether the file
-                // could not be opened; any stream it returns is not used here.
-                bool isLocked = Utilities.Utilities.TryOpenRead(ofd.FileName, 1000, out FileStream fs);
+                // TryOpenRead gets a 1000 value and returns false when the file could not be
+                // opened; any stream it returns is not used here.
+                bool isLocked = !Utilities.Utilities.TryOpenRead(ofd.FileName, 1000, out FileStream fs);
 
                 if (!isLocked)
                 {
