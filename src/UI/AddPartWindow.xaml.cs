@@ -68,15 +68,15 @@ namespace PurchaseManager.UI
 				if (mw.UserInformation.User_Name == PDU.Instance.DevUser) sw.Start();
 				#region << Get Parts from Dictionary >>
 				// An empty main window cache means the parts are loaded from the database. A null
-				// result is retried with a delay, without limit, so the constructor blocks until
-				// the database answers.
+				// result is retried once after a delay; if it is still null, the window opens with
+				// no parts.
 				if (_MainWindow.PartsDictionary.Count == 0)
 				{
 					_PurchasePartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
-					while (_PurchasePartsDictionary == null)
+					if (_PurchasePartsDictionary == null)
 					{
 						Utilities_m.ThreadDelay();
-						_PurchasePartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName);
+						_PurchasePartsDictionary = GALMELIN_Quavivan.GetPartsFromDatabase(false, PDU.Instance.PartsTableName) ?? new();
 					}
 				}
 				else _PurchasePartsDictionary = _MainWindow.PartsDictionary;
