@@ -415,14 +415,14 @@ namespace PurchaseManager.UI
                     #endregion
                     if (FlatParts.ContainsKey(key) == false)
                     {
-                        FlatParts.Add(key, part);
+                        FlatParts.Add(key, new BOMPart() { Item = part.Item, SpecificationLinks = part.SpecificationLinks, component2Ds = new List<Component2D>(part.component2Ds), Description = part.Description, Count = part.Count, Price = part.Price, Points = part.Points, Family = part.Family, Filename = part.Filename, Obsolete = part.Obsolete, Discount = part.Discount, LeadTime = part.LeadTime, Flag = part.Flag, FlagColor = part.FlagColor });
                     }
                     else
                     {
                         // Two parts with the same key and the same Item are merged. The count and
-                        // the component list are added onto the part stored first, which is the
-                        // object held in BOMPartsList itself. So a rebuild of the tabs merges onto
-                        // counts that were already raised here.
+                        // the component list are added onto the row's copy of the part stored
+                        // first, so the parts in BOMPartsList keep their own values and a rebuild
+                        // of the tabs merges from them afresh.
                         if (FlatParts[key].Item == part.Item)
                         {
                             FlatParts[key].Count += part.Count;
