@@ -148,6 +148,8 @@ namespace PurchaseManager.UI
         private void PopulateTabControl_BOM(bool ShowPricing, bool ShowPoints, int userIndex)
         {
             TabControl_BOM.Items.Clear();
+            _TotalQualifyingPrice = 0;
+            _TotalStructurePrice = 0;
             bool first = true;
             double _TotalProjectPrice = 0;
             double _TotalPoints = 0;
@@ -179,8 +181,8 @@ namespace PurchaseManager.UI
                     {
                         tabPrice -= part.Price;
                     }
-                    // _TotalQualifyingPrice is a field and is not reset at the start of this
-                    // method, so each call adds its tabs to the running value.
+                    // _TotalQualifyingPrice is reset at the start of this method, so each call
+                    // sums its tabs afresh.
                     _TotalQualifyingPrice += tabPrice;
                     #endregion
                 }
