@@ -210,7 +210,7 @@ namespace PurchaseManager.UI.Forms
                 else
                 {
                     // Built only to carry the trimmed values into the per-column updates below;
-                    // the company name itself is never updated because it is the match key.
+                    // the company name itself is never updated because it is how the row is found.
                     var updateCustomer = new PurchaseCustomer
                     {
                         CustomerCompanyName = CustomerCompanyNameTb.Text.Trim(),
@@ -229,21 +229,21 @@ namespace PurchaseManager.UI.Forms
                     if (_Distributor.Company_Name_Abbrev != string.Empty && CustomerCompanyNameTb.Text.Trim() != string.Empty)
                     {
                         // Each column is written by its own call, so a failure partway leaves some
-                        // columns updated and others not. The rows are matched on company name
-                        // alone, without the distributor abbreviation used for delete.
+                        // columns updated and others not. The row is matched on the ID of this
+                        // distributor's customer with that company name.
                         var tableName = "Distributor.Customers";
-                        var customerCompanyName = CustomerCompanyNameTb.Text.Trim();
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "Address_Line1", updateCustomer.CustomerAddress1, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "Address_Line2", updateCustomer.CustomerAddress2, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "City", updateCustomer.CustomerCity, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "State", updateCustomer.CustomerState, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "Zip", updateCustomer.CustomerZip, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "Country", updateCustomer.CustomerCountry, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactName", updateCustomer.CustomerContactName, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactPhone", updateCustomer.CustomerContactPhone, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactCell", updateCustomer.CustomerContactCell, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactFax", updateCustomer.CustomerContactFax, "CustomerCompanyName", customerCompanyName);
-                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactEmail", updateCustomer.CustomerContactEmail, "CustomerCompanyName", customerCompanyName);
+                        var customerID = dictCustomers[CustomerCompanyNameTb.Text.Trim()].ID;
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "Address_Line1", updateCustomer.CustomerAddress1, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "Address_Line2", updateCustomer.CustomerAddress2, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "City", updateCustomer.CustomerCity, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "State", updateCustomer.CustomerState, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "Zip", updateCustomer.CustomerZip, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "Country", updateCustomer.CustomerCountry, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactName", updateCustomer.CustomerContactName, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactPhone", updateCustomer.CustomerContactPhone, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactCell", updateCustomer.CustomerContactCell, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactFax", updateCustomer.CustomerContactFax, "ID", customerID);
+                        GALMELIN_Quavivan.UpdateTableField(tableName, "ContactEmail", updateCustomer.CustomerContactEmail, "ID", customerID);
                         // Spoken without checking the update calls, unlike the insert path, which
                         // speaks only on success.
                         if (Alert) Speech.Say("Customer Updated", 1);
