@@ -239,20 +239,20 @@ namespace PurchaseManager.UI.Forms
                     if (_Distributor.Company_Name_Abbrev != string.Empty && DeliveryLocationNameTb.Text.Trim() != string.Empty)
                     {
                         string table = "Distributor.DeliveryLocations";
-                        // Rows are matched on the location name alone. The name column itself is
-                        // never rewritten, because it is what identifies the row.
-                        string where = DeliveryLocationNameTb.Text.Trim();
+                        // The row is matched on the ID of this distributor's location with that
+                        // name. The name column itself is never rewritten.
+                        string where = LocationsDict[DeliveryLocationNameTb.Text.Trim()].ID;
 
                         // Each column is written in its own call. If a later call fails, the
                         // columns written before it keep their new values.
-                        GALMELIN_Quavivan.UpdateTableField(table, "Address_Line1", DeliveryData.DeliveryAddress1, "LocationName", where);
-                        GALMELIN_Quavivan.UpdateTableField(table, "Address_Line2", DeliveryData.DeliveryAddress2, "LocationName", where);
-                        GALMELIN_Quavivan.UpdateTableField(table, "City", DeliveryData.DeliveryCity, "LocationName", where);
-                        GALMELIN_Quavivan.UpdateTableField(table, "State", DeliveryData.DeliveryState, "LocationName", where);
-                        GALMELIN_Quavivan.UpdateTableField(table, "Zip", DeliveryData.DeliveryZip, "LocationName", where);
-                        GALMELIN_Quavivan.UpdateTableField(table, "Country", DeliveryData.DeliveryCountry, "LocationName", where);
-                        GALMELIN_Quavivan.UpdateTableField(table, "ContactName", DeliveryData.DeliveryContactName, "LocationName", where);
-                        GALMELIN_Quavivan.UpdateTableField(table, "ContactPhone", DeliveryData.DeliveryContactPhone, "LocationName", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "Address_Line1", DeliveryData.DeliveryAddress1, "ID", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "Address_Line2", DeliveryData.DeliveryAddress2, "ID", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "City", DeliveryData.DeliveryCity, "ID", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "State", DeliveryData.DeliveryState, "ID", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "Zip", DeliveryData.DeliveryZip, "ID", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "Country", DeliveryData.DeliveryCountry, "ID", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "ContactName", DeliveryData.DeliveryContactName, "ID", where);
+                        GALMELIN_Quavivan.UpdateTableField(table, "ContactPhone", DeliveryData.DeliveryContactPhone, "ID", where);
 
                         if (speechOn) Speech.Say("Location Updated", 1);
                         // The list is reloaded so the combo's stored records match what was just
