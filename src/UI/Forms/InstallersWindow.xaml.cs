@@ -227,21 +227,22 @@ namespace PurchaseManager.UI.Forms
 					if (this._Distributor.Company_Name_Abbrev != string.Empty && InstallersCompanyNameTb.Text.Trim() != string.Empty)
 					{
 						var target = "Distributor.Installers";
-                        var keyValue = InstallersCompanyNameTb.Text.Trim();
+                        var keyValue = installers[InstallersCompanyNameTb.Text.Trim()].ID;
 
-                        // Each column is written in its own call, matched on company name alone.
-                        // The name column is never rewritten, since it is the match key.
-                        GALMELIN_Quavivan.UpdateTableField(target, "Address_Line1", NewInstaller.InstallerAddress1, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "Address_Line2", NewInstaller.InstallerAddress2, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "City", NewInstaller.InstallerCity, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "State", NewInstaller.InstallerState, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "Zip", NewInstaller.InstallerZip, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "Country", NewInstaller.InstallerCountry, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "ContactName", NewInstaller.InstallerContactName, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "ContactPhone", NewInstaller.InstallerContactPhone, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "ContactCell", NewInstaller.InstallerContactCell, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "ContactFax", NewInstaller.InstallerContactFax, "InstallerCompanyName", keyValue);
-                        GALMELIN_Quavivan.UpdateTableField(target, "ContactEmail", NewInstaller.InstallerContactEmail, "InstallerCompanyName", keyValue);
+                        // Each column is written in its own call, matched on the ID of this
+                        // distributor's installer with that company name. The name column is never
+                        // rewritten.
+                        GALMELIN_Quavivan.UpdateTableField(target, "Address_Line1", NewInstaller.InstallerAddress1, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "Address_Line2", NewInstaller.InstallerAddress2, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "City", NewInstaller.InstallerCity, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "State", NewInstaller.InstallerState, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "Zip", NewInstaller.InstallerZip, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "Country", NewInstaller.InstallerCountry, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "ContactName", NewInstaller.InstallerContactName, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "ContactPhone", NewInstaller.InstallerContactPhone, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "ContactCell", NewInstaller.InstallerContactCell, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "ContactFax", NewInstaller.InstallerContactFax, "ID", keyValue);
+                        GALMELIN_Quavivan.UpdateTableField(target, "ContactEmail", NewInstaller.InstallerContactEmail, "ID", keyValue);
 
                         // This is spoken once the update calls have been made; their results are
                         // not checked.
