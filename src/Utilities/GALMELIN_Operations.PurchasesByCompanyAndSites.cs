@@ -20,9 +20,9 @@ namespace PurchaseManager.Utilities
             if (LoadRevisions == true)
             {
                 PurchaseRevisions = GetPurchaseRevisions("PurchaseVault.Revisions");
-                // This retries with a delay until a non-null map comes back, with no limit on
-                // attempts, so the call blocks for as long as revisions cannot be read.
-                while (PurchaseRevisions == null)
+                // A null map is retried once after a delay. If it is still null, the rows are
+                // read without revisions.
+                if (PurchaseRevisions == null)
                 {
                     ThreadDelay();
                     PurchaseRevisions = GetPurchaseRevisions("PurchaseVault.Revisions");
@@ -323,9 +323,10 @@ namespace PurchaseManager.Utilities
                                         }
                                         catch { }
 
-                                        // Orders that have no revision entry keep whatever
+                                        // Orders that have no revision entry, or all orders
+                                        // when revisions could not be read, keep whatever
                                         // RevisionsList they were created with.
-                                        if (LoadRevisions)
+                                        if (LoadRevisions && PurchaseRevisions != null)
                                         {
                                             if (PurchaseRevisions.ContainsKey(pdd.PurchaseID))
                                                 pdd.RevisionsList = PurchaseRevisions[pdd.PurchaseID];
