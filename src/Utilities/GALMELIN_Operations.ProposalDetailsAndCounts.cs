@@ -90,13 +90,10 @@ namespace PurchaseManager.Utilities
                     string sqlQuery = string.Format("SELECT * FROM [{0}].[dbo].[{1}] WHERE [ProposalNum]=@ProposalNum", _DBDC, tablename.Replace("]", "]]"));
                     // An empty proposal number skips the query and returns an empty dictionary. A
                     // null one is not equal to the empty string, so it is still queried and sent
-                    // as an empty string.
-                    if (ProposalNum != string.Empty)
+                    // as an empty string. The connection is disposed either way.
+                    using (sqlConnection)
                     {
-                        // The using block, and with it the disposal of the connection, happens
-                        // only inside this check. With an empty proposal number the opened
-                        // connection is left open, which the state log below reports.
-                        using (sqlConnection)
+                        if (ProposalNum != string.Empty)
                         {
                             using (SqlCommand cmd = new SqlCommand(sqlQuery, sqlConnection))
                             {
