@@ -183,9 +183,9 @@ namespace PurchaseManager.Utilities
                     // The IDs "" and "-1" skip the query and return a blank ProposalsTimeData
                     // rather than null. A null ID passes this check and is sent as an empty
                     // string.
-                    if (ID != string.Empty && ID != "-1")
+                    using (sqlConnection)
                     {
-                        using (sqlConnection)
+                        if (ID != string.Empty && ID != "-1")
                         {
                             using (SqlCommand cmd = new SqlCommand(sqlQuery, sqlConnection))
                             {
@@ -272,9 +272,9 @@ namespace PurchaseManager.Utilities
                 if (OpenSQLConnection(sqlConnection) == true)
                 {
                     string sqlQuery = string.Format("SELECT * FROM [{0}].[dbo].[{1}] WHERE [ProposalNum]=@ProposalNum", _DBDC, tablename.Replace("]", "]]"));
-                    if (ProposalNum != string.Empty)
+                    using (sqlConnection)
                     {
-                        using (sqlConnection)
+                        if (ProposalNum != string.Empty)
                         {
                             using (SqlCommand cmd = new SqlCommand(sqlQuery, sqlConnection))
                             {
