@@ -129,7 +129,8 @@ namespace PurchaseManager.Utilities
 		{
 			try
 			{
-				UpdateTableField(tableName, "Active", UpdatedType.Active.ToString(), "Type", OriginalType.Type);
+				if (!UpdateTableField(tableName, "Active", UpdatedType.Active.ToString(), "Type", OriginalType.Type))
+					return "UpdateListType Error:\n\nThe Active field could not be updated.";
 			}
 			catch (System.Exception ex)
 			{
