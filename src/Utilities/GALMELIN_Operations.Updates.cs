@@ -9,9 +9,10 @@ namespace PurchaseManager.Utilities
 		#region Utility Functions (going away)
 
 		/// <summary>
-		/// Writes every start and end date and time field of a proposal time row by ID, then adds
-		/// one change log entry. It returns an empty string on success or an error text. The
-		/// connection opened here is not used by the field updates, which each open their own.
+		/// Writes every start and end date and time field of a proposal time row by ID, then, if
+		/// all were written, adds one change log entry. It returns an empty string on success or an
+		/// error text. The connection opened here is not used by the field updates, which each
+		/// open their own.
 		/// </summary>
 		public static string UpdateTimeDataRecord(string tableName, DataStructures.ProposalsTimeData ptd)
 		{
@@ -26,23 +27,25 @@ namespace PurchaseManager.Utilities
 
 					#region update Date/Time SQL Table
 
-					UpdateTableField(tableName, "StartMonth", ptd.StartMonth, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "StartDay", ptd.StartDay, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "StartYear", ptd.StartYear, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "EndMonth", ptd.EndMonth, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "EndDay", ptd.EndDay, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "EndYear", ptd.EndYear, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "StartHour", ptd.StartHour, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "StartMinute", ptd.StartMinute, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "StartSecond", ptd.StartSecond, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "StartAMPM", ptd.StartAMPM, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "EndHour", ptd.EndHour, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "EndMinute", ptd.EndMinute, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "EndSecond", ptd.EndSecond, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "EndAMPM", ptd.EndAMPM, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "TimeSeconds", ptd.TimeSeconds.ToString(), "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "TimeFormatted", ptd.TimeFormatted, "ID", ptd.ID.ToString());
-					UpdateTableField(tableName, "TimeStamp", ptd.TimeStamp.ToString(), "ID", ptd.ID.ToString());
+					bool updated = UpdateTableField(tableName, "StartMonth", ptd.StartMonth, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "StartDay", ptd.StartDay, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "StartYear", ptd.StartYear, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "EndMonth", ptd.EndMonth, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "EndDay", ptd.EndDay, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "EndYear", ptd.EndYear, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "StartHour", ptd.StartHour, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "StartMinute", ptd.StartMinute, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "StartSecond", ptd.StartSecond, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "StartAMPM", ptd.StartAMPM, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "EndHour", ptd.EndHour, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "EndMinute", ptd.EndMinute, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "EndSecond", ptd.EndSecond, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "EndAMPM", ptd.EndAMPM, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "TimeSeconds", ptd.TimeSeconds.ToString(), "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "TimeFormatted", ptd.TimeFormatted, "ID", ptd.ID.ToString());
+					updated &= UpdateTableField(tableName, "TimeStamp", ptd.TimeStamp.ToString(), "ID", ptd.ID.ToString());
+					if (!updated)
+						return "UpdateTimeDataRecord Error:\n\nNot every time field could be updated.";
 
 					#endregion
 
@@ -91,21 +94,23 @@ namespace PurchaseManager.Utilities
 
 					#region update SQL Table
 
-					UpdateTableField(tableName, "CompanyID", contact.CompanyID, "ID", contact.ID.ToString());
-					UpdateTableField(tableName, "CompanyName", contact.CompanyName, "ID", contact.ID.ToString());
-					UpdateTableField(tableName, "UserName", user, "ID", contact.ID.ToString());
+					bool updated = UpdateTableField(tableName, "CompanyID", contact.CompanyID, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "CompanyName", contact.CompanyName, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "UserName", user, "ID", contact.ID.ToString());
 					var encPos = Security.Encrypt(contact.Position, user);
-					UpdateTableField(tableName, "Position", encPos, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "Position", encPos, "ID", contact.ID.ToString());
 					var encFirstName = Security.Encrypt(contact.FirstName, user);
-					UpdateTableField(tableName, "FirstName", encFirstName, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "FirstName", encFirstName, "ID", contact.ID.ToString());
 					var encLastName = Security.Encrypt(contact.LastName, user);
-					UpdateTableField(tableName, "LastName", encLastName, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "LastName", encLastName, "ID", contact.ID.ToString());
 					var encPhone = Security.Encrypt(contact.Phone, user);
-					UpdateTableField(tableName, "Phone", encPhone, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "Phone", encPhone, "ID", contact.ID.ToString());
 					var encCell = Security.Encrypt(contact.Cell, user);
-					UpdateTableField(tableName, "Cell", encCell, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "Cell", encCell, "ID", contact.ID.ToString());
 					var encEmail = Security.Encrypt(contact.Email, user);
-					UpdateTableField(tableName, "Email", encEmail, "ID", contact.ID.ToString());
+					updated &= UpdateTableField(tableName, "Email", encEmail, "ID", contact.ID.ToString());
+					if (!updated)
+						return "UpdateDistAddressBookRecord Error:\n\nNot every contact field could be updated.";
 
 					#endregion
 				}
@@ -151,23 +156,23 @@ namespace PurchaseManager.Utilities
 
 				#region Update main RR record
 
-				UpdateTableField(tableName, "Status", prr.Status.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "PRNumber", prr.PRNumber.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "PQNumber", prr.PQNumber.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "ProjectName", prr.ProjectName.ToUpper().Trim(), "ID", recordID);
-				UpdateTableField(tableName, "SalesResponsibleFirstName", prr.SalesResponsibleFirstName.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "SalesResponsibleLastName", prr.SalesResponsibleLastName.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "Date", prr.Date.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "CompanyName", prr.CompanyName.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "CompanyAbbrev", prr.CompanyAbbrev.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "CompanyAccountNum", prr.CompanyAccountNum.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "ContactID", prr.ContactID.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "StateTerritory", prr.StateTerritory.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "ExistingPG", prr.ExistingPG ? "1" : "0", "ID", recordID);
-				UpdateTableField(tableName, "YearOrdered", prr.YearOrdered.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "SystemType", prr.SystemType.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "ReqReason", prr.ReqReason.Trim(), "ID", recordID);
-				UpdateTableField(tableName, "Notes", prr.Notes, "ID", recordID);
+				bool updated = UpdateTableField(tableName, "Status", prr.Status.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "PRNumber", prr.PRNumber.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "PQNumber", prr.PQNumber.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "ProjectName", prr.ProjectName.ToUpper().Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "SalesResponsibleFirstName", prr.SalesResponsibleFirstName.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "SalesResponsibleLastName", prr.SalesResponsibleLastName.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "Date", prr.Date.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "CompanyName", prr.CompanyName.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "CompanyAbbrev", prr.CompanyAbbrev.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "CompanyAccountNum", prr.CompanyAccountNum.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "ContactID", prr.ContactID.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "StateTerritory", prr.StateTerritory.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "ExistingPG", prr.ExistingPG ? "1" : "0", "ID", recordID);
+				updated &= UpdateTableField(tableName, "YearOrdered", prr.YearOrdered.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "SystemType", prr.SystemType.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "ReqReason", prr.ReqReason.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tableName, "Notes", prr.Notes, "ID", recordID);
 
         #endregion
 
@@ -408,7 +413,7 @@ namespace PurchaseManager.Utilities
 
 				#endregion
 
-				return true;
+				return updated;
 			}
 			catch (System.Exception ex)
 			{
@@ -420,7 +425,8 @@ namespace PurchaseManager.Utilities
 		/// <summary>
 		/// Updates a promo code row, writing only the fields that differ from the stored copy.
 		/// DateModified is always set from the server clock. Line items are always replaced. It
-		/// returns false and sets ErrorMessage when the stored row cannot be read.
+		/// returns false and sets ErrorMessage when the stored row cannot be read, and returns false
+		/// when a field update fails.
 		/// </summary>
 		internal static bool UpdatePromoCode2(DataStructures.PromoCodeDataExt pc, string tablename)
 		{
@@ -439,29 +445,30 @@ namespace PurchaseManager.Utilities
 
 				// use the ID of the record that will be updated
 				var recordID = pc.ID;
+				bool updated = true;
 
-				if (pcOrig.PromoCode != pc.PromoCode) UpdateTableField(tablename, "PromoCode", pc.PromoCode.Trim(), "ID", recordID);
-				if (pcOrig.DateCreated != pc.DateCreated) UpdateTableField(tablename, "DateCreated", pc.DateCreated.Trim(), "ID", recordID);
+				if (pcOrig.PromoCode != pc.PromoCode) updated &= UpdateTableField(tablename, "PromoCode", pc.PromoCode.Trim(), "ID", recordID);
+				if (pcOrig.DateCreated != pc.DateCreated) updated &= UpdateTableField(tablename, "DateCreated", pc.DateCreated.Trim(), "ID", recordID);
 				var dateModified = GetSQLServerTime().ToString();
-				UpdateTableField(tablename, "DateModified", dateModified.Trim(), "ID", recordID);
-				if (pcOrig.DateQuoted != pc.DateQuoted) UpdateTableField(tablename, "DateQuoted", pc.DateQuoted.Trim(), "ID", recordID);
-				if (pcOrig.DateUsed != pc.DateUsed) UpdateTableField(tablename, "DateUsed", pc.DateUsed.Trim(), "ID", recordID);
-				if (pcOrig.DateExpired != pc.DateExpired) UpdateTableField(tablename, "DateExpired", pc.DateExpired.Trim(), "ID", recordID);
-				if (pcOrig.PurchaseID != pc.PurchaseID) UpdateTableField(tablename, "PurchaseID", pc.PurchaseID.Trim(), "ID", recordID);
-				if (pcOrig.CreatedBy != pc.CreatedBy) UpdateTableField(tablename, "CreatedBy", pc.CreatedBy.Trim(), "ID", recordID);
-				if (pcOrig.UsedBy != pc.UsedBy) UpdateTableField(tablename, "UsedBy", pc.UsedBy.Trim(), "ID", recordID);
-				if (pcOrig.CompanyAbbrev != pc.CompanyAbbrev) UpdateTableField(tablename, "CompanyAbbrev", pc.CompanyAbbrev.Trim(), "ID", recordID);
+				updated &= UpdateTableField(tablename, "DateModified", dateModified.Trim(), "ID", recordID);
+				if (pcOrig.DateQuoted != pc.DateQuoted) updated &= UpdateTableField(tablename, "DateQuoted", pc.DateQuoted.Trim(), "ID", recordID);
+				if (pcOrig.DateUsed != pc.DateUsed) updated &= UpdateTableField(tablename, "DateUsed", pc.DateUsed.Trim(), "ID", recordID);
+				if (pcOrig.DateExpired != pc.DateExpired) updated &= UpdateTableField(tablename, "DateExpired", pc.DateExpired.Trim(), "ID", recordID);
+				if (pcOrig.PurchaseID != pc.PurchaseID) updated &= UpdateTableField(tablename, "PurchaseID", pc.PurchaseID.Trim(), "ID", recordID);
+				if (pcOrig.CreatedBy != pc.CreatedBy) updated &= UpdateTableField(tablename, "CreatedBy", pc.CreatedBy.Trim(), "ID", recordID);
+				if (pcOrig.UsedBy != pc.UsedBy) updated &= UpdateTableField(tablename, "UsedBy", pc.UsedBy.Trim(), "ID", recordID);
+				if (pcOrig.CompanyAbbrev != pc.CompanyAbbrev) updated &= UpdateTableField(tablename, "CompanyAbbrev", pc.CompanyAbbrev.Trim(), "ID", recordID);
 				// ProjectName is compared without regard to case, so a change in case alone is not
 				// saved.
-				if (pcOrig.ProjectName.ToUpper() != pc.ProjectName.ToUpper()) UpdateTableField(tablename, "ProjectName", pc.ProjectName.Trim(), "ID", recordID);
-				if (pcOrig.ProjectNum != pc.ProjectNum) UpdateTableField(tablename, "ProjectNum", pc.ProjectNum.Trim(), "ID", recordID);
-				if (pcOrig.StructureNum != pc.StructureNum) UpdateTableField(tablename, "StructureNum", pc.StructureNum.Trim(), "ID", recordID);
-				if (pcOrig.Qty != pc.Qty) UpdateTableField(tablename, "Qty", pc.Qty.Trim(), "ID", recordID);
-				if (pcOrig.ProductType != pc.ProductType) UpdateTableField(tablename, "ProductType", pc.ProductType.Trim(), "ID", recordID);
-				if (pcOrig.PromoDiscount != pc.PromoDiscount) UpdateTableField(tablename, "PromoDiscount", pc.PromoDiscount.Trim(), "ID", recordID);
-				if (pcOrig.FromDate != pc.FromDate) UpdateTableField(tablename, "FromDate", pc.FromDate.Trim(), "ID", recordID);
-				if (pcOrig.ToDate != pc.ToDate) UpdateTableField(tablename, "ToDate", pc.ToDate.Trim(), "ID", recordID);
-				if (pcOrig.Notes != pc.Notes) UpdateTableField(tablename, "Notes", pc.Notes, "ID", recordID);
+				if (pcOrig.ProjectName.ToUpper() != pc.ProjectName.ToUpper()) updated &= UpdateTableField(tablename, "ProjectName", pc.ProjectName.Trim(), "ID", recordID);
+				if (pcOrig.ProjectNum != pc.ProjectNum) updated &= UpdateTableField(tablename, "ProjectNum", pc.ProjectNum.Trim(), "ID", recordID);
+				if (pcOrig.StructureNum != pc.StructureNum) updated &= UpdateTableField(tablename, "StructureNum", pc.StructureNum.Trim(), "ID", recordID);
+				if (pcOrig.Qty != pc.Qty) updated &= UpdateTableField(tablename, "Qty", pc.Qty.Trim(), "ID", recordID);
+				if (pcOrig.ProductType != pc.ProductType) updated &= UpdateTableField(tablename, "ProductType", pc.ProductType.Trim(), "ID", recordID);
+				if (pcOrig.PromoDiscount != pc.PromoDiscount) updated &= UpdateTableField(tablename, "PromoDiscount", pc.PromoDiscount.Trim(), "ID", recordID);
+				if (pcOrig.FromDate != pc.FromDate) updated &= UpdateTableField(tablename, "FromDate", pc.FromDate.Trim(), "ID", recordID);
+				if (pcOrig.ToDate != pc.ToDate) updated &= UpdateTableField(tablename, "ToDate", pc.ToDate.Trim(), "ID", recordID);
+				if (pcOrig.Notes != pc.Notes) updated &= UpdateTableField(tablename, "Notes", pc.Notes, "ID", recordID);
 				if (pcOrig.SalesPerson != pc.SalesPerson)
 				{
 					// An empty salesperson is stored as "---" instead of an empty value, and the
@@ -469,10 +476,10 @@ namespace PurchaseManager.Utilities
 					if (pc.SalesPerson == string.Empty)
 						pc.SalesPerson = "---";
 
-					UpdateTableField(tablename, "SalesPerson", pc.SalesPerson, "ID", recordID);
+					updated &= UpdateTableField(tablename, "SalesPerson", pc.SalesPerson, "ID", recordID);
 				}
 
-				if (pcOrig.Active != pc.Active) UpdateTableField(tablename, "Active", pc.Active ? "1" : "0", "ID", recordID);
+				if (pcOrig.Active != pc.Active) updated &= UpdateTableField(tablename, "Active", pc.Active ? "1" : "0", "ID", recordID);
 
 				// Line items are kept in a table named after the promo table with ".LineItems"
 				// appended. They are deleted by the new PromoCode value. If the code itself
@@ -481,7 +488,7 @@ namespace PurchaseManager.Utilities
 				DeletePromoCodeLineItems(path, pc.PromoCode.Trim());
 				CreatePromoCodeLineItems(path, pc);
 
-				result = true;
+				result = updated;
 			}
 			catch (System.Exception ex)
 			{
