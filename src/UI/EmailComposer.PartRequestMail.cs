@@ -86,15 +86,14 @@ namespace PurchaseManager.UI
                     {
                         if (prr.ContactID != string.Empty)
                         {
-                            // The lookup uses the logged-in user's Contact_ID. prr.ContactID only
-                            // decides whether the lookup runs at all.
-                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                            // The lookup uses the request's ContactID.
+                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             // The call is repeated once after a delay when it returns null. If it
                             // is still null, no contact line is produced.
                             if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             }
                             
                             // If the first name is empty, no contact line is produced, even when a
@@ -223,13 +222,12 @@ namespace PurchaseManager.UI
                         if (prr.ContactID != string.Empty)
                         {
                             // This name fallback is the same as in the cancellation case. It reads
-                            // the logged-in user's contact and retries once when the result is
-                            // null.
-                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                            // the request's contact and retries once when the result is null.
+                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             }
 
                             if (dist != null && dist.Contact_First_Name != string.Empty)
@@ -375,11 +373,11 @@ namespace PurchaseManager.UI
                         if (prr.ContactID != string.Empty)
                         {
                             // The same single retry on the contact lookup applies here.
-                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             }
 
                             if (dist != null && dist.Contact_First_Name != string.Empty)
@@ -524,13 +522,13 @@ namespace PurchaseManager.UI
                     {
                         if (prr.ContactID != string.Empty)
                         {
-                            // The same contact fallback applies to quotes, keyed by the logged-in
-                            // user.
-                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                            // The same contact fallback applies to quotes, keyed by the request's
+                            // contact.
+                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             }
 
                             if (dist != null && dist.Contact_First_Name != string.Empty)
@@ -675,11 +673,11 @@ namespace PurchaseManager.UI
                         {
                             // The same contact fallback applies here, with a single retry when no
                             // contact is returned.
-                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                            DistributorContactExt dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             if (dist == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, _MainWindow.UserInformation.Contact_ID);
+                                dist = GALMELIN_Quavivan.GetDistributorContactByID(PDU.Instance.DistributorContactsTable, prr.ContactID);
                             }
 
                             if (dist != null && dist.Contact_First_Name != string.Empty)
