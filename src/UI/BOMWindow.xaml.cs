@@ -149,7 +149,6 @@ namespace PurchaseManager.UI
         {
             TabControl_BOM.Items.Clear();
             _TotalQualifyingPrice = 0;
-            _TotalStructurePrice = 0;
             bool first = true;
             double _TotalProjectPrice = 0;
             double _TotalPoints = 0;

@@ -136,6 +136,7 @@ namespace PurchaseManager.Tests
 
     // The library tree's component list. It reads the document the catalogue held when the list was
     // made (given to it here); older files give a component's PostSize in place of its SystemType.
+    [Collection("ComponentData")]
     public class SearchDataRules
     {
         [Fact]

@@ -727,8 +727,8 @@ namespace PurchaseManager.UI.Forms
 
                 // check if the file is locked
                 FileStream fs;
-                // TryOpenRead waits up to 1000 ms for the file. A false result from it means the
-                // file could not be opened.
+                // TryOpenRead retries a locked file once a second, up to 1000 times. A false
+                // result from it means the file could not be opened.
                 var isFileLocked = !Utilities.Utilities.TryOpenRead(ofd.FileName, 1000, out fs);
 
                 if (!isFileLocked)
