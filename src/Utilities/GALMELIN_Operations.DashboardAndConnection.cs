@@ -93,7 +93,7 @@ namespace PurchaseManager.Utilities
 
                                         pd.ColorList.Clear();
                                         string colorlist = reader["ColorList"] != null ? reader["ColorList"].ToString().Trim() : string.Empty;
-                                        if (colorlist.Contains("|") && colorlist.Contains("~"))
+                                        if (colorlist.Contains("~"))
                                         {
                                             var splitlist = reader["ColorList"].ToString().Trim().Split('|').ToList();
                                             foreach (string cl in splitlist)
@@ -192,7 +192,7 @@ namespace PurchaseManager.Utilities
 
                                         pd.ColorList.Clear();
                                         string colorlist = reader["ColorList"] != null ? reader["ColorList"].ToString().Trim() : string.Empty;
-                                        if (colorlist.Contains("|") && colorlist.Contains("~"))
+                                        if (colorlist.Contains("~"))
                                         {
                                             var splitlist = reader["ColorList"].ToString().Trim().Split('|').ToList();
                                             foreach (string cl in splitlist)
