@@ -211,19 +211,15 @@ namespace PurchaseManager.Utilities
                 {
                     connection.Open();
 
-                    // Writes are keyed on the passed record's ID, while the stored copy is looked
-                    // up by abbreviation just below. If the abbreviation was edited, the lookup
-                    // uses the new value, so it may find another company's row or none at all.
+                    // Writes are keyed on the passed record's ID, and the stored copy is found by
+                    // that same ID, so an edited abbreviation or name still finds this company's row.
                     string Key = company.ID;
 
-                    DistributorCompanyExt comp = GetDistributorCompanyFromAbbrev(tableName, company.Company_Name_Abbrev);
+                    DistributorCompanyExt comp = GetDistributorCompanies(tableName, false).Values.FirstOrDefault(c => c.ID == Key);
                     if (comp.AccountNum != company.AccountNum)
                         UpdateTableField(tableName, "AccountNum", company.AccountNum, "ID", Key);
                     if (comp.Company_Name != company.Company_Name)
                         UpdateTableField(tableName, "Company_Name", company.Company_Name, "ID", Key);
-                    // The abbreviation compared here is the one used for the lookup, so this
-                    // branch runs only if the lookup returned a row whose abbreviation differs
-                    // from the one searched for.
                     if (comp.Company_Name_Abbrev != company.Company_Name_Abbrev)
                         UpdateTableField(tableName, "Company_Name_Abbrev", company.Company_Name_Abbrev, "ID", Key);
                     if (comp.Company_Foreign != company.Company_Foreign)
