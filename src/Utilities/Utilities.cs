@@ -387,7 +387,7 @@ namespace PurchaseManager.Utilities
             double fm = PDU.Instance.Freestanding_Multiplier;
             double ssfm = PDU.Instance.SiteFurnishings_Multiplier;
 
-            double mod_price = GetPriceForPart(mw, comp.PartNumber) * mw.PriceAdjustment;
+            double mod_price = GetPriceForPart(mw, comp.PartNumber);
 
             if (ComponentDataDictionary.Instance.FreestandingFamilyNames.Contains(comp.Family.ToUpper()))
             {
