@@ -419,7 +419,7 @@ namespace PurchaseManager.Utilities
 
             int result = 0;
 
-            double mod_price = GetPriceForPart(mw, PartNumber) * mw.PriceAdjustment;
+            double mod_price = GetPriceForPart(mw, PartNumber);
 
             if (ComponentDataDictionary.Instance.SiteFurnishingsFamilyNames.Contains(family.ToUpper()))
             {
