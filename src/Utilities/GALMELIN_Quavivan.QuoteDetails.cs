@@ -444,7 +444,6 @@ namespace PurchaseManager.Utilities
 										foreach (string str in tmpData)
 										{
 											if (str.Trim() == string.Empty) continue;
-											else if (tmpData.Count == 1) continue;
 
 											List<string> tmpParts = str.Split('|').ToList(); // str = component name | qty
 											string filename = tmpParts[0].Trim();
