@@ -551,13 +551,14 @@ namespace PurchaseManager.UI.Forms
                 {
                     if (dtInfo != null && dtInfo.DesignTabComponentList.Count > 0)
                     {
-                        // Build Components Dictionary
+                        // Build Components Dictionary from copies, so adding up the quantities of a
+                        // repeated part number leaves the tab's own components as they are.
                         foreach (KeyValuePair<string, Component2D> kp in dtInfo.DesignTabComponentList)
                         {
                             if (!ComponentsDictionary.ContainsKey(kp.Value.PartNumber))
-                                ComponentsDictionary.Add(kp.Value.PartNumber, kp.Value);
+                                ComponentsDictionary.Add(kp.Value.PartNumber, new Component2D { PartNumber = kp.Value.PartNumber, ComponentName = kp.Value.ComponentName, Qty = kp.Value.Qty });
                             else
-                                ComponentsDictionary[kp.Value.PartNumber].Qty++;
+                                ComponentsDictionary[kp.Value.PartNumber].Qty += kp.Value.Qty;
                         }
                     }
                     else if (PDU.Instance.DebugBeep)
