@@ -31,13 +31,12 @@ namespace PurchaseManager.UI
         /// <param name="id">id of the new component as it is loaded into the viewport</param>
         /// <param name="fileName">File name of the model</param>
         /// <param name="transformationMatrix">The altered transform matrix</param>
-        /// <returns>an empty Rect3D</returns>
-        public Rect3D Refresh3DComponent(Component3D component3D, Guid id, string fileName, Matrix3D transformationMatrix)
+        /// <returns>the new component3D, which takes the place of the one passed in</returns>
+        public Component3D Refresh3DComponent(Component3D component3D, Guid id, string fileName, Matrix3D transformationMatrix)
         {
             // The old visual is removed before loading, so if reading or parsing the file fails
             // the component is left out of the viewport.
             DeleteComponent3D(component3D);
-            Rect3D rect = Rect3D.Empty;
 
             using (StreamReader stream = new StreamReader(fileName))
             {
@@ -58,9 +57,9 @@ namespace PurchaseManager.UI
                 // before its content is moved onto the component.
                 MeshManager.Instance.AddMesh(fileName, modelObject);
 
-                // A fresh component replaces the argument, so the caller's reference still points
-                // at the removed instance, and the new one starts unselected.
-                component3D = new Component3D(id);
+                // A fresh component replaces the argument and is returned for the caller to use
+                // from now on. It keeps the removed one's 2D component and starts unselected.
+                component3D = new Component3D(id) { Component2D = component3D?.Component2D };
 
                 component3D.Content = obj.Content;
                 component3D.FileName = fileName;
@@ -77,8 +76,7 @@ namespace PurchaseManager.UI
                 Children.Add(component3D);
             }
 
-            // The rectangle is never filled in, so callers always receive Rect3D.Empty.
-            return rect;
+            return component3D;
         }
 
         /// <summary>
