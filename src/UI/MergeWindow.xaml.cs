@@ -706,12 +706,12 @@ namespace PurchaseManager.UI
                 catch { }
                 var DesignTabNode = from element in xDoc.Root.Elements("DesignTab") select element;
                 List<XElement> dTN = DesignTabNode.ToList();
-                // A single catch wraps the whole DesignTab loop. Any throw stops loading the
-                // remaining tabs and keeps the ones already added. Causes include a missing Header
-                // attribute, bad base64, or a non-numeric use zone.
-                try
+                // Each DesignTab is read in its own try. A tab that throws (a missing Header
+                // attribute, bad base64, or a non-numeric use zone) gets an empty entry instead, so
+                // the list stays paired with the headers, and loading goes on with the next tab.
+                foreach (var node in dTN)
                 {
-                    foreach (var node in dTN)
+                    try
                     {
                         var TIN = node.Elements("ThumbnailImage") ?? null;
                         if (TIN != null && TIN.Count() > 0)
@@ -859,8 +859,8 @@ namespace PurchaseManager.UI
                         }
                         catch { }
                     }
+                    catch { _DesignTabData.Add(new DesignTabInformation() { UseZoneLength = string.Empty, UseZoneWidth = string.Empty }); }
                 }
-                catch { }
             }
         }
         //  clearthumbnail
