@@ -950,7 +950,8 @@ namespace PurchaseManager.Utilities
                      BKBM_DATE2 = dataReader["BKBM_DATE2"].ToString().Trim(),
                      BKBM_EXTRA = dataReader["BKBM_EXTRA"].ToString().Trim()
                   };
-                  dict.Add(temp.BKBM_KEY, temp);
+                  // Keyed by row ID: a parent BKBM_KEY has one row per component.
+                  dict.Add(temp.ID.ToString(), temp);
                }
                catch (Exception ex)
                {
