@@ -557,22 +557,23 @@ namespace PurchaseManager.Utilities
                                         proposal.AttachedFiles = GetProposalFileAttachmentsExt(PDU.Instance.ProposalDataSource[tableName]["AttachedFiles"], proposal.ProposalNum);
 
                                         // A null result means the helper failed. The call is
-                                        // retried after a delay for as long as it keeps returning
-                                        // null, so a lasting failure blocks this thread.
-                                        while (proposal.AttachedFiles == null)
+                                        // retried once after a delay; if it still fails, the
+                                        // proposal gets no attachments.
+                                        if (proposal.AttachedFiles == null)
                                         {
                                             Utilities.ThreadDelay();
-                                            proposal.AttachedFiles = GetProposalFileAttachmentsExt(PDU.Instance.ProposalDataSource[tableName]["AttachedFiles"], proposal.ProposalNum);
+                                            proposal.AttachedFiles = GetProposalFileAttachmentsExt(PDU.Instance.ProposalDataSource[tableName]["AttachedFiles"], proposal.ProposalNum) ?? new();
                                         }
 
                                         List<string> notes = GetProposalNotesByPurchaseID(PDU.Instance.ProposalDataSource[tableName]["Notes"], proposal.ProposalNum);
 
-                                        // Same retry rule as for the attachments. The notes helper
+                                        // Same retry rule as for the attachments; if it still
+                                        // fails, the notes are left unset. The notes helper
                                         // returns null only from its catch.
-                                        while (notes == null)
+                                        if (notes == null)
                                         {
                                             Utilities.ThreadDelay();
-                                            notes = GetProposalNotesByPurchaseID(PDU.Instance.ProposalDataSource[tableName]["Notes"], proposal.ProposalNum);
+                                            notes = GetProposalNotesByPurchaseID(PDU.Instance.ProposalDataSource[tableName]["Notes"], proposal.ProposalNum) ?? new();
                                         }
 
                                         // The notes helper adds two entries per row, internal
@@ -839,7 +840,7 @@ namespace PurchaseManager.Utilities
 
         /// <summary>
         /// Returns two entries per notes row, internal then distributor. An empty list means no row
-        /// matched, and null means the query threw. GetProposalByProposalNum retries on null.
+        /// matched, and null means the query threw. GetProposalByProposalNum retries once on null.
         /// </summary>
         internal static List<string> GetProposalNotesByPurchaseID(string tablename, string ProposalNum)
         {
