@@ -145,7 +145,8 @@ namespace PurchaseManager.Utilities
 		}
 
 		/// <summary>
-		/// This function updates an existing record in the PartRequests, PartRequestsDetails & SiteData SQL tables
+		/// This function updates an existing record in the PartRequests, PartRequestsDetails & SiteData SQL tables.
+		/// If a main record field cannot be updated it returns false before any child rows are deleted.
 		/// </summary>
 		internal static bool UpdatePartRequest(string tableName, DataStructures.PartRequestRecordExt prr, bool updateFiles)
 		{
@@ -173,6 +174,8 @@ namespace PurchaseManager.Utilities
 				updated &= UpdateTableField(tableName, "SystemType", prr.SystemType.Trim(), "ID", recordID);
 				updated &= UpdateTableField(tableName, "ReqReason", prr.ReqReason.Trim(), "ID", recordID);
 				updated &= UpdateTableField(tableName, "Notes", prr.Notes, "ID", recordID);
+				if (!updated)
+					return false;
 
         #endregion
 
