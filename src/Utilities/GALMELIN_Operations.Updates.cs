@@ -427,9 +427,9 @@ namespace PurchaseManager.Utilities
 
 		/// <summary>
 		/// Updates a promo code row, writing only the fields that differ from the stored copy.
-		/// DateModified is always set from the server clock. Line items are always replaced. It
-		/// returns false and sets ErrorMessage when the stored row cannot be read, and returns false
-		/// when a field update fails.
+		/// DateModified is always set from the server clock. It returns false and sets ErrorMessage
+		/// when the stored row cannot be read. When a field update fails it returns false and leaves
+		/// the line items as they were; otherwise the line items are replaced.
 		/// </summary>
 		internal static bool UpdatePromoCode2(DataStructures.PromoCodeDataExt pc, string tablename)
 		{
@@ -483,6 +483,8 @@ namespace PurchaseManager.Utilities
 				}
 
 				if (pcOrig.Active != pc.Active) updated &= UpdateTableField(tablename, "Active", pc.Active ? "1" : "0", "ID", recordID);
+				if (!updated)
+					return false;
 
 				// Line items are kept in a table named after the promo table with ".LineItems"
 				// appended. They are deleted by the new PromoCode value. If the code itself
