@@ -39,33 +39,37 @@ namespace PurchaseManager.Utilities
                     return false;
                 }
 
-                // update fields in database for field values that are not equal
-                if (fqrold.FRNumber != fqr.FRNumber) UpdateTableField(tableName, "FRNumber", fqr.FRNumber, "ID", ID);
-                if (fqrold.FQNumber != fqr.FQNumber) UpdateTableField(tableName, "FQNumber", fqr.FQNumber, "ID", ID);
-                if (fqrold.PurchaseID != fqr.PurchaseID) UpdateTableField(tableName, "PurchaseID", fqr.PurchaseID, "ID", ID);
-                if (fqrold.OrderID != fqr.OrderID) UpdateTableField(tableName, "OrderID", fqr.OrderID, "ID", ID);
+                // update fields in database for field values that are not equal. If any of these
+                // updates fails, false is returned before the child rows below are touched.
+                bool updated = true;
+                if (fqrold.FRNumber != fqr.FRNumber) updated &= UpdateTableField(tableName, "FRNumber", fqr.FRNumber, "ID", ID);
+                if (fqrold.FQNumber != fqr.FQNumber) updated &= UpdateTableField(tableName, "FQNumber", fqr.FQNumber, "ID", ID);
+                if (fqrold.PurchaseID != fqr.PurchaseID) updated &= UpdateTableField(tableName, "PurchaseID", fqr.PurchaseID, "ID", ID);
+                if (fqrold.OrderID != fqr.OrderID) updated &= UpdateTableField(tableName, "OrderID", fqr.OrderID, "ID", ID);
                 // ProjectName is compared without case, so a change that only alters letter case
                 // is not written. ToUpper on either side throws if that ProjectName is null, and
                 // the catch then returns false before any child rows are touched.
-                if (fqrold.ProjectName.ToUpper() != fqr.ProjectName.ToUpper()) UpdateTableField(tableName, "ProjectName", fqr.ProjectName, "ID", ID);
-                if (fqrold.Date != fqr.Date) UpdateTableField(tableName, "Date", fqr.Date, "ID", ID);
-                if (fqrold.CompanyName != fqr.CompanyName) UpdateTableField(tableName, "CompanyName", fqr.CompanyName, "ID", ID);
-                if (fqrold.CompanyAbbrev != fqr.CompanyAbbrev) UpdateTableField(tableName, "CompanyAbbrev", fqr.CompanyAbbrev, "ID", ID);
-                if (fqrold.CompanyAccountNum != fqr.CompanyAccountNum) UpdateTableField(tableName, "CompanyAccountNum", fqr.CompanyAccountNum, "ID", ID);
-                if (fqrold.ContactID != fqr.ContactID) UpdateTableField(tableName, "ContactID", fqr.ContactID, "ID", ID);
-                if (fqrold.ContactFirstName != fqr.ContactFirstName) UpdateTableField(tableName, "ContactFirstName", fqr.ContactFirstName, "ID", ID);
-                if (fqrold.ContactLastName != fqr.ContactLastName) UpdateTableField(tableName, "ContactLastName", fqr.ContactLastName, "ID", ID);
-                if (fqrold.ContactEmail != fqr.ContactEmail) UpdateTableField(tableName, "ContactEmail", fqr.ContactEmail, "ID", ID);
-                if (fqrold.Carrier != fqr.Carrier) UpdateTableField(tableName, "Carrier", fqr.Carrier, "ID", ID);
-                if (fqrold.StateTerritory != fqr.StateTerritory) UpdateTableField(tableName, "StateTerritory", fqr.StateTerritory, "ID", ID);
+                if (fqrold.ProjectName.ToUpper() != fqr.ProjectName.ToUpper()) updated &= UpdateTableField(tableName, "ProjectName", fqr.ProjectName, "ID", ID);
+                if (fqrold.Date != fqr.Date) updated &= UpdateTableField(tableName, "Date", fqr.Date, "ID", ID);
+                if (fqrold.CompanyName != fqr.CompanyName) updated &= UpdateTableField(tableName, "CompanyName", fqr.CompanyName, "ID", ID);
+                if (fqrold.CompanyAbbrev != fqr.CompanyAbbrev) updated &= UpdateTableField(tableName, "CompanyAbbrev", fqr.CompanyAbbrev, "ID", ID);
+                if (fqrold.CompanyAccountNum != fqr.CompanyAccountNum) updated &= UpdateTableField(tableName, "CompanyAccountNum", fqr.CompanyAccountNum, "ID", ID);
+                if (fqrold.ContactID != fqr.ContactID) updated &= UpdateTableField(tableName, "ContactID", fqr.ContactID, "ID", ID);
+                if (fqrold.ContactFirstName != fqr.ContactFirstName) updated &= UpdateTableField(tableName, "ContactFirstName", fqr.ContactFirstName, "ID", ID);
+                if (fqrold.ContactLastName != fqr.ContactLastName) updated &= UpdateTableField(tableName, "ContactLastName", fqr.ContactLastName, "ID", ID);
+                if (fqrold.ContactEmail != fqr.ContactEmail) updated &= UpdateTableField(tableName, "ContactEmail", fqr.ContactEmail, "ID", ID);
+                if (fqrold.Carrier != fqr.Carrier) updated &= UpdateTableField(tableName, "Carrier", fqr.Carrier, "ID", ID);
+                if (fqrold.StateTerritory != fqr.StateTerritory) updated &= UpdateTableField(tableName, "StateTerritory", fqr.StateTerritory, "ID", ID);
                 // Numeric amounts are passed as their ToString text, so the stored form follows
                 // the current culture's number format.
-                if (fqrold.OrderAmount != fqr.OrderAmount) UpdateTableField(tableName, "OrderAmount", fqr.OrderAmount.ToString(), "ID", ID);
-                if (fqrold.FQAmount != fqr.FQAmount) UpdateTableField(tableName, "FQAmount", fqr.FQAmount.ToString(), "ID", ID);
-                if (fqrold.FinalFreight != fqr.FinalFreight) UpdateTableField(tableName, "FinalFreight", fqr.FinalFreight.ToString(), "ID", ID);
-                if (fqrold.Notes != fqr.Notes) UpdateTableField(tableName, "Notes", fqr.Notes, "ID", ID);
-                if (fqrold.FQNotes != fqr.FQNotes) UpdateTableField(tableName, "FQNotes", fqr.FQNotes, "ID", ID);
-                if (fqrold.FQStatus != fqr.FQStatus) UpdateTableField(tableName, "FQStatus", fqr.FQStatus, "ID", ID);
+                if (fqrold.OrderAmount != fqr.OrderAmount) updated &= UpdateTableField(tableName, "OrderAmount", fqr.OrderAmount.ToString(), "ID", ID);
+                if (fqrold.FQAmount != fqr.FQAmount) updated &= UpdateTableField(tableName, "FQAmount", fqr.FQAmount.ToString(), "ID", ID);
+                if (fqrold.FinalFreight != fqr.FinalFreight) updated &= UpdateTableField(tableName, "FinalFreight", fqr.FinalFreight.ToString(), "ID", ID);
+                if (fqrold.Notes != fqr.Notes) updated &= UpdateTableField(tableName, "Notes", fqr.Notes, "ID", ID);
+                if (fqrold.FQNotes != fqr.FQNotes) updated &= UpdateTableField(tableName, "FQNotes", fqr.FQNotes, "ID", ID);
+                if (fqrold.FQStatus != fqr.FQStatus) updated &= UpdateTableField(tableName, "FQStatus", fqr.FQStatus, "ID", ID);
+                if (!updated)
+                    return false;
 
                 #region QuotePrintPack
 
