@@ -69,12 +69,12 @@ namespace PurchaseManager.UI.Forms
             System.Diagnostics.Stopwatch timer = new System.Diagnostics.Stopwatch();
             timer.Start();
             _Notes = GALMELIN_Operations.GetProposalNotesByPurchaseID(ProposalDataSource["Proposals"]["Notes"], _DesignService.ProposalNum);
-            // The loop retries until the call returns a non-null list. It runs on the UI thread,
-            // so the window does not open until the notes have been read.
-            while (_Notes == null)
+            // A null list is retried once after a delay. If it is still null, the window opens
+            // with the notes already on ds.
+            if (_Notes == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                _Notes = GALMELIN_Operations.GetProposalNotesByPurchaseID(ProposalDataSource["Proposals"]["Notes"], _DesignService.ProposalNum);
+                _Notes = GALMELIN_Operations.GetProposalNotesByPurchaseID(ProposalDataSource["Proposals"]["Notes"], _DesignService.ProposalNum) ?? new List<string>();
             }
             timer.Stop();
             double durationOne = Math.Round(timer.Elapsed.TotalSeconds, 2);
@@ -128,12 +128,12 @@ namespace PurchaseManager.UI.Forms
             System.Diagnostics.Stopwatch timer = new System.Diagnostics.Stopwatch();
             timer.Start();
             result = GALMELIN_Operations.GetTimeDataForProposal(_TimeTableName, _DesignService.ProposalNum);
-            // Retries until the load returns a non-null dictionary, blocking the UI thread while
-            // it waits.
-            while (result == null)
+            // A null dictionary is retried once after a delay. If it is still null, the window
+            // opens with no entries.
+            if (result == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                result = GALMELIN_Operations.GetTimeDataForProposal(_TimeTableName, _DesignService.ProposalNum);
+                result = GALMELIN_Operations.GetTimeDataForProposal(_TimeTableName, _DesignService.ProposalNum) ?? new Dictionary<int, ProposalsTimeData>();
             }
             timer.Stop();
             double durationOne = Math.Round(timer.Elapsed.TotalSeconds, 2);
