@@ -80,12 +80,12 @@ namespace PurchaseManager.UI.Forms
             {
                 _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
 
-                // Retries with no upper bound until the fetch returns a non-null dictionary,
-                // sleeping between attempts on the calling (UI) thread.
-                while (_GenSpecsDictionary == null)
+                // A null dictionary is retried once after a delay, on the calling (UI) thread. If
+                // it is still null, the list is shown empty.
+                if (_GenSpecsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
+                    _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable) ?? new Dictionary<string, GeneralSpecType>();
                 }
             }
 
