@@ -562,10 +562,10 @@ namespace PurchaseManager.UI.Forms
                             // the database, including the new ID and timestamp.
                             _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
 
-                            while (_GenSpecsDictionary == null)
+                            if (_GenSpecsDictionary == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
+                                _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable) ?? new Dictionary<string, GeneralSpecType>();
                             }
 
                             // The editor is reset before the list is rebuilt. The handler ignores
@@ -598,10 +598,10 @@ namespace PurchaseManager.UI.Forms
 
                             _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
 
-                            while (_GenSpecsDictionary == null)
+                            if (_GenSpecsDictionary == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
+                                _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable) ?? new Dictionary<string, GeneralSpecType>();
                             }
 
                             CancelSpecBtn_Click(null, null);
@@ -633,10 +633,10 @@ namespace PurchaseManager.UI.Forms
 
                         _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
 
-                        while (_GenSpecsDictionary == null)
+                        if (_GenSpecsDictionary == null)
                         {
                             Utilities.Utilities.ThreadDelay();
-                            _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
+                            _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable) ?? new Dictionary<string, GeneralSpecType>();
                         }
 
                         CancelSpecBtn_Click(null, null);
@@ -699,10 +699,10 @@ namespace PurchaseManager.UI.Forms
                         // disappears from the list.
                         _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
 
-                        while (_GenSpecsDictionary == null)
+                        if (_GenSpecsDictionary == null)
                         {
                             Utilities.Utilities.ThreadDelay();
-                            _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable);
+                            _GenSpecsDictionary = GALMELIN_Quavivan.GetGeneralSpecifications(_GeneralSpecsTable) ?? new Dictionary<string, GeneralSpecType>();
                         }
 
                         CancelSpecBtn_Click(null, null);
