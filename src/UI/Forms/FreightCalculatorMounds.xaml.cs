@@ -1258,6 +1258,31 @@ namespace PurchaseManager.UI.Forms
 
         private void SaveChangesToDatabase()
         {
+            //for FreightData & FreightGroupData delete all rows and data where the FreightGroup matches those in _FreightDataToDelete,
+            //before the live data is read, so a new group that reuses a deleted group's name is created and not deleted
+            if(_FreightDataToDelete.Count > 0)
+            {
+                bool deletedFgd = false;
+                bool deletedFrd = false;
+
+                // Each deleted group is removed by name from all three tables. Only the flags from
+                // the last group in the list decide whether the list is cleared, so with several
+                // groups an earlier failure is not seen here.
+                foreach (FreightData fd in _FreightDataToDelete)
+                {
+                    GALMELIN_Quavivan.DeleteFreightDatabyGroupName(fd.GroupName, _FreightDataTableName);
+                    deletedFgd = GALMELIN_Quavivan.DeleteFreightGroupDataByGroup(fd.GroupName, _FreightGroupDataTableName);
+                    deletedFrd = GALMELIN_Quavivan.DeleteFreightRepDataByGroup(fd.GroupName, _FreightRepDataTableName);
+                }
+
+                // The single & evaluates both flags. Both deletes have already run in the loop, so
+                // this does not change which calls are made.
+                if (deletedFgd & deletedFrd)
+                    _FreightDataToDelete.Clear();
+
+                if (PDU.Instance.DebugBeep) Console.Beep(1000, 40);
+            }
+
             //first retrieve all the existing live data from the database
             Dictionary<string, FreightData> freightData = GALMELIN_Quavivan.GetFreightData(_FreightDataTableName);
             while(freightData == null)
@@ -1396,36 +1421,12 @@ namespace PurchaseManager.UI.Forms
             }
 
             //delete any rows specified, for FreightRepData only
-            //for FreightData & FreightGroupData delete all rows and data where the FreightGroup matches those in _FreightDataToDelete
             if(_FreightRepDataToDelete.Count > 0)
             {
                 bool deleted = GALMELIN_Quavivan.DeleteFreightRepData(_FreightRepDataToDelete, _FreightRepDataTableName);
 
                 if (deleted)
                     _FreightRepDataToDelete.Clear();
-            }
-
-            if(_FreightDataToDelete.Count > 0)
-            {
-                bool deletedFgd = false;
-                bool deletedFrd = false;
-
-                // Each deleted group is removed by name from all three tables. Only the flags from
-                // the last group in the list decide whether the list is cleared, so with several
-                // groups an earlier failure is not seen here.
-                foreach (FreightData fd in _FreightDataToDelete)
-                {
-                    GALMELIN_Quavivan.DeleteFreightDatabyGroupName(fd.GroupName, _FreightDataTableName);
-                    deletedFgd = GALMELIN_Quavivan.DeleteFreightGroupDataByGroup(fd.GroupName, _FreightGroupDataTableName);
-                    deletedFrd = GALMELIN_Quavivan.DeleteFreightRepDataByGroup(fd.GroupName, _FreightRepDataTableName);
-                }
-
-                // The single & evaluates both flags. Both deletes have already run in the loop, so
-                // this does not change which calls are made.
-                if (deletedFgd & deletedFrd)
-                    _FreightDataToDelete.Clear();
-
-                if (PDU.Instance.DebugBeep) Console.Beep(1000, 40);
             }
         }
 
