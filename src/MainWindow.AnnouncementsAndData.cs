@@ -378,8 +378,8 @@ namespace PurchaseManager
 
     /// <summary>
     /// Rebuilds the long-prefix table, the post suffix lists and the sub-component corrections from
-    /// one XML file. A missing file throws; any later error is caught, which can leave the tables
-    /// partly filled.
+    /// one XML file. A missing file throws; any later error is written to the console, and the
+    /// tables can be left partly filled.
     /// </summary>
     private void ReadAXDataXML(string fileName)
     {
@@ -478,8 +478,9 @@ namespace PurchaseManager
           }
         }
       }
-      catch
+      catch (Exception ex)
       {
+        Console.WriteLine(ex.Message);
       }
     }
 
