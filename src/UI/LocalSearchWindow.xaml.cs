@@ -781,10 +781,10 @@ namespace PurchaseManager.UI
 
                 if (xdoc == null) return false;
 
-                // exportLog is always false, so the criteria block never runs. Every file that
-                // reads and parses here is reported as a match; only read or parse failures reach
-                // the catch and return false.
-                bool exportLog = false;
+                // Each design tab is checked against the search criteria below; the file is a
+                // match when one tab meets them all. Read or parse failures reach the catch and
+                // return false.
+                bool exportLog = true;
                 if (exportLog)
                 {
                     var xelements = from element in xdoc.Root.Elements("DesignTab")
@@ -795,7 +795,7 @@ namespace PurchaseManager.UI
                     foreach (XElement dt in xelements)
                     {
                         var comp = dt.Elements("StructureProperties");
-                        Scriteria.FileName = file.Name;
+                        Scriteria = new SearchCriteria() { FileName = file.Name };
                         try
                         {
 

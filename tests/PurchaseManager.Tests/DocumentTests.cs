@@ -179,5 +179,30 @@ namespace PurchaseManager.Tests
             XDocument xdoc = AES.DecryptKCDToMemory(kcd, "PMTest01");
             Assert.Equal("S-101", xdoc.Root.Element("DesignTab").Attribute("StructureNumber").Value);
         }
+
+        // The local search lists a plain KCD file when any one of its design tabs meets the criteria set.
+        [Fact]
+        public void LocalSearchListsOnlyKcdFilesWithATabMeetingTheCriteria()
+        {
+            static FileInfo Kcd(string name, params string[] ageRanges)
+            {
+                var path = TempPath(name);
+                new XDocument(new XElement("KCDFile", new XElement("ProjectProperties"),
+                    ageRanges.Select(a => new XElement("DesignTab", new XElement("StructureProperties", new XAttribute("AgeRange", a))))))
+                    .Save(path);
+                return new FileInfo(path);
+            }
+            const string Window = "PurchaseManager.UI.LocalSearchWindow";
+            SearchInformation.Instance.AgeRange = "Age5_12";
+            try
+            {
+                Assert.False((bool)WindowCode.Run(Window, "FindMatches", Kcd("Toddler.kcd", "Age2_5")));
+                Assert.True((bool)WindowCode.Run(Window, "FindMatches", Kcd("Mixed.kcd", "Age5_12", "Age2_5")));
+            }
+            finally
+            {
+                SearchInformation.Instance.AgeRange = "Any";
+            }
+        }
     }
 }
