@@ -381,7 +381,7 @@ namespace PurchaseManager.UI
         private PointsData GetPointsDataForComponent(DesignTabInformation designTabInfo, Component2D component)
         {
             int pointValue = Utilities.Utilities.GetPointPriceForPartNumber(_MainWindow, component.PartNumber, component.FileName, component.Family);
-            double price = Utilities.Utilities.GetPriceForPart(_MainWindow, component.PartNumber) * _MainWindow.PriceAdjustment;
+            double price = Utilities.Utilities.GetPriceForPart(_MainWindow, component.PartNumber);
             string componentName = ComponentDataDictionary.Instance.ContainsKey(component.FileName) ? ComponentDataDictionary.Instance[component.FileName].Name : component.ComponentName;
 
             return new PointsData()

@@ -76,9 +76,9 @@ namespace PurchaseManager.UI.Reports
 
             foreach (ComponentData item in sortedFreestandingList)
             {
-                // The price is looked up again here and scaled by the window's PriceAdjustment, so
-                // 100.00 with an adjustment of 1.1 gives 110.00.
-                double retailPrice = Utilities.Utilities.GetPriceForPart(mw, item.Partnumber) * mw.PriceAdjustment;
+                // The price is looked up again here; GetPriceForPart scales it by the window's
+                // PriceAdjustment, so 100.00 with an adjustment of 1.1 gives 110.00.
+                double retailPrice = Utilities.Utilities.GetPriceForPart(mw, item.Partnumber);
                 string formattedPrice = Numbers.ConvertToCurrencyText(retailPrice);
                 // Points come from the adjusted retail price and are always rounded up, so a price
                 // of 10.20 with a multiplier of 3 gives 30.6, which becomes 31 points.
@@ -143,10 +143,10 @@ namespace PurchaseManager.UI.Reports
 
             foreach (ComponentData item in sortedSwingsList)
             {
-                double retailPrice = Utilities.Utilities.GetPriceForPart(mw, item.Partnumber) * mw.PriceAdjustment;
+                double retailPrice = Utilities.Utilities.GetPriceForPart(mw, item.Partnumber);
                 string formattedPrice = Numbers.ConvertToCurrencyText(retailPrice);
-                // The price is looked up again and scaled by PriceAdjustment, then the points are
-                // rounded up to the next whole number.
+                // The price is looked up again, scaled by PriceAdjustment in GetPriceForPart, then
+                // the points are rounded up to the next whole number.
                 string formattedPoints = Math.Ceiling(retailPrice * PDU.Instance.Freestanding_Multiplier).ToString();
                 if (showFilenames)
                     output += ($"{item.Partnumber}\t{item.Name}\t{item.Family}\t{formattedPrice}\t{formattedPoints}\t{item.FileName}\n");
@@ -206,7 +206,7 @@ namespace PurchaseManager.UI.Reports
 
             foreach (ComponentData item in sortedSiteFurnishingsList)
             {
-                double retailPrice = Utilities.Utilities.GetPriceForPart(mw, item.Partnumber) * mw.PriceAdjustment;
+                double retailPrice = Utilities.Utilities.GetPriceForPart(mw, item.Partnumber);
                 string formattedPrice = Numbers.ConvertToCurrencyText(retailPrice);
                 // Site furnishings use their own multiplier, and the points are rounded up just as
                 // they are for the other lists.
