@@ -396,8 +396,8 @@ namespace PurchaseManager
 
         XDocument root = XDocument.Load(fileName);
 
-        // Only prefixes marked Active="YES" (any letter case) are loaded, in prefix order; a
-        // repeated prefix makes Add throw and stops the rest of the load.
+        // Only prefixes marked Active="YES" (any letter case) are loaded, in prefix order; for a
+        // repeated prefix, only the first entry is used.
         IEnumerable<XElement> prefixElements = from prefix in root.Root.Element("LongPrefixes").Descendants("Prefix").OrderBy(prefix => prefix.Attribute("Prefix").Value) where prefix.Attribute("Active").Value.ToUpper() == "YES" select prefix;
 
         foreach (XElement element in prefixElements)
@@ -405,7 +405,7 @@ namespace PurchaseManager
           string groupPrefix = element.Attribute("Prefix").Value;
           string axPrefix = element.Attribute("AXPrefix").Value;
 
-          LongPrefixes.Add(groupPrefix, axPrefix);
+          if (!LongPrefixes.ContainsKey(groupPrefix)) LongPrefixes.Add(groupPrefix, axPrefix);
         }
 
         SuffixDictionary.Clear();
