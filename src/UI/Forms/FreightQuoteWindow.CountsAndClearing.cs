@@ -545,8 +545,8 @@ namespace PurchaseManager.UI.Forms
                 DesignTabInformation dtInfo = btn.Tag as DesignTabInformation;
                 string strComponent = string.Empty;
 
-                // The dictionary is built only once; later clicks show it as it was, whichever
-                // design tab is clicked.
+                // The dictionary is rebuilt for the design tab whose button was clicked.
+                ComponentsDictionary.Clear();
                 if (ComponentsDictionary.Count == 0)
                 {
                     if (dtInfo != null && dtInfo.DesignTabComponentList.Count > 0)
