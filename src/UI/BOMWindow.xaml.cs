@@ -541,6 +541,7 @@ namespace PurchaseManager.UI
                     TextBox Qty = new TextBox()
                     {
                         Text = (bomPart.Count + QtyOverride).ToString(),
+                        Tag = bomPart,
                         Margin = new Thickness(-1, 0, 0, 0),
                         BorderThickness = new Thickness(1, 1, 0, 1),
                         Background = new SolidColorBrush(Colors.Transparent),
@@ -715,9 +716,9 @@ namespace PurchaseManager.UI
                     MinusPlusTag.Add(Qty);
                     MinusPlusTag.Add(AdjPrice);
                     #endregion
-                    // Child order matters. The quantity reset writes to Children[2] (Qty) and
-                    // copies Children[4] (AdjPrice) into Children[5] (Disc). The right-click
-                    // handler reads the item text from Children[0].
+                    // Child order matters. The quantity reset reads the row's part from the Tag of
+                    // Children[2] (Qty) and rewrites Children[2] (Qty) and Children[4] (AdjPrice).
+                    // The right-click handler reads the item text from Children[0].
                     BOMRowStack.Children.Add(PartNum);
                     BOMRowStack.Children.Add(Desc);
                     BOMRowStack.Children.Add(Qty);
@@ -1258,9 +1259,9 @@ namespace PurchaseManager.UI
             }
         }
         /// <summary>
-        /// Resets the first component's override to 0 after confirmation. The row's Qty cell shows
-        /// "1", and the Disc cell receives the AdjPrice text, using the child indexes set when the
-        /// row was built.
+        /// Resets the first component's override to 0 after confirmation. The row's Qty cell then
+        /// shows the part's Count and the AdjPrice cell shows Price × Count, using the child indexes
+        /// set when the row was built. The Disc cell is left as it is.
         /// </summary>
         private void QtyResetMenuItem_Click(object sender, RoutedEventArgs e)
         {
@@ -1284,8 +1285,9 @@ namespace PurchaseManager.UI
                 if (mbr == MessageBoxResult.Yes)
                 {
                     components[0].QtyOverride = 0;
-                    (sPanel.Children[2] as TextBox).Text = "1";
-                    (sPanel.Children[5] as TextBox).Text = (sPanel.Children[4] as TextBox).Text;
+                    BOMPart bompart = (sPanel.Children[2] as TextBox).Tag as BOMPart;
+                    (sPanel.Children[2] as TextBox).Text = bompart.Count.ToString();
+                    (sPanel.Children[4] as TextBox).Text = StringUtilities.FormatCurrency(bompart.Price * bompart.Count, false);
 
                     TabPrice.Text = StringUtilities.ConvertToCurrencyText(GetTabPrice(TabControl_BOM.SelectedIndex));
                     double totalPrice = 0;
