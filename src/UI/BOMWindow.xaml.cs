@@ -161,9 +161,8 @@ namespace PurchaseManager.UI
                 _TotalProjectPrice += tabPrice;
 
                 // On structure tabs, excluded families and items stay listed on the BOM but are
-                // taken out of the qualifying total. One unit Price is removed per excluded part,
-                // whatever its count. For example, a tab of 1000 with an excluded part priced 50
-                // and count 3 adds 950.
+                // taken out of the qualifying total. Each excluded part removes Price × Count. For
+                // example, a tab of 1000 with an excluded part priced 50 and count 3 adds 850.
                 if (data.ProductType == "Structure")
                 {
                     #region Remove Some Families or Items from Total Price
@@ -178,7 +177,7 @@ namespace PurchaseManager.UI
                     }
                     foreach (BOMPart part in partsToRemove)
                     {
-                        tabPrice -= part.Price;
+                        tabPrice -= part.Price * part.Count;
                     }
                     // _TotalQualifyingPrice is reset at the start of this method, so each call
                     // sums its tabs afresh.
