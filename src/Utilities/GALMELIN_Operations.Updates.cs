@@ -181,10 +181,11 @@ namespace PurchaseManager.Utilities
 
         #region Delete Old PurchaseRequest data
 
-        // Child rows are removed by PRNumber and then inserted again below. Each step opens its
-        // own connection and no transaction spans them, so a failure partway leaves the request
-        // with some child rows deleted and not replaced. The trimmed PRNumber used here must match
-        // the [Key] used by the inserts.
+        // Child rows are removed by PRNumber and then inserted again below, all in one
+        // transaction, so when an insert fails the deletes are undone and the old child rows are
+        // kept (the header fields written above stay changed). The trimmed PRNumber used here
+        // must match the [Key] used by the inserts.
+        using var scope = new System.Transactions.TransactionScope();
         string cmd = "PartRequestDetails";
 				DeletePartRequestData(cmd, prr.PRNumber.Trim());
 
@@ -416,6 +417,7 @@ namespace PurchaseManager.Utilities
 
 				#endregion
 
+				scope.Complete();
 				return updated;
 			}
 			catch (System.Exception ex)
