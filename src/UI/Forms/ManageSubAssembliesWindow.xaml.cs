@@ -1461,9 +1461,10 @@ namespace PurchaseManager.UI.Forms
 						MessageBoxResult result = MessageBox.Show(message, "Delete Subassemblies", MessageBoxButton.YesNo, MessageBoxImage.Question);
 						if (result == MessageBoxResult.Yes)
 						{
+							using var scope = new System.Transactions.TransactionScope();
 							// Replacement deletes every existing row first, then inserts the new
-							// ones. A failed insert after the deletes leaves the sub-assembly
-							// short, and the error text lists only what failed.
+							// ones, in one transaction. When any delete or insert fails, all are
+							// undone and the old rows are kept; the error text lists only what failed.
 							foreach (PlayDesignerSubComponents psc in psa.SubComponentList)
 							{
 								if(!GALMELIN_Quavivan.DeleteSubAssembly(PDU.Instance.SubAssembliesTable, PD_AXPartNumberTb.Text.Trim(), psc.ID, _MainWindow.UserInformation.User_Name))
@@ -1478,6 +1479,7 @@ namespace PurchaseManager.UI.Forms
 									errorMessage += string.Format("Cannot Create {0} - {1}", PD_AXPartNumberTb.Text.Trim(), tempPsa.ID);
 								}
 							}
+							if (errorMessage == string.Empty) scope.Complete();
 						}
 						else RefreshEdit();
 						if (errorMessage != string.Empty)
