@@ -431,7 +431,8 @@ namespace PurchaseManager.Utilities
 		/// Updates a promo code row, writing only the fields that differ from the stored copy.
 		/// DateModified is always set from the server clock. It returns false and sets ErrorMessage
 		/// when the stored row cannot be read. When a field update fails it returns false and leaves
-		/// the line items as they were; otherwise the line items are replaced.
+		/// the line items as they were; otherwise the line items are replaced, or kept as they were
+		/// if replacing them fails.
 		/// </summary>
 		internal static bool UpdatePromoCode2(DataStructures.PromoCodeDataExt pc, string tablename)
 		{
@@ -491,9 +492,13 @@ namespace PurchaseManager.Utilities
 				// Line items are kept in a table named after the promo table with ".LineItems"
 				// appended. They are deleted by the new PromoCode value. If the code itself
 				// changed, the items filed under the old code are not removed by this step.
+				// The delete and the inserts share one transaction, so when either fails the old
+				// line items are kept.
 				string path = tablename + ".LineItems";
-				DeletePromoCodeLineItems(path, pc.PromoCode.Trim());
-				CreatePromoCodeLineItems(path, pc);
+				using var scope = new System.Transactions.TransactionScope();
+				string lineItemsError = DeletePromoCodeLineItems(path, pc.PromoCode.Trim());
+				lineItemsError += CreatePromoCodeLineItems(path, pc);
+				if (lineItemsError == string.Empty) scope.Complete();
 
 				result = updated;
 			}
