@@ -2086,7 +2086,7 @@ if (filesize.Contains(" KB"))
         /// </summary>
         /// <param name="value"></param>
         /// <param name="converter"></param>
-        /// <returns></returns>
+        /// <returns>The fraction in lowest terms, e.g. "3/8" ("1/1" for a full inch), or empty for 0.</returns>
         public static string ConvertDecimalToFractionInches(double value, int converter = 8)
         {
             // Round to the nearest 8th of an inch (make the judgement call of the user)
@@ -2097,9 +2097,9 @@ if (filesize.Contains(" KB"))
             {
                 try
                 {
-                    int pr_Math = converter / value_converter;
+                    int gcd = (int)System.Numerics.BigInteger.GreatestCommonDivisor(value_converter, converter);
 
-                    return String.Format("1/{0}", pr_Math);
+                    return String.Format("{0}/{1}", value_converter / gcd, converter / gcd);
                 }
                 catch
                 {

@@ -173,6 +173,18 @@ namespace PurchaseManager.Tests
         }
     }
 
+    // Inches as feet, inches and eighths of an inch, the fraction in lowest terms.
+    public class EnglishUnitsRules
+    {
+        [Fact]
+        public void EighthsAreShownInLowestTerms()
+        {
+            Assert.Equal("0' - 3 3/8\"", Utilities.Utilities.ConvertDPIToEnglishUnits(3.375));
+            Assert.Equal("0' - 3 3/4\"", Utilities.Utilities.ConvertDPIToEnglishUnits(3.75));
+            Assert.Equal("0' - 3 1/2\"", Utilities.Utilities.ConvertDPIToEnglishUnits(3.5));
+        }
+    }
+
     // ColorManager is one instance for the whole program: the tests that read a colour file into it run
     // alone, with no other test class beside them.
     [CollectionDefinition("ColorManager", DisableParallelization = true)]
