@@ -1588,8 +1588,8 @@ if (filesize.Contains(" KB"))
         /// <param name="filename"></param>
         /// <param name="SourcePath"></param>
         /// <param name="DestinationPath"></param>
-        /// <returns></returns>
-        public static async Task SFTPDownloadAFile(SFTPCredentials creds, string filename, string SourcePath, string DestinationPath)
+        /// <returns>True when the file was downloaded; false when the connection or the download failed.</returns>
+        public static async Task<bool> SFTPDownloadAFile(SFTPCredentials creds, string filename, string SourcePath, string DestinationPath)
         {
             try
             {
@@ -1605,9 +1605,11 @@ if (filesize.Contains(" KB"))
                     }
                     );
                 await T;
+                return true;
             }
             catch
             {
+                return false;
             }
         }
 
