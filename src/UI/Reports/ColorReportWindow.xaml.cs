@@ -69,13 +69,13 @@ namespace PurchaseManager.UI.Reports
             // lookups read ColorManager.
             PlayDesignerData.COLOR.ColorManager.Instance.ReadListFromXML(colorPath, false);
 
-            // Keeps retrying on the UI thread until the database call returns a dictionary. The
-            // window does not finish building while the source is unreachable.
+            // A null dictionary is retried once after a delay, on the UI thread. If the source is
+            // still unreachable, the window opens with an empty parts dictionary.
             this._MainWindow.PurchasingPartsDictionary = GALMELIN_Operations.GetPurchasingPartsFromDatabase("PurchasingParts", this._ShowInactive);
-            while (this._MainWindow.PurchasingPartsDictionary == null)
+            if (this._MainWindow.PurchasingPartsDictionary == null)
             {
                 Utilities.ThreadDelay();
-                this._MainWindow.PurchasingPartsDictionary = GALMELIN_Operations.GetPurchasingPartsFromDatabase("PurchasingParts", this._ShowInactive);
+                this._MainWindow.PurchasingPartsDictionary = GALMELIN_Operations.GetPurchasingPartsFromDatabase("PurchasingParts", this._ShowInactive) ?? new Dictionary<string, PartsTableExt>();
             }
 
             this.SearchFunction(true);
