@@ -384,28 +384,28 @@ namespace PurchaseManager.UI.Forms
         {
             // Global Item 
             this._FreightData = GALMELIN_Quavivan.GetFreightData(_FreightDataTableName);
-            // Each read is retried after a delay until it returns something other than null. If
-            // the database stays unreachable, the window never opens.
-            while (this._FreightData == null)
+            // Each read that returns null is retried once after a delay. If the database is still
+            // unreachable, the window opens with an empty list.
+            if (this._FreightData == null)
             {
                 Utilities.ThreadDelay();
-                this._FreightData = GALMELIN_Quavivan.GetFreightData(_FreightDataTableName);
+                this._FreightData = GALMELIN_Quavivan.GetFreightData(_FreightDataTableName) ?? new Dictionary<string, FreightData>();
             }
 
             // Category Item
             this._FreightGroupData = GALMELIN_Quavivan.GetFreightGroupData(this._FreightGroupDataTableName);
-            while (this._FreightGroupData == null)
+            if (this._FreightGroupData == null)
             {
                 Utilities.ThreadDelay();
-                this._FreightGroupData = GALMELIN_Quavivan.GetFreightGroupData(this._FreightGroupDataTableName);
+                this._FreightGroupData = GALMELIN_Quavivan.GetFreightGroupData(this._FreightGroupDataTableName) ?? new Dictionary<string, List<FreightGroupData>>();
             }
 
             // Group Item
             this._FreightRepData = GALMELIN_Quavivan.GetFreightRepData(this._FreightRepDataTableName);
-            while (this._FreightRepData == null)
+            if (this._FreightRepData == null)
             {
                 Utilities.ThreadDelay();
-                this._FreightRepData = GALMELIN_Quavivan.GetFreightRepData(this._FreightRepDataTableName);
+                this._FreightRepData = GALMELIN_Quavivan.GetFreightRepData(this._FreightRepDataTableName) ?? new Dictionary<string, Dictionary<string, FreightRepData>>();
             }
 
             // Consolidate the data.
@@ -1175,7 +1175,7 @@ namespace PurchaseManager.UI.Forms
              */
             // Main Data
             var fmain = GALMELIN_Quavivan.GetFreightData(_FreightDataTableName);
-            // The same blocking retry as on load. The save waits for a fresh copy to compare
+            // A blocking retry with no limit. The save waits for a fresh copy to compare
             // against.
             while (fmain == null)
             {
