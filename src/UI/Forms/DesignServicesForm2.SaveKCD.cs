@@ -45,7 +45,7 @@ namespace PurchaseManager.UI.Forms
                 // proposal " 1042 " gives "P1042".
                 String KCD_Filename = string.Format("P{0}", ProposalNumberTb.Text.Trim());
                 // The dialog appears only when saving to disk with no filename passed. A passed
-                // filename is used as it is.
+                // filename is used as it is and counts as the caller's confirmed target.
                 if (SaveToDisk && (filename == string.Empty))
                 {
 
@@ -84,6 +84,7 @@ namespace PurchaseManager.UI.Forms
                 else if (SaveToDisk && filename != string.Empty)
                 {
                     KCD_Filename = filename;
+                    Okay = true;
                 }
 
                 // Process save file dialog box results
@@ -99,7 +100,8 @@ namespace PurchaseManager.UI.Forms
                             {
                                 // With a single KCD the in-memory stream is written as it is, not
                                 // rebuilt from the form. The write happens only when no file
-                                // exists at KCD_Filename or the dialog confirmed overwriting it.
+                                // exists at KCD_Filename or the dialog or a passed filename
+                                // confirmed overwriting it.
                                 // A full path is written as it is; for a
                                 // bare name the existence check uses the bare name, while the
                                 // write goes to PROPOSALS with ".kcd" appended.
@@ -566,9 +568,9 @@ namespace PurchaseManager.UI.Forms
                                 String proposalsPath = DataStructures.PDU.Instance.KCD_WORK_Path + @"PROPOSALS\";
                                 if (!Directory.Exists(proposalsPath)) Directory.CreateDirectory(proposalsPath);
 
-                                // An existing file is overwritten only when the dialog confirmed
-                                // it. Otherwise the document is still built and returned, but
-                                // nothing is written.
+                                // An existing file is overwritten only when the dialog or a passed
+                                // filename confirmed it. Otherwise the document is still built and
+                                // returned, but nothing is written.
                                 if (!File.Exists(KCD_Filename) || Okay == true)
                                 {
                                     doc.Save(KCD_Filename);
