@@ -41,7 +41,7 @@ namespace PurchaseManager.UI.Forms
                 // is never shown to the user.
                 string f = string.Format("P{0}", ProposalNumberTb.Text.Trim());
                 // The dialog opens only when a save is wanted and no target path was supplied. A
-                // non-empty filename is used as given, with no prompt.
+                // non-empty filename is used as given, with no prompt, as the confirmed target.
                 if (SaveToDisk && filename == string.Empty)
                 {
                     Microsoft.Win32.SaveFileDialog Dlg = new Microsoft.Win32.SaveFileDialog();
@@ -70,7 +70,7 @@ namespace PurchaseManager.UI.Forms
                         _CanClose = true;
                     }
                 }
-                else if (SaveToDisk && filename != string.Empty) f = filename;
+                else if (SaveToDisk && filename != string.Empty) { f = filename; result = true; }
 
                 try
                 {
@@ -514,7 +514,7 @@ namespace PurchaseManager.UI.Forms
                             if (!Directory.Exists(localPath)) Directory.CreateDirectory(localPath);
 
                             // An existing file at f is overwritten only when it was chosen in the
-                            // dialog. Otherwise nothing is written, and the document is still returned.
+                            // dialog or passed in. Otherwise nothing is written, and the document is still returned.
                             if (!File.Exists(f) || result == true)
                             {
                                 kdDoc.Save(f);
