@@ -75,17 +75,18 @@ namespace PurchaseManager.Utilities
 
                 // All four child tables keyed by FRNumber are cleared before being rewritten, so
                 // the print pack always mirrors the lists on fqr rather than merging with old
-                // rows. The deletes run outside any transaction, so an exception during the
-                // inserts below leaves the children partly or wholly missing while the header
+                // rows. The deletes and inserts share one transaction, so an exception during the
+                // inserts below undoes the deletes and keeps the old children, while the header
                 // fields above stay updated.
+                using var scope = new System.Transactions.TransactionScope();
                 DeleteFreightQuotesData("FreightQuotesDetails", fqr.FRNumber);
                 DeleteFreightQuotesData("FreightQuotesShipData", fqr.FRNumber);
                 DeleteFreightQuotesData("FreightQuotesDesignTabs", fqr.FRNumber);
                 DeleteFreightQuotesData("FreightQuotesComponents", fqr.FRNumber);
 
                 #region FreightQuotesDetails
-                // Each child section opens its own connection, so rows saved by an earlier section
-                // stay committed if a later section throws.
+                // Each child section opens its own connection, one after another, inside the
+                // transaction above.
                 using (SqlConnection connection = new SqlConnection(_SQL_Connection_String))
                 {
                     connection.Open();
@@ -342,6 +343,7 @@ namespace PurchaseManager.Utilities
 
                 #endregion
 
+                scope.Complete();
                 return true;
 
             }

@@ -87,7 +87,7 @@ namespace PurchaseManager.Utilities {
         /// <summary>
         /// Inserts only the line items of pc into tableName, which is used exactly as given, with
         /// no suffix added. An empty list opens a connection and writes nothing. Rows inserted
-        /// before a failure are kept.
+        /// before a failure are kept, unless the caller's transaction is undone.
         /// </summary>
         public static string CreatePromoCodeLineItems(string tableName, PromoCodeDataExt pc) {
             try {
